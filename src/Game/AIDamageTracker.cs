@@ -1,0 +1,9 @@
+namespace Game
+{
+	public class AIDamageTracker
+	{
+		public float Damage;
+
+		public float Timestamp;
+	}
+}

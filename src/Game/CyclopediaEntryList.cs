@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Game
+{
+	public class CyclopediaEntryList : ScriptableObject
+	{
+		public CyclopediaCategory[] Categories = new CyclopediaCategory[1];
+	}
+}

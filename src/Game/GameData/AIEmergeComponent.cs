@@ -1,0 +1,40 @@
+using Newtonsoft.Json;
+using Onyx;
+
+namespace Game.GameData
+{
+    public class AIEmergeComponent : GameDataComponent
+    {
+        private static AIEmergeComponent s_empty = null;
+
+        public AIEmergeComponent() {}
+
+        public static AIEmergeComponent Empty
+        {
+            get
+            {
+                if (s_empty == null)
+                {
+                    s_empty = new AIEmergeComponent();
+                    s_empty.InitEmptyComponent();
+                }
+                return s_empty;
+            }
+        }
+
+        public override void Parse(JsonTextReader jsonReader)
+        {
+            while (jsonReader.Read())
+            {
+                if (jsonReader.TokenType == Newtonsoft.Json.JsonToken.PropertyName)
+                {
+                    string propertyName = jsonReader.Value as string;
+                }
+                else if (jsonReader.TokenType == Newtonsoft.Json.JsonToken.EndObject)
+                {
+                    return;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using Newtonsoft.Json;
+using Onyx;
+
+namespace Game.GameData
+{
+    public class AIIdleComponent : GameDataComponent
+    {
+        private static AIIdleComponent s_empty = null;
+
+        public AIIdleComponent() {}
+
+        public static AIIdleComponent Empty
+        {
+            get
+            {
+                if (s_empty == null)
+                {
+                    s_empty = new AIIdleComponent();
+                    s_empty.InitEmptyComponent();
+                }
+                return s_empty;
+            }
+        }
+
+        public override void Parse(JsonTextReader jsonReader)
+        {
+            while (jsonReader.Read())
+            {
+                if (jsonReader.TokenType == Newtonsoft.Json.JsonToken.PropertyName)
+                {
+                    string propertyName = jsonReader.Value as string;
+                }
+                else if (jsonReader.TokenType == Newtonsoft.Json.JsonToken.EndObject)
+                {
+                    return;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using Newtonsoft.Json;
+using Onyx;
+
+namespace Game.GameData
+{
+    public class AIKnockedDownComponent : GameDataComponent
+    {
+        private static AIKnockedDownComponent s_empty = null;
+
+        public AIKnockedDownComponent() {}
+
+        public static AIKnockedDownComponent Empty
+        {
+            get
+            {
+                if (s_empty == null)
+                {
+                    s_empty = new AIKnockedDownComponent();
+                    s_empty.InitEmptyComponent();
+                }
+                return s_empty;
+            }
+        }
+
+        public override void Parse(JsonTextReader jsonReader)
+        {
+            while (jsonReader.Read())
+            {
+                if (jsonReader.TokenType == Newtonsoft.Json.JsonToken.PropertyName)
+                {
+                    string propertyName = jsonReader.Value as string;
+                }
+                else if (jsonReader.TokenType == Newtonsoft.Json.JsonToken.EndObject)
+                {
+                    return;
+                }
+            }
+        }
+    }
+}

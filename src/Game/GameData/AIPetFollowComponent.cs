@@ -1,0 +1,52 @@
+using System;
+using Newtonsoft.Json;
+using Onyx;
+
+namespace Game.GameData
+{
+    public class AIPetFollowComponent : GameDataComponent
+    {
+        private static AIPetFollowComponent s_empty = null;
+
+        public AIPetFollowComponent() {}
+
+        public static AIPetFollowComponent Empty
+        {
+            get
+            {
+                if (s_empty == null)
+                {
+                    s_empty = new AIPetFollowComponent();
+                    s_empty.InitEmptyComponent();
+                }
+                return s_empty;
+            }
+        }
+
+        public float RunDistanceSq { get; private set; }
+        public float ArrivalDistance { get; private set; }
+
+        public override void Parse(JsonTextReader jsonReader)
+        {
+            while (jsonReader.Read())
+            {
+                if (jsonReader.TokenType == Newtonsoft.Json.JsonToken.PropertyName)
+                {
+                    string propertyName = jsonReader.Value as string;
+                    if (propertyName.Equals("RunDistanceSq"))
+                    {
+                        RunDistanceSq = (float)jsonReader.ReadAsDecimal().Value;
+                    }
+                    else if (propertyName.Equals("ArrivalDistance"))
+                    {
+                        ArrivalDistance = (float)jsonReader.ReadAsDecimal().Value;
+                    }
+                }
+                else if (jsonReader.TokenType == Newtonsoft.Json.JsonToken.EndObject)
+                {
+                    return;
+                }
+            }
+        }
+    }
+}

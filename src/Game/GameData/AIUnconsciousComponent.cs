@@ -1,0 +1,53 @@
+using Newtonsoft.Json;
+using Onyx;
+
+namespace Game.GameData
+{
+    public class AIUnconsciousComponent : GameDataComponent
+    {
+        #region Private Fields
+
+        private static AIUnconsciousComponent s_empty;
+
+        #endregion // Private Fields
+
+        #region Construction
+
+        public AIUnconsciousComponent()
+        {
+        }
+
+        public static AIUnconsciousComponent Empty
+        {
+            get
+            {
+                if( s_empty == null ) 
+                {
+                    s_empty = new AIUnconsciousComponent();
+                    s_empty.InitEmptyComponent();
+                }
+                return s_empty;
+            }
+        }
+
+        #endregion // Construction
+
+        #region Parse
+
+        public override void Parse( JsonTextReader jsonReader )
+        {
+            while( jsonReader.Read() )
+            {
+                if( jsonReader.TokenType == JsonToken.PropertyName )
+                {
+                }
+                else if( jsonReader.TokenType == JsonToken.EndObject )
+                {
+                    return;
+                }
+            }
+        }
+
+        #endregion // Parse
+    }
+}

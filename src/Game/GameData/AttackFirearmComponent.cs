@@ -1,0 +1,134 @@
+namespace Game.GameData
+{
+	using System;
+	using System.Collections.Generic;
+	using Newtonsoft.Json;
+	using Onyx;
+	using Assets.Scripts.Game.GameData.Json;
+	
+	public class AttackFirearmComponent : GameDataComponent
+	{
+		public AttackFirearmComponent()
+		{
+		}
+	
+		private static AttackFirearmComponent s_empty;
+		public static AttackFirearmComponent Empty
+		{
+			get
+			{
+				if (s_empty == null)
+				{
+					s_empty = new AttackFirearmComponent();
+					s_empty.InitEmptyComponent();
+				}
+				return s_empty;
+			}
+		}
+	
+		public int ClipSize { get; private set; }
+		public float ReloadTime { get; private set; }
+		public float ReloadAnimationEndTime { get; private set; }
+		public FirearmType FirearmType { get; private set; }
+	
+		public override void Parse(JsonTextReader jsonReader)
+		{
+			while (jsonReader.Read())
+			{
+				if (jsonReader.TokenType == JsonToken.PropertyName)
+				{
+					string sProperty = jsonReader.Value as string;
+					if (sProperty.Equals("ClipSize"))
+					{
+						ClipSize = (int)jsonReader.ReadAsInt32();
+					}
+					else if (sProperty.Equals("ReloadTime"))
+					{
+						ReloadTime = (float)jsonReader.ReadAsDecimal();
+					}
+					else if (sProperty.Equals("ReloadAnimationEndTime"))
+					{
+						ReloadAnimationEndTime = (float)jsonReader.ReadAsDecimal();
+					}
+					else if (sProperty.Equals("FirearmType"))
+					{
+						FirearmType = (FirearmType)System.Enum.Parse(typeof(FirearmType), jsonReader.ReadAsString());
+					}
+				}
+				else if (jsonReader.TokenType == JsonToken.EndObject)
+				{
+					return;
+				}
+			}
+		}
+	
+		private AttackBaseComponent m_attackBaseComponent;
+		public List<KeywordGameData> Keywords { get; private set; }
+		public List<Guid> KeywordsIDs { get; private set; }
+		public float AttackDistance { get { return m_attackBaseComponent.AttackDistance; } }
+		public float MinAttackDistance { get { return m_attackBaseComponent.MinAttackDistance; } }
+		public AttackVariationGameData AttackVariation { get { return m_attackBaseComponent.AttackVariation; } }
+		public CastSpeedGameData CastSpeed { get { return m_attackBaseComponent.CastSpeed; } }
+		public RecoveryTimeGameData RecoveryTime { get { return m_attackBaseComponent.RecoveryTime; } }
+		public float ImpactDelay { get { return m_attackBaseComponent.ImpactDelay; } }
+		public AttackForcedTarget ForcedTarget { get { return m_attackBaseComponent.ForcedTarget; } }
+		public TargetType AffectedTargetType { get { return m_attackBaseComponent.AffectedTargetType; } }
+		public PrerequisiteData AffectedTargetConditional { get { return m_attackBaseComponent.AffectedTargetConditional; } }
+		public DeathState AffectedTargetDeathState { get { return m_attackBaseComponent.AffectedTargetDeathState; } }
+		public HostilityType HostilityOverride { get { return m_attackBaseComponent.HostilityOverride; } }
+		public float PushDistance { get { return m_attackBaseComponent.PushDistance; } }
+		public bool FaceTarget { get { return m_attackBaseComponent.FaceTarget; } }
+		public float AccuracyBonus { get { return m_attackBaseComponent.AccuracyBonus; } }
+		public float PenetrationRating { get { return m_attackBaseComponent.PenetrationRating; } }
+		public DamageData DamageData { get { return m_attackBaseComponent.DamageData; } }
+		public bool RequiresHitObject { get { return m_attackBaseComponent.RequiresHitObject; } }
+		public List<KeywordGameData> StatusEffectKeywords { get; private set; }
+		public List<Guid> StatusEffectKeywordsIDs { get; private set; }
+		public List<StatusEffectGameData> StatusEffects { get; private set; }
+		public List<Guid> StatusEffectsIDs { get; private set; }
+		public bool RandomizeStatusEffect { get { return m_attackBaseComponent.RandomizeStatusEffect; } }
+		public bool CanGraze { get { return m_attackBaseComponent.CanGraze; } }
+		public bool CanCrit { get { return m_attackBaseComponent.CanCrit; } }
+		public DefenseType DefendedBy { get { return m_attackBaseComponent.DefendedBy; } }
+		public DefenseType AfflictionsDefendedBy { get { return m_attackBaseComponent.AfflictionsDefendedBy; } }
+		public AfflictionModifier AfflictionApplicationModifier { get { return m_attackBaseComponent.AfflictionApplicationModifier; } }
+		public string SubstituteHitVisualEffect { get { return m_attackBaseComponent.SubstituteHitVisualEffect; } }
+		public AttackBaseVisualEffect[] VisualEffects { get { return m_attackBaseComponent.VisualEffects; } }
+		public AttackBaseGameData AttackOnImpact { get { return m_attackBaseComponent.AttackOnImpact; } }
+		public AttackBaseGameData ExtraAttack { get { return m_attackBaseComponent.ExtraAttack; } }
+		public EffectAttachType LaunchBone { get { return m_attackBaseComponent.LaunchBone; } }
+		public EffectAttachType HitBone { get { return m_attackBaseComponent.HitBone; } }
+		public ScreenShakeType OnHitShakeDuration { get { return m_attackBaseComponent.OnHitShakeDuration; } }
+		public ScreenShakeType OnHitShakeStrength { get { return m_attackBaseComponent.OnHitShakeStrength; } }
+		public NoiseLevelGameData NoiseLevel { get { return m_attackBaseComponent.NoiseLevel; } }
+		public bool AllReactNoise { get { return m_attackBaseComponent.AllReactNoise; } }
+		public HitType InterruptsOn { get { return m_attackBaseComponent.InterruptsOn; } }
+		public HitReactType InterruptType { get { return m_attackBaseComponent.InterruptType; } }
+		public float TargetAngle { get { return m_attackBaseComponent.TargetAngle; } }
+		public bool ApplyOnceOnly { get { return m_attackBaseComponent.ApplyOnceOnly; } }
+		public bool PathsToTarget { get { return m_attackBaseComponent.PathsToTarget; } }
+		public bool HideFromCombatLog { get { return m_attackBaseComponent.HideFromCombatLog; } }
+		public bool DoesNotApplyDamage { get { return m_attackBaseComponent.DoesNotApplyDamage; } }
+		public bool TreatAsWeapon { get { return m_attackBaseComponent.TreatAsWeapon; } }
+		public BounceAttackData BounceData { get { return m_attackBaseComponent.BounceData; } }
+	
+		private AttackRangedComponent m_attackRangedComponent;
+		public bool LaunchAttackOnCollision { get { return m_attackRangedComponent.LaunchAttackOnCollision; } }
+		public int ProjectileCount { get { return m_attackRangedComponent.ProjectileCount; } }
+		public bool IgnoreMagicDefense { get { return m_attackRangedComponent.IgnoreMagicDefense; } }
+		public float ProjectileConeAngle { get { return m_attackRangedComponent.ProjectileConeAngle; } }
+		public string ProjectilePrefab { get { return m_attackRangedComponent.ProjectilePrefab; } }
+		public bool IsMultiHit { get { return m_attackRangedComponent.IsMultiHit; } }
+		public float MultiHitTravelDist { get { return m_attackRangedComponent.MultiHitTravelDist; } }
+		public int MultiHitMaxHits { get { return m_attackRangedComponent.MultiHitMaxHits; } }
+		public EffectAttachObject LaunchSource { get { return m_attackRangedComponent.LaunchSource; } }
+		public UnityEngine.Vector3 LaunchOffset { get { return m_attackRangedComponent.LaunchOffset; } }
+		public UnityEngine.Vector3 LaunchOffsetRandom { get { return m_attackRangedComponent.LaunchOffsetRandom; } }
+	
+		public override void UpdateRequiredComponents(GameDataObject gameDataObject) 
+		{
+			m_attackBaseComponent = gameDataObject.GetComponent(typeof(AttackBaseComponent)) as AttackBaseComponent;
+			m_attackRangedComponent = gameDataObject.GetComponent(typeof(AttackRangedComponent)) as AttackRangedComponent;
+		}
+	}
+}

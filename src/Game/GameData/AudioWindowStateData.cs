@@ -1,0 +1,46 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Onyx;
+
+namespace Game.GameData
+{
+	public class AudioWindowStateData : GameDataStructure
+	{
+
+		public AudioWindowStateData()
+		{
+		}
+
+		public string Group { get; private set; }
+		public string InactiveState { get; private set; }
+		public AudioWindowStateStructure[] EnumStates { get; set; }
+
+		public override void Parse(JsonTextReader jsonReader)
+		{
+			while (jsonReader.Read())
+			{
+				if (jsonReader.TokenType == JsonToken.PropertyName)
+				{
+					string key = jsonReader.Value as string;
+					if (key.Equals("Group"))
+					{
+						Group = jsonReader.ReadAsString();
+					}
+					else if (key.Equals("InactiveState"))
+					{
+						InactiveState = jsonReader.ReadAsString();
+					}
+					else if (key.Equals("EnumStates"))
+					{
+						EnumStates = GameDataObject.ParseArray<AudioWindowStateStructure>(jsonReader);
+					}
+
+				}
+				else if (jsonReader.TokenType == JsonToken.EndObject)
+				{
+					return;
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,67 @@
+/*
+ * Holds the cape collider set for one race and gender pair, read from a JSON object. The
+ * CapeColliders array is handed to Onyx.GameDataObject.ParseArray, which builds the
+ * CapeCharacterColliderData entries.
+ */
+using UnityEngine;
+using Onyx;
+using Newtonsoft.Json;
+
+namespace Game.GameData
+{
+	public class BodyTypeCapeCharacterColliders : Onyx.GameDataStructure
+	{
+		public BodyTypeCapeCharacterColliders()
+		{
+		}
+
+		public Game.Race Race
+		{
+			get;
+			private set;
+		}
+
+		public Game.Gender Gender
+		{
+			get;
+			private set;
+		}
+
+		/// <summary>
+		/// Unlike the other properties, this one has a public setter, so code outside Parse can
+		/// replace the array.
+		/// </summary>
+		public Game.GameData.CapeCharacterColliderData[] CapeColliders
+		{
+			get;set;
+		}
+
+		public override void Parse(JsonTextReader jsonReader)
+		{
+			while (jsonReader.Read())
+			{
+				if (jsonReader.TokenType == JsonToken.PropertyName)
+				{
+					string text = jsonReader.Value as string;
+					if (text.Equals("Race"))
+					{
+						this.Race = (Game.Race)(System.Enum.Parse(typeof(Game.Race), jsonReader.ReadAsString()));
+					}
+					else if (text.Equals("Gender"))
+					{
+						this.Gender = (Game.Gender)(System.Enum.Parse(typeof(Game.Gender), jsonReader.ReadAsString()));
+					}
+					else if (text.Equals("CapeColliders"))
+					{
+						// The array stays null when the JSON has no CapeColliders property.
+						this.CapeColliders = Onyx.GameDataObject.ParseArray<Game.GameData.CapeCharacterColliderData>(jsonReader);
+					}
+				}
+				else if (jsonReader.TokenType == JsonToken.EndObject)
+				{
+					break;
+				}
+			}
+		}
+	}
+}

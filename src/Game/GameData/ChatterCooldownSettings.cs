@@ -1,0 +1,75 @@
+/*
+ * Holds the chatter limits for one ChatterEventType: a cooldown, a MaxSimultaneousVO count and a
+ * PlayIfOffScreen flag, read from a JSON object. ChatterCooldownSet holds an array of these.
+ */
+using Onyx;
+using Newtonsoft.Json;
+
+namespace Game.GameData
+{
+	public class ChatterCooldownSettings : Onyx.GameDataStructure
+	{
+		public ChatterCooldownSettings()
+		{
+		}
+
+		public Game.ChatterEventType ChatterEvent
+		{
+			get;
+			private set;
+		}
+
+		public float Cooldown
+		{
+			get;
+			private set;
+		}
+
+		public int MaxSimultaneousVO
+		{
+			get;
+			private set;
+		}
+
+		public bool PlayIfOffScreen
+		{
+			get;
+			private set;
+		}
+
+		public override void Parse(JsonTextReader jsonReader)
+		{
+			while (jsonReader.Read())
+			{
+				if (jsonReader.TokenType == JsonToken.PropertyName)
+				{
+					string text = jsonReader.Value as string;
+					if (text.Equals("ChatterEvent"))
+					{
+						this.ChatterEvent = (Game.ChatterEventType)(System.Enum.Parse(typeof(Game.ChatterEventType), jsonReader.ReadAsString()));
+					}
+					else if (text.Equals("Cooldown"))
+					{
+						// The decimal Cooldown is narrowed to float; a JSON null here makes .Value
+						// throw InvalidOperationException.
+						this.Cooldown = (float)jsonReader.ReadAsDecimal().Value;
+					}
+					else if (text.Equals("MaxSimultaneousVO"))
+					{
+						this.MaxSimultaneousVO = jsonReader.ReadAsInt32().Value;
+					}
+					else if (text.Equals("PlayIfOffScreen"))
+					{
+						// bool.Parse accepts true or false in any letter case and throws on any
+						// other text.
+						this.PlayIfOffScreen = bool.Parse(jsonReader.ReadAsString());
+					}
+				}
+				else if (jsonReader.TokenType == JsonToken.EndObject)
+				{
+					break;
+				}
+			}
+		}
+	}
+}

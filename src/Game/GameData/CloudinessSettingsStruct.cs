@@ -1,0 +1,29 @@
+using Newtonsoft.Json;
+using Onyx;
+
+namespace Game.GameData
+{
+  public class CloudinessSettingsStruct : GameDataStructure
+  {
+    public float TransitionTime { get; private set; }
+
+    public IndividualCloudSettingsStruct[] StrengthSettings { get; set; }
+
+    public override void Parse(JsonTextReader jsonReader)
+    {
+      while (jsonReader.Read())
+      {
+        if (jsonReader.TokenType == JsonToken.PropertyName)
+        {
+          string propertyName = jsonReader.Value as string;
+          if (propertyName.Equals("TransitionTime"))
+            this.TransitionTime = (float) jsonReader.ReadAsDecimal().Value;
+          else if (propertyName.Equals("StrengthSettings"))
+            this.StrengthSettings = GameDataObject.ParseArray<IndividualCloudSettingsStruct>(jsonReader);
+        }
+        else if (jsonReader.TokenType == JsonToken.EndObject)
+          break;
+      }
+    }
+  }
+}

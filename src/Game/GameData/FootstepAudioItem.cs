@@ -1,0 +1,37 @@
+using System;
+using Newtonsoft.Json;
+using Onyx;
+
+namespace Game.GameData
+{
+    public class FootstepAudioItem : GameDataStructure
+    {
+        public FootstepAudioItem()
+            : base()
+        {
+        }
+
+        public Game.GameData.GroundMaterialType GroundMaterialType { get; private set; }
+        public string FootstepAudioEvent { get; private set; }
+
+        public override void Parse(JsonTextReader jsonReader)
+        {
+            while (jsonReader.Read())
+            {
+                if (jsonReader.TokenType == JsonToken.PropertyName)
+                {
+                    string propertyName = jsonReader.Value as string;
+                    if (propertyName.Equals("GroundMaterialType"))
+                        GroundMaterialType = (Game.GameData.GroundMaterialType)Enum.Parse(typeof(Game.GameData.GroundMaterialType),
+                            jsonReader.ReadAsString());
+                    else if (propertyName.Equals("FootstepAudioEvent"))
+                        FootstepAudioEvent = jsonReader.ReadAsString();
+                }
+                else if (jsonReader.TokenType == JsonToken.EndObject)
+                {
+                    return;
+                }
+            }
+        }
+    }
+}

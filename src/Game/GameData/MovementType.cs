@@ -1,0 +1,10 @@
+namespace Game.GameData
+{
+    public enum MovementType 
+    {
+        None,
+        Walk,
+        Run,
+        Teleport
+	}
+}

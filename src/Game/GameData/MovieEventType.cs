@@ -1,0 +1,9 @@
+namespace Game.GameData
+{
+    public enum MovieEventType
+    {
+        Start,
+        End,
+        Skip,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Game.GameData
+{
+    public enum OCLState
+    {
+        Closed,
+        Open,
+        Locked,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Game.GameData
+{
+    public enum OverrideAttackValue 
+    {
+        None,
+        Primary,
+        Secondary,
+        [System.ComponentModel.Description("Full Attack")]
+        FullAttack
+    }
+}

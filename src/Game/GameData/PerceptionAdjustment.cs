@@ -1,0 +1,11 @@
+namespace Game.GameData
+{
+    public enum PerceptionAdjustment
+    {
+        Supernatural,
+        Keen,
+        Normal,
+        Poor,
+        Oblivious,
+    }
+}

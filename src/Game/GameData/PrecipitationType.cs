@@ -1,0 +1,10 @@
+namespace Game.GameData
+{
+    public enum PrecipitationType
+    {
+        None,
+        Rain,
+        Snow,
+        Hail,
+    }
+}

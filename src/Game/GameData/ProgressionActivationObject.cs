@@ -1,0 +1,9 @@
+namespace Game.GameData
+{
+	public enum ProgressionActivationObject
+	{
+		Self,
+		[System.ComponentModel.Description("Animal Companion")]
+		AnimalCompanion,
+	}
+}

@@ -1,0 +1,10 @@
+namespace Game.GameData
+{
+	public enum ProgressionUnlockStyle
+	{
+		[System.ComponentModel.Description("Auto Grant")]
+		AutoGrant,
+
+		Unlock,
+	}
+}

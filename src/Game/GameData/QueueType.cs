@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace Game.GameData
+{
+    public enum QueueType
+    {
+        Queue,
+
+        Discard
+    }
+}

@@ -1,0 +1,18 @@
+namespace Game.GameData
+{
+    public enum Race
+    {
+        None,
+        Human,
+        Elf,
+        Dwarf,
+        Godlike,
+        Orlan,
+        Aumaua,
+        Beast,
+        Primordial,
+        Spirit,
+        Vessel,
+        Wilder,
+    }
+}

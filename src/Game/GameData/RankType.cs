@@ -1,0 +1,10 @@
+namespace Game.GameData
+{
+    public enum RankType
+    {
+		Default,
+		Good,
+		Bad,
+		Mixed
+	}
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+using UnityEngine;
+
+namespace Game
+{
+    public static class ICollectionUtils
+    {
+        public static bool IsNullOrEmpty<T>(ICollection<T> collection)
+        {
+            return collection == null ||
+                !(collection.Count > 0);
+        }
+    }
+}

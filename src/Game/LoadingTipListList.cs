@@ -1,0 +1,9 @@
+using UnityEngine; 
+
+namespace Game
+{
+    public class LoadingTipListList : ScriptableObject
+    {
+        public LoadingTipList[] Lists;
+    }
+}

@@ -1,0 +1,11 @@
+/*
+ * Names the two sides of a minigame: the player and the opponent.
+ */
+namespace Game.Minigames
+{
+	public enum Contestant
+	{
+		PLAYER,
+		OPPONENT
+	}
+}

@@ -1,0 +1,11 @@
+/*
+ * Chooses whether a stat modifier adds or scales as a multiplier.
+ */
+namespace Game.ModifiedStatAttributes
+{
+	public enum UsageType
+	{
+		Additive,
+		ScaledMultiplier
+	}
+}

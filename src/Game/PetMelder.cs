@@ -1,0 +1,12 @@
+using Game.GameData;
+using Onyx;
+using UnityEngine;
+
+namespace Game
+{
+    [RequireComponent(typeof(Vendor))]
+    [RequireComponent(typeof(Inventory))]
+    public class PetMelder : OnyxBehavior
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Game
+{
+    public class PortraitList : ScriptableObject
+    {
+        public Portrait[] portraits;
+    }
+}

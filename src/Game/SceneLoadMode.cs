@@ -1,0 +1,11 @@
+/*
+ * Scene loading style; NonAdditive is zero and so the default.
+ */
+namespace Game
+{
+	public enum SceneLoadMode
+	{
+		NonAdditive,
+		Additive
+	}
+}

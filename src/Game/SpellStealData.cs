@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Game
+{
+    public class SpellStealData
+    {
+        public List<GenericAbility> Abilities = new List<GenericAbility>();
+    }
+}

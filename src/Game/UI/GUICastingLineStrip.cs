@@ -1,0 +1,173 @@
+/*
+ * Builds a mesh of small squares about one unit apart along a polyline, tints squares red past the
+ * available distance, and fills a second UV channel whose u runs from 0 to 1 across the squares
+ * within the valid distance. Create reuses one shared instance, stores the points and distances,
+ * and calls Initialize on it. Hide only disables the renderer.
+ */
+using System.Collections.Generic;
+using UnityEngine;
+using Onyx;
+
+namespace Game.UI
+{
+	public class GUICastingLineStrip : GUICastingElement
+	{
+		/// <summary>
+		/// The one instance every Create call returns; it is made under the casting manager on
+		/// first use.
+		/// </summary>
+		private static GUICastingLineStrip s_useLine;
+		private Vector3[] m_points;
+		private float m_lineWidth;
+		private float m_validDistance;
+		private float m_availableDistance;
+		/// <summary>
+		/// Four entries per square, in the same order as the vertices.
+		/// </summary>
+		private List<Vector2> uv2 = new List<Vector2>();
+
+		public GUICastingLineStrip()
+		{
+		}
+
+		protected override void FillBuffers()
+		{
+			ClearBuffers();
+			int count = 0;
+			float distance = 0f;
+			Vector3 vector = m_points[0];
+			int count2 = 0;
+			for (int i = 0; i < m_points.Length - 1; i++)
+			{
+				Vector3 vector2 = m_points[i];
+				Vector3 vector3 = m_points[i + 1];
+				Vector3 normalized = (vector3 - vector2).normalized;
+				float num = Vector3.Distance(vector2, vector3);
+				// A 3.4-long segment rounds to 3 steps, so squares go at 0, 1 and 2 along it.
+				int num2 = Mathf.Max(1, Mathf.RoundToInt(num));
+				for (int j = 0; j < num2; j++)
+				{
+					Vector3 vector4 = vector2 + normalized * j;
+					distance += Vector3.Distance(vector, vector4);
+					vector = vector4;
+					// The path's start point gets no square.
+					if (vector4 != m_points[0])
+					{
+						CreateSquare(vector4, normalized, ref count, GetVertexColor(distance));
+					}
+					// Counts the squares, including the one just made, when the distance first
+					// passes the valid distance; if no square exists yet, this stays 0 and the
+					// check repeats.
+					if (count2 == 0 && distance > m_validDistance)
+					{
+						count2 = count / 4;
+					}
+				}
+			}
+			Vector3 vector5 = m_points[m_points.Length - 1];
+			// Needs at least two points, which Create enforces.
+			Vector3 center = m_points[m_points.Length - 2];
+			Vector3 normalized2 = (vector5 - center).normalized;
+			distance += Vector3.Distance(vector, vector5);
+			CreateSquare(vector5, normalized2, ref count, GetVertexColor(distance));
+			int num3 = m_vertList.Count / 4;
+			// If the whole path is in range, the mask spans every square.
+			if (count2 == 0)
+			{
+				count2 = num3;
+			}
+			for (int k = 0; k < num3; k++)
+			{
+				AddTravelMaskUV(k, count2);
+			}
+		}
+
+		protected override void ClearBuffers()
+		{
+			base.ClearBuffers();
+			uv2.Clear();
+		}
+
+		protected override void LoadBuffers()
+		{
+			base.LoadBuffers();
+			m_Mesh.SetUVs(1, uv2);
+		}
+
+		private Color GetVertexColor(float distance)
+		{
+			if (distance > m_availableDistance)
+			{
+				return Color.red;
+			}
+			return Color.white;
+		}
+
+		private void AddTravelMaskUV(int subMeshIndex, int endWhiteIndex)
+		{
+			// With endWhiteIndex 5, square 2 gets u from 0.4 to 0.6, and squares past the valid
+			// range get u above 1.
+			uv2.Add(new Vector2((float)subMeshIndex / (float)endWhiteIndex, 0f));
+			uv2.Add(new Vector2((float)subMeshIndex / (float)endWhiteIndex, 1f));
+			uv2.Add(new Vector2(((float)subMeshIndex + 1f) / (float)endWhiteIndex, 0f));
+			uv2.Add(new Vector2(((float)subMeshIndex + 1f) / (float)endWhiteIndex, 1f));
+		}
+
+		private void CreateSquare(Vector3 center, Vector3 forward, ref int index, Color color)
+		{
+			// Each corner is forward turned about the vertical axis, placed half the line width
+			// from the center.
+			Vector3 v = Quaternion.Euler(0f, 45f, 0f) * forward;
+			Vector3 v2 = Quaternion.Euler(0f, 135f, 0f) * forward;
+			Vector3 v3 = Quaternion.Euler(0f, 225f, 0f) * forward;
+			Vector3 v4 = Quaternion.Euler(0f, 315f, 0f) * forward;
+			Vector3 vertex = center + (v * m_lineWidth / 2f);
+			Vector3 vertex2 = center + (v2 * m_lineWidth / 2f);
+			Vector3 vertex3 = center + (v3 * m_lineWidth / 2f);
+			Vector3 vertex4 = center + (v4 * m_lineWidth / 2f);
+			Vert(vertex2, new Vector2(0f, 0f), color);
+			Vert(vertex, new Vector2(0f, 1f), color);
+			Vert(vertex3, new Vector2(1f, 0f), color);
+			Vert(vertex4, new Vector2(1f, 1f), color);
+			Triangle(index, index + 1, index + 3);
+			Triangle(index, index + 2, index + 3);
+			index += 4;
+		}
+
+		public static GUICastingLineStrip Create(Vector3[] points, Material material, float validDistance, float availableDistance)
+		{
+			if (points.Length <= 1)
+			{
+				return null;
+			}
+			if (s_useLine == null)
+			{
+				GameObject gameObject = NGUITools.AddChild(GUICastingManager.Instance.gameObject);
+				gameObject.name = "LineStrip0000";
+				s_useLine = ResourceManager.AddComponent<GUICastingLineStrip>(gameObject);
+			}
+			// Rebuilds only when a different array is passed; the same array keeps the old mesh
+			// and distances.
+			if (s_useLine.m_points != points)
+			{
+				s_useLine.m_points = points;
+				s_useLine.m_validDistance = validDistance;
+				s_useLine.m_availableDistance = availableDistance;
+				s_useLine.m_lineWidth = 1f;
+				s_useLine.Initialize();
+			}
+			s_useLine.transform.position = Vector3.zero;
+			s_useLine.m_Renderer.sharedMaterial = material;
+			s_useLine.m_Renderer.enabled = true;
+			return s_useLine;
+		}
+
+		public static void Hide()
+		{
+			if (s_useLine != null)
+			{
+				s_useLine.m_Renderer.enabled = false;
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using Game.GameData;
+
+namespace Game.UI
+{
+	public class UIBarDividerPopulator : UIPopulator
+	{
+
+	}
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+using Game.GameData;
+
+namespace Game.UI
+{
+    [ClassTooltip("Displays the Icon of the selected Character Class.")]
+    [RequireComponent(typeof(UISprite))]
+    public class UIClassIconGetter : UIParentSelectorListener<CharacterClassGameData>
+    {
+        private UISprite m_sprite;
+
+        protected override void NotifySelectionChanged(CharacterClassGameData selection)
+        {
+            base.NotifySelectionChanged(selection);
+            if (m_sprite == null)
+            {
+                m_sprite = GetComponent<UISprite>();
+            }
+            if (selection == null)
+            {
+                return;
+            }
+
+            selection.GetSpriteIcon().CopyDataToSprite(m_sprite);
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using Onyx;
+using UnityEngine;
+using Game.GameData;
+
+namespace Game.UI
+{
+    public class UIShipTrophyIcon : UISelectAnObject<ShipTrophyGameData>
+    {
+        [Tooltip("Sprite that displays the trophy icon.")]
+        public UISprite Icon;
+
+        protected override void NotifySelectionChanged(ShipTrophyGameData selection)
+        {
+            base.NotifySelectionChanged(selection);
+
+            if (!DataObject.IsNullOrEmpty(SelectedObject) && !string.IsNullOrEmpty(SelectedObject.Icon))
+            {
+                Icon.enabled = true;
+                SelectedObject.GetSpriteIcon().CopyDataToSprite(Icon);
+            }
+            else
+            {
+                Icon.enabled = false;
+            }
+        }
+
+        private void OnTooltip(bool over)
+        {
+            if (over)
+            {
+                UIAbilityTooltip.GlobalShow(Icon, SelectedObject);
+            }
+            else
+            {
+                UIBaseTooltip.GlobalHide();
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+using Onyx;
+
+namespace Game
+{
+[ExecuteInEditMode()]
+public class WorldMapEditorHookup : MonoBehaviour
+{
+    void OnEnable()
+    {
+    }
+}
+}

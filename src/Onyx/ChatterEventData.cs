@@ -1,0 +1,11 @@
+using OEIFormats.FlowCharts.Chatter;
+using OEIFormats.FlowCharts;
+using Game;
+
+namespace Onyx
+{
+    public class ChatterEventData : ChatterEventNode
+    {
+        public GameDataComponent Component;
+    }
+}

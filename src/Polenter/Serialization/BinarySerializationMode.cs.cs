@@ -1,0 +1,11 @@
+/*
+ * Binary serialization layouts: SizeOptimized (0) or Burst (1).
+ */
+namespace Polenter.Serialization
+{
+	public enum BinarySerializationMode
+	{
+		SizeOptimized,
+		Burst
+	}
+}

@@ -1,0 +1,10 @@
+/*
+ * Field-only Unity property attribute with no data, used only as a marker.
+ */
+using System;
+using UnityEngine;
+
+[AttributeUsage(AttributeTargets.Field)]
+public sealed class ResourcesAudioClipPropertyAttribute : PropertyAttribute {
+  public ResourcesAudioClipPropertyAttribute() {}
+}

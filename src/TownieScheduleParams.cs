@@ -1,0 +1,10 @@
+using Onyx;
+
+public class TownieScheduleParams : AIGameObjectParams
+{
+	public float UseTime;
+
+	public TownieScheduleParams()
+	{
+	}
+}
