@@ -11,7 +11,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Game.GameData;
 using Game;
-using Game.Conversations;
 using Onyx;
 using SystemMath = System.Math;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Onyx;
 using Game;
 using Game.GameData;
-using Game.GameComponent;
 
 #endregion
 

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using Onyx;
 using Game;
-using Game.Int;
 
 [ExecuteInEditMode]
 public class GameRender : BaseRender

@@ -15,7 +15,7 @@ public class PaperdollSettings : OnyxBehavior
 	[System.Serializable]
 	public class PaperdollZoomSettings
 	{
-		public GameData.Race RacialBodyType;
+		public Game.GameData.Race RacialBodyType;
 		public Transform CameraTransform;
 	}
 	

@@ -45,7 +45,7 @@ public class PartyDecisionTreeManager
     public void OnDecisionTreeModified(Onyx.AIDecisionTreeData decisionTree)
     {
         //Set for class
-        var component = decisionTree.Component as GameData.AIDecisionTreeDataComponent;
+        var component = decisionTree.Component as Game.GameData.AIDecisionTreeDataComponent;
         if (component != null)
         {
             var characterClass = component.CharacterClass;

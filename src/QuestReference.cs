@@ -7,7 +7,6 @@ using System;
 using UnityEngine;
 using OEIFormats.FlowCharts.Quests;
 using Onyx;
-using Onyx.Serialization;
 using Game;
 
 [Serializable]

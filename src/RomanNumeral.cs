@@ -6,6 +6,7 @@
 using System;
 using System.Text;
 using Onyx;
+using Math = System.Math;
 
 public static class RomanNumeral
 {

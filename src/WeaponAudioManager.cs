@@ -2,6 +2,7 @@ using UnityEngine;
 using Onyx;
 using Game;
 using Game.GameData;
+using WeaponSet = Game.WeaponSet;
 
 public class WeaponAudioManager {
 	public WeaponAudioManager() {

@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.Net.Sockets;
 using FluentdNetIO;
 using MsgPack;
-using MsgPack.Serialization;
 
 namespace FluentdNetIO
 {

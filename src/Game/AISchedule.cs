@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.AI;
 using Onyx;
-using Game.Reporting;
 using Game.GameData;
 
 namespace Game

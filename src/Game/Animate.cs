@@ -8,7 +8,6 @@ using UnityEngine;
 using Onyx;
 using System.IO;
 using System;
-using Onyx.Xml;
 using Newtonsoft.Json;
 using System.Text;
 

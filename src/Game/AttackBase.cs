@@ -1,10 +1,8 @@
-using Audio;
 using Game.GameData;
 using Game.UI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Onyx;
-using OnyxInspect;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,6 +5,7 @@ using System.IO;
 using System.Text;
 using Game;
 using Newtonsoft.Json;
+using Onyx;
 
 namespace Game
 {

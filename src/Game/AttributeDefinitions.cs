@@ -1,4 +1,3 @@
-using Game.GameData.TokenLibrary;
 using Newtonsoft.Json;
 using OEIFormats.FlowCharts;
 using System;

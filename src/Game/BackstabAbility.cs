@@ -88,7 +88,7 @@ namespace Game
             {
                 ApplyStatusEffects();
                 // The ability name is wrapped with glossary URL tags before it is added.
-                args.Damage.AddAttackEffect(Game.UI.Glossary.AddUrlTags(IDisplayNameUtilities.GetName(this), GlossaryInsertParams.ForAllCached));
+                args.Damage.AddAttackEffect(Game.Glossary.AddUrlTags(IDisplayNameUtilities.GetName(this), GlossaryInsertParams.ForAllCached));
             }
         }
 

@@ -4,7 +4,6 @@ using System.Linq;
 using Game.GameData;
 using Onyx;
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace Game
 {

@@ -5,7 +5,6 @@ using UnityEngine;
 using Onyx;
 using Game.GameData;
 using Game.AI;
-using Game.Data;
 
 namespace Game
 {
@@ -15,34 +14,6 @@ namespace Game
     public partial class CharacterStats : OnyxBehavior, IPersistentData, IPersistentDataJson, IDisplayName, IGender, IAbilityTooltipContent, IStatusEffectTarget, IAttacker, IHasCharacterClasses, IGameDataSelectionListener, Onyx.IGameDataOwner, IIcon, IUniqueID
     {
         #region Member Variables
-        protected Mover m_mover;
-        protected Equipment m_equipment;
-        protected ScaledContent m_scaledContent;
-        protected AIController m_aiController;
-        protected Health m_health;
-        private PartyMember m_partyMember;
-
-        protected int m_notifiedLevel;
-
-        private float m_totalRecoveryTime;
-        private float m_idleTimer;
-        private float m_invisibleLingerDuration;
-        private bool m_hasChangeFormEffect;
-        private bool m_initialized;
-
-        //ValidateCacheVariable
-        protected float m_cachedMaxHealth;
-        protected float m_cachedMaxHealthNoInjuries;
-        protected float m_weaponSwitchingTimer = -1;
-        protected float m_interruptTimer = -1;
-        protected int m_cachedDisableModalAbilities = -1;
-        protected int m_cachedPauseRecovery = -1;
-        protected int m_cachedHideHealth = -1;
-
-        protected int m_empowerUsedPerEncounterCount;
-
-
-        protected float m_fogRevealRadiusBonus = -1;
         protected EventHandler m_onStarted;
         #endregion
 
@@ -1157,8 +1128,8 @@ namespace Game
             }
             m_talents.Clear();
 
-            OnyxEventUtility.UnsubscribeSafe<Action>(GameState.OnCombatStart, HandleOnCombatStart);
-            OnyxEventUtility.UnsubscribeSafe<Action>(GameState.OnCombatEnd, HandleOnCombatEnd);
+            OnyxEventUtility.UnsubscribeSafe<System.Action>(GameState.OnCombatStart, HandleOnCombatStart);
+            OnyxEventUtility.UnsubscribeSafe<System.Action>(GameState.OnCombatEnd, HandleOnCombatEnd);
             OnyxEventUtility.UnsubscribeSafe<Action<LevelScalingOption>>(GameState.OnLevelScalingChanged, OnLevelScalingChanged);
 
             if (GameState.PlayerCharacter != null && GameState.PlayerCharacter.Stats != null && GameState.PlayerCharacter.Stats == this)

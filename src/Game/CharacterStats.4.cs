@@ -7,9 +7,6 @@ using Game.AI;
 using Game.GameData;
 using Game.UI;
 using Onyx;
-using OEIFormats.Stats;
-using Onyx.Internal;
-using Onyx.Serialization;
 using Newtonsoft.Json;
 using Net = Game.OnyxNetwork;
 

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.Collections;
 using System;
 using System.Linq;
-using MsgPack.Serialization;
 using Game.GameData;
 
-using Game.Components;
 
 namespace Game
 {

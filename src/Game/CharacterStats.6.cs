@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Onyx;
-using AbilitySystemEnums;
 using Game.GameData;
 using OEIFormats.FlowCharts;
 using Game;
@@ -613,8 +612,6 @@ namespace Game
         {
             return AttackerToHitRollOverride == -1 ? roll : AttackerToHitRollOverride;
         }
-
-        static List<StatusEffectInstance> s_statusEffectInstances = new List<StatusEffectInstance>();
 
         /// <summary>
         /// Returns true if the target has an applicable immunity for the specified attack.

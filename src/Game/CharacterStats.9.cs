@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using Onyx;
 using OEIFormats.FlowCharts;
-using Game.ArtificialIntelligence;
 using Game.GameData;
 using Game.UI;
 using OEIFormats;
-using Game.GOAP;
 
 namespace Game
 {

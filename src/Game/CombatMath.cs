@@ -4,6 +4,7 @@ using Game.UI;
 using UnityEngine;
 using GameDataAttack = Game.GameData.AttackBaseGameData;
 using InstanceAttack = AttackBase;
+using Game;
 
 namespace Game
 {

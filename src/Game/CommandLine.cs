@@ -7,11 +7,7 @@ using Onyx;
 using System.IO;
 using Game.AI;
 using Game.GameData;
-using Game.Items;
-using Game.ShipCombat.GameTree;
 using Game.UI;
-using Game.UI.Thin;
-using Game.LogicBlocks;
 
 using Random = UnityEngine.Random;
 using Math = System.Math;
@@ -23,6 +19,7 @@ using Debug = UnityEngine.Debug;
 
 namespace Game
 {
+	using TacticalMode = Game.GameData.TacticalMode;
 	/// <summary>
 	/// All global static methods intended to be accessible via the in-game console.
 	/// </summary>

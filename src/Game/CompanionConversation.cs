@@ -11,7 +11,6 @@ using System.IO;
 using Newtonsoft.Json;
 using System.Text;
 using Onyx;
-using Game.Events;
 using Game.Conversation;
 using Game.GameData;
 

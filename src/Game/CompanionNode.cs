@@ -13,7 +13,6 @@ namespace Game
     using System.Collections.Generic;
     using GameData;
     using Onyx;
-    using Player;
     using UnityEngine;
 
     [ClassTooltip("Spawn point for an inactive companion to stand at.")]

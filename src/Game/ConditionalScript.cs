@@ -5,6 +5,7 @@
 using OEIFormats.FlowCharts;
 using System;
 using System.Collections.Generic;
+using Game.GameData;
 
 namespace Game {
 	[Serializable]

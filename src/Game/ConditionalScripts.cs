@@ -4,22 +4,12 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Onyx;
-using Scripts;
-using Scripts.MIDI;
 using Game;
 using Game.AI;
-using Game.AI.Movement;
-using Game.AI.SteeringBehaviors;
-using Game.FlowChart;
 using Game.GameData;
-using Game.Scenes;
-using Game.Tokenizing;
-using Game.VFX;
 using OEIFormats.FlowCharts;
 using OEIFormats.FlowCharts.AI;
-using Pathfinding;
 using Game.UI;
-using OEIFormats.Maps;
 
 namespace Game
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using Onyx;
 using Game.UI;
 using Game.GameData;
-using GameDataEditor;
 
 namespace Game
 {

@@ -3,11 +3,8 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Game.Data.Visitor;
 using Game.UI;
-using Game.UI.Data;
 using Game.GameData;
-using Game.Cities;
 using MsgPack;
 
 namespace Game

@@ -5,7 +5,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Converters;
-using OEIFormats.DLSG.OEIConditions;
 using Onyx;
 using Game.GameData;
 

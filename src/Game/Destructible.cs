@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.AI;
 using Game.GameData;
 using Onyx;
-using Game.Animation;
 
 namespace Game
 {

@@ -1,5 +1,4 @@
 #if Client
-using Framework;
 using Game.GameData;
 using Onyx;
 using System;

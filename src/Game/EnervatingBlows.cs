@@ -3,7 +3,6 @@ using System.IO;
 using Newtonsoft.Json;
 using System.Text;
 using Onyx;
-using Onyx.UI;
 using UnityEngine;
 using Game.GameData;
 

@@ -13,7 +13,6 @@ namespace Game
     using System.Linq;
     using GameData;
     using Onyx;
-    using Player;
     using UnityEngine;
     using UnityEngine.Serialization;
     using Debug = System.Diagnostics.Debug;

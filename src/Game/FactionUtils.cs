@@ -1,4 +1,3 @@
-using Alphabet;
 using Game.GameData;
 
 namespace Game 

@@ -12,8 +12,6 @@ using Newtonsoft.Json;
 using Onyx;
 using UnityEngine;
 using Game.GameData;
-using Game.GameData.Abilities;
-using Game.Util;
 
 namespace Game
 {

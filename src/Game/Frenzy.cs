@@ -11,7 +11,6 @@ using Newtonsoft.Json;
 using Onyx;
 using UnityEngine;
 using Game.GameData;
-using Game.GameData.Abilities;
 
 namespace Game
 {

@@ -12,6 +12,7 @@ using Newtonsoft.Json;
 
 namespace Game
 {
+	using TacticalMode = Game.GameData.TacticalMode;
 [System.Serializable, ScriptEventTypeAttribute(ScriptEvent.ScriptEvents.OnLevelLoaded), ScriptEventTypeAttribute(ScriptEvent.ScriptEvents.OnSceneEntered)]
 public partial class GameState : UnityEngine.MonoBehaviour, Onyx.IPersistentData, Onyx.IPersistentDataJson
 {

@@ -7,8 +7,6 @@ using Onyx;
 using Game;
 using Game.AI;
 using Game.GameData;
-using Game.Util;
-using Game.Net;
 using Newtonsoft.Json;
 
 /*!

@@ -1,9 +1,6 @@
 using Onyx;
-using Onyx.Geometry2D;
 using Game.GameData;
 using Game.UI;
-using Game.Minigames.OrlansHead;
-using Game.Minigames.Dozens;
 using UnityEngine;
 using System;
 using System.Text;
@@ -279,7 +276,7 @@ namespace Game
 		
         public static string CombatTime(float seconds, string format)
         {
-            if (GameState.Option.TacticalMode == TacticalMode.RoundBased)
+            if (GameState.Option.TacticalMode == Game.GameData.TacticalMode.RoundBased)
             {
                 return Rounds(seconds);
             }

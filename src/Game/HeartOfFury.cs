@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Onyx;
-using Undine.Core;
 
 namespace Game
 {

@@ -10,7 +10,6 @@ using Game.GameData;
 using Onyx;
 using System;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 namespace Game

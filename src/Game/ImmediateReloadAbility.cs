@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Onyx;
-using Undine.Core;
 
 namespace Game
 {

@@ -1,6 +1,5 @@
 using System;
 using Onyx;
-using Undine.Core;
 
 namespace Game
 {

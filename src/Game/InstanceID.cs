@@ -1,10 +1,7 @@
-using Undine.Core;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using Onyx;
-using Onyx.GalaxyCompat;
-using Galaxy;
 using UnityEngine;
 
 namespace Game

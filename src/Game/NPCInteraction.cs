@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Game.GameData;
 using Game.AI;
 using Game.UI;
-using Game.FlowCharts;
 using Onyx;
 using System.Linq;
 

@@ -3,6 +3,7 @@ using System.IO;
 using System.Text;
 using Onyx;
 using UnityEngine;
+using Game.GameData;
 
 namespace Game
 {

@@ -9,7 +9,6 @@
  * rebuild runs at a time.
  */
 using Game.GameData;
-using Objectify;
 using Onyx;
 using System;
 using System.Collections;

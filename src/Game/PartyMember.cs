@@ -4,9 +4,9 @@ namespace Game
 
     using System.Collections.Generic;
 
-    using Gaia;
     using UnityEngine;
     using UnityEngine.AI;
+    using Game.GameData;
 
     public class PartyMember : OnyxBehavior
     {

@@ -1202,7 +1202,7 @@ namespace Game
             Ray ray = mainCamera.ScreenPointToRay(GameInput.MousePosition);
             RaycastHit hit;
             NavMeshHit navMeshHit;
-            if (GameUtilities.Raycast(ray, out hit, Mathf.Infinity, Game.LayerUtility.WalkableLayersMask) && NavMeshUtility.SamplePosition(hit.point, out navMeshHit, 1f, mover))
+            if (GameUtilities.Raycast(ray, out hit, Mathf.Infinity, global::LayerUtility.WalkableLayersMask) && NavMeshUtility.SamplePosition(hit.point, out navMeshHit, 1f, mover))
             {
                 position = navMeshHit.position;
                 return true;

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.PostProcessing;
 using Onyx;
+using Math = System.Math;
 
 
 namespace Game

@@ -4,16 +4,8 @@ using System.Collections.Generic;
 using OEIFormats.FlowCharts;
 using Onyx;
 using Game.AI;
-using Game.Combat;
 using Game.Targeting;
-using Game.WeaponData;
 using Game.GameData;
-using Game.Resource;
-using Game.Utilities;
-using Game.GameRules;
-using Game.Rewards;
-using Game.ItemData;
-using Game.QuestData;
 
 namespace Game
 {

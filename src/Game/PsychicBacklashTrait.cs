@@ -10,7 +10,6 @@ using Newtonsoft.Json;
 using Onyx;
 using UnityEngine;
 using Game.GameData;
-using OEIFormats.FlatBuffers;
 
 namespace Game
 {

@@ -6,7 +6,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using OEIFormats.Archives;
 using OEIFormats.FlowCharts.Quests;
 using Onyx;
 

@@ -3,6 +3,7 @@ using System;
 using System.Text;
 using System.IO;
 using Onyx;
+using Game.GameData;
 
 namespace Game
 {

@@ -8,6 +8,7 @@ using System.IO;
 using System.Text;
 using System.Threading;
 using UnityEngine;
+using Game.GameData;
 
 namespace Game
 {

@@ -9,6 +9,7 @@ using OEIFormats.FlowCharts;
 using OEIFormats.Tools;
 using Onyx;
 using UnityEngine;
+using Game.GameData;
 
 namespace Game
 {

@@ -7,7 +7,6 @@
  * longer active or the component is disabled. Range checks are measured from the last user, so
  * that user has to be set before any member is tested.
  */
-using MsgPack.Serialization;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -5,6 +5,7 @@ using UnityEngine;
 using Newtonsoft.Json;
 using System.Text;
 using Onyx;
+using Game.GameData;
 
 namespace Game
 {

@@ -8,6 +8,7 @@ using Newtonsoft.Json;
 using Onyx;
 using UnityEngine;
 using System.Linq;
+using Game.UI;
 
 namespace Game
 {

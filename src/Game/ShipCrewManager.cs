@@ -8,7 +8,6 @@ using Game.GameData;
 using UnityEngine;
 using Onyx;
 using OEIFormats.FlowCharts;
-using OEIFormats.RenderSettings;
 using Game.UI;
 using Newtonsoft.Json;
 

@@ -1,5 +1,6 @@
 using Game.GameData;
 using OEIFormats.FlowCharts;
+using Onyx;
 
 namespace Game
 {

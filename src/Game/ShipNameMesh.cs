@@ -1,5 +1,3 @@
-using AOT;
-using Game.Map;
 using Onyx;
 using UnityEngine;
 

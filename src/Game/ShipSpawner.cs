@@ -3,7 +3,6 @@ using System.Collections;
 using Onyx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Game.Map;
 
 namespace Game
 {

@@ -1,13 +1,9 @@
-using OEIFormats.StreamedSim;
 using UnityEngine;
 using Game.GameData;
 using System.Collections.Generic;
-using Onyx.Audio;
 using System;
 using Onyx;
 using System.Linq;
-using Game.SaveData;
-using Game.NetworkTypes;
 
 namespace Game
 {

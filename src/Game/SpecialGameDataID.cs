@@ -7,7 +7,6 @@
 using System;
 using Onyx;
 using UnityEngine;
-using Game.Factions;
 
 namespace Game
 {

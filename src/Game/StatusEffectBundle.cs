@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using Game.GameData;
 using Newtonsoft.Json;
 using Onyx;
-using SmartFormat;
 using UnityEngine;
 
 namespace Game

@@ -1,8 +1,6 @@
 using System;
 using Game.UI;
 using Game.GameData;
-using Game.GameData.Triggers;
-using Game.Keywords;
 using Onyx;
 
 namespace Game

@@ -8,7 +8,6 @@ using System.Text;
 using Game;
 using Game.GameData;
 using Onyx;
-using Game.Abilities;
 using Game.UI;
 
 namespace Game
@@ -2437,7 +2436,7 @@ namespace Game
         	StatusEffectTypeData typeData = null;
             if (s_typeDataCache.TryGetValue(effectType, out typeData))
         	{
-				if (GameState.Option.TacticalMode == TacticalMode.RoundBased && typeData.TacticalString >= 0)
+				if (GameState.Option.TacticalMode == Game.GameData.TacticalMode.RoundBased && typeData.TacticalString >= 0)
 					return typeData.GetTacticalString();
                 return typeData.GetDisplayString();
         	}

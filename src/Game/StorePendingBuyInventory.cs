@@ -5,11 +5,7 @@
  */
 using UnityEngine;
 
-using Gamelogic.Grids;
 using Onyx;
-using Onyx.AI;
-using Onyx.Json;
-using Onyx.UI;
 
 namespace Game
 {

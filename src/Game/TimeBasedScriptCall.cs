@@ -12,6 +12,7 @@ using System.Text;
 using Onyx;
 using OEIFormats.FlowCharts;
 using Newtonsoft.Json;
+using Game.GameData;
 
 namespace Game
 {

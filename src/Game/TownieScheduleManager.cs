@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Onyx;
+using Game.GameData;
 
 namespace Game
 {

@@ -8,7 +8,6 @@ using System.IO;
 using System.Text;
 using UnityEngine;
 using Game.GameData;
-using Game.SaveLoad;
 using Newtonsoft.Json;
 using Onyx;
 

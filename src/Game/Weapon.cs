@@ -11,7 +11,7 @@ using System;
 using System.IO;
 using System.Text;
 using Game.GameData;
-using ItemLocation = Game.GameData.ItemLocation;
+using ItemLocation = Game.Item.ItemLocation;
 using Newtonsoft.Json;
 
 using UnityEngine;

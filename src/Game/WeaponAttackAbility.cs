@@ -15,7 +15,6 @@ using System.IO;
 using System.Text;
 using Onyx;
 using Game.GameData;
-using Logic;
 using Newtonsoft.Json;
 
 namespace Game

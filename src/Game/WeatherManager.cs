@@ -169,18 +169,18 @@ namespace Game
 		
         private void LoadVersion1(System.IO.BinaryReader reader)
         {
-			m_persistentWeatherManager.m_weatherForecast = Onyx.ResourceManager.GetGameDataObject(PersistentUtils.ReadGuid(reader)) as Game.GameData.WeatherForecastGameData;
+			m_persistentWeatherManager.m_weatherForecast = Game.ResourceManager.GetGameDataObject(PersistentUtils.ReadGuid(reader)) as Game.GameData.WeatherForecastGameData;
 			if(m_persistentWeatherManager.m_weatherForecast == null)
 			{
 				m_persistentWeatherManager.m_weatherForecast = Game.GameData.WeatherForecastGameData.Empty;
 			}
-			m_persistentWeatherManager.m_overrideWeatherPattern = Onyx.ResourceManager.GetGameDataObject(PersistentUtils.ReadGuid(reader)) as Game.GameData.WeatherPatternGameData;
+			m_persistentWeatherManager.m_overrideWeatherPattern = Game.ResourceManager.GetGameDataObject(PersistentUtils.ReadGuid(reader)) as Game.GameData.WeatherPatternGameData;
 			if(m_persistentWeatherManager.m_overrideWeatherPattern == null)
 			{
 				m_persistentWeatherManager.m_overrideWeatherPattern = Game.GameData.WeatherPatternGameData.Empty;
 			}
 			m_persistentWeatherManager.m_weatherPatternIndex = PersistentUtils.ReadInt(reader);
-			m_persistentWeatherManager.m_weatherCondition = Onyx.ResourceManager.GetGameDataObject(PersistentUtils.ReadGuid(reader)) as Game.GameData.WeatherConditionGameData;
+			m_persistentWeatherManager.m_weatherCondition = Game.ResourceManager.GetGameDataObject(PersistentUtils.ReadGuid(reader)) as Game.GameData.WeatherConditionGameData;
 			if(m_persistentWeatherManager.m_weatherCondition == null)
 			{
 				m_persistentWeatherManager.m_weatherCondition = Game.GameData.WeatherConditionGameData.Empty;

@@ -2,7 +2,6 @@ using UnityEngine;
 
 namespace Game
 {
-	using Barebones.Extensions;
 
 	public class WorldMapLandmassCollider : MonoBehaviour {
 

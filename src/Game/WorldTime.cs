@@ -7,6 +7,7 @@ using Onyx;
 using UnityEngine;
 
 using Newtonsoft.Json;
+using Game.GameData;
 
 namespace Game
 {

@@ -5,7 +5,6 @@ using System.Text;
 using UnityEngine;
 using Onyx;
 using Game.GameData;
-using Game.Persistence;
 using Newtonsoft.Json;
 
 namespace Game

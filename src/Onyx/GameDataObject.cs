@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using OEIFormats.FlowCharts;
 using Game;
 using UnityEngine;
+using Game.GameData;
 
 namespace Onyx
 {

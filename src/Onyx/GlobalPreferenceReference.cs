@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using OEIFormats.FlowCharts;
-using OEIFormats.FlowCharts.DataTypes;
 using OEIFormats.GlobalScripts;
 using Onyx;
 

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 
-using OEIFormats.RenderAssets;
-using OEIFormats.VFS;
 
 using Game;
 

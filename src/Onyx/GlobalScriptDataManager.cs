@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using OEIFormats.GlobalScripts;
-using OEIFormats.FlowCharts.Serialization;
 
 namespace Onyx
 {

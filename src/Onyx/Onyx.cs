@@ -64,28 +64,6 @@ namespace Onyx
 		Transform transform { get; }
 	}
 
-	public interface IPersistentData
-	{
-		int GetSaveVersion();
-
-		Guid GetTypeID();
-
-		void PreSave();
-
-		void Save(BinaryWriter writer);
-
-		void Load(BinaryReader reader, int version);
-
-		void PostLoad();
-
-		bool ShouldSave();
-	}
-
-	public interface IPersistentDataJson
-	{
-		void SaveJson(StringBuilder writer);
-	}
-
 	public interface IUniqueID
 	{
 		Guid GetUniqueID();

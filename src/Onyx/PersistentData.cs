@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 using Newtonsoft.Json;
-using OEIFormats.StreamUtils;
-using Utility;
 using OEIFormats.FlowCharts;
 
 namespace Onyx

@@ -1,7 +1,5 @@
 using Game;
 using Game.GameData;
-using OEIFormats.Movies;
-using OEIFormats.RenderSceneXml;
 using System;
 using UnityEngine;
 

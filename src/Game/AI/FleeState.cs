@@ -1,5 +1,4 @@
 using Game.GameData;
-using Onyx.UNET;
 
 namespace Game.AI
 {

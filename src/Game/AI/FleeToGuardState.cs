@@ -1,3 +1,4 @@
+using Game.GameData;
 namespace Game.AI
 {
     public class FleeToGuardState : FleeState

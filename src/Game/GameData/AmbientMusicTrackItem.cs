@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Onyx;
 using OEIFormats.FlowCharts;
-using Game.Logic;
 using System;
 
 namespace Game.GameData

@@ -1,4 +1,3 @@
-using FilePathEnums;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Onyx;

@@ -40,7 +40,7 @@ namespace Game.GameData
         public ArenaCategoryGameData Category{ get; private set; }
         public Guid CategoryID{ get; private set; }
 
-		public OEIFormats.FlowCharts.ConditionalScript WinScripts { get; private set; }
+		public Game.ConditionalScript WinScripts { get; private set; }
 
 		public LootListGameData RewardLootList{ get; private set; }
 		public Guid RewardLootListID{ get; private set; }

@@ -3,7 +3,6 @@ namespace Game.GameData
 	using System;
 	using Newtonsoft.Json;
 	using Onyx;
-	using Assets.Scripts.Game.GameData.Json;
 	
 	public class AttackLowestDefenseAbilityComponent : GameDataComponent
 	{

@@ -4,7 +4,6 @@ namespace Game.GameData
 	using System.Collections.Generic;
 	using Newtonsoft.Json;
 	using Onyx;
-	using Assets.Scripts.Game.GameData.Json;
 	
 	public class AttackMeleeComponent : GameDataComponent
 	{

@@ -1,8 +1,4 @@
-using Beam;
-using GameplayFormulas;
 using Onyx;
-using TORMERENFormats.MapLegends.UI;
-using TORMERENFormats.Stats.UI;
 using System;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ namespace Game.GameData
     using System;
 
     using Onyx;
-    using MsgPack.Serialization;
 
     using Newtonsoft.Json;
 

@@ -4,7 +4,6 @@ namespace Game.GameData
     using System.Collections.Generic;
 
     using Onyx;
-    using MsgPack.Serialization;
 
     using Newtonsoft.Json;
 

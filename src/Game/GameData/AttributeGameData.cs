@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Onyx;
-using Game.AWGUI;
 using Game.UI;
 using System.IO;
 

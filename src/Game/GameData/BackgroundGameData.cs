@@ -1,5 +1,6 @@
 using Onyx;
 using UnityEngine;
+using Game.UI;
 
 namespace Game.GameData
 {

@@ -11,6 +11,7 @@ using Game.GameData;
 using Newtonsoft.Json;
 using System;
 using UnityEngine;
+using Onyx;
 
 namespace Game.GameData
 {

@@ -9,9 +9,9 @@
  * the data object is expected.
  */
 using Newtonsoft.Json;
-using TORMERENCommon;
 using System;
 using UnityEngine;
+using Onyx;
 
 namespace Game.GameData
 {

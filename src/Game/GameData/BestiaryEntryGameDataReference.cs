@@ -10,6 +10,7 @@ using Game.GameData;
 using Newtonsoft.Json;
 using System;
 using UnityEngine;
+using Onyx;
 
 namespace Game.GameData
 {

@@ -10,6 +10,7 @@
 using Newtonsoft.Json;
 using System;
 using UnityEngine;
+using Onyx;
 
 namespace Game.GameData
 {

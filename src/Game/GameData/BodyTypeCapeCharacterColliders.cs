@@ -15,13 +15,13 @@ namespace Game.GameData
 		{
 		}
 
-		public Game.Race Race
+		public Game.GameData.Race Race
 		{
 			get;
 			private set;
 		}
 
-		public Game.Gender Gender
+		public Game.GameData.Gender Gender
 		{
 			get;
 			private set;
@@ -45,11 +45,11 @@ namespace Game.GameData
 					string text = jsonReader.Value as string;
 					if (text.Equals("Race"))
 					{
-						this.Race = (Game.Race)(System.Enum.Parse(typeof(Game.Race), jsonReader.ReadAsString()));
+						this.Race = (Game.GameData.Race)(System.Enum.Parse(typeof(Game.GameData.Race), jsonReader.ReadAsString()));
 					}
 					else if (text.Equals("Gender"))
 					{
-						this.Gender = (Game.Gender)(System.Enum.Parse(typeof(Game.Gender), jsonReader.ReadAsString()));
+						this.Gender = (Game.GameData.Gender)(System.Enum.Parse(typeof(Game.GameData.Gender), jsonReader.ReadAsString()));
 					}
 					else if (text.Equals("CapeColliders"))
 					{

@@ -20,7 +20,7 @@ namespace Game.GameData
 			private set;
 		}
 
-		public Game.EffectAttachType AttachPoint
+		public Game.GameData.EffectAttachType AttachPoint
 		{
 			get;
 			private set;
@@ -47,7 +47,7 @@ namespace Game.GameData
 					{
 						// The attach point arrives as an EffectAttachType member name; an unknown
 						// name makes Enum.Parse throw ArgumentException and ends the parse.
-						this.AttachPoint = (Game.EffectAttachType)(System.Enum.Parse(typeof(Game.EffectAttachType), jsonReader.ReadAsString()));
+						this.AttachPoint = (Game.GameData.EffectAttachType)(System.Enum.Parse(typeof(Game.GameData.EffectAttachType), jsonReader.ReadAsString()));
 					}
 					else if (text.Equals("Offset"))
 					{

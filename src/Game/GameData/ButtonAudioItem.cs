@@ -12,7 +12,7 @@ namespace Game.GameData
 		{
 		}
 
-		public Game.ButtonEventType ButtonEventType
+		public Game.GameData.ButtonEventType ButtonEventType
 		{
 			get;
 			private set;
@@ -33,7 +33,7 @@ namespace Game.GameData
 					string text = jsonReader.Value as string;
 					if (text.Equals("ButtonEventType"))
 					{
-						this.ButtonEventType = (Game.ButtonEventType)(System.Enum.Parse(typeof(Game.ButtonEventType), jsonReader.ReadAsString()));
+						this.ButtonEventType = (Game.GameData.ButtonEventType)(System.Enum.Parse(typeof(Game.GameData.ButtonEventType), jsonReader.ReadAsString()));
 					}
 					else if (text.Equals("AudioEvent"))
 					{

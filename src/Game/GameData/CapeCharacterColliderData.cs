@@ -58,7 +58,7 @@ namespace Game.GameData
 			private set;
 		}
 
-		public Game.CoordinateAxis Direction
+		public Game.GameData.CoordinateAxis Direction
 		{
 			get;
 			private set;
@@ -112,7 +112,7 @@ namespace Game.GameData
 					{
 						// Direction must be a CoordinateAxis member name, or Enum.Parse throws
 						// ArgumentException.
-						this.Direction = (Game.CoordinateAxis)(System.Enum.Parse(typeof(Game.CoordinateAxis), jsonReader.ReadAsString()));
+						this.Direction = (Game.GameData.CoordinateAxis)(System.Enum.Parse(typeof(Game.GameData.CoordinateAxis), jsonReader.ReadAsString()));
 					}
 					else if (text.Equals("AttachmentBoneName"))
 					{

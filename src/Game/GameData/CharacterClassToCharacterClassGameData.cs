@@ -15,7 +15,7 @@ namespace Game.GameData
 		{
 		}
 
-		public Game.CharacterClass CharacterClass
+		public Game.GameData.CharacterClass CharacterClass
 		{
 			get;
 			private set;
@@ -58,7 +58,7 @@ namespace Game.GameData
 					string text = jsonReader.Value as string;
 					if (text.Equals("CharacterClass"))
 					{
-						this.CharacterClass = (Game.CharacterClass)(System.Enum.Parse(typeof(Game.CharacterClass), jsonReader.ReadAsString()));
+						this.CharacterClass = (Game.GameData.CharacterClass)(System.Enum.Parse(typeof(Game.GameData.CharacterClass), jsonReader.ReadAsString()));
 					}
 					else if (text.Equals("ClassGameDataID"))
 					{

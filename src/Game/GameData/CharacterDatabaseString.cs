@@ -35,7 +35,7 @@ namespace Game.GameData
 			return Game.StringTableManager.GetText(Game.StringTableType.Characters, this.String);
 		}
 
-		public string GetString(Game.Gender gender)
+		public string GetString(Game.GameData.Gender gender)
 		{
 			return Game.StringTableManager.GetText(Game.StringTableType.Characters, this.String, gender);
 		}

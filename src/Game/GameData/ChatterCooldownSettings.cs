@@ -13,7 +13,7 @@ namespace Game.GameData
 		{
 		}
 
-		public Game.ChatterEventType ChatterEvent
+		public Game.GameData.ChatterEventType ChatterEvent
 		{
 			get;
 			private set;
@@ -46,7 +46,7 @@ namespace Game.GameData
 					string text = jsonReader.Value as string;
 					if (text.Equals("ChatterEvent"))
 					{
-						this.ChatterEvent = (Game.ChatterEventType)(System.Enum.Parse(typeof(Game.ChatterEventType), jsonReader.ReadAsString()));
+						this.ChatterEvent = (Game.GameData.ChatterEventType)(System.Enum.Parse(typeof(Game.GameData.ChatterEventType), jsonReader.ReadAsString()));
 					}
 					else if (text.Equals("Cooldown"))
 					{

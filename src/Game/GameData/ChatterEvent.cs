@@ -13,7 +13,7 @@ namespace Game.GameData
 		{
 		}
 
-		public Game.ChatterEventType EventType
+		public Game.GameData.ChatterEventType EventType
 		{
 			get;
 			private set;
@@ -31,19 +31,19 @@ namespace Game.GameData
 			private set;
 		}
 
-		public Game.InterruptType OnInterrupt
+		public Game.GameData.InterruptType OnInterrupt
 		{
 			get;
 			private set;
 		}
 
-		public Game.ChatterLevel InterruptionLevel
+		public Game.GameData.ChatterLevel InterruptionLevel
 		{
 			get;
 			private set;
 		}
 
-		public Game.QueueType OnQueued
+		public Game.GameData.QueueType OnQueued
 		{
 			get;
 			private set;
@@ -73,7 +73,7 @@ namespace Game.GameData
 						// EventType, OnInterrupt, InterruptionLevel and OnQueued all go through
 						// Enum.Parse, so a value that is not a recognized member name of its enum
 						// throws ArgumentException.
-						this.EventType = (Game.ChatterEventType)(System.Enum.Parse(typeof(Game.ChatterEventType), jsonReader.ReadAsString()));
+						this.EventType = (Game.GameData.ChatterEventType)(System.Enum.Parse(typeof(Game.GameData.ChatterEventType), jsonReader.ReadAsString()));
 					}
 					else if (text.Equals("Priority"))
 					{
@@ -87,15 +87,15 @@ namespace Game.GameData
 					}
 					else if (text.Equals("OnInterrupt"))
 					{
-						this.OnInterrupt = (Game.InterruptType)(System.Enum.Parse(typeof(Game.InterruptType), jsonReader.ReadAsString()));
+						this.OnInterrupt = (Game.GameData.InterruptType)(System.Enum.Parse(typeof(Game.GameData.InterruptType), jsonReader.ReadAsString()));
 					}
 					else if (text.Equals("InterruptionLevel"))
 					{
-						this.InterruptionLevel = (Game.ChatterLevel)(System.Enum.Parse(typeof(Game.ChatterLevel), jsonReader.ReadAsString()));
+						this.InterruptionLevel = (Game.GameData.ChatterLevel)(System.Enum.Parse(typeof(Game.GameData.ChatterLevel), jsonReader.ReadAsString()));
 					}
 					else if (text.Equals("OnQueued"))
 					{
-						this.OnQueued = (Game.QueueType)(System.Enum.Parse(typeof(Game.QueueType), jsonReader.ReadAsString()));
+						this.OnQueued = (Game.GameData.QueueType)(System.Enum.Parse(typeof(Game.GameData.QueueType), jsonReader.ReadAsString()));
 					}
 					else if (text.Equals("MaxWaitTime"))
 					{

@@ -33,7 +33,7 @@ namespace Game.GameData
 			return Game.StringTableManager.GetText(Game.StringTableType.Gui, this.DisplayName);
 		}
 
-		public string GetDisplayName(Game.Gender gender)
+		public string GetDisplayName(Game.GameData.Gender gender)
 		{
 			return Game.StringTableManager.GetText(Game.StringTableType.Gui, this.DisplayName, gender);
 		}

@@ -67,7 +67,7 @@ namespace Game.GameData
         public string GetDisplayName(Gender gender) { return CityComponent.GetDisplayName(gender); }
         public CityAlmanacDataGameData AlmanacData { get { return CityComponent.AlmanacData; } }
         public System.Guid AlmanacDataID { get { return CityComponent.AlmanacDataID; } }
-        public OEIFormats.FlowCharts.ConditionalScript OnSupplyButton { get { return CityComponent.OnSupplyButton; } }
+        public Game.ConditionalScript OnSupplyButton { get { return CityComponent.OnSupplyButton; } }
         public bool HasShipyard { get { return CityComponent.HasShipyard; } }
         public CityType Type { get { return CityComponent.Type; } }
         //

@@ -132,7 +132,7 @@ namespace Game.GameData
 
             if (GodChallengeGameData.AnyEnabledChallenge(GodChallengeGameData.FoodSpoilsPredicate) && SpoilHours >= 0)
             {
-                str.AppendLine(StatBlockUtils.FormatPropertyWC(GuiStringTable.GetText(5152), color, Game.GameTimeInterval.FromHours(SpoilHours).ToStringObfuscate()));
+                str.AppendLine(StatBlockUtils.FormatPropertyWC(GuiStringTable.GetText(5152), color, Game.GameData.GameTimeInterval.FromHours(SpoilHours).ToStringObfuscate()));
             }
 
             if (!IsNullOrEmpty(Ability))

@@ -1,12 +1,9 @@
 using System;
 using OEIFormats.FlowCharts;
-using OEICommon.StringTable;
 using OEICommon;
-using Json.Common;
 using Newtonsoft.Json;
 using UnityEngine;
 using Newtonsoft.Json.Utilities;
-using Game.Areas;
 using Game.GameData;
 using JetBrains.Annotations;
 using Onyx;

@@ -1,13 +1,10 @@
 using System;
 using OEIFormats.FlowCharts;
-using OEICommon.StringTable;
 using OEICommon;
-using Json.Common;
 using Newtonsoft.Json;
 using UnityEngine;
 using System.Collections.Generic;
 using Newtonsoft.Json.Utilities;
-using Game.Areas;
 using Game.GameData;
 using Game.UI;
 using JetBrains.Annotations;

@@ -3,8 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Onyx;
-using Game.GameData.BehaviorCondition;
-using OEIFormats.StatBlocks;
 using OEIFormats.FlowCharts;
 
 namespace Game.GameData

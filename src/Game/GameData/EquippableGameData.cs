@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Onyx;
-using OEIFormats.RumpusAPI;
-using Game.Combat;
 using Game.UI;
 
 namespace Game.GameData

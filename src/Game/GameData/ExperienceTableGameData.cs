@@ -1,10 +1,7 @@
 using System;
 using UnityEngine;
 using Onyx;
-using OEIFormats.RumpusAPI;
 using OEIFormats.FlowCharts;
-using Game.Combat;
-using Game.Stealth;
 using Game.UI;
 
 namespace Game.GameData

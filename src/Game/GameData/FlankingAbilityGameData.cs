@@ -2,7 +2,6 @@ namespace Game.GameData
 {
 	using UnityEngine;
 	using Onyx;
-	using OEIFormats.FlatBuffers;
 	using System;
 
 	public class FlankingAbilityGameData : GenericAbilityGameData

@@ -1,5 +1,3 @@
-using Game.Physics;
-using Game.Scenes.BattleScene.UI;
 using Game.UI;
 using OEIFormats.FlowCharts;
 using Onyx;

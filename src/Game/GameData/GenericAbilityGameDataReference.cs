@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using OEIFormats.StringTables;
 using Onyx;
 using UnityEngine;
 
@@ -294,7 +293,7 @@ namespace Game.GameData
 		{
 			get { return this.GenericAbilityComponent.AttackID; }
 		}
-		public OEIFormats.FlowCharts.ConditionalScript AITargetingConditional
+		public Game.ConditionalScript AITargetingConditional
 		{
 			get { return this.GenericAbilityComponent.AITargetingConditional; }
 		}

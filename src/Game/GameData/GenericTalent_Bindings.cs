@@ -1,7 +1,6 @@
 using System;
 using Onyx;
 using UnityEngine;
-using OEIFormats.StringTables;
 using System.Text;
 using System.IO;
 

@@ -252,7 +252,7 @@ namespace Game.GameData
             }
         }
         
-        public virtual bool IsOfType(Game.GameData.ItemType itemType)
+        public virtual bool IsOfType(Game.ItemType itemType)
         {
             if (itemType == ItemType.Any)
             {
@@ -361,7 +361,7 @@ namespace Game.GameData
             // Currency
             if (IsCurrency) statBlock = TextUtils.Join("\n", statBlock, StatBlockUtils.FormatPropertyWC(GuiStringTable.GetText(2576), StatBlockUtils.StringKeyColors.Default, GuiStringTable.Format(466, IntUtils.ToStringObfuscate(Value))));
 
-            if (IsOfType(Game.GameData.ItemType.ShipSupply))
+            if (IsOfType(Game.ItemType.ShipSupply))
             {
                 ShipSupplyItemComponent shipSupplyComponent = this.GetComponent<ShipSupplyItemComponent>();
                 statBlock = TextUtils.Join("\n", statBlock, StatBlockUtils.FormatPropertyWC(CustomGameDataLookup.GetShipSupplyDataObject(shipSupplyComponent.SupplyType).GetDisplayName(), StatBlockUtils.StringKeyColors.Default, IntUtils.ToStringObfuscate(shipSupplyComponent.SupplyValue)));
@@ -385,7 +385,7 @@ namespace Game.GameData
         {
             if (DescriptionText >= 0)
             {
-                if (Game.GameData.TacticalModeManager.IsTacticalModeEnabled && DescriptionTextTactical >= 0)
+                if (Game.TacticalModeManager.IsTacticalModeEnabled && DescriptionTextTactical >= 0)
                 {
                     return GetDescriptionTextTactical();
                 }

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using OEIFormats.DialogLibrary;
 using OEIFormats.FlowCharts;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using OEIFormats.RuntimeData;
 using Onyx;
 
 namespace Game.GameData

@@ -1,6 +1,5 @@
 using System;
 using Newtonsoft.Json;
-using OEIFormats.RuntimeData;
 using Onyx;
 
 namespace Game.GameData

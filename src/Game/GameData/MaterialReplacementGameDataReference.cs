@@ -1,5 +1,4 @@
 using System;
-using Game.UI.Icon;
 using UnityEngine;
 using Onyx;
 

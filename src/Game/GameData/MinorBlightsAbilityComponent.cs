@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using OEIFormats.RuntimeData;
 using Newtonsoft.Json;
 using Onyx;
 

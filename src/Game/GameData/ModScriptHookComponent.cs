@@ -1,5 +1,4 @@
 using System;
-using OEIFormats.RuntimeData;
 using OEIFormats.FlowCharts;
 using Newtonsoft.Json;
 using Onyx;

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Newtonsoft.Json;
 using OEIFormats.FlowCharts;
-using OEIFormats.FlowCharts.Serialization;
 using Onyx;
 
 namespace Game.GameData

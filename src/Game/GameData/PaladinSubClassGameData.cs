@@ -4,11 +4,9 @@
  * or PaladinOrderID is read, because the component property is null until then.
  */
 using System;
-using OEIFormats.Blueprints;
 using UnityEngine;
 using Newtonsoft.Json;
 using OEIFormats.FlowCharts;
-using OEIFormats.FlowCharts.Serialization;
 using Onyx;
 
 

@@ -7,7 +7,6 @@ using System;
 using UnityEngine;
 using Newtonsoft.Json;
 using OEIFormats.FlowCharts;
-using OEIFormats.FlowCharts.Serialization;
 using Onyx;
 
 

@@ -6,7 +6,6 @@
 using UnityEngine;
 using Newtonsoft.Json;
 using OEIFormats.FlowCharts;
-using OEIFormats.FlowCharts.Serialization;
 using Onyx;
 
 

@@ -1,6 +1,4 @@
-using Game.Economy;
 using Game.UI;
-using Game.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Onyx;

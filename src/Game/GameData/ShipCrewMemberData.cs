@@ -1,7 +1,3 @@
-using Game.Combat;
-using Game.Economy;
-using Game.GameData.Util;
-using Game.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using OEIFormats.FlowCharts;
@@ -87,7 +83,7 @@ namespace Game.GameData
 		/// <summary>
 		/// Gets the visibilityConditions property for the <see cref="ShipCrewMemberDataComponent"/> component.
 		/// </summary>
-		public Game.GameData.Util.PrerequisiteData VisibilityConditions
+		public Game.GameData.PrerequisiteData VisibilityConditions
 		{
 			get
 			{
@@ -241,7 +237,7 @@ namespace Game.GameData
 			{
 				if (!string.IsNullOrEmpty(CrewPrefab))
 				{
-					UnityEngine.Object prefabObject = ResourceManager.LoadAsset(CrewPrefab, Game.UI.AssetBundleHint.Characters, false, Onyx.RootObjectContainer.ContainerType.LocalScene);
+					UnityEngine.Object prefabObject = ResourceManager.LoadAsset(CrewPrefab, Game.UI.AssetBundleHint.Characters, false, Game.RootObjectContainer.ContainerType.LocalScene);
 					m_prefab = prefabObject as GameObject;
 
 					if (prefabObject == null)
@@ -321,9 +317,9 @@ namespace Game.GameData
 			return retVal;
 		}
 
-		public override Game.Data.InspectWindowType GetInspectWindowType()
+		public override Game.InspectWindowType GetInspectWindowType()
 		{
-			return Game.Data.InspectWindowType.None;
+			return Game.InspectWindowType.None;
 		}
 
 		#region IDisplayName

@@ -118,7 +118,7 @@ namespace Game.GameData
 			}
 		}
 
-		public Game.GameData.Util.PrerequisiteData VisibilityConditions
+		public Game.GameData.PrerequisiteData VisibilityConditions
 		{
 			get
 			{

@@ -1,4 +1,3 @@
-using Game.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Onyx;

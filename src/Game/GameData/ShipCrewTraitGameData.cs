@@ -280,18 +280,18 @@ namespace Game.GameData
 		/// Gets the sprite for this object's icon.
 		/// </summary>
 		/// <returns>The sprite for this icon.</returns>
-		public Game.UI.SpriteKey GetSpriteIcon()
+		public Game.SpriteKey GetSpriteIcon()
 		{
-			return new Game.UI.SpriteKey(Game.UI.UIAtlasManager.Instance.GameSystemIcons,
+			return new Game.SpriteKey(Game.UI.UIAtlasManager.Instance.GameSystemIcons,
 				Path.GetFileNameWithoutExtension(this.Icon));
 		}
 
 		/// <summary>
 		/// Gets the sprite for this object's captain icon.
 		/// </summary>
-		public Game.UI.SpriteKey GetCaptainSpriteIcon()
+		public Game.SpriteKey GetCaptainSpriteIcon()
 		{
-			return new Game.UI.SpriteKey(Game.UI.UIAtlasManager.Instance.GameSystemIcons,
+			return new Game.SpriteKey(Game.UI.UIAtlasManager.Instance.GameSystemIcons,
 				Path.GetFileNameWithoutExtension(this.CaptainIcon));
 		}
 		#endregion

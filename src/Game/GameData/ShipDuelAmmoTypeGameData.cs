@@ -1,5 +1,3 @@
-using Game.Combat;
-using Game.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using OEIFormats.FlowCharts;
@@ -183,9 +181,9 @@ namespace Game.GameData
 		/// Gets the sprite for this object's icon.
 		/// </summary>
 		/// <returns>The sprite for this icon.</returns>
-		public Game.UI.SpriteKey GetSpriteIcon()
+		public Game.SpriteKey GetSpriteIcon()
 		{
-			return new Game.UI.SpriteKey(Game.UI.UIAtlasManager.Instance.GameSystemIcons,
+			return new Game.SpriteKey(Game.UI.UIAtlasManager.Instance.GameSystemIcons,
 				Path.GetFileNameWithoutExtension(this.Icon));
 		}
 		#endregion

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Text;
 
-using OEIFormats.RSG;
 using Onyx;
 
 namespace Game.GameData

@@ -142,7 +142,7 @@ namespace Game.GameData
 		#endregion
 
 		#region IInspectable
-		public System.String GetName(Game.Gender gender)
+		public System.String GetName(Game.GameData.Gender gender)
 		{
 			return GetDisplayName(gender);
 		}

@@ -1,12 +1,10 @@
 using OEIFormats.FlowCharts;
 using OEIFormats.RoguesTale;
-using OEIFormats.Stats;
 using Onyx;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 using AfflictionType = Game.GameData.AfflictionTypeGameData;
 using ClassType = Game.GameData.CharacterClassGameData;

@@ -3,7 +3,6 @@ namespace Game.GameData
    using System.IO;
    using Game.UI;
    using Onyx;
-   using Onyx.TweakableStats;
    using UnityEngine;
    
    public class TopicGameData : GameDataObject, IAbilityTooltipContent, IDisplayName, IIcon

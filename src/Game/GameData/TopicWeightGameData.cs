@@ -2,7 +2,6 @@ namespace Game.GameData
 {
    using Game.UI;
    using Onyx;
-   using Onyx.TweakableStats;
    using UnityEngine;
    
    public class TopicWeightGameData : GameDataObject

@@ -1,8 +1,6 @@
 namespace Game.GameData
 {
-   using Game.TweakableStats;
    using Onyx;
-   using Onyx.TweakableStats;
    
    public class TriggeredImmunityAbilityGameData : GenericAbilityGameData
    {

@@ -1,8 +1,6 @@
 namespace Game.GameData
 {
    using System;
-   using Game.TweakableStats;
-   using Onyx.TweakableStats;
    using UnityEngine;
 
    [Serializable]

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using System;
 using UnityEngine;
-using OEIFormats.RPG.Progression;
 using UnityEngine.UI;
 using Onyx;
 

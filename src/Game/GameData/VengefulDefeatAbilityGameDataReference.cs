@@ -3,7 +3,6 @@ using System.Text;
 using Onyx;
 using UnityEngine;
 using OEIFormats.FlowCharts;
-using OEIFormats.DMX;
 
 namespace Game.GameData
 {

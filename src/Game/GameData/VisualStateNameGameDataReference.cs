@@ -2,7 +2,6 @@ using System;
 using Onyx;
 using UnityEngine;
 using OEIFormats.FlowCharts;
-using OEIFormats.DMX;
 
 namespace Game.GameData
 {

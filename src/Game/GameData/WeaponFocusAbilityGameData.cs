@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using UnityEngine;
+using Onyx;
 
 #if UNITY_EDITOR
 using UnityEditor;

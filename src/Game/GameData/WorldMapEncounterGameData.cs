@@ -29,7 +29,7 @@ namespace Game.GameData {
         public string GetMapIconName( Gender gender ) { return WorldMapEncounterComponent.GetMapIconName( gender ); }
         public ConversationReference ScriptedInteraction { get { return WorldMapEncounterComponent.ScriptedInteraction; } }
         public int EncounterConversationStartID { get { return WorldMapEncounterComponent.EncounterConversationStartID; } }
-        public OEIFormats.FlowCharts.ConditionalScript PreEncounterScripts { get { return WorldMapEncounterComponent.PreEncounterScripts; } }
+        public Game.ConditionalScript PreEncounterScripts { get { return WorldMapEncounterComponent.PreEncounterScripts; } }
         public OEIFormats.FlowCharts.ConditionalExpression ValidityConditions { get { return WorldMapEncounterComponent.ValidityConditions; } }
         public EncounterBiomeGameData Biome { get { return WorldMapEncounterComponent.Biome; } }
         public Guid BiomeID { get { return WorldMapEncounterComponent.BiomeID; } }
@@ -165,7 +165,7 @@ namespace Game.GameData {
         public string GetMapIconName( Gender gender ) { return WorldMapEncounterComponent.GetMapIconName( gender ); }
         public ConversationReference ScriptedInteraction { get { return WorldMapEncounterComponent.ScriptedInteraction; } }
         public int EncounterConversationStartID { get { return WorldMapEncounterComponent.EncounterConversationStartID; } }
-        public OEIFormats.FlowCharts.ConditionalScript PreEncounterScripts { get { return WorldMapEncounterComponent.PreEncounterScripts; } }
+        public Game.ConditionalScript PreEncounterScripts { get { return WorldMapEncounterComponent.PreEncounterScripts; } }
         public OEIFormats.FlowCharts.ConditionalExpression ValidityConditions { get { return WorldMapEncounterComponent.ValidityConditions; } }
         public EncounterBiomeGameData Biome { get { return WorldMapEncounterComponent.Biome; } }
         public Guid BiomeID { get { return WorldMapEncounterComponent.BiomeID; } }

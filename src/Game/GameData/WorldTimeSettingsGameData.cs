@@ -203,7 +203,7 @@ namespace Game.GameData
             }
         }
 
-        public Game.GameDateTime StartTime
+        public Game.GameData.GameDateTime StartTime
         {
             get
             {

@@ -2,7 +2,6 @@
 
 namespace Game.GameData
 {
-    using Game.GameComponent;
     using Game.UI;
     using Onyx;
     using System;

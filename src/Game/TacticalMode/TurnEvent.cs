@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Game;
-using Game.AnimationEvents;
 using Game.GameData;
 using Onyx;
 using UnityEngine;

@@ -7,7 +7,6 @@
  * manager. Hovering shows the current mode's description as that manager's tooltip.
  */
 using Game.GameData;
-using Game.Scripting;
 using Onyx;
 using UnityEngine;
 

@@ -9,7 +9,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using Game.GameData;
-using Game.Networking.Steam;
 using Onyx;
 using TMPro;
 using UnityEngine;

@@ -14,8 +14,8 @@ using System.Collections.Generic;
 
 using Onyx;
 using Game;
-using Rewired;
 using GameSettings = Game.GameSettings;
+using Game.GameData;
 
 #endregion
 

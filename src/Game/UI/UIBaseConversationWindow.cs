@@ -1,7 +1,4 @@
-using Common;
-using Conversations;
 using Game.GameData;
-using OEIFormats.Stats;
 using OEIFormats.FlowCharts;
 using OEIFormats.FlowCharts.Conversations;
 using UnityEngine;
@@ -272,7 +269,7 @@ namespace Game.UI
                     Results.gameObject.SetActive(true);
                     Results.IsHoldingContent = false;
                     m_forceRefresh = true;
-                    Common.UIInteractionManager.UpdateResultsAfterNodeChange();
+                    Game.UI.UIInteractionManager.UpdateResultsAfterNodeChange();
                     return;
                 }
                 else if (!Results.IsDone)

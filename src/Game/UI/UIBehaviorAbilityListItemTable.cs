@@ -1,6 +1,7 @@
 using Game.GameData;
 using System.Collections.Generic;
 using System.Linq;
+using Tuple = System.Tuple;
 
 namespace Game.UI
 {

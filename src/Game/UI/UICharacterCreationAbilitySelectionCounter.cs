@@ -1,6 +1,5 @@
 using System;
 using Game.GameData;
-using Game.Utility;
 using TMPro;
 using UnityEngine;
 

@@ -7,7 +7,6 @@
 using UnityEngine;
 using Game.GameData;
 using Onyx;
-using TooltipTools;
 
 namespace Game.UI
 {

@@ -3,7 +3,6 @@
  * each row the character level at which that power level is gained.
  */
 using Game.GameData;
-using TooltipTools;
 
 namespace Game.UI
 {

@@ -4,7 +4,6 @@
  * disables facial hair options for female characters.
  */
 using UnityEngine;
-using TooltipTools;
 
 namespace Game.UI
 {

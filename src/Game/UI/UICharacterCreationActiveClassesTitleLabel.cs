@@ -3,7 +3,6 @@
  * joined by a forward slash and placed after a title string. A missing selection counts as 0
  * classes.
  */
-using TooltipTools;
 using TMPro;
 using Game.GameData;
 

@@ -6,7 +6,6 @@
  */
 using UnityEngine;
 using Game.GameData;
-using Featurette.NGUIExtensions;
 
 namespace Game.UI
 {

@@ -8,8 +8,6 @@
 using System;
 using UnityEngine;
 using Game.GameData;
-using Game.GameData.SpeakerData;
-using Game.Renreria.UI;
 using Game;
 using Onyx;
 

@@ -10,11 +10,9 @@
 using System;
 using System.Linq;
 using Game.GameData;
-using Game.Netstring;
 using Onyx;
 using TMPro;
 using UnityEngine;
-using Game.GameData.CharacterAttribute;
 
 namespace Game.UI
 {

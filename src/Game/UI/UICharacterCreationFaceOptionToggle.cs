@@ -8,9 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Game.GameData;
-using Game.GameData.CharacterAttribute;
-using Game.Netstring;
-using Game.Renreria.UI;
 using Onyx;
 using UnityEngine;
 

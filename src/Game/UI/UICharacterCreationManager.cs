@@ -7,6 +7,7 @@ using Onyx;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
+using Math = System.Math;
 
 namespace Game.UI
 {

@@ -5,6 +5,7 @@
 using System;
 using TMPro;
 using UnityEngine;
+using Onyx;
 
 namespace Game.UI
 {

@@ -4,6 +4,7 @@
  */
 using TMPro;
 using UnityEngine;
+using Onyx;
 
 namespace Game.UI
 {

@@ -2,6 +2,7 @@ namespace Game.UI
 {
     using System.Collections.Generic;
     using UnityEngine;
+    using Game.GameData;
 
     public class UICharacterSheetStatusEffects : UIParentSelectorListenerPopulator<CharacterStats>
     {

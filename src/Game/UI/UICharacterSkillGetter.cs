@@ -7,6 +7,7 @@ namespace Game.UI
 {
 	using UnityEngine;
 	using TMPro;
+	using Game.GameData;
 
 	[ClassTooltip("Fills the attached label with the value of the specified skill for the selected character.")]
 	[RequireComponent(typeof(TextMeshPro))]

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Game.GameData;
 using Onyx;
 using UnityEngine;
-using TORMERENFormats.FlowCharts;
 
 namespace Game.UI
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Game.GameData;
 using Onyx;
-using TORMERENFormats.Kismet;
 using UnityEngine;
 using System.Collections.ObjectModel;
 

@@ -1,6 +1,5 @@
 using System;
 using OEIFormats.FlowCharts;
-using Common;
 using UnityEngine;
 
 namespace Game.UI

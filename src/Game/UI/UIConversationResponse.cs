@@ -1,6 +1,5 @@
 using OEIFormats.FlowCharts;
 using OEIFormats.FlowCharts.Conversations;
-using OEIFormats.FlowCharts.GlobalScripts;
 using System;
 using TMPro;
 using UnityEngine;

@@ -10,7 +10,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using GameLink.Input;
 using Onyx;
 using OEIFormats.FlowCharts;
 using OEIFormats.FlowCharts.Conversations;

@@ -5,6 +5,7 @@ using System.Linq;
 using Game.GameData;
 
 using UnityEngine;
+using Onyx;
 
 namespace Game.UI
 {

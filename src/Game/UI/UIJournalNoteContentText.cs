@@ -8,6 +8,7 @@ using Onyx;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
+using Game.GameData;
 
 namespace Game.UI
 {

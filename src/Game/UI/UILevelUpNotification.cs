@@ -1,5 +1,6 @@
 using Onyx;
 using UnityEngine;
+using Game.GameData;
 
 namespace Game.UI {
 	public class UILevelUpNotification : UICharacterCreationElement {

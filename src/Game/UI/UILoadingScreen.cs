@@ -12,7 +12,6 @@ using System.Collections;
 using Game.UI;
 using System.Collections.Generic;
 using System.IO;
-using OEIFormats.DBPF;
 using Game.GameData;
 
 namespace Game.UI

@@ -5,7 +5,6 @@
  * button handlers are attached on awake and removed on destroy.
  */
 using UnityEngine;
-using Fabric;
 using Onyx;
 using TMPro;
 using Game;

@@ -5,7 +5,6 @@
  */
 using Game;
 using Game.GameData;
-using GamepadInput;
 using Onyx;
 using System.Collections.Generic;
 using UnityEngine;

@@ -3,7 +3,6 @@
  * each time it is enabled, then filled from a bonus group whenever a grid tile reports a hover.
  */
 using Game.GameData;
-using GamepadInput;
 using Onyx;
 
 namespace Game.UI

@@ -3,8 +3,6 @@
  * texture, while the ship anchor and destinations get a sprite from the world-map atlas. The icon
  * is refreshed when a target is set and again on every update.
  */
-using Game.State;
-using Game.Utilities;
 using Onyx;
 using UnityEngine;
 

@@ -6,7 +6,6 @@
  */
 using Onyx;
 using UnityEngine;
-using LuaInterface;
 using Game.UI;
 using Game.GameData;
 

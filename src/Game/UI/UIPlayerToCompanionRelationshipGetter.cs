@@ -5,6 +5,7 @@ using Game.GameData;
 
 using UnityEngine;
 using Onyx;
+using Math = System.Math;
 
 namespace Game.UI
 {

@@ -3,7 +3,6 @@
  */
 using Game;
 using Game.GameData;
-using Game.GameEvents;
 using UnityEngine;
 
 namespace Game.UI

@@ -8,7 +8,6 @@
  */
 using System.Collections.Generic;
 using Game;
-using LuaInterface;
 using Game.GameData;
 using Onyx;
 using UnityEngine;

@@ -12,15 +12,10 @@ using System.Collections;
 using Onyx;
 using Game;
 using Game.GameData;
-using Game.Quests;
 using Game.Conversation;
-using Game.UI.Conversation;
-using Game.GameData.SlitherConversation;
-using Game.GameData.SlitherRuntime;
 using System.Collections.Generic;
 using OEIFormats.FlowCharts;
 using OEIFormats.FlowCharts.Conversations;
-using OEIFormats.RawAssetFormats;
 
 namespace Game.UI
 {

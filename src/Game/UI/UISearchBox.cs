@@ -1,7 +1,6 @@
 using Onyx;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace Game.UI
 {

@@ -1,4 +1,3 @@
-using Framework;
 using Onyx;
 using UnityEngine;
 

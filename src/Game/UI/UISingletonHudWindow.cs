@@ -7,7 +7,6 @@ using UnityEngine;
 using Game;
 using Game.UI;
 using Onyx;
-using Onyx.UI;
 
 namespace Game.UI
 {

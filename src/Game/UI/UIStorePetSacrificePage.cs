@@ -9,6 +9,7 @@
 using Onyx;
 using TMPro;
 using UnityEngine;
+using Game.GameData;
 
 namespace Game.UI
 {

@@ -13,8 +13,6 @@ using UnityEngine;
 using UnityEngine.Serialization;
 
 namespace Game.UI {
-  using Core;
-  using Layout;
 
   [ClassTooltip("Changes the Pixel Adjustment of the attached UIStretch to take away the dimensions of the listed Against Containers.")]
   [RequireComponent(typeof(UIStretch))]

@@ -8,7 +8,6 @@
 using UnityEngine;
 
 namespace Game.UI {
-  using Core;
 
   [ExecuteInEditMode]
 	public class UIStretchTweenTarget : UIContainerLayout {

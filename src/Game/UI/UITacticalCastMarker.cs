@@ -1,7 +1,6 @@
 using UnityEngine;
 using Onyx;
 using TMPro;
-using Framework;
 using Game.GameData;
 using Game.TacticalMode;
 

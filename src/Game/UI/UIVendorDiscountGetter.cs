@@ -1,5 +1,4 @@
 using System;
-using Game.Core;
 using Game.GameData;
 using JetBrains.Annotations;
 using TMPro;

@@ -1,5 +1,4 @@
 using System;
-using Game.Core;
 using JetBrains.Annotations;
 using TMPro;
 

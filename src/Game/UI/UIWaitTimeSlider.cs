@@ -7,9 +7,7 @@
  */
 using Game;
 using Game.GameData;
-using Game.GameEvents;
 using Onyx;
-using Onyx.Particle;
 using UnityEngine;
 
 namespace Game.UI

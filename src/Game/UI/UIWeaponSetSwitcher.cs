@@ -6,7 +6,6 @@
  * panel from the current items.
  */
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Game.UI
