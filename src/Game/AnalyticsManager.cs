@@ -523,7 +523,7 @@ namespace Game
 		{
 			try
 			{
-				IPHostEntry toCompare = Dns.GetHostEntry("telemetry-dev.example");
+				IPHostEntry toCompare = Dns.GetHostEntry(Environment.GetEnvironmentVariable("TELEMETRY_DEV_HOST") ?? "localhost");
 
 				if (toCompare != null)
 				{
@@ -601,7 +601,7 @@ namespace Game
 				{
 					//Callfinished function.
 					client.DownloadStringCompleted += new DownloadStringCompletedEventHandler(OnIPAddressCompleted);
-					client.DownloadStringAsync(new System.Uri("http://checkip.amazonaws.com"));
+					client.DownloadStringAsync(new System.Uri(Environment.GetEnvironmentVariable("EXTERNAL_IP_LOOKUP_URL") ?? "http://127.0.0.1:47880/ip"));
 				}
 			}
 			catch (WebException ex)

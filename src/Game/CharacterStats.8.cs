@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using Game.GameData;
 using UnityEngine;
-using GameEvent = Game.GameData.GameEvent;
 
 namespace Game
 {

@@ -8,8 +8,6 @@ using Game;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Xml.Linq;
-using AIControlledCharacter = Game.AIControlledCharacter;
-using Infusion = Game.GameData.Infusion;
 using UnityEngine.PostProcessing;
 using System.IO.Compression;
 

@@ -95,7 +95,7 @@ namespace Game
                 // against its own chance. Because of short-circuiting, a roll is made only for the
                 // outcome that applies: for example, a miss with RiposteOnMissChance 0.3 and a
                 // roll of 0.2 triggers a riposte.
-                if (damageInfo.DefendedBy == DamageDefendedBy.notDefended && damageInfo.Attack is AttackMelee)
+                if (damageInfo.DefendedBy == DefenseType.None && damageInfo.Attack is AttackMelee)
                 {
                     if ((damageInfo.IsMiss && OEIRandom.FloatValue() <= RiposteAbilityData.RiposteOnMissChance) ||
                        (damageInfo.IsGraze && OEIRandom.FloatValue() <= RiposteAbilityData.RiposteOnGrazeChance))

@@ -122,7 +122,7 @@ namespace Game
             AttackRanged attack = damageInfo.Attack as AttackRanged;
             
             // Can't be intercepted or reflected.
-            if (attack.AttackData.DefendedBy != CombatActionDefendedBy.Evade)
+            if (attack.AttackData.DefendedBy != DefenseType.Deflect)
             {
                 return;
             }

@@ -177,7 +177,7 @@ namespace Game {
             if(statusEffect.StackedParent != null && !statusEffect.GameData.StackedChildrenApplyEffects) {
                 return;
             }
-            if(damageInfo == null || damageInfo.HitType == AttackHitType.Miss || damageInfo.FinalAdjustedDamage == 0.0f) {
+            if(damageInfo == null || damageInfo.HitType == HitType.Miss || damageInfo.FinalAdjustedDamage == 0.0f) {
                 return;
             }
             if(StatusEffectUtility.DoesStatusEffectAttackFilterMatch(statusEffect, damageInfo.AttackOrData)) {
@@ -228,7 +228,7 @@ namespace Game {
             if(statusEffect.StackedParent != null && !statusEffect.GameData.StackedChildrenApplyEffects) {
                 return;
             }
-            if(damageInfo == null || damageInfo.HitType == AttackHitType.Miss || damageInfo.FinalAdjustedDamage == 0.0f) {
+            if(damageInfo == null || damageInfo.HitType == HitType.Miss || damageInfo.FinalAdjustedDamage == 0.0f) {
                 return;
             }
             if(StatusEffectUtility.DoesStatusEffectAttackFilterMatch(statusEffect, damageInfo.AttackOrData)) {
@@ -247,7 +247,7 @@ namespace Game {
             if(statusEffect.StackedParent != null && !statusEffect.GameData.StackedChildrenApplyEffects) {
                 return;
             }
-            if(damageInfo == null || damageInfo.HitType == AttackHitType.Miss || damageInfo.DamageAmount <= 0.0f) {
+            if(damageInfo == null || damageInfo.HitType == HitType.Miss || damageInfo.DamageAmount <= 0.0f) {
                 return;
             }
             if(StatusEffectUtility.IsStatusEffectDamageType(statusEffect, damageInfo.DamageType)
@@ -284,7 +284,7 @@ namespace Game {
             if(statusEffect.StackedParent != null && !statusEffect.GameData.StackedChildrenApplyEffects) {
                 return;
             }
-            if(damageInfo == null || damageInfo.HitType == AttackHitType.Miss || damageInfo.FinalAdjustedDamage <= 0.0f) {
+            if(damageInfo == null || damageInfo.HitType == HitType.Miss || damageInfo.FinalAdjustedDamage <= 0.0f) {
                 return;
             }
             GameObject statusEffectOwner = statusEffect.GetStatusEffectOriginGameObjectOwner();
@@ -306,7 +306,7 @@ namespace Game {
             if(statusEffect.StackedParent != null && !statusEffect.GameData.StackedChildrenApplyEffects) {
                 return;
             }
-            if(damageInfo == null || damageInfo.HitType == AttackHitType.Miss || damageInfo.FinalAdjustedDamage <= 0.0f) {
+            if(damageInfo == null || damageInfo.HitType == HitType.Miss || damageInfo.FinalAdjustedDamage <= 0.0f) {
                 return;
             }
             if(StatusEffectUtility.IsStatusEffectDamageType(statusEffect, damageInfo.DamageType) && StatusEffectUtility.DoesStatusEffectAttackFilterMatch(statusEffect, damageInfo.AttackOrData)) {

@@ -45,7 +45,7 @@ namespace Game
                 case Game.GameData.StatusEffectType.EngagementRadius:
                     return Onyx.StringUtility.Format (fstring, formatProvider.FormatValue (statusEffect, "distance"));
                 default:
-                    if (StatusEffectManager.GetTypeData (statusEffect.GameData.StatusEffectType).OperatorType == Game.GameData.OperatorType.Add)
+                    if (StatusEffectManager.GetTypeData (statusEffect.GameData.StatusEffectType).OperatorType == Game.GameData.StatusEffectStatModOperatorType.Add)
                     {
                         return Onyx.StringUtility.Format (fstring, formatProvider.FormatValue (statusEffect));
                     }

@@ -112,7 +112,7 @@ namespace Onyx {
             int lengthA = a.Length;
             return lengthA.CompareTo(b.Length);
         }
-        public static bool EqualOrdinal(string a, string b, bool ignoreCase) {
+        public static bool EqualOrdinal(this string a, string b, bool ignoreCase) {
             return StringUtility.CompareOrdinal(a, b, ignoreCase) == 0;
         }
         /// <summary>

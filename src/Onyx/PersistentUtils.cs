@@ -7,17 +7,17 @@ namespace Onyx
     internal static class PersistentUtils
     {
         #region Writers
-        public static void WriteBool( BinaryWriter writer, bool value )
+        public static void WriteBool( this BinaryWriter writer, bool value )
         {
             writer.Write( value );
         }
 
-        public static void WriteJsonBool( StringBuilder writer, string propertyName, bool value )
+        public static void WriteJsonBool( this StringBuilder writer, string propertyName, bool value )
         {
             writer.Append( string.Format( "\"{0}\":\"{1}\"", propertyName, value.ToString() ) );
         }
 
-        public static bool ReadBool( BinaryReader reader )
+        public static bool ReadBool( this BinaryReader reader )
         {
             return reader.ReadBoolean();
         }
@@ -67,7 +67,7 @@ namespace Onyx
             return ColorUtilities.FromHex( reader.ReadUInt32(), TextureFormat.RGBA32 );
         }
         
-        public static void WriteEnum( BinaryWriter writer, object value )
+        public static void WriteEnum( this BinaryWriter writer, object value )
         {
             var enumType = System.Enum.GetUnderlyingType( value.GetType() );
             
@@ -101,12 +101,12 @@ namespace Onyx
             }
         }
 
-        public static void WriteJsonEnum( StringBuilder writer, string propertyName, object value )
+        public static void WriteJsonEnum( this StringBuilder writer, string propertyName, object value )
         {
             writer.Append( string.Format( "\"{0}\":\"{1}\"", propertyName, value.ToString() ) );
         }
 
-        public static object ReadEnum( BinaryReader reader, System.Type type )
+        public static object ReadEnum( this BinaryReader reader, System.Type type )
         {
             System.Type underlyingType = System.Enum.GetUnderlyingType( type );
             switch ( underlyingType ) {
@@ -131,33 +131,33 @@ namespace Onyx
             }
         }
 
-        public static void WriteFloat( BinaryWriter writer, float value )
+        public static void WriteFloat( this BinaryWriter writer, float value )
         {
             writer.Write( value );
         }
 
-        public static void WriteJsonFloat( StringBuilder writer, string propertyName, float value )
+        public static void WriteJsonFloat( this StringBuilder writer, string propertyName, float value )
         {
             writer.Append( string.Format( "\"{0}\":\"{1}\"", propertyName, value.ToString() ) );
         }
 
-        public static float ReadFloat( BinaryReader reader )
+        public static float ReadFloat( this BinaryReader reader )
         {
             return reader.ReadSingle();
         }
 
-        public static void WriteGuid( BinaryWriter writer, System.Guid value )
+        public static void WriteGuid( this BinaryWriter writer, System.Guid value )
         {
             byte[] bytes = value.ToByteArray();
             writer.Write( bytes );
         }
 
-        public static void WriteJsonGuid( StringBuilder writer, string propertyName, System.Guid value )
+        public static void WriteJsonGuid( this StringBuilder writer, string propertyName, System.Guid value )
         {
             writer.Append( string.Format( "\"{0}\":\"{1}\"", propertyName, value.ToString() ) );
         }
 
-        public static System.Guid ReadGuid( BinaryReader reader )
+        public static System.Guid ReadGuid( this BinaryReader reader )
         {
             byte[] bytes = reader.ReadBytes( 16 );
             try {
@@ -167,17 +167,17 @@ namespace Onyx
             }
         }
 
-        public static void WriteInt( BinaryWriter writer, int value )
+        public static void WriteInt( this BinaryWriter writer, int value )
         {
             writer.Write( value );
         }
 
-        public static void WriteJsonInt( StringBuilder writer, string propertyName, int value )
+        public static void WriteJsonInt( this StringBuilder writer, string propertyName, int value )
         {
             writer.Append( string.Format( "\"{0}\":\"{1}\"", propertyName, value.ToString() ) );
         }
 
-        public static int ReadInt( BinaryReader reader )
+        public static int ReadInt( this BinaryReader reader )
         {
             return reader.ReadInt32();
         }
@@ -277,27 +277,27 @@ namespace Onyx
             return val;
         }
 
-        public static void WriteJsonArrayBegin( StringBuilder writer, string propertyName )
+        public static void WriteJsonArrayBegin( this StringBuilder writer, string propertyName )
         {
             writer.Append( string.Format( "\"{0}\":[", propertyName ) );
         }
 
-        public static void WriteJsonArrayEnd( StringBuilder writer )
+        public static void WriteJsonArrayEnd( this StringBuilder writer )
         {
             writer.Append( "]" );
         }
 
-        public static void WriteJsonObjectBegin( StringBuilder writer )
+        public static void WriteJsonObjectBegin( this StringBuilder writer )
         {
             writer.Append( "{ " );
         }
 
-        public static void WriteJsonObjectEnd( StringBuilder writer )
+        public static void WriteJsonObjectEnd( this StringBuilder writer )
         {
             writer.Append( " }" );
         }
 
-        public static void WriteJsonComma( StringBuilder writer )
+        public static void WriteJsonComma( this StringBuilder writer )
         {
             writer.Append( ", " );
         }
@@ -307,7 +307,7 @@ namespace Onyx
             writer.Append( "\n" );
         }
 
-        public static void WriteJsonArrayValue( StringBuilder writer, string value )
+        public static void WriteJsonArrayValue( this StringBuilder writer, string value )
         {
             writer.Append( string.Format( "\"{0}\"", value ) );
         }

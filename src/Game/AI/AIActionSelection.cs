@@ -269,7 +269,7 @@ namespace Game.AI {
 		/// <param name="decisionTree"></param>
 		/// <param name="parentNode"></param>
 		/// <returns></returns>
-		private static Action SelectAction(OEIFormats.FlowCharts.AI.AIDecisionTreeData decisionTree, AIConditionalNode parentNode) {
+		private static Action SelectAction(Onyx.AIDecisionTreeData decisionTree, AIConditionalNode parentNode) {
 			if (parentNode.Conditionals.Components.Count > 0 && ScriptManager.EvaluateExpression(parentNode.Conditionals, s_self.gameObject) == false) {
 				return null;
 			}
@@ -356,7 +356,7 @@ namespace Game.AI {
 		/// <param name="decisionTree"></param>
 		/// <param name="actionNode"></param>
 		/// <returns></returns>
-		private static Action SelectActionFromActionNode(OEIFormats.FlowCharts.AI.AIDecisionTreeData decisionTree, Onyx.AIActionData actionNode) {
+		private static Action SelectActionFromActionNode(Onyx.AIDecisionTreeData decisionTree, Onyx.AIActionData actionNode) {
 			AIActionComponent actionComponent = actionNode.Component as AIActionComponent;
 			float arrivalDistance = 0.1f;
 			s_actionAbilityInstance = null;
@@ -491,7 +491,7 @@ namespace Game.AI {
 		/// <param name="actionComponent"></param>
 		/// <param name="targetingNode"></param>
 		/// <returns></returns>
-		private static Action SelectActionFromTargetingNode(OEIFormats.FlowCharts.AI.AIDecisionTreeData decisionTree, int actionNodeID, AIActionComponent actionComponent, float arrivalDistance, Onyx.AITargetingData targetingNode) {
+		private static Action SelectActionFromTargetingNode(Onyx.AIDecisionTreeData decisionTree, int actionNodeID, AIActionComponent actionComponent, float arrivalDistance, Onyx.AITargetingData targetingNode) {
 			AITargetingComponent targetingComponent = targetingNode.Component as AITargetingComponent;
 			s_potentialTargets.Clear();
 			s_potentialTargets.AddRange(GetPotentialTargets(targetingComponent.TargetingFilter));

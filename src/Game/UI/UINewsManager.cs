@@ -18,9 +18,9 @@ namespace Game.UI
         /// Instance of the UINewsManager where it is instantiated
         /// </summary>
         public static UINewsManager Instance { get; private set; }
-        private string NewsWebURL_Format { get { return "http://cdn.example/deadfire/news/{0}.xml"; } }
-        private string NewsWebURLV2_Format { get { return "http://cdn.example/deadfire/news/{0}_2.xml"; } }
-        private string NewsWebDev_Format { get { return "http://cdn.example/deadfire/news/dev.xml"; } }
+        private string NewsWebURL_Format { get { return NewsBaseWebURL + "{0}.xml"; } }
+        private string NewsWebURLV2_Format { get { return NewsBaseWebURL + "{0}_2.xml"; } }
+        private string NewsWebDev_Format { get { return NewsBaseWebURL + "dev.xml"; } }
         private string ImageCacheLocalPath { get { return FileUtility.CombinePath(Application.persistentDataPath, "Img"); } }
 
         #region Button Sprite Strings
@@ -50,7 +50,7 @@ namespace Game.UI
         private const string XML_Language = "Language";
         #endregion
         #region Links
-        private const string NewsBaseWebURL = "http://cdn.example/deadfire/news/";
+        private static readonly string NewsBaseWebURL = Environment.GetEnvironmentVariable("NEWS_BASE_URL") ?? "http://127.0.0.1:47880/news/";
         #endregion
 
         #region Links

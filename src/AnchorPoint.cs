@@ -1,0 +1,13 @@
+/*
+ * An anchor point.
+ */
+using System;
+using System.Collections.Generic;
+using Game;
+using Game.GameData;
+using Onyx;
+using UnityEngine;
+
+public class AnchorPoint : MonoBehaviour
+{
+}

@@ -1,0 +1,15 @@
+/*
+ * Scripted AI behaviours.
+ */
+using System;
+using System.Collections.Generic;
+using Game.GameData;
+using Onyx;
+using UnityEngine;
+
+namespace Game
+{
+    public enum AIScriptedBehavior
+    {
+    }
+}

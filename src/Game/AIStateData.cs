@@ -1,0 +1,15 @@
+/*
+ * The data of one AI state.
+ */
+using System;
+using System.Collections.Generic;
+using Game.GameData;
+using Onyx;
+using UnityEngine;
+
+namespace Game
+{
+    public class AIStateData : GameDataObject
+    {
+    }
+}

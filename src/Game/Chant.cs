@@ -1,0 +1,15 @@
+/*
+ * A chant: a sequence of phrases.
+ */
+using System;
+using System.Collections.Generic;
+using Game.GameData;
+using Onyx;
+using UnityEngine;
+
+namespace Game
+{
+    public class Chant : GenericAbility
+    {
+    }
+}

@@ -1,0 +1,15 @@
+/*
+ * The experience rewards of the game.
+ */
+using System;
+using System.Collections.Generic;
+using Game.GameData;
+using Onyx;
+using UnityEngine;
+
+namespace Game
+{
+    public class ExperienceTable : OnyxBehavior
+    {
+    }
+}

@@ -1,0 +1,13 @@
+/*
+ * The shapes a fog volume can have.
+ */
+using System;
+
+namespace Game
+{
+    public enum FogVolumeType
+    {
+        Sphere,
+        Box,
+    }
+}

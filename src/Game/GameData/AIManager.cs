@@ -1,0 +1,14 @@
+/*
+ * Manages the AI data.
+ */
+using System;
+using System.Collections.Generic;
+using Onyx;
+using UnityEngine;
+
+namespace Game.GameData
+{
+    public class AIManager
+    {
+    }
+}

@@ -1,0 +1,14 @@
+/*
+ * The priority of an AI state.
+ */
+using System;
+using System.Collections.Generic;
+using Onyx;
+using UnityEngine;
+
+namespace Game.GameData
+{
+    public enum AIStatePriority
+    {
+    }
+}

@@ -1,0 +1,15 @@
+/*
+ * The resources a ship uses up each day.
+ */
+using System;
+
+namespace Game.GameData
+{
+    public enum DailyResourceType
+    {
+        Food,
+        Drink,
+        Wages,
+        Repair,
+    }
+}

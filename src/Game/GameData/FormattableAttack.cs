@@ -1,0 +1,14 @@
+/*
+ * Formatting of attacks.
+ */
+using System;
+using System.Collections.Generic;
+using Onyx;
+using UnityEngine;
+
+namespace Game.GameData
+{
+    public static class FormattableAttack
+    {
+    }
+}

@@ -1,0 +1,14 @@
+/*
+ * Global colour level settings.
+ */
+using System;
+using System.Collections.Generic;
+using Onyx;
+using UnityEngine;
+
+namespace Game.GameData
+{
+    public class GlobalColorLevelSettingsGameData : GameDataObject
+    {
+    }
+}

@@ -1,0 +1,14 @@
+/*
+ * Global temperature settings.
+ */
+using System;
+using System.Collections.Generic;
+using Onyx;
+using UnityEngine;
+
+namespace Game.GameData
+{
+    public class GlobalTemperatureSettingsGameData : GameDataObject
+    {
+    }
+}

@@ -1,0 +1,14 @@
+/*
+ * A hazard's attack.
+ */
+using System;
+using System.Collections.Generic;
+using Onyx;
+using UnityEngine;
+
+namespace Game.GameData
+{
+    public class HazardAttackGameData : AttackBaseGameData
+    {
+    }
+}

@@ -1,0 +1,14 @@
+/*
+ * Helpers for mirror characters.
+ */
+using System;
+using System.Collections.Generic;
+using Onyx;
+using UnityEngine;
+
+namespace Game.GameData
+{
+    public static class MirrorCharacterUtils
+    {
+    }
+}

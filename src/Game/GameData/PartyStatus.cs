@@ -1,0 +1,14 @@
+/*
+ * A party status.
+ */
+using System;
+using System.Collections.Generic;
+using Onyx;
+using UnityEngine;
+
+namespace Game.GameData
+{
+    public enum PartyStatus
+    {
+    }
+}

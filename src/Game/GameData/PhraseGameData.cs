@@ -1,0 +1,14 @@
+/*
+ * A chanter's phrase.
+ */
+using System;
+using System.Collections.Generic;
+using Onyx;
+using UnityEngine;
+
+namespace Game.GameData
+{
+    public class PhraseGameData : GenericAbilityGameData
+    {
+    }
+}

@@ -1,0 +1,14 @@
+/*
+ * Religion.
+ */
+using System;
+using System.Collections.Generic;
+using Onyx;
+using UnityEngine;
+
+namespace Game.GameData
+{
+    public static class Religion
+    {
+    }
+}

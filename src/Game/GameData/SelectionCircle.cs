@@ -1,0 +1,14 @@
+/*
+ * A selection circle.
+ */
+using System;
+using System.Collections.Generic;
+using Onyx;
+using UnityEngine;
+
+namespace Game.GameData
+{
+    public class SelectionCircle : MonoBehaviour
+    {
+    }
+}

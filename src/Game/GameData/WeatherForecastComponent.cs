@@ -1,0 +1,14 @@
+/*
+ * A weather forecast.
+ */
+using System;
+using System.Collections.Generic;
+using Onyx;
+using UnityEngine;
+
+namespace Game.GameData
+{
+    public class WeatherForecastComponent : GameDataComponent
+    {
+    }
+}

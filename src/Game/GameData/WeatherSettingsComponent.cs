@@ -1,0 +1,14 @@
+/*
+ * Weather settings.
+ */
+using System;
+using System.Collections.Generic;
+using Onyx;
+using UnityEngine;
+
+namespace Game.GameData
+{
+    public class WeatherSettingsComponent : GameDataComponent
+    {
+    }
+}

@@ -1,0 +1,14 @@
+/*
+ * Wind settings.
+ */
+using System;
+using System.Collections.Generic;
+using Onyx;
+using UnityEngine;
+
+namespace Game.GameData
+{
+    public class WindComponent : GameDataComponent
+    {
+    }
+}

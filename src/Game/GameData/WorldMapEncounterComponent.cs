@@ -1,0 +1,14 @@
+/*
+ * A world map encounter.
+ */
+using System;
+using System.Collections.Generic;
+using Onyx;
+using UnityEngine;
+
+namespace Game.GameData
+{
+    public class WorldMapEncounterComponent : GameDataComponent
+    {
+    }
+}

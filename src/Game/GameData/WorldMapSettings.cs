@@ -1,0 +1,14 @@
+/*
+ * World map settings.
+ */
+using System;
+using System.Collections.Generic;
+using Onyx;
+using UnityEngine;
+
+namespace Game.GameData
+{
+    public class WorldMapSettings : GameDataComponent
+    {
+    }
+}

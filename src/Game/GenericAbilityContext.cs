@@ -1,0 +1,15 @@
+/*
+ * Context of generic abilities.
+ */
+using System;
+using System.Collections.Generic;
+using Game.GameData;
+using Onyx;
+using UnityEngine;
+
+namespace Game
+{
+    public static class GenericAbilityContext
+    {
+    }
+}

@@ -1,0 +1,12 @@
+/*
+ * The graphics pipeline.
+ */
+using System;
+using UnityEngine;
+
+namespace Game.Graphics
+{
+    public class GraphicsPipeline
+    {
+    }
+}

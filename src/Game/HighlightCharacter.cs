@@ -1,0 +1,15 @@
+/*
+ * Highlights a character.
+ */
+using System;
+using System.Collections.Generic;
+using Game.GameData;
+using Onyx;
+using UnityEngine;
+
+namespace Game
+{
+    public class HighlightCharacter : OnyxBehavior
+    {
+    }
+}

@@ -1,0 +1,15 @@
+/*
+ * An ability with an aura.
+ */
+using System;
+using System.Collections.Generic;
+using Game.GameData;
+using Onyx;
+using UnityEngine;
+
+namespace Game
+{
+    public interface IAuraAbility
+    {
+    }
+}

@@ -1,0 +1,15 @@
+/*
+ * A child source of status effect context.
+ */
+using System;
+using System.Collections.Generic;
+using Game.GameData;
+using Onyx;
+using UnityEngine;
+
+namespace Game
+{
+    public interface IStatusEffectContextChildSource
+    {
+    }
+}

@@ -1,0 +1,15 @@
+/*
+ * Minor blights.
+ */
+using System;
+using System.Collections.Generic;
+using Game.GameData;
+using Onyx;
+using UnityEngine;
+
+namespace Game
+{
+    public class MinorBlights : GenericAbility
+    {
+    }
+}

@@ -1,0 +1,15 @@
+/*
+ * The moon godlike trait.
+ */
+using System;
+using System.Collections.Generic;
+using Game.GameData;
+using Onyx;
+using UnityEngine;
+
+namespace Game
+{
+    public class MoonGodlikeTrait : GenericAbility
+    {
+    }
+}

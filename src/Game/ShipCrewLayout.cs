@@ -1,0 +1,15 @@
+/*
+ * Where a ship's crew members are assigned.
+ */
+using System;
+using System.Collections.Generic;
+using Game.GameData;
+using Onyx;
+using UnityEngine;
+
+namespace Game
+{
+    public class ShipCrewLayout
+    {
+    }
+}

@@ -1,0 +1,15 @@
+/*
+ * A switch.
+ */
+using System;
+using System.Collections.Generic;
+using Game.GameData;
+using Onyx;
+using UnityEngine;
+
+namespace Game
+{
+    public class Switch : OnyxBehavior
+    {
+    }
+}

@@ -1,0 +1,15 @@
+/*
+ * A trigger.
+ */
+using System;
+using System.Collections.Generic;
+using Game.GameData;
+using Onyx;
+using UnityEngine;
+
+namespace Game
+{
+    public class Trigger : OnyxBehavior
+    {
+    }
+}

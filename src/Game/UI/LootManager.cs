@@ -1,0 +1,14 @@
+/*
+ * Manages loot.
+ */
+using System;
+using Game.GameData;
+using Onyx;
+using UnityEngine;
+
+namespace Game.UI
+{
+    public class LootManager
+    {
+    }
+}

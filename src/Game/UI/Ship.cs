@@ -1,0 +1,14 @@
+/*
+ * A ship.
+ */
+using System;
+using Game.GameData;
+using Onyx;
+using UnityEngine;
+
+namespace Game.UI
+{
+    public class Ship
+    {
+    }
+}

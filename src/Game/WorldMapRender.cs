@@ -1,0 +1,15 @@
+/*
+ * Renders the world map.
+ */
+using System;
+using System.Collections.Generic;
+using Game.GameData;
+using Onyx;
+using UnityEngine;
+
+namespace Game
+{
+    public class WorldMapRender : OnyxBehavior
+    {
+    }
+}

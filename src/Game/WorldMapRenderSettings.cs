@@ -1,0 +1,15 @@
+/*
+ * World map render settings.
+ */
+using System;
+using System.Collections.Generic;
+using Game.GameData;
+using Onyx;
+using UnityEngine;
+
+namespace Game
+{
+    public class WorldMapRenderSettings
+    {
+    }
+}

@@ -1,0 +1,13 @@
+/*
+ * Noise functions.
+ */
+using System;
+using System.Collections.Generic;
+using Game;
+using Game.GameData;
+using Onyx;
+using UnityEngine;
+
+public static class Noise
+{
+}

@@ -1,0 +1,71 @@
+/*
+ * Base of every data definition the game loads (game data objects, and the references that
+ * point at data): an ID and a debug name. The "Empty" objects that stand in for missing data have
+ * the empty ID, so IsNullOrEmpty answers for both.
+ */
+using System;
+using OEIFormats;
+using OEIFormats.FlowCharts.Chatter;
+using OEIFormats.FlowCharts.Conversations;
+using OEIFormats.FlowCharts.Quests;
+using OEIFormats.GlobalScripts;
+
+namespace Onyx
+{
+	[Serializable]
+	public abstract class DataObject : IDataObject
+	{
+		public Guid ID { get; set; }
+
+		public string DebugName { get; set; }
+
+		public abstract DataObjectType GetDataType();
+
+		public static bool IsNullOrEmpty(IDataObject dataObject)
+		{
+			return dataObject == null || dataObject.ID == Guid.Empty;
+		}
+
+		/// <summary>
+		/// The kind of any loaded data, including the flow charts and global scripts that the
+		/// maker's formats define.
+		/// </summary>
+		public static DataObjectType GetDataType(IDataObject dataObject)
+		{
+			DataObject onyxDataObject = dataObject as DataObject;
+			if (onyxDataObject != null)
+			{
+				return onyxDataObject.GetDataType();
+			}
+			if (dataObject is AIDecisionTreeData)
+			{
+				return DataObjectType.DecisionTree;
+			}
+			if (dataObject is ConversationData)
+			{
+				return DataObjectType.Conversation;
+			}
+			if (dataObject is QuestData)
+			{
+				return DataObjectType.Quest;
+			}
+			if (dataObject is ChatterData)
+			{
+				return DataObjectType.Chatter;
+			}
+			if (dataObject is GlobalScriptData)
+			{
+				return DataObjectType.GlobalScript;
+			}
+			if (dataObject is GlobalExpressionData)
+			{
+				return DataObjectType.GlobalExpression;
+			}
+			if (dataObject is GlobalPreferenceData)
+			{
+				return DataObjectType.GlobalPreference;
+			}
+			return DataObjectType.None;
+		}
+	}
+}

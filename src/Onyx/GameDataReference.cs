@@ -1,0 +1,44 @@
+/*
+ * A reference to one game data object. Subclasses name the data types they accept
+ * (GetDataTypes), resolve the ID through ResourceManager in AssignReference, and hand the
+ * resolved object back through GetGameDataObject.
+ */
+using System;
+
+namespace Onyx
+{
+	[Serializable]
+	public abstract class GameDataReference : DataReference
+	{
+		public abstract Guid[] GetDataTypes();
+
+		protected abstract GameDataObject GetGameDataObject();
+
+		public Guid[] DataTypes
+		{
+			get { return GetDataTypes(); }
+		}
+
+		public override DataObjectType GetDataType()
+		{
+			return DataObjectType.GameData;
+		}
+
+		/// <summary>
+		/// Lets a subclass cache the components of the resolved object.
+		/// </summary>
+		public virtual void AssignComponentLinks()
+		{
+		}
+
+		public override string ToString()
+		{
+			GameDataObject gameDataObject = GetGameDataObject();
+			if (gameDataObject != null)
+			{
+				return gameDataObject.ToString();
+			}
+			return base.ToString();
+		}
+	}
+}

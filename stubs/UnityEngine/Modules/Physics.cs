@@ -1,0 +1,156 @@
+// Stands in for the engine's physics module: colliders and bodies keep their values; the world holds no hit.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Physics
+    {
+        // An empty world: no ray hits anything.
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default; return false; }
+
+        // Overlap of the two colliders' world bounds; the way out along the axis of least overlap.
+        public static bool ComputePenetration(Collider colliderA, Vector3 positionA, Quaternion rotationA, Collider colliderB, Vector3 positionB, Quaternion rotationB, out Vector3 direction, out float distance)
+        {
+            direction = Vector3.zero; distance = 0f;
+            Bounds a = colliderA.BoundsAt(positionA, rotationA), b = colliderB.BoundsAt(positionB, rotationB);
+            float best = float.MaxValue;
+            for (int i = 0; i < 3; i++)
+            {
+                float push = b.max[i] - a.min[i], pull = a.max[i] - b.min[i];
+                if (push <= 0f || pull <= 0f) { direction = Vector3.zero; distance = 0f; return false; }
+                float d = Mathf.Min(push, pull);
+                if (d < best) { best = d; direction = Vector3.zero; direction[i] = push < pull ? 1f : -1f; distance = d; }
+            }
+            return true;
+        }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider collider { get; set; }
+        public Transform transform => collider != null ? collider.transform : null;
+        public Rigidbody rigidbody => collider != null ? collider.GetComponent<Rigidbody>() : null;
+    }
+
+    // Layer names get indices as the project's layer table would: the built-in ones, then each new name the next free slot.
+    public struct LayerMask
+    {
+        static readonly List<string> s_names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null };
+        public int value { get; set; }
+        public static implicit operator int(LayerMask mask) => mask.value;
+        public static implicit operator LayerMask(int value) => new LayerMask { value = value };
+        public static int NameToLayer(string layerName)
+        {
+            if (string.IsNullOrEmpty(layerName)) return -1;
+            int i = s_names.IndexOf(layerName);
+            if (i >= 0) return i;
+            if (s_names.Count >= 32) return -1;
+            s_names.Add(layerName);
+            return s_names.Count - 1;
+        }
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
+        // World bounds of the shape; the base collider is a point at its transform.
+        public Bounds bounds => BoundsAt(transform.position, transform.rotation);
+        internal virtual Bounds LocalBox => new Bounds(Vector3.zero, Vector3.zero);
+        internal Bounds BoundsAt(Vector3 position, Quaternion rotation)
+        {
+            Bounds local = LocalBox;
+            Vector3 scale = transform.lossyScale;
+            Bounds world = new Bounds(position + rotation * Vector3.Scale(local.center, scale), Vector3.zero);
+            for (int i = 0; i < 8; i++)
+            {
+                Vector3 corner = local.center + Vector3.Scale(local.extents, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1));
+                world.Encapsulate(position + rotation * Vector3.Scale(corner, scale));
+            }
+            return world;
+        }
+        public Vector3 ClosestPoint(Vector3 position)
+        {
+            Vector3 local = transform.InverseTransformPoint(position);
+            Bounds box = LocalBox;
+            Vector3 min = box.min, max = box.max;
+            for (int i = 0; i < 3; i++) local[i] = Mathf.Clamp(local[i], min[i], max[i]);
+            Vector3 p = transform.TransformPoint(local);
+            return (p - position).sqrMagnitude < 1e-10f ? position : p;
+        }
+        // No geometry is loaded for colliders, so rays pass through.
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
+    }
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+        internal override Bounds LocalBox => new Bounds(center, size);
+    }
+    public class SphereCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        internal override Bounds LocalBox => new Bounds(center, Vector3.one * (2f * radius));
+    }
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+        public int direction { get; set; } = 1;
+        internal override Bounds LocalBox
+        {
+            get { Vector3 s = Vector3.one * (2f * radius); s[direction] = Mathf.Max(height, 2f * radius); return new Bounds(center, s); }
+        }
+    }
+    public class MeshCollider : Collider
+    {
+        public Mesh sharedMesh { get; set; }
+        internal override Bounds LocalBox => sharedMesh != null ? sharedMesh.bounds : base.LocalBox;
+    }
+
+    public class Rigidbody : Component
+    {
+        public float mass { get; set; } = 1f;
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public float maxAngularVelocity { get; set; } = 7f;
+        public bool detectCollisions { get; set; } = true;
+        public void AddForce(Vector3 force) => velocity += force / mass * Time.fixedDeltaTime;
+        public void AddTorque(Vector3 torque) => angularVelocity += torque / mass * Time.fixedDeltaTime;
+        // A push away from the blast, fading to nothing at the radius.
+        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius)
+        {
+            Vector3 away = transform.position - explosionPosition;
+            float d = away.magnitude;
+            if (explosionRadius > 0f && d > explosionRadius) return;
+            float falloff = explosionRadius > 0f ? 1f - d / explosionRadius : 1f;
+            AddForce((d > 0f ? away / d : Vector3.up) * (explosionForce * falloff));
+        }
+    }
+
+    public class Cloth : Component
+    {
+        public bool enabled { get; set; } = true;
+        public Vector3 externalAcceleration { get; set; }
+        public Vector3 randomAcceleration { get; set; }
+        public Vector3[] vertices { get; set; } = new Vector3[0];
+        public ClothSkinningCoefficient[] coefficients { get; set; } = new ClothSkinningCoefficient[0];
+    }
+    public struct ClothSkinningCoefficient { public float maxDistance; public float collisionSphereDistance; }
+
+    public class WindZone : Component
+    {
+        public WindZoneMode mode { get; set; }
+        public float radius { get; set; } = 20f;
+        public float windMain { get; set; } = 1f;
+        public float windTurbulence { get; set; } = 1f;
+        public float windPulseMagnitude { get; set; } = 0.5f;
+        public float windPulseFrequency { get; set; } = 0.01f;
+    }
+    public enum WindZoneMode { Directional, Spherical }
+}
