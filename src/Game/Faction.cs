@@ -11,6 +11,7 @@ using System.IO;
 using System.Text;
 using Game.GameData;
 using Newtonsoft.Json;
+using OEIFormats.FlowCharts.Conversations;
 using Onyx;
 using UnityEngine;
 
@@ -108,7 +109,7 @@ namespace Game
             if (other == null) return Relationship.Neutral;
             if (other == this) return Relationship.Friendly;
             TeamGameData mine = CurrentTeam, theirs = other.CurrentTeam;
-            if (mine == null || theirs == null || mine.IsEmpty() || theirs.IsEmpty() || TeamManager.Instance == null) return Relationship.Neutral;
+            if (DataObject.IsNullOrEmpty(mine) || DataObject.IsNullOrEmpty(theirs) || TeamManager.Instance == null) return Relationship.Neutral;
             return TeamManager.Instance.GetRelationship(mine, theirs);
         }
 
@@ -136,7 +137,7 @@ namespace Game
         {
             if (IsInPlayerFaction) return IsDominated ? Relationship.Hostile : Relationship.Friendly;
             TeamManager teams = TeamManager.Instance;
-            if (teams == null || CurrentTeam == null || CurrentTeam.IsEmpty()) return Relationship.Neutral;
+            if (teams == null || DataObject.IsNullOrEmpty(CurrentTeam)) return Relationship.Neutral;
             Relationship relationship = teams.GetRelationship(CurrentTeam, teams.PlayerTeam.Data);
             if (IsDominated && relationship == Relationship.Hostile) return Relationship.Friendly;
             return relationship;
@@ -206,7 +207,7 @@ namespace Game
             SaveLoadManager.RegisterIPersistentDataObjectLoaded(this, version);
             Guid team = PersistentUtils.ReadGuid(reader);
             IsDominated = PersistentUtils.ReadBool(reader);
-            m_currentTeam = team == Guid.Empty ? null : GameDataManager.Instance.GetGameDataObject(team) as TeamGameData;
+            m_currentTeam = team == Guid.Empty ? null : ResourceManager.GetGameDataObject<TeamGameData>(team);
         }
 
         public void LoadJson(JsonTextReader jsonReader)

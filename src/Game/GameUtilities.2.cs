@@ -358,6 +358,11 @@ namespace Game
 			return effect;
 		}
 
+		public static GameObject LaunchEffect(GameObject prefab, float scale, Vector3 position, Quaternion rotation, object source, bool loop)
+		{
+			return LaunchEffect(prefab, scale, position, rotation, source);
+		}
+
 		public static GameObject LaunchEffect(GameObject prefab, float scale, Transform parent, object source)
 		{
 			return LaunchEffect(prefab, scale, parent, source, false);
@@ -383,7 +388,7 @@ namespace Game
 			return string.IsNullOrEmpty(name) ? null : Resources.Load<GameObject>(name);
 		}
 
-		public static GameObject FireVisualEffect(string effectName, EffectAttachType attachType, EffectAttachMode attachMode, object source, Vector3 position, float scale, Quaternion rotation, GameObject primary, GameObject secondary, EffectMeshType meshType = EffectMeshType.None, bool loop = false)
+		public static GameObject FireVisualEffect(string effectName, EffectAttachType attachType, EffectAttachMode attachMode, object source, Vector3 position, float scale, Quaternion rotation, GameObject primary = null, GameObject secondary = null, EffectMeshType meshType = EffectMeshType.None, bool loop = false)
 		{
 			GameObject prefab = LoadEffect(effectName);
 			if (prefab == null) return null;

@@ -62,6 +62,21 @@ namespace Onyx
 			get { return AIBehaviorData != null ? AIBehaviorData.Priority : 0; }
 		}
 
+		/// <summary>
+		/// Whether the player may cancel this behaviour now; the running state decides.
+		/// </summary>
+		public bool CanBeCancelledByUser
+		{
+			get
+			{
+				if (CurrentState != null)
+				{
+					return CurrentState.CanBehaviorBeCancelledByUser();
+				}
+				return AIBehaviorData == null || AIBehaviorData.CanBeCancelledByUser;
+			}
+		}
+
 		public void Init(GameObject owner)
 		{
 			Owner = owner;

@@ -21,9 +21,30 @@ namespace Onyx
 
 		public abstract DataObjectType GetDataType();
 
+		/// <summary>
+		/// True for an object that exists, as in "if (!m_data) m_data = Empty".
+		/// </summary>
+		public static implicit operator bool(DataObject dataObject)
+		{
+			return !ReferenceEquals(dataObject, null);
+		}
+
 		public static bool IsNullOrEmpty(IDataObject dataObject)
 		{
 			return dataObject == null || dataObject.ID == Guid.Empty;
+		}
+
+		/// <summary>
+		/// True for an "Empty" stand-in (or a reference that points at nothing).
+		/// </summary>
+		public bool IsNullOrEmpty()
+		{
+			return ID == Guid.Empty;
+		}
+
+		public bool IsEmpty()
+		{
+			return ID == Guid.Empty;
 		}
 
 		/// <summary>

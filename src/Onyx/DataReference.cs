@@ -32,16 +32,6 @@ namespace Onyx
 		{
 		}
 
-		public bool IsEmpty()
-		{
-			return ID == Guid.Empty;
-		}
-
-		public bool IsNotEmpty()
-		{
-			return ID != Guid.Empty;
-		}
-
 		public override string ToString()
 		{
 			return ID.ToString();

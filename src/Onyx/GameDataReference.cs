@@ -14,21 +14,9 @@ namespace Onyx
 
 		protected abstract GameDataObject GetGameDataObject();
 
-		public Guid[] DataTypes
-		{
-			get { return GetDataTypes(); }
-		}
-
 		public override DataObjectType GetDataType()
 		{
 			return DataObjectType.GameData;
-		}
-
-		/// <summary>
-		/// Lets a subclass cache the components of the resolved object.
-		/// </summary>
-		public virtual void AssignComponentLinks()
-		{
 		}
 
 		public override string ToString()

@@ -62,7 +62,7 @@ namespace Onyx
 
 		protected void Awake()
 		{
-			CoroutineUtils.ExecuteAll(PreactivateAllRoutine());
+			RunToEnd(PreactivateAllRoutine());
 			CacheComponents();
 			OnyxAwake();
 		}
@@ -94,7 +94,7 @@ namespace Onyx
 			EnsureProperDestruction();
 		}
 
-		protected void OnValidate()
+		public void OnValidate()
 		{
 			OnyxValidate();
 		}
@@ -174,6 +174,21 @@ namespace Onyx
 			m_isDestroyed = true;
 			OnyxBehaviorManager.Unregister(this);
 			OnyxDestroy();
+		}
+
+		/// <summary>
+		/// Runs a routine at once, nested routines included, ignoring what it waits for.
+		/// </summary>
+		private static void RunToEnd(IEnumerator routine)
+		{
+			while (routine.MoveNext())
+			{
+				IEnumerator nested = routine.Current as IEnumerator;
+				if (nested != null)
+				{
+					RunToEnd(nested);
+				}
+			}
 		}
 
 		protected virtual void InitializeDefaultValues()

@@ -40,8 +40,24 @@ namespace Onyx
 			return new OnyxInt(value);
 		}
 
-		public static explicit operator int(OnyxInt value)
+		/// <summary>
+		/// Positive infinity reads as int.MaxValue, negative infinity as int.MinValue.
+		/// </summary>
+		public static implicit operator int(OnyxInt value)
 		{
+			return value.m_value;
+		}
+
+		public static implicit operator float(OnyxInt value)
+		{
+			if (value.IsPositiveInfinity)
+			{
+				return float.PositiveInfinity;
+			}
+			if (value.IsNegativeInfinity)
+			{
+				return float.NegativeInfinity;
+			}
 			return value.m_value;
 		}
 

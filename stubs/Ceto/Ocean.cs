@@ -34,7 +34,12 @@ namespace Ceto
 		public void RemoveClipMesh(Component clipMesh) { }
 	}
 
-	public class WaveSpectrum : MonoBehaviour { }
+	// Wind settings are kept; the calm sea makes no waves from them.
+	public class WaveSpectrum : MonoBehaviour
+	{
+		public float windSpeed;
+		public float weatherWindSpeedMultiplier = 1f;
+	}
 
 	public class AddWaveOverlay : MonoBehaviour
 	{

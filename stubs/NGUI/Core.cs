@@ -61,9 +61,8 @@ public class UIAtlas : MonoBehaviour
 	[Serializable]
 	public class Sprite
 	{
-		public string name = "Unity Bug";
-		public Rect outer = new Rect(0f, 0f, 1f, 1f);
-		public Rect inner = new Rect(0f, 0f, 1f, 1f);
+		public string name;
+		public Rect outer, inner;
 	}
 
 	public Material spriteMaterial;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Game.GameData;
 using UnityEngine;
+using Onyx;
 
 namespace Game.UI
 {

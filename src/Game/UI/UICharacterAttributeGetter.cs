@@ -6,6 +6,7 @@
 using UnityEngine;
 using TMPro;
 using Game.GameData;
+using Onyx;
 
 namespace Game.UI
 {

@@ -7,6 +7,7 @@
  */
 using Game.GameData;
 using UnityEngine;
+using Onyx;
 
 namespace Game.UI
 {

@@ -138,7 +138,7 @@ namespace Game.UI
 
             // Without a player character, money counts as 0, so any positive cost is shown as
             // unaffordable.
-            var playerMoney = GameState.PlayerCharacter ? GameState.PlayerCharacter.Inventory.Money : 0;
+            var playerMoney = GameState.PlayerCharacter ? GameState.PlayerCharacter.Inventory.Money : (OnyxInt)0;
 
             // An affordable cost uses the global money colour rather than ValidColor.
             QuantityLabel.color = playerMoney < quantity ? InvalidColor : UIGlobalColor.SGet(PresetColor.Money);

@@ -7,6 +7,7 @@
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
+using Onyx;
 
 namespace Game.UI
 {

@@ -8,6 +8,7 @@
 using Game;
 using Game.GameData;
 using UnityEngine;
+using Onyx;
 
 namespace Game.UI
 {

@@ -10,6 +10,7 @@ using UnityEngine;
 using Game.GameData;
 using System;
 using TMPro;
+using Onyx;
 
 namespace Game.UI
 {

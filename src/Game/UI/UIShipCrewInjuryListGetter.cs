@@ -3,6 +3,7 @@ using System.Linq;
 using Game.GameData;
 using TMPro;
 using UnityEngine;
+using Onyx;
 
 namespace Game.UI
 {

@@ -1,5 +1,6 @@
 using Game.GameData;
 using UnityEngine;
+using Onyx;
 
 namespace Game.UI
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Game.GameData;
+using Onyx;
 namespace Game.UI
 {
   [RequireComponent(typeof(UIDropdownMenu))]

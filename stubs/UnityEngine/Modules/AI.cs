@@ -30,6 +30,7 @@ namespace UnityEngine.AI
 
     public static class NavMesh
     {
+        public const int AllAreas = -1;
         // The project's area table: the built-in areas, then each new name the next free slot.
         static readonly List<string> s_areas = new List<string> { "Walkable", "Not Walkable", "Jump" };
         static readonly float[] s_costs = { 1f, 1f, 2f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f };

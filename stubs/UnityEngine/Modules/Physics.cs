@@ -1,12 +1,34 @@
-// Stands in for the engine's physics module: colliders and bodies keep their values; the world holds no hit.
+// Stands in for the engine's physics module: colliders and bodies keep their values; queries test the colliders that
+// exist by their world bounds (a world with no level geometry, so mostly nothing is hit); nothing is simulated.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
     public static class Physics
     {
-        // An empty world: no ray hits anything.
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default; return false; }
+        static IEnumerable<Collider> Live(int layerMask) =>
+            Object.FindObjectsOfType<Collider>().Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0);
+
+        // The nearest collider whose bounds the ray enters within the distance.
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            hitInfo = default;
+            bool hit = false;
+            foreach (Collider c in Live(layerMask))
+                if (c.bounds.IntersectRay(ray, out float d) && d <= maxDistance)
+                {
+                    maxDistance = d; hit = true;
+                    hitInfo = new RaycastHit { point = ray.GetPoint(d), distance = d, collider = c };
+                }
+            return hit;
+        }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) =>
+            Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
+        public static bool Linecast(Vector3 start, Vector3 end, int layerMask) =>
+            Raycast(new Ray(start, end - start), out _, (end - start).magnitude, layerMask);
+        public static Collider[] OverlapSphere(Vector3 position, float radius) =>
+            Live(-1).Where(c => c.bounds.SqrDistance(position) <= radius * radius).ToArray();
 
         // Overlap of the two colliders' world bounds; the way out along the axis of least overlap.
         public static bool ComputePenetration(Collider colliderA, Vector3 positionA, Quaternion rotationA, Collider colliderB, Vector3 positionB, Quaternion rotationB, out Vector3 direction, out float distance)
@@ -81,8 +103,12 @@ namespace UnityEngine
             Vector3 p = transform.TransformPoint(local);
             return (p - position).sqrMagnitude < 1e-10f ? position : p;
         }
-        // No geometry is loaded for colliders, so rays pass through.
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            bool hit = bounds.IntersectRay(ray, out float d) && d <= maxDistance;
+            hitInfo = hit ? new RaycastHit { point = ray.GetPoint(d), distance = d, collider = this } : default;
+            return hit;
+        }
     }
     public class BoxCollider : Collider
     {

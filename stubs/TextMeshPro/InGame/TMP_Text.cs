@@ -1,8 +1,8 @@
 /*
  * Text plug-in base of every text component: keeps the text, its colour, alpha, style and size,
- * and takes part in the game's layout. Setting the text marks it dirty for Size; Reposition lays
- * the text out again (at the latest in the next frame's Update), counting its characters (rich-text tags excluded) into textInfo, and raises
- * OnTextGenerated. No glyph geometry is made, so the bounds are empty. As a widget of the game's
+ * and takes part in the game's layout. Setting the text marks it dirty for Size; Reposition (at
+ * the latest in the next frame's Update) lays the text out again, counting its characters
+ * (rich-text tags excluded) into textInfo, and raises OnTextGenerated. No glyph geometry is made, so the bounds are empty. As a widget of the game's
  * UI its size is the width and height of its TextContainer, placed by its pivot.
  */
 using System;
