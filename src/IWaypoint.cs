@@ -1,13 +1,14 @@
 /*
- * A point that characters walk to.
+ * A place characters walk to on their schedules: a waypoint or a meeting point.
  */
-using System;
-using System.Collections.Generic;
-using Game;
-using Game.GameData;
-using Onyx;
-using UnityEngine;
 
 public interface IWaypoint
 {
+    float TownieScheduleWeight { get; }
+    
+    bool UseForWeatherCover { get; }
+    
+    Waypoint GetWaypoint();
+    
+    bool IsPartiallyOccupied();
 }

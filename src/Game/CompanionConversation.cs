@@ -11,7 +11,7 @@ using System.IO;
 using Newtonsoft.Json;
 using System.Text;
 using Onyx;
-using Game.Conversation;
+using static Game.Conversation;
 using Game.GameData;
 
 namespace Game

@@ -5,7 +5,6 @@
 using OEIFormats.FlowCharts;
 using System;
 using System.Collections.Generic;
-using Game.GameData;
 
 namespace Game {
 	[Serializable]
@@ -13,7 +12,10 @@ namespace Game {
 		public string Function;
 		public bool Not;
 		public List<string> Parameters = new List<string>();
-		public LogicalOperator Op = LogicalOperator.AND;
+		public LogicalOperator Op = LogicalOperator.And;
+		// As a data script: the conditional guarding Scripts, and the scripts it runs.
+		public ConditionalExpression Conditional = new ConditionalExpression();
+		public List<ScriptCall> Scripts = new List<ScriptCall>();
 
 		/// <summary>
 		/// These expose Parameters and Function under the member names used by

@@ -234,7 +234,7 @@ namespace Game
                         Game.GameData.TimeSliceStructure timeSlice = scheduleComponent.TimeSlices[i];
                         if (StringUtility.EqualOrdinal(timeSliceName, timeSlice.DisplayName))
                         {
-                            Conditional timeSliceConditional = timeSlice.Conditional;
+                            ConditionalExpression timeSliceConditional = timeSlice.Conditional;
                             if (timeSliceConditional == null || ScriptManager.EvaluateExpression(timeSliceConditional, aiController.gameObject))
                             {
                                 float currentTime = WorldTime.Instance.CurrentTime.GetTimeAsHours();

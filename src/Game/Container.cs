@@ -1,7 +1,7 @@
 /*
- * A container holding loot.
+ * A container of loot (a chest, a corpse's remains): an OCL whose items the party takes through
+ * the loot window. Dropped containers can be looted by walking near them and vanish when emptied.
  */
-using System;
 using System.Collections.Generic;
 using Game.GameData;
 using Onyx;
@@ -11,5 +11,23 @@ namespace Game
 {
     public class Container : OCL
     {
+        public static List<Container> AllContainers = new List<Container>();
+
+        public bool AreaLootable;
+        public bool DeleteMeIfEmpty;
+        public bool HasInteracted;
+        public string ManualLabelName;
+        public GameObject NotEmptyVFX;
+        public TeamGameData OwnerTeam;
+
+        protected override void OnyxEnable() { base.OnyxEnable(); if (!AllContainers.Contains(this)) AllContainers.Add(this); }
+        protected override void OnyxDisable() { AllContainers.Remove(this); base.OnyxDisable(); }
+
+        public override bool Open(GameObject user, bool ignoreLock)
+        {
+            if (!base.Open(user, ignoreLock)) return false;
+            HasInteracted = true;
+            return true;
+        }
     }
 }

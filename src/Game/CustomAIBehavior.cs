@@ -9,6 +9,7 @@ using OEIFormats.FlowCharts.AI;
 using System.Linq;
 using Game.GameData;
 using Onyx;
+using LogicalOperator = OEIFormats.FlowCharts.LogicalOperator;
 
 namespace Game
 {

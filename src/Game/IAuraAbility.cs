@@ -1,15 +1,14 @@
 /*
- * An ability with an aura.
+ * An ability that puts effects on those around its owner.
  */
-using System;
-using System.Collections.Generic;
-using Game.GameData;
-using Onyx;
 using UnityEngine;
 
 namespace Game
 {
     public interface IAuraAbility
     {
+        void RemoveAuraEffects(GameObject target);
+        
+        void ClearAllEffects();
     }
 }

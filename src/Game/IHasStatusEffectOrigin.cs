@@ -1,15 +1,11 @@
 /*
- * Something with a status effect origin.
+ * A status effect origin that stands for another origin of type T (an attack made by an item, say).
  */
-using System;
-using System.Collections.Generic;
-using Game.GameData;
-using Onyx;
-using UnityEngine;
 
 namespace Game
 {
     public interface IHasStatusEffectOrigin<T>
     {
+        T GetOriginOfType();
     }
 }

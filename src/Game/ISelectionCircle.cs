@@ -1,15 +1,11 @@
 /*
- * Something with a selection circle.
+ * Something shown with a selection circle, whose radius counts towards attack ranges.
  */
-using System;
-using System.Collections.Generic;
-using Game.GameData;
-using Onyx;
-using UnityEngine;
 
 namespace Game
 {
     public interface ISelectionCircle
     {
+        float Radius { get; }
     }
 }

@@ -1,15 +1,16 @@
 /*
- * Something a ship crew member can be assigned to.
+ * Something a ship's crew members are assigned to: a job, or a duel event.
  */
-using System;
 using System.Collections.Generic;
-using Game.GameData;
-using Onyx;
-using UnityEngine;
 
 namespace Game
 {
     public interface IShipAssignTarget
     {
+        bool IsRealSlot { get; }
+        
+        int GetMaxSlots(ShipState state);
+        
+        void SortCrew(List<ShipCrewMember> crewMembers);
     }
 }

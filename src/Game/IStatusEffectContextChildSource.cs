@@ -1,15 +1,12 @@
 /*
- * A child source of status effect context.
+ * A context source that holds further sources (an item and its mods).
  */
-using System;
 using System.Collections.Generic;
-using Game.GameData;
-using Onyx;
-using UnityEngine;
 
 namespace Game
 {
-    public interface IStatusEffectContextChildSource
+    public interface IStatusEffectContextChildSource : IStatusEffectContextSource
     {
+        IList<IStatusEffectContextSource> GetChildStatusEffectSources(IList<IStatusEffectContextSource> buffer);
     }
 }

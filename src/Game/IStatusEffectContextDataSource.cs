@@ -1,15 +1,13 @@
 /*
- * Game data that status effects take their context from.
+ * A context source that contributes the status effect data it holds.
  */
-using System;
 using System.Collections.Generic;
 using Game.GameData;
-using Onyx;
-using UnityEngine;
 
 namespace Game
 {
-    public interface IStatusEffectContextDataSource
+    public interface IStatusEffectContextDataSource : IStatusEffectContextSource
     {
+        void GetContextStatusEffectData(List<StatusEffectGameData> buffer);
     }
 }

@@ -1,15 +1,12 @@
 /*
- * An instance source of status effect context.
+ * A context source that contributes the status effect instances it holds.
  */
-using System;
 using System.Collections.Generic;
-using Game.GameData;
-using Onyx;
-using UnityEngine;
 
 namespace Game
 {
-    public interface IStatusEffectContextInstanceSource
+    public interface IStatusEffectContextInstanceSource : IStatusEffectContextSource
     {
+        void GetContextStatusEffects(List<StatusEffectInstance> buffer);
     }
 }

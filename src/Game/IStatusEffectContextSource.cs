@@ -1,11 +1,6 @@
 /*
- * Something that status effects take their context from.
+ * Something status effects take their context from (an item, a mod, an attack, a character's effects).
  */
-using System;
-using System.Collections.Generic;
-using Game.GameData;
-using Onyx;
-using UnityEngine;
 
 namespace Game
 {

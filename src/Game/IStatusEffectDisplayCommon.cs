@@ -1,15 +1,28 @@
 /*
- * What the display of a status effect needs.
+ * What the text and tooltips of a status effect read, from its data or from a live instance.
  */
-using System;
-using System.Collections.Generic;
 using Game.GameData;
-using Onyx;
-using UnityEngine;
 
 namespace Game
 {
     public interface IStatusEffectDisplayCommon
     {
+        StatusEffectGameData GameData { get; }
+        
+        float BaseDuration { get; }
+        
+        StatusEffectDurationType DurationType { get; }
+        
+        float ExtraValue { get; }
+        
+        float EffectiveIntervalRate { get; }
+        
+        AdjustedValue CalculateValue(IStatusEffectOrigin origin, IStatusEffectTarget target, bool empowered, float shapeAdjust, StatBreakdown breakdown = null);
+        
+        float GetDurationLeft(IStatusEffectOrigin origin, IStatusEffectTarget target);
+        
+        bool GetShowInUI(StatusEffectFormatMode mode, bool advancedMode);
+        
+        string GetDisplayString(StatusEffectFormatProvider formatProvider);
     }
 }

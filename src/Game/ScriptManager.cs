@@ -10,6 +10,7 @@ using OEIFormats.Tools;
 using Onyx;
 using UnityEngine;
 using Game.GameData;
+using LogicalOperator = OEIFormats.FlowCharts.LogicalOperator;
 
 namespace Game
 {

@@ -10,6 +10,7 @@ using Onyx;
 using OEIFormats.FlowCharts;
 using Game.UI;
 using Newtonsoft.Json;
+using Ship = Game.ShipConfiguration;
 
 namespace Game
 {

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Text;
 using System.Threading;
+using Game.GameData;
 using UnityEngine;
 
 namespace Game

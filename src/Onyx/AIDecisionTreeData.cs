@@ -2,7 +2,8 @@
  * An AI decision tree: a chart of conditional, action and targeting nodes that the AI walks from
  * its root (node 0) to choose an action. Its component holds the tree's settings. Read from the
  * decision tree bundles, or generated from a custom behaviour; the tree being evaluated is kept
- * in s_CurrentDecisionTreeProcessing for the conditionals that ask about it.
+ * in s_CurrentDecisionTreeProcessing for the conditionals that ask about it. This is the one
+ * decision tree class: callers that named the maker's format type now name this one.
  */
 using System.IO;
 using Newtonsoft.Json;

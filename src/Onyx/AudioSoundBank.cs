@@ -188,7 +188,7 @@ namespace Onyx
 			// Check each script for an EventCall to the LoadAudioBank event; its first parameter will be the bank name to load
 			for (int i = 0; i < se.Scripts.Count; ++i)
 			{
-				List<TORMERENScriptCallData> scriptCalls = se.Scripts[i].ScriptCalls;
+				List<OEIScriptCallData> scriptCalls = se.Scripts[i].ScriptCalls;
 				if (scriptCalls == null)
 				{
 					continue;
@@ -196,7 +196,7 @@ namespace Onyx
 				
 				for (int j = 0; j < scriptCalls.Count; ++j)
 				{
-					TORMERENScriptCallData scriptCall = scriptCalls[j];
+					OEIScriptCallData scriptCall = scriptCalls[j];
 					if (scriptCall == null)
 					{
 						continue;

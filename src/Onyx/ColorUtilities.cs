@@ -12,7 +12,7 @@ namespace Onyx
 {
     public static class ColorUtilities
     {
-        public static Color Color (OEIColor color)
+        public static Color Color (this OEIColor color)
         {
             if (color == null)
             {

@@ -9,13 +9,22 @@ using OEIFormats.FlowCharts.Chatter;
 using OEIFormats.FlowCharts.Conversations;
 using OEIFormats.FlowCharts.Quests;
 using OEIFormats.GlobalScripts;
+using UnityEngine;
 
 namespace Onyx
 {
 	[Serializable]
 	public abstract class DataObject : IDataObject
 	{
-		public Guid ID { get; set; }
+		// Serialized, so a reference set on a component survives the component being copied.
+		[SerializeField]
+		private Guid m_id;
+
+		public Guid ID
+		{
+			get { return m_id; }
+			set { m_id = value; }
+		}
 
 		public string DebugName { get; set; }
 

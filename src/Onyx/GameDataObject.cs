@@ -6,6 +6,7 @@ using OEIFormats.FlowCharts;
 using Game;
 using UnityEngine;
 using Game.GameData;
+using LogicalOperator = OEIFormats.FlowCharts.LogicalOperator;
 
 namespace Onyx
 {

@@ -18,15 +18,5 @@ namespace Onyx
 		{
 			return DataObjectType.GameData;
 		}
-
-		public override string ToString()
-		{
-			GameDataObject gameDataObject = GetGameDataObject();
-			if (gameDataObject != null)
-			{
-				return gameDataObject.ToString();
-			}
-			return base.ToString();
-		}
 	}
 }

@@ -110,7 +110,7 @@ namespace Onyx
 			return GameDataObject.ParseConditional(jsonReader);
 		}
 
-		protected static ConditionalScript ParseConditionalScript(JsonTextReader jsonReader)
+		protected static Game.ConditionalScript ParseConditionalScript(JsonTextReader jsonReader)
 		{
 			return GameDataObject.ParseConditionalScript(jsonReader);
 		}

@@ -12,8 +12,6 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 
-using Game;
-using Game.UI;
 
 namespace Onyx
 {
@@ -269,30 +267,12 @@ namespace Onyx
 
 		#endregion
 
-		#region Layout
-
-		/// <summary>
-		/// Marks the layout of a layout component dirty at the given depth, so the layout manager
-		/// repositions it and what depends on it; refreshLayout carries the change on through the
-		/// hierarchy.
-		/// </summary>
-		protected void SetDirty(int layoutDepth, DependencyTypeFlags typeFlags, bool refreshLayout = false)
-		{
-			IUILayoutComponent layout = this as IUILayoutComponent;
-			if (layout != null && layout.GetUILayoutData() != null)
-			{
-				layout.SetDirty(layoutDepth, typeFlags, refreshLayout);
-			}
-		}
-
-		#endregion
-
 		#region Character listeners
 
 		/// <summary>
 		/// Cheat hook: adds to a character's defense as it is calculated.
 		/// </summary>
-		public delegate void CalculateDefenseCheatsListener(Game.GameData.DefenseType defenseType, AttackBase attack, GameObject enemy, bool isSecondary, ref int defense);
+		public delegate void CalculateDefenseCheatsListener(Game.GameData.DefenseType defenseType, OnyxObject attack, GameObject enemy, bool isSecondary, ref int defense);
 
 		public CalculateDefenseCheatsListener calculateDefenseCheatsListener;
 

@@ -137,9 +137,11 @@ namespace Onyx
 			PersistentUtils.WriteGuid(writer, m_uniqueID);
 		}
 
+		/// <summary>
+		/// Writes nothing itself: subclasses write their properties straight after calling it.
+		/// </summary>
 		public virtual void SaveJson(StringBuilder writer)
 		{
-			PersistentUtils.WriteJsonGuid(writer, "UniqueID", m_uniqueID);
 		}
 
 		public virtual void Load(BinaryReader reader, int version)

@@ -19,6 +19,8 @@ namespace OEIFormats.FlowCharts.Chatter
 	{
 		/// <summary>Node ID to the line's audio index ("ch_prefix_index").</summary>
 		public Dictionary<int, string> AudioLookup { get; set; } = new Dictionary<int, string>();
+		/// <summary>String tables of the lines: node N's text is entry N % 10000 of table N / 10000.</summary>
+		public List<string> StringTableFilenames { get; set; } = new List<string>();
 
 		public static ChatterData Load(string filename)
 		{

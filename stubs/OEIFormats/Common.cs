@@ -20,6 +20,18 @@ namespace OEIFormats
 		public float G;
 		public float B;
 		public float A;
+
+		public OEIColor()
+		{
+		}
+
+		public OEIColor(float a, float r, float g, float b)
+		{
+			A = a;
+			R = r;
+			G = g;
+			B = b;
+		}
 	}
 
 	/// <summary>Reads one JSON file into a format class, as the bundle readers do ($type names where the declared type differs).</summary>

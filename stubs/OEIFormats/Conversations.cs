@@ -135,4 +135,13 @@ namespace OEIFormats.FlowCharts.Quests
 			return FormatJson.Load<QuestData>(filename);
 		}
 	}
+
+	public static class QuestDataExtensions
+	{
+		/// <summary>True for a missing quest or one without an ID.</summary>
+		public static bool IsNullOrEmpty(this QuestData data)
+		{
+			return data == null || data.ID == Guid.Empty;
+		}
+	}
 }

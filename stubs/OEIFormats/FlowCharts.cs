@@ -40,6 +40,32 @@ namespace OEIFormats.FlowCharts
 		public string FullName { get; set; } = string.Empty;
 		public List<string> Parameters { get; set; } = new List<string>();
 
+		/// <summary>Key of the called function in the script tables (the hash of its full name).</summary>
+		[JsonIgnore]
+		public int FunctionHash
+		{
+			get { return (FullName ?? string.Empty).GetHashCode(); }
+		}
+
+		/// <summary>Equal for calls of the same function with the same parameters.</summary>
+		[JsonIgnore]
+		public int ParameterHash
+		{
+			get
+			{
+				HashCode hash = new HashCode();
+				hash.Add(FullName ?? string.Empty);
+				foreach (string parameter in Parameters)
+					hash.Add(parameter ?? string.Empty);
+				return hash.ToHashCode();
+			}
+		}
+
+		public ScriptCallData Clone()
+		{
+			return new ScriptCallData { FullName = FullName, Parameters = new List<string>(Parameters) };
+		}
+
 		public override string ToString()
 		{
 			return FullName + "(" + string.Join(", ", Parameters) + ")";
@@ -59,9 +85,12 @@ namespace OEIFormats.FlowCharts
 	}
 
 	/// <summary>A part of a conditional expression; Operator joins it to the part after it.</summary>
-	public abstract class ExpressionComponent
+	public abstract class ExpressionComponent : ICloneable
 	{
 		public LogicalOperator Operator { get; set; }
+
+		/// <summary>A deep copy: changing the copy's calls leaves this one as it was.</summary>
+		public abstract object Clone();
 	}
 
 	/// <summary>One conditional function call, negated when Not is set.</summary>
@@ -69,6 +98,11 @@ namespace OEIFormats.FlowCharts
 	{
 		public bool Not { get; set; }
 		public ScriptCallData Data { get; set; } = new ScriptCallData();
+
+		public override object Clone()
+		{
+			return new ConditionalCall { Operator = Operator, Not = Not, Data = Data.Clone() };
+		}
 
 		public override string ToString()
 		{
@@ -81,24 +115,38 @@ namespace OEIFormats.FlowCharts
 	{
 		public List<ExpressionComponent> Components { get; set; } = new List<ExpressionComponent>();
 
-		/// <summary>Adds every conditional call of this expression and its sub-expressions, in order.</summary>
-		public void GetAllScriptCalls(List<ConditionalCall> calls)
+		public override object Clone()
+		{
+			ConditionalExpression copy = new ConditionalExpression { Operator = Operator };
+			foreach (ExpressionComponent component in Components)
+				copy.Components.Add(component == null ? null : (ExpressionComponent)component.Clone());
+			return copy;
+		}
+
+		/// <summary>Whether a call with this full name appears anywhere in the expression.</summary>
+		public bool HasConditional(string fullName)
+		{
+			foreach (ExpressionComponent component in Components)
+			{
+				if (component is ConditionalCall call && call.Data.FullName == fullName)
+					return true;
+				if (component is ConditionalExpression expression && expression.HasConditional(fullName))
+					return true;
+			}
+			return false;
+		}
+
+		/// <summary>Adds the call data of every conditional call of this expression and its sub-expressions, in order.</summary>
+		public void GetAllScriptCalls(List<ScriptCallData> calls)
 		{
 			foreach (ExpressionComponent component in Components)
 			{
 				if (component is ConditionalCall call)
-					calls.Add(call);
+					calls.Add(call.Data);
 				else if (component is ConditionalExpression expression)
 					expression.GetAllScriptCalls(calls);
 			}
 		}
-	}
-
-	/// <summary>A conditional and the scripts it guards.</summary>
-	public class ConditionalScript
-	{
-		public ConditionalExpression Conditional { get; set; } = new ConditionalExpression();
-		public List<ScriptCall> Scripts { get; set; } = new List<ScriptCall>();
 	}
 
 	/// <summary>Designer-added properties of a node or link, each "Name=Value".</summary>
@@ -149,6 +197,35 @@ namespace OEIFormats.FlowCharts
 		public List<ScriptCall> OnUpdateScripts { get; set; } = new List<ScriptCall>();
 		public ClassExtender ClassExtender { get; set; } = new ClassExtender();
 
+		/// <summary>Whether the node sits inside a bank.</summary>
+		[JsonIgnore]
+		public bool IsInContainer
+		{
+			get { return ContainerNodeID >= 0; }
+		}
+
+		/// <summary>Whether the node's conditionals call the function with this full name.</summary>
+		public bool HasConditional(string fullName)
+		{
+			return Conditionals != null && Conditionals.HasConditional(fullName);
+		}
+
+		/// <summary>Whether the node's enter, update or exit scripts call the function with this full name.</summary>
+		public bool HasScript(string fullName)
+		{
+			foreach (List<ScriptCall> scripts in new[] { OnEnterScripts, OnUpdateScripts, OnExitScripts })
+			{
+				if (scripts == null)
+					continue;
+				foreach (ScriptCall script in scripts)
+				{
+					if (script.Data.FullName == fullName)
+						return true;
+				}
+			}
+			return false;
+		}
+
 		/// <summary>Who speaks this node; Guid.Empty for nodes without a speaker.</summary>
 		public virtual Guid GetSpeakerGuid()
 		{
@@ -195,6 +272,25 @@ namespace OEIFormats.FlowCharts
 		public override string ToString()
 		{
 			return string.IsNullOrEmpty(Filename) ? ID.ToString() : System.IO.Path.GetFileNameWithoutExtension(Filename);
+		}
+	}
+}
+
+namespace OEIFormats.Tools
+{
+	/// <summary>Whether one conditional call of an expression passed, for the script debugger.</summary>
+	public class ConditionStatus
+	{
+		public OEIFormats.FlowCharts.ConditionalCall Call { get; set; }
+		public bool IsMet { get; set; }
+		/// <summary>Set when the call guards a script, named by ScriptFunctionName.</summary>
+		public bool IsScriptConditional { get; set; }
+		public string ScriptFunctionName { get; set; }
+
+		public ConditionStatus(OEIFormats.FlowCharts.ConditionalCall call, bool isMet)
+		{
+			Call = call;
+			IsMet = isMet;
 		}
 	}
 }

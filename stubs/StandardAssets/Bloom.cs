@@ -5,6 +5,6 @@ namespace UnityStandardAssets.ImageEffects
 {
 	public class Bloom : MonoBehaviour
 	{
-		public float bloomIntensity = 0.5f;
+		public float bloomIntensity;
 	}
 }

@@ -98,7 +98,7 @@ public static class AkSoundEngine
 public static class AkCallbackManager
 {
 	public delegate void EventCallback(object cookie, AkCallbackType type, object info);
-	public delegate void BankCallback(uint bankId, IntPtr inMemoryBankPtr, AKRESULT result, uint memPoolId, object cookie);
+	public delegate void BankCallback(uint bankId, AKRESULT result, object cookie);
 
 	public class AkDurationCallbackInfo { public float fDuration; }
 	public class AkMusicSyncCallbackInfo { public string pszUserCueName; }

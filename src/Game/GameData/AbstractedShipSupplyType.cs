@@ -1,5 +1,6 @@
 /*
- * The ship supplies the player keeps track of, and their count.
+ * The ship supplies the player keeps track of. Supply comes first: the duel code walks from Supply up
+ * to Count to take every kind of supply the player gives up when surrendering.
  */
 using System;
 
@@ -7,9 +8,9 @@ namespace Game.GameData
 {
     public enum AbstractedShipSupplyType
     {
+        Supply,
         Food,
         Drink,
-        Supply,
         Wages,
         Morale,
         Count,

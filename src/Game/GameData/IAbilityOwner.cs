@@ -1,14 +1,18 @@
 /*
- * Something that owns abilities.
+ * Something that holds abilities: a character's ability list, or its animal companion's.
  */
-using System;
-using System.Collections.Generic;
-using Onyx;
-using UnityEngine;
+using Game;
 
 namespace Game.GameData
 {
     public interface IAbilityOwner
     {
+        GenericAbility AddAbility(GenericAbilityGameData abilityData, AbilitySource source);
+        
+        bool RemoveAbility(GenericAbilityGameData abilityData);
+        
+        T FindAbilityByType<T>() where T : GenericAbility;
+        
+        void TrackLevel1Ability(GenericAbility ability);
     }
 }

@@ -1,14 +1,10 @@
 /*
- * A state of the dynamic music.
+ * A state of a dynamic music track (ambient or combat); the track manager keeps copies of the states it moves between.
  */
-using System;
-using System.Collections.Generic;
-using Onyx;
-using UnityEngine;
-
 namespace Game.GameData
 {
     public interface IDynamicMusicState
     {
+        IDynamicMusicState CreateCopy();
     }
 }

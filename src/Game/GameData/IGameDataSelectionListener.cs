@@ -1,10 +1,6 @@
 /*
- * Listens for game data being selected.
+ * Marks an object that is told when game data is chosen for it in a selection.
  */
-using System;
-using System.Collections.Generic;
-using Onyx;
-using UnityEngine;
 
 namespace Game.GameData
 {

@@ -1,14 +1,11 @@
 /*
- * Something with a gender.
+ * Something with a gender, as text formatting and appearance need it.
  */
-using System;
-using System.Collections.Generic;
-using Onyx;
-using UnityEngine;
 
 namespace Game.GameData
 {
     public interface IGender
     {
+        Gender Gender { get; }
     }
 }

@@ -1,14 +1,12 @@
 /*
- * Something that has character classes.
+ * Something that has character classes, each at a level: a character, its data, or one being created.
  */
-using System;
 using System.Collections.Generic;
-using Onyx;
-using UnityEngine;
 
 namespace Game.GameData
 {
     public interface IHasCharacterClasses
     {
+        Dictionary<CharacterClassGameData, CharacterClassLevelData> GetAllClassLevelData();
     }
 }

@@ -1,14 +1,17 @@
 /*
- * Something that holds items.
+ * Something that holds items: an inventory, an equipment set, a ship.
  */
-using System;
-using System.Collections.Generic;
-using Onyx;
+using Game;
 using UnityEngine;
 
 namespace Game.GameData
 {
     public interface IItemContainer
     {
+        GameObject GetGameObject();
+        
+        void DestroyItem(Item item);
+        
+        Item ReplaceItem(Item currentItem, Item newItem);
     }
 }

@@ -1,14 +1,14 @@
 /*
- * Something with keywords.
+ * Something that carries keywords (an attack, an ability, an item, a status effect).
  */
-using System;
 using System.Collections.Generic;
-using Onyx;
-using UnityEngine;
 
 namespace Game.GameData
 {
     public interface IKeywordSource
     {
+        bool HasKeyword(KeywordGameData keyword);
+        
+        IEnumerable<KeywordGameData> GetKeywords();
     }
 }

@@ -1,14 +1,17 @@
 /*
- * Data that scales with level.
+ * How a value grows with the level: from BaseLevel, one step each LevelIncrement levels, up to MaxLevel.
  */
-using System;
-using System.Collections.Generic;
-using Onyx;
-using UnityEngine;
 
 namespace Game.GameData
 {
     public interface ILevelScalingData
     {
+        bool IsEmpty { get; }
+        
+        int BaseLevel { get; }
+        
+        int LevelIncrement { get; }
+        
+        int MaxLevel { get; }
     }
 }

@@ -1,14 +1,16 @@
 /*
- * Ship upgrade type helpers.
+ * Ship upgrade slot type helpers.
  */
 using System;
-using System.Collections.Generic;
-using Onyx;
-using UnityEngine;
 
 namespace Game.GameData
 {
     public static class ShipUpgradeTypeExtender
     {
+        /// <summary>The side of the ship a cannon slot fires to (the duel manager keeps the mapping).</summary>
+        public static ShipCombatRelativeBearing GetRelativeBearing(this ShipUpgradeSlotType slotType)
+        {
+            return ShipDuelManager.GetBearingForSlot(slotType);
+        }
     }
 }

@@ -177,7 +177,7 @@ namespace Game.GameData
             get
             {
                 return Keywords.Count == 0
-                    && Race == global::OEIFormats.GameData.Race.None
+                    && Race == global::Game.GameData.Race.None
                     && IsKith == false
                     && HealthPercentage == 0f
                     && Range == AttackRangeCategory.None

@@ -127,7 +127,7 @@ namespace Game.GameData
             get
             {
                 return Keywords.Count == 0
-                    && Race == global::OEIFormats.GameData.Race.None
+                    && Race == global::Game.GameData.Race.None
                     && IsKith == false
                     && HealthPercentage == 0
                     && Distance == 0f

@@ -1,5 +1,4 @@
 using OEIFormats.FlowCharts;
-using OEIFormats.RoguesTale;
 using Onyx;
 using System;
 using System.Collections;

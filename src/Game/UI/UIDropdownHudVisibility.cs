@@ -5,7 +5,7 @@
  * the options manager.
  */
 using System;
-using Game.GameMode;
+using static Game.GameMode;
 
 namespace Game.UI
 {

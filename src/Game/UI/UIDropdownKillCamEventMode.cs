@@ -8,7 +8,7 @@
  * show one value and save another.
  */
 using Game.GameData;
-using Game.GameMode;
+using static Game.GameMode;
 
 namespace Game.UI
 {

@@ -3,7 +3,7 @@
  * nothing. Start selects the saved mode from GameState.Option, and each change is stored through
  * the options manager.
  */
-using Game.GameMode;
+using static Game.GameMode;
 
 namespace Game.UI
 {

@@ -4,7 +4,7 @@
  */
 namespace Game.UI
 {
-    using Game.GameMode;
+    using static Game.GameMode;
 
 	public struct UIKillCamEventModeData
 	{

@@ -35,6 +35,8 @@ namespace Game.UI
             base.OnyxEnable();
         }
 
+        protected void SetDirty(int layoutDepth, DependencyTypeFlags typeFlags, bool refreshLayout = false) { IUILayoutExtender.SetDirty(this, layoutDepth, typeFlags, refreshLayout); }
+
         [ContextMenu("Set Layout Dirty")]
         protected void SetDirtyFromInspector()
         {

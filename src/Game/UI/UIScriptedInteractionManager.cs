@@ -12,7 +12,7 @@ using System.Collections;
 using Onyx;
 using Game;
 using Game.GameData;
-using Game.Conversation;
+using static Game.Conversation;
 using System.Collections.Generic;
 using OEIFormats.FlowCharts;
 using OEIFormats.FlowCharts.Conversations;
@@ -51,9 +51,9 @@ namespace Game.UI
 			InteractionManager.SelectionPopulator.gameObject.SetActive(enabled);
 		}
 
-		protected override Game.Conversation.Conversation.TextTagStyle TextTagStyle
+		protected override Game.Conversation.TextTagStyle TextTagStyle
 		{
-		    get { return Game.Conversation.Conversation.TextTagStyle.End; }
+		    get { return Game.Conversation.TextTagStyle.End; }
 		}
 
 		protected override bool AllowSpeakerTags 

@@ -38,7 +38,7 @@ public sealed class GameObject : Object {
 
   IEnumerable<Component> Own(Type t) { foreach (var c in m_components) if (!c.m_destroyed && t.IsInstanceOfType(c)) yield return c; }
   static Type Named(string n) => Messages.FindType(n);
-  public Component GetComponent(Type type) => Own(type).FirstOrDefault();
+  public Component GetComponent(Type type) { foreach (var c in m_components) if (!c.m_destroyed && type.IsInstanceOfType(c)) return c; return null; }
   public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
   public Component GetComponent(string type) { var t = Named(type); return t == null ? null : GetComponent(t); }
   public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }

@@ -31,10 +31,10 @@ namespace UnityEngine {
   public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
   public Vector3 eulerAngles {
     get {
-      var q = this; float sinx = 2f * (q.w * q.x - q.y * q.z); float ex, ey, ez;
-      if (Math.Abs(sinx) > 0.99999f) { ex = Math.Sign(sinx) * 90f; ey = (float)Math.Atan2(2f * (q.w * q.y - q.x * q.z), 1f - 2f * (q.y * q.y + q.z * q.z)) * Mathf.Rad2Deg; ez = 0; }
-      else { ex = (float)Math.Asin(sinx) * Mathf.Rad2Deg; ey = (float)Math.Atan2(2f * (q.w * q.y + q.x * q.z), 1f - 2f * (q.x * q.x + q.y * q.y)) * Mathf.Rad2Deg; ez = (float)Math.Atan2(2f * (q.w * q.z + q.x * q.y), 1f - 2f * (q.x * q.x + q.z * q.z)) * Mathf.Rad2Deg; }
-      return new Vector3(Mathf.Repeat(ex, 360), Mathf.Repeat(ey, 360), Mathf.Repeat(ez, 360)); }
+      double x = this.x, y = this.y, z = this.z, w = this.w, sinx = 2 * (w * x - y * z), ex, ey, ez;
+      if (Math.Abs(sinx) > 0.999999) { ex = Math.Sign(sinx) * Math.PI / 2; ey = Math.Atan2(2 * (w * y - x * z), 1 - 2 * (y * y + z * z)); ez = 0; }
+      else { ex = Math.Asin(sinx); ey = Math.Atan2(2 * (w * y + x * z), 1 - 2 * (x * x + y * y)); ez = Math.Atan2(2 * (w * z + x * y), 1 - 2 * (x * x + z * z)); }
+      return new Vector3(Mathf.Repeat((float)(ex * 180 / Math.PI), 360), Mathf.Repeat((float)(ey * 180 / Math.PI), 360), Mathf.Repeat((float)(ez * 180 / Math.PI), 360)); }
     set => this = Euler(value); }
   public static Quaternion FromToRotation(Vector3 from, Vector3 to) {
     from = from.normalized; to = to.normalized; float d = Vector3.Dot(from, to);
@@ -44,7 +44,7 @@ namespace UnityEngine {
   public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
   public static Quaternion LookRotation(Vector3 forward, Vector3 up) {
     forward = forward.normalized; if (forward.sqrMagnitude < 1e-10f) return identity;
-    var right = Vector3.Cross(up, forward); if (right.sqrMagnitude < 1e-10f) return FromToRotation(Vector3.forward, forward);
+    var right = Vector3.Cross(up.normalized, forward); if (right.sqrMagnitude < 1e-6f) return FromToRotation(Vector3.forward, forward);
     right = right.normalized; var u = Vector3.Cross(forward, right);
     float m00 = right.x, m01 = u.x, m02 = forward.x, m10 = right.y, m11 = u.y, m12 = forward.y, m20 = right.z, m21 = u.z, m22 = forward.z;
     return FromMatrix(m00, m01, m02, m10, m11, m12, m20, m21, m22); }

@@ -14,6 +14,11 @@ public static class PlayerLoop {
   /// <summary>Set by Application.Quit; the host stops running frames.</summary>
   public static bool quitRequested { get; internal set; }
   public static int exitCode { get; internal set; }
+  /// <summary>The project's script execution order (lower runs first, 0 for unlisted types); Start and the Update calls follow it.</summary>
+  public static Func<Type, int> executionOrder { get; set; }
+  static MonoBehaviour[] Ordered(List<MonoBehaviour> list) {
+    var a = list.ToArray(); var f = executionOrder; if (f == null) return a;
+    return a.Select((b, i) => (b, i, o: f(b.GetType()))).OrderBy(x => x.o).ThenBy(x => x.i).Select(x => x.b).ToArray(); }
 
   /// <summary>Runs one frame with the real time elapsed since the last one (or 1/Time.captureFramerate when that is set).</summary>
   public static void RunFrame() => RunFrame(-1f);
@@ -36,6 +41,16 @@ public static class PlayerLoop {
     Coroutines.Resume(Coroutines.Phase.EndOfFrame);
     ProcessDestroys();
   }
+  /// <summary>Wakes objects built inactive as the engine wakes a loaded scene: every object is made active, then Awake/OnEnable
+  /// run for all their components (children included) in script execution order, so each Awake sees the whole scene built.</summary>
+  public static void ActivateAsScene(params GameObject[] objects) {
+    var comps = new List<Component>();
+    void Collect(GameObject g) { if (!g.m_activeSelf) return; comps.AddRange(g.m_components); foreach (var t in g.transform.m_children) Collect(t.m_go); }
+    foreach (var g in objects) { g.m_activeSelf = true; }
+    foreach (var g in objects) if (g.activeInHierarchy) Collect(g);
+    var f = executionOrder ?? (_ => 0);
+    foreach (var c in comps.Distinct().Select((c, i) => (c, i)).OrderBy(x => x.c is MonoBehaviour ? f(x.c.GetType()) : int.MinValue).ThenBy(x => x.i).Select(x => x.c).ToArray())
+      if (c.m_go.activeInHierarchy) Wake(c); }
   /// <summary>Runs frames until the given unscaled time has passed, each frame lasting step seconds.</summary>
   public static void RunFor(float seconds, float step = 1f / 30f) { float end = Time.unscaledTime + seconds; while (Time.unscaledTime < end - 1e-6f) RunFrame(step); }
   /// <summary>Calls the [RuntimeInitializeOnLoadMethod] static methods of the given assemblies, as the engine does when the game starts.</summary>
@@ -46,10 +61,10 @@ public static class PlayerLoop {
 
   static void RunStarts() {
     while (s_startPending.Count > 0) {
-      var list = s_startPending.ToArray(); s_startPending.Clear();
+      var list = Ordered(s_startPending); s_startPending.Clear();
       foreach (var mb in list) if (!mb.m_destroyed && !mb.m_started && mb.m_enabledState) { mb.m_started = true; Messages.Send(mb, "Start"); } } }
   static void Call(string message) {
-    foreach (var mb in s_behaviours.ToArray()) {
+    foreach (var mb in Ordered(s_behaviours)) {
       if (!mb.m_started || !mb.m_enabledState || mb.m_destroyed) continue;
       var m = Messages.Find(mb.GetType(), message, false); if (m == null || m.GetParameters().Length != 0) continue;
       try { m.Invoke(mb, null); } catch (TargetInvocationException e) { Debug.LogException(e.InnerException, mb); } } }

@@ -74,7 +74,7 @@ public static class SceneManager {
     foreach (var p in s_pending.ToArray()) {
       if (p.op != null && !p.op.allowSceneActivation) continue;
       s_pending.Remove(p); Load(p.name, p.mode);
-      if (p.op != null) p.op.m_ready = null; } }
+      if (p.op != null) { p.op.m_ready = null; _ = p.op.isDone; } } }
   static void Load(string name, LoadSceneMode mode) {
     if (mode == LoadSceneMode.Single) foreach (var d in s_loaded.ToArray()) Unload(d, true);
     var n = Make(name); s_loaded.Add(n);

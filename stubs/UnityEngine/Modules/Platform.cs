@@ -12,19 +12,26 @@ namespace UnityEngine
     {
         None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Comma = 44, Minus = 45, Period = 46, Slash = 47,
         Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Delete = 127,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Delete = 127, KeypadMinus = 269, KeypadPlus = 270,
         UpArrow = 273, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
         F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
         RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
-        Mouse0 = 323, Mouse1, Mouse2
+        Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6
     }
 
     // No device is attached: no key or button is down and the pointer rests at the origin.
     public static class Input
     {
         public static Vector3 mousePosition => Vector3.zero;
+        public static bool GetKey(KeyCode key) => false;
+        public static bool GetKeyDown(KeyCode key) => false;
         public static bool GetKeyUp(KeyCode key) => false;
         public static float GetAxisRaw(string axisName) => 0f;
+    }
+
+    public static class Cursor
+    {
+        public static bool visible { get; set; } = true;
     }
 
     public struct Resolution
@@ -37,6 +44,7 @@ namespace UnityEngine
     {
         public static int width => 1920;
         public static int height => 1080;
+        public static bool fullScreen { get; set; }
         public static Resolution[] resolutions => new[] { new Resolution { width = width, height = height, refreshRate = 60 } };
     }
 

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Game
+{
+	public class AchievementTracker : MonoBehaviour
+	{
+	}
+}

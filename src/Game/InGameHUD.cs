@@ -1,0 +1,9 @@
+using Onyx;
+using UnityEngine;
+
+namespace Game
+{
+	public class InGameHUD : OnyxBehavior
+	{
+	}
+}

@@ -1,0 +1,74 @@
+/*
+ * Runs an object's scripts when a game event happens to it (used, perceived, killed, ...).
+ */
+using UnityEngine;
+
+namespace Game
+{
+	public class ScriptEvent : MonoBehaviour
+	{
+		public enum ScriptEvents
+		{
+			Invalid,
+			OnAnimEvent1,
+			OnAnimEvent2,
+			OnAnimEvent3,
+			OnArenaResultsClosed,
+			OnArrive,
+			OnAttacked,
+			OnAttackedByParty,
+			OnCaughtItemStealing,
+			OnCharacterCreationClosed,
+			OnCinematicIntroductionComplete,
+			OnConversationClosed,
+			OnDayElapsed,
+			OnDeath,
+			OnDiscover,
+			OnEmerge,
+			OnEmergeLurk,
+			OnEncounterEnd,
+			OnEncounterStart,
+			OnEncounterStartCombat,
+			OnEncounterWaveEnd,
+			OnEncounterWaveStart,
+			OnFriendlyDeath,
+			OnFriendlyDeathAlert,
+			OnFriendlyGibbed,
+			OnFriendlyKnockout,
+			OnFriendlySpellCast,
+			OnHealthPercent25,
+			OnHealthPercent50,
+			OnHealthPercent75,
+			OnHostileDeath,
+			OnHostileGibbed,
+			OnHostileSpellCast,
+			OnIdentify,
+			OnInvestigate,
+			OnLegacyHistorySelected,
+			OnLevelLoaded,
+			OnOVSAnimationComplete,
+			OnOVSTransition,
+			OnPerception,
+			OnPerceptionOfNonStealthed,
+			OnPerceptionOfStealthed,
+			OnPerceptionPerLoad,
+			OnPickpocket,
+			OnReputationThresholdChange,
+			OnSceneEntered,
+			OnSceneExited,
+			OnScheduleTimeSliceChanged,
+			OnScriptStatusEffectApplied,
+			OnScriptedMoveComplete,
+			OnShipDuelResultsClosed,
+			OnShoutAlert,
+			OnTalkingItemEquip,
+			OnTalkingItemKill,
+			OnTalkingItemUnequip,
+			OnTextRollComplete,
+			OnTimerFinished,
+			OnTriggered,
+			OnUnconscious,
+			OnUsed,
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Game
+{
+	public static partial class Scripts
+	{
+	}
+}

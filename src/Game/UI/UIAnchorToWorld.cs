@@ -1,0 +1,9 @@
+using Onyx;
+using UnityEngine;
+
+namespace Game.UI
+{
+	public class UIAnchorToWorld : OnyxBehavior
+	{
+	}
+}

@@ -1,0 +1,81 @@
+/*
+ * Base of the UI pieces that show something about the object selected further up the hierarchy:
+ * on start (or when ParentSelector is first read) it finds the nearest ancestor selector of T,
+ * subscribes to its changes and hands each selection to NotifySelectionChanged(T). On destroy it
+ * unsubscribes. Derived classes that may stand without a selector turn IsParentRequired off.
+ */
+using Onyx;
+using UnityEngine;
+
+namespace Game.UI
+{
+	public class UIParentSelectorListener<T> : OnyxBehavior, IParentDependentBehaviour
+	{
+		private ISelectAnObject<T> m_parentSelector;
+
+		/// Set by the first FindParent call, so later reads don't search again.
+		private bool m_init = false;
+
+		protected ISelectAnObject<T> ParentSelector
+		{
+			get
+			{
+				if (!m_init)
+					FindParent();
+				return m_parentSelector;
+			}
+		}
+
+		/// Null when the parent selector doesn't select several characters.
+		protected IMultiselectCharacters ParentMultiselector => ParentSelector as IMultiselectCharacters;
+
+		protected virtual bool IsParentRequired => true;
+
+		protected override void OnyxStart()
+		{
+			base.OnyxStart();
+			if (!m_init)
+				FindParent();
+		}
+
+		protected override void OnyxDestroy()
+		{
+			if (m_parentSelector != null)
+				m_parentSelector.OnSelectedObjectChanged.UnsubscribeSafe(NotifySelectionChanged);
+			base.OnyxDestroy();
+		}
+
+		/// Binds to the nearest selector above, dropping any earlier one, and pushes its selection.
+		public virtual void FindParent()
+		{
+			m_init = true;
+			if (this == null)
+				return;
+			if (m_parentSelector != null)
+			{
+				m_parentSelector.OnSelectedObjectChanged.UnsubscribeSafe(NotifySelectionChanged);
+				m_parentSelector = null;
+			}
+			m_parentSelector = UIWindowManager.FindParentISelectAnObject<T>(transform);
+			if (m_parentSelector != null)
+			{
+				m_parentSelector.OnSelectedObjectChanged.Subscribe(NotifySelectionChanged);
+				NotifySelectionChanged();
+			}
+			else if (IsParentRequired)
+			{
+				Debug.LogError("UIParentSelectorListener '" + name + "' does not have an ISelectAnObject<" + typeof(T).Name + "> in its parents.", this);
+			}
+		}
+
+		private void NotifySelectionChanged()
+		{
+			if (m_parentSelector != null)
+				NotifySelectionChanged(m_parentSelector.SelectedObject);
+		}
+
+		protected virtual void NotifySelectionChanged(T selection)
+		{
+		}
+	}
+}
