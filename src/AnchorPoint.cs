@@ -1,13 +1,11 @@
 /*
- * An anchor point.
+ * A named point (a GameObject tagged "AnchorPoint") that attachments snap to and follow
+ * (AnchorPointAttachment); its tag sorts the points into kinds.
  */
-using System;
-using System.Collections.Generic;
-using Game;
-using Game.GameData;
-using Onyx;
 using UnityEngine;
 
 public class AnchorPoint : MonoBehaviour
 {
+    [Tooltip("The kind of anchor point this is; attachments report it.")]
+    public string AnchorPointTag = string.Empty;
 }

@@ -174,7 +174,7 @@ public static class ArrayExtender
     /// <summary>
     /// Checks if the specified array is null or empty
     /// </summary>
-    public static bool IsNullOrEmpty<T>(T[] array)
+    public static bool IsNullOrEmpty<T>(this T[] array)
     {
         return array == null || array.Length == 0;
     }

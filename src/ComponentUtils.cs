@@ -13,7 +13,7 @@ using Object = UnityEngine.Object;
 public static class ComponentUtils {
     private static readonly Dictionary<Type, FieldInfo[]> s_referenceFields = new Dictionary<Type, FieldInfo[]>();
 
-    public static GameObject GetGameObject(object obj) {
+    public static GameObject GetGameObject(this object obj) {
         GameObject go = obj as GameObject;
         if (go != null)
             return go;
@@ -26,7 +26,7 @@ public static class ComponentUtils {
         return go != null ? go.GetComponent<T>() : default(T);
     }
 
-    public static T GetComponentUnlikely<T>(object obj) {
+    public static T GetComponentUnlikely<T>(this object obj) {
         return GetComponent<T>(obj);
     }
 
@@ -39,7 +39,7 @@ public static class ComponentUtils {
         return (T)copy;
     }
 
-    public static void NullOutObjectReferences(object obj) {
+    public static void NullOutObjectReferences(this object obj) {
         if (obj == null)
             return;
         Type type = obj.GetType();

@@ -286,7 +286,7 @@ public static class IListExtender
     /// <summary>
     /// attempts to do .SequenceEqualIgnoreOrder while also doing null checks for a and b
     /// </summary>
-    public static bool NullSafeSequenceEqualIgnoreOrder<T>(IList<T> a, IList<T> b)
+    public static bool NullSafeSequenceEqualIgnoreOrder<T>(this IList<T> a, IList<T> b)
     {
         if (a == null)
         {

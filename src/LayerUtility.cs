@@ -236,7 +236,7 @@ public static class LayerUtility
         return 1 << LayerUtility.FindLayerValue(layerName);
     }
 
-    public static void SetLayerRecursive(GameObject obj, int layer)
+    public static void SetLayerRecursive(this GameObject obj, int layer)
     {
         obj.layer = layer;
         for (int i = 0; i < obj.transform.childCount; i++)

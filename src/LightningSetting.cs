@@ -44,7 +44,7 @@ public class LightningSetting : WeatherPropertySetting<LightningSetting>
 
     public override bool IsActive
     {
-        get { return m_type != LightningType.NoLightning && m_strengthType != WeatherSettingsStrengthType.Inactive; }
+        get { return m_type != LightningType.None && m_strengthType != WeatherSettingsStrengthType.Inactive; }
     }
 
     public LightningType Type
@@ -73,7 +73,7 @@ public class LightningSetting : WeatherPropertySetting<LightningSetting>
         m_distanceType = lightningComponent.LightningDistance;
         m_strengthType = lightningComponent.LightningStrengthType;
 
-        GlobalLightningSettingsGameData settings = GlobalGameSettingsGameData.Instance.LightningSettings;
+        LightningSettingsStruct settings = GlobalGameSettingsGameData.Instance.LightningSettings;
         IndividualLightningSettingsStruct setting = settings.StrengthSettings[(int)m_strengthType];
         m_minTimeBetween = setting.MinTimeBetween;
         m_maxTimeBetween = setting.MaxTimeBetween;

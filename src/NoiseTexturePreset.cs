@@ -1,13 +1,13 @@
 /*
- * A noise texture preset.
+ * A noise texture to bake (NoiseTextureUtility): its name, size and the noise layer of each RGBA channel.
  */
 using System;
-using System.Collections.Generic;
-using Game;
-using Game.GameData;
-using Onyx;
-using UnityEngine;
 
+[Serializable]
 public class NoiseTexturePreset
 {
+    public string name;
+    public int size = 256;
+    public bool is3D;
+    public NoisePreset[] channels = new NoisePreset[4];
 }

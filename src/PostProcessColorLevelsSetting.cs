@@ -14,7 +14,7 @@ public class PostProcessColorLevelsSetting : WeatherPropertySetting<PostProcessC
 
         protected override float GetRequiredTransitionTime()
         {
-            GlobalColorLevelSettingsGameData colorLevelSettings = GlobalGameSettingsGameData.Instance.ColorLevelSettings;
+            ColorLevelSettingsStruct colorLevelSettings = GlobalGameSettingsGameData.Instance.ColorLevelSettings;
             return colorLevelSettings.TransitionTime;
         }
 

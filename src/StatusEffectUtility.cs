@@ -255,7 +255,7 @@ public static class StatusEffectUtility
 	}
 	#endregion
 
-	public static bool IsEventEnemyTarget(StatusEffectEventType eventType)
+	public static bool IsEventEnemyTarget(this StatusEffectEventType eventType)
 	{
 		return eventType == StatusEffectEventType.OnLaunchesAttack
 			|| eventType == StatusEffectEventType.OnActivateAttack

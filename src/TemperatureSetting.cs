@@ -12,7 +12,7 @@ public class TemperatureSetting : WeatherPropertySetting<TemperatureSetting>
 
         protected override float GetRequiredTransitionTime()
         {
-            GlobalTemperatureSettingsGameData temperatureSettings = GlobalGameSettingsGameData.Instance.TemperatureSettings;
+            TemperatureSettingsStruct temperatureSettings = GlobalGameSettingsGameData.Instance.TemperatureSettings;
             float temperatureRange = temperatureSettings.TransitionTime;
             float totalTemp = Mathf.Abs(m_goalSetting.m_temperature - m_startSetting.m_temperature);
             return (totalTemp / 100) * temperatureRange;
@@ -47,7 +47,7 @@ public class TemperatureSetting : WeatherPropertySetting<TemperatureSetting>
         }
         else
         {
-            GlobalTemperatureSettingsGameData settings = GlobalGameSettingsGameData.Instance.TemperatureSettings;
+            TemperatureSettingsStruct settings = GlobalGameSettingsGameData.Instance.TemperatureSettings;
             IndividualTemperatureSettingsStruct setting = settings.TemperatureSettings[(int)m_type];
             m_temperature = setting.Temperature;
         }

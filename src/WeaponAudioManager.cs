@@ -304,7 +304,7 @@ public class WeaponAudioManager {
 			}
 		}
 		else {
-			audioEventList = GameAudioManager.Instance.settingsData.WeaponAudioEventLists[(int)EquipmentType.NONE].WeaponAudioEventListData;
+			audioEventList = GameAudioManager.Instance.settingsData.WeaponAudioEventLists[(int)WeaponType.None].WeaponAudioEventListData;
 		}
 		
 		if (audioEventList.IsNullOrEmpty()) {

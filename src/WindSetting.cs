@@ -19,9 +19,9 @@ public class WindSetting : WeatherPropertySetting<WindSetting>
 
         protected override float GetRequiredTransitionTime()
         {
-            IndividualWindSettingsStruct highSetting = GlobalGameSettingsGameData.Instance.WindSettings.StrengthSettings[(int)WeatherStrengthType.Severe];
+            IndividualWindSettingsStruct highSetting = GlobalGameSettingsGameData.Instance.WindSettings.StrengthSettings[(int)WeatherStrengthType.Heavy];
 
-            GlobalWindSettingsGameData settings = GlobalGameSettingsGameData.Instance.WindSettings;
+            WindSettingsStruct settings = GlobalGameSettingsGameData.Instance.WindSettings;
             float transitionTime = settings.TransitionTime;
 
             float totalWind = Mathf.Abs((m_goalSetting.m_strength - m_startSetting.m_strength) / highSetting.Strength);
@@ -74,7 +74,7 @@ public class WindSetting : WeatherPropertySetting<WindSetting>
         m_strengthType = windComponent.WindStrengthType;
         m_directionType = windComponent.WindDirectionType;
 
-        if (m_directionType == WindDirectionType.Fixed)
+        if (m_directionType == WindDirectionType.Custom)
         {
             m_angle = Mathf.Deg2Rad * (windComponent.WindDirection - 135);
         }
@@ -90,7 +90,7 @@ public class WindSetting : WeatherPropertySetting<WindSetting>
         }
         else
         {
-            GlobalWindSettingsGameData settings = GlobalGameSettingsGameData.Instance.WindSettings;
+            WindSettingsStruct settings = GlobalGameSettingsGameData.Instance.WindSettings;
             IndividualWindSettingsStruct setting = settings.StrengthSettings[(int)m_strengthType];
             m_strength = setting.Strength;
             m_turbulence = setting.Turbulence;

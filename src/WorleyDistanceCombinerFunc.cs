@@ -1,13 +1,4 @@
 /*
- * A worley distance combiner.
+ * Reduces WorleyNoise's ascending array of nearest feature-point distances to the noise value.
  */
-using System;
-using System.Collections.Generic;
-using Game;
-using Game.GameData;
-using Onyx;
-using UnityEngine;
-
-public class WorleyDistanceCombinerFunc
-{
-}
+public delegate float WorleyDistanceCombinerFunc(float[] distances);

@@ -1,13 +1,6 @@
 /*
- * A worley distance func.
+ * The metric WorleyNoise measures from the input to a feature point with (e.g. WorleyNoise.EuclidianDistanceSqrFunc).
  */
-using System;
-using System.Collections.Generic;
-using Game;
-using Game.GameData;
-using Onyx;
 using UnityEngine;
 
-public class WorleyDistanceFunc
-{
-}
+public delegate float WorleyDistanceFunc(Vector3 p1, Vector3 p2);

@@ -355,7 +355,7 @@ namespace Game
 		public void ReactToWeather( AIController.WeatherReactionType weatherReactionType )
 		{
 			// Early exit for non-scheduled AIs and ones with no schedule
-			if( m_aiController.AIBehavior != Game.AIBehaviors.Schedule ||
+			if( m_aiController.AIBehavior != AIBehaviorManager.DefaultAIBehaviorType.Schedule ||
 				!HasInteractionObjects() )
 			{
 				return;
@@ -444,7 +444,7 @@ namespace Game
 					return false;
 				}
 
-				if ( m_aiController.ScriptedBehavior != Game.AIScriptedBehavior.None || m_aiController.PartyMember != null )
+				if ( m_aiController.ScriptedBehavior != Game.GameData.ScriptedBehaviorType.None || m_aiController.PartyMember != null )
 				{
 					return false;
 				}
@@ -852,7 +852,7 @@ namespace Game
         private void AdvanceSchedule(bool placeAIOnPath)
         {
 			if( m_aiController == null || ( m_aiController.Health && m_aiController.Health.IsDead ) ||
-				m_aiController.ScriptedBehavior != Game.AIScriptedBehavior.None || m_aiController.PartyMember != null)
+				m_aiController.ScriptedBehavior != Game.GameData.ScriptedBehaviorType.None || m_aiController.PartyMember != null)
 			{
 				return;
 			}

@@ -1,15 +1,15 @@
 /*
- * The data of one AI state.
+ * One node of an AI behaviour's chart: a state of the behaviour. Its component says which state it
+ * is (the AI manager makes the registered state class for that component type) and holds the
+ * state's settings; the node's scripts run on entering, updating and leaving it.
  */
-using System;
-using System.Collections.Generic;
-using Game.GameData;
+using OEIFormats.FlowCharts;
 using Onyx;
-using UnityEngine;
 
 namespace Game
 {
-    public class AIStateData : GameDataObject
+    public class AIStateData : FlowChartNode
     {
+        public GameDataComponent Component;
     }
 }

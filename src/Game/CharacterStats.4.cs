@@ -8,7 +8,6 @@ using Game.GameData;
 using Game.UI;
 using Onyx;
 using Newtonsoft.Json;
-using Net = Game.OnyxNetwork;
 
 namespace Game
 {

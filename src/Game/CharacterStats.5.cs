@@ -153,7 +153,7 @@ namespace Game
         public void AddPartyMemberAbilities()
         {
             // We don't allow party members to start out downed anymore, so this check is safe.
-            if (PartyManager.Instance.GetPartyMemberStatus(gameObject) != PartyMemberAIStatus.RequiresAICreation &&
+            if (PartyManager.Instance.GetPartyMemberStatus(gameObject) != PartyMemberStatus.NotInParty &&
                 PartyManager.Instance.GetPartyMemberType(gameObject) == PartyMemberType.Primary)
             {
                 if (!HasAbility(GlobalReferencesGameData.Instance.SecondWindAbility))

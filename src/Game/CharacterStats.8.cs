@@ -37,7 +37,7 @@ namespace Game
                 AddClassAbilityPoolPoints(characterClass, points);
             }
 
-            EffectsPrefab resourceRestoreEffectPrefab = ResourceManager.GetEffectsPrefab(settings.EmpowerSelfVfx, settings);
+            GameObject resourceRestoreEffectPrefab = ResourceManager.GetEffectsPrefab(settings.EmpowerSelfVfx, settings);
             GameUtilities.LaunchEffect(resourceRestoreEffectPrefab, 1f, transform, null);
             
             if (AnalyticsManager.Instance != null)
@@ -441,7 +441,7 @@ namespace Game
 
         public void HandleStartingProgression()
         {
-            if (PartyManager.Instance == null || PartyManager.Instance.GetPartyMemberStatus(this.gameObject) == PartyStatus.OutOfParty)
+            if (PartyManager.Instance == null || PartyManager.Instance.GetPartyMemberStatus(this.gameObject) == PartyMemberStatus.NotInParty)
             {
                 if (GetComponent<Player>() == null)
                 {
@@ -477,7 +477,7 @@ namespace Game
 
         public virtual void HandleLoadGameProgression()
         {
-            if (PartyManager.Instance == null || PartyManager.Instance.GetPartyMemberStatus(this.gameObject) == PartyStatus.OutOfParty)
+            if (PartyManager.Instance == null || PartyManager.Instance.GetPartyMemberStatus(this.gameObject) == PartyMemberStatus.NotInParty)
             {
                 CharacterProgression.HandleCharacterProgressionNPC(this, ProgressionTable, 0);
             }

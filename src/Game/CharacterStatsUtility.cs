@@ -234,7 +234,7 @@ namespace Game
             return (level - 1) * level * 500;
         }
 
-        public static bool IsOffhandAttack(GameObject parent, AttackBase attack)
+        public static bool IsOffhandAttack(this GameObject parent, AttackBase attack)
         {
             Equipment equipment = parent.GetComponent<Equipment>();
             if (attack != null && attack.AttackData.UseParentEquippableHand && attack.EquippableOrigin != null)
@@ -248,7 +248,7 @@ namespace Game
         }
 
         #region Name Retrieval
-        public static string NameColored(Component obj)
+        public static string NameColored(this Component obj)
         {
             if (obj)
             {
@@ -260,7 +260,7 @@ namespace Game
             return string.Empty;
         }
 
-        public static string NameColored(GameObject obj)
+        public static string NameColored(this GameObject obj)
         {
             return Name(obj, NameStyle.Colored | NameStyle.Linked);
         }
@@ -326,7 +326,7 @@ namespace Game
             return objName;
         }
 
-        public static string Name(IDisplayName obj)
+        public static string Name(this IDisplayName obj)
         {
             if (Onyx.UnityObjectUtilities.IsNotNullGeneric(obj))
             {
@@ -338,7 +338,7 @@ namespace Game
             return string.Empty;
         }
 
-        public static string Name(GameObject obj)
+        public static string Name(this GameObject obj)
         {
             if (obj)
             {
@@ -401,7 +401,7 @@ namespace Game
         #endregion
 
         #region Gender Retrieval
-        public static Gender GetGender(CharacterStats stats)
+        public static Gender GetGender(this CharacterStats stats)
         {
             if (stats)
             {
@@ -411,7 +411,7 @@ namespace Game
             return Gender.Neuter;
         }
         
-        public static Gender GetGender(Component obj)
+        public static Gender GetGender(this Component obj)
         {
             if (obj)
             {
@@ -420,7 +420,7 @@ namespace Game
 
             return Gender.Neuter;
         }
-        public static Gender GetGender(GameObject obj)
+        public static Gender GetGender(this GameObject obj)
         {
             if (obj)
             {

@@ -3,7 +3,6 @@
  * starts with one empty slot.
  */
 using UnityEngine;
-using Aql = AssetQuickLookup;
 
 namespace Game
 {

@@ -10,6 +10,7 @@ using Game.GameData;
 using OEIFormats.FlowCharts;
 using OEIFormats.FlowCharts.AI;
 using Game.UI;
+using BrowserType = Game.Scripts.BrowserType;
 
 namespace Game
 {

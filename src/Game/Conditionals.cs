@@ -1018,7 +1018,7 @@ namespace Game
 			Game.AI.FleeParams fleeParams = Scripts.GetCurrentAIParams(objectGuid) as Game.AI.FleeParams;
 			if (fleeParams != null)
 			{
-				Character guard = fleeParams.Guard;
+				Faction guard = fleeParams.Guard;
 				return guard != null;
 			}
 			return false;

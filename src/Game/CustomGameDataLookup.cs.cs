@@ -144,7 +144,7 @@ namespace Game
 
         static Predicate<GameDataObject> WeaponTypeDataPredicate = (gameDataObject) => { return gameDataObject is WeaponTypeGameData && (gameDataObject as WeaponTypeGameData).Type == WeaponTypeDataPredicateWeaponTypeParameter; };
         static WeaponType WeaponTypeDataPredicateWeaponTypeParameter;
-        public static WeaponTypeGameData GetWeaponTypeGameDataObject(WeaponType weaponType)
+        public static WeaponTypeGameData GetWeaponTypeGameDataObject(this WeaponType weaponType)
         {
             WeaponTypeDataPredicateWeaponTypeParameter = weaponType;
             WeaponTypeGameData wtgd = ResourceManager.GetFirstGameDataObject(WeaponTypeDataPredicate);

@@ -1,15 +1,19 @@
 /*
- * The directional light.
+ * Marks a scene's directional light with its role; the renderer looks for the Main one (and marks
+ * the first directional light it finds, or one it creates, as Main when there is none).
  */
-using System;
-using System.Collections.Generic;
-using Game.GameData;
-using Onyx;
 using UnityEngine;
 
 namespace Game
 {
     public class DirectionalLight : MonoBehaviour
     {
+        public enum DirectionLightType
+        {
+            Main,
+            Secondary,
+        }
+
+        public DirectionLightType LightType = DirectionLightType.Main;
     }
 }

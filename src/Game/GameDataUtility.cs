@@ -82,7 +82,7 @@ namespace Game
             }
         }
 
-        public static void CallDataEvent(GameDataObject obj, DataScriptEvent evt, UnityEngine.GameObject owner)
+        public static void CallDataEvent(this GameDataObject obj, DataScriptEvent evt, UnityEngine.GameObject owner)
         {
             if (GameDataObject.IsNullOrEmpty(obj))
             {

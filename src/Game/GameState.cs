@@ -2140,7 +2140,7 @@ public partial class GameState : UnityEngine.MonoBehaviour, Onyx.IPersistentData
                 {
                     if (partyMember == null) { continue; }
 
-                    partyMember.AIController.BehaviorStack.PopAllBehaviorsBelowPriority(BehaviorPriority.Party);
+                    partyMember.AIController.BehaviorStack.PopAllBehaviorsBelowPriority((int)AIStatePriority.Party);
                 }
             }
 

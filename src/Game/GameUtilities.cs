@@ -452,19 +452,19 @@ namespace Onyx
 
     public static class UnityObjectUtilities
     {
-        public static bool IsNullGeneric(object obj)
+        public static bool IsNullGeneric(this object obj)
         {
             // obj.Equals(null) catches Unity objects that are destroyed but still referenced,
             // which the plain object == null check misses.
             return obj == null || obj.Equals(null);
         }
 
-        public static bool IsNotNullGeneric(object obj)
+        public static bool IsNotNullGeneric(this object obj)
         {
             return obj != null && !obj.Equals(null);
         }
 
-        public static void RemoveAllNull<T>(List<T> list) where T : UnityEngine.Object
+        public static void RemoveAllNull<T>(this List<T> list) where T : UnityEngine.Object
         {
             // Walks backwards so that RemoveAt never shifts entries not yet visited. Because T is
             // a Unity object, == null also removes destroyed objects.
@@ -493,7 +493,7 @@ namespace Onyx
             return true;
         }
 
-        public static bool IsNewThisSession(UnityEngine.Object obj)
+        public static bool IsNewThisSession(this UnityEngine.Object obj)
         {
             return obj.GetInstanceID() < 0;
         }

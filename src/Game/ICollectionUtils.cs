@@ -6,7 +6,7 @@ namespace Game
 {
     public static class ICollectionUtils
     {
-        public static bool IsNullOrEmpty<T>(ICollection<T> collection)
+        public static bool IsNullOrEmpty<T>(this ICollection<T> collection)
         {
             return collection == null ||
                 !(collection.Count > 0);

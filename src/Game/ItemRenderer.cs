@@ -401,7 +401,7 @@ namespace Game
                 // A sheathed left-hand shield goes on the back, using the cape variant when the
                 // cape is visible; any other sheathed shield goes to the secondary scabbard. Both
                 // pivot on SecondaryWeaponAttachmentBone, or else ShieldAttachmentBone.
-                if (shieldComp.AttachmentType == EquippableItemAttachmentType.LeftHand)
+                if (shieldComp.AttachmentType == ShieldAttachmentType.Arm)
                 {
                     boneName = capeVisible ? BackScabbardCapeBone : BackScabbardBone;
                 }
@@ -444,7 +444,7 @@ namespace Game
             }
             else if (slot == EquipmentSlot.SecondaryWeapon)
             {
-                if (shieldComp != null && shieldComp.AttachmentType == EquippableItemAttachmentType.LeftHand)
+                if (shieldComp != null && shieldComp.AttachmentType == ShieldAttachmentType.Arm)
                 {
                     // An in-hand left-hand shield is placed on the forearm bone and pivots on
                     // ShieldAttachmentBone.

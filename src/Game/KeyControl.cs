@@ -66,6 +66,9 @@ namespace Game
 
 		public override int GetHashCode() { return ((int)KeyCode << 3) | (Shift ? 1 : 0) | (Ctrl ? 2 : 0) | (Alt ? 4 : 0); }
 
+		/// <summary>The text that the constructor reads back.</summary>
+		public string GetSerialString() { return ToString(); }
+
 		public override string ToString()
 		{
 			return (Ctrl ? "Ctrl+" : string.Empty) + (Shift ? "Shift+" : string.Empty) + (Alt ? "Alt+" : string.Empty) + KeyCode;

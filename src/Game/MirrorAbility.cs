@@ -2,14 +2,51 @@
  * A mirror ability.
  */
 using System;
-using System.Collections.Generic;
-using Game.GameData;
+using System.IO;
+using System.Text;
+using Newtonsoft.Json;
 using Onyx;
-using UnityEngine;
 
 namespace Game
 {
-    public class MirrorAbility : GenericAbility
-    {
-    }
+	[Serializable]
+	public class MirrorAbility : GenericAbility
+	{
+		public static new readonly Guid TypeID = new Guid("9d4d6cde-ef46-42cb-a5d1-a7ba2be043b4");
+		public const int SaveVersion = 1;
+
+		public override Guid GetTypeID()
+		{
+			return TypeID;
+		}
+
+		public override int GetSaveVersion()
+		{
+			return SaveVersion;
+		}
+
+		public override void Save(BinaryWriter writer)
+		{
+			PersistentUtils.WriteInt(writer, base.GetSaveVersion());
+			base.Save(writer);
+		}
+
+		public override void SaveJson(StringBuilder writer)
+		{
+			base.SaveJson(writer);
+		}
+
+		public override void Load(BinaryReader reader, int version)
+		{
+			if (version != SaveVersion)
+			{
+				throw new Exception("Invalid version number " + version + " passed into MirrorAbility.");
+			}
+			base.Load(reader, PersistentUtils.ReadInt(reader));
+		}
+
+		public override void LoadJson(JsonTextReader jsonReader)
+		{
+		}
+	}
 }

@@ -2,14 +2,51 @@
  * Powder burns.
  */
 using System;
-using System.Collections.Generic;
-using Game.GameData;
+using System.IO;
+using System.Text;
+using Newtonsoft.Json;
 using Onyx;
-using UnityEngine;
 
 namespace Game
 {
-    public class PowderBurns : GenericAbility
-    {
-    }
+	[Serializable]
+	public class PowderBurns : GenericAbility
+	{
+		public static new readonly Guid TypeID = new Guid("bbb31269-f9d7-4155-ac36-b691a4fc54da");
+		public const int SaveVersion = 1;
+
+		public override Guid GetTypeID()
+		{
+			return TypeID;
+		}
+
+		public override int GetSaveVersion()
+		{
+			return SaveVersion;
+		}
+
+		public override void Save(BinaryWriter writer)
+		{
+			PersistentUtils.WriteInt(writer, base.GetSaveVersion());
+			base.Save(writer);
+		}
+
+		public override void SaveJson(StringBuilder writer)
+		{
+			base.SaveJson(writer);
+		}
+
+		public override void Load(BinaryReader reader, int version)
+		{
+			if (version != SaveVersion)
+			{
+				throw new Exception("Invalid version number " + version + " passed into PowderBurns.");
+			}
+			base.Load(reader, PersistentUtils.ReadInt(reader));
+		}
+
+		public override void LoadJson(JsonTextReader jsonReader)
+		{
+		}
+	}
 }

@@ -2076,7 +2076,7 @@ namespace Game
 		//===============================================================================
 		// Game.ResourceManager.GetOrAddComponent
 		//===============================================================================
-		public static T GetOrAddComponent<T>( GameObject owner ) where T : UnityEngine.Component
+		public static T GetOrAddComponent<T>( this GameObject owner ) where T : UnityEngine.Component
 		{
 			if ( owner == null )
 			{

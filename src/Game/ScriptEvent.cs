@@ -1,12 +1,50 @@
 /*
- * Runs an object's scripts when a game event happens to it (used, perceived, killed, ...).
+ * Runs an object's scripts when a game event happens to it (used, perceived, killed, ...). Each
+ * entry pairs an event with the scripts to run; an entry can be limited to run once. Broadcasting
+ * an event runs it on every enabled ScriptEvent in the scene.
  */
+using System;
+using System.Collections.Generic;
+using OEIFormats.FlowCharts;
+using Onyx;
 using UnityEngine;
 
 namespace Game
 {
 	public class ScriptEvent : MonoBehaviour
 	{
+		[Serializable]
+		public class ScriptEventEntry
+		{
+			public ScriptEvents eventType;
+			public List<ScriptCall> Scripts = new List<ScriptCall>();
+			public bool OnlyOnce;
+			[NonSerialized] public bool HasRun;
+		}
+
+		static readonly List<ScriptEvent> s_active = new List<ScriptEvent>();
+
+		public List<ScriptEventEntry> Scripts = new List<ScriptEventEntry>();
+
+		void OnEnable() { s_active.Add(this); }
+		void OnDisable() { s_active.Remove(this); }
+
+		public static void BroadcastEvent(ScriptEvents evt)
+		{
+			foreach (ScriptEvent scriptEvent in s_active.ToArray()) scriptEvent.ExecuteScript(evt);
+		}
+
+		/// <summary>Runs the scripts of every entry for the event, with this object as their owner.</summary>
+		public void ExecuteScript(ScriptEvents evt)
+		{
+			foreach (ScriptEventEntry entry in Scripts)
+			{
+				if (entry.eventType != evt || (entry.OnlyOnce && entry.HasRun)) continue;
+				entry.HasRun = true;
+				ScriptManager.ExecuteScripts(entry.Scripts, gameObject);
+			}
+		}
+
 		public enum ScriptEvents
 		{
 			Invalid,

@@ -79,7 +79,7 @@ namespace Game
 
     public static class IStatusEffectOriginUtility
     {
-        public static T GetOriginOfType<T>( IStatusEffectOrigin origin ) where T : class
+        public static T GetOriginOfType<T>( this IStatusEffectOrigin origin ) where T : class
         {
             if( origin == null )
             {
@@ -104,12 +104,12 @@ namespace Game
             }
         }
 
-        public static bool HasOriginOfType<T>( IStatusEffectOrigin origin ) where T : class
+        public static bool HasOriginOfType<T>( this IStatusEffectOrigin origin ) where T : class
         {
             return GetOriginOfType<T>( origin ) != null;
         }
 
-        public static bool HasSameOrigin( IStatusEffectOrigin origin1, IStatusEffectOrigin origin2 )
+        public static bool HasSameOrigin( this IStatusEffectOrigin origin1, IStatusEffectOrigin origin2 )
         {
             if( origin1 == null || origin2 == null )
             {

@@ -1872,7 +1872,7 @@ namespace Game
                     // We want to ignore status effects with conditions that are not passed in,
                     // so if we are not passing in a current damageInfo object to check for
                     // a damage type mod we don't take it into consideration in our calculations.
-                    if (damageInfo == null || queryParams.Match(statusEffect) == StatusEffectGroupMatchParams.MatchResults.None)
+                    if (damageInfo == null || queryParams.Match(statusEffect) == StatusEffectDataType.None)
                     {
                         totalCalculatedValues += (float)statusEffect.CalculateValue();
                     }
@@ -1889,7 +1889,7 @@ namespace Game
                 if (statusEffect.IsApplied && statusEffect.GameData.StatusEffectComponent.StatusEffectType == stat)
                 {
                     // Same logic here as above
-                    if (damageInfo == null || queryParams.Match(statusEffect) == StatusEffectGroupMatchParams.MatchResults.None)
+                    if (damageInfo == null || queryParams.Match(statusEffect) == StatusEffectDataType.None)
                     {
                         totalCalculatedValues += (float)statusEffect.CalculateValue();
 

@@ -10,6 +10,8 @@ namespace Game
 		Abilities,
 		Achievements,
 		Afflictions,
+		AreaNotifications,
+		Backstory,
 		Characters,
 		CompanionReactions,
 		CompanionTopics,

@@ -2,14 +2,51 @@
  * Vengeful defeat.
  */
 using System;
-using System.Collections.Generic;
-using Game.GameData;
+using System.IO;
+using System.Text;
+using Newtonsoft.Json;
 using Onyx;
-using UnityEngine;
 
 namespace Game
 {
-    public class VengefulDefeat : GenericAbility
-    {
-    }
+	[Serializable]
+	public class VengefulDefeat : GenericAbility
+	{
+		public static new readonly Guid TypeID = new Guid("1b218456-26f7-451f-867b-69c1bfe1d5b1");
+		public const int SaveVersion = 1;
+
+		public override Guid GetTypeID()
+		{
+			return TypeID;
+		}
+
+		public override int GetSaveVersion()
+		{
+			return SaveVersion;
+		}
+
+		public override void Save(BinaryWriter writer)
+		{
+			PersistentUtils.WriteInt(writer, base.GetSaveVersion());
+			base.Save(writer);
+		}
+
+		public override void SaveJson(StringBuilder writer)
+		{
+			base.SaveJson(writer);
+		}
+
+		public override void Load(BinaryReader reader, int version)
+		{
+			if (version != SaveVersion)
+			{
+				throw new Exception("Invalid version number " + version + " passed into VengefulDefeat.");
+			}
+			base.Load(reader, PersistentUtils.ReadInt(reader));
+		}
+
+		public override void LoadJson(JsonTextReader jsonReader)
+		{
+		}
+	}
 }

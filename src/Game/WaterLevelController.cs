@@ -11,5 +11,7 @@ namespace Game
 {
     public class WaterLevelController : OnyxBehavior
     {
+        /// <summary>Names this type in save files.</summary>
+        public static readonly Guid TypeID = new Guid("567d09c1-1e95-4ed3-91c8-221c0113b193");
     }
 }

@@ -576,7 +576,7 @@ namespace Game
             {
                 StartPointID startPointID = GameState.PlayerCharacter.StartPoint;
                 // If we specified a startpoint in a FROM_TRANSITION trigger, spawn by the specific point name.
-                if (startPointID.Point == ScenePoint.None)
+                if (startPointID.Point == StartPoint.PointLocation.ReferenceByName)
                 {
                     for (int i = 0; i < startPoints.Length; i++)
                     {

@@ -300,7 +300,7 @@ namespace Onyx {
             if (components.Length == 0)
                 return string.Empty;
             string path = components[0];
-            for (int index = 0; index < components.Length; ++index)
+            for (int index = 1; index < components.Length; ++index)
                 path = FileUtility.CombinePath(path, components[index]);
             return path;
         }

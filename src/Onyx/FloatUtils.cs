@@ -29,6 +29,10 @@ public static class FloatUtils {
         return val.ToString(format, CultureInfo.CurrentCulture);
     }
 
+    public static string ToStringObfuscate(this float val) {
+        return Game.GuiStringTable.Obfuscate(val, "#0.##");
+    }
+
     public static string ToStringObfuscate(this float val, string format) {
         return Game.GuiStringTable.Obfuscate(val, format);
     }

@@ -74,6 +74,8 @@ namespace Onyx
             }
         }
 
+        public static double Round(double d) { return System.Math.Round(d); }
+
         public static float Square(float s)
         {
             return s * s;
@@ -272,7 +274,7 @@ namespace Onyx
             return dx * dx + dz * dz;
         }
 
-        public static Vector2 Subtract2D(Vector3 a, Vector3 b)
+        public static Vector2 Subtract2D(this Vector3 a, Vector3 b)
         {
             return new Vector2(a.x - b.x, a.z - b.z);
         }
@@ -282,13 +284,13 @@ namespace Onyx
             return a.x * b.x + a.z * b.z;
         }
 
-        public static Vector3 ToVector3(Vector2 a)
+        public static Vector3 ToVector3(this Vector2 a)
         {
             // Inverse of ToVector2: the 2D y becomes world z, and the height is set to 0.
             return new Vector3(a.x, 0f, a.y);
         }
 
-        public static Vector2 ToVector2(Vector3 a)
+        public static Vector2 ToVector2(this Vector3 a)
         {
             return new Vector2(a.x, a.z);
         }

@@ -102,11 +102,6 @@ namespace OEIFormats.Tools
 			Filename = filename;
 			LastWriteTime = lastWriteTime;
 		}
-
-		public override string ToString()
-		{
-			return DisplayName;
-		}
 	}
 
 	/// <summary>A manifest: which bundle file holds each flow chart.</summary>

@@ -84,7 +84,7 @@ namespace OEIFormats.FlowCharts.Conversations
 		}
 
 		public int RandomWeight { get; set; } = 1;
-		public bool PlayQuestionNodeVO { get; set; } = true;
+		public bool PlayQuestionNodeVO { get; set; }
 		public QuestionNodeDisplayType QuestionNodeTextDisplay { get; set; }
 	}
 

@@ -19,8 +19,6 @@ namespace OEICommon
 
 	public static class Localization
 	{
-		public const Language DefaultLanguage = Language.ENGLISH;
-
 		static readonly string[] s_codes = { "en", "fr", "de", "it", "ko", "pl", "pt", "ru", "zh", "es" };
 
 		/// <summary>The language's folder name under exported/localized ("en", "fr", ...).</summary>

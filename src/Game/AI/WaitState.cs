@@ -35,7 +35,7 @@ namespace Game.AI
 
         public override void Update()
         {
-            if (m_animController != null && m_animController.DesiredAnimationType != MotionCommand.Type.Idle)
+            if (m_animController != null && m_animController.DesiredAnimationType != Game.GameData.AnimationType.None)
             {
                 m_animController.ClearCurrentAnimation();
             }

@@ -1,14 +1,20 @@
 /*
- * A bundle of AI behaviours.
+ * A bundle file of AI behaviours (design/ai/... *.aibehaviorbundle), read as JSON.
  */
-using System;
 using System.Collections.Generic;
 using Onyx;
-using UnityEngine;
 
 namespace Game.GameData
 {
-    public class AIBehaviorBundle
+    public class AIBehaviorBundle : DataBundle<AIBehaviorData>
     {
+        private List<AIBehaviorData> AIBehaviors = new List<AIBehaviorData>();
+
+        public static new AIBehaviorBundle LoadJson(string filename)
+        {
+            return LoadJson<AIBehaviorBundle>(filename);
+        }
+
+        public override List<AIBehaviorData> DataObjects { get { return AIBehaviors; } }
     }
 }

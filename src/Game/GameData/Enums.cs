@@ -535,6 +535,7 @@ namespace Game.GameData
     [System.Flags]
     public enum StatusEffectDataType
     {
+        None = 0x0,
         [Description("Uses Value")]
         UsesValue = 0x1,
         [Description("Uses Extra Value")]

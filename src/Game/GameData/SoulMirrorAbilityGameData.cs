@@ -58,7 +58,7 @@ namespace Game.GameData
 		{
 			base.GetAdditionalEffects(stringBuilder, instance, owner, stringEffects, mode);
 
-			StatBlockUtils.AddStringEffect(GetSelfTarget(), new StringEffect(GuiStringTable.Format(1988, TextUtils.RatioAsPercent(ReflectChance)), StatType.Attack), stringEffects);
+			StatBlockUtils.AddStringEffect(GetSelfTarget(), new StringEffect(GuiStringTable.Format(1988, TextUtils.RatioAsPercent(ReflectChance))), stringEffects);
 		}
 		#endregion
 	}

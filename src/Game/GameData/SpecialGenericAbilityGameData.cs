@@ -72,7 +72,7 @@ namespace Game.GameData
                 const StatusEffectFormatMode easyFormat = StatusEffectFormatMode.Table;
                 string effectsDescription = StatusEffectTextUtility.ListToString(new StatusEffectListFormatProvider(easyFormat, instance ?? (IStatusEffectOriginLite)this), StatusEffects);
                 if (!string.IsNullOrEmpty(effectsDescription))
-                    StatBlockUtils.AddStringEffect(GetSelfTarget().GetText(), new StringEffect(GuiStringTable.Format(1902, effectsDescription), FormattableAttack.AttackType.Attack), stringEffects);
+                    StatBlockUtils.AddStringEffect(GetSelfTarget().GetText(), new StringEffect(GuiStringTable.Format(1902, effectsDescription)), stringEffects);
             }
             base.GetMarkedPreyEffects(stringBuilder, instance, owner, stringEffects);
         }

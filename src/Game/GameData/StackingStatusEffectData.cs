@@ -1,14 +1,12 @@
 /*
- * Stacking status effect data.
+ * While status effects that do not stack are summed into a stat, the one effect that counts so far
+ * on one side of the stat's default (the strongest bonus or the strongest penalty) and its value.
  */
-using System;
-using System.Collections.Generic;
-using Onyx;
-using UnityEngine;
-
 namespace Game.GameData
 {
-    public class StackingStatusEffectData
+    public struct StackingStatusEffectData
     {
+        public Game.StatusEffectInstance StatusEffect;
+        public float Value;
     }
 }

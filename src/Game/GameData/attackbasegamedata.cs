@@ -917,7 +917,7 @@ namespace Game.GameData
             int count = effects.Count;
             for (int i = 0; i < count; i++)
             {
-                if (effects[i].DurationType == StatusEffectLife.Timed)
+                if (effects[i].DurationType == StatusEffectDurationType.UseDurationTime)
                 {
                     return true;
                 }

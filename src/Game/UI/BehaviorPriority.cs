@@ -1,14 +1,13 @@
 /*
- * The priority of an AI behaviour.
+ * Priority levels of AI behaviours used outside the behaviour data: a party member's own orders sit
+ * at Party, so what is below it is dropped when the party is stopped.
  */
-using System;
 using Game.GameData;
-using Onyx;
-using UnityEngine;
 
 namespace Game.UI
 {
-    public enum BehaviorPriority
+    public static class BehaviorPriority
     {
+        public const int Party = (int)AIStatePriority.Party;
     }
 }

@@ -26,7 +26,7 @@ namespace Game.UI
             {
                 if (!LootSettings[i].IsNullOrEmpty())
                 {
-                    items = LootSettings[i].Data.Evaluate(items, transform.GetGenericRandomSeed() + i * 111, true);
+                    items = LootSettings[i].Data.Evaluate(items, GameDataUtility.GetGenericRandomSeed(LootSettings[i].Data) + i * 111, true);
                 }
             }
             foreach (Item item in items)

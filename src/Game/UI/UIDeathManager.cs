@@ -1,9 +1,15 @@
+/*
+ * The window shown when the party has died: the player loads a save or returns to the main menu.
+ */
 using Onyx;
-using UnityEngine;
 
 namespace Game.UI
 {
-	public static class UIDeathManager
+	public class UIDeathManager : UISingletonHudWindow<UIDeathManager>
 	{
+		public override bool CanShow()
+		{
+			return true;
+		}
 	}
 }

@@ -481,7 +481,7 @@ namespace Game.UI
 
 				return item;
 			}
-			else if( where.ShipCrewSlot != ShipCrewSlotType.None && item is ShipCrewMember )
+			else if( where.ShipCrewSlot != ShipCrewJobType.None && item is ShipCrewMember )
 			{
 				ItemAudioManager.Instance.Play( item, InventoryActionType.Pickup );
 				item = m_parentSelector.SelectedObject.CrewLayout.UnequipCrew( (ShipCrewMember)item );
@@ -516,7 +516,7 @@ namespace Game.UI
 
 				return 0;
 			}
-			else if( where.ShipCrewSlot != ShipCrewSlotType.None )
+			else if( where.ShipCrewSlot != ShipCrewJobType.None )
 			{
 				return (item is ShipCrewMember) ? 1 : 0;
 			}
@@ -548,7 +548,7 @@ namespace Game.UI
 
 				return swappedUpgrade;
 			}
-			else if( where.ShipCrewSlot != ShipCrewSlotType.None && item is ShipCrewMember )
+			else if( where.ShipCrewSlot != ShipCrewJobType.None && item is ShipCrewMember )
 			{
 				ItemAudioManager.Instance.Play( item, InventoryActionType.Equip );
 				ShipCrewMember swappedCrew = m_parentSelector.SelectedObject.CrewLayout.EquipCrew( where.GetShipCrewSlotKey(), (ShipCrewMember)item );
@@ -662,7 +662,7 @@ namespace Game.UI
 					grid.SetItem( m_parentSelector.SelectedObject.GetUpgradeInSlot( grid.GetShipUpgradeSlotKey() ) );
 				}
 			}
-			else if( grid.ShipCrewSlot != ShipCrewSlotType.None )
+			else if( grid.ShipCrewSlot != ShipCrewJobType.None )
 			{
 				if( m_parentSelector == null || m_parentSelector.SelectedObject == null || !m_parentSelector.SelectedObject.HasSlot( grid.GetShipCrewSlotKey() ) )
 				{

@@ -1,9 +1,56 @@
+/*
+ * The loot window: the contents of a container or, when pickpocketing, of a character's pockets,
+ * looted by a party member. Items are dragged out one by one or all taken at once (TakeAll); what
+ * doesn't fit stays.
+ */
 using Onyx;
 using UnityEngine;
 
 namespace Game.UI
 {
-	public class UILootManager : OnyxBehavior
+	public class UILootManager : UISingletonHudWindow<UILootManager>
 	{
+		public UIInventoryItemGrid LootGrid;
+
+		/// The contents are another character's pockets (taking is stealing).
+		public bool IsPickpocketing;
+
+		public PartyMember Looter { get; private set; }
+		public BaseInventory LootInventory { get; private set; }
+		public BaseInventory SecondaryInventory { get; private set; }
+		public GameObject LootOwner { get; private set; }
+
+		public void SetData(PartyMember looter, BaseInventory inventory, BaseInventory secondary, GameObject owner = null)
+		{
+			Looter = looter;
+			LootInventory = inventory;
+			SecondaryInventory = secondary;
+			LootOwner = owner != null ? owner : (inventory ? inventory.gameObject : null);
+			if (LootGrid)
+				LootGrid.LoadInventory(inventory);
+		}
+
+		/// Moves everything into the target inventory.
+		public void TakeAll(BaseInventory target)
+		{
+			if (LootGrid && LootGrid.Inventory)
+				LootGrid.LootAll(target);
+			else if (LootInventory && target)
+			{
+				foreach (Item item in new System.Collections.Generic.List<Item>(LootInventory))
+				{
+					Item taken = LootInventory.RemoveItem(item);
+					Item leftover = taken != null ? target.AddItem(taken) : null;
+					if (leftover != null)
+						LootInventory.AddItem(leftover);
+				}
+			}
+		}
+
+		protected override bool Hide(bool forced)
+		{
+			IsPickpocketing = false;
+			return base.Hide(forced);
+		}
 	}
 }

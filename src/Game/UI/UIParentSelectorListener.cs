@@ -77,5 +77,20 @@ namespace Game.UI
 		protected virtual void NotifySelectionChanged(T selection)
 		{
 		}
+
+		/// For components that don't derive from the listener: binds the field to the nearest
+		/// selector above the transform (unless already bound) and calls back on each change.
+		public static void FindAndSubscribe(ref ISelectAnObject<T> selector, Transform transform, System.Action onChanged, bool required)
+		{
+			if (selector == null)
+			{
+				selector = UIWindowManager.FindParentISelectAnObject<T>(transform);
+				if (selector != null)
+					selector.OnSelectedObjectChanged.Subscribe(onChanged);
+				else if (required)
+					Debug.LogError("'" + transform.name + "' does not have an ISelectAnObject<" + typeof(T).Name + "> in its parents.");
+			}
+			onChanged();
+		}
 	}
 }

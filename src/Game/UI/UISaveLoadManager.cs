@@ -1,9 +1,31 @@
+/*
+ * The save and load window; it can also list the previous game's saves, from which a history is
+ * imported (ToggleLoadLegacy).
+ */
 using Onyx;
-using UnityEngine;
 
 namespace Game.UI
 {
-	public class UISaveLoadManager : OnyxBehavior
+	public class UISaveLoadManager : UISingletonHudWindow<UISaveLoadManager>
 	{
+		/// The window lists the previous game's saves instead of this game's.
+		public bool LegacyMode { get; private set; }
+
+		public void ToggleLoadLegacy()
+		{
+			if (WindowActive() && LegacyMode)
+			{
+				HideWindow(false);
+				return;
+			}
+			LegacyMode = true;
+			ShowWindow();
+		}
+
+		protected override bool Hide(bool forced)
+		{
+			LegacyMode = false;
+			return base.Hide(forced);
+		}
 	}
 }

@@ -59,7 +59,7 @@ namespace Game.UI
       UIInventoryGridItem[] gridItems = this.GetComponentsInChildren<UIInventoryGridItem>(true);
       for(int i = 0; i < gridItems.Length; i++)
       {
-        if(gridItems[i].ShipCrewSlot != ShipCrewSlotType.None)
+        if(gridItems[i].ShipCrewSlot != ShipCrewJobType.None)
         {
           if(!m_includeCrew)
           {

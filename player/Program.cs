@@ -1,0 +1,71 @@
+// The start: does the engine player's part and no more. It builds the first scene's objects (GameState, whose Awake does
+// the real start-up, and the objects beside it), wakes them as the engine wakes a loaded scene, runs frames, hands each
+// line read from standard input to the game's own console runner, prints what the game's Console says, and quits at the
+// end of input.
+using System;
+using System.Collections.Concurrent;
+using System.Threading;
+using Game;
+using UnityEngine;
+
+static class Program
+{
+	static int Main()
+	{
+		PlayerLoop.executionOrder = ScriptExecutionOrder.Instance.GetScriptExecutionOrder;
+		var game = typeof(GameState).Assembly;
+		Game.Console.OnMessageAdded += m => System.Console.WriteLine(m.Message);
+		PlayerLoop.RunInitializeOnLoadMethods(RuntimeInitializeLoadType.BeforeSceneLoad, game);
+
+		// The first scene's objects, built inactive and then woken together.
+		PlayerLoop.ActivateAsScene(
+			Make<GameState>("GameState"),
+			Make<ResolutionControllerBootstrap>("ResolutionControllerBootstrap"),
+			Make<RootObjectContainer>("RootObjectContainer"),
+			Make<SceneLoadManager>("SceneLoadManager"),
+			Make<AnalyticsManager>("AnalyticsManager", PointTelemetry),
+			Make<GOGManager>("GOGManager"),
+			Make<Game.Console>("Console"));
+		PlayerLoop.RunInitializeOnLoadMethods(RuntimeInitializeLoadType.AfterSceneLoad, game);
+
+		// Typed lines are read on their own thread; the frames run here, one line at most per frame.
+		var lines = new BlockingCollection<string>();
+		new Thread(() => { string l; while ((l = System.Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
+		while (!PlayerLoop.quitRequested)
+		{
+			PlayerLoop.RunFrame();
+			if (lines.TryTake(out string line, 10)) Run(line);
+			else if (lines.IsCompleted && CommandLineRun.RunningBatchPrograms.Count == 0) Application.Quit();
+		}
+		return PlayerLoop.exitCode;
+	}
+
+	// A typed line, handed to the game's console runner; what it throws is logged as the engine logs an exception in a frame.
+	static void Run(string line)
+	{
+		try { CommandLineRun.RunCommand(line); }
+		catch (Exception e) { Debug.LogException(e); }
+	}
+
+	static GameObject Make<T>(string name, Action<T> setup = null) where T : Component
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		T c = go.AddComponent<T>();
+		setup?.Invoke(c);
+		return go;
+	}
+
+	// The telemetry endpoint stays unset unless the environment names one (see stubs/servers/LocalServices).
+	static void PointTelemetry(AnalyticsManager am)
+	{
+		string host = Environment.GetEnvironmentVariable("TELEMETRY_HOST");
+		if (string.IsNullOrEmpty(host)) return;
+		am.IpAddress = host;
+		am.HostName = host;
+		int.TryParse(Environment.GetEnvironmentVariable("TELEMETRY_PORT"), out am.port);
+		// The game names the certificate relative to StreamingAssets.
+		string cert = Environment.GetEnvironmentVariable("TELEMETRY_CERT");
+		if (!string.IsNullOrEmpty(cert)) am.certificatePath = System.IO.Path.GetRelativePath(Application.streamingAssetsPath, System.IO.Path.GetFullPath(cert));
+	}
+}

@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using Game;
+using Xunit;
+
+namespace Tests
+{
+	// Batch programs run by the console's Exec: arithmetic over their variables, and jumps.
+	public class BatchProgramTests
+	{
+		private static BatchProgramState NewProgram()
+		{
+			return new BatchProgramState("test.txt", new List<string> { "Echo start", "BatchLabel loop", "Echo again", "Echo end" });
+		}
+
+		[Fact]
+		public void EvaluatesArithmeticAndComparisonsOverItsVariables()
+		{
+			BatchProgramState program = NewProgram();
+			program.LocalVariables["x"] = 5;
+			Assert.Equal(11, program.EvaluateExpression("x * 2 + 1"));
+			Assert.Equal(1, program.EvaluateExpression("x >= 5"));
+			Assert.Equal(0, program.EvaluateExpression("x != 5"));
+			Assert.Equal(2, program.EvaluateExpression("(x <= 4) + (x >= 5) + (x != 4)"));
+			Assert.Equal(5, program.GetLocalValue("x"));
+		}
+
+		[Fact]
+		public void GotoFindsALabelIgnoringCaseOrElseReadsALineNumber()
+		{
+			BatchProgramState program = NewProgram();
+			program.Goto("LOOP");
+			Assert.Equal(0, program.ExecutionLineNumber);
+			program.Goto("4");
+			Assert.Equal(2, program.ExecutionLineNumber);
+			Assert.False(program.IsTerminated);
+			program.IsTerminated = true;
+			Assert.Equal(4, program.ExecutionLineNumber);
+		}
+
+		[Fact]
+		public void ReadingAnUnassignedVariableThrows()
+		{
+			Assert.Throws<UnassignedBatchVariableException>(() => NewProgram().GetLocalValue("y"));
+		}
+	}
+}
