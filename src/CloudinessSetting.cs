@@ -42,7 +42,7 @@ public class CloudinessSetting : WeatherPropertySetting<CloudinessSetting>
         {
             m_speed = cloudinessComponent.CloudSpeed;
         }
-        else if (m_speedType == CloudSpeedType.Inherited)
+        else if (m_speedType == CloudSpeedType.MatchWindSpeed)
         {
             m_speed = GetSpeedFromWind (windSetting);
         }
@@ -130,7 +130,7 @@ public class CloudinessSetting : WeatherPropertySetting<CloudinessSetting>
             return true;
         }
 
-        if (m_speedType == CloudSpeedType.Inherited && other.m_speedType == CloudSpeedType.Inherited)
+        if (m_speedType == CloudSpeedType.MatchWindSpeed && other.m_speedType == CloudSpeedType.MatchWindSpeed)
         {
             return m_cloudDensity == other.m_cloudDensity;
         }

@@ -71,8 +71,8 @@ public class Clouds : MonoBehaviour
 			if (!m_bCloudsReset)
 			{
 				// Clear out the cloud parameters so we don't lag 1 frame at startup
-				Vector4 cloudParameters0 = new Vector4(m_cloudStart, m_cloudEdgeSoftness, m_cloudWaterEdgeSoftness, 0.0f);
-				Game.ResourceManager.SetGlobalShaderVector(m_Game_CloudParameters0, cloudParameters0);
+				Vector4 resetParameters = new Vector4(m_cloudStart, m_cloudEdgeSoftness, m_cloudWaterEdgeSoftness, 0.0f);
+				Game.ResourceManager.SetGlobalShaderVector(m_Game_CloudParameters0, resetParameters);
 				m_bCloudsReset = true;
 			}
 			return;

@@ -780,7 +780,7 @@ public class NavMeshUtility
     }
     
     // NOTE: Potentially extremely expensive, testing revealed spikes of 40ms or greater to calculate a pathing distance from Magician's PlantTree ability
-    public static float GetPathingDistance(Mover mover, Vector3 start, Vector3 end, bool allowPartialPath)
+    public static float GetPathingDistance(Mover mover, Vector3 start, Vector3 end, bool allowPartialPath = false)
     {
         if (mover.NavMeshCalculatePath(start, end, PreallocatedNavMeshPath))
         {

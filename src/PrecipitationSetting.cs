@@ -40,7 +40,7 @@ public class PrecipitationSetting : WeatherPropertySetting<PrecipitationSetting>
 
     public override bool IsActive
     {
-        get { return m_type != PrecipitationType.Clear && m_strengthType != WeatherStrengthType.Inactive; }
+        get { return m_type != PrecipitationType.None && m_strengthType != WeatherStrengthType.Inactive; }
     }
 
     public PrecipitationType Type

@@ -41,6 +41,21 @@ public struct ProductVersion : IEquatable< ProductVersion >, IComparable< Produc
 		return 0;
 	}
 
+	/// <summary>Reads "major[.minor[.patch]]", the form ToString writes.</summary>
+	public static bool TryParse( string text, out ProductVersion version )
+	{
+		version = default( ProductVersion );
+		string[] parts = string.IsNullOrEmpty( text ) ? new string[0] : text.Trim( ).Split( '.' );
+		int[] numbers = new int[parts.Length];
+		if( parts.Length == 0 || parts.Length > 3 )
+			return false;
+		for( int i = 0; i < parts.Length; i++ )
+			if( !int.TryParse( parts[i], System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out numbers[i] ) )
+				return false;
+		version = new ProductVersion( numbers[0], parts.Length > 1 ? numbers[1] : (int?)null, parts.Length > 2 ? numbers[2] : (int?)null );
+		return true;
+	}
+
 	public override string ToString( )
 	{
 		string result = MajorVersion.ToString( );

@@ -3,7 +3,7 @@ using Onyx;
 
     public class RenderQueueController : MonoBehaviour
     {
-        public RenderQueue RenderQueue = global::RenderQueue.Geometry;
+        public UnityEngine.Rendering.RenderQueue RenderQueue = UnityEngine.Rendering.RenderQueue.Geometry;
 
         public int Offset;
 

@@ -5,6 +5,7 @@ using Game.GameData;
 public struct StatusEffectQueryParams
 {
     public DamageType DamageType;
+    public bool AllowInactive;
     public KeywordGameData Keyword;
     public IKeywordSource KeywordSource;
     public RaceGameData Race;

@@ -605,7 +605,7 @@ public static class StatusEffectUtility
 				return false;
 			}
 		}
-		if (attackFilter.AttackHostility != HostilityType.None && instance != null)
+		if (attackFilter.AttackHostility != HostilityType.Default && instance != null)
 		{
 			bool isActualTargetHostile = instance.IsHostile(instance.TargetObject);
 			if ((isActualTargetHostile && attackFilter.AttackHostility == HostilityType.NonHostile)
@@ -736,7 +736,7 @@ public static class StatusEffectUtility
 				return false;
 			}
 		}
-		if (targetFilter.TargetHostility != HostilityType.None)
+		if (targetFilter.TargetHostility != HostilityType.Default)
 		{
 			Faction ownerFaction = ComponentUtils.GetComponent<Faction>(owner);
 			Faction targetFaction = ComponentUtils.GetComponent<Faction>(target);

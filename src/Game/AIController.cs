@@ -166,7 +166,7 @@ namespace Game
         public GameObject FollowObject;
 
         [Tooltip("The type of weapon to use in an idle situation.")]
-        public Game.GameData.WeaponPreferenceType WeaponPreference = GameData.WeaponPreferenceType.None;
+        public Game.GameData.WeaponPreferenceType WeaponPreference = GameData.WeaponPreferenceType.UsePrimary;
 
         [Tooltip("The behavior to execute which can be modified through script. None = Use default behavior. Idle = Stand in place. Use Scripted Object = Interact with the object set in Scripted Use Object.")]
         public Game.GameData.ScriptedBehaviorType ScriptedBehavior = GameData.ScriptedBehaviorType.None;
@@ -2304,7 +2304,7 @@ namespace Game
                     {
                         if (IsFighting == false &&
                             m_holdMove == false &&
-                            m_partyMember.AutoAttackSettings.AutoAttackType != GameData.AutoAttackType.DoNotAttack &&
+                            m_partyMember.AutoAttackSettings.AutoAttackType != GameData.AutoAttackType.Passive &&
                             attackData != null && attackData.IsDisengagementAttack == false)
                         {
                             AIBehavior preparePartyBehavior = AIBehaviorManager.AllocatePreparingToActBehaviorWithPreferredTarget(factionAttacker, false);
@@ -2377,7 +2377,7 @@ namespace Game
                         PopAllBehaviorsOfType(GameData.AIBehaviorType.Standup);
                     }
                 }
-                else if (interruptType == GameData.HitReactType.None &&
+                else if (interruptType == GameData.HitReactType.Normal &&
                          behaviorType == GameData.AIBehaviorType.HitReact)
                 {
                     // Don't start hit reacting on top of a current hit reaction
@@ -2397,7 +2397,7 @@ namespace Game
             {
                 if (m_partyMember != null && GameState.Option.GetOption(GameOption.BoolOption.DISABLE_PARTY_MOVEMENT_STOP_ON_ENGAGEMENT) == false)
                 {
-                    if (GetAutoAttackSettings().AutoAttackType == GameData.AutoAttackType.DoNotAttack)
+                    if (GetAutoAttackSettings().AutoAttackType == GameData.AutoAttackType.Passive)
                     {
                         if (GetCurrentBehaviorType() != GameData.AIBehaviorType.WaitForEngagementToEnd)
                         {
@@ -2518,7 +2518,7 @@ namespace Game
             }
         }
 
-        public void UpdateAutoAttackOfSummonedCreatures(bool includeCompanion)
+        public void UpdateAutoAttackOfSummonedCreatures(bool includeCompanion = false)
         {
             for (int i = 0; i < m_summonedCreatures.Count; i++)
             {
@@ -4852,7 +4852,7 @@ namespace Game
 
             if (Onyx.SingletonBehavior<FogOfWar>.Instance.PointFullyVisible(gameObject.transform.position))
             {
-                Console.AddMessage(Console.Format(GuiStringTable.GetTextWithLinks(GuiStringTable.GuiString.CONSOLE_ENGAGEMENT, GameData.Gender.Neuter), CharacterStatsUtility.NameColored(this.gameObject), CharacterStatsUtility.NameColored(enemy)));
+                Console.AddMessage(Console.Format(GuiStringTable.GetTextWithLinks(GuiStrings.CONSOLE_ENGAGEMENT, GameData.Gender.Neuter), CharacterStatsUtility.NameColored(this.gameObject), CharacterStatsUtility.NameColored(enemy)));
             }
 
             enemy.AddEngagedBy(this);
@@ -4866,7 +4866,7 @@ namespace Game
                 attack.CloneAndResolveDisengagement(enemy.gameObject);
 
                 // Popcorn text to inform user the enemy has broken engagement
-                Game.UI.UIPopcornTextManager.ShowNotice(GuiStringTable.GetText(GuiStringTable.GuiString.NOTICE_CHARACTER_BROKE_ENGAGEMENT), enemy.gameObject, 2.5f);
+                Game.UI.UIPopcornTextManager.ShowNotice(GuiStringTable.GetText(GuiStrings.NOTICE_CHARACTER_BROKE_ENGAGEMENT), enemy.gameObject, 2.5f);
             }
 
             CancelThreat(enemy);

@@ -812,39 +812,39 @@ namespace Game
 			{
 				lax4 = "1";
 			}
-			if(((int)ProductConfiguration.ActivePackage & (int)ProductPackage.Spike1) > 0)
+			if(((int)ProductConfiguration.ActivePackage & (int)ProductPackage.LAXA) > 0)
 			{
 				laxa = "1";
 			}
-			if(((int)ProductConfiguration.ActivePackage & (int)ProductPackage.Spike2) > 0)
+			if(((int)ProductConfiguration.ActivePackage & (int)ProductPackage.LAXB) > 0)
 			{
 				laxb = "1";
 			}
-			if(((int)ProductConfiguration.ActivePackage & (int)ProductPackage.Spike3) > 0)
+			if(((int)ProductConfiguration.ActivePackage & (int)ProductPackage.LAXC) > 0)
 			{
 				laxc = "1";
 			}
-			if(((int)ProductConfiguration.ActivePackage & (int)ProductPackage.Spike4) > 0)
+			if(((int)ProductConfiguration.ActivePackage & (int)ProductPackage.LAXD) > 0)
 			{
 				laxd = "1";
 			}
-			if(((int)ProductConfiguration.ActivePackage & (int)ProductPackage.Spike5) > 0)
+			if(((int)ProductConfiguration.ActivePackage & (int)ProductPackage.LAXE) > 0)
 			{
 				laxe = "1";
 			}
-			if(((int)ProductConfiguration.ActivePackage & (int)ProductPackage.Spike6) > 0)
+			if(((int)ProductConfiguration.ActivePackage & (int)ProductPackage.LAXF) > 0)
 			{
 				laxf = "1";
 			}
-			if(((int)ProductConfiguration.ActivePackage & (int)ProductPackage.Spike7) > 0)
+			if(((int)ProductConfiguration.ActivePackage & (int)ProductPackage.LAXG) > 0)
 			{
 				laxg = "1";
 			}
-			if(((int)ProductConfiguration.ActivePackage & (int)ProductPackage.Spike8) > 0)
+			if(((int)ProductConfiguration.ActivePackage & (int)ProductPackage.LAXH) > 0)
 			{
 				laxh = "1";
 			}
-			if(((int)ProductConfiguration.ActivePackage & (int)ProductPackage.Spike9) > 0)
+			if(((int)ProductConfiguration.ActivePackage & (int)ProductPackage.LAXI) > 0)
 			{
 				laxi = "1";
 			}

@@ -775,8 +775,6 @@ namespace Game
         {
             switch (attackEvent)
             {
-                case AttackVisualEffectEvent.None:
-                    break;
                 case AttackVisualEffectEvent.OnStart:
                     return AbilityVisualEffectEvent.OnStart;
                 case AttackVisualEffectEvent.OnLaunch:

@@ -104,8 +104,8 @@ namespace Game
                     AttackBase attack = m_attacks[i].Target as AttackBase;
                     // Relies on the order of the State enum: only states from MovingToPosition
                     // through WaitingForApproval, inclusive, are updated here with frame time.
-                    if (attack.CurrentState >= AttackBase.State.MovingToPosition &&
-                        attack.CurrentState <= AttackBase.State.WaitingForApproval)
+                    if (attack.CurrentState >= AttackBase.State.Entered &&
+                        attack.CurrentState <= AttackBase.State.Entered)
                     {
                         attack.Update(Time.deltaTime);
                     }

@@ -269,7 +269,7 @@ namespace Game
 
                 if(m_ownerStats != null)
                 {
-                    ReadonlyHashSet<StatusEffectInstance> statusEffects = m_ownerStats.StatusEffectManager.StatusEffects;
+                    IList<StatusEffectInstance> statusEffects = m_ownerStats.StatusEffectManager.StatusEffects;
 
                     foreach(StatusEffectInstance effect in statusEffects)
                     {

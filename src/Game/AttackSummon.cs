@@ -514,11 +514,11 @@ namespace Game
                 }
 
                 // Add the party member to PartyManager's list of companions and give them player control.
-                if (isPartyMember && AttackSummonData.TeamType == SummonTeam.InheritTeam)
+                if (isPartyMember && AttackSummonData.TeamType == SummonTeam.JoinParty)
                 {
                     if (GetAISummonType() != AISummonType.Pet && GetAISummonType() != AISummonType.CombatPet)
                     {
-                        PartyMemberType type = GetAISummonType() == AISummonType.AnimalCompanion ? PartyMemberType.AnimalCompanion : PartyMemberType.Summoned;
+                        PartyMemberType type = GetAISummonType() == AISummonType.AnimalCompanion ? PartyMemberType.AnimalCompanion : PartyMemberType.Summon;
                         PartyManager.Instance.AddToParty(newCharacter.gameObject, type, PartyMemberStatus.Active, PartyManager.AddToPartyFlags.None);
 
                         if (GetAISummonType() == AISummonType.AnimalCompanion)

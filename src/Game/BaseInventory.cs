@@ -553,7 +553,7 @@ namespace Game
             return Count == 0;
         }
 
-        public void ClearInventory(bool deleteItems)
+        public void ClearInventory(bool deleteItems = true)
         {
             while (m_Items.Count > 0)
             {

@@ -132,11 +132,11 @@ namespace Game
 					{
 						if (CurrentTargetStyle == TargetStyle.Object)
 						{
-							primaryAttack.HandleBeam(m_sourcePosition, TargetObject, true, affectedTargetType: AttackData.GetAffectedTargetType(Owner));
+							primaryAttack.HandleBeam(m_sourcePosition, TargetObject, true, validType: AttackData.GetAffectedTargetType(Owner));
 						}
 						else
 						{
-							primaryAttack.HandleBeam(m_sourcePosition, TargetLocation, true, affectedTargetType: AttackData.GetAffectedTargetType(Owner));
+							primaryAttack.HandleBeam(m_sourcePosition, TargetLocation, true, validType: AttackData.GetAffectedTargetType(Owner));
 						}
 					}
 
@@ -154,11 +154,11 @@ namespace Game
 					{
 						if (CurrentTargetStyle == TargetStyle.Object)
 						{
-							secondaryAttack.HandleBeam(m_sourcePosition, TargetObject, true, affectedTargetType: AttackData.GetAffectedTargetType(Owner));
+							secondaryAttack.HandleBeam(m_sourcePosition, TargetObject, true, validType: AttackData.GetAffectedTargetType(Owner));
 						}
 						else
 						{
-							secondaryAttack.HandleBeam(m_sourcePosition, TargetLocation, true, affectedTargetType: AttackData.GetAffectedTargetType(Owner));
+							secondaryAttack.HandleBeam(m_sourcePosition, TargetLocation, true, validType: AttackData.GetAffectedTargetType(Owner));
 						}
 					}
 

@@ -330,7 +330,7 @@ namespace Game
 		{
 			HashSet<int> representedKills = new HashSet<int>();
 
-			for (IndexableStat i = IndexableStat.None+1; i < IndexableStat.COUNT; ++i)
+			for (IndexableStat i = IndexableStat.None+1; i < IndexableStat.Count; ++i)
 			{
 				float revealPoint = BestiarySettingsGameData.Instance.DefaultReveal[(int) i].RevealPoint;
 				int o;
@@ -366,7 +366,7 @@ namespace Game
 
 			HashSet<int> representedKills = new HashSet<int>();
 
-			for (IndexableStat i = IndexableStat.None+1; i < IndexableStat.COUNT; ++i)
+			for (IndexableStat i = IndexableStat.None+1; i < IndexableStat.Count; ++i)
 			{
 				float revealPoint = BestiarySettingsGameData.Instance.DefaultReveal[(int) i].RevealPoint;
 				int o;

@@ -30,13 +30,13 @@ namespace Game
 		Spline m_spline;
 		float m_splineTime, m_splineElapsed;
 		float m_shakeTime, m_shakeStrength;
-		SyncCameraOrthoSettings m_sync;
+		SyncCameraSettings m_sync;
 
-		public SyncCameraOrthoSettings SyncSettings
+		public SyncCameraSettings SyncSettings
 		{
 			get
 			{
-				if (m_sync == null && Camera.main != null) m_sync = Camera.main.GetComponent<SyncCameraOrthoSettings>() ?? Camera.main.gameObject.AddComponent<SyncCameraOrthoSettings>();
+				if (m_sync == null && Camera.main != null) m_sync = Camera.main.GetComponent<SyncCameraSettings>() ?? Camera.main.gameObject.AddComponent<SyncCameraOrthoSettings>();
 				return m_sync;
 			}
 		}
@@ -75,6 +75,11 @@ namespace Game
 		public void FocusOnObject(GameObject target, float time)
 		{
 			if (target != null) FocusOnPoint(target.transform.position, time);
+		}
+
+		public void FocusOnObject(GameObject target, float time, Vector3 offset)
+		{
+			if (target != null) FocusOnPoint(target.transform.position + offset, time);
 		}
 
 		public void FocusOnObjectLimited(GameObject target, float time, Vector3 offset, float maxDistance)

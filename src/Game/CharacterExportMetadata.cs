@@ -248,7 +248,7 @@ namespace Game
 
 		public override string GetTitle()
 		{
-			return Name + GuiStringTable.Format(GuiStringTable.Entry.CHARACTER_SHEET_SHARE_FORM, GuiStringTable.Format(GuiStringTable.Entry.CHARACTER_SHEET_SHARE_LEVEL, Ordinal.Get(CharacterLevel), GetHybridClassTitle()));
+			return Name + GuiStringTable.Format(GuiStrings.CHARACTER_SHEET_SHARE_FORM, GuiStringTable.Format(GuiStrings.CHARACTER_SHEET_SHARE_LEVEL, Ordinal.Get(CharacterLevel), GetHybridClassTitle()));
 		}
 
 		public override string GetDescription()
@@ -260,9 +260,9 @@ namespace Game
 
 		public void QueryToUploadToSteam()
 		{
-			if (LoadedStatus == eLoadedStatus.SteamItem)
+			if (LoadedStatus == Status.LoadedFromSteamUGC)
 			{
-				var confirmQueryMessage = UI.UIWindowManager.ShowMessageBox(UI.UIMessageBox.ButtonStyle.AcceptCancel, GuiStringTable.GetText(GuiStringTable.Entry.CHARACTER_SHEET_SHARE), GuiStringTable.GetText(IsSteamItem ? GuiStringTable.Entry.CHARACTER_SHEET_SHARE_CONFIRM_UPDATE : GuiStringTable.Entry.CHARACTER_SHEET_SHARE_CONFIRM_CREATE));
+				var confirmQueryMessage = UI.UIWindowManager.ShowMessageBox(UI.UIMessageBox.ButtonStyle.AcceptCancel, GuiStringTable.GetText(GuiStrings.CHARACTER_SHEET_SHARE), GuiStringTable.GetText(IsSteamItem ? GuiStrings.CHARACTER_SHEET_SHARE_CONFIRM_UPDATE : GuiStrings.CHARACTER_SHEET_SHARE_CONFIRM_CREATE));
 				confirmQueryMessage.OnDialogAffirmative += this.OnSteamWorkshopPublishConfirm;
 			}
 
@@ -275,7 +275,7 @@ namespace Game
 
 		public void UploadToSteam()
 		{
-			if (LoadedStatus != eLoadedStatus.SteamItem)
+			if (LoadedStatus != Status.LoadedFromSteamUGC)
 			{
 				return;
 			}

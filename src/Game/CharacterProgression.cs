@@ -110,7 +110,7 @@ namespace Game
         }
 
         public static void HandleCharacterProgressionPartyMember(CharacterStats stats,
-            CharacterProgressionTableGameData progressionTable, bool respec, bool forceFromStartingLevel)
+            CharacterProgressionTableGameData progressionTable, bool respec = false, bool forceFromStartingLevel = false)
         {
             CharacterStatsMutable player = GameState.PlayerCharacter.GetComponent<CharacterStatsMutable>();
             if (!player)
@@ -209,7 +209,7 @@ namespace Game
             ApplyDefaultCustomAI(stats, false);
         }
 
-        public static void ApplyDefaultCustomAI(CharacterStats stats, bool ignoreDifficultyRequirements)
+        public static void ApplyDefaultCustomAI(CharacterStats stats, bool ignoreDifficultyRequirements = false)
         {
             if (!stats)
                 return;

@@ -360,6 +360,12 @@ namespace Game
 			return m_allClassLevelData;
 		}
 
+		public int GetClassPowerPoints(CharacterClassGameData characterClass)
+		{
+			CharacterClassLevelData classLevelData;
+			return characterClass != null && m_allClassLevelData.TryGetValue(characterClass, out classLevelData) ? classLevelData.GetClassPowerPoints() : 0;
+		}
+
 		public List<CharacterClassGameData> GetClasses()
 		{
 			if (m_getClassesBuffer == null)
@@ -571,7 +577,7 @@ namespace Game
 					return powerLevel;
 				}
 
-				if (ability.PowerLevelScaling.ScalingType == ScalingType.OnClass)
+				if (ability.PowerLevelScaling.ScalingType == ScalingType.Default)
 				{
 					powerLevel = this.GetClassPowerLevel(ability.AbilityClass);
 

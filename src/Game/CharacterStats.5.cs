@@ -634,7 +634,7 @@ namespace Game
             {
                 case DamageType.All:
                     {
-                        for (DamageType i = DamageType.Slash; i < DamageType.Max; ++i)
+                        for (DamageType i = DamageType.Slash; i < DamageType.Count; ++i)
                         {
                             ArmorRatingsKnown.Set((int)i, true);
                         }

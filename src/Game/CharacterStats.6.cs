@@ -112,7 +112,7 @@ namespace Game
         /// <summary>
         /// Calculates accuracy for UI.
         /// </summary>
-        public int CalculateAccuracyForUi(GameDataOrInstance<AttackBase, AttackBaseGameData> attack, GenericAbility ability, GameObject enemy, StatBreakdown breakdown = null)
+        public int CalculateAccuracyForUi(GameDataOrInstance<AttackBase, AttackBaseGameData> attack, GenericAbility ability = null, GameObject enemy = null, StatBreakdown breakdown = null)
         {
             int accuracy = CalculateAccuracy(null, ability, attack, enemy, breakdown);
             if (attack.Instance == null)

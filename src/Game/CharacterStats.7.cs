@@ -101,7 +101,7 @@ public partial class CharacterStats : OnyxBehavior, IPersistentData, IPersistent
                     if (damageInfo.Attack is AttackMelee || damageInfo.Attack is AttackRanged || damageInfo.Attack is AttackFirearm)
                     {
                         // Make sure the party member still has verbal feedback
-                        ChatterManager.Instance.StartSoundSetChatter(ChatterEventType.TargetImmune, instigator, force : false);
+                        ChatterManager.Instance.StartSoundSetChatter(ChatterEventType.TargetImmune, instigator, forced : false);
                         GameState.AutoPause(AutoPauseOptions.PauseEvent.WeaponIneffective, instigator, gameObject);
                     }
                 }

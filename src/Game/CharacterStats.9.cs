@@ -365,7 +365,7 @@ namespace Game
 			{
 				float HitToGrazeChance = this.StatusEffectManager.CalculateStatValueForAttack(StatusEffectType.EnemyHitToGrazeChance, Attack, null);
 				float HitToGrazeChanceOnDeflectReflex = 0f;
-				if (damage.DefendedBy == DefenseType.AC || damage.DefendedBy == DefenseType.Reflex)
+				if (damage.DefendedBy == DefenseType.Deflect || damage.DefendedBy == DefenseType.Reflex)
 				{
 					HitToGrazeChanceOnDeflectReflex = this.StatusEffectManager.CalculateStatValueForAttack(StatusEffectType.EnemyDeflectReflexHitToGrazeChance, Attack, null);
 				}
@@ -437,7 +437,7 @@ namespace Game
 			}
 		}
 
-		private float AdjustDamageForArmorHelper(AdjustedValue amount, DamageType dmgType, DamageInfo damageInfo, bool testing, bool skipBreakdowns, StatBreakdown damageBreakdown = null)
+		private float AdjustDamageForArmorHelper(AdjustedValue amount, DamageType dmgType, DamageInfo damageInfo, bool testing, bool skipBreakdowns = false, StatBreakdown damageBreakdown = null)
 		{
 			if (this.IsImmuneToDamageType(dmgType) == true)
 			{

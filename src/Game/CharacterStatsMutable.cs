@@ -41,7 +41,7 @@ namespace Game
             public Subrace m_subraceOverride = Subrace.None;
             public CultureGameData m_cultureOverride = CultureGameData.Empty;
             [NonSerialized]
-            public Background m_oldBackgroundOverride = Background.None;
+            public Background m_oldBackgroundOverride = GameData.Background.None;
             public BackgroundGameData m_backgroundOverride = BackgroundGameData.Empty;
             public string m_nameOverride = string.Empty;
             public SpeakerGameData m_speakerOverride = SpeakerGameData.Empty;
@@ -68,7 +68,7 @@ namespace Game
                 m_characterRaceOverride = Race.None;
                 m_subraceOverride = Subrace.None;
                 m_cultureOverride = CultureGameData.Empty;
-                m_oldBackgroundOverride = Background.None;
+                m_oldBackgroundOverride = GameData.Background.None;
                 m_backgroundOverride = BackgroundGameData.Empty;
                 m_nameOverride = string.Empty;
                 m_speakerOverride = SpeakerGameData.Empty;
@@ -1248,7 +1248,7 @@ namespace Game
 			{
 				// setup the background data using the old Background
                 m_persistentCharacterStatsMutable.m_backgroundOverride = OldBackgroundMappingsGameData.Instance.Mappings[(int)m_persistentCharacterStatsMutable.m_oldBackgroundOverride].BackgroundGameData;
-				m_persistentCharacterStatsMutable.m_oldBackgroundOverride = Background.None;
+				m_persistentCharacterStatsMutable.m_oldBackgroundOverride = GameData.Background.None;
 			}
 			
 			base.PostLoad();

@@ -660,7 +660,7 @@ public FlowChartPlayerDelegate FlowChartPlayerRemoved;
 				// if we were set to wait (queue) then do so
 				switch (overrideComponent.Overrides.OnQueued)
 				{
-				case QueueType.Wait:
+				case QueueType.Queue:
 					QueueChatterEvent(priority, maxWaitTime, (int)cooldownGroup, chatter, chatterEventType, owner);
 					return;
 				case QueueType.Discard:
@@ -692,7 +692,7 @@ public FlowChartPlayerDelegate FlowChartPlayerRemoved;
 			// hey we want to queue, or discard
 			switch (overrideComponent.Overrides.OnQueued)
 			{
-			case QueueType.Wait:
+			case QueueType.Queue:
 				QueueChatterEvent(priority, maxWaitTime, (int)cooldownGroup, chatter, chatterEventType, owner);
 				return;
 			case QueueType.Discard:
@@ -733,7 +733,7 @@ public FlowChartPlayerDelegate FlowChartPlayerRemoved;
 			{
 				switch (overrideComponent.Overrides.OnQueued)
 				{
-				case QueueType.Wait:
+				case QueueType.Queue:
 					QueueChatterEvent(priority, maxWaitTime, (int)cooldownGroup, chatter, chatterEventType, owner);
 					return;
 				case QueueType.Discard:

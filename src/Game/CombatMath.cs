@@ -3,7 +3,7 @@ using Game.GameData;
 using Game.UI;
 using UnityEngine;
 using GameDataAttack = Game.GameData.AttackBaseGameData;
-using InstanceAttack = AttackBase;
+using InstanceAttack = Game.AttackBase;
 using Game;
 
 namespace Game

@@ -19,7 +19,6 @@ using Debug = UnityEngine.Debug;
 
 namespace Game
 {
-	using TacticalMode = Game.GameData.TacticalMode;
 	/// <summary>
 	/// All global static methods intended to be accessible via the in-game console.
 	/// </summary>
@@ -697,7 +696,7 @@ namespace Game
 		[Cheat]
 		public static void RefillShipSupplies()
 		{
-			for(var i = GameData.ShipSupplyType.Ammunition; i < GameData.ShipSupplyType.Rations; i++)
+			for(var i = GameData.ShipSupplyType.Ammunition; i < GameData.ShipSupplyType.Count; i++)
 				ShipManager.Instance.AdjustSupplyCount(i, ShipManager.Instance.ActiveShipType.GetMaxSupply(i));
 		}
 
@@ -928,7 +927,7 @@ namespace Game
 				ResourceManager.DestroyGameObject(characterObj);
 		}
 
-		public static void SetTacticalMode(TacticalMode mode)
+		public static void SetTacticalMode(Game.GameData.TacticalMode mode)
 		{
             if(!GameUtilities.HasPackage(ProductPackage.LAXH))
             {

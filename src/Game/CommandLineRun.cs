@@ -2,7 +2,8 @@
  * Runs the lines typed into the console and the batch programs that Exec starts. A line is split
  * like a command line (quotes group words); its first word names a public static method of
  * CommandLine (any case) taking that many arguments, which are converted as ScriptManager
- * converts script arguments. Methods marked [Cheat] run only while the game's cheats are on.
+ * converts script arguments; a last string parameter takes the rest of the line. Methods marked
+ * [Cheat] run only while the game's cheats are on.
  * A batch program runs one line per frame in a coroutine; a line that sets the program's pending
  * yield instruction (BatchDelay, BatchWaitForLoad, ...) makes it wait for that first. Blank lines
  * and lines starting with '#' or "//" are skipped. A line that fails stops its program.
@@ -172,6 +173,17 @@ namespace Game
 			parts.RemoveAt(0);
 			MethodInfo[] named = methods.Where(m => m.Name.Equals(name, StringComparison.OrdinalIgnoreCase)).ToArray();
 			MethodInfo method = named.FirstOrDefault(m => m.GetParameters().Length == parts.Count);
+			if (method == null)
+			{
+				// A last string parameter takes the rest of the line, so expressions need no quotes: "BatchLetVar x x + 1".
+				method = named.FirstOrDefault(m => { ParameterInfo[] p = m.GetParameters(); return p.Length > 0 && p.Length < parts.Count && p[p.Length - 1].ParameterType == typeof(string); });
+				if (method != null)
+				{
+					int last = method.GetParameters().Length - 1;
+					parts[last] = string.Join(" ", parts.GetRange(last, parts.Count - last).ToArray());
+					parts.RemoveRange(last + 1, parts.Count - last - 1);
+				}
+			}
 			if (method == null)
 			{
 				error = named.Length == 0 ? "Unknown command '" + name + "'."

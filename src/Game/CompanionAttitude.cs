@@ -396,7 +396,7 @@ namespace Game
                     }
 
                     // we have hit an entirely new reputation, so clear the positive stat - achievements only care about highest reputation!
-                    SingletonBehavior<AchievementTracker>.Instance.ForceSetTrackedStat( TrackedAchievementStat.MaxPositiveCompanionReputationGained, ( int )RelationshipThreshold.Unliked );
+                    SingletonBehavior<AchievementTracker>.Instance.ForceSetTrackedStat( TrackedAchievementStat.MaxPositiveCompanionReputationGained, ( int )RelationshipThreshold.Neutral );
                 }
             }
         }

@@ -5,7 +5,7 @@ namespace Game
 	[AttributeUsage(AttributeTargets.Method, AllowMultiple=false)]
 	public sealed class ConditionalScriptAttribute : ScriptAttribute
 	{
-		public ConditionalScriptAttribute(string name, string path) : base(name, path)
+		public ConditionalScriptAttribute(string name, string scriptFolder) : base(name, scriptFolder)
 		{
 		}
 	}

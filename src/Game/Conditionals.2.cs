@@ -272,8 +272,8 @@ namespace Game
 		ScriptParam1("Game Data 2", "Game Data to check.", "", Scripts.BrowserType.GameData)]
 		public static bool AreGuidsSameGameData(Guid guid1, Guid guid2)
 		{
-			GameDataObject obj1 = guid1.GetGameDataObject<GameDataObject>();
-			GameDataObject obj2 = guid2.GetGameDataObject<GameDataObject>();
+			GameDataObject obj1 = guid1.GetGameDataObject();
+			GameDataObject obj2 = guid2.GetGameDataObject();
 
 			return obj1 == obj2;
 		}

@@ -287,7 +287,7 @@ namespace Game
 					return false;
 				}
 				// Check if the owner wants to move use as desired range if not engaged or any if we are allowed to break engage
-				else if (moveType == GameData.AllowedMovementToTargetType.DesiredRange) // can move to
+				else if (moveType == GameData.AllowedMovementToTargetType.MoveWithinRange) // can move to
 				{
 					// Ignore engagement if we are already engaged and trying to preserve it
 					return !preparingToActParams.Owner.IsEngaged() || preparingToActParams.Owner.IsEngagedBy(target);

@@ -4,7 +4,7 @@
  * them. Batched messages report one attack: the attack messages of one resolution are counted
  * (MessageDelta, reset before each attack) so a later report can be inserted before them.
  * Everything added is also raised through OnMessageAdded, which the console window and the
- * text front end listen to.
+ * text front end listen to. The batched attack messages are in Console.2.cs.
  */
 using System;
 using System.Collections.Generic;
@@ -14,30 +14,8 @@ using UnityEngine;
 
 namespace Game
 {
-	public class Console : MonoBehaviour
+	public partial class Console : MonoBehaviour
 	{
-		/// <summary>The attack, and the hit if known, that a batched message reports.</summary>
-		public struct BatchedAttackData
-		{
-			public readonly DamageInfo DamageInfo;
-			public readonly AttackBase Attack;
-
-			public BatchedAttackData(DamageInfo damageInfo)
-			{
-				DamageInfo = damageInfo;
-				Attack = damageInfo != null ? damageInfo.Attack : null;
-			}
-
-			public BatchedAttackData(AttackBase attack)
-			{
-				DamageInfo = null;
-				Attack = attack;
-			}
-
-			public static implicit operator BatchedAttackData(DamageInfo damageInfo) { return new BatchedAttackData(damageInfo); }
-			public static implicit operator BatchedAttackData(AttackBase attack) { return new BatchedAttackData(attack); }
-		}
-
 		/// <summary>Most messages kept; the oldest go first.</summary>
 		public const int MaxMessages = 500;
 
@@ -92,30 +70,15 @@ namespace Game
 			Instance.AddMessage(new ConsoleMessage(message, character, state, color));
 		}
 
-		public static void AddBatchedMessage(string message, GameObject attacker, Color color, BatchedAttackData data)
-		{
-			AddBatchedMessage(message, string.Empty, attacker, color, data);
-		}
-
-		public static void AddBatchedMessage(string message, string verboseMessage, GameObject attacker, Color color, BatchedAttackData data)
-		{
-			var entry = new ConsoleMessage(message, verboseMessage, attacker, ConsoleState.Combat, color);
-			entry.BatchData = data;
-			Instance.AddMessage(entry);
-		}
-
-		/// <summary>Inserts the message before the last delta messages.</summary>
-		public static void InsertBatchedMessage(string message, string verboseMessage, GameObject attacker, Color color, int delta, BatchedAttackData data)
-		{
-			var entry = new ConsoleMessage(message, verboseMessage, attacker, ConsoleState.Combat, color);
-			entry.BatchData = data;
-			Console console = Instance;
-			console.m_messages.Insert(Mathf.Clamp(console.m_messages.Count - delta, 0, console.m_messages.Count), entry);
-			++MessageDelta;
-			if (OnMessageAdded != null) OnMessageAdded(entry);
-		}
-
 		public static void ResetMessageDelta() { MessageDelta = 0; }
+
+		/// <summary>Adds the message before the last delta messages.</summary>
+		void InsertMessage(ConsoleMessage message, int delta)
+		{
+			m_messages.Insert(Mathf.Clamp(m_messages.Count - delta, 0, m_messages.Count), message);
+			++MessageDelta;
+			if (OnMessageAdded != null) OnMessageAdded(message);
+		}
 
 		public void AddMessage(ConsoleMessage message)
 		{

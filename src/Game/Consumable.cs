@@ -467,7 +467,7 @@ namespace Game
 				this.m_pickpocketAbility = AbilityManager.AllocateAbility(this.ConsumableGameData.PickpocketAbility, null, true);
 				this.m_pickpocketAbility.Origin = this;
 			}
-			if (this.StackSize > 1 && (this.UsageCount > 1 || this.UsageType != ConsumableUsageType.Unlimited))
+			if (this.StackSize > 1 && (this.UsageCount > 1 || this.UsageType != ConsumableUsageType.Fixed))
 			{
 				Debug.LogError("Stacks of multi-use, per encounter or per rest consumables are not allowed. Stack size set to 1 for '" + base.ItemData.DebugName + "'.");
 				this.Destroy(this.StackSize - 1);
@@ -663,7 +663,7 @@ namespace Game
 
 		public bool ExpendUse(GameObject caster)
 		{
-			if (this.UsageType == ConsumableUsageType.Unlimited && this.UsageCounter + 1 >= this.UsageCount)
+			if (this.UsageType == ConsumableUsageType.Fixed && this.UsageCounter + 1 >= this.UsageCount)
 			{
 				if (this.Location == Item.ItemLocation.Dragged)
 				{

@@ -103,6 +103,8 @@ namespace Game
 			return string.Join(" ", tags.ToArray());
 		}
 
+		public static GameObject GetSpeaker(FlowChartPlayer player) { return GetSpeaker(player, false); }
+
 		public static GameObject GetSpeaker(FlowChartPlayer player, bool allowPlayer)
 		{
 			return player == null ? null : GetSpeaker(player, player.CurrentNodeID, allowPlayer);
@@ -117,6 +119,13 @@ namespace Game
 			Guid speaker = node != null ? node.GetSpeakerGuid() : Guid.Empty;
 			GameObject obj = speaker != Guid.Empty ? InstanceID.GetObjectByID(speaker) : null;
 			return obj != null ? obj : player.OwnerObject;
+		}
+
+		/// <summary>The character the node names as its speaker, or null.</summary>
+		public GameObject GetSpeaker(FlowChartNode node)
+		{
+			Guid speaker = node != null ? node.GetSpeakerGuid() : Guid.Empty;
+			return speaker != Guid.Empty ? InstanceID.GetObjectByID(speaker) : null;
 		}
 
 		public GameObject GetSpeakerOrPlayer(FlowChartPlayer player)

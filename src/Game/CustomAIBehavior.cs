@@ -655,7 +655,7 @@ namespace Game
                             DataObject.IsNullOrEmpty(actionSet.AbilityPackageReference) &&
                             DataObject.IsNullOrEmpty(actionSet.ConsumableReference))
                         {
-                            if (actionSet.ActionType == CustomAIActionType.Ability ||
+                            if (actionSet.ActionType == CustomAIActionType.UseAbility ||
                                 actionSet.ActionType == CustomAIActionType.UseItem)
                             {
                                 conditionalActionSet.ActionSets.RemoveAt(setActionIndex);

@@ -18,7 +18,7 @@ namespace Game
 			GameData.RankType parameterValue = this.GetParameterValue<GameData.RankType>(call, this.ParamTypeName);
 			object parameterValue2 = this.GetParameterValue(call, this.ParamValueName);
 			object parameterValue3 = this.GetParameterValue(call, this.ParamFactionName);
-			if (parameterValue == GameData.RankType.Invalid)
+			if (parameterValue == GameData.RankType.Default)
 			{
 				return GuiStringTable.GetPlayerStatString(parameterValue3) + ": " + GuiStringTable.GetPlayerStatString(parameterValue);
 			}

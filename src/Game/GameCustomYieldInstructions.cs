@@ -136,7 +136,7 @@ namespace Onyx
 		/// Constructs a <see cref="WaitForFrames"/> yield instruction.
 		/// </summary>
 		/// <param name="totalFrames">The number of frames to wait before continuing execution.</param>
-		public WaitForFrames(int totalFrames)
+		public WaitForFrames(int totalFrames = 1)
 		{
 			// At frame 100 with totalFrames 3, it resumes once frameCount reaches 103; zero or a
 			// negative count resumes at the first check.

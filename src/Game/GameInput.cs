@@ -31,7 +31,8 @@ namespace Game
 		public static Vector3 MousePosition { get { return Input.mousePosition; } }
 		public static Vector3 MouseDelta { get; private set; }
 		public static Vector3 DragStartPosition { get; private set; }
-		public static KeyCode LastKeyUp { get; private set; }
+		/// <summary>The mouse button released last.</summary>
+		public KeyCode LastKeyUp { get; private set; }
 
 		/// <summary>Where the mouse points on the ground plane (height 0).</summary>
 		public static Vector3 WorldMousePosition

@@ -12,7 +12,6 @@ using Newtonsoft.Json;
 
 namespace Game
 {
-	using TacticalMode = Game.GameData.TacticalMode;
 [System.Serializable, ScriptEventTypeAttribute(ScriptEvent.ScriptEvents.OnLevelLoaded), ScriptEventTypeAttribute(ScriptEvent.ScriptEvents.OnSceneEntered)]
 public partial class GameState : UnityEngine.MonoBehaviour, Onyx.IPersistentData, Onyx.IPersistentDataJson
 {
@@ -47,7 +46,7 @@ public partial class GameState : UnityEngine.MonoBehaviour, Onyx.IPersistentData
             m_useDifficultyQuestSorting = true;
             m_useClassicQuestGrouping = true;
             m_enabledGodChallenges.Clear();
-            m_tacticalMode = TacticalMode.Disabled;
+            m_tacticalMode = Game.GameData.TacticalMode.Disabled;
             PreviousScene = MapGameData.Empty;
         }
 
@@ -85,7 +84,7 @@ public partial class GameState : UnityEngine.MonoBehaviour, Onyx.IPersistentData
         [NonSerialized]
         public List<GodChallengeGameData> m_enabledGodChallenges = new List<GodChallengeGameData>();
         [NonSerialized]
-        public TacticalMode m_tacticalMode;
+        public Game.GameData.TacticalMode m_tacticalMode;
 
         [NonSerialized]
         public MapGameData PreviousScene = MapGameData.Empty;
@@ -240,7 +239,7 @@ public partial class GameState : UnityEngine.MonoBehaviour, Onyx.IPersistentData
         }
     }
 
-    private TacticalMode m_tacticalMode
+    private Game.GameData.TacticalMode m_tacticalMode
     {
         get { return m_persistentGameState.m_tacticalMode; }
         set {
@@ -777,7 +776,7 @@ public partial class GameState : UnityEngine.MonoBehaviour, Onyx.IPersistentData
         set { Option.UseClassicQuestGrouping = value; }
     }
 
-    public TacticalMode TacticalMode
+    public Game.GameData.TacticalMode TacticalMode
     {
         get { return Option.TacticalMode; }
         set { Option.TacticalMode = value; }
@@ -968,7 +967,7 @@ public partial class GameState : UnityEngine.MonoBehaviour, Onyx.IPersistentData
         PlayerSafeMode = false;
         CheatsEnabled = false;
 
-        AnalyticsManager.Instance.GameSessionEnd(style == ResetStyle.FrontEnd ? AnalyticsManager.EGameEndType.EndFrontend : AnalyticsManager.EGameEndType.EndMainMenu);
+        AnalyticsManager.Instance.GameSessionEnd(style == ResetStyle.FrontEnd ? AnalyticsManager.EGameEndType.EndFrontend : AnalyticsManager.EGameEndType.EndReload);
 
         s_isInCombat = InCombatReasons.None;
         s_noSaveInCombatCountdown = 0;
@@ -1421,7 +1420,7 @@ public partial class GameState : UnityEngine.MonoBehaviour, Onyx.IPersistentData
                 AnalyticsManager.Instance.GameSessionEnd(AnalyticsManager.EGameEndType.EndFrontend);
             }
 
-            AnalyticsManager.EApplicationEndType eType = (IsInGameSession) ? AnalyticsManager.EApplicationEndType.EndFromGame : AnalyticsManager.EApplicationEndType.EndFromFrontend;
+            AnalyticsManager.EApplicationEndType eType = (IsInGameSession) ? AnalyticsManager.EApplicationEndType.EndIngame : AnalyticsManager.EApplicationEndType.EndFrontend;
 
             AnalyticsManager.Instance.ApplicationSessionEnd(eType);
             AnalyticsManager.Instance.Shutdown();
@@ -2063,7 +2062,7 @@ public partial class GameState : UnityEngine.MonoBehaviour, Onyx.IPersistentData
     /// Given a certain reason to pause, we'll determine if the game should pause based
     /// on the player options.
     /// </summary>
-	public static void AutoPause(AutoPauseOptions.PauseEvent evt, UnityEngine.GameObject target, UnityEngine.GameObject triggerer, GenericAbility ability = null)
+	public static void AutoPause(AutoPauseOptions.PauseEvent evt, UnityEngine.GameObject target, UnityEngine.GameObject triggerer = null, GenericAbility ability = null)
     {
 		if (TacticalModeManager.IsTacticalModeEnabled && !CanAutopauseInTacticalMode(evt)) {
 			return;

@@ -493,6 +493,8 @@ namespace Onyx
             return true;
         }
 
+        public static int GetCachedInstanceID(this UnityEngine.Object obj) { return obj.GetInstanceID(); }
+
         public static bool IsNewThisSession(this UnityEngine.Object obj)
         {
             return obj.GetInstanceID() < 0;

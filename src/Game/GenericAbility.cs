@@ -1618,7 +1618,7 @@ namespace Game
         public void FireTargetVisualEffect(AbilityVisualEffectEvent effectEvent, UnityEngine.GameObject target)
         {
             //nothing to do if we can't handle effect
-            if (effectEvent == AbilityVisualEffectEvent.Unknown)
+            if (effectEvent == AbilityVisualEffectEvent.None)
             {
                 return;
             }
@@ -1638,7 +1638,7 @@ namespace Game
         protected void FireTargetVisualEffect(AbilityVisualEffectEvent effectEvent, UnityEngine.Vector3 target)
         {
             //nothing to do if we can't handle effect
-            if (effectEvent == AbilityVisualEffectEvent.Unknown)
+            if (effectEvent == AbilityVisualEffectEvent.None)
             {
                 return;
             }
@@ -2185,7 +2185,7 @@ namespace Game
         /// </summary>
         public void PlayVocalization()
         {
-            if (this.Vocalization != ChatterAbilityVocalization.None)
+            if (this.Vocalization != ChatterAbilityVocalization.NoVocalization)
             {
                 Onyx.SingletonBehavior<ChatterManager>.Instance.StartSoundSetChatter(ChatterManager.GetEventFromAbility(this.Vocalization), Owner, false);
             }
@@ -2361,7 +2361,7 @@ namespace Game
 
                     // Mask out the combat-only reason for modal abilities without a usage limit, so they can still
                     // be toggled outside of combat.
-                    if (GenericAbilityData.IsModal && GenericAbilityData.UsageType == CooldownType.Always)
+                    if (GenericAbilityData.IsModal && GenericAbilityData.UsageType == CooldownType.None)
                     {
                         whyNotReadyMask &= ~NotReadyMask(NotReadyValue.OnlyInCombat);
                     }
@@ -2749,7 +2749,7 @@ namespace Game
         {
             get
             {
-                if (GenericAbilityData.OverrideEmpower != EmpowerOverride.Inherit)
+                if (GenericAbilityData.OverrideEmpower != EmpowerOverride.Default)
                 {
                     return GenericAbilityData.OverrideEmpower == EmpowerOverride.CanEmpower;
                 }

@@ -159,7 +159,7 @@ namespace Game
                 m_globalAchievementData.TrackedAchievementStats = new List<int>();
             }
             // For Purchasing Challenges, the old challenge data may not have those stats defined.
-            while (m_globalAchievementData.TrackedAchievementStats.Count < (int)TrackedAchievementStat.MAX)
+            while (m_globalAchievementData.TrackedAchievementStats.Count < (int)TrackedAchievementStat.Count)
             {
                 m_globalAchievementData.TrackedAchievementStats.Add(0);
             }
@@ -242,7 +242,7 @@ namespace Game
         public static string GetAchievementDebugStatValues()
         {
             string ret = "Global Achievement Stat Values:\n";
-            for (int i = 0; i < (int)TrackedAchievementStat.MAX; ++i)
+            for (int i = 0; i < (int)TrackedAchievementStat.Count; ++i)
             {
                 ret += ((TrackedAchievementStat)i).ToString() + ": " + GetTrackedAchievementStatList()[i] + "\n";
             }

@@ -531,7 +531,7 @@ namespace Game
 		{
 			StringBuilder text = new StringBuilder();
 
-			for( NotReadyValue notReadyValue = NotReadyValue.None; notReadyValue < NotReadyValue.NUMBER; notReadyValue++ )
+			for( NotReadyValue notReadyValue = NotReadyValue.None; notReadyValue < NotReadyValue.Count; notReadyValue++ )
 			{
 				if( ( value & GenericAbility.NotReadyMask( notReadyValue ) ) != 0 )
 				{

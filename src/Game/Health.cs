@@ -1518,7 +1518,7 @@ namespace Game
             return true;
         }
 
-        public void Revive(GameObject healer)
+        public void Revive(GameObject healer = null)
         {
             if (DeathState == DeathState.Unconscious)
             {
@@ -1945,7 +1945,7 @@ namespace Game
             }
 
             bool destroyBody = false;
-            if (summoned != null && summoned.SummonType != AISummonType.None)
+            if (summoned != null && summoned.SummonType != AISummonType.NotSummoned)
             {
                 destroyBody = (summoned.SummonType != AISummonType.AnimalCompanion || Lifetime > 0);
             }
@@ -2040,7 +2040,7 @@ namespace Game
             {
                 return;
             }
-            ChatterEventType eventType = (deathStatus == DeathState.Dead) ? ChatterEventType.DeathPermanent : ChatterEventType.Knockout;
+            ChatterEventType eventType = (deathStatus == DeathState.Dead) ? ChatterEventType.Death : ChatterEventType.KnockedOut;
             GameUtilities.HaveRandomAlivePartyMemberSay(gameObject, eventType);
         }
         private void HandlePartyMemberPermanentDeath()

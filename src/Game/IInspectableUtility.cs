@@ -68,7 +68,7 @@ namespace Game
         /// skillList must not be null. Skills with a zero value are left out, so an array of zero
         /// values gives an empty string.
         /// </summary>
-        public static string GenerateSkillBlock(SkillValue[] skillList, bool isMulticlassed)
+        public static string GenerateSkillBlock(SkillValue[] skillList, bool isMulticlassed = false)
         {
             StringBuilder skillBlock = new StringBuilder();
 

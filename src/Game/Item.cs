@@ -821,6 +821,12 @@ namespace Game
 			return ItemData.ID == other.ItemData.ID;
 		}
 
+		/// <summary>Whether this item is an instance of the given item data.</summary>
+		public bool InstanceOf( ItemGameData data )
+		{
+			return data != null && ItemData.ID == data.ID;
+		}
+
 		public virtual bool IsPlayerEnchantableItem()
 		{
 			return false;
@@ -1051,7 +1057,7 @@ namespace Game
 			return GetSingleItemValue().MultiplyAndFloor( GetBuyMultiplier( store ) );
 		}
 
-		public OnyxInt GetBuyValue( Store store )
+		public OnyxInt GetBuyValue( Store store = null )
 		{
 			if (store == null)
 			{

@@ -669,7 +669,7 @@ namespace Game
 			}
 		}
 
-		public string GetEffects(StatusEffectFormatMode mode)
+		public string GetEffects(StatusEffectFormatMode mode = StatusEffectFormatMode.Default)
 		{
 			return ItemModData.GetStatBlockHelper(this, null, mode, false);
 		}

@@ -48,7 +48,7 @@ namespace Game
             const int k_itemMessageStartWithQuantityIndex = 1625;
             
             // id already have a link going on for this, so we'll just piggyback off of that for this.
-            string itemName = TextTagging.CreateLinkText(TextTagging.LinkProtocol.Id, itemType.ID.ToString(), GetName(itemType));
+            string itemName = TextTagging.CreateLinkText(TextTagging.LinkProtocol.GameData, itemType.ID.ToString(), GetName(itemType));
                                                                             
             // The name was first wrapped as an ID link so it stays linkable through every later
             // FormatWithLinks step; a quantity other than one then wraps it in the quantity

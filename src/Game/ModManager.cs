@@ -98,7 +98,7 @@ namespace Game
                             {
                                 ModData modData = new ModData(absolutePath, entry.Enabled);
                                 modData.IsAlive = false;
-                                modData.LoadedStatus = ((!entry.IsLoadedFromSteamUGC) ? UserGeneratedContentMetadata.Status.LoadedFromLocalPath : UserGeneratedContentMetadata.Status.LoadedFromSteamUGC);
+                                modData.LoadedStatus = ((!entry.IsLoadedFromSteamUGC) ? UserGeneratedContentMetadata.Status.Local : UserGeneratedContentMetadata.Status.LoadedFromSteamUGC);
                                 s_installedMods.Add(modData);
                             }
                         }

@@ -32,6 +32,13 @@ namespace Game
 			IsImportingCharacter = 4,
 		}
 
+		/// <summary>Older names of the statuses: both mean not in the party (free to recruit, to pickpocket, ...).</summary>
+		public static class PartyMemberStatus
+		{
+			public const Game.GameData.PartyMemberStatus None = Game.GameData.PartyMemberStatus.NotInParty;
+			public const Game.GameData.PartyMemberStatus OK = Game.GameData.PartyMemberStatus.NotInParty;
+		}
+
 		/// <summary>Primary members that can be active at once.</summary>
 		public const int MaxEffectivePrimaryPartyMembers = 5;
 
@@ -66,14 +73,14 @@ namespace Game
 		float m_enemySpottedTimer;
 
 		#region Status
-		public static bool IsActiveStatus(PartyMemberStatus status)
+		public static bool IsActiveStatus(Game.GameData.PartyMemberStatus status)
 		{
-			return status == PartyMemberStatus.Active || status == PartyMemberStatus.ActiveNotControllable;
+			return status == Game.GameData.PartyMemberStatus.Active || status == Game.GameData.PartyMemberStatus.ActiveNotControllable;
 		}
 
-		public static bool IsInactiveStatus(PartyMemberStatus status)
+		public static bool IsInactiveStatus(Game.GameData.PartyMemberStatus status)
 		{
-			return status != PartyMemberStatus.NotInParty && !IsActiveStatus(status);
+			return status != Game.GameData.PartyMemberStatus.NotInParty && !IsActiveStatus(status);
 		}
 
 		public static bool IsControllablePartyMember(PartyMember member) { return member != null && member.IsControllable; }
@@ -93,17 +100,17 @@ namespace Game
 
 		public List<PartyMemberData> GetAllPartyMembers() { return new List<PartyMemberData>(m_members); }
 
-		public PartyMemberData[] GetPartyMembersOfStatus(PartyMemberStatus status) { return m_members.Where(d => d.MemberStatus == status).ToArray(); }
+		public PartyMemberData[] GetPartyMembersOfStatus(Game.GameData.PartyMemberStatus status) { return m_members.Where(d => d.MemberStatus == status).ToArray(); }
 
-		public PartyMemberStatus GetPartyMemberStatus(Guid guid)
+		public Game.GameData.PartyMemberStatus GetPartyMemberStatus(Guid guid)
 		{
 			PartyMemberData data = GetPartyMemberData(guid);
-			return data != null ? data.MemberStatus : PartyMemberStatus.NotInParty;
+			return data != null ? data.MemberStatus : Game.GameData.PartyMemberStatus.NotInParty;
 		}
 
-		public PartyMemberStatus GetPartyMemberStatus(GameObject member) { return member == null ? PartyMemberStatus.NotInParty : GetPartyMemberStatus(IdOf(member)); }
+		public Game.GameData.PartyMemberStatus GetPartyMemberStatus(GameObject member) { return member == null ? Game.GameData.PartyMemberStatus.NotInParty : GetPartyMemberStatus(IdOf(member)); }
 
-		public void SetPartyMemberStatus(GameObject member, PartyMemberStatus status)
+		public void SetPartyMemberStatus(GameObject member, Game.GameData.PartyMemberStatus status)
 		{
 			PartyMemberData data = GetPartyMemberData(member);
 			if (data == null || data.MemberStatus == status) return;
@@ -133,7 +140,7 @@ namespace Game
 			return data.PartyMemberReference != null ? data.PartyMemberReference : ComponentUtils.GetComponent<PartyMember>(InstanceID.GetObjectByID(data.PartyMemberReferenceGuid));
 		}
 
-		public IEnumerable<PartyMember> GetActivePartyMembers()
+		public List<PartyMember> GetActivePartyMembers()
 		{
 			return m_members.Where(d => IsActiveStatus(d.MemberStatus)).Select(MemberOf).Where(m => m != null).ToList();
 		}
@@ -143,7 +150,7 @@ namespace Game
 			return m_members.Where(d => IsActiveStatus(d.MemberStatus) && d.MemberType == PartyMemberType.Primary).Select(MemberOf).Where(m => m != null).ToList();
 		}
 
-		public int GetNumActivePartyMembers() { return GetActivePartyMembers().Count(); }
+		public int GetNumActivePartyMembers() { return GetActivePartyMembers().Count; }
 		public int GetNumPartyMembers() { return GetActivePrimaryPartyMembers().Count; }
 
 		/// <summary>The member itself, loaded back into the scene from its saved state when it is not there.</summary>
@@ -166,6 +173,8 @@ namespace Game
 			List<PartyMember> members = m_members.Where(d => d.MemberType == type && IsActiveStatus(d.MemberStatus)).Select(MemberOf).ToList();
 			return new PartyMemberToken(type, members.IndexOf(member));
 		}
+
+		public PartyMemberToken GetTokenMatchingPartyMember(GameObject member) { return GetTokenMatchingPartyMember(ComponentUtils.GetComponent<PartyMember>(member)); }
 
 		public void SwapPartyMembersAtTokens(PartyMemberToken a, PartyMemberToken b)
 		{
@@ -193,14 +202,14 @@ namespace Game
 			return GetActivePrimaryPartyMembers().OrderBy(m => (m.transform.position - position).sqrMagnitude).FirstOrDefault();
 		}
 
-		public bool AddToParty(GameObject member, PartyMemberType type, PartyMemberStatus status, AddToPartyFlags flags)
+		public bool AddToParty(GameObject member, PartyMemberType type, Game.GameData.PartyMemberStatus status, AddToPartyFlags flags)
 		{
 			PartyMember partyMember = ComponentUtils.GetComponent<PartyMember>(member) ?? (member != null ? member.AddComponent<PartyMember>() : null);
 			if (partyMember == null) return false;
 			if (type == PartyMemberType.Primary && IsActiveStatus(status) && GetActivePrimaryPartyMembers().Count >= MaxEffectivePrimaryPartyMembers)
 			{
 				if ((flags & AddToPartyFlags.AllowRedirectToBench) == 0) return false;
-				status = PartyMemberStatus.InactiveAvailable;
+				status = Game.GameData.PartyMemberStatus.InactiveAvailable;
 			}
 			PartyMemberData data = GetPartyMemberData(member);
 			if (data == null)
@@ -226,7 +235,7 @@ namespace Game
 		public bool AddToParty(Guid guid, AddToPartyFlags flags)
 		{
 			GameObject member = InstanceID.GetObjectByID(guid);
-			return member != null && AddToParty(member, PartyMemberType.Primary, PartyMemberStatus.Active, flags);
+			return member != null && AddToParty(member, PartyMemberType.Primary, Game.GameData.PartyMemberStatus.Active, flags);
 		}
 
 		public void RemoveFromParty(Guid guid)
@@ -253,7 +262,7 @@ namespace Game
 			foreach (Guid id in m_pendingAdds.ToArray())
 			{
 				GameObject member = InstanceID.GetObjectByID(id);
-				if (member != null && AddToParty(member, PartyMemberType.Primary, PartyMemberStatus.Active, flags))
+				if (member != null && AddToParty(member, PartyMemberType.Primary, Game.GameData.PartyMemberStatus.Active, flags))
 				{
 					m_pendingAdds.Remove(id);
 					added = true;
@@ -539,7 +548,8 @@ namespace Game
 			return relationship;
 		}
 
-		static Guid PlayerGuid { get { return SpecialCharacterInstanceID.PlayerGuid; } }
+		/// <summary>The player's relationships are kept under the empty ID.</summary>
+		static readonly Guid PlayerGuid = Guid.Empty;
 
 		public int GetRelationshipValue(CompanionGameData from, CompanionGameData to)
 		{

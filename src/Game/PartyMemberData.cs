@@ -34,7 +34,7 @@ namespace Game
             [NonSerialized]
             public PartyMemberStatus MemberStatus;
             [NonSerialized]
-            public PartyMemberType MemberType = PartyMemberType.None;
+            public PartyMemberType MemberType = PartyMemberType.Undefined;
             [NonSerialized]
             public Guid PartyMemberReferenceGuid = new Guid("00000000-0000-0000-0000-000000000000");
             [NonSerialized]
@@ -417,7 +417,7 @@ namespace Game
 
         public bool IsSecondaryPartyMember()
         {
-            return ( (this.MemberType != PartyMemberType.None) && (this.MemberType != PartyMemberType.Primary) );
+            return ( (this.MemberType != PartyMemberType.Undefined) && (this.MemberType != PartyMemberType.Primary) );
         }
 
         public bool IsSecondaryTemporaryPartyMember()

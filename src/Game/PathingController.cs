@@ -18,7 +18,7 @@ namespace Game
       m_currentMovementType = GameData.MovementType.Run;
     }
 
-    public void Init(GameObject owner, AI.PathingParams pathParams, bool startPathing)
+    public void Init(GameObject owner, AI.PathingParams pathParams, bool startPathing = true)
     {
       m_owner = owner;
       m_params = pathParams;

@@ -913,7 +913,7 @@ namespace Game
                                 GameCursor.DesiredCursor = GameCursor.CursorType.NoWalk;
                             }
                         }
-                        else if (usable != null && usable.IconType != Usable.IconCursorType.None)
+                        else if (usable != null && usable.IconType != ColliderIconType.None)
                         {
                             GameCursor.DesiredCursor = GameCursor.CursorType.Normal;
                         }
@@ -2033,7 +2033,7 @@ namespace Game
                         isClick = false;
                     }
 
-                    bool isUsing = GameCursor.IsInteractCursor(GameCursor.DesiredCursor) || (!this.RotatingFormation && GameCursor.ColliderUnderCursor != null && GameCursor.ColliderUnderCursor.CanUse);
+                    bool isUsing = GameCursor.IsInteractCursor(GameCursor.DesiredCursor) || (!this.RotatingFormation && GameCursor.ColliderUnderCursor != null && GameCursor.ColliderUnderCursor.IsUsable);
 
                     bool move = GameInput.GetControlUp(MappedControl.MOVE) || GameInput.GetControlUp(MappedControl.ROTATE_FORMATION);
                     move |= this.RotatingFormation && GameInput.GetControlDragEnd(MappedControl.ROTATE_FORMATION);

@@ -299,7 +299,7 @@ namespace Game
 		/// Add a new item to the inventory, automatically handling the state of the stash.
 		/// This function must be used in order to log items collected and open the inventory window!
 		/// </summary>
-		public Item AddItemsAndLog(GameData.ItemGameData newItem, Onyx.OnyxInt addCount, UnityEngine.GameObject targetInventory)
+		public Item AddItemsAndLog(GameData.ItemGameData newItem, Onyx.OnyxInt addCount, UnityEngine.GameObject targetInventory = null)
 		{
 			// if the crafting menu is open, set a flag saying that we will need to refresh its list this frame
 			UI.UISingletonHudWindow<UI.UICraftingManager>.Instance.NeedsRecache = true;

@@ -1113,7 +1113,7 @@ namespace Game
 			}
 			else
 			{
-				GameDataLookupEditor.GameDataLookup.GetGameDataObjects( buffer, gameDataType, undoable: true );
+				GameDataLookupEditor.GameDataLookup.GetGameDataObjects( buffer, gameDataType, deepInit: true );
 			}
 		}
 
@@ -1129,7 +1129,7 @@ namespace Game
 			}
 			else
 			{
-				GameDataLookupEditor.GameDataLookup.GetGameDataObjects( buffer, undoable: true );
+				GameDataLookupEditor.GameDataLookup.GetGameDataObjects( buffer, deepInit: true );
 			}
 		}
 
@@ -1145,7 +1145,7 @@ namespace Game
 			}
 			else
 			{
-				GameDataLookupEditor.GameDataLookup.GetGameDataObjects( buffer, predicate, undoable: true );
+				GameDataLookupEditor.GameDataLookup.GetGameDataObjects( buffer, predicate, deepInit: true );
 			}
 		}
 
@@ -1160,7 +1160,7 @@ namespace Game
 			}
 			else
 			{
-				GameDataLookupEditor.GameDataLookup.GetGameDataObjects( buffer, predicate, gameDataType, undoable: true );
+				GameDataLookupEditor.GameDataLookup.GetGameDataObjects( buffer, predicate, gameDataType, deepInit: true );
 			}
 		}
 
@@ -1175,7 +1175,7 @@ namespace Game
 			}
 
 			GameDataEntry entry = GameDataLookupEditor.GameDataLookup.GetFirstEntryByType(typeof(T));
-			return ( entry == null ) ? null : GameDataLookupEditor.GameDataLookup.GetGameDataObject( entry, undoable: true ) as T;
+			return ( entry == null ) ? null : GameDataLookupEditor.GameDataLookup.GetGameDataObject( entry, deepInit: true ) as T;
 		}
 
 		//===============================================================================
@@ -1220,7 +1220,7 @@ namespace Game
 			}
 			else
 			{
-				return GameDataLookupEditor.GameDataLookup.GetFirstGameDataObject<T>( predicate, undoable: true );
+				return GameDataLookupEditor.GameDataLookup.GetFirstGameDataObject<T>( predicate, deepInit: true );
 			}
 		}
 
@@ -1235,7 +1235,7 @@ namespace Game
 			}
 			else
 			{
-				return GameDataLookupEditor.GameDataLookup.GetFirstGameDataObject( predicate, gameDataType, undoable: true );
+				return GameDataLookupEditor.GameDataLookup.GetFirstGameDataObject( predicate, gameDataType, deepInit: true );
 			}
 		}
 
@@ -1505,7 +1505,7 @@ namespace Game
 		//===============================================================================
 		// Game.ResourceManager.LoadAsset
 		//===============================================================================
-		static public Object LoadAsset( String assetPath, AssetBundleHint bundleHint, bool instantiate, RootObjectContainer.ContainerType ContainerTypeToParentUnder = RootObjectContainer.ContainerType.LocalScene )
+		static public Object LoadAsset( String assetPath, AssetBundleHint bundleHint, bool instantiate = true, RootObjectContainer.ContainerType ContainerTypeToParentUnder = RootObjectContainer.ContainerType.LocalScene )
 		{
 			if ( assetPath == null )
 			{

@@ -54,13 +54,13 @@ namespace Game
 			{
 				movie = MovieType.Camp;
 			}
-			else if ( mode == RestMode.Rest )
+			else if ( mode == RestMode.Inn )
 			{
 				movie = MovieType.Inn;
 			}
 			
 			CharacterStats stats = GameState.PlayerCharacter.GetComponent<CharacterStats>();
-			if ( stats.GetFatigueLevel() >= FatigueLevel.Exhausted )
+			if ( stats.GetFatigueLevel() >= FatigueLevel.Critical )
 			{
 				movie = MovieType.Watcher;
 			}
@@ -78,7 +78,7 @@ namespace Game
 			UISingletonHudWindow<UIMovieManager>.Instance.ShowWindow();
 
 			WorldTime.Instance.AdvanceTime( RestDuration, WorldTimeJumpType.Rest, true );
-			TriggerOnResting(mode==RestMode.Camp, mode==RestMode.Rest || mode==RestMode.Scripted);
+			TriggerOnResting(mode==RestMode.Camp, mode==RestMode.Inn || mode==RestMode.Scripted);
 			Projectile.DestroyAllProjectiles();
 			GameUtilities.ClearFadingEffects();
 
@@ -107,7 +107,7 @@ namespace Game
 						if( eatenItem != null )
 						{
 							// Consume duration can vary
-							if (eatenItem.ConsumableGameData.RestType == FoodRestType.None)
+							if (eatenItem.ConsumableGameData.RestType == FoodRestType.Unusable)
 							{
 							}
 							else if (eatenItem.ConsumableGameData.RestType == FoodRestType.PreparedMeal || !GodChallengeGameData.AnyEnabledChallenge(GodChallengeGameData.OnlyPreparedMealsRestPredicate))

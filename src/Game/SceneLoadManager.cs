@@ -521,7 +521,7 @@ namespace Game
 
             private IEnumerator RestorePersistenceDataRoutine()
             {
-                return SaveLoadManager.RestorePersistenceData(SceneMapData.SceneName, SceneRoot, (SceneRoot.Type == RootObjectContainer.ContainerType.ScenePrimary || SceneRoot.Type == RootObjectContainer.ContainerType.UI) && GameState.LoadedGame);
+                return SaveLoadManager.RestorePersistenceData(SceneMapData.SceneName, SceneRoot, (SceneRoot.Type == RootObjectContainer.ContainerType.LocalScene || SceneRoot.Type == RootObjectContainer.ContainerType.UI) && GameState.LoadedGame);
             }
 
             public IEnumerator PreActivateOnyxBehaviorRoutine()
@@ -824,7 +824,7 @@ namespace Game
                 ClearAsyncCoroutine();
             }
 
-            if (sceneLoadMode == SceneLoadMode.Single)
+            if (sceneLoadMode == SceneLoadMode.NonAdditive)
             {
                 for (int i = 0; i < m_loadedScenes.Count; i++)
                 {
@@ -834,7 +834,7 @@ namespace Game
                 ActiveScene = null;
             }
 
-            HardLoadingToMainMenu = sceneLoadMode == SceneLoadMode.Single && sceneName.ToLowerInvariant() == "mainmenu";
+            HardLoadingToMainMenu = sceneLoadMode == SceneLoadMode.NonAdditive && sceneName.ToLowerInvariant() == "mainmenu";
             SceneManager.LoadScene(sceneName, sceneLoadMode == SceneLoadMode.Additive ? LoadSceneMode.Additive : LoadSceneMode.Single);
         }
 
@@ -880,7 +880,7 @@ namespace Game
             return GameData.MapType.None;
         }
 
-        public void AsyncLoadAndSwitchToScene(GameData.MapGameData mapData, bool forceUnloadAllScenes)
+        public void AsyncLoadAndSwitchToScene(GameData.MapGameData mapData, bool forceUnloadAllScenes = false)
         {
             if (m_asyncLoadAndSwitchToSceneCoroutine != null)
             {
@@ -989,7 +989,7 @@ namespace Game
                         scene.NativeAssetsScene = SceneManager.GetSceneByName(scene.GetNativeAssetsSceneName());
                     }
 
-                    if (container.Type == RootObjectContainer.ContainerType.ScenePrimary && container.gameObject.activeInHierarchy)
+                    if (container.Type == RootObjectContainer.ContainerType.LocalScene && container.gameObject.activeInHierarchy)
                     {
                         ActiveScene = scene;
                     }
@@ -1042,7 +1042,7 @@ namespace Game
                     throw new InvalidOperationException("The SceneRoot for the loaded scene '" + loadedScene.SceneMapData.DebugName + "' is missing.");
                 }
 
-                if (loadedScene.SceneRoot.Type == RootObjectContainer.ContainerType.ScenePrimary)
+                if (loadedScene.SceneRoot.Type == RootObjectContainer.ContainerType.LocalScene)
                 {
                     //Mark the level info if it exists
                     LevelInfo levelInfo = loadedScene.SceneRoot.GetComponentInChildren<LevelInfo>(true);

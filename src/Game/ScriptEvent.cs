@@ -17,7 +17,7 @@ namespace Game
 		public class ScriptEventEntry
 		{
 			public ScriptEvents eventType;
-			public List<ScriptCall> Scripts = new List<ScriptCall>();
+			public List<OEIScriptCallData> ScriptCalls = new List<OEIScriptCallData>();
 			public bool OnlyOnce;
 			[NonSerialized] public bool HasRun;
 		}
@@ -41,7 +41,13 @@ namespace Game
 			{
 				if (entry.eventType != evt || (entry.OnlyOnce && entry.HasRun)) continue;
 				entry.HasRun = true;
-				ScriptManager.ExecuteScripts(entry.Scripts, gameObject);
+				foreach (OEIScriptCallData data in entry.ScriptCalls)
+				{
+					var call = new ScriptCall();
+					call.Data.FullName = data.FullName;
+					call.Data.Parameters.AddRange(data.Parameters);
+					ScriptManager.ExecuteScript(call, gameObject, ExceptionMode.Catch);
+				}
 			}
 		}
 

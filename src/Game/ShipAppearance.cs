@@ -120,7 +120,7 @@ namespace Game
 				
 				// ShipType: any =2, matching ship type = 4.
 				int score = 0;
-				if (curVisual.ShipType == ShipType.Any)
+				if (curVisual.ShipType == ShipType.None)
 				{
 					score += 2;
 				}
@@ -130,7 +130,7 @@ namespace Game
 				}
 				
 				// SlotType: any slot = 1, same slot = 2
-				if (curVisual.SlotType == ShipUpgradeType.None)
+				if (curVisual.SlotType == ShipUpgradeSlotType.None)
 				{
 					score += 1;
 				}

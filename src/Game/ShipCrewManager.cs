@@ -566,7 +566,7 @@ public class ShipCrewManager : SingletonBehavior<ShipCrewManager>, IPersistentDa
 		return sourceShip.GetActiveCrewCount(null) > 0;
 	}
 
-	public void AdjustMorale(OnyxInt value, string reason)
+	public void AdjustMorale(OnyxInt value, string reason = null)
 	{
 		AdjustMorale(value, reason, false);
 	}
@@ -1105,7 +1105,7 @@ public class ShipCrewManager : SingletonBehavior<ShipCrewManager>, IPersistentDa
 		AddSailorTalesToActiveCrew(Mathf.FloorToInt(talesMultiplier * encounter.SailorTalesReward));
 	}
 
-	public void GiveEncounterExperience(int encounterLevel, float baseExperience, bool forceSummary)
+	public void GiveEncounterExperience(int encounterLevel, float baseExperience, bool forceSummary = false)
 	{
 		float moraleMultiplier = GetCurrentMoraleStateData().ExperienceMultiplier;
 		int experience = Mathf.CeilToInt(moraleMultiplier * baseExperience);

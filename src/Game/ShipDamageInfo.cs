@@ -93,10 +93,10 @@ namespace Game
 				if(CannonItem != null)
 				{
 					ShipCombatRelativeBearing attackerBearingToTarget = targetShip.BearingToOther;
-					if(attackerBearingToTarget == ShipCombatRelativeBearing.Bow || attackerBearingToTarget == ShipCombatRelativeBearing.Aft)
+					if(attackerBearingToTarget == ShipCombatRelativeBearing.Fore || attackerBearingToTarget == ShipCombatRelativeBearing.Aft)
 					{
 						IsRakingFire = true;
-						damageAmount *= StatBreakdown.AddMultiplicativeBonus(DamageBreakdown, ShipDuelSettingsGameData.Instance.GetRakingFireDamageMultiplier(DamageType), StringTableType.Gui, (int)GuiStringTable.GUI.RAKING_FIRE_BRACKET);
+						damageAmount *= StatBreakdown.AddMultiplicativeBonus(DamageBreakdown, ShipDuelSettingsGameData.Instance.GetRakingFireDamageMultiplier(DamageType), StringTableType.Gui, (int)GuiStrings.RAKING_FIRE_BRACKET);
 					}
 				}
 
@@ -200,7 +200,7 @@ namespace Game
 				else
 				{
 					builder.AppendLine();
-					builder.AppendGuiFormat((int)GuiStringTable.GUI.SHIP_DAMAGE_GENERIC, DamageAmount, GuiStringTable.GetShipDamageTypeString(DamageType));
+					builder.AppendGuiFormat((int)GuiStrings.SHIP_DAMAGE_GENERIC, DamageAmount, GuiStringTable.GetShipDamageTypeString(DamageType));
 					builder.AppendLine();
 				}
 			}

@@ -44,7 +44,7 @@ namespace Game
 				return;
 			}
 			
-			if (ActiveShipType != ShipType.Any && ActiveShipType != ShipManager.Instance.ActiveShipType.ShipType)
+			if (ActiveShipType != ShipType.None && ActiveShipType != ShipManager.Instance.ActiveShipType.ShipType)
 			{
 				return;
 			}

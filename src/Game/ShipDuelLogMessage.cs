@@ -20,7 +20,7 @@ namespace Game
 		public ShipDamageInfo DamageInfo;
 		public MessageType Type;
 
-		public ShipDuelLogMessage(string text, int indentLevel)
+		public ShipDuelLogMessage(string text, int indentLevel = 0)
 		{
 			Text = text;
 			IndentLevel = indentLevel;

@@ -219,6 +219,8 @@ namespace Game {
         public readonly float ExpectedValue;
         public readonly int TransposedStateIndex;
 
+        public StateResultInfo(ShipDuelActionType actionType) : this(new ShipDuelActionKey(actionType), 0f) { }
+
         public StateResultInfo(ShipDuelActionKey action, float expectedValue) {
             ActionKey = action;
             ExpectedValue = expectedValue;

@@ -688,7 +688,7 @@ namespace Game
       {
         int healAmount = GlobalShipSettingsGameData.Instance.BaseRepairUnitHeal;
 				
-        if (PlayerShipRepairPriority == ShipRepairPriorityType.Hull_and_sail)
+        if (PlayerShipRepairPriority == ShipRepairPriorityType.None)
         {
           int splitHealAmount = Mathf.CeilToInt(healAmount / 2.0f);
 

@@ -101,7 +101,7 @@ namespace Game
 					SpawnedShip.transform.rotation = SpawnPoint.rotation;
 
 					Vector3 offset = Vector3.zero;
-					if (AnchorType != ShipSpawnAnchorType.NONE)
+					if (AnchorType != ShipSpawnAnchorType.None)
 					{
 						ShipSpawnAnchor[] anchors = SpawnedShip.GetComponentsInChildren<ShipSpawnAnchor>();
 						

@@ -50,6 +50,8 @@ namespace Game
 		private PersistentData m_persistentShipUpgradeSlotKey; // Load state.
 		
 		// Public Properties
+		public bool IsValid { get { return Type != ShipUpgradeSlotType.None && Index >= 0; } }
+
 		public ShipUpgradeSlotType Type
 		{
 		    get { return m_persistentShipUpgradeSlotKey.Type; }

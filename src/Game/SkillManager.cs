@@ -5,6 +5,7 @@
  * helpers look up flat modifiers by item type or by level. All members are static and share no
  * state except that game data.
  */
+using Gui = Game.GuiStrings;
 using System.Collections.Generic;
 using Onyx;
 using UnityEngine;

@@ -1,3 +1,4 @@
+using StringTableId = Game.GuiStrings;
 using Game.GameData;
 using Game.UI;
 using Newtonsoft.Json;

@@ -111,15 +111,15 @@ namespace Game
             {
                 if (!lessIsBetter)
                 {
-                    return TextTagging.LinkProtocol.GoodPropertyValue;
+                    return TextTagging.LinkProtocol.BuffValue;
                 }
-                return TextTagging.LinkProtocol.BadPropertyValue;
+                return TextTagging.LinkProtocol.DebuffValue;
             }
             if (!lessIsBetter)
             {
-                return TextTagging.LinkProtocol.BadPropertyValue;
+                return TextTagging.LinkProtocol.DebuffValue;
             }
-            return TextTagging.LinkProtocol.GoodPropertyValue;
+            return TextTagging.LinkProtocol.BuffValue;
         }
 
         public static string StringEffects(global::Game.StringEffects stringEffects, bool targets) => 
@@ -246,7 +246,8 @@ namespace Game
         {
             Default,
             Light,
-            Dark
+            Dark,
+            Indent
         }
     }
 }

@@ -346,6 +346,8 @@ namespace Game
             return StringUtility.Format(ValueFormatString, value.ToStringObfuscate(ValueFormatSpecifier));
         }
 
+        public string FormatBase() { return TextUtils.FormatBase(this); }
+
         public string GetString(string delimiter, bool includeTotal)
         {
             return GetString(delimiter, includeTotal, BonusState.Active);

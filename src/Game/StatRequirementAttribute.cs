@@ -10,7 +10,7 @@ namespace Game
 		{
 		}
 		
-		public StatRequirementAttribute(string paramTypeName, string paramOperatorName, string paramValueName, string paramObjectName, bool isNumeric, bool isPersonalityRep, string paramAssistFlagName)
+		public StatRequirementAttribute(string paramTypeName, string paramOperatorName, string paramValueName, string paramObjectName = "", bool isNumeric = false, bool isPersonalityRep = false, string paramAssistFlagName = "")
 		{
 			this.ParamTypeName = paramTypeName;
 			this.ParamOperatorName = paramOperatorName;

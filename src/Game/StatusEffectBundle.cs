@@ -108,7 +108,7 @@ namespace Game
             {
                 var effect = m_statusEffects[i];
                 if( !effect.GameData.GetShowInUI( formatMode, advancedMode ) ||
-                    effect.DurationType != StatusEffectDurationType.Timed )
+                    effect.DurationType != StatusEffectDurationType.UseDurationTime )
                 {
                     continue;
                 }

@@ -52,25 +52,25 @@ namespace Game {
             RegisterDynamic(StatusEffectType.ApplyStatusEffectToEnemyOnEvent, OnEventApplyStatusEffects);
             RegisterDynamic(StatusEffectType.ApplyStatusEffectToEnemyOnEventWithChance, OnEventApplyStatusEffects);
 
-            RegisterDynamic(StatusEffectType.ApplyStatusEffectOnEventWithParentValue, OnEventApplyStatusEffectWithParentValue);
+            RegisterDynamic(StatusEffectType.WillApplyStatusEffectWithParentValueOnEvent, OnEventApplyStatusEffectWithParentValue);
 
-            RegisterDynamic(StatusEffectType.AttackOnEvent, OnEventRetaliate);
+            RegisterDynamic(StatusEffectType.AttackEnemyOnEvent, OnEventRetaliate);
             RegisterDynamic(StatusEffectType.AttackEnemyOnEventWithChance, OnEventRetaliate);
-            RegisterDynamic(StatusEffectType.AttackOnDawn, OnEventAttackTarget);
+            RegisterDynamic(StatusEffectType.AttackTargetOnEvent, OnEventAttackTarget);
 
-            Register(StatusEffectType.ApplyStatusEffectToSelfByDamageRecieved, StatusEffectEventType.OnFinalAdjustDamageReceived, OnDamageApplyStatusEffectsByDamage);
-            Register(StatusEffectType.ApplyStatusEffectToSelfByDamageDealt, StatusEffectEventType.OnModifyDamagePreShield, OnDamageApplyStatusEffectsByDamage);
-            Register(StatusEffectType.ApplyStatusEffectToEnemyByDamageDealt, StatusEffectEventType.OnFinalAdjustDamageReceived, OnDamageApplyStatusEffectsByDamage);
-            Register(StatusEffectType.ApplyStatusEffectToEnemyByDamageRecieved, StatusEffectEventType.OnModifyDamagePreShield, OnDamageApplyStatusEffectsByDamage);
+            Register(StatusEffectType.ApplyStatusEffectToSelfByDamageRecieved, StatusEffectEventType.OnDamaged, OnDamageApplyStatusEffectsByDamage);
+            Register(StatusEffectType.ApplyStatusEffectToSelfByDamageDealt, StatusEffectEventType.OnPostDamageCalculated, OnDamageApplyStatusEffectsByDamage);
+            Register(StatusEffectType.ApplyStatusEffectToEnemyByDamageDealt, StatusEffectEventType.OnDamaged, OnDamageApplyStatusEffectsByDamage);
+            Register(StatusEffectType.ApplyStatusEffectToEnemyByDamageRecieved, StatusEffectEventType.OnPostDamageCalculated, OnDamageApplyStatusEffectsByDamage);
 
-            Register(StatusEffectType.ApplyStatusEffectToSelfByDamageTypeDealt, StatusEffectEventType.OnModifyDamagePreShield, OnDamageApplyStatusEffectsByDamageType);
+            Register(StatusEffectType.ApplyStatusEffectToSelfByDamageTypeReceived, StatusEffectEventType.OnPostDamageCalculated, OnDamageApplyStatusEffectsByDamageType);
 
-            Register(StatusEffectType.DamageShield, StatusEffectEventType.OnBeforeDamageCalculation, OnBeforeDamageCalculatedDamageShield);
+            Register(StatusEffectType.DamageShield, StatusEffectEventType.OnWillTakeDamage, OnBeforeDamageCalculatedDamageShield);
 
-            Register(StatusEffectType.TransferDamageToOwner, StatusEffectEventType.OnBeforeDamageCalculation, OnTransferDamageToOwner);
-            Register(StatusEffectType.ConvertDamageToHealing, StatusEffectEventType.OnBeforeDamageCalculation, OnConvertDamageToHealing);
+            Register(StatusEffectType.TransferDamageReceivedToOwner, StatusEffectEventType.OnWillTakeDamage, OnTransferDamageToOwner);
+            Register(StatusEffectType.ConvertDamageToHealing, StatusEffectEventType.OnWillTakeDamage, OnConvertDamageToHealing);
 
-            Register(StatusEffectType.ReflectAttack, StatusEffectEventType.OnDefending, OnAttackReflect);
+            Register(StatusEffectType.AttackReflectChance, StatusEffectEventType.OnAttacked, OnAttackReflect);
         }
         
         static void RegisterDynamic(StatusEffectType effectType, StatusEffectEvent eventCode) {

@@ -12,6 +12,8 @@ namespace Game
 		CombatLog,
 		PartyBar,
 		RestWindow,
-		Tooltip
+		Tooltip,
+		Table,
+		StringEffect
 	}
 }

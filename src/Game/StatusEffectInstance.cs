@@ -769,7 +769,7 @@ namespace Game
       get
       {
         StatusEffectDurationType durationType = this.GameData.DurationType;
-        if (durationType == StatusEffectDurationType.Infinite && (this.OverriddenDuration && !float.IsInfinity(this.m_overrideTotalDuration) || this.ParentEffect != null && this.ParentEffect.DurationType == StatusEffectDurationType.DurationTime))
+        if (durationType == StatusEffectDurationType.Infinite && (this.OverriddenDuration && !float.IsInfinity(this.m_overrideTotalDuration) || this.ParentEffect != null && this.ParentEffect.DurationType == StatusEffectDurationType.UseDurationTime))
           return StatusEffectDurationType.UseDurationTime;
         return durationType;
       }
@@ -996,7 +996,7 @@ namespace Game
 
     public void Suspend()
     {
-      if (this.DurationType != StatusEffectDurationType.DurationTime)
+      if (this.DurationType != StatusEffectDurationType.UseDurationTime)
         return;
       ++this.SuspendCount;
       this.UpdateSuspendState();
@@ -1004,7 +1004,7 @@ namespace Game
 
     public void Unsuspend()
     {
-      if (this.DurationType != StatusEffectDurationType.DurationTime)
+      if (this.DurationType != StatusEffectDurationType.UseDurationTime)
         return;
       --this.SuspendCount;
       this.UpdateSuspendState();
@@ -1229,9 +1229,9 @@ namespace Game
     {
       if ((OnyxBehavior) SingletonBehavior<WorldTime>.Instance != (OnyxBehavior) null)
         this.ApplicationTime = SingletonBehavior<WorldTime>.Instance.RealWorldPlayTime;
-      this.m_timeType = this.GameData.Duration >= (double) TacticalModeManager.ImmediateTimeThreshold ? TimeType.DurationTime : TimeType.EffectTime;
+      this.m_timeType = this.GameData.Duration >= (double) TacticalModeManager.ImmediateTimeThreshold ? TimeType.GameTime : TimeType.EffectTime;
       this.RecalculateDuration();
-      if (this.GameData.ApplicationType == StatusEffectApplyType.ApplyAtStart)
+      if (this.GameData.ApplicationType == StatusEffectApplyType.ApplyOnStart)
         this.ApplyEffect(1f);
       else if (this.TickOnTurns)
         this.UpdateTick(0.0f);
@@ -1307,7 +1307,7 @@ namespace Game
         float num = this.TimeActive - timeActive;
         this.IntervalTimer = Mathf.Max(0.0f, num - this.EffectiveIntervalRate);
       }
-      if (this.IsTargetInTacticalCombat && this.m_timeType >= TimeType.DurationTime)
+      if (this.IsTargetInTacticalCombat && this.m_timeType >= TimeType.GameTime)
         return;
       this.CheckExpiration();
     }
@@ -1487,7 +1487,7 @@ namespace Game
         if (!OEIRandom.Chance(this.GameData.TriggerAdjustment.ChanceToTrigger))
           return;
         float oldTriggerValue = this.CalculateTriggerValue();
-        if (this.GameData.UseStatusEffectValueAs == StatusEffectChildUsageType.TriggeredChild && (this.TriggerCount == 0 || this.GameData.TriggerAdjustment.TriggerOffEvent == StatusEffectEventType.OnAny))
+        if (this.GameData.UseStatusEffectValueAs == StatusEffectChildUsageType.TriggeredChild && (this.TriggerCount == 0 || this.GameData.TriggerAdjustment.TriggerOffEvent == StatusEffectEventType.None))
           this.ApplyChildEffectsTo(this.Target.StatusEffectManager);
         ++this.TriggerCount;
         this.FireVisualEffect(StatusEffectVisualEffectEvent.OnTriggerOn, false);
@@ -1518,7 +1518,7 @@ namespace Game
     {
       if (this.OverriddenDuration)
         this.m_totalDuration = this.OverrideTotalDuration;
-      else if (this.DurationType == StatusEffectDurationType.DurationTime)
+      else if (this.DurationType == StatusEffectDurationType.UseDurationTime)
         this.m_totalDuration = (float) this.GameData.CalculateDuration(this.Origin, this.Target, this.DurationScale, this.Empowered, this.ShapeAdjust, (StatBreakdown) null);
       else if (this.DurationType == StatusEffectDurationType.Infinite)
       {
@@ -1566,7 +1566,7 @@ namespace Game
     private void ApplyEffect(float ratio = 1f)
     {
       this.IsApplied = true;
-      if (this.m_timeType == TimeType.EffectTime && this.GameData.DurationType == StatusEffectDurationType.DurationTime && this.GameData.Duration > float.Epsilon)
+      if (this.m_timeType == TimeType.EffectTime && this.GameData.DurationType == StatusEffectDurationType.UseDurationTime && this.GameData.Duration > float.Epsilon)
         SingletonBehavior<TacticalModeManager>.Instance.LockTurn(this);
       this.NotifyEvent(StatusEffectEventType.OnApply, (DamageInfo) null);
       if (!DataObject.IsNullOrEmpty((DataObject) this.GameData.MaterialReplacement))
@@ -1665,7 +1665,7 @@ namespace Game
 
     private void RemoveBecauseDurationExpired()
     {
-      if (this.GameData.TriggerAdjustment.TriggerOnEvent != StatusEffectEventType.OnAny && this.GameData.TriggerAdjustment.ResetTriggerOnEffectTimeout)
+      if (this.GameData.TriggerAdjustment.TriggerOnEvent != StatusEffectEventType.None && this.GameData.TriggerAdjustment.ResetTriggerOnEffectTimeout)
         this.OffTrigger();
       else
         this.Remove();
@@ -2333,7 +2333,7 @@ namespace Game
 
     public void NotifyHostileEffectExpired(GameObject sender, StatusEffectInstance expiredEffect)
     {
-      if (expiredEffect.GameData.DurationType != StatusEffectDurationType.DurationTime)
+      if (expiredEffect.GameData.DurationType != StatusEffectDurationType.UseDurationTime)
         return;
       this.NotifyEvent(StatusEffectEventType.OnHostileEffectExpired, (DamageInfo) null);
     }

@@ -716,7 +716,7 @@ namespace Game
         /// <summary>
         /// Add a new status effect.
         /// </summary>
-        public StatusEffectAddResult AddNewEffect(StatusEffectGameData gameData, IStatusEffectOrigin origin, 
+        public StatusEffectAddResult AddNewEffect(StatusEffectGameData gameData, IStatusEffectOrigin origin = null, 
                                                   bool empowered = false, float shapeAdjust = 1f, bool skipResistance = false)
         {
             string failReason = string.Empty;

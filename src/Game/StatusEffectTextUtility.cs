@@ -147,7 +147,7 @@ namespace Game
 
                 string effectString = effect.GetDisplayString(formatProvider.EffectFormatProvider);
 
-                if (sameDurationEffect == null && effect.DurationType == Game.GameData.StatusEffectDurationType.Temporary)
+                if (sameDurationEffect == null && effect.DurationType == Game.GameData.StatusEffectDurationType.UseDurationTime)
                 {
                     string effectTrueDuration = GetEffectDurationString(formatProvider, effect, showDefaultTimeRemaining, originCharacter);
                     if (TacticalModeManager.IsTacticalModeEnabled && effect.BaseDuration < TacticalModeManager.ImmediateTimeThreshold)
@@ -203,7 +203,7 @@ namespace Game
             }
 
             if (statusEffectString.Length > 0 && sameDurationEffect != null
-                && sameDurationEffect.DurationType == Game.GameData.StatusEffectDurationType.Temporary)
+                && sameDurationEffect.DurationType == Game.GameData.StatusEffectDurationType.UseDurationTime)
             {
                 string effectTrueDuration = GetEffectDurationString(formatProvider, sameDurationEffect, showDefaultTimeRemaining, originCharacter);
                 if (TacticalModeManager.IsTacticalModeEnabled && sameDurationEffect.BaseDuration < TacticalModeManager.ImmediateTimeThreshold)

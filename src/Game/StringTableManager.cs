@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml.Linq;
 using Game.GameData;
-using OEICommon;
 using UnityEngine;
 
 namespace Game
@@ -45,11 +44,46 @@ namespace Game
 			}
 		}
 
-		public static IList<Language> Languages { get { return new List<Language> { DefaultLanguage }; } }
+		static List<Language> s_languages;
 
+		/// <summary>The languages whose localized folder is installed (the default language always).</summary>
+		public static IList<Language> Languages
+		{
+			get
+			{
+				if (s_languages != null) return s_languages;
+				s_languages = new List<Language> { DefaultLanguage };
+				foreach (OEICommon.Language language in Enum.GetValues(typeof(OEICommon.Language)))
+				{
+					if (language == DefaultLanguage.EnumLanguage) continue;
+					if (Directory.Exists(FileUtility.CombinePath(Application.dataPath, "exported/localized", OEICommon.Localization.GetLanguageCode(language))))
+						s_languages.Add(new Language(language, CharsetOf(language), s_steamCodes[(int)language]));
+				}
+				return s_languages;
+			}
+		}
+
+		/// <summary>The Steam API's names of the languages, in the order of OEICommon.Language.</summary>
+		static readonly string[] s_steamCodes = { "english", "french", "german", "italian", "koreana", "polish", "portuguese", "russian", "schinese", "spanish" };
+
+		static Language.CharacterSet CharsetOf(OEICommon.Language language)
+		{
+			switch (language)
+			{
+				case OEICommon.Language.RUSSIAN: return Language.CharacterSet.Cyrillic;
+				case OEICommon.Language.KOREAN: return Language.CharacterSet.Hangul;
+				case OEICommon.Language.SIMPLIFIED_CHINESE: return Language.CharacterSet.Hanzi;
+				default: return Language.CharacterSet.Latin;
+			}
+		}
+
+		/// <summary>Starts in the language the saved options name (see GameMode.SaveToPrefs), else the default.</summary>
 		public static void Init()
 		{
 			s_tables.Clear();
+			string name = PlayerPrefs.GetString("Options.Language", string.Empty);
+			foreach (Language language in Languages)
+				if (language.Name == name) s_currentLanguage = language;
 			LoadStringTable(StringTableType.Gui);
 		}
 
@@ -121,9 +155,10 @@ namespace Game
 			return StringDebug ? "[" + Path.GetFileNameWithoutExtension(tableName) + " " + id + "] " + text : text;
 		}
 
-		public static string GetCharacterName(CharacterStatsGameData data, Gender gender)
+		/// <summary>A character's name from the Characters table, in the given gender's form.</summary>
+		public static string GetCharacterName(IDisplayName character, Gender gender)
 		{
-			return GetText(StringTableType.Characters, data.DisplayName, gender);
+			return character != null ? character.GetName(gender) : string.Empty;
 		}
 	}
 }

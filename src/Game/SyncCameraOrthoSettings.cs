@@ -1,13 +1,14 @@
 /*
- * Keeps the camera's orthographic size in step with the zoom level, which stays within the
- * allowed zoom range unless the range is ignored (debug and cutscenes). A static window size
- * keeps the same world size whatever the screen size.
+ * Zoom settings for the orthographic game cameras: the zoom level eases towards its target and
+ * sets each synced camera's orthographic size. The target stays within the allowed zoom range
+ * unless the range is ignored (debug and cutscenes). A static window size keeps the same world
+ * size whatever the screen size.
  */
 using UnityEngine;
 
 namespace Game
 {
-	public class SyncCameraOrthoSettings : MonoBehaviour
+	public class SyncCameraOrthoSettings : SyncCameraSettings
 	{
 		public static bool s_IgnoreCameraZoomRange;
 		public static bool s_IgnoreMaxZoomOut;
@@ -17,26 +18,49 @@ namespace Game
 		public float MaxZoom = 2f;
 		/// <summary>Orthographic size at zoom 1 for a 1080-pixel-high screen.</summary>
 		public float BaseOrthographicSize = 10f;
+		public float LerpStrength = 5f;
 
-		float m_zoom = 1f;
+		float m_currentZoomLevel = 1f;
+		float m_targetZoomLevel = 1f;
 
-		public float GetZoomLevel() { return m_zoom; }
-
-		public void SetZoomLevel(float zoom, bool clamp)
+		float Clamp(float zoom)
 		{
-			if (clamp && !s_IgnoreCameraZoomRange) zoom = Mathf.Clamp(zoom, MinZoom, s_IgnoreMaxZoomOut ? float.MaxValue : MaxZoom);
-			m_zoom = Mathf.Max(0.01f, zoom);
-			Sync();
+			if (s_IgnoreCameraZoomRange) return Mathf.Max(0.01f, zoom);
+			return Mathf.Clamp(zoom, MinZoom, s_IgnoreMaxZoomOut ? float.MaxValue : MaxZoom);
 		}
 
-		void LateUpdate() { Sync(); }
+		public override float GetZoomLevel() { return m_targetZoomLevel; }
 
-		void Sync()
+		public override void SetZoomLevel(float zoomLevel, bool force)
 		{
-			Camera camera = GetComponent<Camera>();
-			if (camera == null) return;
-			float screenScale = m_staticWindowSize ? 1f : Screen.height / 1080f;
-			camera.orthographicSize = BaseOrthographicSize * m_zoom * screenScale;
+			m_targetZoomLevel = Clamp(zoomLevel);
+			if (force) m_currentZoomLevel = m_targetZoomLevel;
+			UpdateZoom();
+		}
+
+		public override void SetZoomLevelDelta(float zoomLevelDelta)
+		{
+			m_targetZoomLevel = Clamp(m_targetZoomLevel - zoomLevelDelta);
+			UpdateZoom();
+		}
+
+		public override float GetZoomLerpStrength() { return LerpStrength; }
+		public override void SetZoomLerpStrength(float strength) { LerpStrength = strength; }
+
+		void Update()
+		{
+			if (!Mathf.Approximately(m_currentZoomLevel, m_targetZoomLevel))
+				m_currentZoomLevel = Mathf.Lerp(m_currentZoomLevel, m_targetZoomLevel, Mathf.Clamp01(Time.unscaledDeltaTime * LerpStrength));
+			UpdateZoom();
+		}
+
+		void UpdateZoom()
+		{
+			float size = BaseOrthographicSize * m_currentZoomLevel * (m_staticWindowSize ? 1f : Screen.height / 1080f);
+			Camera own = GetComponent<Camera>();
+			if (own != null) own.orthographicSize = size;
+			foreach (Camera camera in m_syncCameras)
+				if (camera != null) camera.orthographicSize = size;
 		}
 	}
 }

@@ -127,7 +127,7 @@ namespace Game
 			}
 
 			var candidateSpecial = SpecialCharacterInstanceID.GetSpecialTypeFromGuid(guid);
-			if (candidateSpecial != SpecialCharacterInstanceID.SpecialCharacterType.None) {
+			if (candidateSpecial != SpecialCharacterInstanceID.SpecialCharacterInstance.Invalid) {
 				return guidString;
 			}
 

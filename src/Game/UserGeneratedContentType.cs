@@ -6,6 +6,7 @@ namespace Game
 	public enum UserGeneratedContentType
 	{
 		Mod,
-		ExportedCharacter
+		ExportedCharacter,
+		StoryModule
 	}
 }

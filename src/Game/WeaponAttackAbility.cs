@@ -131,7 +131,7 @@ namespace Game
 
 				// Example: the range is Ranged, the primary attack is melee and the secondary is
 				// ranged; the secondary becomes m_attack and m_secondaryAttack is always cleared.
-				if (WeaponAttackAbilityData.Type == AbilityWeaponType.SingleAttack)
+				if (WeaponAttackAbilityData.Type == AbilityWeaponType.Primary)
 				{
 					if (primary != null && AttackUtils.MatchesRangeType(primary, WeaponAttackAbilityData.Range))
 					{

@@ -1156,7 +1156,7 @@ namespace Game
 			}
 
 			CanCampOverrides[data] = canCamp;
-			OnAreaAbleToRestChanged.Trigger(data, canCamp ? AreaRestType.Camp : AreaRestType.NoRest);
+			OnAreaAbleToRestChanged.Trigger(data, canCamp ? AreaRestType.CanRest : AreaRestType.CantRest);
 		}
 
 		/// <summary>

@@ -67,7 +67,7 @@ public class WorldMapEncounterTrigger : global::Onyx.OnyxBehavior
                     m_playerInTriggerAndValidTransitMode = false;
                     return;
                 }
-                if (TransitMode != WorldMapTransitMode.Any && WorldMapController.Instance.Player.CurrentTransitMode != TransitMode)
+                if (TransitMode != WorldMapTransitMode.None && WorldMapController.Instance.Player.CurrentTransitMode != TransitMode)
                 {
                     m_playerInTriggerAndValidTransitMode = false;
                     return;
@@ -79,7 +79,7 @@ public class WorldMapEncounterTrigger : global::Onyx.OnyxBehavior
             }
             else
             {
-                if (TransitMode == WorldMapTransitMode.Any)
+                if (TransitMode == WorldMapTransitMode.None)
                     return;
                 if (WorldMapController.Instance == null || WorldMapController.Instance.Player == null)
                     return;

@@ -586,7 +586,7 @@ namespace Game
                         }
                     }
                 }
-                else if (GameState.PlayerCharacter.TransitionLastScene != MapType.Unknown)
+                else if (GameState.PlayerCharacter.TransitionLastScene != MapType.None)
                 {
                     for (int i = 0; i < startPoints.Length; i++)
                     {
@@ -600,7 +600,7 @@ namespace Game
 
                 // If the stored scene is having problems (for example, could be coming from the scenic world route),
                 // then use the player's last known scene (where they clicked, basically)
-                if (GameState.PlayerCharacter.TransitionLastScene != MapType.Unknown)
+                if (GameState.PlayerCharacter.TransitionLastScene != MapType.None)
                 {
                     for (int i = 0; i < startPoints.Length; i++)
                     {

@@ -13,6 +13,20 @@ namespace Game
 	{
 		[Tooltip("Flag to identify this as an uncharted location.")]
 		public bool Uncharted;
+
+		/// <summary>Enabled and active, with every parent active except the root object of the scene.</summary>
+		public bool IsActiveAndEnabledExceptRoot
+		{
+			get
+			{
+				if (!enabled || !gameObject.activeSelf)
+					return false;
+				for (Transform t = transform.parent; t != null && t.parent != null; t = t.parent)
+					if (!t.gameObject.activeSelf)
+						return false;
+				return true;
+			}
+		}
 		[Tooltip("The start point to use in the Transition To Scene.")]
 		public StartPointID TransitionToSceneStartPoint;
 		[Tooltip("A scene that is associated with this icon.")]

@@ -402,7 +402,7 @@ namespace Game
 
                 float intervalHours = interval.TotalHours;
                 SingletonBehavior<WeatherManager>.Instance.AdvanceTime(intervalHours);
-                SingletonBehavior<AIScheduleManager>.Instance.AdvanceAISchedules(process3D: true);
+                SingletonBehavior<AIScheduleManager>.Instance.AdvanceAISchedules(placeAIOnPath: true);
                 SingletonBehavior<AIScheduleManager>.Instance.AdvanceTownieAISchedules(intervalHours);
 
                 if (logMessage)

@@ -4,7 +4,7 @@ using UnityEngine;
 namespace Onyx
 {
 	public static class ArrayUtils {
-		public static int NullSafeLength( Array array )
+		public static int NullSafeLength( this Array array )
 		{
 			if ( array == null ) {
 				return 0;

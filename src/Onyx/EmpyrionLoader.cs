@@ -40,7 +40,7 @@ namespace Onyx {
         /// A malformed format, or one that references a missing argument index, is logged and
         /// turned into an empty string instead of propagating, so the text comes out blank.
         /// </summary>
-        public static string Format(string format, params object[] param) {
+        public static string Format(this string format, params object[] param) {
             try {
                 return string.Format(format, param);
             }
@@ -112,7 +112,7 @@ namespace Onyx {
             int lengthA = a.Length;
             return lengthA.CompareTo(b.Length);
         }
-        public static bool EqualOrdinal(this string a, string b, bool ignoreCase) {
+        public static bool EqualOrdinal(this string a, string b, bool ignoreCase = false) {
             return StringUtility.CompareOrdinal(a, b, ignoreCase) == 0;
         }
         /// <summary>

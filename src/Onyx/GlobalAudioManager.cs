@@ -137,7 +137,7 @@ namespace Onyx
 		/// <summary>
 		/// Load a bank asynchronously.
 		/// </summary>
-		public void LoadBank(string bankName, bool loadAsynchronous)
+		public void LoadBank(string bankName, bool loadAsynchronous = false)
 		{
 			if(string.IsNullOrEmpty(bankName))
 				return;
@@ -181,7 +181,7 @@ namespace Onyx
 		/// <summary>
 		/// Play an audio event on a specific game object.
 		/// </summary>
-		public void PlayEvent(string audioEvent, GameObject sourceObject)
+		public void PlayEvent(string audioEvent, GameObject sourceObject = null)
 		{
 			if(sourceObject == null)
 				sourceObject = m_globalAudioEmitter;
@@ -193,7 +193,7 @@ namespace Onyx
 			AkSoundEngine.PostEvent(audioEvent, sourceObject);
 		}
 
-		public void PlayEvent(string audioEvent, float delay, bool ignorePause, GameObject sourceObject)
+		public void PlayEvent(string audioEvent, float delay, bool ignorePause = false, GameObject sourceObject = null)
 		{
 			if(delay == 0)
 				PlayEvent(audioEvent, sourceObject);
@@ -358,7 +358,7 @@ namespace Onyx
 		/// <summary>
 		/// Stop playing an audio event on a specific game object.
 		/// </summary>
-		public void StopEvent(string audioEvent, float fadeTime, GameObject sourceObject)
+		public void StopEvent(string audioEvent, float fadeTime = 0f, GameObject sourceObject = null)
 		{
 			// Bad parameter so stop the function
 			if(string.IsNullOrEmpty(audioEvent))
@@ -385,7 +385,7 @@ namespace Onyx
 				AkSoundEngine.ExecuteActionOnEvent(audioEvent, AkActionOnEventType.AkActionOnEventType_Stop,sourceObject, intFadeTime);
 			}
 		}
-		public void StopEvent(string audioEvent, float delay, float fadeTime, bool ignorePause, GameObject sourceObject)
+		public void StopEvent(string audioEvent, float delay, float fadeTime, bool ignorePause, GameObject sourceObject = null)
 		{
 			if(delay == 0)
 				StopEvent(audioEvent, fadeTime, sourceObject);
@@ -455,7 +455,7 @@ namespace Onyx
 			EndEarly,
 			End
 		}
-		public void PlayGameDataEvent(MultiSoundEvent multiAudioEvent, MultiSoundEventType type, GameObject sourceObject)
+		public void PlayGameDataEvent(MultiSoundEvent multiAudioEvent, MultiSoundEventType type, GameObject sourceObject = null)
 		{
 			if(multiAudioEvent == null)
 				return;

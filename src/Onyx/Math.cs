@@ -75,6 +75,7 @@ namespace Onyx
         }
 
         public static double Round(double d) { return System.Math.Round(d); }
+        public static int Min(int a, int b) { return System.Math.Min(a, b); }
 
         public static float Square(float s)
         {

@@ -408,7 +408,7 @@ namespace Game.AI {
 					if (isTargetValid == false) {
 						return null;
 					}
-				} else if (actionComponent.WeaponSetSwitchType != WeaponSetSwitchType.NONE) {
+				} else if (actionComponent.WeaponSetSwitchType != WeaponSetSwitchType.None) {
 					Equipment equipment = s_self.AIController.Equipment;
 					int currentSelectedWeaponSet = equipment.CurrentItems.SelectedWeaponSet;
 					int newSelectedWeaponSet = -1; // Weapon set indices are -1 based for easier comparisons.
@@ -638,7 +638,7 @@ namespace Game.AI {
 				UseObjectAction useObjectAction = AIBehaviorManager.AllocateUseObjectAction(s_self.gameObject, target.gameObject, useObject);
 				useObjectAction.SetAISource(decisionTreeID, nodeID, actionComponent.AllowedMovementToTarget);
 				return useObjectAction;
-			} else if (actionComponent.WeaponSetSwitchType != WeaponSetSwitchType.NONE) {
+			} else if (actionComponent.WeaponSetSwitchType != WeaponSetSwitchType.None) {
 				Equipment equipment = s_self.AIController.Equipment;
 				int currentSelectedWeaponSet = equipment.CurrentItems.SelectedWeaponSet;
 				int newSelectedWeaponSet = -1; // Weapon set indices are -1 based for easier comparisons.
@@ -834,7 +834,7 @@ namespace Game.AI {
 			}
 
 			WeaponPreferenceType weaponPreference = s_self.AIController.WeaponPreference;
-			if (weaponPreference == WeaponPreferenceType.Normal) {
+			if (weaponPreference == WeaponPreferenceType.UsePrimary) {
 				return target;
 			}
 
@@ -1124,7 +1124,7 @@ namespace Game.AI {
 					if (allowedMovementType == AllowedMovementToTargetType.WillNotMove || s_self.AIController.IsHoldingPosition || (s_self.AIController.IsEngaging(potentialTarget.AIController) && potentialTarget.Mover.IsMoving)) {
 						continue;
 					}
-					if (allowedMovementType == AllowedMovementToTargetType.WillNotDisengageCurrentTarget && s_self.AIController.IsEngaged()) {
+					if (allowedMovementType == AllowedMovementToTargetType.MoveWithinRange && s_self.AIController.IsEngaged()) {
 						continue;
 					}
 				}

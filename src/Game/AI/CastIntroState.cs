@@ -239,7 +239,7 @@ namespace Game.AI
                 if (SingletonBehavior<PartyManager>.Instance.IsActivePartyMember(Owner))
                 {
                     Console.AddMessage(GuiStringTable.Format(
-                      GuiStringTable.ConsoleMessageTable.Major_SpellFumblesStrings,
+                      GuiStrings.Major_SpellFumblesStrings,
                       CharacterStatsUtility.NameColored(Owner),
                       IDisplayNameUtilities.GetName(m_ability)), Owner);
 

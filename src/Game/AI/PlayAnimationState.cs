@@ -59,7 +59,7 @@ namespace Game.AI
                     OnComplete ();
                     m_isStateFinished = true;
                 }
-                else if (m_animController.CurrentAnimationType != AnimationType.Idle)
+                else if (m_animController.CurrentAnimationType != AnimationType.None)
                 {
                     if (!m_animController.IsAnimationPending () && !(m_animController.IsPlayingAnimation (GetAnimationType (), GetVariation ())))
                     {

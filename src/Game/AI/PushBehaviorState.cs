@@ -43,11 +43,11 @@ namespace Game.AI
                             switch ( actParams.CurrentAction.GetActionType() )
                             {
                                 case Action.ActionType.UseObject:
-                                    UseObjectAction useAction = actParams.CurrentAction as UseObjectAction;
+                                    { UseObjectAction useAction = actParams.CurrentAction as UseObjectAction;
                                     UseObjectParams useParams = newBehavior.AIParams as UseObjectParams;
                                     useParams.Usable = useAction.Usable;
                                     useParams.NodeID = useAction.NodeID;
-                                    useParams.DecisionTreeID = useAction.DecisionTreeID; 
+                                    useParams.DecisionTreeID = useAction.DecisionTreeID; }
                                     break;
                                 case Action.ActionType.UseWaypoint:
                                 {

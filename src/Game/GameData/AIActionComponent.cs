@@ -180,7 +180,7 @@ namespace Game.GameData
 			{
 				m_attackBase = null;
 			}
-			else if (WeaponSetSwitchType != WeaponSetSwitchType.Invalid)
+			else if (WeaponSetSwitchType != WeaponSetSwitchType.None)
 			{
 				m_attackBase = null;
 			}

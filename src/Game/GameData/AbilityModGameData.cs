@@ -1,3 +1,4 @@
+using GuiString = Game.GuiStrings;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -13,6 +13,7 @@ namespace Game.GameData
 		[Description("Maintain And Dont Face")]
 		MaintainAndDontFace,
 		[Description("Break And Face")]
-		BreakAndFace
+		BreakAndFace,
+		BreakAndDontFace
 	}
 }

@@ -7,6 +7,7 @@ namespace Game.GameData
 	{
 		None,
 		Melee,
-		Ranged
+		Ranged,
+		Both
 	}
 }

@@ -149,7 +149,7 @@ namespace Game.GameData
                     return false;
 
             if (!HasFilterFlag(filterFlags, AbilityFilterFlag.AutoGrantAbilities))
-                if (unlockableAbility.UnlockStyle == ProgressionUnlockStyle.Automatic)
+                if (unlockableAbility.UnlockStyle == ProgressionUnlockStyle.AutoGrant)
                     return false;
 
             if (!HasFilterFlag(filterFlags, AbilityFilterFlag.UnlockedAbilities))

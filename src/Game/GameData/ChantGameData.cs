@@ -1,3 +1,4 @@
+using GuiTextMsgId = Game.GuiStrings;
 using System.Collections.Generic;
 using System.Text;
 using Onyx;

@@ -1,3 +1,4 @@
+using GuiTextMsgId = Game.GuiStrings;
 namespace Game.GameData
 {
     using Game.UI;

@@ -285,7 +285,7 @@ namespace Game.GameData
 					{
 						float allDamageRating = equipmentSet.CalculateArmorRating(DamageType.All, null);
 						List<string> damageRatings = new List<string>();
-						for (DamageType damageType = DamageType.Slash; damageType < DamageType.Additional; damageType++)
+						for (DamageType damageType = DamageType.Slash; damageType < DamageType.Count; damageType++)
 						{
 							if (equipmentSet.IsImmuneToDamageType(damageType))
 								{ damageRatings.Add(GuiStringTable.GetDamageTypeString(damageType) + ": " + GuiStringTable.GetText(2187)); }

@@ -101,7 +101,7 @@ namespace Game.GameData
                 }
             }
 
-            if (UsageCount != 1 || UsageType != ConsumableUsageType.Infinite)
+            if (UsageCount != 1 || UsageType != ConsumableUsageType.Fixed)
             {
                 string usesString;
                 if (consumableInstance != null && consumableInstance.UsesRemaining != UsageCount)

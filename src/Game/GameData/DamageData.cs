@@ -39,7 +39,7 @@ namespace Game.GameData
 		{
 			if ( owner && owner.StatusEffectManager )
 				return GetMinimum( owner.gameObject, owner.StatusEffectManager.Context, attack, breakdown );
-			return GetMinimum( owner.GameObject(), null, attack, breakdown );
+			return GetMinimum( owner.GetGameObject(), null, attack, breakdown );
 		}
 
 		public float GetMinimum( UnityEngine.GameObject owner, StatusEffectContext context, GameDataOrInstance<AttackBase, AttackBaseGameData> attack, StatBreakdown breakdown = null )
@@ -80,7 +80,7 @@ namespace Game.GameData
 		{
 			if ( owner && owner.StatusEffectManager )
 				return GetMaximum( owner.gameObject, owner.StatusEffectManager.Context, attack, breakdown );
-			return GetMaximum( owner.GameObject(), null, attack, breakdown );
+			return GetMaximum( owner.GetGameObject(), null, attack, breakdown );
 		}
 
 		public float GetMaximum( UnityEngine.GameObject owner, GameDataOrInstance<AttackBase, AttackBaseGameData> attack, StatBreakdown breakdown = null )
@@ -196,8 +196,8 @@ namespace Game.GameData
 			minDamageBreakdown.ValueFormatSpecifier = "#0";
 			StatBreakdown maxDamageBreakdown = new StatBreakdown( StringTableType.Gui, 428, UICharacterStatIconGetter.GetDamageTypeSprite( DamageType ) );
 			maxDamageBreakdown.ValueFormatSpecifier = "#0";
-			AdjustedValue minDamage = GetMinimum( attackerStats.GameObject(), context, attack, minDamageBreakdown );
-			AdjustedValue maxDamage = GetMaximum( attackerStats.GameObject(), context, attack, maxDamageBreakdown );
+			AdjustedValue minDamage = GetMinimum( attackerStats.GetGameObject(), context, attack, minDamageBreakdown );
+			AdjustedValue maxDamage = GetMaximum( attackerStats.GetGameObject(), context, attack, maxDamageBreakdown );
 
 			if ( attackerStats != null )
 			{
@@ -244,7 +244,7 @@ namespace Game.GameData
 
 		public string GetDamageTypeString()
 		{
-			if ( AlternateDamageType != DamageType.DEFAULT )
+			if ( AlternateDamageType != DamageType.None )
 			{
 				return TextTagging.CreateLinkText( TextTagging.LinkProtocol.NeutralValue, GuiStringTable.GetDamageTypeString( DamageType ), UICharacterStatIconGetter.GetDamageTypeSpriteTag( DamageType ) )
 					+ " "
@@ -255,7 +255,7 @@ namespace Game.GameData
 
 		public static bool IsNormalDamageType( DamageType damageType )
 		{
-			return damageType != DamageType.DEFAULT && damageType < DamageType.COUNT;
+			return damageType != DamageType.None && damageType < DamageType.Count;
 		}
 		#endregion Accessors
 

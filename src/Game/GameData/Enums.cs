@@ -192,7 +192,8 @@ namespace Game.GameData
         [Description("Travel Speed")]
         TravelSpeed = 3,
         Hittability = 4,
-        Count = 5
+        Count = 5,
+        ShipSensors = 6
     }
 
     public enum ShipCombatRelativeBearing {
@@ -530,6 +531,7 @@ namespace Game.GameData
         Child,
         [Description("Triggered Child")]
         TriggeredChild,
+        Link
     }
 
     [System.Flags]

@@ -228,6 +228,8 @@ namespace Game.GameData
                 && Hour == other.Hour && Minute == other.Minute && Second == other.Second;
         }
 
+        public int CompareTo(GameDateTime other) { return TotalSeconds.CompareTo(other.TotalSeconds); }
+
         public override int GetHashCode() { return HashCode.Combine(Year, Month, Day, Hour, Minute, Second); }
 
         public int GetSaveVersion() { return SaveVersion; }

@@ -557,7 +557,7 @@ namespace Game.GameData
         List<StatusEffectGameData> effectsList = StatusEffects;
         for (int i = 0, count = effectsList.Count; i < count; ++i)
         {
-          if (effectsList[i].DurationType == StatusEffectDurationType.Temporary)
+          if (effectsList[i].DurationType == StatusEffectDurationType.UseDurationTime)
           {
             return true;
           }
@@ -617,7 +617,7 @@ namespace Game.GameData
     //adjusters
     public virtual TacticalActionType GetActionType(GameObject owner)
     {
-      return DataObject.IsNullOrEmpty(Attack) ? TacticalActionType.Minor : Attack.GetActionType(null, owner);
+      return DataObject.IsNullOrEmpty(Attack) ? TacticalActionType.Free : Attack.GetActionType(null, owner);
     }
 
     int GetBaseAbilityLevel()

@@ -34,6 +34,8 @@ namespace Game.GameData
 		ShipUpgrades = 1 << 13,
 		[Description("Ship Permanent Upgrades")]
 		ShipPermanentUpgrades = 1 << 14,
-		Artifact = 1 << 15
+		Artifact = 1 << 15,
+		None = 0,
+		All = (1 << 16) - 1
 	}
 }

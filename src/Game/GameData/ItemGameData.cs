@@ -354,7 +354,7 @@ namespace Game.GameData
         /// <returns>
         /// A string containing the sum of all the stat blocks. Useful for mouse over stuff.
         /// </returns>
-        public virtual string GetStatBlockHelper(Item instance, GameObject owner, StatusEffectFormatMode formatMode, bool advancedMode, StatBlockUtils.StringKeyColors color)
+        public virtual string GetStatBlockHelper(Item instance, GameObject owner, StatusEffectFormatMode formatMode = StatusEffectFormatMode.Default, bool advancedMode = false, StatBlockUtils.StringKeyColors color = StatBlockUtils.StringKeyColors.Default)
         {
             string statBlock = string.Empty;
 

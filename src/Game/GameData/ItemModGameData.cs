@@ -179,7 +179,7 @@ namespace Game.GameData
         /// <returns>
         /// A string containing the sum of all the stat blocks. Useful for mouse over stuff.
         /// </returns>
-        public virtual string GetStatBlockHelper(ItemMod instance, GameObject owner, StatusEffectFormatMode formatMode, bool advancedMode)
+        public virtual string GetStatBlockHelper(ItemMod instance, GameObject owner, StatusEffectFormatMode formatMode = StatusEffectFormatMode.Default, bool advancedMode = false)
         {
             StringBuilder statBlock = new StringBuilder();
 

@@ -46,7 +46,7 @@ namespace Game.GameData
             }
         }
 
-        public List<Item> Evaluate(List<Item> resultList, int seed, bool evaluateConditionals)
+        public List<Item> Evaluate(List<Item> resultList, int seed, bool evaluateConditionals = true)
         {
             OEIRandom.Seed(seed);
             try

@@ -26,5 +26,6 @@ namespace Game.GameData
 		LAXG			= 0x2000,
 		LAXH			= 0x4000,
 		LAXI			= 0x8000,
+		None = 0
 	}
 }

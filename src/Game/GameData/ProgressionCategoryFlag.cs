@@ -14,5 +14,6 @@ namespace Game.GameData
 		Custom4		= 0x40,
 		Custom5		= 0x80,
 		Subclass	= 0x100,
+		None = 0
 	}
 }

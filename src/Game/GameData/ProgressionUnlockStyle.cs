@@ -6,5 +6,6 @@ namespace Game.GameData
 		AutoGrant,
 
 		Unlock,
+		IncreaseModifiers
 	}
 }

@@ -22,6 +22,8 @@ namespace Game.GameData
 		}
 		#endregion
 		
+		public float GetNormalized(float value) { return ((Range1D)this).GetNormalized(value); }
+
 		public static implicit operator Range1D(Range1DStructure structure)
 		{
 			return new Range1D(structure.Min, structure.Max);

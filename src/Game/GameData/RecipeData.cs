@@ -236,7 +236,7 @@ namespace Game.GameData
             UISingletonHudWindow<UIEnchantingManager>.Instance.ScriptEnchantTarget = targetItem;
             try
             {
-                return ((this.CraftingLocation == CraftingLocation.Anywhere || this.CraftingLocation == location) &&
+                return ((this.CraftingLocation == CraftingLocation.None || this.CraftingLocation == location) &&
                         ScriptManager.EvaluateExpression(VisibilityConditions));
             }
             finally

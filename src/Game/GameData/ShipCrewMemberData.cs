@@ -237,7 +237,7 @@ namespace Game.GameData
 			{
 				if (!string.IsNullOrEmpty(CrewPrefab))
 				{
-					UnityEngine.Object prefabObject = ResourceManager.LoadAsset(CrewPrefab, Game.UI.AssetBundleHint.Characters, false, Game.RootObjectContainer.ContainerType.LocalScene);
+					UnityEngine.Object prefabObject = ResourceManager.LoadAsset(CrewPrefab, Game.AssetBundleHint.Characters, false, Game.RootObjectContainer.ContainerType.LocalScene);
 					m_prefab = prefabObject as GameObject;
 
 					if (prefabObject == null)

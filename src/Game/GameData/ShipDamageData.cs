@@ -93,7 +93,7 @@ namespace Game.GameData
 		{
 			GameState.AssertIsMainThread();
 			s_damageTypeBuffer.Clear();
-			for (ShipDuelDamageType shipDuelDamageType = ShipDuelDamageType.Hull; shipDuelDamageType < ShipDuelDamageType.Max; shipDuelDamageType++)
+			for (ShipDuelDamageType shipDuelDamageType = ShipDuelDamageType.Hull; shipDuelDamageType < ShipDuelDamageType.Count; shipDuelDamageType++)
 			{
 				if (targetShip == null || targetShip.IsDamageTypeValid(shipDuelDamageType))
 				{

@@ -1,3 +1,4 @@
+using GuiDisplayString = Game.GuiStrings;
 using System;
 using System.Collections.Generic;
 using Onyx;

@@ -275,7 +275,7 @@ namespace Game.GameData
         /// </summary>
         public StatusEffectType StatusEffectTypeValue { get { return StatusEffectComponent.StatusEffectTypeValue; } }
 
-        public Item ItemValue { get { return StatusEffectComponent.ItemValue; } }
+        public ItemGameData ItemValue { get { return StatusEffectComponent.ItemValue; } }
 
         public Guid ItemValueID { get { return StatusEffectComponent.ItemValueID; } }
 
@@ -618,7 +618,7 @@ namespace Game.GameData
                     return false;
                 }
             }
-            else if (ApplicationBehavior == StatusEffectApplyBehavior.DontApplyIfLongerDurationAlreadyApplied)
+            else if (ApplicationBehavior == StatusEffectApplyBehavior.UseLongerDurationIfAlreadyApplied)
             {
                 if (seHandler.HasSimilarEffect(this))
                 {
@@ -754,7 +754,7 @@ namespace Game.GameData
         /// <summary>
         /// Returns the final value after all calculations (interval scaling, modifiers, lvl scaling, etc) are complete.
         /// </summary>
-        public AdjustedValue CalculateValue(IStatusEffectOrigin origin, IStatusEffectTarget target, bool empowered, float shapeAdjust = 1, StatBreakdown breakdown = null)
+        public AdjustedValue CalculateValue(IStatusEffectOrigin origin, IStatusEffectTarget target = null, bool empowered = false, float shapeAdjust = 1, StatBreakdown breakdown = null)
         {
             AdjustedValue result = (AdjustedValue)GetBaseValue(origin, target, empowered, shapeAdjust, breakdown);
             var originStats = ComponentUtils.GetComponent<CharacterStats>(origin == null ? null : origin.GetStatusEffectOriginGameObjectOwner());
@@ -776,7 +776,7 @@ namespace Game.GameData
             return result;
         }
 
-        public AdjustedValue CalculateDuration(IStatusEffectOrigin origin, IStatusEffectTarget target, float durationScale, bool empowered, float shapeAdjust, StatBreakdown breakdown = null)
+        public AdjustedValue CalculateDuration(IStatusEffectOrigin origin, IStatusEffectTarget target = null, float durationScale = 1f, bool empowered = false, float shapeAdjust = 1f, StatBreakdown breakdown = null)
         {
             if (DurationType == StatusEffectDurationType.Infinite)
             {

@@ -108,7 +108,7 @@ namespace Game.GameData
                         StatBlockUtils.AddStringEffect(StatBlockUtils.GENERAL_TARGET.GetText(), effect, stringEffects);
                         break;
                     }
-                case AbilityWeaponType.Backstab:
+                case AbilityWeaponType.Primary:
                     {
                         var effect = new StringEffect(GuiStringTable.GetText(1616), DefendedBy, AfflictionsDefendedBy, BonusAccuracy, true, false);
                         effect.IsPrimaryAttackWeaponAttack = true;

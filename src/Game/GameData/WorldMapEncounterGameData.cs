@@ -59,7 +59,7 @@ namespace Game.GameData {
         public int GetEncounterDisplayLevel() {
             int playerDeltaAdjust = 0;
                 
-            if ( GameState.Option.LevelScaling != LevelScalingOption.Off && IsCritPath ) {
+            if ( GameState.Option.LevelScaling != LevelScalingOption.None && IsCritPath ) {
                 playerDeltaAdjust = GlobalGameSettingsGameData.Instance.CombatSettingsComponent.GetLevelAdjustmentBasedOnPlayerLevel( GameState.Instance.CachedPlayerLevel, EncounterLevel );
             } else if ( GameState.Option.LevelScaling == LevelScalingOption.All ) {  //If scaling is -All-
                 playerDeltaAdjust = GlobalGameSettingsGameData.Instance.CombatSettingsComponent.GetSideContentLevelAdjustmentBasedOnPlayerLevel( GameState.Instance.CachedPlayerLevel, EncounterLevel );

@@ -480,7 +480,7 @@ namespace Game.GameData
 
         public virtual bool IsHostile(IStatusEffectOrigin origin, GameObject target)
         {
-            if (HostilityOverride != HostilityType.None)
+            if (HostilityOverride != HostilityType.Default)
             {
                 return HostilityOverride == HostilityType.Hostile;
             }
@@ -631,7 +631,7 @@ namespace Game.GameData
             get { return ForcedTarget != AttackForcedTarget.Self; }
         }
 
-        public virtual AdjustedValue GetTotalAttackDistance(GameObject attacker, AttackBase instance, StatBreakdown breakdown = null)
+        public virtual AdjustedValue GetTotalAttackDistance(GameObject attacker, AttackBase instance = null, StatBreakdown breakdown = null)
         {
             return StatBreakdown.SetBaseValue(breakdown, AttackDistance);
         }
@@ -770,7 +770,7 @@ namespace Game.GameData
             return Prerequisites.PassesPrerequisites(caster, target, target, AffectedTargetConditional, ExceptionMode.Catch);
         }
 
-        public bool DecisionTreeIsValidTarget(Faction target, Faction caster, GenericAbility abilityOrigin, bool ignoreAttackPrerequisites)
+        public bool DecisionTreeIsValidTarget(Faction target, Faction caster, GenericAbility abilityOrigin, bool ignoreAttackPrerequisites = false)
         {
             switch (AffectedTargetDeathState)
             {
@@ -1531,7 +1531,7 @@ namespace Game.GameData
             return true;
         }
 
-        public void AddEffects(AttackBase instance, FormattableTarget formatTarget, GameObject character, float bounceDamageMult, StringEffects stringEffects, TargetType externalTargets, StatusEffectContext context)
+        public void AddEffects(AttackBase instance, FormattableTarget formatTarget, GameObject character, float bounceDamageMult, StringEffects stringEffects, TargetType externalTargets, StatusEffectContext context = null)
         {
             CharacterStats characterStats = ComponentUtils.GetComponent<CharacterStats>(character);
 
@@ -1673,7 +1673,7 @@ namespace Game.GameData
             return string.Empty;
         }
 
-        public virtual FormattableTarget GetMainTargetString(AttackBase instance)
+        public virtual FormattableTarget GetMainTargetString(AttackBase instance = null)
         {
             switch (ForcedTarget)
             {

@@ -6,6 +6,7 @@ namespace Game.TacticalMode
 	public enum PassTurnStyle
 	{
 		Forced,
-		UI
+		UI,
+		MoveOnly
 	}
 }

@@ -1,20 +1,19 @@
 /*
  * One line of the game's console (the combat and dialogue log): its text, the longer text its
- * tooltip shows, the character it is about, which log it belongs to, its colour, what clicking it does, the attack it
- * reports (batched attack messages) and any data its window attaches.
+ * tooltip shows, the character it is about, which log it belongs to, its colour, what clicking it does and any data
+ * its window attaches (the attack a batched message reports is in Console.2.cs).
  */
 using UnityEngine;
 
 namespace Game.UI
 {
-	public class ConsoleMessage
+	public partial class ConsoleMessage
 	{
 		public string Message;
 		public string VerboseMessage;
 		public GameObject Character;
 		public ConsoleState State;
 		public Color Color;
-		public Console.BatchedAttackData BatchData;
 		public object UserData;
 		/// <summary>Runs when the player clicks the line, e.g. to open the journal entry it names.</summary>
 		public System.Action OnClickCallback;

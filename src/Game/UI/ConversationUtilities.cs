@@ -37,7 +37,7 @@ namespace Game.UI
             '‘', '’'
         };
 
-        public static Color GetColor(GameObject speaker, float lightenRatio)
+        public static Color GetColor(GameObject speaker, float lightenRatio = 0f)
         {
             Color mainColor = UIGlobalColor.Instance.NoAppearanceColor;
             if (speaker != null)

@@ -43,7 +43,8 @@ namespace Game.UI
 	{
 		InCombat,
 		InField,
-		Rest
+		Rest,
+		Nil
 	}
 
 	public enum AtlasType
@@ -108,7 +109,8 @@ namespace Game.UI
 		/// All is 2^19 - 1 = 524287, with every bit from Gender (1) through AnimalCompanionName
 		/// (262144) set. A new member would take 524288, and All would need that bit too.
 		/// </summary>
-		All = 524287
+		All = 524287,
+		None = 0
 	}
 
 	/// <summary>
@@ -129,7 +131,8 @@ namespace Game.UI
 	public enum DependencyTypeFlags
 	{
 		Position = 1,
-		Size = 2
+		Size = 2,
+		None = 0
 	}
 
 	public enum DynamicAtlasType

@@ -173,7 +173,7 @@ namespace Game.UI
 		}
 		public void AddAIToggles()
 		{
-			for( AutoAttackState state = AutoAttackState.Off; state < AutoAttackState.Max; state++ )
+			for( AutoAttackState state = AutoAttackState.Off; state < AutoAttackState.Count; state++ )
 			{
 				AddButton( AbilityBarButtonType.AIState, AutoAttackSettings.GetAbilityBarSprite( state ), state );
 			}

@@ -20,6 +20,7 @@ namespace Game.UI
 		{
 			Preview,	//default chairacter preview sheet, likely to get swapped out 
 			LevelUp,	//level up ability selection
+			Grimoire
 		}
 		
 		//result of the selection screen, determines what to do when the ability tree menu hides

@@ -15,7 +15,11 @@ namespace Game.UI
 		public class PartyMemberBehaviorSettings
 		{
 			public AIDecisionTreeSelectionType TreeSelectionType;
+			/// The custom behaviour in each of the member's behaviour slots (null for none).
+			public List<CustomAIBehavior> Behaviors = new List<CustomAIBehavior>(new CustomAIBehavior[BehaviorSlots]);
 		}
+
+		public const int BehaviorSlots = 4;
 
 		public UIBehaviorPickerWindow BehaviorPickerWindow;
 		public TMP_Text ScriptTooltipLabel;

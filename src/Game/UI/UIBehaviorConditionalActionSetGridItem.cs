@@ -34,7 +34,7 @@ namespace Game.UI
 
 		private void OnBreakEngagementToggle(GameObject sender)
 		{
-			m_conditionalActionSet.SetAllowedMovementToTarget((!CanBreakEngagementToggle.ToggleState) ? AllowedMovementToTargetType.NoRestrictions : AllowedMovementToTargetType.BreakEngagement);
+			m_conditionalActionSet.SetAllowedMovementToTarget((!CanBreakEngagementToggle.ToggleState) ? AllowedMovementToTargetType.MoveWithinRange : AllowedMovementToTargetType.BreakEngagement);
 		}
 
 		private void OnCooldownAccept(string value)

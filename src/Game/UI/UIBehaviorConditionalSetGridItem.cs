@@ -76,7 +76,7 @@ namespace Game.UI
         {
             for (int i = 0; i < EditButtons.Count; i++)
             {
-                if (EditButtons[i].Type != UIEditButton.EditButtonType.Copy)
+                if (EditButtons[i].Type != UIEditButton.EditButtonType.Duplicate)
                 {
                     EditButtons[i].SetEnabled(enabled);
                 }
@@ -95,7 +95,7 @@ namespace Game.UI
                 case UIEditButton.EditButtonType.Delete:
                     Delete();
                     break;
-                case UIEditButton.EditButtonType.Copy:
+                case UIEditButton.EditButtonType.Duplicate:
                     m_parent.DuplicateConditional(m_conditionalSet);
                     break;
             }

@@ -50,7 +50,7 @@ namespace Game.UI
                 case UIEditButton.EditButtonType.Delete:
                     UISingletonHudWindow<UIAIBehaviorEditor>.Instance.RemoveBehavior(Behavior);
                     break;
-                case UIEditButton.EditButtonType.Copy:
+                case UIEditButton.EditButtonType.Duplicate:
                     UISingletonHudWindow<UIAIBehaviorEditor>.Instance.CopyBehavior(Behavior);
                     break;
             }

@@ -989,7 +989,7 @@ namespace Game.UI
                 FadeManager.Instance.OnFadeEnded += TriggerLevelUpTutorial;
                 if (AnalyticsManager.Instance != null)
                 {
-                    AnalyticsManager.ECharacterUpdateType type = (m_isRespec ? AnalyticsManager.ECharacterUpdateType.ReSpec : AnalyticsManager.ECharacterUpdateType.LevelUp);
+                    AnalyticsManager.ECharacterUpdateType type = (m_isRespec ? AnalyticsManager.ECharacterUpdateType.Respec : AnalyticsManager.ECharacterUpdateType.LevelUp);
                     AnalyticsManager.Instance.IncrementMemberStateId();
                     AnalyticsManager.Instance.CharacterStateEvent(TargetCharacter, type, true);
                 }

@@ -35,7 +35,7 @@ namespace Game.UI {
 				foreach( UnlockableAbility unlockableAbility in classTable.GetAbilities() ) {
 					var weaponType = ExtractWeaponType(unlockableAbility);
 					if (!DataObject.IsNullOrEmpty(weaponType) && weaponType.Equals(WeaponMetaType.WeaponTypes[i])) {
-						if (Style == UICharacterCreationUnlockCategoryPopulator.Style.Unlockable && !m_character.CoreData.KnownUnlockables.Contains(unlockableAbility.AddAbility) && unlockableAbility.RequirementsMet(m_character.CoreData)) {
+						if (Style == UICharacterCreationUnlockCategoryPopulator.Style.Available && !m_character.CoreData.KnownUnlockables.Contains(unlockableAbility.AddAbility) && unlockableAbility.RequirementsMet(m_character.CoreData)) {
 							CreateClone(unlockableAbility);
 						}
 						else if (Style == UICharacterCreationUnlockCategoryPopulator.Style.AlreadyHas && m_character.CoreData.KnownUnlockables.Contains(unlockableAbility.AddAbility)) {

@@ -4,6 +4,7 @@
  * NotifySelectionChanged. A change of the parent selector's character also redraws it.
  */
 using System;
+using Game.GameData;
 using Onyx;
 using UnityEngine;
 

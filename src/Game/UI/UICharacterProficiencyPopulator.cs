@@ -3,6 +3,7 @@
  * selected. The list is rebuilt on start and on every change of the parent selection. When
  * m_populateManually is set, neither happens and a caller must invoke Populate itself.
  */
+using Game.GameData;
 using Onyx;
 
 namespace Game.UI

@@ -67,7 +67,7 @@ namespace Game.UI
 				// Any axis other than Friendship uses the negative sprites. The sprite size is set
 				// by the first threshold that Value does not exceed: with thresholds 2 and 5, a
 				// value of 4 gets size 2 and a value of 6 gets size 3.
-				if (historyNode.Axis == ReputationAxis.Friendship)
+				if (historyNode.Axis == Game.GameData.Axis.Positive)
 				{
 					if (historyNode.Value <= CompanionManager.GameData.MinorRelationshipIconThreshold)
 					{

@@ -189,7 +189,7 @@ namespace Game.UI
 			IList<StatusEffectBundle> statusEffectBundles = m_loadedCharacter.StatusEffectManager.StatusEffectBundles;
 			for (int i = 0; i < statusEffectBundles.Count; i++)
 			{
-				if (statusEffectBundles[i].GetShowInUI(StatusEffectFormatMode.PartyBar, advanced: false) != statusEffectBundles[i].GetShowInUI(StatusEffectFormatMode.PartyBar, advanced: true))
+				if (statusEffectBundles[i].GetShowInUI(StatusEffectFormatMode.PartyBar, advancedMode: false) != statusEffectBundles[i].GetShowInUI(StatusEffectFormatMode.PartyBar, advancedMode: true))
 				{
 					HasAdvancedContent = true;
 					break;

@@ -52,7 +52,7 @@ namespace Game.UI
                         {
                             found = mapPoint;
                         }
-                        else if (startPoint.Point == StartPointType.String)
+                        else if (startPoint.Point == StartPoint.PointLocation.ReferenceByName)
                         {
                             if (startPoint.Name.Equals(mapPoint.name))
                             {

@@ -181,7 +181,7 @@ namespace Game.UI
                 UIDebug.LogOnScreenWarning("City Map point '" + mapPoint.name + "' doesn't have a start point configured.", mapPoint, UIDebug.Department.Design, 10.0f);
             }
 
-            if (mapPoint.StartPoint.Point == StartPointType.String)
+            if (mapPoint.StartPoint.Point == StartPoint.PointLocation.ReferenceByName)
             {
                 GameState.PlayerCharacter.SetStartPoint(mapPoint.StartPoint.Name, mapPoint);
             }

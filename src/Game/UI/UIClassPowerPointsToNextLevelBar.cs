@@ -59,7 +59,7 @@ namespace Game.UI
             }
             else if (ParentCreationSelector != null)
             {
-                CharacterStats character = ParentCreationSelector.SelectedObject;
+                CharacterCreationCharacter character = ParentCreationSelector.SelectedObject;
                 CharacterClassLevelData classLevelData;
                 if (character.AllClassLevelData.TryGetValue(selection, out classLevelData))
                 {

@@ -1,9 +1,20 @@
+/*
+ * The row of colour swatches that opens under a colour picker; Hide closes it.
+ */
 using Onyx;
-using UnityEngine;
 
 namespace Game.UI
 {
 	public class UIColorSelectorLine : OnyxBehavior
 	{
+		public void Show()
+		{
+			gameObject.SetActive(true);
+		}
+
+		public void Hide()
+		{
+			gameObject.SetActive(false);
+		}
 	}
 }

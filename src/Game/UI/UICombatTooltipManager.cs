@@ -1,9 +1,12 @@
+/*
+ * Combat tooltips over characters; ShowAbilityTooltips adds the ability being used to them.
+ */
 using Onyx;
-using UnityEngine;
 
 namespace Game.UI
 {
-	public static class UICombatTooltipManager
+	public class UICombatTooltipManager : SingletonBehavior<UICombatTooltipManager>
 	{
+		public bool ShowAbilityTooltips;
 	}
 }

@@ -181,7 +181,7 @@ namespace Game.UI
 					ContinueButton.SetOverridePressed(false, true);
 				}
 			}
-			else if(GameInput.NumberPressed > 0 && UISingletonHudWindow<UIScriptedInteractionManager>.Instance.InteractionManager.RequirementMode == RequirementMode.Normal)
+			else if(GameInput.NumberPressed > 0 && UISingletonHudWindow<UIScriptedInteractionManager>.Instance.InteractionManager.RequirementMode == UIInteractionManager.RequirementType.None)
 			{
 				PlayerKeyInput(GameInput.NumberPressed - 1);
 				GameInput.HandleNumberPressed();

@@ -1,9 +1,21 @@
+/*
+ * The film-style borders shown while the player watches a conversation between others; Hide
+ * removes them.
+ */
 using Onyx;
-using UnityEngine;
 
 namespace Game.UI
 {
-	public static class UIConversationWatcherMovie
+	public class UIConversationWatcherMovie : SingletonBehavior<UIConversationWatcherMovie>
 	{
+		public void Show()
+		{
+			gameObject.SetActive(true);
+		}
+
+		public void Hide()
+		{
+			gameObject.SetActive(false);
+		}
 	}
 }

@@ -13,7 +13,7 @@ namespace Game.UI
 
 		private UITexture m_texture;
 
-		public string Path { get { return m_path; } }
+		public string Path { get { return m_path; } set { SetPath(value); } }
 
 		protected override void OnyxEnable()
 		{

@@ -73,7 +73,7 @@ namespace Game.UI
 			// Walks every type below MAX and tests bit (int)type of the flags, so flags with only
 			// the Size bit set register just the Size dependency; UnregisterDependent uses the
 			// same mapping.
-			for( DependencyType type = DependencyType.Position; type < DependencyType.MAX; type++ )
+			for( DependencyType type = DependencyType.Position; type < DependencyType.Count; type++ )
 			{
 				DependencyTypeFlags flag = (DependencyTypeFlags)( 1 << (int)type );
 				
@@ -91,7 +91,7 @@ namespace Game.UI
 		
 		public static void UnregisterDependent( this IUILayoutComponent self, IUILayoutComponent layout, DependencyTypeFlags flags )
 		{
-			for( DependencyType type = DependencyType.Position; type < DependencyType.MAX; type++ )
+			for( DependencyType type = DependencyType.Position; type < DependencyType.Count; type++ )
 			{
 				DependencyTypeFlags flag = (DependencyTypeFlags)( 1 << (int)type );
 

@@ -1,9 +1,38 @@
+/*
+ * The popup row of formation buttons on the action bar: Toggle opens or closes it; a click on one
+ * of its buttons closes it; hovering keeps it open.
+ */
 using Onyx;
 using UnityEngine;
 
 namespace Game.UI
 {
-	public static class UIFormationSet
+	public class UIFormationSet : SingletonBehavior<UIFormationSet>
 	{
+		public GameObject Content;
+
+		public bool IsOpen { get { return Content ? Content.activeSelf : gameObject.activeSelf; } }
+		public bool ChildHovered { get; private set; }
+
+		public void Toggle()
+		{
+			SetOpen(!IsOpen);
+		}
+
+		private void SetOpen(bool open)
+		{
+			if (Content)
+				Content.SetActive(open);
+		}
+
+		public void OnChildClick(GameObject child)
+		{
+			SetOpen(false);
+		}
+
+		public void OnChildHover(GameObject child, bool over)
+		{
+			ChildHovered = over;
+		}
 	}
 }

@@ -1,9 +1,21 @@
+/*
+ * The formations window: the positions of the party in the chosen formation, which the player can
+ * edit for the custom ones.
+ */
 using Onyx;
-using UnityEngine;
 
 namespace Game.UI
 {
-	public class UIFormationsManager : OnyxBehavior
+	public class UIFormationsManager : UISingletonHudWindow<UIFormationsManager>
 	{
+		public int ShownFormation { get; private set; } = -1;
+
+		public void ShowFormation(int formation)
+		{
+			ShownFormation = formation;
+			if (FormationManager.Instance)
+				FormationManager.Instance.CurrentFormationIndex = formation;
+			ShowWindow();
+		}
 	}
 }

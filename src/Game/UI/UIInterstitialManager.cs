@@ -1,9 +1,20 @@
+/*
+ * The interstitial window: a full-screen page of text and picture between chapters of the story.
+ */
 using Onyx;
-using UnityEngine;
+using TMPro;
 
 namespace Game.UI
 {
-	public class UIInterstitialManager : OnyxBehavior
+	public class UIInterstitialManager : UISingletonHudWindow<UIInterstitialManager>
 	{
+		public TMP_Text TextLabel;
+
+		public void Show(string text)
+		{
+			if (TextLabel)
+				TextLabel.text = text;
+			ShowWindow();
+		}
 	}
 }

@@ -43,7 +43,7 @@ namespace Game.UI
 				// Make sure it exists, then update.
 				if (iconSprite && SingletonBehavior<UIAtlasManager>.Instance)
 				{
-					ShipCrewJobData jobData = CustomGameDataLookup.GetShipCrewJobDataObject(JobType);
+					GameData.ShipCrewJobGameData jobData = CustomGameDataLookup.GetShipCrewJobDataObject(JobType);
 					jobData.GetSpriteIcon().CopyDataToSprite(iconSprite);
 				}
 			}

@@ -1,9 +1,26 @@
+/*
+ * The tooltip of a locked door or container: the lock's difficulty and the party's best chance of
+ * opening it.
+ */
 using Onyx;
-using UnityEngine;
+using TMPro;
 
 namespace Game.UI
 {
-	public static class UILockedDoorTooltip
+	public class UILockedDoorTooltip : SingletonBehavior<UILockedDoorTooltip>
 	{
+		public TMP_Text TextLabel;
+
+		public void Show(string text)
+		{
+			if (TextLabel)
+				TextLabel.text = text;
+			gameObject.SetActive(true);
+		}
+
+		public void Hide()
+		{
+			gameObject.SetActive(false);
+		}
 	}
 }

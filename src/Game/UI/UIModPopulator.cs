@@ -50,7 +50,7 @@ namespace Game.UI
             // the first row.
             foreach(var mod in ModManager.GetAllModData())
             {
-                if (mod.Exists && mod.Manifest.ContentType == DLCType.None)
+                if (mod.Exists && mod.Manifest.ContentType == UserGeneratedContentType.Mod)
                 {
                     UIModItem item = ActivateClone<UIModItem>();
                     item.Load(mod, index);

@@ -2,6 +2,7 @@
  * Plays a full-screen movie (resting, endings) in a window; ForMode names the movie. There is no
  * video here, so a shown movie ends on the next frame.
  */
+using Game.GameData;
 using Onyx;
 using UnityEngine;
 

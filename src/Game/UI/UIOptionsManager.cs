@@ -22,6 +22,7 @@ namespace Game.UI
 		public GameObject GameModeContent;
 
 		public OptionsMenuLayout MenuLayout { get; private set; }
+		public bool InGame { get { return MenuLayout == OptionsMenuLayout.InGame; } }
 		public bool ShowingGameMode { get; private set; }
 
 		/// The options the window's controls edit.

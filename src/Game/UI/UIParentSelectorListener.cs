@@ -80,7 +80,7 @@ namespace Game.UI
 
 		/// For components that don't derive from the listener: binds the field to the nearest
 		/// selector above the transform (unless already bound) and calls back on each change.
-		public static void FindAndSubscribe(ref ISelectAnObject<T> selector, Transform transform, System.Action onChanged, bool required)
+		public static void FindAndSubscribe(ref ISelectAnObject<T> selector, Transform transform, System.Action onChanged, bool required = true)
 		{
 			if (selector == null)
 			{

@@ -4,6 +4,7 @@
  * second class switches to a combined title that is built from a hybrid adjective and both class
  * names. The gender selects the localized form of each name.
  */
+using StaticString = Game.GuiStrings;
 using Onyx;
 
 using UnityEngine;

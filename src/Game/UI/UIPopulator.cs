@@ -160,7 +160,7 @@ namespace Game.UI
 		protected virtual void DeinitClone(GameObject clone)
 		{ }
 
-		public void Populate(int items)
+		public void Populate(int items = 0)
 		{
 			Init();
 			int index = 0;

@@ -23,7 +23,7 @@ namespace Game.UI
 
 			switch (ShipAttribute)
 			{
-				case ShipAttributeType.MaxHealth:
+				case ShipAttributeType.HullHealth:
 					//maxhealth strings are plural.
 					m_Label.text = GuiStringTable.Format(3702, IntUtils.ToStringObfuscate(attributeAmount, "#0"));
 					break;

@@ -29,7 +29,7 @@ namespace Game.UI
 						ResourceManager.DestroyGameObject(childUi.gameObject);
 					}
 				}
-				else if (childUi.ShipUpgradeSlot != ShipUpgradeType.None && !childUi.ShipUpgradeSlot.IsCannonSlot())
+				else if (childUi.ShipUpgradeSlot != ShipUpgradeSlotType.None && !childUi.ShipUpgradeSlot.IsCannonSlot())
 				{
 					// keep only cannons
 					ResourceManager.DestroyGameObject(childUi.gameObject);

@@ -200,7 +200,7 @@ namespace Game.UI
 
             if (this.ParentSelector != null && this.ParentSelector.SelectedObject != null && !this.ParentSelector.SelectedObject.IsPlayerShip)
             {
-                if (supplyType == AbstractedShipSupplyType.Supply && shipSupplyType == ShipSupplyType.Supplies)
+                if (supplyType == AbstractedShipSupplyType.Supply && shipSupplyType == ShipSupplyType.Ammunition)
                 {
                     if (SingletonBehavior<ShipDuelManager>.Instance != null &&
                         SingletonBehavior<ShipDuelManager>.Instance.CurrentState != null)

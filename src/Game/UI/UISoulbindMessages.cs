@@ -1,3 +1,4 @@
+using GuiDataStringIds = Game.GuiStrings;
 using Game.GameData;
 using Onyx;
 using System;

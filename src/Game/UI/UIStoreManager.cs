@@ -24,6 +24,12 @@ namespace Game.UI
 
 			private PartyInventoryType m_viewing;
 
+			/// The player chose which party inventory shows beside the goods.
+			public void ChangePlayerViewing(PartyInventoryType viewing)
+			{
+				ViewingPage = viewing;
+			}
+
 			public PartyInventoryType ViewingPage
 			{
 				get { return m_viewing; }

@@ -1,9 +1,24 @@
+/*
+ * The window in which the player picks a companion for a stronghold task; choosing one closes it.
+ */
+using System;
 using Onyx;
 using UnityEngine;
 
 namespace Game.UI
 {
-	public class UIStrongholdCompanionPicker : OnyxBehavior
+	public class UIStrongholdCompanionPicker : UISingletonHudWindow<UIStrongholdCompanionPicker>
 	{
+		public event Action<GameObject> OnCompanionPicked;
+
+		public GameObject Selected { get; private set; }
+
+		public void Select(GameObject partyMember)
+		{
+			Selected = partyMember;
+			if (OnCompanionPicked != null)
+				OnCompanionPicked(partyMember);
+			HideWindow(true);
+		}
 	}
 }

@@ -74,7 +74,7 @@ namespace Game.UI
 		private void HandleInput()
 		{
 			// A MappedControl of INVALID selects CustomControl instead.
-			if (this.MappedControl != MappedControl.INVALID)
+			if (this.MappedControl != MappedControl.NONE)
 			{
 				if (GameInput.GetControlDown(this.MappedControl, true))
 				{

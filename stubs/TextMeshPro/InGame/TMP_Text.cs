@@ -48,6 +48,8 @@ namespace TMPro
 
 		public float fontSize { get { return m_fontSize; } set { m_fontSize = value; } }
 
+		public TMP_FontAsset font { get; set; }
+
 		public FontStyles fontStyle { get { return m_fontStyle; } set { m_fontStyle = value; } }
 
 		public Material fontMaterial { get { return m_fontMaterial; } set { m_fontMaterial = value; } }

@@ -29,9 +29,11 @@ namespace UnityEngine
         public static float GetAxisRaw(string axisName) => 0f;
     }
 
+    public enum CursorLockMode { None, Locked, Confined }
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
+        public static CursorLockMode lockState { get; set; }
     }
 
     public struct Resolution

@@ -162,7 +162,9 @@ namespace UnityEngine
         public Vector3[] vertices { get => (Vector3[])m_vertices.Clone(); set => m_vertices = (Vector3[])value.Clone(); }
         public int vertexCount => m_vertices.Length;
         public Vector3[] normals { get; set; } = new Vector3[0];
-        public Vector2[] uv { get; set; } = new Vector2[0];
+        Dictionary<int, Vector2[]> m_uvs = new Dictionary<int, Vector2[]>();
+        public Vector2[] uv { get => m_uvs.TryGetValue(0, out Vector2[] v) ? v : new Vector2[0]; set => m_uvs[0] = value; }
+        public void SetUVs(int channel, List<Vector2> uvs) => m_uvs[channel] = uvs.ToArray();
         public Color[] colors { get; set; } = new Color[0];
         public BoneWeight[] boneWeights { get; set; } = new BoneWeight[0];
         public Matrix4x4[] bindposes { get; set; } = new Matrix4x4[0];
@@ -183,11 +185,11 @@ namespace UnityEngine
             return new Mesh
             {
                 name = name + " Instance", m_vertices = m_vertices, m_submeshes = Array.ConvertAll(m_submeshes, s => (int[])s.Clone()), normals = normals,
-                uv = uv, colors = colors, boneWeights = boneWeights, bindposes = bindposes, bounds = bounds
+                m_uvs = new Dictionary<int, Vector2[]>(m_uvs), colors = colors, boneWeights = boneWeights, bindposes = bindposes, bounds = bounds
             };
         }
         public void SetVertices(List<Vector3> inVertices) => m_vertices = inVertices.ToArray();
-        public void Clear() { m_vertices = new Vector3[0]; m_submeshes = new[] { new int[0] }; normals = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; bounds = default; }
+        public void Clear() { m_vertices = new Vector3[0]; m_submeshes = new[] { new int[0] }; normals = new Vector3[0]; m_uvs.Clear(); colors = new Color[0]; bounds = default; }
         public void RecalculateBounds()
         {
             if (m_vertices.Length == 0) { bounds = default; return; }
