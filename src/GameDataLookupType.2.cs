@@ -620,7 +620,7 @@ public abstract class GameDataLookupType<DataType, BundleType> : GameDataLookupT
             }
             else
             {
-                DataType result = bundle.FindDataObjectById(entry.ID);
+                DataType result = bundle.LookupTable.TryGetValue(entry.ID, out DataType found) ? found : null;
                 if (result != null)
                 {
                     m_gameDataCache[entry.ID] = result;

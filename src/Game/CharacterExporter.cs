@@ -289,7 +289,7 @@ namespace Game
 			var equipment = character.GetComponent<Equipment>();
 			if(equipment != null)
 			{
-				foreach(var item in equipment.CurrentItems)
+				foreach(Equippable item in equipment.CurrentItems)
 				{
 					if(item.ItemData.IsQuestItem || item.EquippableGameData.RestrictedToPlayer)
 					{

@@ -1060,7 +1060,7 @@ public partial class CharacterStats : OnyxBehavior, IPersistentData, IPersistent
         get
         {
             // Check accrued resources
-            List<AccruedResourceTrait> abilities = AbilityList.FindAbilitiesByType<AccruedResourceTrait>();
+            IEnumerable<AccruedResourceTrait> abilities = AbilityList.FindAbilitiesByType<AccruedResourceTrait>();
             foreach (AccruedResourceTrait abl in abilities)
             {
                 if (abl.GetResource() < abl.GetResourceMax())

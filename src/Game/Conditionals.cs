@@ -718,7 +718,7 @@ namespace Game
 			AIController character = Scripts.TryGetComponentByGuid<AIController>(objectGuid);
 
 			if (character != null &&
-				character.ScriptedBehavior == GameData.AIBehaviorType.None &&
+				character.ScriptedBehavior == GameData.ScriptedBehaviorType.None &&
 				character.AISchedule.DesiredDestinationObjectGuid != Guid.Empty &&
 				character.AISchedule.DesiredDestinationObjectGuid == character.ScheduleInteractionObjects.InteractionObjects[timeSliceIndex].InteractionObjectGuid)
 			{

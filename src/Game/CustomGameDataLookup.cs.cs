@@ -147,7 +147,7 @@ namespace Game
         public static WeaponTypeGameData GetWeaponTypeGameDataObject(this WeaponType weaponType)
         {
             WeaponTypeDataPredicateWeaponTypeParameter = weaponType;
-            WeaponTypeGameData wtgd = ResourceManager.GetFirstGameDataObject(WeaponTypeDataPredicate);
+            WeaponTypeGameData wtgd = ResourceManager.GetFirstGameDataObject<WeaponTypeGameData>(WeaponTypeDataPredicate);
 
             if (wtgd == null)
             {
@@ -162,7 +162,7 @@ namespace Game
         public static MaterialReplacementGameData GetMaterialReplacementGameDataObject(string materialReplacementName)
         {
             MaterialReplacementDataPredicateNameParameter = materialReplacementName;
-            MaterialReplacementGameData mrgd = ResourceManager.GetFirstGameDataObject(MaterialReplacementDataPredicate);
+            MaterialReplacementGameData mrgd = ResourceManager.GetFirstGameDataObject<MaterialReplacementGameData>(MaterialReplacementDataPredicate);
             return mrgd;
         }
 
@@ -312,7 +312,7 @@ namespace Game
         public static ShipSupplyGameData GetShipSupplyDataObject(ShipSupplyType supplyType)
         {
             ShipSupplyDataPredicateTypeParameter = supplyType;
-            ShipSupplyGameData ssgd = ResourceManager.GetFirstGameDataObject(ShipSupplyDataPredicate);
+            ShipSupplyGameData ssgd = ResourceManager.GetFirstGameDataObject<ShipSupplyGameData>(ShipSupplyDataPredicate);
             return ssgd;
         }
 

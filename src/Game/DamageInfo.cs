@@ -37,9 +37,9 @@ namespace Game
         public StatBreakdown DefenseRatingBreakdown;
         public StatBreakdown DamageBreakdown;
         public AdjustedValue PenetrationRating;
-        public StatBreakdown PenetrationBreakdown;
+        public StatBreakdown PenetrationRatingBreakdown;
         public AdjustedValue ArmorRating;
-        public StatBreakdown ArmorBreakdown;
+        public StatBreakdown ArmorRatingBreakdown;
 
         public float FinalAdjustedDamage;
         public float ArmorAdjustedDamage;
@@ -147,8 +147,8 @@ namespace Game
         public void RememberAccuracy(int accuracy, StatBreakdown breakdown) { AccuracyRating = accuracy; AccuracyRatingBreakdown = breakdown; }
         public void RememberDefense(int defense, StatBreakdown breakdown) { DefenseRating = defense; DefenseRatingBreakdown = breakdown; }
         public void RememberDamage(StatBreakdown breakdown) { DamageBreakdown = breakdown; }
-        public void RememberPenetrationRating(AdjustedValue penetration, StatBreakdown breakdown) { PenetrationRating = penetration; PenetrationBreakdown = breakdown; }
-        public void RememberArmorRating(AdjustedValue armor, StatBreakdown breakdown) { ArmorRating = armor; ArmorBreakdown = breakdown; }
+        public void RememberPenetrationRating(AdjustedValue penetration, StatBreakdown breakdown) { PenetrationRating = penetration; PenetrationRatingBreakdown = breakdown; }
+        public void RememberArmorRating(AdjustedValue armor, StatBreakdown breakdown) { ArmorRating = armor; ArmorRatingBreakdown = breakdown; }
 
         public float GetHitTypeDamageMultiplier()
         {

@@ -17,7 +17,7 @@ using UnityEngine;
 
 namespace Game
 {
-    public class Equipment : OnyxBehavior, IPersistentData, IPersistentDataJson
+    public class Equipment : OnyxBehavior, IPersistentData, IPersistentDataJson, IEnumerable<Equippable>
     {
         public static readonly Guid TypeID = new Guid("0f1b8d4a-6c2e-4b7a-9d3f-5e8a1c2b7d64");
         public const int SaveVersion = 2;
@@ -151,6 +151,25 @@ namespace Game
                 if (other != null && other != equippable && other.EquipmentType == equippable.EquipmentType) return true;
             }
             return false;
+        }
+
+        /// <summary>The equipped items: the worn ones and those in every weapon set.</summary>
+        public IEnumerator<Equippable> GetEnumerator()
+        {
+            foreach (Item item in CurrentItems)
+            {
+                Equippable equippable = item as Equippable;
+                if (equippable != null) yield return equippable;
+            }
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
+
+        public int GetItemCount(ItemGameData itemData)
+        {
+            int count = 0;
+            foreach (Equippable equippable in this) if (equippable.IsInstanceOf(itemData)) count++;
+            return count;
         }
 
         public bool IsSlotLocked(EquipmentSlot slot) { return m_lockedSlots.Contains(slot); }

@@ -36,6 +36,9 @@ namespace Game
         public SelectionCircle SelectionCircle;
 
         /// <summary>Raised with the character and its new team whenever its team changes.</summary>
+        /// <summary>Raised with the material the selection circle should now use.</summary>
+        public event Action<Material> OnSelectionCircleMaterialChanged;
+
         public OnyxEvent<GameObject, TeamGameData> OnFactionChanged = new OnyxEvent<GameObject, TeamGameData>();
 
         public AIController AIController { get; private set; }
@@ -43,6 +46,8 @@ namespace Game
         public Health Health { get; private set; }
         public Destructible Destructible { get; private set; }
         public Mover Mover { get; private set; }
+        public PartyMember PartyMember { get; private set; }
+        public AnimationController AnimationController { get; private set; }
         public SummonedCharacter SummonedCharacter { get; private set; }
 
         /// <summary>The team the character was given, whatever it fights for now.</summary>
@@ -89,6 +94,8 @@ namespace Game
             Health = GetComponent<Health>();
             Destructible = GetComponent<Destructible>();
             Mover = GetComponent<Mover>();
+            PartyMember = GetComponent<PartyMember>();
+            AnimationController = GetComponent<AnimationController>();
             SummonedCharacter = GetComponent<SummonedCharacter>();
         }
 

@@ -379,7 +379,7 @@ namespace Game
 			CreateFogDensityBuffersIfNecessary(cam);		
 
 			// Write fog density of volumes to alpha channel
-			Graphics.SetRenderTarget(m_fogDensityRT);
+			UnityEngine.Graphics.SetRenderTarget(m_fogDensityRT);
 			GL.Clear(true, true, Color.black, 0.0f);
 
 			// First draw the backfaces
@@ -387,7 +387,7 @@ namespace Game
 			DrawVolumes();
 
 			// Then front faces
-			Graphics.SetRenderTarget(m_fogDensityRT);
+			UnityEngine.Graphics.SetRenderTarget(m_fogDensityRT);
 			GL.Clear(true, false, Color.black);
 
 			m_fogDensityMaterial.SetPass(1);
@@ -477,10 +477,10 @@ namespace Game
 	                enableTemporalSampling ? 1.0f : 0.0f));
 
 
-			Graphics.SetRenderTarget(m_fogRT[m_currentBufferIndex]);
+			UnityEngine.Graphics.SetRenderTarget(m_fogRT[m_currentBufferIndex]);
 			GL.Clear(false, true, new Color(0.0f, 0.0f, 0.0f, 0.0f));
 
-			Graphics.Blit(null, m_fogRT[m_currentBufferIndex], fogMat, 0);
+			UnityEngine.Graphics.Blit(null, m_fogRT[m_currentBufferIndex], fogMat, 0);
 		}
 
 		public void GatherFog()
@@ -490,7 +490,7 @@ namespace Game
 			Material fogMat = FogMaterial;
 
 			// Ensure render target is restored
-			Graphics.SetRenderTarget(origRT);
+			UnityEngine.Graphics.SetRenderTarget(origRT);
 
 			float offsetX = 1.0f / m_fogBlurRT[0].width;
 			float offsetY = 1.0f / m_fogBlurRT[0].height;
@@ -501,15 +501,15 @@ namespace Game
 			fogMat.SetVector(m_BlurParamsId, new Vector4(0.0f, offsetY, 0.0f, 0.0f));
 			fogMat.mainTexture = m_fogRT[inputBufferIndex];
 			
-			Graphics.SetRenderTarget(m_fogBlurRT[outputBufferIndex]);
+			UnityEngine.Graphics.SetRenderTarget(m_fogBlurRT[outputBufferIndex]);
 			Blit(fogMat, 1);
 
-			Graphics.SetRenderTarget(origRT);
+			UnityEngine.Graphics.SetRenderTarget(origRT);
 		
 			fogMat.SetVector(m_BlurParamsId, new Vector4(offsetX, 0.0f, 0.0f, 0.0f));
 			fogMat.mainTexture = m_fogBlurRT[outputBufferIndex];
 
-			Graphics.SetRenderTarget(m_fogBlurRT[inputBufferIndex], 0);
+			UnityEngine.Graphics.SetRenderTarget(m_fogBlurRT[inputBufferIndex], 0);
 			Blit(fogMat, 1);
 		}
 
@@ -581,11 +581,11 @@ namespace Game
 				FogVolume fogVolume = m_fogVolumes[i];
 				if (fogVolume.type == FogVolumeType.Box)
 				{
-					Graphics.DrawMeshNow(m_cubeMesh, fogVolume.transform.localToWorldMatrix);
+					UnityEngine.Graphics.DrawMeshNow(m_cubeMesh, fogVolume.transform.localToWorldMatrix);
 				}
 				else if (fogVolume.type == FogVolumeType.Sphere)
 				{
-					Graphics.DrawMeshNow(m_sphereMesh, fogVolume.transform.localToWorldMatrix);
+					UnityEngine.Graphics.DrawMeshNow(m_sphereMesh, fogVolume.transform.localToWorldMatrix);
 				}
 			}
 		}

@@ -1,15 +1,15 @@
 /*
- * Highlights a character.
+ * Highlights a character or object: when the cursor is over it, when a lasso drag is about to
+ * select or deselect it, and when the scene hides it (then it is drawn as an outline).
  */
-using System;
-using System.Collections.Generic;
-using Game.GameData;
 using Onyx;
-using UnityEngine;
 
 namespace Game
 {
     public class HighlightCharacter : OnyxBehavior
     {
+        public bool LassoSelected;
+        public bool LassoDeselected;
+        public bool OccludedByScene;
     }
 }

@@ -628,7 +628,7 @@ namespace Game
 
 			Item newItem = null; // invalid item
 
-			var owner = StoredInventory; // for debugging
+			object owner = StoredInventory; // for debugging
 			if(StoredInventory is EquipmentSet)
 			{
 				owner = ((EquipmentSet)StoredInventory).Owner; // for debugging

@@ -46,6 +46,8 @@ namespace Game
         public GameObject TargetWaypoint;
         public bool WillStopAtGoal = true;
         public bool WillPlayEffectInSlog = true;
+        /// <summary>The player asked this character to walk rather than run.</summary>
+        public bool UserActivatedForceWalk;
         public int NavMeshAreaMask = NavMesh.AllAreas;
         public int NavMeshLayerMask = -1;
 
@@ -115,7 +117,7 @@ namespace Game
         public Vector3 NextCorner { get { return m_nextCorner < m_route.Count ? m_route[m_nextCorner] : m_goal; } }
         public Vector3 FinalCorner { get { return m_route.Count > 0 ? m_route[m_route.Count - 1] : m_goal; } }
         public float PathDistance { get { return m_path.PathDistance; } }
-        private bool UsingRunSpeed { get { return m_useRun && !(m_slogCount > 0 && m_slogForceWalk); } }
+        private bool UsingRunSpeed { get { return m_useRun && !UserActivatedForceWalk && !(m_slogCount > 0 && m_slogForceWalk); } }
 
         // Public so that the phantom mover pool can switch a pooled mover on and off.
         public new void OnEnable()

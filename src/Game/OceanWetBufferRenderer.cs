@@ -131,7 +131,7 @@ namespace Game
 			m_wetBufferMaterial.SetTexture( m_WetBuffer, Texture2D.blackTexture );
 
 			int wetBufferIndex = 0;
-			Graphics.SetRenderTarget(m_wetBuffers[wetBufferIndex]);
+			UnityEngine.Graphics.SetRenderTarget(m_wetBuffers[wetBufferIndex]);
 			Blit( m_wetBufferMaterial, 0 );
 
 			// do the blurs
@@ -224,7 +224,7 @@ namespace Game
 			Ceto.Ocean ocean = Ceto.Ocean.Instance;
 
 			RenderTexture currentRt = RenderTexture.active;
-			Graphics.SetRenderTarget( currentRt );			
+			UnityEngine.Graphics.SetRenderTarget( currentRt );			
 
 			// The reciprocal size turns pixel offsets into UV steps, so a 960-wide buffer gives
 			// 1/960.
@@ -244,14 +244,14 @@ namespace Game
 			m_foamBlurMaterial.SetVectorArray( m_BlurOffsets, m_horizontalBlurOffsets);
 
 			m_foamBlurMaterial.mainTexture = m_wetBuffers[sourceBuffer];
-			Graphics.SetRenderTarget( m_wetBuffers[targetBuffer] );
+			UnityEngine.Graphics.SetRenderTarget( m_wetBuffers[targetBuffer] );
 			Blit( m_foamBlurMaterial, 0 );
 
-			Graphics.SetRenderTarget( currentRt );
+			UnityEngine.Graphics.SetRenderTarget( currentRt );
 			m_foamBlurMaterial.SetVector( m_BlurParams, new Vector4(weight0,weight1,blurAmount,blurDepthFalloff) );
 			m_foamBlurMaterial.SetVectorArray( m_BlurOffsets, m_verticalBlurOffsets);
 			m_foamBlurMaterial.mainTexture = m_wetBuffers[targetBuffer];
-			Graphics.SetRenderTarget( m_wetBuffers[sourceBuffer], 0 );
+			UnityEngine.Graphics.SetRenderTarget( m_wetBuffers[sourceBuffer], 0 );
 			Blit( m_foamBlurMaterial, 0 );
 		}
 

@@ -75,7 +75,7 @@ namespace Game
 
 			if (null == m_fog || !m_fog.isActiveAndEnabled)
 			{
-				Graphics.Blit(source, destination);
+				UnityEngine.Graphics.Blit(source, destination);
 				return;
 			}
 
@@ -85,7 +85,7 @@ namespace Game
 
 			if (m_fog.debugShowFog)
 			{
-				Graphics.Blit(m_fog.CurrentFogRT, destination);
+				UnityEngine.Graphics.Blit(m_fog.CurrentFogRT, destination);
 				return;
 			}
 
@@ -93,7 +93,7 @@ namespace Game
 			SetDepthFogShaderParameters();
 			mat.SetTexture("_FogVolumeTex", m_fog.CurrentFogRT);
 			mat.SetInt("_DebugModeUpSample", (int)m_fog.debugModeUpsample);
-			Graphics.Blit(source, destination, mat, 2);
+			UnityEngine.Graphics.Blit(source, destination, mat, 2);
 		}
 
 		// **********************************************************

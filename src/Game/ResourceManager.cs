@@ -600,7 +600,7 @@ namespace Game
 			}
 
 			// For mods we use the partial version of the load
-			List<string> modPaths = ModManager.GetAbsoluteModPaths( ModLoadType.AffectsGameplay );
+			IList<string> modPaths = ModManager.GetAbsoluteModPaths( ModLoadType.AffectsGameplay );
 			for( int m = 0, modCount = modPaths.Count; m < modCount; ++m )
 			{
 				string modPath = modPaths[ m ];

@@ -168,7 +168,7 @@ namespace Game
 
 			for (int i = 0; i < numMipMaps; ++i)
 			{
-				Graphics.SetRenderTarget(temp);
+				UnityEngine.Graphics.SetRenderTarget(temp);
 
 				// The horizontal pass reads the level above, so i = 3 samples mip 2 and writes mip
 				// 3 of m_glossy[1]; at i = 0 it reads the source.
@@ -189,11 +189,11 @@ namespace Game
 					m_glossyBlurMaterial.mainTexture = m_glossy[0];
 				}
 				//render to mip level i from the buffer
-				Graphics.SetRenderTarget(m_glossy[1], i);
+				UnityEngine.Graphics.SetRenderTarget(m_glossy[1], i);
 				Blit(m_glossyBlurMaterial, 0);//blur horizontal
 
 				//Vertical pass
-				Graphics.SetRenderTarget(temp);
+				UnityEngine.Graphics.SetRenderTarget(temp);
 				// The vertical pass reads the horizontal result at the same level i, so its texel
 				// size uses level i.
 				pixelWidth = 1f / (m_glossy[0].width >> i);
@@ -202,7 +202,7 @@ namespace Game
 				m_glossyBlurMaterial.mainTexture = m_glossy[1];
 
 				//render to mip level i
-				Graphics.SetRenderTarget(m_glossy[0], i);
+				UnityEngine.Graphics.SetRenderTarget(m_glossy[0], i);
 				Blit(m_glossyBlurMaterial, 1);//blur vertical
 			}
 		}

@@ -125,7 +125,7 @@ namespace Game
 		public float GetDamageSoundJumpstart()
 		{
 			float shipDistance = SingletonBehavior<ShipDuelManager>.Instance.CurrentState.Distance;
-			return ShipDuelSettingsGameData.Instance.DamageEventJumpstart.GetValueForThreshold( shipDistance );
+			return ThresholdValue.GetValueForThreshold( ShipDuelSettingsGameData.Instance.DamageEventJumpstart, shipDistance );
 		}
 
 		public void PlayDamageSound()

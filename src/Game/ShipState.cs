@@ -2070,8 +2070,8 @@ namespace Game
 
         public int GetAdvantageBonus(StatBreakdown breakdown = null)
         {
-            int num = StatBreakdown.AddAdditiveBonus(breakdown, (float)this.GetCaptainTrait().CaptainAdvantageBonus, this.GetCaptainTrait()) + StatBreakdown.AddAdditiveBonus(breakdown, (float)this.GetAttribute(ShipAttributeType.CombatSpeed, null), CustomGameDataLookup.GetShipAttributeGameDataObject(ShipAttributeType.CombatSpeed));
-            return num + StatBreakdown.AddAdditiveBonus(breakdown, (float)this.Configuration.GetCaptainTrait().Rank, StringTableType.Gui, 373);
+            int num = (int)StatBreakdown.AddAdditiveBonus(breakdown, (float)this.GetCaptainTrait().CaptainAdvantageBonus, this.GetCaptainTrait()) + (int)StatBreakdown.AddAdditiveBonus(breakdown, (float)this.GetAttribute(ShipAttributeType.CombatSpeed, null), CustomGameDataLookup.GetShipAttributeGameDataObject(ShipAttributeType.CombatSpeed));
+            return num + (int)StatBreakdown.AddAdditiveBonus(breakdown, (float)this.Configuration.GetCaptainTrait().Rank, StringTableType.Gui, 373);
         }
 
         public ShipType GetShipType()

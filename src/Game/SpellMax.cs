@@ -26,8 +26,8 @@ namespace Game
         {
             int retVal = 0;
 
-            CharacterClassGameData[] allClasses = CustomGameDataLookup.GetAllClasses();
-            for (int i = 0; i < allClasses.Length; i++)
+            var allClasses = CustomGameDataLookup.GetAllClasses();
+            for (int i = 0; i < allClasses.Count; i++)
             {
                 if (caster.HasClass(allClasses[i]))
                 {

@@ -175,7 +175,7 @@ namespace Game
             m_nameObject = displayName;
         }
 
-        public StatBreakdown(StringTableType statNameTable, int statNameId) : this(statNameTable, statNameId, StringTableType.Gui, -1, String.Empty)
+        public StatBreakdown(StringTableType statNameTable, int statNameId = -1) : this(statNameTable, statNameId, StringTableType.Gui, -1, String.Empty)
         {
         }
 

@@ -1307,7 +1307,7 @@ namespace Game
         float num = this.TimeActive - timeActive;
         this.IntervalTimer = Mathf.Max(0.0f, num - this.EffectiveIntervalRate);
       }
-      if (this.IsTargetInTacticalCombat && this.m_timeType >= TimeType.GameTime)
+      if (this.IsTargetInTacticalCombat && this.m_timeType == TimeType.GameTime)
         return;
       this.CheckExpiration();
     }

@@ -8,7 +8,7 @@ namespace Game
 {
 	public static class TransformUtils
 	{
-		public static int GetGenericRandomSeed(Transform transform)
+		public static int GetGenericRandomSeed(this Transform transform)
 		{
 			Vector3 p = transform.position;
 			unchecked

@@ -275,7 +275,7 @@ namespace Game.AI
 		{
 			if(m_target != null)
 				return "Target - " + m_target.name;
-			return "TargetPosition - " + m_targetPosition.ToVector2().ToString();
+			return "TargetPosition - " + Onyx.Math.ToVector2(m_targetPosition).ToString();
 		}
 
 		public virtual bool	GetShouldShoutToAlliesIntermittently()

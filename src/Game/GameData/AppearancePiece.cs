@@ -47,6 +47,14 @@ namespace Game.GameData
 			set { m_modelVisualData = value; }
 		}
 
+		/// <summary>The file name, without folder or extension, of the model this piece shows on the character.</summary>
+		public string GetModelFileName(NPCAppearance appearance, bool useLowPoly)
+		{
+			CharacterModelVisualData data = modelVisualData;
+			string model = data != null ? data.GetModel(appearance != null ? appearance.gender : Gender.Neuter, useLowPoly) : null;
+			return string.IsNullOrEmpty(model) ? string.Empty : System.IO.Path.GetFileNameWithoutExtension(model);
+		}
+
 		public override void Parse(JsonTextReader jsonReader)
 		{
 			while (jsonReader.Read())

@@ -1,7 +1,6 @@
 /*
- * One character's settings in an Encounter: how it emerges (its emerge animation index, the point it
- * emerges at, whether it skips the occlusion effect and scanning while lurking, which it shares with
- * its EmergeController) and where its animal companion appears.
+ * How one character of an encounter appears: the character, where its animal companion spawns,
+ * and how it emerges (from which point, with which animation, whether it scans while lurking).
  */
 using System;
 using UnityEngine;
@@ -11,12 +10,11 @@ namespace Game.GameData
     [Serializable]
     public class EncounterData
     {
-        public int EmergeIndex;
-        public Transform EmergePoint;
-        public bool NoOcclusionEmerge;
-        public bool NoScanDuringLurk;
-
-        [Tooltip("If set, the character's animal companion appears here, apart from the encounter.")]
+        public GameObject Character;
         public Transform AnimalCompanionSpawnPoint;
+        public Transform EmergePoint;
+        public int EmergeIndex = 1;
+        public bool NoOcclusionEmerge = true;
+        public bool NoScanDuringLurk;
     }
 }

@@ -193,9 +193,9 @@ namespace Game.UI
                     // restored, so the display shows black until the first video frame arrives.
                     var lastRenderTexture = RenderTexture.active;
 
-                    Graphics.SetRenderTarget(m_renderTexture);
+                    UnityEngine.Graphics.SetRenderTarget(m_renderTexture);
                     GL.Clear(true, true, Color.black);
-                    Graphics.SetRenderTarget(lastRenderTexture);
+                    UnityEngine.Graphics.SetRenderTarget(lastRenderTexture);
 
                     SetRenderTexture(m_renderTexture);
                 }

@@ -2,7 +2,8 @@
  * The ability bar at the bottom of the HUD: the main row of the selected character's button sets
  * and the rows that open above it from submenu buttons (spells of a level, items, weapon sets...).
  * A submenu opens one row higher than its button's row; hiding a row hides every row above it.
- * Buttons are pooled and reused as the sets change.
+ * The main row is rebuilt whenever the party selection changes. Buttons are pooled and reused as
+ * the sets change.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -12,7 +13,7 @@ using UnityEngine;
 
 namespace Game.UI
 {
-	public class UIAbilityBar : SingletonBehavior<UIAbilityBar>
+	public class UIAbilityBar : SingletonBehavior<UIAbilityBar>, ISelectAnObject<CharacterStats>
 	{
 		[Tooltip("The main row first, then the rows that open above it.")]
 		public UIAbilityBarRow[] Rows = new UIAbilityBarRow[0];
@@ -21,6 +22,13 @@ namespace Game.UI
 		public GameObject ActiveVfxPrefab;
 
 		private readonly List<UIAbilityBarButton> m_pool = new List<UIAbilityBarButton>();
+		private readonly OnyxEvent m_onSelectedObjectChanged = new OnyxEvent();
+		private CharacterStats m_selected;
+
+		/// The character the rows below show (the one selected party member).
+		public CharacterStats SelectedObject { get { return m_selected; } }
+
+		public OnyxEvent OnSelectedObjectChanged { get { return m_onSelectedObjectChanged; } }
 
 		/// The one selected party member the bar shows, or null with none or several selected.
 		public static PartyMember GetSelectedPartyMemberForBars()
@@ -105,7 +113,7 @@ namespace Game.UI
 			else
 			{
 				UIAbilityBarButton prefab = submenu && SubmenuButtonPrefab ? SubmenuButtonPrefab : ButtonPrefab;
-				button = prefab ? Instantiate(prefab) : (submenu ? new GameObject("Button").AddComponent<UIAbilityBarSubmenuButton>() : new GameObject("Button").AddComponent<UIAbilityBarButton>());
+				button = prefab ? Instantiate(prefab, set.transform) : (submenu ? new GameObject("Button").AddComponent<UIAbilityBarSubmenuButton>() : new GameObject("Button").AddComponent<UIAbilityBarButton>());
 			}
 			button.transform.SetParent(set.transform, false);
 			button.gameObject.SetActive(true);
@@ -123,20 +131,45 @@ namespace Game.UI
 
 		public GameObject InstantiateActiveVfx(Transform parent, Vector3 localPosition)
 		{
-			GameObject vfx = ActiveVfxPrefab ? Instantiate(ActiveVfxPrefab) : new GameObject("ActiveVfx");
+			GameObject vfx = ActiveVfxPrefab ? Instantiate(ActiveVfxPrefab, parent) : new GameObject("ActiveVfx");
 			vfx.transform.SetParent(parent, false);
 			vfx.transform.localPosition = localPosition;
 			return vfx;
 		}
 
-		/// The selected character's abilities changed: the rows rebuild their sets.
+		protected override void OnyxEnable()
+		{
+			base.OnyxEnable();
+			PartyManager.OnAnySelectionChanged.Subscribe(RefreshAbilities);
+			RefreshAbilities();
+		}
+
+		protected override void OnyxDisable()
+		{
+			PartyManager.OnAnySelectionChanged.UnsubscribeSafe(RefreshAbilities);
+			base.OnyxDisable();
+		}
+
+		/// Rebuilds the main row for the selection (one character's sets, or the shared sets of
+		/// several) and closes the rows above it.
 		public void RefreshAbilities()
 		{
-			foreach (UIAbilityBarRow row in Rows)
+			if (Rows.Length == 0 || Rows[0] == null)
+				return;
+			HideSubrow(1);
+			PartyMember member = GetSelectedPartyMemberForBars();
+			CharacterStats selected = member != null ? member.GetComponent<CharacterStats>() : null;
+			if (selected != m_selected)
 			{
-				if (row != null && row.gameObject.activeSelf)
-					row.FindParent();
+				m_selected = selected;
+				m_onSelectedObjectChanged.Trigger();
 			}
+			UIAbilityBarRow main = Rows[0];
+			main.Populate(0);
+			if (m_selected != null)
+				main.AddBaseSets();
+			else if (PartyManager.Instance != null && PartyManager.Instance.GetSelectedPartyMembers().Count > 1)
+				main.AddMultiselectionBaseSets();
 		}
 	}
 }

@@ -12,6 +12,11 @@ namespace Game.UI
 {
 	public class UIAiCustomizerManager : UISingletonHudWindow<UIAiCustomizerManager>
 	{
+		public UIAiCustomizerManager()
+		{
+			WindowType = Game.GameData.WindowType.AICustomizer;
+		}
+
 		public class PartyMemberBehaviorSettings
 		{
 			public AIDecisionTreeSelectionType TreeSelectionType;

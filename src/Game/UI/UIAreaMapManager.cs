@@ -8,6 +8,11 @@ namespace Game.UI
 {
 	public class UIAreaMapManager : UISingletonHudWindow<UIAreaMapManager>
 	{
+		public UIAreaMapManager()
+		{
+			WindowType = Game.GameData.WindowType.AreaMap;
+		}
+
 		public float AreaMapWidthFillPercentage = 1f;
 		public float AreaMapHeightFillPercentage = 1f;
 

@@ -14,7 +14,6 @@ using System.Collections.Generic;
 
 using Onyx;
 using Game;
-using GameSettings = Game.GameSettings;
 using Game.GameData;
 
 #endregion

@@ -47,7 +47,7 @@ namespace Game.UI
 			{
 				if (m_active.Exists(b => b.Chatter == chatter))
 					continue;
-				UIBarkString bark = BarkPrefab ? Instantiate(BarkPrefab) : new GameObject("BarkString").AddComponent<UIBarkString>();
+				UIBarkString bark = BarkPrefab ? Instantiate(BarkPrefab, transform) : new GameObject("BarkString").AddComponent<UIBarkString>();
 				bark.transform.SetParent(transform, false);
 				bark.Set(chatter);
 				m_active.Add(bark);

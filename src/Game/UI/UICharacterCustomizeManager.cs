@@ -14,6 +14,11 @@ namespace Game.UI
 {
 	public class UICharacterCustomizeManager : UISingletonHudWindow<UICharacterCustomizeManager>
 	{
+		public UICharacterCustomizeManager()
+		{
+			WindowType = Game.GameData.WindowType.CharacterCustomizer;
+		}
+
 		private static List<string> s_portraits;
 
 		private readonly Dictionary<CharacterColorType, Color> m_pendingColors = new Dictionary<CharacterColorType, Color>();

@@ -10,6 +10,11 @@ namespace Game.UI
 {
 	public class UICharacterSheetManager : UISingletonHudWindow<UICharacterSheetManager>, ISelectAnObjectMutable<CharacterStats>
 	{
+		public UICharacterSheetManager()
+		{
+			WindowType = Game.GameData.WindowType.CharacterSheet;
+		}
+
 		private CharacterStats m_selected;
 		private readonly OnyxEvent m_onSelectedObjectChanged = new OnyxEvent();
 

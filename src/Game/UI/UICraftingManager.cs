@@ -13,6 +13,11 @@ namespace Game.UI
 {
 	public class UICraftingManager : UISingletonHudWindow<UICraftingManager>, ISelectAnObjectMutable<RecipeData>, ICraftingWindow
 	{
+		public UICraftingManager()
+		{
+			WindowType = Game.GameData.WindowType.Crafting;
+		}
+
 		public UICraftingRecipeList RecipeList;
 		public Color ColorInvalid = new Color(0.7f, 0.15f, 0.1f, 1f);
 

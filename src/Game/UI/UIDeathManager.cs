@@ -7,6 +7,11 @@ namespace Game.UI
 {
 	public class UIDeathManager : UISingletonHudWindow<UIDeathManager>
 	{
+		public UIDeathManager()
+		{
+			WindowType = Game.GameData.WindowType.Death;
+		}
+
 		public override bool CanShow()
 		{
 			return true;

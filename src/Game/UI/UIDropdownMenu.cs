@@ -92,7 +92,7 @@ namespace Game.UI
 			Transform parent = ListRoot ? ListRoot.transform : transform;
 			foreach (object option in m_options)
 			{
-				UIDropdownItem item = ItemPrefab ? Instantiate(ItemPrefab) : new GameObject("DropdownItem").AddComponent<UIDropdownItem>();
+				UIDropdownItem item = ItemPrefab ? Instantiate(ItemPrefab, parent) : new GameObject("DropdownItem").AddComponent<UIDropdownItem>();
 				item.transform.SetParent(parent, false);
 				item.gameObject.SetActive(true);
 				item.Owner = this;

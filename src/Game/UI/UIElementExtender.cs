@@ -107,7 +107,7 @@ namespace Game.UI
 			self.GetUILayoutData().UnregisterDependent( layout, type );
 		}
 		
-		public static void SetDirty( this IUILayoutComponent self, int layoutDepth, DependencyTypeFlags typeFlags, bool recurseHierarchy = true, HashSet<DependencyEdge> debugEdges = null )
+		public static void SetDirty( this IUILayoutComponent self, int layoutDepth = 0, DependencyTypeFlags typeFlags = DependencyTypeFlags.Position | DependencyTypeFlags.Size, bool recurseHierarchy = true, HashSet<DependencyEdge> debugEdges = null )
 		{
 			self.GetUILayoutData().SetDirty( layoutDepth, typeFlags, recurseHierarchy, debugEdges );
 		}

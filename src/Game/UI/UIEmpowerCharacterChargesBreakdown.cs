@@ -69,7 +69,7 @@ namespace Game.UI
             {
                 StringBuilder builder = new StringBuilder();
 
-                AccruedResourceTrait[] accrueList = selected.AbilityList.FindAbilitiesByType<AccruedResourceTrait>();
+                System.Collections.Generic.IEnumerable<AccruedResourceTrait> accrueList = selected.AbilityList.FindAbilitiesByType<AccruedResourceTrait>();
                 foreach (var accrue in accrueList)
                 {
                     var charges = accrue.GetSelfEmpowerRestoreCount();

@@ -8,6 +8,11 @@ namespace Game.UI
 {
 	public class UIFormationsManager : UISingletonHudWindow<UIFormationsManager>
 	{
+		public UIFormationsManager()
+		{
+			WindowType = Game.GameData.WindowType.Formations;
+		}
+
 		public int ShownFormation { get; private set; } = -1;
 
 		public void ShowFormation(int formation)

@@ -88,6 +88,9 @@ namespace Game.UI
 			if (manager != null)
 				manager.WindowShown(this);
 			Show();
+			// Show may close the window again (nothing to show).
+			if (!IsVisible)
+				return false;
 			if (OnWindowShown != null)
 				OnWindowShown();
 			return true;

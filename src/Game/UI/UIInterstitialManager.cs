@@ -8,6 +8,11 @@ namespace Game.UI
 {
 	public class UIInterstitialManager : UISingletonHudWindow<UIInterstitialManager>
 	{
+		public UIInterstitialManager()
+		{
+			WindowType = Game.GameData.WindowType.Interstitial;
+		}
+
 		public TMP_Text TextLabel;
 
 		public void Show(string text)

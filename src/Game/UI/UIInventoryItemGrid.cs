@@ -101,8 +101,7 @@ namespace Game.UI
 			UIInventoryGridItem prefab = SlotPrefab ? SlotPrefab : (slots.Count > 0 ? slots[0] : null);
 			while (prefab != null && slots.Count < items.Count)
 			{
-				UIInventoryGridItem clone = Instantiate(prefab);
-				clone.transform.SetParent(prefab.transform.parent ? prefab.transform.parent : transform, false);
+				UIInventoryGridItem clone = Instantiate(prefab, prefab.transform.parent ? prefab.transform.parent : transform);
 				RegisterChild(clone);
 				slots.Add(clone);
 			}

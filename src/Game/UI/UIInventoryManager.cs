@@ -10,6 +10,11 @@ namespace Game.UI
 {
 	public class UIInventoryManager : UISingletonHudWindow<UIInventoryManager>, ISelectAnObjectMutable<CharacterStats>
 	{
+		public UIInventoryManager()
+		{
+			WindowType = Game.GameData.WindowType.Inventory;
+		}
+
 		public Color ItemNormalColor = new Color(1f, 1f, 1f, 0f);
 		public Color ItemValidDropColor = new Color(0.3f, 0.8f, 0.3f, 0.5f);
 		public Color ItemInvalidDropColor = new Color(0.8f, 0.25f, 0.2f, 0.5f);

@@ -14,6 +14,11 @@ namespace Game.UI
 {
 	public class UIJournalManager : UISingletonHudWindow<UIJournalManager>
 	{
+		public UIJournalManager()
+		{
+			WindowType = Game.GameData.WindowType.Journal;
+		}
+
 		public enum JournalScreen
 		{
 			Quests,

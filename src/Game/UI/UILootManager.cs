@@ -10,6 +10,11 @@ namespace Game.UI
 {
 	public class UILootManager : UISingletonHudWindow<UILootManager>
 	{
+		public UILootManager()
+		{
+			WindowType = Game.GameData.WindowType.Loot;
+		}
+
 		public UIInventoryItemGrid LootGrid;
 
 		/// The contents are another character's pockets (taking is stealing).

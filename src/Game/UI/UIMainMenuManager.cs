@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace Game.UI
 {
-	public class UIMainMenuManager : UISingletonHudWindow<UIMainMenuManager>
+	public class UIMainMenuManager : SingletonBehavior<UIMainMenuManager>
 	{
 		/// Set when the game returns to the main menu because something failed.
 		public static bool s_ReturningToMainMenuFromError;
@@ -36,9 +36,9 @@ namespace Game.UI
 			}
 		}
 
-		protected override void Show()
+		protected override void OnyxEnable()
 		{
-			base.Show();
+			base.OnyxEnable();
 			MenuActive = true;
 		}
 	}

@@ -13,6 +13,11 @@ namespace Game.UI
 {
 	public class UIMessageBox : UIHudWindow
 	{
+		public UIMessageBox()
+		{
+			WindowType = Game.GameData.WindowType.MessageBox;
+		}
+
 		public enum ButtonStyle
 		{
 			Ok,

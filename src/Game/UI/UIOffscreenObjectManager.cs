@@ -32,7 +32,7 @@ namespace Game.UI
 			{
 				int i = (int)style;
 				UIOffscreenObjectPointer prefab = i < manager.PointerPrefabs.Length ? manager.PointerPrefabs[i] : null;
-				pointer = prefab ? Instantiate(prefab) : new GameObject("OffscreenPointer").AddComponent<UIOffscreenObjectPointer>();
+				pointer = prefab ? Instantiate(prefab, manager.transform) : new GameObject("OffscreenPointer").AddComponent<UIOffscreenObjectPointer>();
 				pointer.transform.SetParent(manager.transform, false);
 				manager.m_pointers[target] = pointer;
 			}

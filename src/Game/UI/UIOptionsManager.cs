@@ -11,6 +11,11 @@ namespace Game.UI
 {
 	public class UIOptionsManager : UISingletonHudWindow<UIOptionsManager>
 	{
+		public UIOptionsManager()
+		{
+			WindowType = Game.GameData.WindowType.Options;
+		}
+
 		public enum OptionsMenuLayout
 		{
 			MainMenu,

@@ -15,6 +15,11 @@ namespace Game.UI
 {
 	public class UIPartyManager : UISingletonHudWindow<UIPartyManager>
 	{
+		public UIPartyManager()
+		{
+			WindowType = Game.GameData.WindowType.PartyManagement;
+		}
+
 		public const int MaxActiveMembers = 5;
 
 		public UIPartyManagementParty Party;

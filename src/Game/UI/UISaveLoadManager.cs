@@ -8,6 +8,11 @@ namespace Game.UI
 {
 	public class UISaveLoadManager : UISingletonHudWindow<UISaveLoadManager>
 	{
+		public UISaveLoadManager()
+		{
+			WindowType = Game.GameData.WindowType.SaveLoad;
+		}
+
 		/// The window lists the previous game's saves instead of this game's.
 		public bool LegacyMode { get; private set; }
 

@@ -13,6 +13,11 @@ namespace Game.UI
 {
 	public class UIStoreManager : UISingletonHudWindow<UIStoreManager>
 	{
+		public UIStoreManager()
+		{
+			WindowType = Game.GameData.WindowType.Store;
+		}
+
 		/// The goods page: the grids of the pending purchase and sale, and which party inventory
 		/// shows beside them.
 		[Serializable]

@@ -55,7 +55,7 @@ namespace Game.UI {
       // Without a container the rect stays empty, so enabled axes come out as Padding alone.
       Rect localBounds = new Rect();
 
-      if(GenericContainer.IsNotNullGeneric()){
+      if(Onyx.UnityObjectUtilities.IsNotNullGeneric(GenericContainer)){
         Bounds temp = GenericContainer.GetBounds();
         localBounds = new Rect(temp.center - temp.extents, temp.size);
       }

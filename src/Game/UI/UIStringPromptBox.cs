@@ -13,6 +13,11 @@ namespace Game.UI
 {
 	public class UIStringPromptBox : UIHudWindow
 	{
+		public UIStringPromptBox()
+		{
+			WindowType = Game.GameData.WindowType.StringPromptBox;
+		}
+
 		public TMP_Text TitleLabel;
 		public TMP_Text DirectionsLabel;
 		public UIInput Input;

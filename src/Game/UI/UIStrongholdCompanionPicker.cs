@@ -9,6 +9,11 @@ namespace Game.UI
 {
 	public class UIStrongholdCompanionPicker : UISingletonHudWindow<UIStrongholdCompanionPicker>
 	{
+		public UIStrongholdCompanionPicker()
+		{
+			WindowType = Game.GameData.WindowType.StrongholdCompanionPicker;
+		}
+
 		public event Action<GameObject> OnCompanionPicked;
 
 		public GameObject Selected { get; private set; }

@@ -1,5 +1,5 @@
 /*
- * Shows the ability tooltip for its content while the pointer rests on this object (the UI
+ * Shows the ability tooltip for its content (or, for other content, its text) while the pointer rests on this object (the UI
  * camera's OnTooltip message), and hides it when the pointer leaves or the object is disabled.
  */
 using Onyx;
@@ -14,9 +14,9 @@ namespace Game.UI
 
 		private bool m_showing;
 
-		public IAbilityTooltipContent Tooltippable { get; private set; }
+		public object Tooltippable { get; private set; }
 
-		public void SetTooltipContent(IAbilityTooltipContent content)
+		public void SetTooltipContent(object content)
 		{
 			Tooltippable = content;
 			if (m_showing)
@@ -29,10 +29,13 @@ namespace Game.UI
 			if (Tooltippable == null)
 				return;
 			m_showing = true;
-			if (anchor)
-				UIAbilityTooltip.GlobalShow(anchor, Tooltippable);
+			IAbilityTooltipContent content = Tooltippable as IAbilityTooltipContent;
+			if (content == null)
+				UIActionBarTooltip.GlobalShow(anchor, Tooltippable.ToString());
+			else if (anchor)
+				UIAbilityTooltip.GlobalShow(anchor, content);
 			else
-				UIAbilityTooltip.GlobalShow(gameObject, Tooltippable);
+				UIAbilityTooltip.GlobalShow(gameObject, content);
 		}
 
 		private void OnTooltip(bool show)

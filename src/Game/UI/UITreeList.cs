@@ -38,7 +38,7 @@ namespace Game.UI
 		public UITreeListItem SelectedItem { get; private set; }
 
 		/// Empties the list and fills the root with the children of the given content.
-		public void Load(ITreeListContentWithChildren content)
+		public void Load(ITreeListContent content)
 		{
 			SelectItem(null);
 			RootItem.Clear();
@@ -57,7 +57,7 @@ namespace Game.UI
 
 		public UITreeListItem CreateItem(Transform parent)
 		{
-			UITreeListItem item = ItemPrefab ? Instantiate(ItemPrefab) : new GameObject("TreeListItem").AddComponent<UITreeListItem>();
+			UITreeListItem item = ItemPrefab ? Instantiate(ItemPrefab, parent) : new GameObject("TreeListItem").AddComponent<UITreeListItem>();
 			item.transform.SetParent(parent, false);
 			item.gameObject.SetActive(true);
 			item.Tree = this;

@@ -10,7 +10,6 @@ using UnityEngine;
 using Onyx;
 using Game;
 
-using GameSettings = Game.GameSettings;
 
 #endregion
 

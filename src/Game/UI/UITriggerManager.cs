@@ -26,7 +26,7 @@ namespace Game.UI
 			}
 			if (icon == null)
 			{
-				icon = IconPrefab ? Instantiate(IconPrefab) : new GameObject("TriggerIcon").AddComponent<UITriggerIcon>();
+				icon = IconPrefab ? Instantiate(IconPrefab, transform) : new GameObject("TriggerIcon").AddComponent<UITriggerIcon>();
 				icon.transform.SetParent(transform, false);
 			}
 			icon.Set(worldPosition, sprite, displayName, owner, showName);

@@ -247,7 +247,7 @@ namespace Game.UI
 		private static T CreateDialog<T>(T prefab, string name) where T : UIHudWindow
 		{
 			UIWindowManager manager = Instance;
-			T dialog = prefab ? UnityEngine.Object.Instantiate(prefab) : new GameObject(name).AddComponent<T>();
+			T dialog = prefab ? UnityEngine.Object.Instantiate(prefab, manager ? manager.transform : null) : new GameObject(name).AddComponent<T>();
 			if (manager)
 			{
 				dialog.transform.SetParent(manager.transform, false);

@@ -33,7 +33,7 @@ namespace UnityEngine.AI
         public const int AllAreas = -1;
         // The project's area table: the built-in areas, then each new name the next free slot.
         static readonly List<string> s_areas = new List<string> { "Walkable", "Not Walkable", "Jump" };
-        static readonly float[] s_costs = { 1f, 1f, 2f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f };
+        static readonly Dictionary<int, float> s_costs = new Dictionary<int, float> { [2] = 2f };
         public static int GetAreaFromName(string areaName)
         {
             if (string.IsNullOrEmpty(areaName)) return -1;
@@ -43,7 +43,7 @@ namespace UnityEngine.AI
             s_areas.Add(areaName);
             return s_areas.Count - 1;
         }
-        public static float GetAreaCost(int areaIndex) => s_costs[areaIndex];
+        public static float GetAreaCost(int areaIndex) => s_costs.TryGetValue(areaIndex, out float cost) ? cost : 1f;
         public static void SetAreaCost(int areaIndex, float cost) => s_costs[areaIndex] = cost;
 
         public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)

@@ -1,7 +1,5 @@
 // Stands in for the engine's immediate-mode GUI and gizmos: there is no screen to draw on, so controls report no
 // click and hand back the values they were given; styles keep their settings and measure text by character count.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
@@ -26,7 +24,6 @@ namespace UnityEngine
         public int right { get; set; }
         public int top { get; set; }
         public int bottom { get; set; }
-        public RectOffset() { }
         public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
         internal int horizontal => left + right;
         internal int vertical => top + bottom;
@@ -35,7 +32,6 @@ namespace UnityEngine
     public class GUIContent
     {
         public string text { get; set; }
-        public GUIContent() { }
         public GUIContent(string text) { this.text = text; }
     }
     public class GUIStyle
@@ -43,7 +39,7 @@ namespace UnityEngine
         public GUIStyleState normal { get; set; } = new GUIStyleState();
         public GUIStyleState hover { get; set; } = new GUIStyleState();
         public GUIStyleState active { get; set; } = new GUIStyleState();
-        public RectOffset padding { get; set; } = new RectOffset();
+        public RectOffset padding { get; set; } = new RectOffset(0, 0, 0, 0);
         public TextAnchor alignment { get; set; }
         public FontStyle fontStyle { get; set; }
         public int fontSize { get; set; }

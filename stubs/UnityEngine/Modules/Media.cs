@@ -8,13 +8,11 @@ namespace UnityEngine
     {
         public float length { get; internal set; }
     }
+    // Plays nothing, so there is nothing to stop.
     public class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
-        public bool isPlaying { get; private set; }
-        public void Stop() => isPlaying = false;
+        public void Stop() { }
     }
-    public class AudioListener : Behaviour { }
 }
 
 namespace UnityEngine.Video

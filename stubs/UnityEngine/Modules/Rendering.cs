@@ -205,6 +205,7 @@ namespace UnityEngine
         public void SetColor(string name, Color value) => m_props.values[Shader.PropertyToID(name)] = value;
         public void SetColor(int nameID, Color value) => m_props.values[nameID] = value;
         public Color GetColor(string name) => m_props.Get<Color>(Shader.PropertyToID(name));
+        public Color GetColor(int nameID) => m_props.Get<Color>(nameID);
         public void SetVector(string name, Vector4 value) => m_props.values[Shader.PropertyToID(name)] = value;
         public void SetVector(int nameID, Vector4 value) => m_props.values[nameID] = value;
         public void SetMatrix(string name, Matrix4x4 value) => m_props.values[Shader.PropertyToID(name)] = value;

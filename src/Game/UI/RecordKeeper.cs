@@ -1,9 +1,0 @@
-using Onyx;
-using UnityEngine;
-
-namespace Game.UI
-{
-	public static class RecordKeeper
-	{
-	}
-}
