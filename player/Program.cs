@@ -17,15 +17,15 @@ static class Program
 		Game.Console.OnMessageAdded += m => System.Console.WriteLine(m.Message);
 		PlayerLoop.RunInitializeOnLoadMethods(RuntimeInitializeLoadType.BeforeSceneLoad, game);
 
-		// The first scene's objects, built inactive and then woken together.
-		PlayerLoop.ActivateAsScene(
-			Make<GameState>("GameState"),
-			Make<ResolutionControllerBootstrap>("ResolutionControllerBootstrap"),
-			Make<RootObjectContainer>("RootObjectContainer"),
-			Make<SceneLoadManager>("SceneLoadManager"),
-			Make<AnalyticsManager>("AnalyticsManager", PointTelemetry),
-			Make<GOGManager>("GOGManager"),
-			Make<Game.Console>("Console"));
+		// The first scene's objects, built inactive and then woken together. The managers that outlive a scene change ride on
+		// GameState's object, which GameState.Awake moves under the game's global container; the scene's root container
+		// (LocalScene) and the resolution bootstrap stand beside it.
+		var gameState = Make<GameState>("GameState");
+		gameState.AddComponent<SceneLoadManager>();
+		PointTelemetry(gameState.AddComponent<AnalyticsManager>());
+		gameState.AddComponent<GOGManager>();
+		gameState.AddComponent<Game.Console>();
+		PlayerLoop.ActivateAsScene(gameState, Make<RootObjectContainer>("RootObjectContainer"), Make<ResolutionControllerBootstrap>("ResolutionControllerBootstrap"));
 		PlayerLoop.RunInitializeOnLoadMethods(RuntimeInitializeLoadType.AfterSceneLoad, game);
 
 		// Typed lines are read on their own thread; the frames run here, one line at most per frame.
@@ -47,12 +47,11 @@ static class Program
 		catch (Exception e) { Debug.LogException(e); }
 	}
 
-	static GameObject Make<T>(string name, Action<T> setup = null) where T : Component
+	static GameObject Make<T>(string name) where T : Component
 	{
 		var go = new GameObject(name);
 		go.SetActive(false);
-		T c = go.AddComponent<T>();
-		setup?.Invoke(c);
+		go.AddComponent<T>();
 		return go;
 	}
 

@@ -15,7 +15,7 @@ public class Paperdoll : MonoBehaviour
     public static PaperdollCharacter ActivePaperdollCharacter { get; private set; }
     public static CharacterModelVisualData AppearanceOverride;
     public static float Angle { get; private set; }
-    public static Texture RenderImage { get; private set; }
+    public static RenderTexture RenderImage { get; private set; }
     public static RenderTargets RenderTargets { get; private set; }
     public static Bounds RenderBounds = new Bounds(Vector3.zero, new Vector3(2f, 2.5f, 2f));
 

@@ -53,7 +53,7 @@ public class UIGrid : UILayoutComponent
 		int activeChildCount = Onyx.HierarchyUtility.CountActiveChildren(this.transform);
 		if (activeChildCount != this.mOldChildCount) {
 			this.mOldChildCount = activeChildCount;
-			(this as IUILayoutExtender).SetDirty(0, DependencyTypeFlags.Position);
+			IUILayoutExtender.SetDirty(this, 0, DependencyTypeFlags.Position);
 		}
 	}
 

@@ -269,6 +269,11 @@ namespace Game
             });
         }
 
+        public static AIBehavior AllocatePreparingToActBehaviorWithPreferredTarget(GameObject target, bool isAttackingParty)
+        {
+            return AllocatePreparingToActBehaviorWithPreferredTarget(target != null ? target.GetComponent<Faction>() : null, isAttackingParty);
+        }
+
         public static AttackAction AllocateAttackAction(GameObject owner, GameObject target, bool isAutomatic)
         {
             AttackAction action = new AttackAction();

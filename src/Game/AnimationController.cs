@@ -92,7 +92,8 @@ namespace Game
         private readonly List<AmbientAnimationGameData> m_ambientAnimations = new List<AmbientAnimationGameData>();
         private AnimationType m_currentType = AnimationType.None;
         private int m_currentVariation;
-        private float m_actionTime, m_actionLength;
+        private float m_actionTime;
+        private float m_timeScale = 1f;
         private bool m_hitFired;
         private ReactionType m_reaction = ReactionType.None;
         private float m_reactionTime;
@@ -108,9 +109,13 @@ namespace Game
         public AnimationType CurrentAnimationType { get { return m_currentType; } }
         public AnimationType DesiredAnimationType { get { return m_currentType; } }
         public ReactionType CurrentReaction { get { return m_reaction; } }
-        public float TimeScale { get { return m_animPlayer.TimeScale; } }
+        /// <summary>The speed the current action plays at (1 is normal).</summary>
+        public float TimeScale { get { return m_timeScale; } }
         public bool IsPlayingIdle { get { return m_currentType == AnimationType.None && m_reaction == ReactionType.None; } }
         public bool IsPlayingIdleOrFidget { get { return IsPlayingIdle; } }
+
+        /// <summary>Seconds the current action lasts at normal speed: a reload as long as the reload takes.</summary>
+        private float ActionLength { get { return m_currentType == AnimationType.Reload && ReloadTime > 0f ? ReloadTime : ActionDuration; } }
 
         protected override void OnyxAwake()
         {
@@ -141,7 +146,11 @@ namespace Game
         {
             base.OnyxUpdate();
             if (IsAnimationFrozen) return;
-            float dt = Time.deltaTime * Mathf.Max(TimeScale, 0f);
+            float dt = Time.deltaTime;
+            m_animPlayer.SetBool(s_AllAnimationParameters[0].Hash, InCombat);
+            m_animPlayer.SetFloat(s_AllAnimationParameters[1].Hash, Health);
+            m_animPlayer.SetInteger(s_AllAnimationParameters[2].Hash, InjuryCount);
+            m_animPlayer.SetFloat(s_AllAnimationParameters[3].Hash, TargetDistance);
 
             for (int i = m_delayedTriggers.Count - 1; i >= 0; i--)
             {
@@ -153,14 +162,14 @@ namespace Game
 
             if (m_currentType != AnimationType.None)
             {
-                m_actionTime += dt;
-                if (!m_hitFired && (Instant || m_actionTime >= m_actionLength * 0.5f))
+                m_actionTime += dt * m_timeScale;
+                if (!m_hitFired && (Instant || m_actionTime >= ActionLength * 0.5f))
                 {
                     m_hitFired = true;
                     if (m_currentType == AnimationType.Attack && OnEventIncomingAttack != null) OnEventIncomingAttack(gameObject);
                     if (OnEventHit != null) OnEventHit(gameObject);
                 }
-                if (m_actionTime >= m_actionLength)
+                if (m_actionTime >= ActionLength)
                 {
                     if (Loop) { m_actionTime = 0f; m_hitFired = false; }
                     else m_currentType = AnimationType.None;
@@ -182,12 +191,14 @@ namespace Game
             m_currentVariation = variation;
             m_actionTime = 0f;
             m_hitFired = false;
-            float length = type == AnimationType.Reload && ReloadTime > 0f ? ReloadTime : ActionDuration;
-            m_actionLength = length / Mathf.Max(speed, 0.01f);
+            m_timeScale = Mathf.Max(speed, 0.01f);
+            m_animPlayer.TimeScale = m_timeScale;
             Loop = false;
         }
 
         public bool IsPlayingAnimation(AnimationType type, int variation) { return m_currentType == type && m_currentVariation == variation; }
+
+        public bool IsPlayingAnimation(AnimationType type, AttackVariationGameData variation) { return variation != null && IsPlayingAnimation(type, variation.Index); }
 
         /// <summary>True between the request of an action and its start; actions start at once here.</summary>
         public bool IsAnimationPending() { return false; }
@@ -197,6 +208,7 @@ namespace Game
             m_currentType = AnimationType.None;
             m_actionTime = 0f;
             m_hitFired = false;
+            m_timeScale = 1f;
         }
 
         public void ClearAnimationTypes() { ClearCurrentAnimation(); ClearReactions(); }
@@ -250,7 +262,6 @@ namespace Game
             if (!m_ambientAnimations.Contains(ambient)) m_ambientAnimations.Add(ambient);
             m_currentType = AnimationType.Ambient;
             m_actionTime = startInMiddle ? ActionDuration * 0.5f : 0f;
-            m_actionLength = ActionDuration;
             Loop = true;
             return true;
         }
@@ -265,6 +276,14 @@ namespace Game
 
         public void SetPrimaryStance(int stance) { m_primaryStance = stance; m_animPlayer.SetInteger(s_AllAnimationParameters[5].Hash, stance); }
         public void SetSecondaryStance(int stance) { m_secondaryStance = stance; m_animPlayer.SetInteger(s_AllAnimationParameters[6].Hash, stance); }
+        /// <summary>Holds the held props (weapons, shield) the way another character holds them.</summary>
+        public void CopyPropsFrom(AnimationController source)
+        {
+            if (source == null) return;
+            SetPrimaryStance(source.m_primaryStance);
+            SetSecondaryStance(source.m_secondaryStance);
+        }
+
         public void SetSneaking(bool sneaking) { m_sneaking = sneaking; m_animPlayer.SetBool(s_AllAnimationParameters[4].Hash, sneaking); }
         public void SetStatusEffect(StatusEffectAnimType type) { m_statusEffect = type; m_animPlayer.SetInteger(s_AllAnimationParameters[7].Hash, (int)type); }
         public void SetEnvironment(EnvironmentAnimType type) { m_environment = type; m_animPlayer.SetInteger(s_AllAnimationParameters[8].Hash, (int)type); }

@@ -11,7 +11,7 @@ using UnityEngine;
 
 namespace Game
 {
-    public class BestiaryEntryGameData : GameDataObject
+    public class BestiaryEntryGameData : GameDataObject, ITreeListContent
     {
         public const string DataTypeID = "fc1cbcae-4d42-44bd-a8a0-cae9fb2cc9ce";
         public const string BundleName = "characters";
@@ -54,6 +54,8 @@ namespace Game
                 return DataObject.IsNullOrEmpty(table) ? 0 : Mathf.RoundToInt(table.BestiaryExperience * BestiaryEntryComponent.ExperienceMultiplier);
             }
         }
+
+        public string GetTreeListDisplayName() { return GetStatByIndex(IndexableStat.Name); }
 
         public string GetStatByIndex(IndexableStat stat)
         {

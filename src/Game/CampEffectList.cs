@@ -1,14 +1,11 @@
 /*
- * Camp effects.
+ * The effects a camp has on an affliction that survival treats (kept with the affliction's data).
  */
 using System;
-using System.Collections.Generic;
-using Game.GameData;
-using Onyx;
-using UnityEngine;
 
 namespace Game
 {
+    [Serializable]
     public class CampEffectList
     {
     }

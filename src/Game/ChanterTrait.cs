@@ -32,7 +32,7 @@ namespace Game
             return PhrasesKnown.Remove(phrase);
         }
 
-        public bool HasKnownPhrase(PhraseGameData phrase) { return PhrasesKnown.Contains(phrase); }
+        public bool HasKnownPhrase(GameDataObject phrase) { return PhrasesKnown.Contains(phrase as PhraseGameData); }
 
         /// <summary>Forgets the phrases; a respec keeps those learnt at level 1.</summary>
         public void ClearKnownPhrases(bool respec)

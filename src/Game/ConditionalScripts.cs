@@ -325,7 +325,7 @@ namespace Game
         [ScriptParam0("Companion", "Companion to check.", "", BrowserType.ObjectGuid)]
         public static bool IsCompanionInRoster(System.Guid objectGuid)
         {
-            GameData.CompanionGameData companion = SingletonBehavior<PartyManager>.Instance.GetPartyMemberData(objectGuid);
+            PartyMemberData companion = SingletonBehavior<PartyManager>.Instance.GetPartyMemberData(objectGuid);
             return companion != null;
         }
 

@@ -62,6 +62,7 @@ namespace Game
 		public static void AddMessage(string message) { AddMessage(message, null, Color.white, ConsoleState.Combat); }
 		public static void AddMessage(string message, Color color) { AddMessage(message, null, color, ConsoleState.Combat); }
 		public static void AddMessage(string message, ConsoleState state) { AddMessage(message, null, Color.white, state); }
+		public static void AddMessage(string message, GameObject character) { AddMessage(message, character, Color.white, ConsoleState.Combat); }
 		public static void AddMessage(string message, GameObject character, Color color) { AddMessage(message, character, color, ConsoleState.Combat); }
 		public static void AddMessage(string message, GameObject character, ConsoleState state) { AddMessage(message, character, Color.white, state); }
 

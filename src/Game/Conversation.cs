@@ -141,9 +141,10 @@ namespace Game
 			return node != null && node.HideSpeaker;
 		}
 
-		public string GetActiveNodeText(FlowChartPlayer player, TextTagStyle style) { return GetNodeText(player, GetActiveNode(player), style); }
+		public string GetActiveNodeText(FlowChartPlayer player, TextTagStyle style, bool? passing = null) { return GetNodeText(player, GetActiveNode(player), style, passing); }
 
-		public string GetNodeText(FlowChartPlayer player, FlowChartNode node, TextTagStyle style)
+		/// <summary>passing: how the requirement tags show (null: as the node's conditionals now evaluate).</summary>
+		public string GetNodeText(FlowChartPlayer player, FlowChartNode node, TextTagStyle style, bool? passing = null)
 		{
 			if (node == null) return string.Empty;
 			GameObject speaker = GetSpeaker(player, node.NodeID, true);
@@ -151,14 +152,14 @@ namespace Game
 			Gender gender = node is PlayerResponseNode ? StringTableManager.PlayerGender : stats != null ? stats.Gender : Gender.Neuter;
 			string text = ReplacePlayerTokens(StringTableManager.GetText(GetStringTableName(m_data), node.NodeID, gender));
 			if (LocalizationDebuggingEnabled) text = "(" + node.NodeID + ") " + text;
-			string tag = style == TextTagStyle.None ? string.Empty : GetNodeQualifiers(node, player);
+			string tag = style == TextTagStyle.None ? string.Empty : GetNodeQualifiers(node, player, passing);
 			if (tag.Length == 0) return text;
 			return style == TextTagStyle.Beginning ? tag + " " + text : text + " " + tag;
 		}
 
-		public string GetNodeQualifiers(FlowChartNode node, FlowChartPlayer player)
+		public string GetNodeQualifiers(FlowChartNode node, FlowChartPlayer player, bool? passing = null)
 		{
-			var format = new ConditionalExpressionTagFormat(PassesConditionals(node.Conditionals, player));
+			var format = new ConditionalExpressionTagFormat(passing ?? PassesConditionals(node.Conditionals, player));
 			format.OwnerFlowChart = this;
 			format.OwnerFlowChartPlayer = player;
 			return GetConditionalExpressionTag(node.Conditionals, format);
@@ -188,7 +189,8 @@ namespace Game
 			return node != null && PassesConditionals(node.Conditionals, player);
 		}
 
-		public List<PlayerResponseNode> GetResponseNodes(FlowChartPlayer player)
+		/// <summary>The responses linked from the active node; includeUnavailable keeps those whose conditionals fail.</summary>
+		public List<PlayerResponseNode> GetResponseNodes(FlowChartPlayer player, bool includeUnavailable = false)
 		{
 			var result = new List<PlayerResponseNode>();
 			FlowChartNode node = GetActiveNode(player);
@@ -196,7 +198,7 @@ namespace Game
 			foreach (FlowChartLink link in node.Links)
 			{
 				PlayerResponseNode response = GetNode(link.ToNodeID) as PlayerResponseNode;
-				if (response != null && (LocalizationDebuggingEnabled || PassesConditionals(link.Conditionals, player))) result.Add(response);
+				if (response != null && (includeUnavailable || LocalizationDebuggingEnabled || PassesConditionals(link.Conditionals, player))) result.Add(response);
 			}
 			return result;
 		}

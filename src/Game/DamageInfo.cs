@@ -2,7 +2,8 @@
  * One hit: who attacked whom with which attack (or ability), the attack roll and the defense it
  * was made against, the outcome (miss, graze, hit or crit) and the damage as it is adjusted along
  * the way (rolled base, hit-type multiplier, armor, procs). The combat code fills it in as it
- * resolves the hit; the health, status effect, log and UI code read it afterwards.
+ * resolves the hit; the health, status effect, log and UI code read it afterwards. Effects the hit
+ * applies take the hit as their origin, which answers as the attack (or ability) that made it.
  */
 using System;
 using System.Collections.Generic;
@@ -13,7 +14,7 @@ using UnityEngine;
 
 namespace Game
 {
-    public class DamageInfo : IDisplayName
+    public class DamageInfo : IStatusEffectOrigin
     {
         public GameObject Attacker;
         public GameObject Target;
@@ -184,6 +185,19 @@ namespace Game
         {
             return Attack != null ? (IStatusEffectOrigin)Attack : Ability;
         }
+
+        private static readonly KeywordGameData[] s_noKeywords = new KeywordGameData[0];
+
+        public bool HasKeyword(KeywordGameData keyword) { IStatusEffectOrigin o = GetOrigin(); return o != null && o.HasKeyword(keyword); }
+        public IEnumerable<KeywordGameData> GetKeywords() { IStatusEffectOrigin o = GetOrigin(); return o != null ? o.GetKeywords() : s_noKeywords; }
+        public Guid GetUniqueID() { IStatusEffectOrigin o = GetOrigin(); return o != null ? o.GetUniqueID() : Guid.Empty; }
+        public FormattableTarget GetSelfTarget() { IStatusEffectOrigin o = GetOrigin(); return o != null ? o.GetSelfTarget() : default(FormattableTarget); }
+        public SpriteKey GetSpriteIcon() { IStatusEffectOrigin o = GetOrigin(); return o != null ? o.GetSpriteIcon() : default(SpriteKey); }
+        public GameObject GetStatusEffectOriginGameObjectOwner() { return Attacker; }
+        public float GetStatusEffectDurationOverride() { IStatusEffectOrigin o = GetOrigin(); return o != null ? o.GetStatusEffectDurationOverride() : 0f; }
+        public void OnEffectClear(StatusEffectInstance statusEffect) { IStatusEffectOrigin o = GetOrigin(); if (o != null) o.OnEffectClear(statusEffect); }
+        public bool HasAdditionalStatusEffectKeyword(KeywordGameData keyword) { IStatusEffectOrigin o = GetOrigin(); return o != null && o.HasAdditionalStatusEffectKeyword(keyword); }
+        public IEnumerable<KeywordGameData> GetAdditionalStatusEffectKeywords() { IStatusEffectOrigin o = GetOrigin(); return o != null ? o.GetAdditionalStatusEffectKeywords() : s_noKeywords; }
 
         public string GetName(Gender gender)
         {

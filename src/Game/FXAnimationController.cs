@@ -1,10 +1,7 @@
 /*
- * Animates effects.
+ * Marks an object whose death is shown by its effects' own animation rather than a body's: loot
+ * may be taken from it at once.
  */
-using System;
-using System.Collections.Generic;
-using Game.GameData;
-using Onyx;
 using UnityEngine;
 
 namespace Game

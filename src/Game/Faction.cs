@@ -51,7 +51,16 @@ namespace Game
         public SummonedCharacter SummonedCharacter { get; private set; }
 
         /// <summary>The team the character was given, whatever it fights for now.</summary>
-        public TeamGameData RealTeam { get { return m_team.Data; } }
+        public TeamGameData RealTeam
+        {
+            get
+            {
+                TeamGameData team = m_team.Data;
+                // A party member given no team of its own is on the player's team.
+                if (DataObject.IsNullOrEmpty(team) && PartyMember != null && TeamManager.Instance != null) return TeamManager.Instance.PlayerTeam.Data;
+                return team;
+            }
+        }
 
         public TeamGameData CurrentTeam
         {

@@ -13,9 +13,12 @@ using UnityEngine;
 
 namespace Game
 {
-	public abstract class FlowChart
+	public abstract class FlowChart : ScriptableObject
 	{
 		public static bool ShowDebugOutput;
+
+		/// <summary>How many players have run this loaded chart (chatter files are shared between players).</summary>
+		public int RefCount;
 
 		protected FlowChartData Data;
 
@@ -24,6 +27,26 @@ namespace Game
 		public string Filename { get { return Data != null ? Data.Filename : string.Empty; } }
 
 		public void Load(Guid id) { OnLoad(id); }
+
+		/// <summary>Loads the chart saved under its file name (ScriptableObjectConverter); no name leaves it as it is.</summary>
+		public void Load(string filename)
+		{
+			if (string.IsNullOrEmpty(filename)) return;
+			FlowChartData data = this is Chatter ? ResourceManager.ChatterDataManager.GetChatterData(filename)
+				: this is Quest ? (FlowChartData)ResourceManager.QuestDataManager.GetQuestData(filename) : null;
+			Load(data != null ? data.ID : ResourceManager.ConversationDataManager.FindConversationIDByName(System.IO.Path.GetFileNameWithoutExtension(filename)));
+		}
+
+		/// <summary>Hands the player, already placed on its first node, to this chart; a player already completed stays so.</summary>
+		public FlowChartPlayer StartFlowChart(FlowChartPlayer player)
+		{
+			if (player != null && !player.Completed)
+			{
+				player.CurrentFlowChart = this;
+				DebugOutput("Started at node " + player.CurrentNodeID + ".");
+			}
+			return player;
+		}
 		public void Unload() { OnUnload(); }
 
 		protected abstract void OnLoad(Guid id);
@@ -31,7 +54,7 @@ namespace Game
 
 		public FlowChartNode GetNode(int nodeID) { return Data != null ? Data.GetNodeByID(nodeID) : null; }
 
-		public IList<FlowChartNode> GetAllNodes() { return Data != null ? Data.Nodes : (IList<FlowChartNode>)new FlowChartNode[0]; }
+		public List<FlowChartNode> GetAllNodes() { return Data != null ? Data.Nodes : new List<FlowChartNode>(); }
 
 		protected void DebugOutput(string message) { DebugOutput(message, 0); }
 

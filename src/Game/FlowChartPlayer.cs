@@ -4,6 +4,7 @@
  * event playing for it.
  */
 using OEIFormats.FlowCharts;
+using Game.GameData;
 using UnityEngine;
 
 namespace Game
@@ -41,8 +42,19 @@ namespace Game
 			OwnerObject = ownerObject;
 		}
 
-		/// <summary>The speaker of the run: its owner.</summary>
-		public GameObject OwnerSpeaker { get { return OwnerObject; } }
+		/// <summary>The owner's voice set: a character's speaker, else a talking item's.</summary>
+		public SpeakerGameData OwnerSpeaker
+		{
+			get
+			{
+				CharacterStats stats = ComponentUtils.GetComponent<CharacterStats>(OwnerObject);
+				if (stats != null) return stats.Speaker;
+				TalkingItem item = ComponentUtils.GetComponent<TalkingItem>(OwnerObject);
+				return item != null ? item.GameData.Speaker : null;
+			}
+		}
+
+		public void SetComplete() { Completed = true; }
 
 		public FlowChartNode GetNode(int nodeID) { return CurrentFlowChart != null ? CurrentFlowChart.GetNode(nodeID) : null; }
 

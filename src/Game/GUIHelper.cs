@@ -50,7 +50,8 @@ namespace Game
 			DrawTargetingCone(origin, forward, outerRadius, angle, color);
 		}
 
-		public static void DrawLabel(Vector3 position, string text, Color color)
+		/// <summary>Marks where the label goes (text is not drawn by debug lines); pixelOffset shifts a label line on screen.</summary>
+		public static void DrawLabel(Vector3 position, string text, Color color, float pixelOffset = 0f)
 		{
 			Debug.DrawLine(position, position + Vector3.up * 0.5f, color);
 		}

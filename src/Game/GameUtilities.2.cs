@@ -157,6 +157,16 @@ namespace Game
 			return count;
 		}
 
+		/// <summary>The same in the plane of Vector2s (x, y).</summary>
+		public static int LineCircleIntersection(Vector2 center, float radius, Vector2 start, Vector2 end, out Vector2 intersect, out Vector2 otherIntersect)
+		{
+			Vector3 a, b;
+			int count = LineCircleIntersection(new Vector3(center.x, 0f, center.y), radius, new Vector3(start.x, 0f, start.y), new Vector3(end.x, 0f, end.y), out a, out b);
+			intersect = new Vector2(a.x, a.z);
+			otherIntersect = new Vector2(b.x, b.z);
+			return count;
+		}
+
 		public static bool IsGameObjectOnScreen(GameObject go)
 		{
 			Camera camera = Camera.main;
@@ -240,7 +250,7 @@ namespace Game
 			return LaunchEffect(prefab, scale, position, rotation, source);
 		}
 
-		public static GameObject LaunchEffect(GameObject prefab, float scale, Transform parent, object source)
+		public static GameObject LaunchEffect(GameObject prefab, float scale, Transform parent, object source = null)
 		{
 			return LaunchEffect(prefab, scale, parent, source, false);
 		}

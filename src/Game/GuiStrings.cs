@@ -107,5 +107,11 @@ namespace Game
 		public const int CHARACTER_SHEET_SHARE_CONFIRM_CREATE = 10122;
 		public const int CHARACTER_SHEET_SHARE_FORM = 10123; // {0} level and class
 		public const int CHARACTER_SHEET_SHARE_LEVEL = 10124; // {0} ordinal level, {1} class
+
+		// party records (RecordAggregator)
+		public const int RecordLine = 10130; // {0} record name, {1} value
+		public const int RecordHeldBy = 10131; // {0} value, {1} companion
+		public const int PartyRecordNames = 10140; // + RecordAggregator.PartyStat, 13 entries
+		public const int PersonalRecordNames = 10160; // + RecordAggregator.PersonalStat, 10 entries
 	}
 }

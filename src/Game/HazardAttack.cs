@@ -74,7 +74,7 @@ namespace Game
             float defaultValue = 1f;
             if (m_ownerStats != null)
             {
-                defaultValue = (float) m_ownerStats.AdjustEffectRadius(defaultValue, this, base.AttackData, radiusOverride);
+                defaultValue = (float) m_ownerStats.AdjustEffectRadius(defaultValue, this, base.AttackData);
             }
         }
 

@@ -17,9 +17,9 @@ namespace Game
         
         float EffectiveIntervalRate { get; }
         
-        AdjustedValue CalculateValue(IStatusEffectOrigin origin, IStatusEffectTarget target, bool empowered, float shapeAdjust, StatBreakdown breakdown = null);
+        AdjustedValue CalculateValue(IStatusEffectOrigin origin = null, IStatusEffectTarget target = null, bool empowered = false, float shapeAdjust = 1f, StatBreakdown breakdown = null);
         
-        float GetDurationLeft(IStatusEffectOrigin origin, IStatusEffectTarget target);
+        float GetDurationLeft(IStatusEffectOrigin origin, IStatusEffectTarget target = null);
         
         bool GetShowInUI(StatusEffectFormatMode mode, bool advancedMode);
         

@@ -85,6 +85,7 @@ namespace Game
 
 		public static bool IsControllablePartyMember(PartyMember member) { return member != null && member.IsControllable; }
 		public static bool IsControllablePartyMember(GameObject member) { return IsControllablePartyMember(ComponentUtils.GetComponent<PartyMember>(member)); }
+		public static bool IsControllablePartyMember(Component member) { return IsControllablePartyMember(ComponentUtils.GetComponent<PartyMember>(member)); }
 		#endregion
 
 		#region Members
@@ -127,6 +128,7 @@ namespace Game
 
 		public PartyMemberType GetPartyMemberType(Component member) { return GetPartyMemberType(ComponentUtils.GetGameObject(member)); }
 
+		public bool IsActivePartyMember(Guid member) { return IsActiveStatus(GetPartyMemberStatus(member)); }
 		public bool IsActivePartyMember(GameObject member) { return IsActiveStatus(GetPartyMemberStatus(member)); }
 		public bool IsActivePartyMember(Component member) { return IsActivePartyMember(ComponentUtils.GetGameObject(member)); }
 
@@ -402,15 +404,16 @@ namespace Game
 		/// <summary>Where a member stands in formation around the pivot: primary members in a row behind it, in party order.</summary>
 		public Vector3 CalculateFormationPosition(PartyMember member, Vector3 pivot, bool snapToGround)
 		{
-			return CalculateFormationPositionFromRotation(member, pivot, Quaternion.identity);
+			return CalculateFormationPositionFromRotation(member, pivot, Quaternion.identity, snapToGround);
 		}
 
-		public Vector3 CalculateFormationPositionFromRotation(PartyMember member, Vector3 pivot, Quaternion rotation)
+		/// <summary>The same turned by the rotation; snapToGround puts the spot on the walkable ground below or above it.</summary>
+		public Vector3 CalculateFormationPositionFromRotation(PartyMember member, Vector3 pivot, Quaternion rotation, bool snapToGround = false)
 		{
 			int index = Mathf.Max(0, GetActivePartyMembers().ToList().IndexOf(member));
 			const float spacing = 1.5f;
 			Vector3 offset = new Vector3((index % 3 - 1) * spacing, 0f, -(index / 3) * spacing);
-			return pivot + rotation * offset;
+			return snapToGround ? GUIHelper.ProjectDownToNav(pivot + rotation * offset) : pivot + rotation * offset;
 		}
 
 		static bool IsInStealth(PartyMember member)
@@ -496,15 +499,25 @@ namespace Game
 		public void NotifyPartyAcquiredItem(Item item) { OnPartyAcquiredItem.Trigger(item); }
 		public void NotifyPartyLostItem(Item item) { }
 
-		public bool PartyHasAbility(GenericAbilityGameData ability)
+		/// <summary>Whether an active member has the ability, or the talent.</summary>
+		public bool PartyHasAbility(ProgressionUnlockableGameData ability)
 		{
-			return GetActivePartyMembers().Any(m => { CharacterStats stats = m.GetComponent<CharacterStats>(); return stats != null && stats.HasAbility(ability); });
+			return GetActivePartyMembers().Any(m =>
+			{
+				CharacterStats stats = m.GetComponent<CharacterStats>();
+				if (stats == null) return false;
+				GenericTalentGameData talent = ability as GenericTalentGameData;
+				return talent != null ? stats.HasTalent(talent) : stats.HasAbility(ability as GenericAbilityGameData);
+			});
 		}
 		#endregion
 
 		#region Experience, health and behaviour
 		/// <summary>The experience the whole party receives for an award of xp: each active primary member gets it.</summary>
 		public int GetSumTotalXPAssignedToParty(int xp) { return xp * GetActivePrimaryPartyMembers().Count; }
+
+		/// <summary>The form that names its flag for an award taken as the designer wrote it (as evenly).</summary>
+		public void AssignXPToParty(int xp, ExperienceBreakdown summary, bool believeDirectorsNotes) { AssignXPToParty(xp, believeDirectorsNotes, summary); }
 
 		public void AssignXPToParty(int xp, bool evenly = true, ExperienceBreakdown breakdown = null)
 		{

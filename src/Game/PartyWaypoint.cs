@@ -1,10 +1,6 @@
 /*
- * A party waypoint.
+ * A place a cutscene shot puts the party or walks it to; the party members stand around it.
  */
-using System;
-using System.Collections.Generic;
-using Game.GameData;
-using Onyx;
 using UnityEngine;
 
 namespace Game

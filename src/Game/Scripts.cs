@@ -81,10 +81,10 @@ namespace Game
 
 		#region Items
 		/// <summary>Reports items the party received on the console.</summary>
-		public static void LogItemGet(Item item, OnyxInt count, bool stashed)
+		public static void LogItemGet(ItemGameData item, OnyxInt count, bool stashed)
 		{
 			if (item == null || count <= 0) return;
-			string name = item.GetName() + (count > 1 ? " (" + count.ToStringObfuscate() + ")" : string.Empty);
+			string name = item.GetDisplayName() + (count > 1 ? " (" + count.ToStringObfuscate() + ")" : string.Empty);
 			Console.AddMessage(name, null, ConsoleNotifyColor, ConsoleState.Both);
 		}
 

@@ -22,7 +22,7 @@ namespace Game
 
         /// <summary>Raised after crew members were added, removed or moved.</summary>
         [NonSerialized]
-        public readonly OnyxEvent<ShipCrewLayout> OnCrewChanged = new OnyxEvent<ShipCrewLayout>();
+        public OnyxEvent<ShipCrewLayout> OnCrewChanged = new OnyxEvent<ShipCrewLayout>();
 
         private ShipCrewMemberArray[] m_jobs = new ShipCrewMemberArray[(int)ShipCrewJobType.Count];
         [NonSerialized]

@@ -71,7 +71,7 @@ namespace Game
             return effect.GetDisplayString(default(StatusEffectFormatProvider));
         }
 
-        public static bool ShowInUI(IStatusEffectDisplayCommon effect, StatusEffectFormatMode formatMode, bool advancedMode)
+        public static bool ShowInUI(this IStatusEffectDisplayCommon effect, StatusEffectFormatMode formatMode, bool advancedMode)
         {
             return effect != null && effect.GetShowInUI(formatMode, advancedMode);
         }

@@ -1851,7 +1851,7 @@ namespace Game
         return this.GameData.OverridePenetration;
       AttackBase attackBase = IStatusEffectOriginUtility.GetOriginOfType<AttackBase>(this.Origin);
       if (attackBase != null)
-        return (float) attackBase.GetPenetrationRating(breakdown, (IStatusEffectTarget) null);
+        return (float) attackBase.GetPenetrationRating(breakdown);
       return GlobalGameSettingsGameData.Instance.StatusEffectDefaultPenetration;
     }
 

@@ -16,6 +16,10 @@ namespace Game
         {
         }
 
+        public StatusEffectListFormatProvider(StatusEffectFormatMode formatMode, StatusEffectFormatProvider formatEffectProvider) : this(formatMode, formatEffectProvider.Origin, formatEffectProvider)
+        {
+        }
+
         public StatusEffectListFormatProvider(StatusEffectFormatMode formatMode, IStatusEffectOriginLite origin, StatusEffectFormatProvider effectProvider)
         {
             AdvancedMode = true;

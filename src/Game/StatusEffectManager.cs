@@ -240,7 +240,7 @@ namespace Game
             {
                 if (m_context == null)
                 {
-                    m_context = new StatusEffectContext(this);
+                    m_context = new StatusEffectContext((IStatusEffectContextSource)this);
                 }
                 return m_context;
             }

@@ -49,7 +49,9 @@ namespace Game
             return stealth != null && stealth.m_inStealthMode;
         }
 
-        public static void SetInStealthMode(GameObject character, bool inStealth, bool forced)
+        public bool IsInStealthMode() { return m_inStealthMode; }
+
+        public static void SetInStealthMode(GameObject character, bool inStealth, bool forced = false)
         {
             if (character == null) return;
             Stealth stealth = character.GetComponent<Stealth>();

@@ -20,12 +20,12 @@ namespace Game
 		public static CultureInfo CurrentCulture { get { return CultureInfo.CurrentCulture; } }
 
 		/// <summary>Joins the parts that are not empty.</summary>
-		public static string Join(string separator, params string[] parts)
+		public static string Join(this string separator, params string[] parts)
 		{
 			return Join(separator, parts, true, false);
 		}
 
-		public static string Join(string separator, IEnumerable<string> parts, bool skipEmpty, bool skipDuplicates)
+		public static string Join(string separator, IEnumerable<string> parts, bool skipEmpty = true, bool skipDuplicates = false)
 		{
 			return FuncJoin(s => s, parts, separator, skipEmpty, skipDuplicates);
 		}

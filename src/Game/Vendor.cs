@@ -13,7 +13,7 @@ using UnityEngine;
 
 namespace Game
 {
-    public class Vendor : OnyxBehavior, IPersistentData, IPersistentDataJson
+    public class Vendor : OnyxBehavior, IPersistentData, IPersistentDataJson, IDisplayName
     {
         public static readonly Guid TypeID = new Guid("b8d4f2a6-1e3c-4759-a0b8-6c2e9f4d1a37");
         public const int SaveVersion = 1;
@@ -26,6 +26,8 @@ namespace Game
         public VendorGameData GameData { get { return Data.Data; } }
 
         public string GetName() { return GameData != null ? GameData.GetVendorName() : name; }
+
+        public string GetName(Gender gender) { return GameData != null ? GameData.GetVendorName(gender) : name; }
 
         public string GetLockedDescriptionText() { return GameData != null ? GameData.GetLockedDescriptionString() : string.Empty; }
 

@@ -1,11 +1,15 @@
 /*
- * Vengeful defeat.
+ * Vengeful defeat: when the character falls (knocked out or killed), the ability strikes every enemy
+ * within its AOERadius of the character.
  */
 using System;
 using System.IO;
 using System.Text;
 using Newtonsoft.Json;
 using Onyx;
+using System.Collections.Generic;
+using Game.GameData;
+using UnityEngine;
 
 namespace Game
 {
@@ -47,6 +51,50 @@ namespace Game
 
 		public override void LoadJson(JsonTextReader jsonReader)
 		{
+		}
+
+		private readonly List<GameObject> m_enemies = new List<GameObject>();
+
+		public VengefulDefeatAbilityGameData VengefulDefeatData
+		{
+			get { return GenericAbilityData as VengefulDefeatAbilityGameData; }
+		}
+
+		protected override void HookupEvents()
+		{
+			base.HookupEvents();
+			if (OwnerHealth)
+			{
+				OwnerHealth.OnUnconscious.Subscribe(HandleOnDefeat);
+			}
+		}
+
+		protected override void DetachEvents()
+		{
+			if (OwnerHealth)
+			{
+				OwnerHealth.OnUnconscious.UnsubscribeSafe(HandleOnDefeat);
+			}
+			base.DetachEvents();
+		}
+
+		protected override void HandleOnDeath(GameObject myObject, CombatEventArgs args)
+		{
+			base.HandleOnDeath(myObject, args);
+			HandleOnDefeat(myObject, args);
+		}
+
+		private void HandleOnDefeat(GameObject myObject, CombatEventArgs args)
+		{
+			if (VengefulDefeatData == null || Owner == null)
+			{
+				return;
+			}
+			GameUtilities.GetEnemiesInRange(Owner, null, VengefulDefeatData.AOERadius, m_enemies);
+			foreach (GameObject enemy in m_enemies.ToArray())
+			{
+				CastImmediately(enemy);
+			}
 		}
 	}
 }

@@ -79,21 +79,22 @@ namespace Onyx
 
 		/// <summary>
 		/// Starts the behaviour on top of the running one; unless forced, one of lower priority
-		/// than the running behaviour is queued instead.
+		/// than the running behaviour is queued instead. True when it started now.
 		/// </summary>
-		public void PushBehavior(AIBehavior behavior, bool forcePush = false)
+		public bool PushBehavior(AIBehavior behavior, bool forcePush = false)
 		{
 			if (behavior == null)
 			{
-				return;
+				return false;
 			}
 			AIBehavior current = CurrentBehavior;
 			if (!forcePush && current != null && behavior.Priority < current.Priority)
 			{
 				QueueBehavior(behavior);
-				return;
+				return false;
 			}
 			Push(behavior);
+			return true;
 		}
 
 		/// <summary>

@@ -7,32 +7,32 @@ namespace Onyx
 {
 	public class AIGameObjectParams : AIParams
 	{
-		public GameObject TargetObject;
+		public GameObject GameObject;
 
 		public override void Reset()
 		{
 			base.Reset();
-			TargetObject = null;
+			GameObject = null;
 		}
 
 		public override GameObject GetTargetObject()
 		{
-			return TargetObject;
+			return GameObject;
 		}
 
 		public override void SetTargetObject(GameObject targetObject)
 		{
-			TargetObject = targetObject;
+			GameObject = targetObject;
 		}
 
 		public override Vector3 GetPosition()
 		{
-			return TargetObject != null ? TargetObject.transform.position : Vector3.zero;
+			return GameObject != null ? GameObject.transform.position : Vector3.zero;
 		}
 
 		public override string GetDebugText()
 		{
-			return "Target - " + (TargetObject != null ? TargetObject.name : "None");
+			return "Target - " + (GameObject != null ? GameObject.name : "None");
 		}
 	}
 }

@@ -1,6 +1,6 @@
 /*
  * A serializable reference to data by ID. Assign stores the ID; a subclass's AssignReference
- * looks the data up (lazily, when its Data is first read) and GetDataType says what kind of data
+ * looks the data up (lazily when its Data is first read, at once when assigned a data object) and GetDataType says what kind of data
  * it points at.
  */
 using System;
@@ -13,6 +13,18 @@ namespace Onyx
 		public void Assign(Guid id)
 		{
 			ID = id;
+		}
+
+		/// <summary>Points the reference at the given (loaded) data and looks it up again at once.</summary>
+		public void Assign(DataObject data)
+		{
+			ID = data != null ? data.ID : Guid.Empty;
+			AssignReference();
+		}
+
+		public void Clear()
+		{
+			Assign((DataObject)null);
 		}
 
 		/// <summary>

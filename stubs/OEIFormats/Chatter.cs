@@ -76,6 +76,8 @@ namespace OEIFormats.FlowCharts.AI
 	/// <summary>A decision-tree leaf choosing targets; the game's subclass holds the targeting settings.</summary>
 	public class AITargetingNode : FlowChartNode
 	{
+		/// <summary>The scripts that rank the candidate targets, in order.</summary>
+		public List<ScriptCall> TargetingPreferences { get; set; } = new List<ScriptCall>();
 	}
 
 	public class TargetingNodeInfo

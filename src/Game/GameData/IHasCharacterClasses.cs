@@ -8,5 +8,8 @@ namespace Game.GameData
     public interface IHasCharacterClasses
     {
         Dictionary<CharacterClassGameData, CharacterClassLevelData> GetAllClassLevelData();
+
+        /// <summary>The classes alone, in no particular order.</summary>
+        List<CharacterClassGameData> GetClasses() { return new List<CharacterClassGameData>(GetAllClassLevelData().Keys); }
     }
 }

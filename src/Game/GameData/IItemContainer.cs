@@ -1,12 +1,12 @@
 /*
- * Something that holds items: an inventory, an equipment set, a ship.
+ * Something that holds items: an inventory, an equipment set, a ship; enumerating it gives its items.
  */
 using Game;
 using UnityEngine;
 
 namespace Game.GameData
 {
-    public interface IItemContainer
+    public interface IItemContainer : System.Collections.IEnumerable
     {
         GameObject GetGameObject();
         

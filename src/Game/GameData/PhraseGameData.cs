@@ -4,11 +4,12 @@
  * PhraseComponent.
  */
 using System;
+using System.IO;
 using Onyx;
 
 namespace Game.GameData
 {
-    public class PhraseGameData : ProgressionUnlockableGameData
+    public class PhraseGameData : ProgressionUnlockableGameData, IDisplayName, IIcon
     {
         public const string DataTypeID = "a25d164c-20bc-4381-ab3f-bb11219d67f4";
         public const string BundleName = "abilities";
@@ -31,6 +32,14 @@ namespace Game.GameData
         public PhraseComponent PhraseComponent { get; private set; }
 
         public int Level { get { return PhraseComponent.Level; } }
+        public CharacterClassGameData AbilityClass { get { return PhraseComponent.AbilityClass; } }
+        public string GetDisplayName() { return PhraseComponent.GetDisplayName(); }
+        public string GetName(Gender gender) { return PhraseComponent.GetDisplayName(gender); }
+
+        public SpriteKey GetSpriteIcon()
+        {
+            return SingletonBehavior<Game.UI.UIAtlasManager>.Instance.GetKeyForDynamicSprite(Game.UI.DynamicAtlasType.SpellAbilityIcons, Path.GetFileNameWithoutExtension(PhraseComponent.Icon));
+        }
 
         public override void AssignComponentLinks()
         {

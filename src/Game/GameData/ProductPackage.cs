@@ -26,6 +26,7 @@ namespace Game.GameData
 		LAXG			= 0x2000,
 		LAXH			= 0x4000,
 		LAXI			= 0x8000,
+		MistsOfRaema = 0x10000, MistsOfRaemaRt = 0x20000, // named only by SaveLoadManager (cleared from old saves); nothing sets them
 		None = 0
 	}
 }

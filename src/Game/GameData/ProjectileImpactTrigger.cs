@@ -1,9 +1,7 @@
 /*
- * A projectile impact trigger.
+ * The trigger collider given to a projectile that hits everything in its way (a rapid-fire
+ * weapon's): it marks the collider as the projectile's, for the collision checks to find.
  */
-using System;
-using System.Collections.Generic;
-using Onyx;
 using UnityEngine;
 
 namespace Game.GameData

@@ -1129,7 +1129,7 @@ namespace Game.GameData
             StatBlockUtils.AddStringEffect(target, new StringEffect(effect, this, hostile), stringEffects);
         }
 
-        public string GetString(AttackBase instance, GameObject character, StringEffects stringEffects, StatusEffectContext context, StatBlockUtils.StringKeyColors color)
+        public string GetString(AttackBase instance, GameObject character, StringEffects stringEffects = null, StatusEffectContext context = null, StatBlockUtils.StringKeyColors color = StatBlockUtils.StringKeyColors.Default)
         {
             GenericAbilityGameData generic = null;
             if (instance != null && instance.AbilityOrigin != null)

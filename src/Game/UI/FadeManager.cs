@@ -57,14 +57,14 @@ namespace Game.UI
 
 		public void FadeToBlack(FadeType type) { FadeToBlack(type, DefaultFadeTime, AudioFadeMode.MusicAndFx); }
 
-		public void FadeToBlack(FadeType type, float time, AudioFadeMode audioFadeMode)
+		public void FadeToBlack(FadeType type, float fadeSpeed, AudioFadeMode audioFadeMode)
 		{
-			StartFade(type, FadeState.ToBlack, time, audioFadeMode);
+			StartFade(type, FadeState.ToBlack, fadeSpeed, audioFadeMode);
 		}
 
-		public void FadeFromBlack(FadeType type, float time, AudioFadeMode audioFadeMode)
+		public void FadeFromBlack(FadeType type, float fadeSpeed, AudioFadeMode audioFadeMode)
 		{
-			StartFade(type, FadeState.FromBlack, time, audioFadeMode);
+			StartFade(type, FadeState.FromBlack, fadeSpeed, audioFadeMode);
 		}
 
 		public void FadeToBlackForTransition() { FadeToBlackForTransition(AudioFadeMode.MusicAndFx); }

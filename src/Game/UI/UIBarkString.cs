@@ -26,7 +26,7 @@ namespace Game.UI
 
 		public GameObject GetSpeaker()
 		{
-			return Chatter != null ? Chatter.OwnerSpeaker : null;
+			return Chatter != null ? Chatter.OwnerObject : null;
 		}
 
 		public void Kill(bool immediate)

@@ -142,6 +142,8 @@ namespace Game.UI
 			this.Hide();
 		}
 
+		public void Show() { this.Show(this.m_unanchoredPosition); }
+
 		public void Show(IUIWidget anchorTo)
 		{
 			this.IsVisible = true;

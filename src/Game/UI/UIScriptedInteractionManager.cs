@@ -119,13 +119,13 @@ namespace Game.UI
 				// blank line; otherwise it replaces the label's text.
 				if (StringUtility.EqualOrdinal(node.ClassExtender.GetExtendedPropertyValue("DoNotClearText"), "true", true))
 				{
-					string text = BuildTextForActiveNode(insertSpeakerNameTags: false, checkAlternateSourceForSpeakers: false);
+					string text = BuildTextForActiveNode(false, false);
 					GameState.CountWords(text);
 					CapitularLabel.text += "\n\n" + text;
 				}
 				else
 				{
-					string text = BuildTextForActiveNode(insertSpeakerNameTags: false, checkAlternateSourceForSpeakers: true);
+					string text = BuildTextForActiveNode(false, true);
 					GameState.CountWords(text);
 					CapitularLabel.text = text;
 				}
