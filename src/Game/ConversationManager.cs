@@ -69,7 +69,7 @@ namespace Game
 		public FlowChartPlayer StartConversation(Guid conversationID, int startNodeID, GameObject owner, bool disableVO)
 		{
 			if (!ResourceManager.ConversationDataManager.DoesConversationExist(conversationID)) return null;
-			var conversation = new Conversation();
+			var conversation = ScriptableObject.CreateInstance<Conversation>();
 			conversation.Load(conversationID);
 			var player = new FlowChartPlayer(conversation, CooldownGroupType.GLOBAL, owner);
 			player.DisableVO = disableVO;
@@ -92,6 +92,7 @@ namespace Game
 			{
 				player.CurrentFlowChart.TriggerOnExitScripts(player);
 				player.CurrentFlowChart.Unload();
+				ResourceManager.DestroyScriptableObject(player.CurrentFlowChart);
 			}
 			player.Completed = true;
 			if (FlowChartPlayerRemoved != null) FlowChartPlayerRemoved(player);

@@ -64,6 +64,12 @@ namespace Game
             }
         }
 
+        /// <summary>Sets the model of a piece from loaded visual data: the path it was loaded from.</summary>
+        public void SetVisualData(UICharacterCreationAppearanceSetter.AppearanceType type, CharacterModelVisualData data)
+        {
+            SetVisualData(type, data != null ? data.name : null);
+        }
+
         /// <summary>Sets the model of a piece, by its visual data's file path, and regenerates.</summary>
         public void SetVisualData(UICharacterCreationAppearanceSetter.AppearanceType type, string modelPath)
         {

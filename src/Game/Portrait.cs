@@ -55,6 +55,10 @@ namespace Game
             return string.IsNullOrEmpty(path) ? null : ResourceManager.LoadTextureFromPath(path);
         }
 
+        public void CopyTo(Portrait other) { other.SetTextures(TextureSmallPath); }
+
+        public static Texture GetTexture(MonoBehaviour character, Style style) { return character != null ? GetTexture(character.gameObject, style) : null; }
+
         public static Texture GetTexture(GameObject character, Style style)
         {
             Portrait portrait = character != null ? character.GetComponent<Portrait>() : null;

@@ -111,6 +111,13 @@ namespace Game
             Destroy(gameObject);
         }
 
+        /// <summary>Removes the projectile now; with impact, its attack lands first.</summary>
+        public void Destroy(bool impact)
+        {
+            if (impact && Attack != null) Attack.Impact();
+            DestroyProjectile();
+        }
+
         public static void DestroyAllProjectiles()
         {
             for (int i = ActiveProjectiles.Count - 1; i >= 0; i--) if (ActiveProjectiles[i] != null) ActiveProjectiles[i].DestroyProjectile();

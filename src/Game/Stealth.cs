@@ -49,7 +49,7 @@ namespace Game
             return stealth != null && stealth.m_inStealthMode;
         }
 
-        public bool IsInStealthMode() { return m_inStealthMode; }
+        public bool IsInStealthMode(bool includeForced = true) { return m_inStealthMode; }
 
         public static void SetInStealthMode(GameObject character, bool inStealth, bool forced = false)
         {

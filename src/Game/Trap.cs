@@ -23,6 +23,9 @@ namespace Game
         public static List<Trap> ActiveTraps = new List<Trap>();
 
         public AttackBaseGameDataReference TrapAttack = new AttackBaseGameDataReference();
+
+        /// <summary>The trap is named after its attack.</summary>
+        public string GetName(Gender gender) { return TrapAttack.Data != null ? TrapAttack.Data.GetName(gender) : string.Empty; }
         public float TriggerRadius = 1f;
         public int Level = 1;
         /// <summary>Accuracy of the trap's attack rolls at level 1; each level adds AccuracyPerLevel.</summary>

@@ -9,12 +9,6 @@ namespace Onyx
 {
 	public class AIParams
 	{
-		/// <summary>The action an action behaviour's parameters carry (ActionParams.CurrentAction); none for others.</summary>
-		public Game.AI.Action CurrentAction
-		{
-			get { Game.AI.ActionParams actionParams = this as Game.AI.ActionParams; return actionParams != null ? actionParams.CurrentAction : null; }
-		}
-
 		public virtual void Reset()
 		{
 		}

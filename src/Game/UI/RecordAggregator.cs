@@ -100,9 +100,10 @@ namespace Game.UI
 			else
 			{
 				WorldTime time = SingletonBehavior<WorldTime>.Instance;
-				int seconds = time == null ? 0 : stat == PartyStat.TimeAdventuring ? (time.CurrentTime - time.AdventureStart).TotalSeconds
-					: stat == PartyStat.TimeInCombat ? time.TimeInCombat.TotalSeconds : time.TimeSpentTraveling.TotalSeconds;
-				text = Time(seconds);
+				GameData.GameTimeInterval interval = time == null ? null
+					: stat == PartyStat.TimeAdventuring ? (time.CurrentTime != null && time.AdventureStart != null ? time.CurrentTime - time.AdventureStart : null)
+					: stat == PartyStat.TimeInCombat ? time.TimeInCombat : time.TimeSpentTraveling;
+				text = Time(interval != null ? interval.TotalSeconds : 0);
 			}
 			return Line(GuiStrings.PartyRecordNames + (int)stat, text);
 		}

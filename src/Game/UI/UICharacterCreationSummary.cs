@@ -218,10 +218,7 @@ namespace Game.UI
             // fill up with character data
             m_character.ApplyTo(UISingletonHudWindow<UICharacterCreationManager>.Instance.CreationType,
                 gameObject,
-                applyStats: false,
-                applyAppearance: true,
-                bypassStatCheck: false,
-                updatedValues: CharacterCreationValueType.All);
+                false, false, true, CharacterCreationValueType.All);
 
             // apply the attack attachment
             m_characterStatsMutable.HandleAttackMeleeAttachment(false);
