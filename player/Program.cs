@@ -6,13 +6,15 @@ using System;
 using System.Collections.Concurrent;
 using System.Threading;
 using Game;
+using Game.UI;
+using UnityEngine.SceneManagement;
 using UnityEngine;
 
 static class Program
 {
 	static int Main()
 	{
-		PlayerLoop.executionOrder = ScriptExecutionOrder.Instance.GetScriptExecutionOrder;
+		PlayerLoop.executionOrder = Onyx.ScriptExecutionOrder.Instance.GetScriptExecutionOrder;
 		var game = typeof(GameState).Assembly;
 		Game.Console.OnMessageAdded += m => System.Console.WriteLine(m.Message);
 		PlayerLoop.RunInitializeOnLoadMethods(RuntimeInitializeLoadType.BeforeSceneLoad, game);
@@ -20,11 +22,17 @@ static class Program
 		// The first scene's objects, built inactive and then woken together. The managers that outlive a scene change ride on
 		// GameState's object, which GameState.Awake moves under the game's global container; the scene's root container
 		// (LocalScene) and the resolution bootstrap stand beside it.
+		Scene first = SceneManager.GetActiveScene();
+		first.name = "MainMenu";
 		var gameState = Make<GameState>("GameState");
 		gameState.AddComponent<SceneLoadManager>();
 		PointTelemetry(gameState.AddComponent<AnalyticsManager>());
 		gameState.AddComponent<GOGManager>();
 		gameState.AddComponent<Game.Console>();
+		gameState.AddComponent<LootManager>();
+		gameState.AddComponent<WorldMap>();
+		gameState.AddComponent<WorldTime>();
+		gameState.AddComponent<GlobalVariables>();
 		PlayerLoop.ActivateAsScene(gameState, Make<RootObjectContainer>("RootObjectContainer"), Make<ResolutionControllerBootstrap>("ResolutionControllerBootstrap"));
 		PlayerLoop.RunInitializeOnLoadMethods(RuntimeInitializeLoadType.AfterSceneLoad, game);
 

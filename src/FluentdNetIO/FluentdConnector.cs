@@ -71,7 +71,7 @@ namespace FluentdNetIO
 
 		private void Connect()
 		{
-			var root = X509CertificateLoader.LoadCertificateFromFile(m_config.CertificatePath);
+			var root = X509CertificateLoader.LoadCertificateFromFile(System.IO.Path.GetFullPath(m_config.CertificatePath));
 			var client = new TcpClient(m_config.Host, m_config.Port);
 			var ssl = new SslStream(client.GetStream(), false, (sender, certificate, chain, errors) =>
 			{

@@ -48,6 +48,12 @@ namespace Game
 			return mode;
 		}
 
+		protected override void OnyxAwake()
+		{
+			base.OnyxAwake();
+			ResourceManager.ConversationDataManager.Init();
+		}
+
 		public event Action<FlowChartPlayer> FlowChartPlayerAdded;
 		public event Action<FlowChartPlayer> FlowChartPlayerRemoved;
 

@@ -25,6 +25,12 @@ namespace Game
 
 		readonly Dictionary<Guid, Quest> m_quests = new Dictionary<Guid, Quest>();
 
+		protected override void OnyxAwake()
+		{
+			base.OnyxAwake();
+			ResourceManager.QuestDataManager.ReloadQuestData();
+		}
+
 		public static bool HasQuestBeenSeen(Quest quest) { return quest != null && s_seenQuests.Contains(quest.ID); }
 		public static void MarkQuestAsSeen(Quest quest) { if (quest != null) s_seenQuests.Add(quest.ID); }
 

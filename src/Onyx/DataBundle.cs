@@ -79,9 +79,74 @@ namespace Onyx
 							System.Reflection.BindingFlags.Public |
 							System.Reflection.BindingFlags.Instance };
 #pragma warning restore 618
+					s_jsonSerializer.Converters.Add(new GameDataObjectConverter());
 					s_jsonSerializer.Converters.Add(new GameDataComponentConverter());
 				}
 				return s_jsonSerializer;
+			}
+		}
+
+		/// <summary>
+		/// Reads a game data object: "$type" first, then its debug name and ID, then its
+		/// "Components" array, which the object's own Parse reads up to the object's end.
+		/// </summary>
+		private class GameDataObjectConverter : JsonConverter
+		{
+			public override bool CanWrite
+			{
+				get { return false; }
+			}
+
+			public override bool CanConvert(Type objectType)
+			{
+				return typeof(GameDataObject).IsAssignableFrom(objectType);
+			}
+
+			public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+			{
+				if (reader.TokenType == JsonToken.Null)
+				{
+					return null;
+				}
+				JsonTextReader jsonReader = (JsonTextReader)reader;
+				GameDataObject gameDataObject = null;
+				while (jsonReader.Read() && jsonReader.TokenType == JsonToken.PropertyName)
+				{
+					string propertyName = (string)jsonReader.Value;
+					if (gameDataObject == null)
+					{
+						string typeName = "$type".Equals(propertyName) ? jsonReader.ReadAsString() : null;
+						Type type = typeName == null ? null : Type.GetType(typeName);
+						gameDataObject = type == null ? null : Activator.CreateInstance(type, true) as GameDataObject;
+						if (gameDataObject == null)
+						{
+							throw new GameDataBundleLoadException("The first property on a game data object must be the '$type' of a game data object, not '" + (typeName ?? propertyName) + "'.");
+						}
+					}
+					else if (GameDataObject.DebugNameTag.Equals(propertyName))
+					{
+						gameDataObject.DebugName = jsonReader.ReadAsString();
+					}
+					else if (GameDataObject.IDTag.Equals(propertyName))
+					{
+						gameDataObject.ID = new Guid(jsonReader.ReadAsString());
+					}
+					else if (GameDataObject.ComponentsTag.Equals(propertyName))
+					{
+						gameDataObject.Parse(jsonReader, false);
+						break;
+					}
+					else
+					{
+						jsonReader.Skip();
+					}
+				}
+				return gameDataObject;
+			}
+
+			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+			{
+				throw new NotSupportedException();
 			}
 		}
 

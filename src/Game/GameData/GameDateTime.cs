@@ -218,7 +218,8 @@ namespace Game.GameData
         public static bool operator >(GameDateTime a, GameDateTime b) { return a.TotalSeconds > b.TotalSeconds; }
         public static bool operator <=(GameDateTime a, GameDateTime b) { return a.TotalSeconds <= b.TotalSeconds; }
         public static bool operator >=(GameDateTime a, GameDateTime b) { return a.TotalSeconds >= b.TotalSeconds; }
-        public static bool operator ==(GameDateTime a, GameDateTime b) { return ReferenceEquals(a, b) || !ReferenceEquals(a, null) && a.Equals(b); }
+        // An unset time (null) is the Empty time, as WorldTime compares its unset CurrentTime with Empty.
+        public static bool operator ==(GameDateTime a, GameDateTime b) { return ReferenceEquals(a, b) || (a ?? Empty).Equals(b ?? Empty); }
         public static bool operator !=(GameDateTime a, GameDateTime b) { return !(a == b); }
 
         public override bool Equals(object obj)
