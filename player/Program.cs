@@ -19,9 +19,11 @@ static class Program
 		Game.Console.OnMessageAdded += m => System.Console.WriteLine(m.Message);
 		PlayerLoop.RunInitializeOnLoadMethods(RuntimeInitializeLoadType.BeforeSceneLoad, game);
 
-		// The first scene's objects, built inactive and then woken together. The managers that outlive a scene change ride on
-		// GameState's object, which GameState.Awake moves under the game's global container; the scene's root container
-		// (LocalScene) and the resolution bootstrap stand beside it.
+		// The first scene is the main menu's (scenes have no files here, so the start names it and builds what it holds), built
+		// inactive and woken together. GameState's object carries the managers that outlive a scene change, which GameState.Awake
+		// moves under the game's global container: the scene loader, telemetry, the store client, the console, and the global
+		// managers that the game uses without looking for them (loot and world map at the first level load, world time and
+		// global variables in its commands). The scene's root container and the resolution bootstrap stand beside it.
 		Scene first = SceneManager.GetActiveScene();
 		first.name = "MainMenu";
 		var gameState = Make<GameState>("GameState");

@@ -104,8 +104,7 @@ namespace Game
 		{
 			if(s_cachingThread != null)
 			{
-				s_cachingThread.Abort();
-				s_cachingThread.Join();
+				s_cachingThread.Join(); // .NET cannot abort a thread: wait for the caching to end
 			}
 			s_zipTempDirectory = ZipTempDirectory; // We must call this on the main thread to set the correct cache directory!
 			s_applicationDataPath = Application.dataPath;

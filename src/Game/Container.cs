@@ -11,6 +11,8 @@ namespace Game
 {
     public class Container : OCL
     {
+        public static new readonly System.Guid TypeID = new System.Guid("fa3017ff-8219-48b2-a336-62b31f385cb7");
+        public override System.Guid GetTypeID() { return TypeID; }
         public static List<Container> AllContainers = new List<Container>();
 
         public bool AreaLootable;

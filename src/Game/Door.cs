@@ -12,6 +12,8 @@ namespace Game
 {
     public class Door : OCL
     {
+        public static new readonly System.Guid TypeID = new System.Guid("699f8524-4f3e-4619-9630-07970ceca466");
+        public override System.Guid GetTypeID() { return TypeID; }
         public static List<Door> DoorList = new List<Door>();
 
         /// <summary>How far in front of and behind the door its safe points lie.</summary>

@@ -183,7 +183,8 @@ namespace Game
 
         public Equippable Equip(Equippable item, EquipmentSlot slot, int weaponSetIndex, EquipFlags flags)
         {
-            if (item == null) return null;
+            // Equipping nothing takes the slot's item off and hands it back (MirrorEquipment discards this way).
+            if (item == null) return UnEquip(slot) as Equippable;
             if ((flags & EquipFlags.Forced) == 0 && (IsSlotLocked(slot) || !item.CanEquip(gameObject, slot))) return item;
             Equippable old = CurrentItems.GetItemInSlot(slot);
             if (Equippable.IsWeapon(slot)) old = CurrentItems.EquipItem(item, slot, Mathf.Max(0, weaponSetIndex));
@@ -222,7 +223,8 @@ namespace Game
             EquipmentSlot slot = CurrentItems.GetSlot(item);
             if (slot == EquipmentSlot.None) return item;
             int weaponSet = CurrentItems.SelectedWeaponSet;
-            for (int i = 0; i < CurrentItems.WeaponSets.Length; i++)
+            // Only weapon slots lie in the weapon sets (a weapon set throws for any other slot).
+            for (int i = 0; Equippable.IsWeapon(slot) && i < CurrentItems.WeaponSets.Length; i++)
                 if (CurrentItems.WeaponSets[i] != null && CurrentItems.WeaponSets[i].GetItemInSlot(slot) == item) weaponSet = i;
             Equippable removed = CurrentItems.UnEquipItem(slot, weaponSet) ?? item;
             RaiseChanged(slot, removed, null);

@@ -12,7 +12,7 @@ namespace Game
 	[Serializable]
 	public class PartyAuraAbility : AuraAbility
 	{
-		public static new readonly Guid TypeID = new Guid("5f5ac112-713d-476c-9b21-6d86b921be8d");
+		public static new readonly Guid TypeID = new Guid("0361d227-bc4d-42c2-962e-131167eae5f1");
 
 		private const float RefreshTime = 0.5f;
 		private float m_refreshTimer;

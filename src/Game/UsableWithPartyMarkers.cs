@@ -13,6 +13,7 @@ namespace Game
 {
     public abstract class UsableWithPartyMarkers : Usable
     {
+        public static new readonly System.Guid TypeID = new System.Guid("3826ee58-bfcc-43fc-84a8-0688e3f0b642");
         public Transform[] PartyMarkers = new Transform[0];
         public float UseRadius = 2f;
         public float ArrivalDistance = 1f;

@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Game;
+using Game.UI;
+using Onyx;
+using UnityEngine;
+using Xunit;
+using Console = Game.Console;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+	// The typed-command layer: CommandLineRun.RunCommand dispatching to CommandLine, the Console it reports to,
+	// cheats, conditionals (EvaluateConditional), the line split it rests on and the package checks.
+	[Collection("Engine")]
+	public class ConsoleTests
+	{
+		/// <summary>Runs a typed line and answers the messages the console got from it.</summary>
+		private static List<ConsoleMessage> Run(string line)
+		{
+			var added = new List<ConsoleMessage>();
+			Action<ConsoleMessage> listener = added.Add;
+			Console.OnMessageAdded += listener;
+			try { CommandLineRun.RunCommand(line); }
+			finally { Console.OnMessageAdded -= listener; }
+			return added;
+		}
+
+		/// <summary>Adds the game's state, whose Awake starts the game's systems (string tables, saves, resources), and checks that nothing failed.</summary>
+		private static GameState AddGameState(GameObject go)
+		{
+			var failures = new List<string>();
+			Application.LogCallback listener = (condition, trace, type) => { if (type == LogType.Exception) failures.Add(condition); };
+			Application.logMessageReceived += listener;
+			try { return go.AddComponent<GameState>(); }
+			finally
+			{
+				Application.logMessageReceived -= listener;
+				Assert.Empty(failures);
+			}
+		}
+
+		[Fact]
+		public void ATypedLineReachesTheNamedCommandWithItsQuotedArgumentAndTheConsoleShowsItsOutput()
+		{
+			List<ConsoleMessage> added = Run("test \"two  words\"");
+			ConsoleMessage message = Assert.Single(added);
+			Assert.Equal("Test message was 'two  words'.", message.Message);
+			Assert.Same(message, Console.Instance.Messages[Console.Instance.Messages.Count - 1]);
+		}
+
+		[Fact]
+		public void AnUnknownCommandOrAWrongArgumentCountGetsAnErrorMessage()
+		{
+			ConsoleMessage unknown = Assert.Single(Run("NoSuchCommand 1"));
+			Assert.Equal("Unknown command 'NoSuchCommand'.", unknown.Message);
+			Assert.StartsWith("Usage: Test (String)message", Assert.Single(Run("Test")).Message);
+		}
+
+		[Fact]
+		public void ACheatIsRefusedWhileCheatsAreOffAndRunsWithItsArgumentConvertedWhenOn()
+		{
+			GameObject go = new GameObject("GameStateTest");
+			bool noDamage = Health.NoDamage;
+			try
+			{
+				GameState state = AddGameState(go);
+				Assert.False(state.CheatsEnabled);
+				Health.NoDamage = false;
+				Assert.StartsWith("'NoDamage' is a cheat", Assert.Single(Run("NoDamage true")).Message);
+				Assert.False(Health.NoDamage);
+				Run("IRoll20s");
+				Assert.True(state.CheatsEnabled);
+				Assert.Equal("nodamage is now ON.", Assert.Single(Run("nodamage true")).Message);
+				Assert.True(Health.NoDamage);
+				Assert.StartsWith("'NoDamage': ", Assert.Single(Run("NoDamage maybe")).Message);
+			}
+			finally
+			{
+				Health.NoDamage = noDamage;
+				Object.DestroyImmediate(go);
+			}
+		}
+
+		[Fact]
+		public void RepeatLastCommandRunsThePreviousLineAgainAndIsNotItselfRepeated()
+		{
+			Run("Test first");
+			Run("Test again");
+			Assert.Equal("Test message was 'again'.", Assert.Single(Run("RepeatLastCommand")).Message);
+			List<ConsoleMessage> repeated = Run("RepeatCommands 2");
+			Assert.Equal(new[] { "Test message was 'first'.", "Test message was 'again'." }, repeated.ConvertAll(m => m.Message));
+		}
+
+		[Fact]
+		public void ExecRunsABatchFileALineAFrameAndARefusedLineStopsIt()
+		{
+			GameObject go = new GameObject("GameStateTest");
+			try
+			{
+				GameState state = AddGameState(go);
+				List<ConsoleMessage> refused = RunFrames("Exec hello");
+				Assert.Equal("Batch program 'hello.txt' stopped at line 2.", refused[refused.Count - 1].Message);
+				state.CheatsEnabled = true;
+				List<ConsoleMessage> run = RunFrames("Exec hello");
+				Assert.Equal("AreCheatsEnabled = True", run[run.Count - 1].Message);
+				Assert.Empty(CommandLineRun.RunningBatchPrograms);
+			}
+			finally
+			{
+				CommandLineRun.StopAllBatchPrograms();
+				Object.DestroyImmediate(go);
+			}
+		}
+
+		/// <summary>Runs a typed line and then frames until no batch program runs; answers the console's messages.</summary>
+		private static List<ConsoleMessage> RunFrames(string line)
+		{
+			var added = new List<ConsoleMessage>();
+			Action<ConsoleMessage> listener = added.Add;
+			Console.OnMessageAdded += listener;
+			try
+			{
+				CommandLineRun.RunCommand(line);
+				Assert.Single(CommandLineRun.RunningBatchPrograms);
+				for (int frame = 0; frame < 20 && CommandLineRun.RunningBatchPrograms.Count > 0; frame++) PlayerLoop.RunFrame(0.1f);
+			}
+			finally { Console.OnMessageAdded -= listener; }
+			return added;
+		}
+
+		[Fact]
+		public void AConditionalComparesAGlobalVariableAndANegationOrAnUnknownNameAnswers()
+		{
+			GameObject go = new GameObject("GlobalVariablesTest");
+			try
+			{
+				go.AddComponent<GlobalVariables>().SetVariable("t_console_value", 5);
+				Assert.True(CommandLineRun.EvaluateConditional("IsGlobalValue t_console_value EqualTo 5"));
+				Assert.False(CommandLineRun.EvaluateConditional("IsGlobalValue t_console_value GreaterThan 5"));
+				Assert.True(CommandLineRun.EvaluateConditional("!IsGlobalValue t_console_value LessThan 5"));
+				Assert.Equal("IsGlobalValue t_console_value EqualTo 5 = True", Assert.Single(Run("Eval IsGlobalValue t_console_value EqualTo 5")).Message);
+				Assert.False(CommandLineRun.EvaluateConditional("NoSuchConditional"));
+			}
+			finally
+			{
+				Object.DestroyImmediate(go);
+			}
+		}
+
+		[Fact]
+		public void TheBaseGameIsActiveAndABoughtPackIsNotWhileAFreePackIsOnceInstalled()
+		{
+			// Both packs' data is installed: the bought one (LAX1) stays inactive as no store owns it, the free one (LAXA) is active.
+			var installed = new List<string>();
+			try
+			{
+				foreach (ProductConfiguration.PackageIndex pack in new[] { ProductConfiguration.PackageIndex.LAX1, ProductConfiguration.PackageIndex.LAXA })
+				{
+					string folder = ProductConfiguration.GetAbsolutePackageDataFolder((int)pack);
+					if (!Directory.Exists(folder)) { Directory.CreateDirectory(folder); installed.Add(folder); }
+				}
+				GameUtilities.RefreshActivePackges();
+				Assert.True(CommandLineRun.EvaluateConditional("HasPackage BaseGame"));
+				Assert.False(CommandLineRun.EvaluateConditional("HasPackage LAX1"));
+				Assert.True(CommandLineRun.EvaluateConditional("HasPackage LAXA"));
+			}
+			finally
+			{
+				foreach (string folder in installed) Directory.Delete(folder);
+				GameUtilities.RefreshActivePackges();
+			}
+		}
+
+		[Fact]
+		public void TheConsoleSplitGroupsQuotedWordsAndDropsALeadingAt()
+		{
+			Assert.Equal(new[] { "Exec", "my file.txt", "", "2" }, StringUtility.CommandLineStyleSplit("@Exec  \"my file.txt\" \"\" 2"));
+		}
+
+		[Fact]
+		public void CombinePathJoinsEachPartOnce()
+		{
+			Assert.Equal("a/b/c", StringUtility.CombinePath("a", "b/", "/c"));
+		}
+	}
+}

@@ -1,0 +1,167 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using Game;
+using Game.UI;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	// The game talking to its servers, pointed at the local replacement (stubs/servers/LocalServices) on 127.0.0.1:
+	// telemetry sent by the game's own client after its external-address lookup, and the main menu's news feed.
+	[Collection("Engine")]
+	public class TelemetryTests
+	{
+		// Starts the built LocalServices on free ports; what it prints is collected for the test to read.
+		private sealed class LocalServer : IDisposable
+		{
+			public readonly int HttpPort = FreePort(), TelemetryPort = FreePort();
+			public readonly string CertFile = Path.Combine(Path.GetTempPath(), "t-net-" + Guid.NewGuid().ToString("N"), "root.pem");
+			private readonly Process m_process;
+			private readonly StringBuilder m_output = new StringBuilder();
+
+			public LocalServer()
+			{
+				var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
+				{
+					RedirectStandardOutput = true,
+					UseShellExecute = false,
+				};
+				foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "LocalServices.dll"), HttpPort.ToString(), TelemetryPort.ToString(), CertFile })
+					info.ArgumentList.Add(arg);
+				m_process = Process.Start(info);
+				m_process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (m_output) m_output.AppendLine(e.Data); };
+				m_process.BeginOutputReadLine();
+				Assert.True(WaitFor(() => Output.Contains("LocalServices:"), null), "the local server did not start: " + Output);
+			}
+
+			public string Output { get { lock (m_output) return m_output.ToString(); } }
+
+			public void Dispose()
+			{
+				try { m_process.Kill(true); m_process.WaitForExit(5000); } catch (InvalidOperationException) { }
+				m_process.Dispose();
+				Directory.Delete(Path.GetDirectoryName(CertFile), true);
+			}
+
+			private static int FreePort()
+			{
+				var listener = new TcpListener(IPAddress.Loopback, 0);
+				listener.Start();
+				int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+				listener.Stop();
+				return port;
+			}
+		}
+
+		// Runs frames (when asked) until the condition holds, for at most 20 seconds.
+		private static bool WaitFor(Func<bool> condition, Action frame)
+		{
+			var clock = Stopwatch.StartNew();
+			while (!condition())
+			{
+				if (clock.Elapsed > TimeSpan.FromSeconds(20))
+					return false;
+				if (frame != null)
+					frame();
+				Thread.Sleep(10);
+			}
+			return true;
+		}
+
+		[Fact]
+		public void AnOptedInPlayersSessionStartReachesTheTelemetryServerWithTheAddressItLookedUp()
+		{
+			string oldLookup = Environment.GetEnvironmentVariable("EXTERNAL_IP_LOOKUP_URL");
+			bool oldAsked = PlayerPrefs.HasKey("AskedToEnableAnalytics");
+			bool oldEnabled = GameState.Option.GetOption(GameOption.BoolOption.ANALYTICS_ENABLED);
+			GameObject go = null;
+			AnalyticsManager analytics = null;
+			using (var server = new LocalServer())
+			{
+				try
+				{
+					Environment.SetEnvironmentVariable("EXTERNAL_IP_LOOKUP_URL", "http://127.0.0.1:" + server.HttpPort + "/ip");
+					// The player answered the question and turned analytics on.
+					PlayerPrefs.SetInt("AskedToEnableAnalytics", 1);
+					GameState.Option.SetOption(GameOption.BoolOption.ANALYTICS_ENABLED, true);
+
+					go = new GameObject("AnalyticsManager");
+					go.SetActive(false);
+					analytics = go.AddComponent<AnalyticsManager>();
+					analytics.IpAddress = analytics.HostName = "127.0.0.1";
+					analytics.port = server.TelemetryPort;
+					analytics.tableTagDev = analytics.tableTagLive = "t-net.session";
+					analytics.certificatePath = Path.GetRelativePath(Application.streamingAssetsPath, server.CertFile);
+					go.SetActive(true);
+
+					Assert.True(WaitFor(() => server.Output.Contains("telemetry #1:"), () => PlayerLoop.RunFrame(0.02f)), server.Output);
+					string received = server.Output.Substring(server.Output.IndexOf("telemetry #1:"));
+					Assert.Contains("t-net.session", received);
+					Assert.Contains("\"ID\" : " + (int)AnalyticsManager.ETelemetry.ApplicationSessionBegin, received);
+					Assert.Contains("\"127.0.0.1\"", received);
+					Assert.Contains("GET /ip", server.Output);
+				}
+				finally
+				{
+					if (analytics != null)
+						analytics.Shutdown();
+					if (go != null)
+						UnityEngine.Object.DestroyImmediate(go);
+					Environment.SetEnvironmentVariable("EXTERNAL_IP_LOOKUP_URL", oldLookup);
+					if (!oldAsked)
+						PlayerPrefs.DeleteKey("AskedToEnableAnalytics");
+					GameState.Option.SetOption(GameOption.BoolOption.ANALYTICS_ENABLED, oldEnabled);
+				}
+			}
+		}
+
+		[Fact]
+		public void TheMainMenuNewsShowsTheArticleTheNewsServerServes()
+		{
+			string oldNews = Environment.GetEnvironmentVariable("NEWS_BASE_URL");
+			GameObject go = null;
+			using (var server = new LocalServer())
+			{
+				try
+				{
+					// Read once, when the news manager's type is first used.
+					Environment.SetEnvironmentVariable("NEWS_BASE_URL", "http://127.0.0.1:" + server.HttpPort + "/news/");
+					// No cached copy, so the manager asks the server as on a first start.
+					File.Delete(Path.Combine(Application.persistentDataPath, "NewsArchive.xml"));
+
+					// The menu's widgets the manager drives, each on a child object as in the menu's prefab.
+					go = new GameObject("NewsManager");
+					go.SetActive(false);
+					UINewsManager news = go.AddComponent<UINewsManager>();
+					foreach (FieldInfo field in typeof(UINewsManager).GetFields(BindingFlags.Public | BindingFlags.Instance))
+					{
+						if (!typeof(Component).IsAssignableFrom(field.FieldType))
+							continue;
+						var child = new GameObject(field.Name);
+						child.transform.parent = go.transform;
+						field.SetValue(news, field.FieldType == typeof(Transform) ? child.transform : child.AddComponent(field.FieldType));
+					}
+					go.SetActive(true);
+
+					Assert.True(WaitFor(() => news.MainNewsTitle.text == "Local news feed", () => PlayerLoop.RunFrame(0.02f)),
+						"news title '" + news.MainNewsTitle.text + "'; server: " + server.Output);
+					Assert.Equal("Served by LocalServices on this machine.", news.MainNewsDescription.text);
+					Assert.Contains("GET /news/", server.Output);
+				}
+				finally
+				{
+					if (go != null)
+						UnityEngine.Object.DestroyImmediate(go);
+					Environment.SetEnvironmentVariable("NEWS_BASE_URL", oldNews);
+				}
+			}
+		}
+	}
+}

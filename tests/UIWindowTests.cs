@@ -1,0 +1,106 @@
+using System;
+using Game;
+using Game.GameData;
+using Game.UI;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	// The HUD's window system: windows open, close and suspend through UIWindowManager; message boxes answer their opener.
+	[Collection("Engine")]
+	public class UIWindowTests : IDisposable
+	{
+		private readonly GameObject m_root;
+		private readonly UIWindowManager m_manager;
+
+		public UIWindowTests()
+		{
+			m_root = new GameObject("t-flow windows");
+			m_manager = m_root.AddComponent<UIWindowManager>();
+		}
+
+		public void Dispose()
+		{
+			m_manager.CloseAllWindows();
+			UnityEngine.Object.DestroyImmediate(m_root);
+		}
+
+		[Fact]
+		public void AWindowOpensAndClosesThroughTheManagerAndOneThePlayerCantCloseNeedsAForcedHide()
+		{
+			UIProgressBarManager bar = UIWindowManager.ShowProgressBar(null);
+			Assert.True(bar.WindowActive());
+			Assert.True(m_manager.IsWindowActive(typeof(UIProgressBarManager)));
+			bar.CanDeactivate = false;
+			Assert.False(bar.HideWindow());
+			Assert.True(bar.HideWindow(true));
+			Assert.False(m_manager.AnyWindowShowing());
+		}
+
+		[Fact]
+		public void AWindowShownWithSuspendOthersSuspendsTheOpenOneUntilItCloses()
+		{
+			m_root.AddComponent<UIGlobalInventory>();
+			UIProgressBarManager first = UIWindowManager.ShowProgressBar(null);
+			var second = new GameObject("second").AddComponent<UIProgressBarManager>();
+			second.transform.SetParent(m_root.transform, false);
+			second.WindowType = WindowType.MemorialManager;
+			var button = new GameObject("show second");
+			button.transform.SetParent(m_root.transform, false);
+			button.AddComponent<UIMultiSpriteImageButton>();
+			UIShowWindowButton show = button.AddComponent<UIShowWindowButton>();
+			show.WindowType = WindowType.MemorialManager;
+			show.SuspendOthers = true;
+
+			button.GetComponent<UIMultiSpriteImageButton>().NotifyClick(null);
+			Assert.True(second.WindowActive());
+			Assert.True(first.IsSuspended);
+			Assert.Equal(WindowType.MemorialManager, m_manager.GetActiveWindowType());
+
+			Assert.True(second.HideWindow());
+			Assert.True(first.WindowActive());
+		}
+
+		[Fact]
+		public void AMessageBoxHandsThePlayersAnswerToItsOpener()
+		{
+			var prefab = new GameObject("MessageBox prefab");
+			prefab.transform.SetParent(m_root.transform, false);
+			UIMessageBox template = prefab.AddComponent<UIMessageBox>();
+			template.NegativeButton = new GameObject("No").AddComponent<UIMultiSpriteImageButton>();
+			template.NegativeButton.transform.SetParent(prefab.transform, false);
+			m_manager.MessageBoxPrefab = template;
+
+			UIMessageBox.Result? answer = null;
+			UIMessageBox box = UIWindowManager.ShowMessageBox(UIMessageBox.ButtonStyle.YesNo, "Title", "Text");
+			box.OnDialogEnd = (result, sender) => answer = result;
+			Assert.True(box.WindowActive());
+
+			box.NegativeButton.NotifyClick(null);
+			box.End(UIMessageBox.Result.Affirmative);
+			Assert.Equal(UIMessageBox.Result.Negative, answer);
+			Assert.False(box.IsVisible);
+		}
+
+		[Fact]
+		public void AnOpenDialogBlocksOtherWindowsAndClosingItOtherwiseAnswersByItsStyle()
+		{
+			UIMessageBox.Result? yesNo = null, ok = null;
+			UIMessageBox box = UIWindowManager.ShowMessageBox(UIMessageBox.ButtonStyle.YesNo, "Title", "Text");
+			box.OnDialogEnd = (result, sender) => yesNo = result;
+			var window = new GameObject("blocked").AddComponent<UIProgressBarManager>();
+			window.transform.SetParent(m_root.transform, false);
+			Assert.False(window.ShowWindow());
+
+			UIMessageBox second = UIWindowManager.ShowMessageBox(UIMessageBox.ButtonStyle.Ok, "Title", "Text");
+			second.OnDialogEnd = (result, sender) => ok = result;
+			Assert.True(second.WindowActive());
+
+			m_manager.CloseAllWindows();
+			Assert.Equal(UIMessageBox.Result.Cancel, yesNo);
+			Assert.Equal(UIMessageBox.Result.Affirmative, ok);
+			Assert.True(window.ShowWindow());
+		}
+	}
+}
