@@ -117,7 +117,7 @@ public class TownieSchedule : MonoBehaviour
         {
             // We have prefabs that aren't actively populated in the world.  Choose a random one.
             IListExtender.Shuffle(TowniePrefabsInactiveIndices);
-            prefabIndex = TORMERENRandom.Element<int>(TowniePrefabsInactiveIndices);
+            prefabIndex = OEIRandom.Element<int>(TowniePrefabsInactiveIndices);
         }
         else
         {

@@ -276,13 +276,6 @@ namespace Game
 
         public void SetPrimaryStance(int stance) { m_primaryStance = stance; m_animPlayer.SetInteger(s_AllAnimationParameters[5].Hash, stance); }
         public void SetSecondaryStance(int stance) { m_secondaryStance = stance; m_animPlayer.SetInteger(s_AllAnimationParameters[6].Hash, stance); }
-        /// <summary>Holds the held props (weapons, shield) the way another character holds them.</summary>
-        public void CopyPropsFrom(AnimationController source)
-        {
-            if (source == null) return;
-            SetPrimaryStance(source.m_primaryStance);
-            SetSecondaryStance(source.m_secondaryStance);
-        }
 
         public void SetSneaking(bool sneaking) { m_sneaking = sneaking; m_animPlayer.SetBool(s_AllAnimationParameters[4].Hash, sneaking); }
         public void SetStatusEffect(StatusEffectAnimType type) { m_statusEffect = type; m_animPlayer.SetInteger(s_AllAnimationParameters[7].Hash, (int)type); }

@@ -30,8 +30,6 @@ namespace Game
 
 		public bool IsEventSet(PauseEvent evt) { return m_pause[(int)evt]; }
 		public bool IsSlowEventSet(PauseEvent evt) { return m_slow[(int)evt]; }
-		public void SetEvent(PauseEvent evt, bool pause) { m_pause[(int)evt] = pause; }
-		public void SetSlowEvent(PauseEvent evt, bool slow) { m_slow[(int)evt] = slow; }
 
 		/// <summary>"Auto-paused: Enemy Spotted (Name)".</summary>
 		public static string GetResponseString(PauseEvent evt, GameObject target, GenericAbility ability)

@@ -89,8 +89,6 @@ namespace Game
 			if ((point - m_focus).magnitude > maxDistance) FocusOnPoint(point, time);
 		}
 
-		public void FocusOnPlayer() { FocusOnPlayer(0f); }
-
 		public void FocusOnPlayer(float time)
 		{
 			if (GameState.PlayerCharacter != null) FocusOnObject(GameState.PlayerCharacter.gameObject, time);

@@ -1,7 +1,7 @@
 /*
- * A scripted scene: its shots play in order, each for its own time, and a shot may run a script.
- * While any cutscene plays, CutsceneActive is true (the player's input, pausing and the camera
- * wait on it). Ending all cutscenes stops them at once.
+ * A scripted scene: its shots, each with its own time and maybe a script. While any cutscene is
+ * active, CutsceneActive is true (the player's input, pausing and the camera wait on it). Ending all
+ * cutscenes stops them at once. No code starts a cutscene yet.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -31,32 +31,12 @@ namespace Game
 				s_active[i].EndCutscene();
 		}
 
-		public void StartCutscene()
-		{
-			if (s_active.Contains(this)) return;
-			s_active.Add(this);
-			m_routine = StartCoroutine(Play());
-		}
-
 		public void EndCutscene()
 		{
 			if (m_routine != null) StopCoroutine(m_routine);
 			m_routine = null;
 			ActiveShotIndex = -1;
 			s_active.Remove(this);
-		}
-
-		IEnumerator Play()
-		{
-			for (int i = 0; i < ShotDurations.Count; ++i)
-			{
-				ActiveShotIndex = i;
-				CutsceneShotScript script = i < ShotScripts.Count ? ShotScripts[i] : null;
-				if (script != null) yield return StartCoroutine(script.RunScript());
-				yield return new WaitForSeconds(ShotDurations[i]);
-			}
-			m_routine = null;
-			EndCutscene();
 		}
 
 		void OnDisable() { EndCutscene(); }

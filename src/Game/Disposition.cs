@@ -44,17 +44,6 @@ namespace Game
             }
         }
 
-        /// <summary>Adds (or, negative, takes away) points on an axis.</summary>
-        public void ChangeDisposition(DispositionGameData disposition, int points)
-        {
-            if (disposition != null)
-            {
-                int current;
-                Dispositions.TryGetValue(disposition, out current);
-                Dispositions[disposition] = System.Math.Max(0, current + points);
-            }
-        }
-
         public int GetRank(DispositionGameData disposition)
         {
             int points;

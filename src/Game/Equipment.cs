@@ -173,7 +173,6 @@ namespace Game
         }
 
         public bool IsSlotLocked(EquipmentSlot slot) { return m_lockedSlots.Contains(slot); }
-        public void LockSlot(EquipmentSlot slot, bool locked) { if (locked) m_lockedSlots.Add(slot); else m_lockedSlots.Remove(slot); }
 
         public bool ShouldGrimoireBeDisplayed()
         {

@@ -147,7 +147,6 @@ namespace Game
         public bool IsHostile(Faction other) { return GetRelationship(other) == Relationship.Hostile; }
         public bool IsHostile(GameObject other) { return GetRelationship(other) == Relationship.Hostile; }
         public bool IsFriendly(Faction other) { return GetRelationship(other) == Relationship.Friendly; }
-        public bool IsFriendly(GameObject other) { return GetRelationship(other) == Relationship.Friendly; }
 
         public Relationship GetRelationshipToPlayer()
         {

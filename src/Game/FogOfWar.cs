@@ -112,7 +112,7 @@ namespace Game
 
         private static string FogFile(string sceneName)
         {
-            return Path.Combine(Path.Combine(Application.persistentDataPath, "CurrentGame"), sceneName.ToLowerInvariant() + ".fog");
+            return FileUtility.CombinePath(SaveLoadUtils.WorkingSaveGamePath, sceneName.ToLowerInvariant() + ".fog");
         }
 
         public void Save(string sceneName)

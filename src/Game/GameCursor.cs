@@ -48,17 +48,6 @@ namespace Game
 			Retargeting,
 		}
 
-		/// <summary>Older names of the input modes.</summary>
-		public static class Mode
-		{
-			public const InputMode None = InputMode.Default;
-		}
-
-		public static class CursorMode
-		{
-			public const InputMode Normal = InputMode.Default;
-		}
-
 		public static bool ShowDebug;
 
 		public static CursorType DesiredCursor = CursorType.Normal;

@@ -1,8 +1,7 @@
 /*
  * The player's options (GameState.Option): difficulty and challenge modes, the on/off options
  * (GameOption.BoolOption), auto-pause, display, camera, sound and interface settings, the kill
- * camera and the HUD groups. They are kept in the player preferences: SaveToPrefs writes them,
- * LoadFromPrefs reads them back and raises OptionsReloaded.
+ * camera and the HUD groups. SaveToPrefs writes them to the player preferences.
  */
 using System;
 using System.Collections.Generic;
@@ -131,18 +130,6 @@ namespace Game
 			PlayerPrefs.SetFloat(Prefix + "ScrollSpeed", ScrollSpeed);
 			PlayerPrefs.SetInt(Prefix + "TacticalMode", (int)TacticalMode);
 			PlayerPrefs.Save();
-		}
-
-		public void LoadFromPrefs()
-		{
-			for (int i = 0; i < m_options.Length; ++i) m_options[i] = PlayerPrefs.GetInt(Prefix + (GameOption.BoolOption)i, m_options[i] ? 1 : 0) != 0;
-			Difficulty = (GameDifficulty)PlayerPrefs.GetInt(Prefix + "Difficulty", (int)Difficulty);
-			LanguageName = PlayerPrefs.GetString(Prefix + "Language", LanguageName);
-			MaxAutosaves = PlayerPrefs.GetInt(Prefix + "MaxAutosaves", MaxAutosaves);
-			CombatSpeed = PlayerPrefs.GetFloat(Prefix + "CombatSpeed", CombatSpeed);
-			ScrollSpeed = PlayerPrefs.GetFloat(Prefix + "ScrollSpeed", ScrollSpeed);
-			TacticalMode = (Game.GameData.TacticalMode)PlayerPrefs.GetInt(Prefix + "TacticalMode", (int)TacticalMode);
-			if (OptionsReloaded != null) OptionsReloaded(this);
 		}
 
 		public enum KillCamFrequency

@@ -111,10 +111,6 @@ namespace Game
 			return result;
 		}
 
-		public static List<GameObject> CreaturesAlongBeam(GameObject a, GameObject b) { return CreaturesAlongBeam(a.transform.position, b.transform.position); }
-		public static List<GameObject> CreaturesAlongBeam(GameObject a, Vector3 b) { return CreaturesAlongBeam(a.transform.position, b); }
-		public static List<GameObject> CreaturesAlongBeam(Vector3 a, GameObject b) { return CreaturesAlongBeam(a, b.transform.position); }
-
 		/// <summary>True when attacker a and attacker b stand on opposite sides of the target (more than 90 degrees apart around it).</summary>
 		public static bool AreAttackersOnOppositeSidesOfTarget(GameObject a, GameObject b, GameObject target)
 		{

@@ -184,7 +184,7 @@ namespace Game
         }
 
         public static int PlacedTrapID() => 
-            TORMERENRandom.NonNegativeInt();
+            OEIRandom.NonNegativeInt();
 
         public override int GetSaveVersion() => 
             1;

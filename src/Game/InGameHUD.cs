@@ -86,12 +86,6 @@ namespace Game
 			return m_minimalUI;
 		}
 
-		public void SetMinimalUIState(bool state)
-		{
-			m_minimalUI = state;
-			RefreshVisibility();
-		}
-
 		public void SetHudEngineFlagVisible(HUDVisibleFlags flags, bool visible)
 		{
 			HUDVisibleFlags old = m_engineFlags;

@@ -256,7 +256,7 @@ namespace Game
                     return false;
 
                 // can't steal from people in the party.
-                if (SingletonBehavior<PartyManager>.Instance.GetPartyMemberStatus( gameObject ) != PartyManager.PartyMemberStatus.None)
+                if (SingletonBehavior<PartyManager>.Instance.GetPartyMemberStatus( gameObject ) != Game.GameData.PartyMemberStatus.NotInParty)
                     return false;
 
                 // If we're a creature, we can only pickpocket if we're a type that allows us to.

@@ -32,13 +32,6 @@ namespace Game
 			IsImportingCharacter = 4,
 		}
 
-		/// <summary>Older names of the statuses: both mean not in the party (free to recruit, to pickpocket, ...).</summary>
-		public static class PartyMemberStatus
-		{
-			public const Game.GameData.PartyMemberStatus None = Game.GameData.PartyMemberStatus.NotInParty;
-			public const Game.GameData.PartyMemberStatus OK = Game.GameData.PartyMemberStatus.NotInParty;
-		}
-
 		/// <summary>Primary members that can be active at once.</summary>
 		public const int MaxEffectivePrimaryPartyMembers = 5;
 
@@ -84,7 +77,6 @@ namespace Game
 		}
 
 		public static bool IsControllablePartyMember(PartyMember member) { return member != null && member.IsControllable; }
-		public static bool IsControllablePartyMember(GameObject member) { return IsControllablePartyMember(ComponentUtils.GetComponent<PartyMember>(member)); }
 		public static bool IsControllablePartyMember(Component member) { return IsControllablePartyMember(ComponentUtils.GetComponent<PartyMember>(member)); }
 		#endregion
 

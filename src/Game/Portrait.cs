@@ -26,7 +26,6 @@ namespace Game
 
         public event Action OnPortraitChanged;
 
-        public string TextureMediumPath { get { return GetTexturePath(TextureSmallPath, Style.Medium); } }
         public string TextureLargePath { get { return GetTexturePath(TextureSmallPath, Style.Large); } }
         public string TextureConversationSmallPath { get { return GetTexturePath(TextureSmallPath, Style.ConversationSmall); } }
         public string TextureConversationLargePath { get { return GetTexturePath(TextureSmallPath, Style.ConversationLarge); } }

@@ -127,7 +127,7 @@ namespace Game
                 return;
             }
 
-            if (TORMERENRandom.FloatValue() < SoulMirrorData.ReflectChance)
+            if (OEIRandom.FloatValue() < SoulMirrorData.ReflectChance)
             {
                 attack.CloneAndResolveImmediately(Attacker);
             }

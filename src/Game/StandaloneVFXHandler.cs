@@ -46,11 +46,11 @@ namespace Game
 				}
 				else
 				{
-					int randomIndex = TORMERENRandom.Index(Effects);
+					int randomIndex = OEIRandom.Index(Effects);
 
 					while (Effects[randomIndex] == m_lastEffect)
 					{
-						randomIndex = TORMERENRandom.Index(Effects);
+						randomIndex = OEIRandom.Index(Effects);
 					}
 
 					m_lastEffect = Effects[randomIndex];
@@ -95,7 +95,7 @@ namespace Game
 					}
 					else if (UseRandomInterval)
 					{
-						m_timer = TORMERENRandom.RangeInclusive(RandomInterval.x, RandomInterval.y);
+						m_timer = OEIRandom.RangeInclusive(RandomInterval.x, RandomInterval.y);
 					}
 				}
 

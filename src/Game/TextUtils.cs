@@ -66,11 +66,6 @@ namespace Game
 			return StringUtility.Format(joinerFormat, a, b);
 		}
 
-		public static string FormatJoin(string format, string a, string b)
-		{
-			return JoinFormat(format, a, b);
-		}
-
 		public static string NumberBonus(float value) { return NumberBonus(value, "#0.#"); }
 
 		public static string NumberBonus(float value, string format)
@@ -119,11 +114,6 @@ namespace Game
 		{
 			Range1D range = breakdown.TotalRange;
 			return range.Min == range.Max ? format(range.Min) : format(range.Min) + "-" + format(range.Max);
-		}
-
-		public static string FormatBase(float value, Func<float, string> format)
-		{
-			return format(value);
 		}
 
 		/// <summary>The singular string's ID when the count is one, else the plural's.</summary>

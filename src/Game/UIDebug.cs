@@ -46,11 +46,6 @@ namespace Game
 		private static readonly HashSet<string> s_loggedOnce = new HashSet<string>();
 		private readonly Dictionary<string, TextBlock> m_texts = new Dictionary<string, TextBlock>();
 
-		/// The warnings still on screen, oldest first.
-		public static IList<OnScreenWarning> Warnings { get { return s_warnings.AsReadOnly(); } }
-
-		public IDictionary<string, TextBlock> Texts { get { return m_texts; } }
-
 		public static void EnsureInstance()
 		{
 			if (Instance == null)

@@ -370,7 +370,7 @@ namespace Game
 			get
 			{
 				// Make sure the cursor is in default mode.
-				if (GameCursor.CurrentMode != GameCursor.CursorMode.Normal)
+				if (GameCursor.CurrentMode != GameCursor.InputMode.Default)
 				{
 					return false;
 				}

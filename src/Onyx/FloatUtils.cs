@@ -5,9 +5,6 @@
 using System.Globalization;
 
 public static class FloatUtils {
-    public static bool TryParseInvariant(string str, out float val) {
-        return float.TryParse(str, NumberStyles.Any, CultureInfo.InvariantCulture, out val);
-    }
 
     public static float ParseInvariant(string str) {
         return float.Parse(str, CultureInfo.InvariantCulture);
@@ -15,14 +12,6 @@ public static class FloatUtils {
 
     public static string ToStringInvariant(this float val) {
         return val.ToString(CultureInfo.InvariantCulture);
-    }
-
-    public static string ToStringLocal(this float val) {
-        return val.ToString(CultureInfo.CurrentCulture);
-    }
-
-    public static string ToStringInvariant(this float val, string format) {
-        return val.ToString(format, CultureInfo.InvariantCulture);
     }
 
     public static string ToStringLocal(this float val, string format) {

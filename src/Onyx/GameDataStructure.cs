@@ -65,11 +65,6 @@ namespace Onyx
 			return GameDataObject.ParseArray<T>(jsonReader);
 		}
 
-		protected static T[] ParseArray<T>(JsonTextReader jsonReader, T[] existingArray) where T : GameDataStructure, new()
-		{
-			return GameDataObject.ParseArray<T>(jsonReader, existingArray);
-		}
-
 		protected static List<Guid> ParseGuidArray(JsonTextReader jsonReader)
 		{
 			return GameDataObject.ParseGuidArray(jsonReader);

@@ -60,7 +60,7 @@ namespace Onyx
 
 		protected void Awake()
 		{
-			RunToEnd(PreactivateAllRoutine());
+			Game.CoroutineUtils.ExecuteAll(PreactivateAllRoutine());
 			CacheComponents();
 			OnyxAwake();
 		}
@@ -172,21 +172,6 @@ namespace Onyx
 			m_isDestroyed = true;
 			OnyxBehaviorManager.Unregister(this);
 			OnyxDestroy();
-		}
-
-		/// <summary>
-		/// Runs a routine at once, nested routines included, ignoring what it waits for.
-		/// </summary>
-		private static void RunToEnd(IEnumerator routine)
-		{
-			while (routine.MoveNext())
-			{
-				IEnumerator nested = routine.Current as IEnumerator;
-				if (nested != null)
-				{
-					RunToEnd(nested);
-				}
-			}
 		}
 
 		protected virtual void InitializeDefaultValues()

@@ -195,11 +195,6 @@ namespace Onyx
 			return IsInfinity ? ToString() : m_value.ToString(System.Globalization.CultureInfo.CurrentCulture);
 		}
 
-		public string ToStringLocal(string format)
-		{
-			return IsInfinity ? ToString() : m_value.ToString(format, System.Globalization.CultureInfo.CurrentCulture);
-		}
-
 		/// <summary>
 		/// The value as shown to the player, hidden when the number-hiding challenge is on.
 		/// </summary>

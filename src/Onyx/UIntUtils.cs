@@ -4,9 +4,6 @@
 using System.Globalization;
 
 public static class UIntUtils {
-    public static string ToStringInvariant(this uint val) {
-        return val.ToString(CultureInfo.InvariantCulture);
-    }
 
     public static string ToStringLocal(this uint val) {
         return val.ToString(CultureInfo.CurrentCulture);

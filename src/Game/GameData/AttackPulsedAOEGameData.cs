@@ -89,7 +89,7 @@ public class AttackPulsedAOEGameData : AttackAOEGameData
 		if (!forUi && OneValidTargetPerPulse && myTargets.Count > 0)
 		{
 			// Only keep one target
-			GameObject target = TORMERENRandom.Element(myTargets);
+			GameObject target = OEIRandom.Element(myTargets);
 
 			myTargets.Clear();
 			myTargets.Add(target);

@@ -21,8 +21,7 @@ namespace Game.GameData
             {
                 return null;
             }
-            MaterialReplacementCache cache = obj.GetComponent<MaterialReplacementCache>();
-            return cache ? cache : obj.AddComponent<MaterialReplacementCache>();
+            return obj.GetOrAddComponent<MaterialReplacementCache>();
         }
 
         public void Replace(MaterialReplacementGameData data)

@@ -137,11 +137,11 @@ namespace Game.GameData
 			string text = string.Empty;
 			if (HasDamageType(ShipDuelDamageType.Sail))
 			{
-				text = TextUtils.FormatJoin(GuiStringTable.GetText(3799), text, GuiStringTable.GetShipDamageTypeString(ShipDuelDamageType.Sail));
+				text = TextUtils.JoinFormat(GuiStringTable.GetText(3799), text, GuiStringTable.GetShipDamageTypeString(ShipDuelDamageType.Sail));
 			}
 			if (HasDamageType(ShipDuelDamageType.Hull))
 			{
-				text = TextUtils.FormatJoin(GuiStringTable.GetText(3799), text, GuiStringTable.GetShipDamageTypeString(ShipDuelDamageType.Hull));
+				text = TextUtils.JoinFormat(GuiStringTable.GetText(3799), text, GuiStringTable.GetShipDamageTypeString(ShipDuelDamageType.Hull));
 			}
 			return text;
 		}

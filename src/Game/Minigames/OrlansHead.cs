@@ -1,8 +1,7 @@
 /*
- * The throwing game Orlan's Head. Each round both contestants throw at a carved orlan's head: a d20
- * plus the thrower's bonus picks where the throw lands (the Result order, a miss first), and each
- * result scores its place in that order. Scores add up over the rounds; the latest throw of each
- * contestant and the round count stay here for conversations to read (Conditionals OrlanGame*).
+ * The throwing game Orlan's Head: where each contestant's latest throw landed (the Result order,
+ * a miss first), the scores and the round count, for conversations to read (Conditionals
+ * OrlanGame*). No code plays a round yet.
  */
 using System;
 using Onyx;
@@ -23,9 +22,6 @@ namespace Game.Minigames
             CROWN,
         }
 
-        /// <summary>The lowest throw (d20 + bonus) that reaches each result after MISS.</summary>
-        private static readonly int[] s_thresholds = { 7, 10, 13, 16, 18, 20 };
-
         /// <summary>The latest throw of each contestant, indexed by Contestant.</summary>
         public static readonly Result[] ContestantResults = { Result.MISS, Result.MISS };
 
@@ -43,26 +39,6 @@ namespace Game.Minigames
                 ContestantResults[i] = Result.MISS;
                 ContestantScores[i] = 0;
             }
-        }
-
-        /// <summary>Both contestants throw once.</summary>
-        public static void PlayRound(int playerBonus, int opponentBonus)
-        {
-            Throw(Contestant.PLAYER, playerBonus);
-            Throw(Contestant.OPPONENT, opponentBonus);
-            RoundCount++;
-        }
-
-        private static void Throw(Contestant contestant, int bonus)
-        {
-            int roll = OEIRandom.DieRoll(20) + bonus;
-            Result result = Result.MISS;
-            while ((int)result < s_thresholds.Length && roll >= s_thresholds[(int)result])
-            {
-                result++;
-            }
-            ContestantResults[(int)contestant] = result;
-            ContestantScores[(int)contestant] += (int)result;
         }
 
         public static bool WinnerIs(Contestant contestant)

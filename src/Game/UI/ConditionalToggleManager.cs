@@ -10,11 +10,6 @@ namespace Game.UI
 	{
 		readonly HashSet<ConditionalToggle> m_checked = new HashSet<ConditionalToggle>();
 
-		public void Check(ConditionalToggle toggle)
-		{
-			if (m_checked.Add(toggle)) toggle.RunEnabledCheck();
-		}
-
 		public void ResetBetweenSceneLoads() { m_checked.Clear(); }
 	}
 }

@@ -56,11 +56,6 @@ namespace Game.UI
 			}
 		}
 
-		public void SaveToPrefs()
-		{
-			PlayerPrefs.SetString(PrefName, string.Join(";", m_keys.Select(p => p.Key + "=" + string.Join(",", p.Value.Select(k => k.ToString()).ToArray())).ToArray()));
-		}
-
 		/// <summary>Called once the bindings are in place: drops keys that were left unbound.</summary>
 		public void Restored()
 		{

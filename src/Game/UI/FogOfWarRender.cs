@@ -16,12 +16,6 @@ namespace Game.UI
         private float m_targetAlpha = 1f;
         private float m_fadeSpeed;
 
-        /// <summary>How strongly the fog shows now, 0 to 1.</summary>
-        public float FogAlpha
-        {
-            get { return m_alpha; }
-        }
-
         /// <summary>Fades the fog out over the given seconds (at once for 0).</summary>
         public void ClearFog(float fadeTime)
         {

@@ -14,9 +14,6 @@ namespace Game.UI
 		private readonly HashSet<KeyValuePair<GameObject, GameObject>> m_engagements = new HashSet<KeyValuePair<GameObject, GameObject>>();
 		private readonly HashSet<KeyValuePair<GameObject, GameObject>> m_verified = new HashSet<KeyValuePair<GameObject, GameObject>>();
 
-		/// The engagements shown now, engager first.
-		public IEnumerable<KeyValuePair<GameObject, GameObject>> Engagements { get { return m_engagements; } }
-
 		public void Verify(GameObject engager, GameObject engaged)
 		{
 			if (engager == null || engaged == null)

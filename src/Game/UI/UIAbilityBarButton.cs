@@ -28,8 +28,6 @@ namespace Game.UI
 		public UIAbilityBarButtonSet Owner { get; set; }
 		public bool Hovered { get; private set; }
 		public bool IsRadio { get; private set; }
-		public AbilityBarButtonType Action { get { return m_Action; } }
-		public object Target { get { return m_target; } }
 		public int TargetIndex { get { return m_targetIndex; } }
 
 		public override void CacheComponents()

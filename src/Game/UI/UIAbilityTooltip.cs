@@ -25,7 +25,6 @@ namespace Game.UI
 
 		private readonly List<IAbilityTooltipContent> m_content = new List<IAbilityTooltipContent>();
 
-		public IList<IAbilityTooltipContent> Content { get { return m_content; } }
 		public GameObject Owner { get; private set; }
 		public string Title { get; private set; }
 		public string Text { get; private set; }
@@ -93,11 +92,6 @@ namespace Game.UI
 		}
 
 		public static UIAbilityTooltip GlobalShow(IUIWidget element, params IAbilityTooltipContent[] data)
-		{
-			return UIAbilityTooltipManager.Instance ? UIAbilityTooltipManager.Instance.Show(0, element, data) : null;
-		}
-
-		public static UIAbilityTooltip GlobalShow(IUIWidget element, IEnumerable<IAbilityTooltipContent> data)
 		{
 			return UIAbilityTooltipManager.Instance ? UIAbilityTooltipManager.Instance.Show(0, element, data) : null;
 		}

@@ -49,10 +49,7 @@ namespace Game.UI
 		{
 			if (label == null)
 				return;
-			UIDynamicFontSize size = label.GetComponent<UIDynamicFontSize>();
-			if (size == null)
-				size = label.gameObject.AddComponent<UIDynamicFontSize>();
-			size.SetPreset(preset);
+			label.gameObject.GetOrAddComponent<UIDynamicFontSize>().SetPreset(preset);
 		}
 	}
 }

@@ -67,11 +67,6 @@ namespace Game.UI
 			return m_pendingColors.TryGetValue(type, out color) ? color : Color.white;
 		}
 
-		public void SetPendingColor(CharacterColorType type, Color color)
-		{
-			m_pendingColors[type] = color;
-		}
-
 		public void SetVisualData(UICharacterCreationAppearanceSetter.AppearanceType type, string path)
 		{
 			m_pendingVisuals[type] = path;

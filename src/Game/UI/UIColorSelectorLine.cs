@@ -7,10 +7,6 @@ namespace Game.UI
 {
 	public class UIColorSelectorLine : OnyxBehavior
 	{
-		public void Show()
-		{
-			gameObject.SetActive(true);
-		}
 
 		public void Hide()
 		{

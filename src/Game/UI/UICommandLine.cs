@@ -9,11 +9,5 @@ namespace Game.UI
 	{
 		public string Text = string.Empty;
 
-		public void Submit()
-		{
-			string line = Text;
-			Text = string.Empty;
-			CommandLineRun.RunCommand(line);
-		}
 	}
 }

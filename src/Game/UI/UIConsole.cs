@@ -26,8 +26,6 @@ namespace Game.UI
 			}
 		}
 
-		public IList<ConsoleMessage> Lines { get { return m_lines; } }
-
 		void Awake()
 		{
 			if (s_instance == null) s_instance = this;

@@ -8,10 +8,6 @@ namespace Game.UI
 {
 	public class UIConversationWatcherMovie : SingletonBehavior<UIConversationWatcherMovie>
 	{
-		public void Show()
-		{
-			gameObject.SetActive(true);
-		}
 
 		public void Hide()
 		{

@@ -43,12 +43,6 @@ namespace Game.UI
 			}
 		}
 
-		public void ShowWindow(CraftingLocation location)
-		{
-			ForLocation = location;
-			ShowWindow();
-		}
-
 		protected override void OnyxUpdate()
 		{
 			base.OnyxUpdate();
@@ -62,27 +56,6 @@ namespace Game.UI
 				}
 				m_onSelectedObjectChanged.Trigger();
 			}
-		}
-
-		/// Crafts the selected recipe RecipeAmount times, stopping at the first failure.
-		public bool Craft()
-		{
-			if (m_selected == null)
-				return false;
-			bool any = false;
-			for (int i = 0; i < RecipeAmount; ++i)
-			{
-				RecipeData.WhyCannotCreate reason;
-				if (!m_selected.Create(ForLocation, out reason))
-				{
-					UIWindowManager.ShowMessageBox(UIMessageBox.ButtonStyle.Ok, string.Empty, GetRecipeFailReasonDescription(reason, m_selected, RecipeAmount, null));
-					break;
-				}
-				any = true;
-			}
-			if (any)
-				m_onRecipeCrafted.Trigger();
-			return any;
 		}
 
 		protected override bool Hide(bool forced)

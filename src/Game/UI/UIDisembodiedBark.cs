@@ -14,13 +14,6 @@ namespace Game.UI
 
 		private readonly Queue<string> m_queue = new Queue<string>();
 
-		public void Show(string text)
-		{
-			m_queue.Enqueue(text);
-			if (Label && m_queue.Count == 1)
-				Label.text = text;
-		}
-
 		public void ResetGameState()
 		{
 			m_queue.Clear();

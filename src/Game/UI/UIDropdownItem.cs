@@ -17,8 +17,6 @@ namespace Game.UI
 
 		public UIDropdownMenu Owner { get; set; }
 
-		public object Content { get { return m_content; } }
-
 		public void SetContent(object content, string text)
 		{
 			m_content = content;

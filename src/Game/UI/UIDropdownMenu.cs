@@ -116,8 +116,6 @@ namespace Game.UI
 				ListRoot.SetActive(false);
 		}
 
-		public IList<UIDropdownItem> Items { get { return m_items; } }
-
 		private void OnClick()
 		{
 			if (IsOpen)

@@ -279,7 +279,7 @@ namespace Game.UI
 						// who joined and later left is still in AllTimePartyMembers, so the button
 						// stays disabled.
 						bool flag2 = Onyx.SingletonBehavior<PartyManager>.Instance.AllTimePartyMembers.Contains(SelectedObject.InstanceID) || GameState.PlayerCharacter.SessionID == SelectedObject.InstanceID;
-						bool flag3 = Onyx.SingletonBehavior<PartyManager>.Instance.GetPartyMemberStatus(SelectedObject.InstanceID) != PartyManager.PartyMemberStatus.OK || GameState.PlayerCharacter.SessionID == SelectedObject.InstanceID;
+						bool flag3 = Onyx.SingletonBehavior<PartyManager>.Instance.GetPartyMemberStatus(SelectedObject.InstanceID) != Game.GameData.PartyMemberStatus.NotInParty || GameState.PlayerCharacter.SessionID == SelectedObject.InstanceID;
 						flag = !flag2;
 						// String 402 is used when the member's status is not OK or the entry is
 						// the player; string 403 otherwise.

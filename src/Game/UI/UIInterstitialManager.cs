@@ -15,11 +15,5 @@ namespace Game.UI
 
 		public TMP_Text TextLabel;
 
-		public void Show(string text)
-		{
-			if (TextLabel)
-				TextLabel.text = text;
-			ShowWindow();
-		}
 	}
 }

@@ -15,12 +15,6 @@ namespace Game.UI
 		/// No bit set shows everything.
 		public static ItemFilter Filter { get; private set; }
 
-		public static void SetFilter(ItemFilter filter)
-		{
-			Filter = filter;
-			FilterChanged.Trigger(filter);
-		}
-
 		public static bool Accepts(ItemGameData item)
 		{
 			return Filter == 0 || (item != null && (item.FilterType & Filter) != 0);

@@ -24,8 +24,6 @@ namespace Game.UI
 
 		private static readonly List<InspectWindow> s_windows = new List<InspectWindow>();
 
-		public static IList<InspectWindow> Windows { get { return s_windows; } }
-
 		public static InspectWindow Examine(IInspectable content, GameObject owner = null, bool fromStore = false)
 		{
 			if (content == null)
@@ -66,9 +64,5 @@ namespace Game.UI
 			return any;
 		}
 
-		public static void Close(InspectWindow window)
-		{
-			s_windows.Remove(window);
-		}
 	}
 }

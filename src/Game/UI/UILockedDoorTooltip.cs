@@ -11,13 +11,6 @@ namespace Game.UI
 	{
 		public TMP_Text TextLabel;
 
-		public void Show(string text)
-		{
-			if (TextLabel)
-				TextLabel.text = text;
-			gameObject.SetActive(true);
-		}
-
 		public void Hide()
 		{
 			gameObject.SetActive(false);

@@ -24,8 +24,6 @@ namespace Game.UI
 
 		private readonly List<LootTip> m_tips = new List<LootTip>();
 
-		public IList<LootTip> Tips { get { return m_tips; } }
-
 		public void ShowTip(ItemGameData item, GameObject container, int quantity, int stackIndex)
 		{
 			m_tips.Add(new LootTip { Item = item, Container = container, Quantity = quantity, StackIndex = stackIndex, EndTime = Time.unscaledTime + Duration });

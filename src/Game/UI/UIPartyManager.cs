@@ -20,8 +20,6 @@ namespace Game.UI
 			WindowType = Game.GameData.WindowType.PartyManagement;
 		}
 
-		public const int MaxActiveMembers = 5;
-
 		public UIPartyManagementParty Party;
 		public UIPartyManagementRoster Roster;
 

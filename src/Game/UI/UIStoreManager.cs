@@ -66,12 +66,6 @@ namespace Game.UI
 			}
 		}
 
-		public void ShowWindow(Store store)
-		{
-			Store = store;
-			ShowWindow();
-		}
-
 		public override bool CanShow()
 		{
 			return !GameState.InCombat && base.CanShow();

@@ -264,7 +264,7 @@ namespace Game.UI
         /// </summary>
         private void OnClick()
         {
-            if (m_event != null && !m_event.IsObscured && GameCursor.CurrentMode == GameCursor.Mode.None && m_actor != null)
+            if (m_event != null && !m_event.IsObscured && GameCursor.CurrentMode == GameCursor.InputMode.Default && m_actor != null)
             {
                 CameraControl.Instance.FocusOnObject(m_actor.gameObject);
 

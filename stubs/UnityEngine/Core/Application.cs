@@ -30,14 +30,7 @@ public static class Application {
   public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
   public static bool isPlaying => true;
   public static bool isEditor => false;
-  public static bool isBatchMode => true;
-  public static bool isFocused => true;
-  public static bool runInBackground { get; set; } = true;
   public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
-  public static string version => "1.0";
-  public static string unityVersion => "5.6.0f1";
-  public static string productName => "Game";
-  public static string companyName => "";
   public static int targetFrameRate { get; set; } = -1;
   public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
   public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -51,36 +44,22 @@ public static class Application {
 }
 
 public static class Debug {
-  public static bool isDebugBuild => true;
-  public static bool developerConsoleVisible { get; set; }
   static void Write(LogType type, object message, Object context) {
     string msg = message is null ? "Null" : message.ToString(), trace = type == LogType.Log ? "" : Environment.StackTrace;
     var w = type == LogType.Log ? Console.Out : Console.Error;
     w.WriteLine(type == LogType.Log ? msg : $"{type}: {msg}");
     Application.RaiseLog(msg, trace, type); }
   public static void Log(object message) => Write(LogType.Log, message, null);
-  public static void Log(object message, Object context) => Write(LogType.Log, message, context);
-  public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args), null);
-  public static void LogFormat(Object context, string format, params object[] args) => Write(LogType.Log, string.Format(format, args), context);
   public static void LogWarning(object message) => Write(LogType.Warning, message, null);
   public static void LogWarning(object message, Object context) => Write(LogType.Warning, message, context);
-  public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args), null);
-  public static void LogWarningFormat(Object context, string format, params object[] args) => Write(LogType.Warning, string.Format(format, args), context);
   public static void LogError(object message) => Write(LogType.Error, message, null);
   public static void LogError(object message, Object context) => Write(LogType.Error, message, context);
-  public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args), null);
-  public static void LogErrorFormat(Object context, string format, params object[] args) => Write(LogType.Error, string.Format(format, args), context);
   public static void LogException(Exception exception) => LogException(exception, null);
   public static void LogException(Exception exception, Object context) {
     Console.Error.WriteLine("Exception: " + exception);
     Application.RaiseLog(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception); }
-  public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", null); }
   public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message, null); }
-  public static void Assert(bool condition, object message, Object context) { if (!condition) Write(LogType.Assert, message, context); }
-  public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) Write(LogType.Assert, string.Format(format, args), null); }
-  public static void Break() { }
   public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f, bool depthTest = true) { }
-  public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f, bool depthTest = true) { }
 }
 
 /// <summary>Preferences kept as JSON in persistentDataPath/PlayerPrefs.json, written on every change.</summary>

@@ -30,32 +30,19 @@ public static class Resources {
     if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset)) || !Directory.Exists(dir)) return null;
     var f = Directory.EnumerateFiles(dir, Path.GetFileName(full) + ".*").OrderBy(x => x, StringComparer.Ordinal).FirstOrDefault();
     return f == null ? null : File1(f); }
-  public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-  public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-  public static Object[] LoadAll(string path, Type systemTypeInstance) {
-    var dir = Path.Combine(Root, path);
-    if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset)) || !Directory.Exists(dir)) return new Object[0];
-    return Directory.EnumerateFiles(dir, "*", SearchOption.AllDirectories).OrderBy(x => x, StringComparer.Ordinal).Select(File1).ToArray(); }
-  public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-  public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-  public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest { m_asset = Load(path, type) };
   public static void UnloadAsset(Object assetToUnload) { foreach (var k in s_loaded.Where(kv => ReferenceEquals(kv.Value, assetToUnload)).Select(kv => kv.Key).ToArray()) s_loaded.Remove(k); }
   public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
   public static Object[] FindObjectsOfTypeAll(Type type) => Object.Loaded(type, true).Concat(s_loaded.Values.Where(o => o && type.IsInstanceOfType(o))).Distinct().ToArray();
-  public static T[] FindObjectsOfTypeAll<T>() where T : Object => FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray();
 }
 
 public class AssetBundleRequest : AsyncOperation { internal Object[] m_assets; public Object asset => m_assets.Length > 0 ? m_assets[0] : null; public Object[] allAssets => m_assets; }
-public class AssetBundleCreateRequest : AsyncOperation { internal AssetBundle m_bundle; public AssetBundle assetBundle => m_bundle; }
 
 /// <summary>A bundle file is read as a zip archive whose entries are its assets (TextAssets named by file name, lower case, no extension); any other file is an empty bundle.</summary>
 public class AssetBundle : Object {
   static readonly List<AssetBundle> s_open = new List<AssetBundle>();
   readonly Dictionary<string, (string path, byte[] data)> m_entries = new Dictionary<string, (string, byte[])>(StringComparer.OrdinalIgnoreCase);
   readonly Dictionary<string, Object> m_loaded = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
-  public bool isStreamedSceneAssetBundle => false;
   public static AssetBundle LoadFromFile(string path) => LoadFromFile(path, 0, 0);
-  public static AssetBundle LoadFromFile(string path, uint crc) => LoadFromFile(path, crc, 0);
   public static AssetBundle LoadFromFile(string path, uint crc, ulong offset) {
     if (!File.Exists(path)) { Debug.LogError($"Unable to open archive file: {path}"); return null; }
     var b = new AssetBundle { name = Path.GetFileName(path) };
@@ -63,28 +50,21 @@ public class AssetBundle : Object {
       foreach (var e in z.Entries) { if (e.FullName.EndsWith("/")) continue; using var s = e.Open(); var ms = new MemoryStream(); s.CopyTo(ms); b.m_entries[Path.GetFileNameWithoutExtension(e.Name)] = (e.FullName, ms.ToArray()); } }
     catch (InvalidDataException) { }
     s_open.Add(b); return b; }
-  public static AssetBundleCreateRequest LoadFromFileAsync(string path) => new AssetBundleCreateRequest { m_bundle = LoadFromFile(path) };
-  public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles() => s_open.ToArray();
   static string Key(string n) => Path.GetFileNameWithoutExtension(n);
   public bool Contains(string name) => m_entries.ContainsKey(Key(name));
   public string[] GetAllAssetNames() => m_entries.Values.Select(v => v.path.ToLowerInvariant()).ToArray();
   public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
-  public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
   public Object LoadAsset(string name, Type type) {
     var k = Key(name);
     if (!type.IsAssignableFrom(typeof(TextAsset)) || !m_entries.TryGetValue(k, out var e)) return null;
     if (!m_loaded.TryGetValue(k, out var o) || !o) m_loaded[k] = o = new TextAsset(k, e.data);
     return o; }
   public AssetBundleRequest LoadAssetAsync(string name) => LoadAssetAsync(name, typeof(Object));
-  public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object => LoadAssetAsync(name, typeof(T));
   public AssetBundleRequest LoadAssetAsync(string name, Type type) { var o = LoadAsset(name, type); return new AssetBundleRequest { m_assets = o ? new[] { o } : new Object[0] }; }
   public Object[] LoadAllAssets() => LoadAllAssets(typeof(Object));
-  public T[] LoadAllAssets<T>() where T : Object => LoadAllAssets(typeof(T)).Cast<T>().ToArray();
   public Object[] LoadAllAssets(Type type) => m_entries.Keys.Select(k => LoadAsset(k, type)).Where(o => o).ToArray();
-  public AssetBundleRequest LoadAllAssetsAsync() => new AssetBundleRequest { m_assets = LoadAllAssets() };
   public void Unload(bool unloadAllLoadedObjects) {
     if (unloadAllLoadedObjects) foreach (var o in m_loaded.Values) if (o) o.m_destroyed = true;
     m_loaded.Clear(); s_open.Remove(this); m_destroyed = true; }
-  public static void UnloadAllAssetBundles(bool unloadAllObjects) { foreach (var b in s_open.ToArray()) b.Unload(unloadAllObjects); }
 }
 }

@@ -9,11 +9,7 @@ namespace UnityEngine {
   public static Color white => new Color(1, 1, 1); public static Color black => new Color(0, 0, 0); public static Color clear => new Color(0, 0, 0, 0);
   public static Color yellow => new Color(1, 0.921568632f, 0.0156862754f); public static Color cyan => new Color(0, 1, 1); public static Color magenta => new Color(1, 0, 1);
   public static Color gray => new Color(0.5f, 0.5f, 0.5f); public static Color grey => gray;
-  public float this[int i] { get => i switch { 0 => r, 1 => g, 2 => b, 3 => a, _ => throw new IndexOutOfRangeException() }; set { switch (i) { case 0: r = value; break; case 1: g = value; break; case 2: b = value; break; case 3: a = value; break; default: throw new IndexOutOfRangeException(); } } }
-  public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
   public float maxColorComponent => Math.Max(Math.Max(r, g), b);
-  public Color linear => new Color(Mathf.GammaToLinearSpace(r), Mathf.GammaToLinearSpace(g), Mathf.GammaToLinearSpace(b), a);
-  public Color gamma => new Color(Mathf.LinearToGammaSpace(r), Mathf.LinearToGammaSpace(g), Mathf.LinearToGammaSpace(b), a);
   public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return LerpUnclamped(x, y, t); }
   public static Color LerpUnclamped(Color x, Color y, float t) => new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
   public static void RGBToHSV(Color c, out float H, out float S, out float V) {
@@ -39,7 +35,6 @@ namespace UnityEngine {
   public override bool Equals(object o) => o is Color c && Equals(c);
   public override int GetHashCode() => ((Vector4)this).GetHashCode();
   public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
-  public string ToString(string f) => $"RGBA({r.ToString(f)}, {g.ToString(f)}, {b.ToString(f)}, {a.ToString(f)})";
 }
 
 [Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)] public struct Color32 : IEquatable<Color32> {
@@ -48,7 +43,6 @@ namespace UnityEngine {
   static byte B(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
   public static implicit operator Color32(Color c) => new Color32(B(c.r), B(c.g), B(c.b), B(c.a));
   public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-  public static Color32 Lerp(Color32 x, Color32 y, float t) { t = Mathf.Clamp01(t); return new Color32((byte)(x.r + (y.r - x.r) * t), (byte)(x.g + (y.g - x.g) * t), (byte)(x.b + (y.b - x.b) * t), (byte)(x.a + (y.a - x.a) * t)); }
   public bool Equals(Color32 o) => r == o.r && g == o.g && b == o.b && a == o.a;
   public override bool Equals(object o) => o is Color32 c && Equals(c);
   public override int GetHashCode() => r | g << 8 | b << 16 | a << 24;

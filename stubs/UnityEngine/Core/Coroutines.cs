@@ -19,17 +19,14 @@ public class WaitForSecondsRealtime : CustomYieldInstruction {
   public WaitForSecondsRealtime(float time) { waitTime = time; }
   public override bool keepWaiting { get { if (m_until < 0) m_until = Time.realtimeSinceStartup + waitTime; if (Time.realtimeSinceStartup < m_until) return true; m_until = -1; return false; } } }
 public sealed class WaitUntil : CustomYieldInstruction { readonly Func<bool> m_p; public WaitUntil(Func<bool> predicate) { m_p = predicate; } public override bool keepWaiting => !m_p(); }
-public sealed class WaitWhile : CustomYieldInstruction { readonly Func<bool> m_p; public WaitWhile(Func<bool> predicate) { m_p = predicate; } public override bool keepWaiting => m_p(); }
 public class AsyncOperation : YieldInstruction {
   internal Func<bool> m_ready;
   bool m_done;
   public bool isDone { get { if (!m_done && (m_ready == null || m_ready())) { m_done = true; completed?.Invoke(this); } return m_done; } }
   public float progress => isDone ? 1f : 0.9f;
-  public int priority { get; set; }
   public bool allowSceneActivation { get; set; } = true;
   public event Action<AsyncOperation> completed;
 }
-public class ResourceRequest : AsyncOperation { internal Object m_asset; public Object asset => m_asset; }
 
 public sealed class Coroutine : YieldInstruction {
   internal MonoBehaviour owner; internal IEnumerator routine; internal string methodName;
@@ -85,7 +82,6 @@ static class Invokes {
   static readonly List<Entry> s_list = new List<Entry>();
   internal static void Add(MonoBehaviour mb, string name, float t, float repeat) => s_list.Add(new Entry { mb = mb, name = name, time = Time.time + t, repeat = repeat });
   internal static void Cancel(MonoBehaviour mb, string name) { foreach (var e in s_list) if (ReferenceEquals(e.mb, mb) && (name == null || e.name == name)) e.dead = true; s_list.RemoveAll(e => e.dead); }
-  internal static bool Has(MonoBehaviour mb, string name) => s_list.Any(e => ReferenceEquals(e.mb, mb) && (name == null || e.name == name));
   internal static void Run() {
     foreach (var e in s_list.ToArray()) {
       if (e.dead) continue;

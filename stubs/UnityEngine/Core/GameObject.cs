@@ -22,7 +22,6 @@ public sealed class GameObject : Object {
   public int layer { get; set; }
   public bool isStatic { get; set; }
   public string tag { get; set; } = "Untagged";
-  public bool CompareTag(string tag) => this.tag == tag;
   public Scene scene => SceneManager.ByHandle(m_transform.root.gameObject.m_scene);
   public bool activeSelf => m_activeSelf;
   public bool activeInHierarchy { get { for (var t = m_transform; t != null; t = t.m_parent) if (!t.m_go.m_activeSelf) return false; return true; } }
@@ -34,18 +33,14 @@ public sealed class GameObject : Object {
 
   public Component AddComponent(Type type) => PlayerLoop.Add(this, type);
   public T AddComponent<T>() where T : Component => (T)PlayerLoop.Add(this, typeof(T));
-  public Component AddComponent(string className) { var t = Messages.FindType(className); return t == null ? null : AddComponent(t); }
 
   IEnumerable<Component> Own(Type t) { foreach (var c in m_components) if (!c.m_destroyed && t.IsInstanceOfType(c)) yield return c; }
   static Type Named(string n) => Messages.FindType(n);
   public Component GetComponent(Type type) { foreach (var c in m_components) if (!c.m_destroyed && type.IsInstanceOfType(c)) return c; return null; }
   public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
   public Component GetComponent(string type) { var t = Named(type); return t == null ? null : GetComponent(t); }
-  public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-  public Component[] GetComponents(Type type) => Own(type).ToArray();
   public T[] GetComponents<T>() => Own(typeof(T)).Cast<T>().ToArray();
   public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(Own(typeof(T)).Cast<T>()); }
-  public void GetComponents(Type type, List<Component> results) { results.Clear(); results.AddRange(Own(type)); }
 
   IEnumerable<GameObject> Below(bool includeInactive) {
     if (!includeInactive && !activeInHierarchy) yield break;
@@ -55,7 +50,6 @@ public sealed class GameObject : Object {
   IEnumerable<GameObject> Above(bool includeInactive) { for (var t = m_transform; t != null; t = t.m_parent) if (includeInactive || t.m_go.activeInHierarchy) yield return t.m_go; }
   IEnumerable<Component> InChildren(Type t, bool inc) => Below(inc).SelectMany(g => g.Own(t));
   IEnumerable<Component> InParent(Type t, bool inc) => Above(inc).SelectMany(g => g.Own(t));
-  public Component GetComponentInChildren(Type type) => InChildren(type, false).FirstOrDefault();
   public Component GetComponentInChildren(Type type, bool includeInactive) => InChildren(type, includeInactive).FirstOrDefault();
   public T GetComponentInChildren<T>() => (T)(object)InChildren(typeof(T), false).FirstOrDefault();
   public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)InChildren(typeof(T), includeInactive).FirstOrDefault();
@@ -64,41 +58,22 @@ public sealed class GameObject : Object {
   public T[] GetComponentsInChildren<T>(bool includeInactive) => InChildren(typeof(T), includeInactive).Cast<T>().ToArray();
   public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
   public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(InChildren(typeof(T), includeInactive).Cast<T>()); }
-  public Component GetComponentInParent(Type type) => InParent(type, false).FirstOrDefault();
   public T GetComponentInParent<T>() => (T)(object)InParent(typeof(T), false).FirstOrDefault();
   public T GetComponentInParent<T>(bool includeInactive) => (T)(object)InParent(typeof(T), includeInactive).FirstOrDefault();
-  public Component[] GetComponentsInParent(Type type, bool includeInactive = false) => InParent(type, includeInactive).ToArray();
-  public T[] GetComponentsInParent<T>() => InParent(typeof(T), false).Cast<T>().ToArray();
   public T[] GetComponentsInParent<T>(bool includeInactive) => InParent(typeof(T), includeInactive).Cast<T>().ToArray();
-  public void GetComponentsInParent<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(InParent(typeof(T), includeInactive).Cast<T>()); }
-
-  public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
   public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
   public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
   public void SendMessage(string methodName, object value, SendMessageOptions options) {
     if (!Messages.Deliver(new[] { this }, methodName, value) && options == SendMessageOptions.RequireReceiver) Debug.LogError($"SendMessage {methodName} has no receiver!"); }
-  public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-    if (!Messages.Deliver(Above(false).ToArray(), methodName, value) && options == SendMessageOptions.RequireReceiver) Debug.LogError($"SendMessage {methodName} has no receiver!"); }
-  public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-  public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
   public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
   public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) {
     if (!Messages.Deliver(Below(false).ToArray(), methodName, parameter) && options == SendMessageOptions.RequireReceiver) Debug.LogError($"BroadcastMessage {methodName} has no receiver!"); }
-
-  public static GameObject Find(string name) {
-    if (name.Contains('/')) { var parts = name.TrimStart('/'); int i = parts.IndexOf('/'); string head = i < 0 ? parts : parts.Substring(0, i);
-      foreach (var g in s_all) if (g.m_transform.m_parent == null && g.name == head && g.activeInHierarchy) {
-        if (i < 0) return g; var t = g.m_transform.Find(parts.Substring(i + 1)); if (t != null && t.m_go.activeInHierarchy) return t.m_go; }
-      return null; }
-    foreach (var g in s_all) if (g.name == name && g.activeInHierarchy) return g; return null; }
   public static GameObject CreatePrimitive(PrimitiveType type) {
     var g = new GameObject(type.ToString());
     g.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString() }; g.AddComponent<MeshRenderer>();
     switch (type) { case PrimitiveType.Cube: g.AddComponent<BoxCollider>(); break; case PrimitiveType.Sphere: g.AddComponent<SphereCollider>(); break;
       case PrimitiveType.Capsule: case PrimitiveType.Cylinder: g.AddComponent<CapsuleCollider>(); break; default: g.AddComponent<MeshCollider>(); break; }
     return g; }
-  public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-  public static GameObject FindGameObjectWithTag(string tag) { foreach (var g in s_all) if (g.tag == tag && g.activeInHierarchy) return g; return null; }
   public static GameObject[] FindGameObjectsWithTag(string tag) => s_all.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
 }
 }

@@ -5,8 +5,6 @@ namespace UnityEngine {
   public float x, y, z, w;
   public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
   public static Quaternion identity => new Quaternion(0, 0, 0, 1);
-  public float this[int i] { get => i switch { 0 => x, 1 => y, 2 => z, 3 => w, _ => throw new IndexOutOfRangeException() }; }
-  public void Set(float a, float b, float c, float d) { x = a; y = b; z = c; w = d; }
   public static Quaternion operator *(Quaternion l, Quaternion r) => new Quaternion(
     l.w * r.x + l.x * r.w + l.y * r.z - l.z * r.y, l.w * r.y + l.y * r.w + l.z * r.x - l.x * r.z,
     l.w * r.z + l.z * r.w + l.x * r.y - l.y * r.x, l.w * r.w - l.x * r.x - l.y * r.y - l.z * r.z);
@@ -23,9 +21,6 @@ namespace UnityEngine {
   public static Quaternion AngleAxis(float angle, Vector3 axis) {
     axis = axis.normalized; float h = angle * Mathf.Deg2Rad * 0.5f, s = (float)Math.Sin(h);
     return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(h)); }
-  public void ToAngleAxis(out float angle, out Vector3 axis) {
-    var q = Normalize(this); angle = 2f * (float)Math.Acos(Mathf.Clamp(q.w, -1, 1)) * Mathf.Rad2Deg; float s = (float)Math.Sqrt(1 - q.w * q.w);
-    axis = s < 1e-6f ? Vector3.right : new Vector3(q.x / s, q.y / s, q.z / s); }
   // The engine applies Euler angles in Z, X, Y order (yaw last).
   public static Quaternion Euler(float x, float y, float z) => AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
   public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
@@ -49,7 +44,6 @@ namespace UnityEngine {
     float m00 = right.x, m01 = u.x, m02 = forward.x, m10 = right.y, m11 = u.y, m12 = forward.y, m20 = right.z, m21 = u.z, m22 = forward.z;
     return FromMatrix(m00, m01, m02, m10, m11, m12, m20, m21, m22); }
   public void SetLookRotation(Vector3 f) => this = LookRotation(f, Vector3.up);
-  public void SetLookRotation(Vector3 f, Vector3 u) => this = LookRotation(f, u);
   internal static Quaternion FromMatrix(float m00, float m01, float m02, float m10, float m11, float m12, float m20, float m21, float m22) {
     float t = m00 + m11 + m22; Quaternion q;
     if (t > 0) { float s = (float)Math.Sqrt(t + 1) * 2; q = new Quaternion((m21 - m12) / s, (m02 - m20) / s, (m10 - m01) / s, 0.25f * s); }
@@ -63,8 +57,6 @@ namespace UnityEngine {
     float th = (float)Math.Acos(d), s = (float)Math.Sin(th), wa = (float)Math.Sin((1 - t) * th) / s, wb = (float)Math.Sin(t * th) / s;
     return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb); }
   public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
-  public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t) { if (Dot(a, b) < 0) b = new Quaternion(-b.x, -b.y, -b.z, -b.w); return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t)); }
-  public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
   public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDeg) { float a = Angle(from, to); return a == 0f ? to : SlerpUnclamped(from, to, Math.Min(1f, maxDeg / a)); }
   public bool Equals(Quaternion o) => x == o.x && y == o.y && z == o.z && w == o.w;
   public override bool Equals(object o) => o is Quaternion q && Equals(q);
@@ -74,9 +66,6 @@ namespace UnityEngine {
 
 [Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)] public struct Matrix4x4 : IEquatable<Matrix4x4> {
   public float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
-  public Matrix4x4(Vector4 c0, Vector4 c1, Vector4 c2, Vector4 c3) {
-    m00 = c0.x; m10 = c0.y; m20 = c0.z; m30 = c0.w; m01 = c1.x; m11 = c1.y; m21 = c1.z; m31 = c1.w;
-    m02 = c2.x; m12 = c2.y; m22 = c2.z; m32 = c2.w; m03 = c3.x; m13 = c3.y; m23 = c3.z; m33 = c3.w; }
   public float this[int r, int c] { get => this[r + c * 4]; set => this[r + c * 4] = value; }
   public float this[int i] {
     get => i switch { 0 => m00, 1 => m10, 2 => m20, 3 => m30, 4 => m01, 5 => m11, 6 => m21, 7 => m31, 8 => m02, 9 => m12, 10 => m22, 11 => m32, 12 => m03, 13 => m13, 14 => m23, 15 => m33, _ => throw new IndexOutOfRangeException() };
@@ -84,10 +73,7 @@ namespace UnityEngine {
       case 8: m02 = value; break; case 9: m12 = value; break; case 10: m22 = value; break; case 11: m32 = value; break; case 12: m03 = value; break; case 13: m13 = value; break; case 14: m23 = value; break; case 15: m33 = value; break; default: throw new IndexOutOfRangeException(); } } }
   public static Matrix4x4 zero => default;
   public static Matrix4x4 identity => new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 };
-  public Vector4 GetColumn(int i) => new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]);
   public Vector4 GetRow(int i) => new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]);
-  public void SetColumn(int i, Vector4 v) { this[0, i] = v.x; this[1, i] = v.y; this[2, i] = v.z; this[3, i] = v.w; }
-  public void SetRow(int i, Vector4 v) { this[i, 0] = v.x; this[i, 1] = v.y; this[i, 2] = v.z; this[i, 3] = v.w; }
   public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) {
     var r = new Matrix4x4();
     for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) r[i, j] = a[i, 0] * b[0, j] + a[i, 1] * b[1, j] + a[i, 2] * b[2, j] + a[i, 3] * b[3, j];
@@ -100,7 +86,6 @@ namespace UnityEngine {
   public Vector3 MultiplyPoint(Vector3 p) { var v = this * new Vector4(p.x, p.y, p.z, 1); return new Vector3(v.x, v.y, v.z) / v.w; }
   public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
   public Vector3 MultiplyVector(Vector3 p) => new Vector3(m00 * p.x + m01 * p.y + m02 * p.z, m10 * p.x + m11 * p.y + m12 * p.z, m20 * p.x + m21 * p.y + m22 * p.z);
-  public static Matrix4x4 Translate(Vector3 v) { var m = identity; m.m03 = v.x; m.m13 = v.y; m.m23 = v.z; return m; }
   public static Matrix4x4 Scale(Vector3 v) => new Matrix4x4 { m00 = v.x, m11 = v.y, m22 = v.z, m33 = 1 };
   public static Matrix4x4 Rotate(Quaternion q) {
     float x = q.x * 2, y = q.y * 2, z = q.z * 2, xx = q.x * x, yy = q.y * y, zz = q.z * z, xy = q.x * y, xz = q.x * z, yz = q.y * z, wx = q.w * x, wy = q.w * y, wz = q.w * z;
@@ -108,24 +93,14 @@ namespace UnityEngine {
   public static Matrix4x4 TRS(Vector3 t, Quaternion q, Vector3 s) { var m = Rotate(q);
     m.m00 *= s.x; m.m10 *= s.x; m.m20 *= s.x; m.m01 *= s.y; m.m11 *= s.y; m.m21 *= s.y; m.m02 *= s.z; m.m12 *= s.z; m.m22 *= s.z;
     m.m03 = t.x; m.m13 = t.y; m.m23 = t.z; return m; }
-  public void SetTRS(Vector3 t, Quaternion q, Vector3 s) => this = TRS(t, q, s);
   public static Matrix4x4 Ortho(float l, float r, float b, float t, float n, float f) => new Matrix4x4 {
     m00 = 2 / (r - l), m11 = 2 / (t - b), m22 = -2 / (f - n), m03 = -(r + l) / (r - l), m13 = -(t + b) / (t - b), m23 = -(f + n) / (f - n), m33 = 1 };
-  public static Matrix4x4 Perspective(float fov, float aspect, float n, float f) { float c = 1f / (float)Math.Tan(fov * Mathf.Deg2Rad / 2);
-    return new Matrix4x4 { m00 = c / aspect, m11 = c, m22 = -(f + n) / (f - n), m23 = -2 * f * n / (f - n), m32 = -1 }; }
-  public static Matrix4x4 LookAt(Vector3 from, Vector3 to, Vector3 up) => TRS(from, Quaternion.LookRotation(to - from, up), Vector3.one);
-  public Matrix4x4 transpose { get { var r = new Matrix4x4(); for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) r[i, j] = this[j, i]; return r; } }
-  public Quaternion rotation => Quaternion.LookRotation(GetColumn(2), GetColumn(1));
-  public Vector3 lossyScale => new Vector3(((Vector3)GetColumn(0)).magnitude, ((Vector3)GetColumn(1)).magnitude, ((Vector3)GetColumn(2)).magnitude);
-  public bool isIdentity => this == identity;
-  public float determinant => Det(this);
   static float Det(Matrix4x4 m) { float d = 0; for (int c = 0; c < 4; c++) d += (c % 2 == 0 ? 1 : -1) * m[0, c] * Minor(m, 0, c); return d; }
   static float Minor(Matrix4x4 m, int r, int c) { var a = new float[9]; int k = 0;
     for (int i = 0; i < 4; i++) if (i != r) for (int j = 0; j < 4; j++) if (j != c) a[k++] = m[i, j];
     return a[0] * (a[4] * a[8] - a[5] * a[7]) - a[1] * (a[3] * a[8] - a[5] * a[6]) + a[2] * (a[3] * a[7] - a[4] * a[6]); }
   public Matrix4x4 inverse { get { float d = Det(this); if (Math.Abs(d) < 1e-20f) return zero; var r = new Matrix4x4();
     for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) r[j, i] = ((i + j) % 2 == 0 ? 1 : -1) * Minor(this, i, j) / d; return r; } }
-  public static Matrix4x4 Inverse(Matrix4x4 m) => m.inverse; public static Matrix4x4 Transpose(Matrix4x4 m) => m.transpose;
   public bool Equals(Matrix4x4 o) { for (int i = 0; i < 16; i++) if (this[i] != o[i]) return false; return true; }
   public override bool Equals(object o) => o is Matrix4x4 m && Equals(m);
   public override int GetHashCode() { int h = 0; for (int i = 0; i < 16; i++) h = h * 31 + this[i].GetHashCode(); return h; }
@@ -137,7 +112,6 @@ public struct Rect : IEquatable<Rect> {
   public Rect(float x, float y, float width, float height) { m_x = x; m_y = y; m_w = width; m_h = height; }
   public Rect(Vector2 pos, Vector2 size) : this(pos.x, pos.y, size.x, size.y) { }
   public Rect(Rect r) : this(r.x, r.y, r.width, r.height) { }
-  public static Rect zero => default;
   public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
   public float x { get => m_x; set => m_x = value; } public float y { get => m_y; set => m_y = value; }
   public float width { get => m_w; set => m_w = value; } public float height { get => m_h; set => m_h = value; }
@@ -153,9 +127,6 @@ public struct Rect : IEquatable<Rect> {
   public void Set(float x, float y, float w, float h) { m_x = x; m_y = y; m_w = w; m_h = h; }
   public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
   public bool Contains(Vector3 p) => Contains((Vector2)p);
-  public bool Overlaps(Rect o) => o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax;
-  public static Vector2 NormalizedToPoint(Rect r, Vector2 n) => new Vector2(Mathf.Lerp(r.x, r.xMax, n.x), Mathf.Lerp(r.y, r.yMax, n.y));
-  public static Vector2 PointToNormalized(Rect r, Vector2 p) => new Vector2(Mathf.InverseLerp(r.x, r.xMax, p.x), Mathf.InverseLerp(r.y, r.yMax, p.y));
   public static bool operator ==(Rect a, Rect b) => a.Equals(b); public static bool operator !=(Rect a, Rect b) => !a.Equals(b);
   public bool Equals(Rect o) => m_x == o.m_x && m_y == o.m_y && m_w == o.m_w && m_h == o.m_h;
   public override bool Equals(object o) => o is Rect r && Equals(r);
@@ -174,10 +145,6 @@ public struct Bounds : IEquatable<Bounds> {
   public void SetMinMax(Vector3 mn, Vector3 mx) { m_extents = (mx - mn) * 0.5f; m_center = mn + m_extents; }
   public void Encapsulate(Vector3 p) => SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p));
   public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-  public void Expand(float a) => m_extents += new Vector3(a, a, a) * 0.5f;
-  public void Expand(Vector3 a) => m_extents += a * 0.5f;
-  public bool Contains(Vector3 p) { var a = min; var b = max; return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z; }
-  public bool Intersects(Bounds o) { var a = min; var b = max; var c = o.min; var d = o.max; return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z; }
   public Vector3 ClosestPoint(Vector3 p) => Vector3.Max(min, Vector3.Min(max, p));
   public float SqrDistance(Vector3 p) => (ClosestPoint(p) - p).sqrMagnitude;
   public bool IntersectRay(Ray r) => IntersectRay(r, out _);
@@ -208,14 +175,7 @@ public struct Plane {
   Vector3 m_normal; float m_distance;
   public Plane(Vector3 inNormal, Vector3 inPoint) { m_normal = inNormal.normalized; m_distance = -Vector3.Dot(m_normal, inPoint); }
   public Plane(Vector3 inNormal, float d) { m_normal = inNormal.normalized; m_distance = d; }
-  public Plane(Vector3 a, Vector3 b, Vector3 c) { m_normal = Vector3.Cross(b - a, c - a).normalized; m_distance = -Vector3.Dot(m_normal, a); }
-  public Vector3 normal { get => m_normal; set => m_normal = value; }
   public float distance { get => m_distance; set => m_distance = value; }
-  public void SetNormalAndPosition(Vector3 n, Vector3 p) { m_normal = n.normalized; m_distance = -Vector3.Dot(m_normal, p); }
-  public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(m_normal, p) + m_distance;
-  public bool GetSide(Vector3 p) => GetDistanceToPoint(p) > 0f;
-  public bool SameSide(Vector3 a, Vector3 b) => GetSide(a) == GetSide(b);
-  public Vector3 ClosestPointOnPlane(Vector3 p) => p - m_normal * GetDistanceToPoint(p);
   public bool Raycast(Ray ray, out float enter) {
     float vd = Vector3.Dot(ray.direction, m_normal), nd = -Vector3.Dot(ray.origin, m_normal) - m_distance;
     if (Mathf.Approximately(vd, 0f)) { enter = 0f; return false; }
@@ -226,9 +186,6 @@ public static class Random {
   public struct State { internal uint s0, s1, s2, s3; }
   static State s_state = Seed(Environment.TickCount);
   static State Seed(int seed) { uint s = (uint)seed; var st = new State(); st.s0 = s; st.s1 = st.s0 * 1812433253u + 1; st.s2 = st.s1 * 1812433253u + 1; st.s3 = st.s2 * 1812433253u + 1; return st; }
-  public static void InitState(int seed) => s_state = Seed(seed);
-  public static int seed { set => InitState(value); }
-  public static State state { get => s_state; set => s_state = value; }
   static uint Next() { unchecked { uint t = s_state.s0 ^ (s_state.s0 << 11); s_state.s0 = s_state.s1; s_state.s1 = s_state.s2; s_state.s2 = s_state.s3; s_state.s3 = s_state.s3 ^ (s_state.s3 >> 19) ^ t ^ (t >> 8); return s_state.s3; } }
   public static float value => (Next() & 0x7FFFFF) / 8388607f;
   public static float Range(float min, float max) => min + (max - min) * value;
@@ -236,7 +193,5 @@ public static class Random {
   public static Vector2 insideUnitCircle { get { float a = value * Mathf.PI * 2, r = Mathf.Sqrt(value); return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r); } }
   public static Vector3 onUnitSphere { get { float z = Range(-1f, 1f), a = value * Mathf.PI * 2, r = Mathf.Sqrt(1 - z * z); return new Vector3(Mathf.Cos(a) * r, Mathf.Sin(a) * r, z); } }
   public static Vector3 insideUnitSphere => onUnitSphere * Mathf.Pow(value, 1f / 3f);
-  public static Quaternion rotation => Quaternion.Euler(value * 360, value * 360, value * 360);
-  public static Color ColorHSV() => Color.HSVToRGB(value, value, value);
 }
 }

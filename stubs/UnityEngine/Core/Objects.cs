@@ -31,15 +31,8 @@ public class Object {
   public static void DestroyImmediate(Object obj) => PlayerLoop.DestroyNow(obj);
   public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => PlayerLoop.DestroyNow(obj);
   public static void DontDestroyOnLoad(Object target) { var go = target as GameObject ?? (target as Component)?.gameObject; if (go) SceneManagement.SceneManager.MoveToDontDestroy(go.transform.root.gameObject); }
-
-  public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null);
-  public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false, null);
-  public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) => Cloner.Clone(original, parent, worldPositionStays, null);
-  public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, false, (position, rotation));
-  public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Clone(original, parent, false, (position, rotation));
   public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null);
   public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, null);
-  public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays, null);
   public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, false, (position, rotation));
   public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, (position, rotation));
 
@@ -52,7 +45,6 @@ public class Object {
   }
   public static Object FindObjectOfType(Type type) => Loaded(type, false).FirstOrDefault();
   public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-  public static Object[] FindObjectsOfType(Type type) => Loaded(type, false).ToArray();
   public static T[] FindObjectsOfType<T>() where T : Object => Loaded(typeof(T), false).Cast<T>().ToArray();
 }
 
@@ -63,41 +55,23 @@ public class Component : Object {
   public Transform transform => m_go?.transform;
   public override string name { get => m_go?.name; set { if (m_go != null) m_go.name = value; } }
   public string tag { get => m_go.tag; set => m_go.tag = value; }
-  public bool CompareTag(string tag) => m_go.CompareTag(tag);
-  public Component GetComponent(Type type) => m_go.GetComponent(type);
   public T GetComponent<T>() => m_go.GetComponent<T>();
   public Component GetComponent(string type) => m_go.GetComponent(type);
-  public bool TryGetComponent<T>(out T c) => m_go.TryGetComponent(out c);
-  public Component GetComponentInChildren(Type t) => m_go.GetComponentInChildren(t);
   public Component GetComponentInChildren(Type t, bool includeInactive) => m_go.GetComponentInChildren(t, includeInactive);
   public T GetComponentInChildren<T>() => m_go.GetComponentInChildren<T>();
   public T GetComponentInChildren<T>(bool includeInactive) => m_go.GetComponentInChildren<T>(includeInactive);
-  public Component GetComponentInParent(Type t) => m_go.GetComponentInParent(t);
   public T GetComponentInParent<T>() => m_go.GetComponentInParent<T>();
   public T GetComponentInParent<T>(bool includeInactive) => m_go.GetComponentInParent<T>(includeInactive);
-  public Component[] GetComponents(Type t) => m_go.GetComponents(t);
   public T[] GetComponents<T>() => m_go.GetComponents<T>();
   public void GetComponents<T>(List<T> results) => m_go.GetComponents(results);
-  public void GetComponents(Type t, List<Component> results) => m_go.GetComponents(t, results);
   public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) => m_go.GetComponentsInChildren(t, includeInactive);
   public T[] GetComponentsInChildren<T>() => m_go.GetComponentsInChildren<T>();
   public T[] GetComponentsInChildren<T>(bool includeInactive) => m_go.GetComponentsInChildren<T>(includeInactive);
   public void GetComponentsInChildren<T>(List<T> results) => m_go.GetComponentsInChildren(false, results);
   public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => m_go.GetComponentsInChildren(includeInactive, results);
-  public Component[] GetComponentsInParent(Type t, bool includeInactive = false) => m_go.GetComponentsInParent(t, includeInactive);
-  public T[] GetComponentsInParent<T>() => m_go.GetComponentsInParent<T>();
   public T[] GetComponentsInParent<T>(bool includeInactive) => m_go.GetComponentsInParent<T>(includeInactive);
-  public void GetComponentsInParent<T>(bool includeInactive, List<T> results) => m_go.GetComponentsInParent(includeInactive, results);
-  public void SendMessage(string methodName) => m_go.SendMessage(methodName);
-  public void SendMessage(string methodName, object value) => m_go.SendMessage(methodName, value);
   public void SendMessage(string methodName, SendMessageOptions options) => m_go.SendMessage(methodName, options);
   public void SendMessage(string methodName, object value, SendMessageOptions options) => m_go.SendMessage(methodName, value, options);
-  public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_go.SendMessageUpwards(methodName, value, options);
-  public void SendMessageUpwards(string methodName, SendMessageOptions options) => m_go.SendMessageUpwards(methodName, null, options);
-  public void BroadcastMessage(string methodName) => m_go.BroadcastMessage(methodName);
-  public void BroadcastMessage(string methodName, object parameter) => m_go.BroadcastMessage(methodName, parameter);
-  public void BroadcastMessage(string methodName, SendMessageOptions options) => m_go.BroadcastMessage(methodName, options);
-  public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => m_go.BroadcastMessage(methodName, parameter, options);
 }
 
 public class Behaviour : Component {
@@ -107,32 +81,17 @@ public class Behaviour : Component {
 }
 
 public class MonoBehaviour : Behaviour {
-  public bool useGUILayout { get; set; } = true;
-  public static void print(object message) => Debug.Log(message);
   public Coroutine StartCoroutine(IEnumerator routine) => Coroutines.Start(this, routine, null);
-  public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-  public Coroutine StartCoroutine(string methodName, object value) {
-    var m = Messages.Find(GetType(), methodName, value != null);
-    if (m == null) { Debug.LogError($"Coroutine '{methodName}' couldn't be started!"); return null; }
-    return Coroutines.Start(this, (IEnumerator)m.Invoke(this, value != null ? new[] { value } : null), methodName); }
   public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, c => c.routine == routine);
   public void StopCoroutine(Coroutine routine) => Coroutines.Stop(this, c => c == routine);
-  public void StopCoroutine(string methodName) => Coroutines.Stop(this, c => c.methodName == methodName);
   public void StopAllCoroutines() => Coroutines.Stop(this, c => true);
   public void Invoke(string methodName, float time) => Invokes.Add(this, methodName, time, -1f);
-  public void InvokeRepeating(string methodName, float time, float repeatRate) => Invokes.Add(this, methodName, time, repeatRate);
-  public void CancelInvoke() => Invokes.Cancel(this, null);
-  public void CancelInvoke(string methodName) => Invokes.Cancel(this, methodName);
-  public bool IsInvoking() => Invokes.Has(this, null);
-  public bool IsInvoking(string methodName) => Invokes.Has(this, methodName);
 }
 
 public class ScriptableObject : Object {
   internal static readonly List<ScriptableObject> s_all = new List<ScriptableObject>();
   public ScriptableObject() { s_all.Add(this); }
   public static ScriptableObject CreateInstance(Type type) { var so = (ScriptableObject)Activator.CreateInstance(type, true); so.name = ""; Messages.Send(so, "Awake"); Messages.Send(so, "OnEnable"); return so; }
-  public static ScriptableObject CreateInstance(string className) { var t = Messages.FindType(className); return t == null ? null : CreateInstance(t); }
   public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-  public void SetDirty() { }
 }
 }

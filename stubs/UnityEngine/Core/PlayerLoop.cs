@@ -51,8 +51,6 @@ public static class PlayerLoop {
     var f = executionOrder ?? (_ => 0);
     foreach (var c in comps.Distinct().Select((c, i) => (c, i)).OrderBy(x => x.c is MonoBehaviour ? f(x.c.GetType()) : int.MinValue).ThenBy(x => x.i).Select(x => x.c).ToArray())
       if (c.m_go.activeInHierarchy) Wake(c); }
-  /// <summary>Runs frames until the given unscaled time has passed, each frame lasting step seconds.</summary>
-  public static void RunFor(float seconds, float step = 1f / 30f) { float end = Time.unscaledTime + seconds; while (Time.unscaledTime < end - 1e-6f) RunFrame(step); }
   /// <summary>Calls the [RuntimeInitializeOnLoadMethod] static methods of the given assemblies, as the engine does when the game starts.</summary>
   public static void RunInitializeOnLoadMethods(RuntimeInitializeLoadType loadType, params Assembly[] assemblies) {
     foreach (var a in assemblies) foreach (var t in Messages.Types(a)) foreach (var m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
@@ -230,14 +228,10 @@ public static class Time {
   public static float unscaledTime { get; private set; }
   public static float unscaledDeltaTime { get; private set; }
   public static float smoothDeltaTime { get; private set; }
-  public static float fixedTime => m_fixedTime;
-  public static float fixedUnscaledTime => m_fixedTime;
   public static float fixedDeltaTime { get; set; } = 0.02f;
-  public static float fixedUnscaledDeltaTime => fixedDeltaTime;
   public static float maximumDeltaTime { get; set; } = 1f / 3f;
   public static float timeScale { get; set; } = 1f;
   public static int frameCount { get; private set; }
-  public static int renderedFrameCount => frameCount;
   public static int captureFramerate { get; set; }
   public static bool inFixedTimeStep { get; internal set; }
   public static float timeSinceLevelLoad => time - m_levelLoadTime;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 namespace UnityEngine.SceneManagement {
 public enum LoadSceneMode { Single, Additive }
-public enum UnloadSceneOptions { None, UnloadAllEmbeddedSceneObjects }
 
 public struct Scene : IEquatable<Scene> {
   internal int m_Handle;
@@ -14,11 +13,8 @@ public struct Scene : IEquatable<Scene> {
   public string path => D?.path;
   public int buildIndex => D?.buildIndex ?? -1;
   public bool isLoaded => D != null && D.loaded;
-  public bool isDirty => false;
-  public int rootCount => GetRootGameObjects().Length;
   public bool IsValid() => D != null;
   public GameObject[] GetRootGameObjects() { int h = m_Handle; return GameObject.s_all.Where(g => !g.m_destroyed && g.transform.m_parent == null && g.m_scene == h).ToArray(); }
-  public void GetRootGameObjects(List<GameObject> rootGameObjects) { rootGameObjects.Clear(); rootGameObjects.AddRange(GetRootGameObjects()); }
   public static bool operator ==(Scene a, Scene b) => a.m_Handle == b.m_Handle;
   public static bool operator !=(Scene a, Scene b) => a.m_Handle != b.m_Handle;
   public bool Equals(Scene o) => m_Handle == o.m_Handle;
@@ -49,24 +45,15 @@ public static class SceneManager {
   internal static void MoveToDontDestroy(GameObject root) => root.m_scene = s_ddol.handle;
 
   public static int sceneCount => s_loaded.Count;
-  public static int sceneCountInBuildSettings => s_index.Count;
   public static Scene GetActiveScene() => S(s_activeData);
   public static bool SetActiveScene(Scene scene) {
     var d = Get(scene.handle); if (d == null || d == s_ddol) return false;
     var old = s_activeData; s_activeData = d; if (old != d) activeSceneChanged?.Invoke(S(old), scene); return true; }
   public static Scene GetSceneAt(int index) => S(s_loaded[index]);
   public static Scene GetSceneByName(string name) => S(s_loaded.FirstOrDefault(d => d.name == name || d.path == name));
-  public static Scene GetSceneByPath(string path) => S(s_loaded.FirstOrDefault(d => d.path == path));
-  public static Scene GetSceneByBuildIndex(int buildIndex) => S(s_loaded.FirstOrDefault(d => d.buildIndex == buildIndex));
-  public static Scene CreateScene(string sceneName) { var d = Make(sceneName); s_loaded.Add(d); return S(d); }
-  public static void MoveGameObjectToScene(GameObject go, Scene scene) { if (go && go.transform.m_parent == null && Get(scene.handle) != null) go.m_scene = scene.handle; }
 
   static string NameOf(int buildIndex) => s_index.FirstOrDefault(kv => kv.Value == buildIndex).Key ?? "Scene" + buildIndex;
-  public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-  public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => LoadScene(NameOf(sceneBuildIndex), mode);
   public static void LoadScene(string sceneName, LoadSceneMode mode) => s_pending.Add((sceneName, mode, null));
-  public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-  public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(NameOf(sceneBuildIndex), mode);
   public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) {
     var op = new AsyncOperation { m_ready = () => false }; s_pending.Add((sceneName, mode, op)); return op; }
   // Called at the start of each frame: loads the scenes asked for during the last one.
@@ -92,7 +79,6 @@ public static class SceneManager {
   public static bool UnloadScene(int sceneBuildIndex) => Unload(s_loaded.FirstOrDefault(d => d.buildIndex == sceneBuildIndex), false);
   public static bool UnloadScene(Scene scene) => Unload(Get(scene.handle) == s_ddol ? null : Get(scene.handle), false);
   public static AsyncOperation UnloadSceneAsync(string sceneName) => Op(UnloadScene(sceneName));
-  public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => Op(UnloadScene(sceneBuildIndex));
   public static AsyncOperation UnloadSceneAsync(Scene scene) => Op(UnloadScene(scene));
 }
 }

@@ -23,12 +23,10 @@ public class Transform : Component, IEnumerable {
   public Quaternion rotation {
     get => m_parent == null ? m_lr : m_parent.rotation * m_lr;
     set => localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
-  public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
   public Vector3 lossyScale => m_parent == null ? m_ls : Vector3.Scale(m_parent.lossyScale, m_ls);
   public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
   public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
   public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
-  public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
 
   public Transform parent { get => m_parent; set => SetParent(value); }
   public Transform root { get { var t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
@@ -45,7 +43,6 @@ public class Transform : Component, IEnumerable {
     if (worldPositionStays) { position = wp; rotation = wr; var s = p == null ? Vector3.one : p.lossyScale; localScale = new Vector3(s.x != 0 ? ws.x / s.x : 0, s.y != 0 ? ws.y / s.y : 0, s.z != 0 ? ws.z / s.z : 0); }
     hasChanged = true;
     if (was != m_go.activeInHierarchy) PlayerLoop.Propagate(m_go, !was); }
-  public void DetachChildren() { foreach (var c in m_children.ToArray()) c.SetParent(null); }
   public int GetSiblingIndex() => m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
   public void SetSiblingIndex(int index) { if (m_parent == null) return; var l = m_parent.m_children; l.Remove(this); l.Insert(Math.Max(0, Math.Min(index, l.Count)), this); }
   public void SetAsFirstSibling() => SetSiblingIndex(0);
@@ -57,28 +54,14 @@ public class Transform : Component, IEnumerable {
       foreach (var c in t.m_children) if (c.name == part) { next = c; break; }
       if (next == null) return null; t = next; }
     return t; }
-  public Transform FindChild(string n) => Find(n);
   public IEnumerator GetEnumerator() { for (int i = 0; i < m_children.Count; i++) yield return m_children[i]; }
 
   public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
-  public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
   public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
-  public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
   public Vector3 TransformDirection(Vector3 d) => rotation * d;
-  public Vector3 TransformDirection(float x, float y, float z) => rotation * new Vector3(x, y, z);
-  public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
   public Vector3 TransformVector(Vector3 v) => localToWorldMatrix.MultiplyVector(v);
-  public Vector3 InverseTransformVector(Vector3 v) => worldToLocalMatrix.MultiplyVector(v);
-  public void Translate(Vector3 t) => Translate(t, Space.Self);
-  public void Translate(Vector3 t, Space relativeTo) => position += relativeTo == Space.World ? t : TransformDirection(t);
-  public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
-  public void Translate(Vector3 t, Transform relativeTo) => position += relativeTo ? relativeTo.TransformDirection(t) : t;
   public void Rotate(Vector3 euler, Space relativeTo = Space.Self) { var q = Quaternion.Euler(euler); if (relativeTo == Space.Self) localRotation = m_lr * q; else rotation = q * rotation; }
-  public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(new Vector3(x, y, z), relativeTo);
   public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) { if (relativeTo == Space.Self) axis = TransformDirection(axis); rotation = Quaternion.AngleAxis(angle, axis) * rotation; }
-  public void RotateAround(Vector3 point, Vector3 axis, float angle) { var q = Quaternion.AngleAxis(angle, axis); position = point + q * (position - point); rotation = q * rotation; }
-  public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-  public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
   public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
   public void LookAt(Vector3 worldPosition, Vector3 worldUp) { var d = worldPosition - position; if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, worldUp); }
 }

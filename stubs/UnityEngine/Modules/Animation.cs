@@ -67,21 +67,14 @@ namespace UnityEngine
             }
             return (int)~crc;
         }
-        public float GetFloat(string name) => parameters.GetFloat(StringToHash(name));
         public float GetFloat(int id) => parameters.GetFloat(id);
-        public void SetFloat(string name, float value) => parameters.Set(StringToHash(name), value);
         public void SetFloat(int id, float value) => parameters.Set(id, value);
-        public int GetInteger(string name) => parameters.GetInteger(StringToHash(name));
         public int GetInteger(int id) => parameters.GetInteger(id);
-        public void SetInteger(string name, int value) => parameters.Set(StringToHash(name), value);
         public void SetInteger(int id, int value) => parameters.Set(id, value);
-        public bool GetBool(string name) => parameters.GetBool(StringToHash(name));
         public bool GetBool(int id) => parameters.GetBool(id);
-        public void SetBool(string name, bool value) => parameters.Set(StringToHash(name), value);
         public void SetBool(int id, bool value) => parameters.Set(id, value);
         public void SetTrigger(string name) => parameters.Set(StringToHash(name), true);
         public void SetTrigger(int id) => parameters.Set(id, true);
-        public void ResetTrigger(string name) => parameters.Set(StringToHash(name), false);
         public void ResetTrigger(int id) => parameters.Set(id, false);
         public void SetLayerWeight(int layerIndex, float weight) => m_layerWeights[layerIndex] = weight;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => default;

@@ -66,7 +66,6 @@ namespace UnityEngine
     {
         public GUIStyle button { get; set; } = new GUIStyle();
         public GUIStyle label { get; set; } = new GUIStyle();
-        public GUIStyle box { get; set; } = new GUIStyle();
     }
     public class GUILayoutOption { }
 

@@ -50,6 +50,5 @@ namespace UnityEngine
         public int particleCount => 0;
         public bool isEmitting => false;
         public bool IsAlive() => false;
-        public bool IsAlive(bool withChildren) => false;
     }
 }

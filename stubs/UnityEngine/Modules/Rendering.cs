@@ -154,7 +154,6 @@ namespace UnityEngine
         public static void SetGlobalTexture(int nameID, Texture value) => s_globals[nameID] = value;
         public static void SetGlobalVectorArray(string name, Vector4[] values) => s_globals[PropertyToID(name)] = values;
         public static void SetGlobalVectorArray(int nameID, Vector4[] values) => s_globals[nameID] = values;
-        public static void SetGlobalVectorArray(int nameID, List<Vector4> values) => s_globals[nameID] = values.ToArray();
     }
 
     // Named shader values, kept by property id.
@@ -164,10 +163,8 @@ namespace UnityEngine
         internal MaterialPropertyBlock Copy() { var b = new MaterialPropertyBlock(); b.CopyFrom(this); return b; }
         internal void CopyFrom(MaterialPropertyBlock other) => values = other != null ? new Dictionary<int, object>(other.values) : new Dictionary<int, object>();
         internal T Get<T>(int id) => values.TryGetValue(id, out object v) && v is T t ? t : default;
-        public void SetFloat(string name, float value) => values[Shader.PropertyToID(name)] = value;
         public void SetFloat(int nameID, float value) => values[nameID] = value;
         public void SetColor(string name, Color value) => values[Shader.PropertyToID(name)] = value;
-        public void SetColor(int nameID, Color value) => values[nameID] = value;
     }
 
     public class Material : Object
@@ -201,19 +198,15 @@ namespace UnityEngine
         public void SetInt(string name, int value) => m_props.values[Shader.PropertyToID(name)] = (float)value;
         public void SetInt(int nameID, int value) => m_props.values[nameID] = (float)value;
         public int GetInt(string name) => (int)GetFloat(name);
-        public int GetInt(int nameID) => (int)GetFloat(nameID);
         public void SetColor(string name, Color value) => m_props.values[Shader.PropertyToID(name)] = value;
         public void SetColor(int nameID, Color value) => m_props.values[nameID] = value;
         public Color GetColor(string name) => m_props.Get<Color>(Shader.PropertyToID(name));
         public Color GetColor(int nameID) => m_props.Get<Color>(nameID);
         public void SetVector(string name, Vector4 value) => m_props.values[Shader.PropertyToID(name)] = value;
         public void SetVector(int nameID, Vector4 value) => m_props.values[nameID] = value;
-        public void SetMatrix(string name, Matrix4x4 value) => m_props.values[Shader.PropertyToID(name)] = value;
         public void SetMatrix(int nameID, Matrix4x4 value) => m_props.values[nameID] = value;
         public void SetVectorArray(string name, Vector4[] values) => m_props.values[Shader.PropertyToID(name)] = values;
         public void SetVectorArray(int nameID, Vector4[] values) => m_props.values[nameID] = values;
-        public void SetVectorArray(string name, List<Vector4> values) => m_props.values[Shader.PropertyToID(name)] = values.ToArray();
-        public void SetVectorArray(int nameID, List<Vector4> values) => m_props.values[nameID] = values.ToArray();
         public void SetTexture(string name, Texture value) => m_props.values[Shader.PropertyToID(name)] = value;
         public void SetTexture(int nameID, Texture value) => m_props.values[nameID] = value;
         public Texture GetTexture(string name) => m_props.Get<Texture>(Shader.PropertyToID(name));

@@ -99,8 +99,6 @@ namespace UnityEngine
         Color[] m_pixels;
         public int depth { get; }
         public Texture3D(int width, int height, int depth, TextureFormat format, bool mipmap) { this.width = width; this.height = height; this.depth = depth; m_pixels = new Color[width * height * depth]; }
-        public Color32[] GetPixels32() => Array.ConvertAll(m_pixels, c => (Color32)c);
-        public void SetPixels32(Color32[] colors) => SetPixels(Array.ConvertAll(colors, c => (Color)c));
         public void SetPixels(Color[] colors) => Array.Copy(colors, m_pixels, Math.Min(colors.Length, m_pixels.Length));
         public void Apply() { }
     }
@@ -108,11 +106,6 @@ namespace UnityEngine
     public class Texture2DArray : Texture
     {
         Color[][] m_slices;
-        public Texture2DArray(int width, int height, int depth, TextureFormat format, bool mipmap)
-        {
-            this.width = width; this.height = height; m_slices = new Color[depth][];
-            for (int i = 0; i < depth; i++) m_slices[i] = new Color[width * height];
-        }
         public Color[] GetPixels(int arrayElement) => (Color[])m_slices[arrayElement].Clone();
         public void SetPixels(Color[] colors, int arrayElement) => Array.Copy(colors, m_slices[arrayElement], Math.Min(colors.Length, m_slices[arrayElement].Length));
         public void Apply() { }
