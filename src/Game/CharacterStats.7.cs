@@ -88,6 +88,8 @@ public partial class CharacterStats : OnyxBehavior, IPersistentData, IPersistent
         }
         
         damageInfo.FinalAdjustedDamage = dtDmg;
+        for (int i = StatusEffectManager.StatusEffects.Count - 1; i >= 0; i--)
+            StatusEffectManager.StatusEffects[i].NotifyOnBeforeDamageCalculation(gameObject, eventArgs);
 
         // Feedback for party members attacking enemies.
         // USING MinDamage because some feats increase minimum damage.

@@ -2040,7 +2040,7 @@ namespace Game
             {
                 return;
             }
-            ChatterEventType eventType = (deathStatus == DeathState.Dead) ? ChatterEventType.Death : ChatterEventType.KnockedOut;
+            ChatterEventType eventType = (deathStatus == DeathState.Dead) ? ChatterEventType.PartyAllyDeath : ChatterEventType.PartyAllyKnockOut;
             GameUtilities.HaveRandomAlivePartyMemberSay(gameObject, eventType);
         }
         private void HandlePartyMemberPermanentDeath()

@@ -2,7 +2,7 @@
  * Defines two abilities that share GenericAbility's persistence pattern. Each one writes its base
  * class's save version ahead of the base data, then reads that version back to pass on to the base
  * loader. Riposte responds to damage events: when a melee attack against its owner misses or
- * grazes and was not defended, a random roll can make the owner strike the attacker back with each
+ * grazes on its roll against Deflect, a random roll can make the owner strike the attacker back with each
  * of its melee weapons. RootingPain subscribes to its owner's status effect manager while its
  * events are hooked up. It casts itself at the owner's position every time any status effect is
  * added.
@@ -91,11 +91,11 @@ namespace Game
             DamageInfo damageInfo = args.Damage;
             if (damageInfo != null)
             {
-                // Only melee attacks that were not defended qualify. Each of miss and graze rolls
+                // Only melee attacks rolled against Deflect qualify. Each of miss and graze rolls
                 // against its own chance. Because of short-circuiting, a roll is made only for the
                 // outcome that applies: for example, a miss with RiposteOnMissChance 0.3 and a
                 // roll of 0.2 triggers a riposte.
-                if (damageInfo.DefendedBy == DefenseType.None && damageInfo.Attack is AttackMelee)
+                if (damageInfo.DefendedBy == DefenseType.Deflect && damageInfo.Attack is AttackMelee)
                 {
                     if ((damageInfo.IsMiss && OEIRandom.FloatValue() <= RiposteAbilityData.RiposteOnMissChance) ||
                        (damageInfo.IsGraze && OEIRandom.FloatValue() <= RiposteAbilityData.RiposteOnGrazeChance))

@@ -59,18 +59,18 @@ namespace Game {
             RegisterDynamic(StatusEffectType.AttackTargetOnEvent, OnEventAttackTarget);
 
             Register(StatusEffectType.ApplyStatusEffectToSelfByDamageRecieved, StatusEffectEventType.OnDamaged, OnDamageApplyStatusEffectsByDamage);
-            Register(StatusEffectType.ApplyStatusEffectToSelfByDamageDealt, StatusEffectEventType.OnPostDamageCalculated, OnDamageApplyStatusEffectsByDamage);
-            Register(StatusEffectType.ApplyStatusEffectToEnemyByDamageDealt, StatusEffectEventType.OnDamaged, OnDamageApplyStatusEffectsByDamage);
+            Register(StatusEffectType.ApplyStatusEffectToSelfByDamageDealt, StatusEffectEventType.OnDealsDamage, OnDamageApplyStatusEffectsByDamage);
+            Register(StatusEffectType.ApplyStatusEffectToEnemyByDamageDealt, StatusEffectEventType.OnDealsDamage, OnDamageApplyStatusEffectsByDamage);
             Register(StatusEffectType.ApplyStatusEffectToEnemyByDamageRecieved, StatusEffectEventType.OnPostDamageCalculated, OnDamageApplyStatusEffectsByDamage);
 
             Register(StatusEffectType.ApplyStatusEffectToSelfByDamageTypeReceived, StatusEffectEventType.OnPostDamageCalculated, OnDamageApplyStatusEffectsByDamageType);
 
-            Register(StatusEffectType.DamageShield, StatusEffectEventType.OnWillTakeDamage, OnBeforeDamageCalculatedDamageShield);
+            Register(StatusEffectType.DamageShield, StatusEffectEventType.OnBeforeDamageCalculation, OnBeforeDamageCalculatedDamageShield);
 
-            Register(StatusEffectType.TransferDamageReceivedToOwner, StatusEffectEventType.OnWillTakeDamage, OnTransferDamageToOwner);
-            Register(StatusEffectType.ConvertDamageToHealing, StatusEffectEventType.OnWillTakeDamage, OnConvertDamageToHealing);
+            Register(StatusEffectType.TransferDamageReceivedToOwner, StatusEffectEventType.OnBeforeDamageCalculation, OnTransferDamageToOwner);
+            Register(StatusEffectType.ConvertDamageToHealing, StatusEffectEventType.OnBeforeDamageCalculation, OnConvertDamageToHealing);
 
-            Register(StatusEffectType.AttackReflectChance, StatusEffectEventType.OnAttacked, OnAttackReflect);
+            Register(StatusEffectType.AttackReflectChance, StatusEffectEventType.OnPostIncomingAttackRoll, OnAttackReflect);
         }
         
         static void RegisterDynamic(StatusEffectType effectType, StatusEffectEvent eventCode) {

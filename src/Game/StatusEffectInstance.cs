@@ -2204,6 +2204,11 @@ namespace Game
       this.NotifyEvent(StatusEffectEventType.OnWillTakeDamage, args.Damage);
     }
 
+    public void NotifyOnBeforeDamageCalculation(GameObject sender, CombatEventArgs args)
+    {
+      this.NotifyEvent(StatusEffectEventType.OnBeforeDamageCalculation, args.Damage);
+    }
+
     public void NotifyOnPostCalculateDamageDealt(GameObject sender, CombatEventArgs args)
     {
       if (args.Damage.Attack != null)

@@ -673,6 +673,8 @@ namespace Game.GameData
         OnPostIncomingAttackRoll,
         [Description("On Successful Interrupt")]
         OnSuccessfulInterrupt,
+        [Description("On Before Damage Calculation")]
+        OnBeforeDamageCalculation,
     }
 
     public enum StatusEffectStatModOperatorType {

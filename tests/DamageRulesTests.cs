@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Game;
+using Game.GameData;
+using Onyx;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+	// The damage rules: the status effects that each side of a hit holds act as CharacterStats.CalculateDamageTaken reckons it.
+	[Collection("Engine")]
+	public class DamageRulesTests
+	{
+		private static readonly Guid ShieldID = new Guid("7e570002-0000-4000-8000-000000000001");
+		private static readonly Guid BloodlustID = new Guid("7e570002-0000-4000-8000-000000000002");
+		private static readonly Guid FervorID = new Guid("7e570002-0000-4000-8000-000000000003");
+
+		// The data the repo doesn't ship, as a bundle would give it: the status effect manager's table of types (each
+		// adds to its stat, the multipliers multiply it), a damage shield of 10, an effect that gives its holder a
+		// child effect for the damage it deals, and that child.
+		private static void LoadData()
+		{
+			if (ResourceManager.GetGameDataObject(BloodlustID) != null) return;
+			List<string> rows = new List<string>();
+			foreach (StatusEffectType type in Enum.GetValues(typeof(StatusEffectType)))
+				rows.Add("{\"StatusEffectType\":\"" + type + "\",\"DataType\":\"UsesValue, UsesAttackFilter\",\"OperatorType\":\"" + (type.ToString().Contains("Mult") ? "Multiply" : "Add") + "\"}");
+			string effect = "{{\"$type\":\"Game.GameData.StatusEffectGameData, Assembly-CSharp\",\"DebugName\":\"{0}\",\"ID\":\"{1}\",\"Components\":[{{\"$type\":\"Game.GameData.StatusEffectComponent, Assembly-CSharp\","
+				+ "\"StatusEffectType\":\"{2}\",\"BaseValue\":{3},\"DurationType\":\"Infinite\",\"DamageTypeValue\":\"All\",\"StatusEffectsValueIDs\":[{4}],"
+				+ "\"DynamicValue\":{{}},\"TriggerAdjustment\":{{}},\"PowerLevelScaling\":{{}},\"AttackFilter\":{{\"ChanceToApply\":1,\"DefendedBy\":\"None\"}},\"AttackTargetFilter\":{{}},\"VisualEffects\":[]}}]}}";
+			string json = "{\"GameDataObjects\":[{\"$type\":\"Game.GameData.StatusEffectManagerGameData, Assembly-CSharp\",\"DebugName\":\"TestStatusEffects\",\"ID\":\"7e570002-0000-4000-8000-000000000004\","
+				+ "\"Components\":[{\"$type\":\"Game.GameData.StatusEffectManagerComponent, Assembly-CSharp\",\"StatusEffectTypeData\":[" + string.Join(",", rows) + "]}]},"
+				+ "{\"$type\":\"Game.GameData.GlobalReferencesGameData, Assembly-CSharp\",\"DebugName\":\"TestReferences\",\"ID\":\"7e570002-0000-4000-8000-000000000005\",\"Components\":[{\"$type\":\"Game.GameData.GlobalDataReferencesComponent, Assembly-CSharp\"}]},"
+				+ string.Format(effect, "TestShield", ShieldID, "DamageShield", 10, "") + ","
+				+ string.Format(effect, "TestFervor", FervorID, "MaxHealth", 0, "") + ","
+				+ string.Format(effect, "TestBloodlust", BloodlustID, "ApplyStatusEffectToSelfByDamageDealt", 1, "\"" + FervorID + "\"") + "]}";
+			string path = Path.Combine(Path.GetTempPath(), "t-damage-" + Guid.NewGuid() + ".gamedatabundle");
+			File.WriteAllText(path, json);
+			try
+			{
+				ResourceManager.GetGameDataObject(Guid.Empty);
+				GameDataManager manager = (GameDataManager)typeof(ResourceManager).GetField("s_gameDataManager", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+				manager.OverrideGameDataObjects(GameDataBundle.LoadJson(path).DataObjects);
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		// A character as its prefab carries it.
+		private static CharacterStats Character(string name)
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			go.AddComponent<InstanceID>();
+			go.AddComponent<Faction>();
+			go.AddComponent<StatusEffectManager>();
+			CharacterStats stats = go.AddComponent<CharacterStats>();
+			go.AddComponent<Health>();
+			go.SetActive(true);
+			return stats;
+		}
+
+		private static DamageInfo Hit(CharacterStats attacker, CharacterStats target)
+		{
+			return new DamageInfo(target.gameObject, 6f, null) { Attacker = attacker.gameObject, DamageType = DamageType.Raw, AttackIsHostile = true };
+		}
+
+		[Fact]
+		public void AShieldWearsDownOverTwoHitsAndTheAttackersDealtDamageEffectLandsOnTheAttacker()
+		{
+			LoadData();
+			// The managers the scenes hold.
+			GameObject managers = new GameObject("Managers");
+			managers.AddComponent<PartyManager>();
+			managers.AddComponent<GlobalAudioManager>();
+			managers.AddComponent<TacticalModeManager>();
+			managers.AddComponent<WorldTime>();
+			managers.AddComponent<CharacterObjectManager>();
+			managers.AddComponent<Game.UI.UIAtlasManager>();
+			new StatusEffectAudioManager();
+			GameObject player = new GameObject("Player");
+			player.SetActive(false);
+			GameState.PlayerCharacter = player.AddComponent<Player>();
+			CharacterStats attacker = Character("Attacker"), target = Character("Target");
+			try
+			{
+				PlayerLoop.RunFrame(0.1f);
+				attacker.StatusEffectManager.AddNewEffect(ResourceManager.GetGameDataObject<StatusEffectGameData>(BloodlustID));
+				target.StatusEffectManager.AddNewEffect(ResourceManager.GetGameDataObject<StatusEffectGameData>(ShieldID));
+
+				// The first hit of 6 is absorbed whole by the shield of 10; the second takes its last 4 and 2 get through.
+				Assert.Equal(0f, target.CalculateDamageTaken(Hit(attacker, target)));
+				Assert.DoesNotContain(attacker.StatusEffectManager.StatusEffects, e => e.GameData.ID == FervorID);
+				Assert.Equal(2f, target.CalculateDamageTaken(Hit(attacker, target)));
+				Assert.Empty(target.StatusEffectManager.StatusEffects);
+				// The attacker's effect gave its holder the child effect for the damage it dealt.
+				Assert.Contains(attacker.StatusEffectManager.StatusEffects, e => e.GameData.ID == FervorID);
+			}
+			finally
+			{
+				Object.DestroyImmediate(attacker.gameObject);
+				Object.DestroyImmediate(target.gameObject);
+				Object.DestroyImmediate(managers);
+				Object.DestroyImmediate(GameState.PlayerCharacter.gameObject);
+				GameState.PlayerCharacter = null;
+			}
+		}
+	}
+}
