@@ -1,7 +1,9 @@
 /*
  * The player's options (GameState.Option): difficulty and challenge modes, the on/off options
  * (GameOption.BoolOption), auto-pause, display, camera, sound and interface settings, the kill
- * camera and the HUD groups. SaveToPrefs writes them to the player preferences.
+ * camera and the HUD groups. SaveToPrefs writes them to the player preferences and tells the
+ * listeners (OptionsReloaded); a new GameMode starts from what the preferences hold, so the saved
+ * options (the telemetry choice among them) are in force after a restart.
  */
 using System;
 using System.Collections.Generic;
@@ -31,7 +33,7 @@ namespace Game
 		public float FontScale = 1f;
 		public int FrameRateMax = 60;
 		public float OcclusionOpacity = 0.5f;
-		public float FXPauseOpacity = 0.5f;
+		public float FXPauseOpacity = 0.2f;
 		public int UILayout;
 		public float TooltipDelay = 0.5f;
 		public float ScrollSpeed = 1f;
@@ -56,11 +58,14 @@ namespace Game
 		readonly bool[] m_options = new bool[(int)GameOption.BoolOption.COUNT];
 		readonly Dictionary<KeyValuePair<HudGroupType, HudDisplayCondition>, HudDisplayType> m_hud = new Dictionary<KeyValuePair<HudGroupType, HudDisplayCondition>, HudDisplayType>();
 		int m_multiSamples = 1;
+		/// <summary>Volume of each sound category, 0 to 100 (GameAudioManager.SetVolume); full volume is a chosen default.</summary>
+		readonly int[] m_volumes = { 100, 100, 100, 100 };
 
 		public GameMode()
 		{
 			foreach (GameOption.BoolOption option in new[] { GameOption.BoolOption.SHOW_TUTORIALS, GameOption.BoolOption.COMBAT_TEXT, GameOption.BoolOption.QUEST_UPDATES_UI, GameOption.BoolOption.COMBAT_TOOLTIPS_UI, GameOption.BoolOption.AUTO_LEVEL_COMPANIONS, GameOption.BoolOption.DISPLAY_INTERACTION_QUALIFIER, GameOption.BoolOption.DISPLAY_COMPANION_RELATIONSHIP_INFO, GameOption.BoolOption.SHOW_DIFFICULTY_INDICATORS })
 				m_options[(int)option] = true;
+			LoadFromPrefs();
 		}
 
 		public int MultiSamples
@@ -115,21 +120,46 @@ namespace Game
 				&& GetOption(GameOption.BoolOption.VEGETATION) == settings.Vegetation;
 		}
 
-		/// <summary>Applies the volume settings to the sound engine; no sound plays here.</summary>
-		public void ApplyVolume() { }
+		/// <summary>Applies the volume of each sound category to the sound engine.</summary>
+		public void ApplyVolume()
+		{
+			for (int i = 0; i < m_volumes.Length; ++i)
+				GameAudioManager.Instance.SetVolume((GameAudioManager.SoundCategory)i, m_volumes[i]);
+		}
 
 		const string Prefix = "Options.";
 
 		public void SaveToPrefs()
 		{
 			for (int i = 0; i < m_options.Length; ++i) PlayerPrefs.SetInt(Prefix + (GameOption.BoolOption)i, m_options[i] ? 1 : 0);
+			for (int i = 0; i < m_volumes.Length; ++i) PlayerPrefs.SetInt(Prefix + "Volume" + (GameAudioManager.SoundCategory)i, m_volumes[i]);
 			PlayerPrefs.SetInt(Prefix + "Difficulty", (int)Difficulty);
 			PlayerPrefs.SetString(Prefix + "Language", LanguageName);
 			PlayerPrefs.SetInt(Prefix + "MaxAutosaves", MaxAutosaves);
 			PlayerPrefs.SetFloat(Prefix + "CombatSpeed", CombatSpeed);
 			PlayerPrefs.SetFloat(Prefix + "ScrollSpeed", ScrollSpeed);
+			PlayerPrefs.SetFloat(Prefix + "MinZoom", MinZoom);
+			PlayerPrefs.SetFloat(Prefix + "MaxZoom", MaxZoom);
+			PlayerPrefs.SetInt(Prefix + "MultiSamples", MultiSamples);
 			PlayerPrefs.SetInt(Prefix + "TacticalMode", (int)TacticalMode);
 			PlayerPrefs.Save();
+			if (OptionsReloaded != null) OptionsReloaded(this);
+		}
+
+		/// <summary>Reads back what SaveToPrefs wrote; an option never saved keeps its default.</summary>
+		void LoadFromPrefs()
+		{
+			for (int i = 0; i < m_options.Length; ++i) m_options[i] = PlayerPrefs.GetInt(Prefix + (GameOption.BoolOption)i, m_options[i] ? 1 : 0) != 0;
+			for (int i = 0; i < m_volumes.Length; ++i) m_volumes[i] = PlayerPrefs.GetInt(Prefix + "Volume" + (GameAudioManager.SoundCategory)i, m_volumes[i]);
+			Difficulty = (GameDifficulty)PlayerPrefs.GetInt(Prefix + "Difficulty", (int)Difficulty);
+			LanguageName = PlayerPrefs.GetString(Prefix + "Language", LanguageName);
+			MaxAutosaves = PlayerPrefs.GetInt(Prefix + "MaxAutosaves", MaxAutosaves);
+			CombatSpeed = PlayerPrefs.GetFloat(Prefix + "CombatSpeed", CombatSpeed);
+			ScrollSpeed = PlayerPrefs.GetFloat(Prefix + "ScrollSpeed", ScrollSpeed);
+			MinZoom = PlayerPrefs.GetFloat(Prefix + "MinZoom", MinZoom);
+			MaxZoom = PlayerPrefs.GetFloat(Prefix + "MaxZoom", MaxZoom);
+			m_multiSamples = PlayerPrefs.GetInt(Prefix + "MultiSamples", m_multiSamples);
+			TacticalMode = (Game.GameData.TacticalMode)PlayerPrefs.GetInt(Prefix + "TacticalMode", (int)TacticalMode);
 		}
 
 		public enum KillCamFrequency

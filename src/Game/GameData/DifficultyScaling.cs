@@ -2,7 +2,7 @@
  * Difficulty scalers: content tagged with a scaler (ScaledContent) grows harder while the player has
  * that scaler on (kept in the game state, toggled from the console). Each scaler has its scale data:
  * a bonus to creatures' attributes and a multiplier on skill checks. Several active scalers add their
- * bonuses and multiply their multipliers.
+ * bonuses and multiply their multipliers. The factors of each scaler are chosen values (see below).
  */
 using System;
 using System.Collections.Generic;
@@ -19,7 +19,8 @@ namespace Game.GameData
 
         public static DifficultyScaling Instance { get; } = new DifficultyScaling();
 
-        /// <summary>The scale data of each scaler.</summary>
+        /// <summary>The scale data of each scaler. No file of the game holds these factors: the values
+        /// (+2 to creatures' attributes, skill checks x1.25) are chosen here.</summary>
         private readonly Dictionary<DifficultyScaler, ScaleData> m_scaleData = new Dictionary<DifficultyScaler, ScaleData>
         {
             { DifficultyScaler.PX1_HIGH_LEVEL, new ScaleData { CreatureAttributeBonus = 2, SkillCheckMult = 1.25f } },
