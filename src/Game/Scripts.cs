@@ -133,7 +133,16 @@ namespace Game
 		[ScriptParam1("Upgrade", "The upgrade to add.", "", BrowserType.GameData)]
 		public static void AddPlayerShipUpgrade(Guid shipGuid, Guid upgradeGuid)
 		{
-			GiveItems(upgradeGuid, 1);
+			ShipGameData shipData = SpecialGameDataID.GetGameDataObject<ShipGameData>(shipGuid);
+			ShipConfiguration ship = ShipManager.Instance != null ? ShipManager.Instance.GetPlayerShip(shipData) : null;
+			ShipUpgradeGameData upgrade = GetGameDataByGuid<ShipUpgradeGameData>(upgradeGuid);
+			if (ship == null || upgrade == null) return;
+			// Into a free slot of its type, else over a placeholder; a ship with no room leaves it to the party.
+			ShipUpgradeSlotKey slot = ship.GetFirstFreeSlot(upgrade.UpgradeType);
+			foreach (ShipUpgradeItem placed in ship.GetUpgradesOfType(upgrade.UpgradeType))
+				if (slot.IsInvalid && placed.IsPlaceholder) slot = ship.GetSlotForUpgrade(placed);
+			if (slot.IsInvalid) GiveItems(upgradeGuid, 1);
+			else ship.EquipUpgrade(slot, (ShipUpgradeItem)ItemManager.Allocate(upgrade));
 		}
 		#endregion
 

@@ -58,6 +58,14 @@ namespace Steamworks
 		public static void ClearRichPresence() { }
 	}
 
+	// Achievements are set and stored through the client; without it every call fails.
+	public static class SteamUserStats
+	{
+		public static bool SetAchievement(string name) { return false; }
+		public static bool ClearAchievement(string name) { return false; }
+		public static bool StoreStats() { return false; }
+	}
+
 	public static class SteamUGC
 	{
 		public static uint GetNumSubscribedItems() { return 0; }

@@ -4,6 +4,7 @@
  * UICharacterCreationManager). The manager walks the steps in order through SucceededBy; a step is
  * complete once the player has been through it, may be skipped when it has nothing to ask,
  * and plays its transition when deactivated, raising OnTransitionEnd so the next one can show.
+ * A step with sub-steps of its own (the customization categories) walks through them first.
  * Value changes go to the manager, which refreshes every element.
  */
 using Game.GameData;
@@ -81,13 +82,21 @@ namespace Game.UI
 			OnNextButtonPressed();
 		}
 
+		/// The step's own sub-steps (the customization categories), when it shows them.
+		private UICharacterCreationSubcontrollerManager Subcontrollers { get { return GetComponentInChildren<UICharacterCreationSubcontrollerManager>(); } }
+
+		/// Next moves through the step's own sub-steps before it leaves the step.
 		public bool ShouldAdvanceInternal()
 		{
-			return false;
+			UICharacterCreationSubcontrollerManager subcontrollers = Subcontrollers;
+			return subcontrollers != null && subcontrollers.HasNext();
 		}
 
 		public void AdvanceInternal()
 		{
+			UICharacterCreationSubcontrollerManager subcontrollers = Subcontrollers;
+			if (subcontrollers != null)
+				subcontrollers.MoveNext();
 		}
 
 		public void OnNextButtonPressed()
