@@ -34,6 +34,7 @@ namespace Game
 			get { return m_showDebugInfo; }
 			set
 			{
+				UIDebug.EnsureInstance();
 				if (!value)
 				{
 					UIDebug.Instance.RemoveText(DebugTextKey);
@@ -116,12 +117,7 @@ namespace Game
 			int met = 0;
 			foreach (AchievementCondition condition in conditions)
 				if (Conditionals.CompareInt(GetAchievementStatValue(condition.AchievementStat), condition.CompareValue, condition.CompareOperator)) ++met;
-			switch (challenge.ConditionLogicalOperator)
-			{
-				case LogicalOperator.Or: return met > 0;
-				case LogicalOperator.Not: return met == 0;
-				default: return met == conditions.Length;
-			}
+			return challenge.ConditionLogicalOperator == LogicalOperator.Or ? met > 0 : met == conditions.Length;
 		}
 
 		protected override void OnyxUpdate()
