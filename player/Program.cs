@@ -23,7 +23,8 @@ static class Program
 		// inactive and woken together. GameState's object carries the managers that outlive a scene change, which GameState.Awake
 		// moves under the game's global container: the scene loader, telemetry, the store client, the console, and the global
 		// managers that the game uses without looking for them (loot and world map at the first level load, world time and
-		// global variables in its commands). The scene's root container and the resolution bootstrap stand beside it.
+		// global variables in its commands) or finds by Instance (see Scenes.cs). The scene's root container, the resolution
+		// bootstrap and the main menu's managers stand beside it.
 		Scene first = SceneManager.GetActiveScene();
 		first.name = "MainMenu";
 		var gameState = Make<GameState>("GameState");
@@ -35,8 +36,12 @@ static class Program
 		gameState.AddComponent<WorldMap>();
 		gameState.AddComponent<WorldTime>();
 		gameState.AddComponent<GlobalVariables>();
-		PlayerLoop.ActivateAsScene(gameState, Make<RootObjectContainer>("RootObjectContainer"), Make<ResolutionControllerBootstrap>("ResolutionControllerBootstrap"));
+		Scenes.AddGlobal(gameState);
+		PlayerLoop.ActivateAsScene(gameState, Make<RootObjectContainer>("RootObjectContainer"), Make<ResolutionControllerBootstrap>("ResolutionControllerBootstrap"), Scenes.MainMenu());
 		PlayerLoop.RunInitializeOnLoadMethods(RuntimeInitializeLoadType.AfterSceneLoad, game);
+		// The scenes that the game loads by name from here on get their objects when they load; the HUD comes up with the game.
+		Scenes.Hook();
+		InGameUIManager.EnsureHUDIsLoaded();
 
 		// Typed lines are read on their own thread; the frames run here, one line at most per frame.
 		var lines = new BlockingCollection<string>();

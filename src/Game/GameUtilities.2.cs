@@ -217,12 +217,29 @@ namespace Game
 			return animator != null ? animator.transform : null;
 		}
 
+		static readonly Type[] s_inGameManagers =
+		{
+			typeof(PartyManager), typeof(ReputationManager), typeof(TimeController), typeof(WeatherManager), typeof(AIScheduleManager),
+			typeof(ShipManager), typeof(ShipCrewManager), typeof(ShipDuelManager), typeof(TacticalModeManager), typeof(RandomEncounterManager),
+			typeof(SevereInjuryManager), typeof(FormationManager), typeof(QuestManager), typeof(ConversationManager), typeof(ChatterManager),
+			typeof(BestiaryManager), typeof(JournalBiographyManager), typeof(TutorialManager), typeof(CameraControl), typeof(FogOfWar),
+			typeof(PathFindingManager), typeof(ZoneManager), typeof(TeamManager), typeof(GrimoireCollectionManager),
+		};
+
 		public static void CreateInGameGlobalPrefabObject()
 		{
 			if (InstanceExists) return;
 			var go = new GameObject("InGameGlobal");
+			go.SetActive(false);
 			go.AddComponent<GameUtilities>();
+			// The managers that the prefab holds: the ones the game finds by Instance while a game runs.
+			foreach (Type t in s_inGameManagers) go.AddComponent(t);
+			Persistence persistence = go.AddComponent<Persistence>();
+			persistence.IsGlobalObject = true;
+			persistence.IsNativeSceneObject = false;
+			go.AddComponent<InstanceID>();
 			Object.DontDestroyOnLoad(go);
+			go.SetActive(true);
 		}
 		#endregion
 

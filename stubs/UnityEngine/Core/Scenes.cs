@@ -43,6 +43,7 @@ public static class SceneManager {
   internal static Scene s_active => S(s_activeData);
   internal static Scene ByHandle(int h) => new Scene { m_Handle = h };
   internal static void MoveToDontDestroy(GameObject root) => root.m_scene = s_ddol.handle;
+  public static void MoveGameObjectToScene(GameObject go, Scene scene) { if (go.transform.m_parent == null && Get(scene.handle) != null) go.m_scene = scene.handle; }
 
   public static int sceneCount => s_loaded.Count;
   public static Scene GetActiveScene() => S(s_activeData);

@@ -1,0 +1,118 @@
+// The game's own scenes, which the code loads by name, hold its managers; scenes have no files here, so when the game loads one
+// the start builds the manager objects that the code looks up in it (through Instance or FindObjectOfType), with no art and
+// nothing placed in a level, and wakes them as the engine wakes a loaded scene. A level scene (one that a map's data names) gets
+// only what the code requires of every level: its root object with a RootObjectContainer, the LevelInfo, and the PartySpawner
+// start point whose party setup is the DebugPartySetup in data/. Which scene holds which manager the code does not say; the
+// start chooses: the main menu's own managers in "MainMenu"; the global ones on GameState's object of the first scene, which
+// "Global" holds when the game loads it; the HUD and window managers in "MasterUI"; the scene-wide design behaviours in
+// "DesignGlobal"; the in-game managers in the in-game global prefab (GameUtilities.CreateInGameGlobalPrefabObject).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Game;
+using Game.GameData;
+using Game.UI;
+using Onyx;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+static class Scenes
+{
+	public static void Hook()
+	{
+		SceneManager.sceneLoaded += (scene, mode) => Build(scene);
+	}
+
+	static void Build(Scene scene)
+	{
+		switch (scene.name)
+		{
+			case "MainMenu": Wake(scene, MainMenu()); break;
+			case "Global": Wake(scene, Make("Global", Global)); break;
+			case "MasterUI": Wake(scene, MasterUI()); break;
+			case "DesignGlobal": Wake(scene, Make("DesignGlobal", typeof(ConditionalToggleManager))); break;
+			default: if (WorldMap.GetMapData(scene.name) != null) Wake(scene, Level(scene.name)); break;
+		}
+	}
+
+	// The main menu's managers (the menu itself, its news feed and the package popup).
+	public static GameObject MainMenu()
+	{
+		return Make("MainMenu", typeof(UIMainMenuManager), typeof(UINewsManager), typeof(UIPackagePopup));
+	}
+
+	// The global managers that outlive a scene change: with the first scene they sit on GameState's object.
+	public static readonly Type[] Global =
+	{
+		typeof(Persistence), typeof(InstanceID), typeof(ExperienceTable), typeof(AchievementTracker), typeof(PromotionalUnlockTracker),
+		typeof(NewGameBonusManager), typeof(GameInput), typeof(GameCursor), typeof(GlobalAudioManager), typeof(GameAudioManager),
+		typeof(GameMusicManager), typeof(RichPresenceManager),
+	};
+
+	public static void AddGlobal(GameObject go)
+	{
+		foreach (Type t in Global) if (!go.GetComponent(t)) Placeholders(go.AddComponent(t));
+		Persistence persistence = go.GetComponent<Persistence>();
+		persistence.IsGlobalObject = true;
+		persistence.IsNativeSceneObject = false;
+	}
+
+	// The HUD: a UI root holding the in-game UI managers and the windows that commands open. It is kept across scene loads, as
+	// InGameUIManager.EnsureHUDIsLoaded keeps the root it finds.
+	static GameObject MasterUI()
+	{
+		GameObject root = Make("MasterUI", typeof(UIRoot), typeof(InGameUIManager), typeof(InGameUILayout), typeof(UIWindowManager),
+			typeof(InGameHUD), typeof(UILoadingScreen), typeof(FadeManager), typeof(UIDebug));
+		foreach (Type window in new[] { typeof(UITutorialBox), typeof(UIPartyManager) })
+			Make(window.Name, window).transform.SetParent(root.transform, false);
+		GameState.PersistAcrossSceneLoadsUntracked(root);
+		return root;
+	}
+
+	// A level's root object, with its LevelInfo and the PartySpawner start point set to the DebugPartySetup in data/.
+	static GameObject Level(string sceneName)
+	{
+		GameObject root = Make(sceneName, typeof(RootObjectContainer), typeof(LevelInfo));
+		RootObjectContainer container = root.GetComponent<RootObjectContainer>();
+		container.Type = RootObjectContainer.ContainerType.LocalScene;
+		container.SceneName = sceneName;
+		GameObject start = Make("PartySpawner", typeof(PartySpawner));
+		start.transform.SetParent(root.transform, false);
+		var setups = new List<DebugPartySetupGameData>();
+		ResourceManager.GetGameDataObjects(setups);
+		// The serialized party setup is a private field, which the engine fills from the scene file; here it is set the same way.
+		var reference = (DebugPartySetupGameDataReference)typeof(PartySpawner).GetField("m_partySetup", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(start.GetComponent<PartySpawner>());
+		if (setups.Count > 0) reference.ID = setups[0].ID;
+		return root;
+	}
+
+	static GameObject Make(string name, params Type[] components)
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		foreach (Type t in components) Placeholders(go.AddComponent(t));
+		return go;
+	}
+
+	// A manager's serialized references to its own objects and widgets, which the scene file would fill, each point at a blank
+	// child object (with the component the field names): no art, no text, no children of their own.
+	static void Placeholders(Component c)
+	{
+		for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+			{
+				bool serialized = f.IsPublic ? !f.IsNotSerialized : f.IsDefined(typeof(SerializeField));
+				Type ft = f.FieldType;
+				if (!serialized || f.IsInitOnly || !(ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters)) || (UnityEngine.Object)f.GetValue(c)) continue;
+				var child = new GameObject(f.Name);
+				child.transform.SetParent(c.transform, false);
+				f.SetValue(c, ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : child.AddComponent(ft));
+			}
+	}
+
+	static void Wake(Scene scene, GameObject root)
+	{
+		if (root.transform.parent == null && root.scene == SceneManager.GetActiveScene()) SceneManager.MoveGameObjectToScene(root, scene);
+		PlayerLoop.ActivateAsScene(root);
+	}
+}
