@@ -2,7 +2,8 @@
  * Something hidden that the party can find: a trap, a hidden stash or passage. Party members with
  * enough perception, close enough and in sight, detect it (CharacterStats does the search); its
  * difficulty shortens their detection range. Once detected it stays detected: it is saved, and
- * the hidden object (and the trap on it) is shown.
+ * the hidden object (and the trap on it) shows its icon. It stays in ActiveDetectables, which the
+ * search walks by index while detecting.
  */
 using System;
 using System.Collections.Generic;
@@ -44,8 +45,8 @@ namespace Game
         {
             if (IsDetected) return;
             IsDetected = true;
-            ActiveDetectables.Remove(this);
-            if (Trap != null) Trap.OnDetected(detector);
+            if (Usable != null) Usable.RefreshIcon();
+            if (Trap != null && Trap.OCLOwner != null) Trap.OCLOwner.RefreshIcon();
         }
 
         #region IPersistentData
@@ -64,7 +65,12 @@ namespace Game
             IsDetected = PersistentUtils.ReadBool(reader);
         }
 
-        public void LoadJson(JsonTextReader jsonReader) { SaveLoadManager.RegisterIPersistentDataObjectLoaded(this, SaveVersion); }
+        public void LoadJson(JsonTextReader jsonReader)
+        {
+            SaveLoadManager.RegisterIPersistentDataObjectLoaded(this, SaveVersion);
+            while (jsonReader.Read() && jsonReader.TokenType != JsonToken.EndObject)
+                if (jsonReader.TokenType == JsonToken.PropertyName && (string)jsonReader.Value == "IsDetected") IsDetected = bool.Parse(jsonReader.ReadAsString());
+        }
 
         #endregion
     }

@@ -87,9 +87,11 @@ namespace Game
                     PersistentUtils.WriteJsonComma(writer);
                 }
                 first = false;
+                PersistentUtils.WriteJsonObjectBegin(writer);
                 PersistentUtils.WriteJsonGuid(writer, "ID", pair.Key.ID);
                 PersistentUtils.WriteJsonComma(writer);
                 PersistentUtils.WriteJsonInt(writer, "Points", pair.Value);
+                PersistentUtils.WriteJsonObjectEnd(writer);
             }
             PersistentUtils.WriteJsonArrayEnd(writer);
         }
@@ -115,9 +117,24 @@ namespace Game
             Init();
         }
 
+        /// <summary>Reads the array that SaveJson writes: one object with ID and Points for each axis.</summary>
         public void LoadJson(JsonTextReader jsonReader)
         {
             SaveLoadManager.RegisterIPersistentDataObjectLoaded(this, SaveVersion);
+            Dispositions.Clear();
+            DispositionGameData disposition = null;
+            while (jsonReader.Read() && jsonReader.TokenType != JsonToken.EndArray)
+            {
+                if (jsonReader.TokenType != JsonToken.PropertyName) continue;
+                string property = (string)jsonReader.Value;
+                if (property == "ID") disposition = ResourceManager.GetGameDataObject(new Guid(jsonReader.ReadAsString())) as DispositionGameData;
+                else if (property == "Points")
+                {
+                    int points = int.Parse(jsonReader.ReadAsString());
+                    if (disposition != null) Dispositions[disposition] = points;
+                }
+            }
+            Init();
         }
         #endregion
     }

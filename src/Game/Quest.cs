@@ -3,7 +3,9 @@
  * objectives the player is working on; advancing moves from each active state to the states its
  * links lead to when their conditionals pass. A state with no way on ends the quest: completed,
  * or failed when the link into it fails the objective. The title and description come from the
- * quest's string table.
+ * quest's string table. A timed quest has a completion date, the deadline by which it must be
+ * completed; a started quest still open when the world's time reaches it is overdue. No quest
+ * data of the game names a deadline, so CompletionTime stays -1 (no date) until something sets it.
  */
 using System;
 using System.Collections.Generic;
@@ -24,8 +26,7 @@ namespace Game
 		public readonly HashSet<int> TriggeredNodes = new HashSet<int>();
 		public bool Completed;
 		public bool Failed;
-		public bool Overdue;
-		/// <summary>Game time in seconds when the quest ended, or -1.</summary>
+		/// <summary>Game time in seconds by which the quest must be completed, or -1 when it has no deadline.</summary>
 		public double CompletionTime = -1;
 
 		public override string DebugName { get { return Path.GetFileNameWithoutExtension(Filename); } }
@@ -47,7 +48,10 @@ namespace Game
 		public bool IsStarted() { return ActiveStates.Count > 0 || Completed || Failed; }
 		public bool IsComplete() { return Completed; }
 		public bool IsQuestFailed() { return Failed; }
-		public bool IsOverdue() { return Overdue && !Completed && !Failed; }
+		public bool IsOverdue()
+		{
+			return IsStarted() && !Completed && !Failed && HasCompletionDate() && WorldTime.Instance != null && WorldTime.Instance.CurrentTime.GetTotalSeconds() >= CompletionTime;
+		}
 		public bool HasCompletionDate() { return CompletionTime >= 0; }
 
 		/// <summary>Difficulty icons of the quest; quests carry none of their own.</summary>
@@ -62,7 +66,7 @@ namespace Game
 
 		public int GetHighestAddendumID() { return GetHighestNodeID(); }
 
-		/// <summary>Newest completion first; quests without a date last.</summary>
+		/// <summary>Latest deadline first; quests without a date last.</summary>
 		public static int CompareCompletionDatesDesc(Quest a, Quest b) { return b.CompletionTime.CompareTo(a.CompletionTime); }
 
 		/// <summary>Starts the quest, or moves each active state on; answers the states newly reached.</summary>
@@ -103,7 +107,6 @@ namespace Game
 				if (node != null && node.Links.Count > 0) anyWayOn = true;
 			}
 			if (!anyWayOn && reached.Count > 0 && !Failed) Completed = true;
-			if ((Completed || Failed) && CompletionTime < 0) CompletionTime = WorldTime.Instance != null ? WorldTime.Instance.CurrentTime.GetTotalSeconds() : 0;
 			return reached;
 		}
 	}

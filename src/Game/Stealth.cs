@@ -37,6 +37,8 @@ namespace Game
 
         private readonly Dictionary<GameObject, Suspicion> m_suspicion = new Dictionary<GameObject, Suspicion>();
         private bool m_inStealthMode;
+        /// <summary>Stealth forced on by a script, trap or ability; an attack or combat forces it (and the player's choice) off.</summary>
+        private bool m_forcedStealth;
 
         public float HighestSuspicion { get; private set; }
 
@@ -46,10 +48,11 @@ namespace Game
         public static bool IsInStealthMode(GameObject character, bool includeForced = true)
         {
             Stealth stealth = character != null ? character.GetComponent<Stealth>() : null;
-            return stealth != null && stealth.m_inStealthMode;
+            return stealth != null && stealth.IsInStealthMode(includeForced);
         }
 
-        public bool IsInStealthMode(bool includeForced = true) { return m_inStealthMode; }
+        /// <summary>The player's own choice, and with includeForced also stealth that was forced on.</summary>
+        public bool IsInStealthMode(bool includeForced = true) { return m_inStealthMode || (includeForced && m_forcedStealth); }
 
         public static void SetInStealthMode(GameObject character, bool inStealth, bool forced = false)
         {
@@ -60,7 +63,8 @@ namespace Game
                 if (!inStealth) return;
                 stealth = character.AddComponent<Stealth>();
             }
-            stealth.m_inStealthMode = inStealth;
+            if (forced) stealth.m_forcedStealth = inStealth;
+            if (!forced || !inStealth) stealth.m_inStealthMode = inStealth;
             if (!inStealth) stealth.ClearAllSuspicion();
         }
 
@@ -112,7 +116,7 @@ namespace Game
             }
             if (gone != null) foreach (GameObject key in gone) m_suspicion.Remove(key);
             HighestSuspicion = highest;
-            if (found && m_inStealthMode) SetInStealthMode(gameObject, false, true);
+            if (found && IsInStealthMode()) SetInStealthMode(gameObject, false, true);
         }
 
         public void AddSuspicion(GameObject watcher, float amount, Relationship relationship, DetectionType detection)
@@ -154,7 +158,12 @@ namespace Game
             m_inStealthMode = PersistentUtils.ReadBool(reader);
         }
 
-        public void LoadJson(JsonTextReader jsonReader) { SaveLoadManager.RegisterIPersistentDataObjectLoaded(this, SaveVersion); }
+        public void LoadJson(JsonTextReader jsonReader)
+        {
+            SaveLoadManager.RegisterIPersistentDataObjectLoaded(this, SaveVersion);
+            while (jsonReader.Read() && jsonReader.TokenType != JsonToken.EndObject)
+                if (jsonReader.TokenType == JsonToken.PropertyName && (string)jsonReader.Value == "InStealthMode") m_inStealthMode = bool.Parse(jsonReader.ReadAsString());
+        }
 
         #endregion
     }

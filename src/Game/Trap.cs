@@ -1,8 +1,11 @@
 /*
  * A trap: it waits hidden (with a Detectable, until the party finds it) and fires its attack at the
  * first character hostile to its owner that comes within its trigger radius. The party disarms a
- * found trap by using it; a trap placed by a hazard or wall attack may destroy itself after a
- * while. A trap makes its own attack rolls at its level, so it is the attacker of its attack.
+ * found trap by using it, with a Mechanics skill of at least the trap's level (the level is the
+ * difficulty that the experience breakdown shows), and earns DisarmTrapExperienceModifier times
+ * that level, scaled by TrapLockXPMultiplier; the party's own traps are taken up without a check
+ * or experience. A trap placed by a hazard or wall attack may destroy itself after a while. A trap
+ * makes its own attack rolls at its level, so it is the attacker of its attack.
  */
 using System;
 using System.Collections.Generic;
@@ -70,12 +73,11 @@ namespace Game
         protected override void OnyxEnable() { base.OnyxEnable(); if (!ActiveTraps.Contains(this)) ActiveTraps.Add(this); }
         protected override void OnyxDisable() { ActiveTraps.Remove(this); base.OnyxDisable(); }
 
-        /// <summary>The party found the trap: it can now be seen and disarmed.</summary>
-        public void OnDetected(GameObject detector) { }
-
         public override bool Use(GameObject user)
         {
             if (!IsUsable) return false;
+            CharacterStats stats = user != null ? user.GetComponent<CharacterStats>() : null;
+            if (!IsPlayerOwnedTrap && (stats == null || stats.CalculateSkill(SkillManager.MechanicsSkill) < TrapLevel)) return false;
             Disarm(user, false);
             return true;
         }
@@ -85,6 +87,15 @@ namespace Game
             if (Disarmed) return;
             Disarmed = true;
             ActiveTraps.Remove(this);
+            PartyManager party = SingletonBehavior<PartyManager>.Instance;
+            if (!IsPlayerOwnedTrap && party != null && party.IsActivePartyMember(disarmer))
+            {
+                int xp = Mathf.RoundToInt(ExperienceTable.GameData.DisarmTrapExperienceModifier * TrapLevel * ExperienceTable.GameData.TrapLockXPMultiplier);
+                ExperienceBreakdown breakdown = new ExperienceBreakdown();
+                breakdown.SetContent_Trap(this);
+                breakdown.SetTotalXP(party.GetSumTotalXPAssignedToParty(xp));
+                party.AssignXPToParty(xp, true, breakdown);
+            }
             if (FromItem || IsFromHazardAttack) DestroyTrap(0f);
         }
 

@@ -1,17 +1,15 @@
 /*
  * A trigger zone that acts when a party member enters it: at most MaxTriggerCount times (0 for no
- * limit), and only for party members unless any character may trigger it.
+ * limit), and only for party members unless any character may trigger it. Trigger saves its count.
  */
 using UnityEngine;
 
 namespace Game
 {
-	public abstract class TriggerLink : MonoBehaviour
+	public abstract class TriggerLink : Trigger
 	{
 		public int MaxTriggerCount = 1;
 		public bool PartyMembersOnly = true;
-
-		protected int m_triggeredCount;
 
 		protected bool CanTrigger(GameObject obj)
 		{
