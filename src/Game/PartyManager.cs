@@ -59,9 +59,9 @@ namespace Game
 		readonly List<PartyMemberData> m_members = new List<PartyMemberData>();
 		readonly List<PartyMember> m_selected = new List<PartyMember>();
 		readonly Stack<List<PartyMemberData>> m_pushedParties = new Stack<List<PartyMemberData>>();
-		readonly Dictionary<KeyValuePair<Guid, Guid>, CompanionRelationship> m_relationships = new Dictionary<KeyValuePair<Guid, Guid>, CompanionRelationship>();
+		readonly Dictionary<CompanionGameData, CompanionAttitude> m_attitudes = new Dictionary<CompanionGameData, CompanionAttitude>();
 		readonly List<CompanionTopicTriggerEvent> m_topicTriggers = new List<CompanionTopicTriggerEvent>();
-		readonly List<KeyValuePair<Guid, RelationshipThreshold>> m_pendingConversations = new List<KeyValuePair<Guid, RelationshipThreshold>>();
+		readonly List<CompanionConversation> m_pendingConversations = new List<CompanionConversation>();
 		readonly List<Guid> m_pendingAdds = new List<Guid>();
 		float m_enemySpottedTimer;
 
@@ -215,6 +215,8 @@ namespace Game
 			data.PartyMemberReference = partyMember;
 			partyMember.PartyMemberData = data;
 			AllTimePartyMembers.Add(IdOf(member));
+			CompanionGameData companion = CompanionManager.GetCompanionData(member);
+			if (!DataObject.IsNullOrEmpty(companion) && !m_attitudes.ContainsKey(companion)) m_attitudes[companion] = new CompanionAttitude(companion);
 			data.MemberStatus = status;
 			if (IsActiveStatus(status))
 			{
@@ -298,7 +300,7 @@ namespace Game
 			m_members.Clear();
 			m_selected.Clear();
 			AllTimePartyMembers.Clear();
-			m_relationships.Clear();
+			m_attitudes.Clear();
 			m_pendingConversations.Clear();
 			m_pendingAdds.Clear();
 			s_enemiesSpotted.Clear();
@@ -434,11 +436,33 @@ namespace Game
 			s_enemiesSpotted.RemoveWhere(e => e == null);
 		}
 
+		/// <summary>
+		/// A spyglass is an item the party carries whose mods raise the fog reveal radius on equip: the best
+		/// one gives the spyglass range. The sea fog bonus is the highest fog reveal bonus of an active
+		/// member. No data names spyglasses otherwise, so this reading is chosen here.
+		/// </summary>
 		public void RecalculateSpyglassRange()
 		{
 			BestSpyglassItem = null;
 			SpyglassRange = 0f;
+			foreach (Item item in GetAllPartyItems(true))
+			{
+				EquippableGameData equippable = item.ItemData as EquippableGameData;
+				if (equippable == null || equippable.ItemMods == null) continue;
+				float range = equippable.ItemMods.Where(m => m.StatusEffectsOnEquip != null).SelectMany(m => m.StatusEffectsOnEquip)
+					.Where(e => e.StatusEffectType == StatusEffectType.FogRevealRadiusBonus).Sum(e => e.BaseValue);
+				if (range > SpyglassRange)
+				{
+					SpyglassRange = range;
+					BestSpyglassItem = item;
+				}
+			}
 			SeaFogRangeBonus = 0f;
+			foreach (PartyMember member in GetActivePartyMembers())
+			{
+				CharacterStats stats = member.GetComponent<CharacterStats>();
+				if (stats != null) SeaFogRangeBonus = Mathf.Max(SeaFogRangeBonus, stats.FogRevealRadiusBonus);
+			}
 		}
 		#endregion
 
@@ -545,27 +569,23 @@ namespace Game
 		#endregion
 
 		#region Relationships
-		CompanionRelationship Relationship(Guid from, Guid to, bool create)
+		/// <summary>Each companion's attitude (to the player and to the other companions), made when it joins the party.</summary>
+		CompanionAttitude Attitude(CompanionGameData companion)
 		{
-			var key = new KeyValuePair<Guid, Guid>(from, to);
-			CompanionRelationship relationship;
-			if (!m_relationships.TryGetValue(key, out relationship) && create) m_relationships[key] = relationship = new CompanionRelationship();
-			return relationship;
+			CompanionAttitude attitude;
+			return companion != null && m_attitudes.TryGetValue(companion, out attitude) ? attitude : null;
 		}
-
-		/// <summary>The player's relationships are kept under the empty ID.</summary>
-		static readonly Guid PlayerGuid = Guid.Empty;
 
 		public int GetRelationshipValue(CompanionGameData from, CompanionGameData to)
 		{
-			CompanionRelationship r = from != null && to != null ? Relationship(from.ID, to.ID, false) : null;
-			return r != null ? r.Value : 0;
+			CompanionAttitude a = Attitude(from);
+			return a != null && to != null ? a.GetRelationshipValue(to) : 0;
 		}
 
 		public int GetPlayerRelationshipValue(CompanionGameData companion)
 		{
-			CompanionRelationship r = companion != null ? Relationship(PlayerGuid, companion.ID, false) : null;
-			return r != null ? r.Value : 0;
+			CompanionAttitude a = Attitude(companion);
+			return a != null ? a.GetPlayerRelationshipValue() : 0;
 		}
 
 		public RelationshipThreshold GetRelationship(CompanionGameData from, CompanionGameData to) { return CompanionManager.GetRelationshipFromValue(GetRelationshipValue(from, to)); }
@@ -573,33 +593,49 @@ namespace Game
 
 		public List<RelationshipHistoryNode> GetRelationshipHistory(CompanionGameData from, CompanionGameData to)
 		{
-			CompanionRelationship r = from != null && to != null ? Relationship(from.ID, to.ID, false) : null;
-			return r != null ? r.RelationshipHistory : new List<RelationshipHistoryNode>();
+			CompanionAttitude a = Attitude(from);
+			return (a != null && to != null ? a.GetRelationshipHistory(to) : null) ?? new List<RelationshipHistoryNode>();
 		}
 
 		public List<RelationshipHistoryNode> GetPlayerRelationshipHistory(CompanionGameData companion)
 		{
-			CompanionRelationship r = companion != null ? Relationship(PlayerGuid, companion.ID, false) : null;
-			return r != null ? r.RelationshipHistory : new List<RelationshipHistoryNode>();
+			CompanionAttitude a = Attitude(companion);
+			return a != null ? a.GetPlayerRelationshipHistory() : new List<RelationshipHistoryNode>();
 		}
 
+		/// <summary>Companions' reactions to the topics of the conversation line shown. No file of the game raises a topic yet, so it stays empty.</summary>
 		public List<CompanionTopicTriggerEvent> GetTopicTriggers() { return m_topicTriggers; }
 
+		/// <summary>The speaker's conversation for reaching the threshold towards the other companion waits its turn.</summary>
 		public void AddPendingCompanionConversation(Guid speaker, CompanionGameData companion, RelationshipThreshold threshold)
 		{
-			m_pendingConversations.Add(new KeyValuePair<Guid, RelationshipThreshold>(speaker, threshold));
+			m_pendingConversations.Add(new CompanionConversation { CompanionID = speaker, OtherCompanion = companion, Relationship = threshold });
 		}
 
 		public void AddPendingPlayerCompanionConversation(Guid speaker, RelationshipThreshold threshold)
 		{
-			m_pendingConversations.Add(new KeyValuePair<Guid, RelationshipThreshold>(speaker, threshold));
+			m_pendingConversations.Add(new CompanionConversation { CompanionID = speaker, IsPlayer = true, Relationship = threshold });
 		}
 
-		/// <summary>Relationship conversations wait until no conversation runs; then they are let go.</summary>
+		/// <summary>When no conversation runs, starts the first waiting relationship conversation; the next starts when that one closes.</summary>
 		public void TriggerPendingConversations()
 		{
-			if (ConversationManager.Instance != null && ConversationManager.Instance.IsConversationOrSIRunning()) return;
-			m_pendingConversations.Clear();
+			if (ConversationManager.Instance == null || ConversationManager.Instance.IsConversationOrSIRunning()) return;
+			while (m_pendingConversations.Count > 0)
+			{
+				CompanionConversation pending = m_pendingConversations[0];
+				m_pendingConversations.RemoveAt(0);
+				CompanionGameData speaker = CompanionManager.GetCompanionData(pending.CompanionID);
+				if (DataObject.IsNullOrEmpty(speaker)) continue;
+				ThresholdInfo info = null;
+				if (pending.IsPlayer) info = speaker.PlayerRelationship[(int)pending.Relationship];
+				else
+					foreach (CompanionThresholdInfo other in speaker.CompanionRelationships)
+						if (other.Companion == pending.OtherCompanion) info = other.RelationshipThresholds[(int)pending.Relationship];
+				if (info == null || info.Conversation.IsEmpty()) continue;
+				ConversationManager.Instance.StartConversation(info.Conversation.ID, info.Node, InstanceID.GetObjectByID(pending.CompanionID), false);
+				return;
+			}
 		}
 		#endregion
 
@@ -616,6 +652,35 @@ namespace Game
 			foreach (PartyMemberData data in m_members) data.Save(writer);
 			writer.WriteInt(AllTimePartyMembers.Count);
 			foreach (Guid id in AllTimePartyMembers) writer.WriteGuid(id);
+			SaveList(writer, m_attitudes.Values.ToList());
+			SaveList(writer, m_pendingConversations);
+		}
+
+		/// <summary>The count, then each object's save version, type and data, as CompanionAttitude saves its relationships.</summary>
+		static void SaveList<T>(BinaryWriter writer, List<T> list) where T : IPersistentData
+		{
+			writer.WriteInt(list.Count);
+			foreach (T item in list)
+			{
+				writer.WriteInt(item.GetSaveVersion());
+				writer.WriteGuid(item.GetTypeID());
+				item.PreSave();
+				item.Save(writer);
+			}
+		}
+
+		static List<T> LoadList<T>(BinaryReader reader) where T : IPersistentData
+		{
+			var list = new List<T>();
+			int count = reader.ReadInt();
+			for (int i = 0; i < count; ++i)
+			{
+				int version = reader.ReadInt();
+				T item = (T)Activator.CreateInstance(SaveLoadManager.GetObjectTypeForIPersistentGuid(reader.ReadGuid()));
+				item.Load(reader, version);
+				list.Add(item);
+			}
+			return list;
 		}
 
 		public void Load(BinaryReader reader, int version)
@@ -631,6 +696,10 @@ namespace Game
 			AllTimePartyMembers.Clear();
 			count = reader.ReadInt();
 			for (int i = 0; i < count; ++i) AllTimePartyMembers.Add(reader.ReadGuid());
+			m_attitudes.Clear();
+			foreach (CompanionAttitude attitude in LoadList<CompanionAttitude>(reader)) m_attitudes[attitude.Companion] = attitude;
+			m_pendingConversations.Clear();
+			m_pendingConversations.AddRange(LoadList<CompanionConversation>(reader));
 		}
 
 		public void SaveJson(StringBuilder writer)
