@@ -5,7 +5,11 @@
  * divided by its speed and fires its hit event halfway through; a reaction lasts ReactionDuration;
  * looping ones last until cleared. The animation events (hit, jump start, targetable, ...) are
  * raised from that clock, so the AI states that wait on them go on whether or not an animator
- * with clips is there to play them.
+ * with clips is there to play them: an action hides the off-hand slot while it plays; an attack
+ * goes invisible, teleports and goes visible again just before its hit (only a teleporting
+ * attack acts on these), then its grapple hit follows the hit; an ambient action triggers its
+ * first script event at its hit; a character becomes untargetable when it starts an emerge
+ * animation (EmergeIndex above 0) and targetable again when that ends.
  */
 using System;
 using System.Collections.Generic;
@@ -102,6 +106,8 @@ namespace Game
         private EnvironmentAnimType m_environment;
         private bool m_sneaking;
         private readonly List<KeyValuePair<int, float>> m_delayedTriggers = new List<KeyValuePair<int, float>>();
+        private bool m_slotHidden;
+        private bool m_emerging;
 
         public AnimationPlayer AnimPlayer { get { return m_animPlayer; } }
         public Animator Avatar { get { return m_animPlayer.Avatar; } }
@@ -160,19 +166,36 @@ namespace Game
                 m_delayedTriggers.RemoveAt(i);
             }
 
+            if (m_emerging != EmergeIndex > 0)
+            {
+                m_emerging = EmergeIndex > 0;
+                if (m_emerging) { if (OnTargetableOff != null) OnTargetableOff(gameObject); }
+                else if (OnTargetableOn != null) OnTargetableOn(gameObject);
+            }
+
             if (m_currentType != AnimationType.None)
             {
+                // The off hand is the one an action such as drinking or using an object needs: chosen here, as no clip says it.
+                if (!m_slotHidden && m_currentType != AnimationType.Ambient && OnEventHideSlot != null) { m_slotHidden = true; OnEventHideSlot(gameObject, EquipmentSlot.SecondaryWeapon); }
                 m_actionTime += dt * m_timeScale;
                 if (!m_hitFired && (Instant || m_actionTime >= ActionLength * 0.5f))
                 {
                     m_hitFired = true;
-                    if (m_currentType == AnimationType.Attack && OnEventIncomingAttack != null) OnEventIncomingAttack(gameObject);
+                    if (m_currentType == AnimationType.Attack)
+                    {
+                        if (OnEventGoInvisible != null) OnEventGoInvisible(gameObject);
+                        if (OnEventTeleport != null) OnEventTeleport(gameObject);
+                        if (OnEventGoVisible != null) OnEventGoVisible(gameObject);
+                        if (OnEventIncomingAttack != null) OnEventIncomingAttack(gameObject);
+                    }
                     if (OnEventHit != null) OnEventHit(gameObject);
+                    if (m_currentType == AnimationType.Attack && OnEventGrappleHit != null) OnEventGrappleHit(gameObject);
+                    if (m_currentType == AnimationType.Ambient) OnEventTriggerScript.Trigger(gameObject, 1);
                 }
                 if (m_actionTime >= ActionLength)
                 {
                     if (Loop) { m_actionTime = 0f; m_hitFired = false; }
-                    else m_currentType = AnimationType.None;
+                    else { m_currentType = AnimationType.None; ShowHiddenSlot(); }
                 }
             }
 
@@ -203,8 +226,16 @@ namespace Game
         /// <summary>True between the request of an action and its start; actions start at once here.</summary>
         public bool IsAnimationPending() { return false; }
 
+        private void ShowHiddenSlot()
+        {
+            if (!m_slotHidden) return;
+            m_slotHidden = false;
+            if (OnEventShowSlot != null) OnEventShowSlot(gameObject, EquipmentSlot.SecondaryWeapon);
+        }
+
         public void ClearCurrentAnimation()
         {
+            ShowHiddenSlot();
             m_currentType = AnimationType.None;
             m_actionTime = 0f;
             m_hitFired = false;
