@@ -211,7 +211,7 @@ static class Cloner {
       case string _: return v;
     }
     var t = v.GetType();
-    if (t.IsPrimitive || t.IsEnum || engine || depth > 7) return v;
+    if (t.IsPrimitive || t.IsEnum || t == typeof(Guid) || engine || depth > 7) return v;
     if (v is Array a) { var r = Array.CreateInstance(t.GetElementType(), a.Length); for (int i = 0; i < a.Length; i++) r.SetValue(Copy(a.GetValue(i), map, false, depth + 1), i); return r; }
     if (v is IList l && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) { var r = (IList)Activator.CreateInstance(t); foreach (var x in l) r.Add(Copy(x, map, false, depth + 1)); return r; }
     if (t.IsValueType && t.Assembly == typeof(Object).Assembly) return v;
