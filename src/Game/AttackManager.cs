@@ -102,10 +102,10 @@ namespace Game
                 if (m_attacks[i].IsAlive)
                 {
                     AttackBase attack = m_attacks[i].Target as AttackBase;
-                    // Relies on the order of the State enum: only states from MovingToPosition
-                    // through WaitingForApproval, inclusive, are updated here with frame time.
+                    // Relies on the order of the State enum: only states from Entered
+                    // through Independent, inclusive, are updated here with frame time.
                     if (attack.CurrentState >= AttackBase.State.Entered &&
-                        attack.CurrentState <= AttackBase.State.Entered)
+                        attack.CurrentState <= AttackBase.State.Independent)
                     {
                         attack.Update(Time.deltaTime);
                     }

@@ -1505,7 +1505,7 @@ namespace Game
 		//===============================================================================
 		// Game.ResourceManager.LoadAsset
 		//===============================================================================
-		static public Object LoadAsset( String assetPath, AssetBundleHint bundleHint, bool instantiate = true, RootObjectContainer.ContainerType ContainerTypeToParentUnder = RootObjectContainer.ContainerType.LocalScene )
+		static public Object LoadAsset( String assetPath, AssetBundleHint bundleHint, bool instantiate = false, RootObjectContainer.ContainerType ContainerTypeToParentUnder = RootObjectContainer.ContainerType.LocalScene )
 		{
 			if ( assetPath == null )
 			{

@@ -53,13 +53,14 @@ namespace Game
 		{
 			CancelRunningThreads();
 			s_abort = false;
-			s_cachingThread = new Thread(() =>
+			Thread thread = new Thread(() =>
 			{
 				SaveGameInfo[] infos = LegacySaveGameImporter.GetGameCompleteLegacySaveGameInfos(SizeStyle.Full, ref s_abort);
 				if (infos != null) lock (s_lock) s_cached = new List<SaveGameInfo>(infos);
 			});
-			s_cachingThread.IsBackground = true;
-			s_cachingThread.Start();
+			thread.IsBackground = true;
+			thread.Start();
+			s_cachingThread = thread;
 		}
 
 		public static void WaitForThreadsToComplete()

@@ -1,7 +1,7 @@
 /*
- * File system helpers: joins path parts with forward slashes, makes a path relative to a folder,
- * and creates, clears and deletes folders and files, clearing the read-only flag first so that
- * copied or extracted files can be removed.
+ * File system helpers: joins path parts with forward slashes (an absolute part starts the path
+ * again), makes a path relative to a folder, and creates, clears and deletes folders and files,
+ * clearing the read-only flag first so that copied or extracted files can be removed.
  */
 using System.IO;
 
@@ -11,7 +11,7 @@ public static class FileUtility {
         foreach (string part in parts) {
             if (string.IsNullOrEmpty(part))
                 continue;
-            path = path.Length == 0 ? part : path.TrimEnd('/', '\\') + "/" + part.TrimStart('/', '\\');
+            path = path.Length == 0 || Path.IsPathRooted(part) ? part : path.TrimEnd('/', '\\') + "/" + part.TrimStart('/', '\\');
         }
         return path.Replace('\\', '/');
     }

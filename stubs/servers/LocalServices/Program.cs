@@ -1,7 +1,8 @@
 // Stands in for the servers the game talks to, on 127.0.0.1 only: the telemetry (Fluentd forward over TLS) endpoint,
 // the news feed, and the external-address lookup.
-//   dotnet run --project stubs/servers/LocalServices -- [httpPort=47880] [telemetryPort=47881] [certificateFile]
-// HTTP: GET /ip answers the caller's address; GET /news/<name>.xml serves the news XML. Telemetry: each MessagePack
+//   dotnet run --project stubs/servers/LocalServices -- [httpPort=47880] [telemetryPort=47881] [certificateFile] [newsFolder]
+// HTTP: GET /ip answers the caller's address; GET /news/<name> serves that file of the news folder (by default news/
+// beside the server, copied from this project's news/), 404 where the folder has none. Telemetry: each MessagePack
 // object received is logged with a running count. The self-signed certificate the endpoint uses is written (PEM) to
 // certificateFile, which the game's telemetry settings name as the root to trust.
 using System;
@@ -19,11 +20,8 @@ using MsgPack;
 int httpPort = args.Length > 0 ? int.Parse(args[0]) : 47880;
 int telemetryPort = args.Length > 1 ? int.Parse(args[1]) : 47881;
 string certFile = Path.GetFullPath(args.Length > 2 ? args[2] : Path.Combine(Path.GetTempPath(), "local-services", "telemetry-root.pem"));
+string newsFolder = Path.GetFullPath(args.Length > 3 ? args[3] : Path.Combine(AppContext.BaseDirectory, "news"));
 int received = 0;
-
-const string NewsXml = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<Root>\n  <AllowExpand>true</AllowExpand>\n  <News>\n" +
-	"    <Article><ID>1</ID><Title>Local news feed</Title><Desc>Served by LocalServices on this machine.</Desc><ImageName></ImageName><Link></Link></Article>\n" +
-	"  </News>\n</Root>\n";
 
 // Self-signed certificate for localhost / 127.0.0.1; only its public part is written out.
 using RSA key = RSA.Create(2048);
@@ -70,15 +68,17 @@ while (true)
 {
 	HttpListenerContext context = await http.GetContextAsync();
 	string path = context.Request.Url.AbsolutePath;
-	string body = null, type = "text/plain";
+	byte[] bytes = null;
+	string type = "text/plain";
+	string newsFile = path.StartsWith("/news/") ? Path.Combine(newsFolder, path.Substring(6)) : null;
 	if (path == "/ip")
-		body = context.Request.RemoteEndPoint.Address + "\n";
-	else if (path.StartsWith("/news/") && path.EndsWith(".xml"))
-		(body, type) = (NewsXml, "application/xml");
-	Console.WriteLine("http " + context.Request.HttpMethod + " " + path + " -> " + (body == null ? 404 : 200));
-	context.Response.StatusCode = body == null ? 404 : 200;
+		bytes = Encoding.UTF8.GetBytes(context.Request.RemoteEndPoint.Address + "\n");
+	else if (newsFile != null && File.Exists(newsFile))
+		(bytes, type) = (File.ReadAllBytes(newsFile), newsFile.EndsWith(".xml") ? "application/xml" : "application/octet-stream");
+	Console.WriteLine("http " + context.Request.HttpMethod + " " + path + " -> " + (bytes == null ? 404 : 200));
+	context.Response.StatusCode = bytes == null ? 404 : 200;
 	context.Response.ContentType = type;
-	byte[] bytes = Encoding.UTF8.GetBytes(body ?? "not found\n");
+	bytes ??= Encoding.UTF8.GetBytes("not found\n");
 	context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 	context.Response.Close();
 }
