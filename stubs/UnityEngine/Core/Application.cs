@@ -1,4 +1,5 @@
-// Stand-in for the engine's UnityEngine.Application, Debug and PlayerPrefs: paths from data/ and environment variables, console logging, a preferences file.
+// Stand-in for the engine's UnityEngine.Application, Debug and PlayerPrefs: paths from data/ and environment variables, console logging
+// (log events raised as the engine raises them), a preferences file.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,7 +16,16 @@ public static class Application {
   public static event LogCallback logMessageReceived;
   public static event LogCallback logMessageReceivedThreaded;
   public static event Action quitting;
-  internal static void RaiseLog(string msg, string trace, LogType type) { logMessageReceived?.Invoke(msg, trace, type); logMessageReceivedThreaded?.Invoke(msg, trace, type); }
+  // The thread that started the engine, the only one whose logs reach logMessageReceived; logMessageReceivedThreaded hears every
+  // thread. A handler that throws is reported on the console, and the log call goes on.
+  static readonly System.Threading.Thread s_mainThread = System.Threading.Thread.CurrentThread;
+  internal static void RaiseLog(string msg, string trace, LogType type) {
+    if (System.Threading.Thread.CurrentThread == s_mainThread) Raise(logMessageReceived, msg, trace, type);
+    Raise(logMessageReceivedThreaded, msg, trace, type); }
+  static void Raise(LogCallback handlers, string msg, string trace, LogType type) {
+    if (handlers == null) return;
+    foreach (LogCallback h in handlers.GetInvocationList())
+      try { h(msg, trace, type); } catch (Exception e) { Console.Error.WriteLine("Exception: " + e); } }
   static string s_data, s_persistent, s_temp;
   static string Dir(string env, string fallback) { var p = Environment.GetEnvironmentVariable(env); p = string.IsNullOrEmpty(p) ? fallback : Path.GetFullPath(p); Directory.CreateDirectory(p); return p; }
   /// <summary>The data/ folder: UNITY_DATA_PATH, else the nearest data/ folder above the working directory.</summary>
