@@ -1129,6 +1129,8 @@ public partial class GameState : UnityEngine.MonoBehaviour, Onyx.IPersistentData
             UIDebug.Instance.RemoveText("SkillCheck Debug");
         }
         ScriptManager.DrawScriptHistory();
+        DebugHotkeyBindings.HandleInput();
+        DebugMapUI.Update();
 
         //Pause when losing focus in exclusive fullscreen, unless character creation is open.
         if (!ApplicationIsFocused && ResolutionController.Instance.IsExclusiveFullscreen && Onyx.SingletonBehavior<TimeController>.Instance != null)
@@ -1171,6 +1173,12 @@ public partial class GameState : UnityEngine.MonoBehaviour, Onyx.IPersistentData
     public void LateUpdate()
     {
         Stealth.UpdateStaticLogic();
+    }
+
+    private void OnGUI()
+    {
+        DebugMapUI.OnGUI();
+        GameDataHUD.OnGUI();
     }
     #endregion
 

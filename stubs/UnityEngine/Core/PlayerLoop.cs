@@ -1,4 +1,4 @@
-// Stand-in for the engine's player loop: component life cycle, frames, Time, coroutines, Invoke, Destroy and Instantiate.
+// Stand-in for the engine's player loop: component life cycle, frames (OnGUI once a frame), Time, coroutines, Invoke, Destroy and Instantiate.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -37,6 +37,7 @@ public static class PlayerLoop {
     Invokes.Run();
     Coroutines.Resume(Coroutines.Phase.Update);
     Call("LateUpdate");
+    Call("OnGUI");
     ProcessDestroys();
     Coroutines.Resume(Coroutines.Phase.EndOfFrame);
     ProcessDestroys();
