@@ -1088,6 +1088,12 @@ public partial class GameState : UnityEngine.MonoBehaviour, Onyx.IPersistentData
         Caching.compressionEnabled = false;
     }
 
+    // The game starts at the main menu.
+    private void Start()
+    {
+        Reset(ResetStyle.FrontEnd);
+    }
+
     private void OnDestroy()
     {
         if (s_instance == this)
@@ -1490,6 +1496,7 @@ public partial class GameState : UnityEngine.MonoBehaviour, Onyx.IPersistentData
         Debug.Log("\n");
         Debug.Log("------- LOAD TO MAIN MENU --------\n\n");
 
+        Instance.Reset(ResetStyle.FrontEnd);
         RootObjectContainer.GetRootObjectContainer(RootObjectContainer.ContainerType.CrossScene).DeletedAllObjectsInContainer();
         SceneLoadManager.Instance.LoadScene("MainMenu", SceneLoadMode.NonAdditive);
     }
@@ -1517,6 +1524,7 @@ public partial class GameState : UnityEngine.MonoBehaviour, Onyx.IPersistentData
         {
             Debug.Log("\n");
             Debug.Log("------- LOAD TO MAIN MENU --------\n\n");
+            Instance.Reset(ResetStyle.FrontEnd);
             RootObjectContainer.GetRootObjectContainer(RootObjectContainer.ContainerType.CrossScene).DeletedAllObjectsInContainer();
             SceneLoadManager.Instance.LoadScene("MainMenu", SceneLoadMode.NonAdditive);
         }

@@ -121,8 +121,22 @@ public partial class GameState
         Debug.Log("\n");
         Debug.Log("------- LOAD TO MAIN MENU --------\n\n");
         global::Game.UI.UIMainMenuManager.s_ReturningToMainMenuFromError = true;
+        Instance.Reset(ResetStyle.FrontEnd);
         RootObjectContainer.GetRootObjectContainer(RootObjectContainer.ContainerType.CrossScene).DeletedAllObjectsInContainer();
         SceneLoadManager.Instance.LoadScene("MainMenu", SceneLoadMode.NonAdditive);
+    }
+
+    /// <summary>
+    /// Loads a save file and goes to the map it was saved on, whose scene restores the saved objects.
+    /// </summary>
+    public static void LoadGame(string filename)
+    {
+        Instance.Reset(ResetStyle.LoadedGame);
+        SaveGameMetadata metadata = SaveLoadManager.LoadSaveFileFromDisk(filename);
+        if (metadata == null) { return; }
+        LoadedGame = true;
+        LoadedFileName = metadata.FileName;
+        ChangeLevel(metadata.SceneName);
     }
 
     public static void LoadLevel(MapType level)

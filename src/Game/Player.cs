@@ -7,6 +7,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.AI;
@@ -1405,6 +1406,20 @@ namespace Game
                     {
                         AutoAttackSettings.CycleEnabledState(partyMembers);
                     }
+                }
+            }
+
+            if (GameInput.GetControlDown(MappedControl.QUICKSAVE))
+            {
+                SaveLoadManager.SaveGame(SaveLoadManager.SaveGameType.Quicksave);
+            }
+            else if (GameInput.GetControlDown(MappedControl.QUICKLOAD))
+            {
+                SaveGameMetadata quicksave = SaveLoadManager.CachedSaveGameMetadata.Where(m => SaveLoadUtils.IsQuickSave(m.FileName)).OrderByDescending(m => m.RealTimestamp).FirstOrDefault();
+                if (quicksave != null)
+                {
+                    GameState.LoadGame(quicksave.FileName);
+                    return;
                 }
             }
 

@@ -1,7 +1,7 @@
 /*
  * What the save and load menus show of a saved game without loading it: its file and user names,
- * the game's ID, the save format version, the packages it was played with and whether the game
- * was finished. It is written beside the save's other files as metadata.sav and read back from
+ * the game's ID, the save format version, the packages it was played with, whether the game
+ * was finished and the map it was saved on. It is written beside the save's other files as metadata.sav and read back from
  * the folder a save is extracted to.
  */
 using System;
@@ -34,6 +34,7 @@ namespace Game
 		public ProductPackage ProductPackage = ProductPackage.BaseGame;
 		public bool GameComplete;
 		public DateTime RealTimestamp;
+		public string SceneName = string.Empty;
 
 		public static SaveGameMetadata CreateSaveGameMetadata(string fileName, string userSaveName, string folder)
 		{
@@ -45,6 +46,7 @@ namespace Game
 				ProductPackage = ProductConfiguration.ActivePackage,
 				GameComplete = GameState.GameComplete,
 				RealTimestamp = DateTime.Now,
+				SceneName = GameState.Instance && GameState.Instance.CurrentMap != null ? GameState.Instance.CurrentMap.SceneName : string.Empty,
 			};
 			SaveLoadManager.SaveAllPersistentDataForStructure(metadata, FileUtility.CombinePath(folder, MetadataFileName));
 			return metadata;
@@ -80,6 +82,7 @@ namespace Game
 			writer.WriteInt((int)ProductPackage);
 			writer.WriteBool(GameComplete);
 			writer.Write(RealTimestamp.ToBinary());
+			writer.Write(SceneName);
 		}
 
 		public void Load(BinaryReader reader, int version)
@@ -90,6 +93,7 @@ namespace Game
 			ProductPackage = (ProductPackage)reader.ReadInt();
 			GameComplete = reader.ReadBool();
 			RealTimestamp = DateTime.FromBinary(reader.ReadInt64());
+			SceneName = reader.ReadString();
 		}
 
 		public void SaveJson(StringBuilder writer)
@@ -103,6 +107,8 @@ namespace Game
 			writer.WriteJsonInt("ProductPackage", (int)ProductPackage);
 			writer.WriteJsonComma();
 			writer.WriteJsonBool("GameComplete", GameComplete);
+			writer.WriteJsonComma();
+			PersistentUtils.WriteJsonString(writer, "SceneName", SceneName);
 		}
 
 		public void LoadJson(JsonTextReader reader)
@@ -117,6 +123,7 @@ namespace Game
 					case "SaveGameVersion": SaveGameVersion = reader.ReadAsInt32() ?? 0; break;
 					case "ProductPackage": ProductPackage = (ProductPackage)(reader.ReadAsInt32() ?? 1); break;
 					case "GameComplete": GameComplete = reader.ReadAsBoolean() ?? false; break;
+					case "SceneName": SceneName = reader.ReadAsString(); break;
 				}
 			}
 		}
