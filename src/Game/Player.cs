@@ -1409,11 +1409,11 @@ namespace Game
                 }
             }
 
-            if (GameInput.GetControlDown(MappedControl.QUICKSAVE))
+            if (GameInput.GetControlDown(MappedControl.QUICKSAVE, true))
             {
                 SaveLoadManager.SaveGame(SaveLoadManager.SaveGameType.Quicksave);
             }
-            else if (GameInput.GetControlDown(MappedControl.QUICKLOAD))
+            else if (GameInput.GetControlDown(MappedControl.QUICKLOAD, true))
             {
                 SaveGameMetadata quicksave = SaveLoadManager.CachedSaveGameMetadata.Where(m => SaveLoadUtils.IsQuickSave(m.FileName)).OrderByDescending(m => m.RealTimestamp).FirstOrDefault();
                 if (quicksave != null)
