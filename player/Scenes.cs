@@ -46,7 +46,7 @@ static class Scenes
 	{
 		typeof(Persistence), typeof(InstanceID), typeof(ExperienceTable), typeof(AchievementTracker), typeof(PromotionalUnlockTracker),
 		typeof(NewGameBonusManager), typeof(GameInput), typeof(GameCursor), typeof(GlobalAudioManager), typeof(GameAudioManager),
-		typeof(GameMusicManager), typeof(RichPresenceManager),
+		typeof(GameMusicManager), typeof(RichPresenceManager), typeof(ConversationManager),
 	};
 
 	public static void AddGlobal(GameObject go)

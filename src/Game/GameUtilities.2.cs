@@ -221,7 +221,7 @@ namespace Game
 		{
 			typeof(PartyManager), typeof(ReputationManager), typeof(TimeController), typeof(WeatherManager), typeof(AIScheduleManager),
 			typeof(ShipManager), typeof(ShipCrewManager), typeof(ShipDuelManager), typeof(TacticalModeManager), typeof(RandomEncounterManager),
-			typeof(SevereInjuryManager), typeof(FormationManager), typeof(QuestManager), typeof(ConversationManager), typeof(ChatterManager),
+			typeof(SevereInjuryManager), typeof(FormationManager), typeof(QuestManager), typeof(ChatterManager),
 			typeof(BestiaryManager), typeof(JournalBiographyManager), typeof(TutorialManager), typeof(CameraControl), typeof(FogOfWar),
 			typeof(PathFindingManager), typeof(ZoneManager), typeof(TeamManager), typeof(GrimoireCollectionManager),
 		};
@@ -234,6 +234,9 @@ namespace Game
 			go.AddComponent<GameUtilities>();
 			// The managers that the prefab holds: the ones the game finds by Instance while a game runs.
 			foreach (Type t in s_inGameManagers) go.AddComponent(t);
+			// The prefab's ShipManager names the ship the player starts with: here, the first ship in the data.
+			go.GetComponent<ShipManager>().StartingShip = new ShipGameDataReference();
+			go.GetComponent<ShipManager>().StartingShip.Assign(ResourceManager.GetFirstGameDataObject<ShipGameData>());
 			Persistence persistence = go.AddComponent<Persistence>();
 			persistence.IsGlobalObject = true;
 			persistence.IsNativeSceneObject = false;
