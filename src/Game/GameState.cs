@@ -1088,6 +1088,12 @@ public partial class GameState : UnityEngine.MonoBehaviour, Onyx.IPersistentData
         Caching.compressionEnabled = false;
     }
 
+    // The game starts at the main menu.
+    private void Start()
+    {
+        Reset(ResetStyle.FrontEnd);
+    }
+
     private void OnDestroy()
     {
         if (s_instance == this)
@@ -1129,6 +1135,8 @@ public partial class GameState : UnityEngine.MonoBehaviour, Onyx.IPersistentData
             UIDebug.Instance.RemoveText("SkillCheck Debug");
         }
         ScriptManager.DrawScriptHistory();
+        DebugHotkeyBindings.HandleInput();
+        DebugMapUI.Update();
 
         //Pause when losing focus in exclusive fullscreen, unless character creation is open.
         if (!ApplicationIsFocused && ResolutionController.Instance.IsExclusiveFullscreen && Onyx.SingletonBehavior<TimeController>.Instance != null)
@@ -1171,6 +1179,12 @@ public partial class GameState : UnityEngine.MonoBehaviour, Onyx.IPersistentData
     public void LateUpdate()
     {
         Stealth.UpdateStaticLogic();
+    }
+
+    private void OnGUI()
+    {
+        DebugMapUI.OnGUI();
+        GameDataHUD.OnGUI();
     }
     #endregion
 
@@ -1482,6 +1496,7 @@ public partial class GameState : UnityEngine.MonoBehaviour, Onyx.IPersistentData
         Debug.Log("\n");
         Debug.Log("------- LOAD TO MAIN MENU --------\n\n");
 
+        Instance.Reset(ResetStyle.FrontEnd);
         RootObjectContainer.GetRootObjectContainer(RootObjectContainer.ContainerType.CrossScene).DeletedAllObjectsInContainer();
         SceneLoadManager.Instance.LoadScene("MainMenu", SceneLoadMode.NonAdditive);
     }
@@ -1509,6 +1524,7 @@ public partial class GameState : UnityEngine.MonoBehaviour, Onyx.IPersistentData
         {
             Debug.Log("\n");
             Debug.Log("------- LOAD TO MAIN MENU --------\n\n");
+            Instance.Reset(ResetStyle.FrontEnd);
             RootObjectContainer.GetRootObjectContainer(RootObjectContainer.ContainerType.CrossScene).DeletedAllObjectsInContainer();
             SceneLoadManager.Instance.LoadScene("MainMenu", SceneLoadMode.NonAdditive);
         }
