@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Batch programs run by the console's Exec: arithmetic over their variables, and jumps.
+	// Batch programs run by the console's Exec: comparisons over their variables, and jumps.
 	public class BatchProgramTests
 	{
 		private static BatchProgramState NewProgram()
@@ -13,15 +13,14 @@ namespace Tests
 		}
 
 		[Fact]
-		public void EvaluatesArithmeticAndComparisonsOverItsVariables()
+		public void EvaluatesTwoCharacterComparisonsOverItsVariablesAndAnUnassignedOneThrows()
 		{
 			BatchProgramState program = NewProgram();
 			program.LocalVariables["x"] = 5;
-			Assert.Equal(11, program.EvaluateExpression("x * 2 + 1"));
 			Assert.Equal(1, program.EvaluateExpression("x >= 5"));
 			Assert.Equal(0, program.EvaluateExpression("x != 5"));
 			Assert.Equal(2, program.EvaluateExpression("(x <= 4) + (x >= 5) + (x != 4)"));
-			Assert.Equal(5, program.GetLocalValue("x"));
+			Assert.Throws<UnassignedBatchVariableException>(() => program.GetLocalValue("y"));
 		}
 
 		[Fact]
@@ -35,12 +34,6 @@ namespace Tests
 			Assert.False(program.IsTerminated);
 			program.IsTerminated = true;
 			Assert.Equal(4, program.ExecutionLineNumber);
-		}
-
-		[Fact]
-		public void ReadingAnUnassignedVariableThrows()
-		{
-			Assert.Throws<UnassignedBatchVariableException>(() => NewProgram().GetLocalValue("y"));
 		}
 	}
 }

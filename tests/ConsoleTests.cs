@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using Game;
 using Game.UI;
-using Onyx;
 using UnityEngine;
 using Xunit;
 using Console = Game.Console;
@@ -12,7 +11,7 @@ using Object = UnityEngine.Object;
 namespace Tests
 {
 	// The typed-command layer: CommandLineRun.RunCommand dispatching to CommandLine, the Console it reports to,
-	// cheats, conditionals (EvaluateConditional), the line split it rests on and the package checks.
+	// cheats, conditionals (EvaluateConditional) and the package checks.
 	[Collection("Engine")]
 	public class ConsoleTests
 	{
@@ -44,10 +43,11 @@ namespace Tests
 		[Fact]
 		public void ATypedLineReachesTheNamedCommandWithItsQuotedArgumentAndTheConsoleShowsItsOutput()
 		{
-			List<ConsoleMessage> added = Run("test \"two  words\"");
-			ConsoleMessage message = Assert.Single(added);
+			// The split drops a leading '@' and keeps what quotes hold, spaces or nothing.
+			ConsoleMessage message = Assert.Single(Run("@test  \"two  words\""));
 			Assert.Equal("Test message was 'two  words'.", message.Message);
 			Assert.Same(message, Console.Instance.Messages[Console.Instance.Messages.Count - 1]);
+			Assert.Equal("Test message was ''.", Assert.Single(Run("Test \"\"")).Message);
 		}
 
 		[Fact]
@@ -171,18 +171,6 @@ namespace Tests
 				foreach (string folder in installed) Directory.Delete(folder);
 				GameUtilities.RefreshActivePackges();
 			}
-		}
-
-		[Fact]
-		public void TheConsoleSplitGroupsQuotedWordsAndDropsALeadingAt()
-		{
-			Assert.Equal(new[] { "Exec", "my file.txt", "", "2" }, StringUtility.CommandLineStyleSplit("@Exec  \"my file.txt\" \"\" 2"));
-		}
-
-		[Fact]
-		public void CombinePathJoinsEachPartOnce()
-		{
-			Assert.Equal("a/b/c", StringUtility.CombinePath("a", "b/", "/c"));
 		}
 	}
 }

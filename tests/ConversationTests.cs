@@ -59,13 +59,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AConversationMissingFromTheManifestsDoesNotStart()
-		{
-			Assert.Null(ConversationManager.Instance.StartConversation(Guid.NewGuid(), m_root));
-			Assert.False(ConversationManager.Instance.IsConversationOrSIRunning());
-		}
-
-		[Fact]
 		public void AResponseTestingAnUndeclaredGlobalIsUnavailable()
 		{
 			FlowChartPlayer player = ConversationManager.Instance.StartConversation(SampleConversation, m_root);

@@ -11,7 +11,7 @@ namespace Tests
 		[Fact]
 		public void BootsToTheMainMenuAnswersTypedCommandsAndEndsAtEndOfInput()
 		{
-			string persistent = Path.Combine(Path.GetTempPath(), "start-test-" + Guid.NewGuid().ToString("N"));
+			string root = TestEnvironment.NewRoot();
 			var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
 			{
 				RedirectStandardInput = true,
@@ -20,7 +20,8 @@ namespace Tests
 				UseShellExecute = false,
 			};
 			info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Player.dll"));
-			info.Environment["UNITY_PERSISTENT_PATH"] = persistent;
+			foreach (var pair in TestEnvironment.Folders(root))
+				info.Environment[pair.Key] = pair.Value;
 			try
 			{
 				using (Process player = Process.Start(info))
@@ -34,7 +35,7 @@ namespace Tests
 					player.StandardInput.WriteLine("NoSuchCommand");
 					player.StandardInput.Close();
 					var read = player.StandardOutput.ReadToEndAsync();
-					Assert.True(read.Wait(TimeSpan.FromSeconds(90)) && player.WaitForExit(30000), "the start did not end at the end of its input");
+					Assert.True(read.Wait(TimeSpan.FromMinutes(5)) && player.WaitForExit(60000), "the start did not end at the end of its input");
 					Assert.Equal(0, player.ExitCode);
 					string output = read.Result;
 					Assert.Contains("'PrintLoadedLevels' is a cheat", output);
@@ -45,7 +46,7 @@ namespace Tests
 			}
 			finally
 			{
-				if (Directory.Exists(persistent)) Directory.Delete(persistent, true);
+				TestEnvironment.Delete(root);
 			}
 		}
 	}

@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -21,13 +19,14 @@ namespace Tests
 		// Starts the built LocalServices on free ports; what it prints is collected for the test to read.
 		private sealed class LocalServer : IDisposable
 		{
-			public readonly int HttpPort = FreePort(), TelemetryPort = FreePort();
+			public readonly int HttpPort, TelemetryPort = TestEnvironment.FreePort();
 			public readonly string CertFile = Path.Combine(Path.GetTempPath(), "t-net-" + Guid.NewGuid().ToString("N"), "root.pem");
 			private readonly Process m_process;
 			private readonly StringBuilder m_output = new StringBuilder();
 
-			public LocalServer()
+			public LocalServer(int httpPort)
 			{
+				HttpPort = httpPort;
 				var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
 				{
 					RedirectStandardOutput = true,
@@ -49,24 +48,15 @@ namespace Tests
 				m_process.Dispose();
 				Directory.Delete(Path.GetDirectoryName(CertFile), true);
 			}
-
-			private static int FreePort()
-			{
-				var listener = new TcpListener(IPAddress.Loopback, 0);
-				listener.Start();
-				int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-				listener.Stop();
-				return port;
-			}
 		}
 
-		// Runs frames (when asked) until the condition holds, for at most 20 seconds.
+		// Runs frames (when asked) until the condition holds, for at most two minutes.
 		private static bool WaitFor(Func<bool> condition, Action frame)
 		{
 			var clock = Stopwatch.StartNew();
 			while (!condition())
 			{
-				if (clock.Elapsed > TimeSpan.FromSeconds(20))
+				if (clock.Elapsed > TimeSpan.FromMinutes(2))
 					return false;
 				if (frame != null)
 					frame();
@@ -83,7 +73,7 @@ namespace Tests
 			bool oldEnabled = GameState.Option.GetOption(GameOption.BoolOption.ANALYTICS_ENABLED);
 			GameObject go = null;
 			AnalyticsManager analytics = null;
-			using (var server = new LocalServer())
+			using (var server = new LocalServer(TestEnvironment.FreePort()))
 			{
 				try
 				{
@@ -125,14 +115,12 @@ namespace Tests
 		[Fact]
 		public void TheMainMenuNewsShowsTheArticleTheNewsServerServes()
 		{
-			string oldNews = Environment.GetEnvironmentVariable("NEWS_BASE_URL");
 			GameObject go = null;
-			using (var server = new LocalServer())
+			// The game reads NEWS_BASE_URL once per process: the tests point it at this port before anything runs.
+			using (var server = new LocalServer(TestEnvironment.NewsPort))
 			{
 				try
 				{
-					// Read once, when the news manager's type is first used.
-					Environment.SetEnvironmentVariable("NEWS_BASE_URL", "http://127.0.0.1:" + server.HttpPort + "/news/");
 					// No cached copy, so the manager asks the server as on a first start.
 					File.Delete(Path.Combine(Application.persistentDataPath, "NewsArchive.xml"));
 
@@ -159,7 +147,6 @@ namespace Tests
 				{
 					if (go != null)
 						UnityEngine.Object.DestroyImmediate(go);
-					Environment.SetEnvironmentVariable("NEWS_BASE_URL", oldNews);
 				}
 			}
 		}

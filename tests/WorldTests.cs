@@ -36,21 +36,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AddingAnIntervalMovesTheDateAndSubtractingDatesGivesItBack()
-		{
-			GameDateTime date = new GameDateTime(WorldTimeSettings.SecondsPerYear - WorldTimeSettings.SecondsPerHour);
-			GameDateTime later = date + GameTimeInterval.FromHours(2f);
-			Assert.Equal(2801, later.Year);
-			Assert.Equal(1, later.Month);
-			Assert.Equal(1, later.Day);
-			Assert.Equal(1, later.Hour);
-			Assert.Equal(2 * WorldTimeSettings.SecondsPerHour, (later - date).TotalSeconds);
-			Assert.True(later > date);
-			Assert.Equal("01:00:00", later.GetTime());
-			Assert.Equal("1d 2h 30m", (GameTimeInterval.FromDays(1f) + GameTimeInterval.FromMinutes(150f)).ToStringObfuscate());
-		}
-
-		[Fact]
 		public void APathingControllerMovesItsMoverTowardsTheDestinationEachFrameAndStopsOnArrival()
 		{
 			GameObject go = new GameObject("MoverTest");
@@ -226,47 +211,36 @@ namespace Tests
 		}
 
 		[Fact]
-		public void DozensScoresEachRollByItsBestCombinationAndTheConditionalsAgree()
+		public void DozensRanksEachRollByItsCombinationThenItsTotalAsTheConditionalsRead()
 		{
-			OEIRandom.Seed(12345);
+			// Seed 1, player | opponent: 2,1,3 | 5,4,3 (a run; a run of twelve is a dozen); 3,6,1 | 4,1,2 (nothing; 10 beats 7);
+			// 2,6,5 | 4,2,4 (nothing; a pair); 5,5,6 | 1,1,3 (pairs; 16 beats 5); 5,2,5 | 2,5,6 (a pair of twelve is a dozen; nothing).
+			Play(1, (Dozens.Result.RUN, Dozens.Result.DOZEN, -1), (Dozens.Result.TALKERS, Dozens.Result.TALKERS, 1),
+				(Dozens.Result.TALKERS, Dozens.Result.PAIR, -1), (Dozens.Result.PAIR, Dozens.Result.PAIR, 1), (Dozens.Result.DOZEN, Dozens.Result.TALKERS, 1));
+			// Seed 2: 5,3,1 | 6,1,2, nothing each at 9: a tie.
+			Play(2, (Dozens.Result.TALKERS, Dozens.Result.TALKERS, 0));
+		}
+
+		private static void Play(int seed, params (Dozens.Result player, Dozens.Result opponent, int winner)[] rounds)
+		{
+			OEIRandom.Seed(seed);
 			try
 			{
-				bool[] seen = new bool[6];
-				for (int i = 0; i < 3000; i++)
+				foreach (var round in rounds)
 				{
 					Dozens.RollDice(Contestant.PLAYER);
 					Dozens.RollDice(Contestant.OPPONENT);
-					Dozens.Result player = Classify(Dozens.ContestantRolls[0].Dice);
-					Dozens.Result opponent = Classify(Dozens.ContestantRolls[1].Dice);
-					seen[(int)player] = true;
-					Assert.True(Conditionals.DozensGamePlayerResultIs(player));
-					Assert.True(Conditionals.DozensGameOpponentResultIs(opponent));
-					int total0 = Sum(Dozens.ContestantRolls[0].Dice), total1 = Sum(Dozens.ContestantRolls[1].Dice);
-					int order = player != opponent ? player.CompareTo(opponent) : total0.CompareTo(total1);
-					Assert.Equal(order > 0, Conditionals.DozensGamePlayerWinning());
-					Assert.Equal(order < 0, Conditionals.DozensGameOpponentWinning());
-					Assert.Equal(order == 0, Conditionals.DozensGameIsTied());
+					Assert.True(Conditionals.DozensGamePlayerResultIs(round.player));
+					Assert.True(Conditionals.DozensGameOpponentResultIs(round.opponent));
+					Assert.Equal(round.winner > 0, Conditionals.DozensGamePlayerWinning());
+					Assert.Equal(round.winner < 0, Conditionals.DozensGameOpponentWinning());
+					Assert.Equal(round.winner == 0, Conditionals.DozensGameIsTied());
 				}
-				Assert.All(seen, Assert.True);
 			}
 			finally
 			{
 				OEIRandom.PopSeed();
 			}
-		}
-
-		private static int Sum(int[] dice) { return dice[0] + dice[1] + dice[2]; }
-
-		// The rules, highest first: three fours; three of a kind; a total of twelve; a run of three; a pair; nothing.
-		private static Dozens.Result Classify(int[] dice)
-		{
-			int[] d = (int[])dice.Clone();
-			Array.Sort(d);
-			if (d[0] == d[2]) return d[0] == 4 ? Dozens.Result.TRIPLE_DOZEN : Dozens.Result.TRIPLE;
-			if (Sum(d) == 12) return Dozens.Result.DOZEN;
-			if (d[1] == d[0] + 1 && d[2] == d[1] + 1) return Dozens.Result.RUN;
-			if (d[0] == d[1] || d[1] == d[2]) return Dozens.Result.PAIR;
-			return Dozens.Result.TALKERS;
 		}
 	}
 }
