@@ -5,6 +5,7 @@ using Xunit;
 namespace Tests
 {
 	// Batch programs run by the console's Exec: comparisons over their variables, and jumps.
+	[Collection("Engine")]
 	public class BatchProgramTests
 	{
 		private static BatchProgramState NewProgram()

@@ -31,11 +31,11 @@ namespace Tests
 		{
 			var failures = new List<string>();
 			Application.LogCallback listener = (condition, trace, type) => { if (type == LogType.Exception) failures.Add(condition); };
-			Application.logMessageReceived += listener;
+			Application.logMessageReceivedThreaded += listener;
 			try { return go.AddComponent<GameState>(); }
 			finally
 			{
-				Application.logMessageReceived -= listener;
+				Application.logMessageReceivedThreaded -= listener;
 				Assert.Empty(failures);
 			}
 		}

@@ -10,6 +10,7 @@ using Xunit;
 namespace Tests
 {
 	// The bundle readers of src/ filling the flow-chart model from the sample files under data/.
+	[Collection("Engine")]
 	public class DataBundleTests
 	{
 		private static string Design(string relativePath)

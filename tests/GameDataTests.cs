@@ -77,7 +77,7 @@ namespace Tests
 				+ "\"ID\": \"0d6b0c2e-0000-4000-8000-000000000001\", \"Components\": [ { \"$type\": \"Game.GameData.NoSuchComponent, Assembly-CSharp\", \"X\": 1 } ] }");
 			string error = null;
 			Application.LogCallback onLog = (message, trace, type) => { if (type == LogType.Exception) error = message; };
-			Application.logMessageReceived += onLog;
+			Application.logMessageReceivedThreaded += onLog;
 			try
 			{
 				Assert.Empty(GameDataBundle.LoadJson(path).DataObjects);
@@ -85,7 +85,7 @@ namespace Tests
 			}
 			finally
 			{
-				Application.logMessageReceived -= onLog;
+				Application.logMessageReceivedThreaded -= onLog;
 				File.Delete(path);
 			}
 		}

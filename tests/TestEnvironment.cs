@@ -59,4 +59,10 @@ namespace Tests
 			return port;
 		}
 	}
+
+	// The tests that run the game's code in this process run one at a time: the engine's and the game's state is static.
+	[Xunit.CollectionDefinition("Engine")]
+	public class EngineCollection
+	{
+	}
 }
