@@ -26,10 +26,10 @@ namespace Tests
 		public ConversationTests()
 		{
 			ScriptManager.LoadScripts();
+			// The conversation and quest managers of the in-game global prefab, made as a level load makes them.
+			GameUtilities.CreateInGameGlobalPrefabObject();
 			m_root = new GameObject("t-flow conversation");
 			m_root.AddComponent<GlobalVariables>();
-			m_root.AddComponent<ConversationManager>();
-			m_root.AddComponent<QuestManager>();
 		}
 
 		public void Dispose()
