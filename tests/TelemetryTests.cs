@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using Game;
@@ -124,19 +123,10 @@ namespace Tests
 					// No cached copy, so the manager asks the server as on a first start.
 					File.Delete(Path.Combine(Application.persistentDataPath, "NewsArchive.xml"));
 
-					// The menu's widgets the manager drives, each on a child object as in the menu's prefab.
-					go = new GameObject("NewsManager");
-					go.SetActive(false);
-					UINewsManager news = go.AddComponent<UINewsManager>();
-					foreach (FieldInfo field in typeof(UINewsManager).GetFields(BindingFlags.Public | BindingFlags.Instance))
-					{
-						if (!typeof(Component).IsAssignableFrom(field.FieldType))
-							continue;
-						var child = new GameObject(field.Name);
-						child.transform.parent = go.transform;
-						field.SetValue(news, field.FieldType == typeof(Transform) ? child.transform : child.AddComponent(field.FieldType));
-					}
-					go.SetActive(true);
+					// The main menu's managers as the start builds them when the first scene loads, woken as a loaded scene.
+					go = (GameObject)Type.GetType("Scenes, Player", true).GetMethod("MainMenu").Invoke(null, null);
+					PlayerLoop.ActivateAsScene(go);
+					UINewsManager news = go.GetComponent<UINewsManager>();
 
 					Assert.True(WaitFor(() => news.MainNewsTitle.text == "Local news feed", () => PlayerLoop.RunFrame(0.02f)),
 						"news title '" + news.MainNewsTitle.text + "'; server: " + server.Output);
