@@ -26,8 +26,16 @@ namespace Tests
 		public ConversationTests()
 		{
 			ScriptManager.LoadScripts();
-			// The conversation and quest managers of the in-game global prefab, made as a level load makes them.
+			// The quest manager of the in-game global prefab, made as a level load makes it, and the conversation manager among the
+			// global managers that the start puts on GameState's object.
 			GameUtilities.CreateInGameGlobalPrefabObject();
+			if (!ConversationManager.Instance)
+			{
+				var global = new GameObject("GameState globals");
+				global.SetActive(false);
+				Type.GetType("Scenes, Player", true).GetMethod("AddGlobal").Invoke(null, new object[] { global });
+				global.SetActive(true);
+			}
 			m_root = new GameObject("t-flow conversation");
 			m_root.AddComponent<GlobalVariables>();
 		}
