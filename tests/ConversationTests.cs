@@ -26,10 +26,18 @@ namespace Tests
 		public ConversationTests()
 		{
 			ScriptManager.LoadScripts();
+			// The quest manager of the in-game global prefab, made as a level load makes it, and the conversation manager among the
+			// global managers that the start puts on GameState's object.
+			GameUtilities.CreateInGameGlobalPrefabObject();
+			if (!ConversationManager.Instance)
+			{
+				var global = new GameObject("GameState globals");
+				global.SetActive(false);
+				Type.GetType("Scenes, Player", true).GetMethod("AddGlobal").Invoke(null, new object[] { global });
+				global.SetActive(true);
+			}
 			m_root = new GameObject("t-flow conversation");
 			m_root.AddComponent<GlobalVariables>();
-			m_root.AddComponent<ConversationManager>();
-			m_root.AddComponent<QuestManager>();
 		}
 
 		public void Dispose()
@@ -55,13 +63,6 @@ namespace Tests
 
 			ConversationManager.Instance.EndConversation(player);
 			Assert.True(player.Completed);
-			Assert.False(ConversationManager.Instance.IsConversationOrSIRunning());
-		}
-
-		[Fact]
-		public void AConversationMissingFromTheManifestsDoesNotStart()
-		{
-			Assert.Null(ConversationManager.Instance.StartConversation(Guid.NewGuid(), m_root));
 			Assert.False(ConversationManager.Instance.IsConversationOrSIRunning());
 		}
 

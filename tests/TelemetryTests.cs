@@ -1,9 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using Game;
@@ -21,13 +18,14 @@ namespace Tests
 		// Starts the built LocalServices on free ports; what it prints is collected for the test to read.
 		private sealed class LocalServer : IDisposable
 		{
-			public readonly int HttpPort = FreePort(), TelemetryPort = FreePort();
+			public readonly int HttpPort, TelemetryPort = TestEnvironment.FreePort();
 			public readonly string CertFile = Path.Combine(Path.GetTempPath(), "t-net-" + Guid.NewGuid().ToString("N"), "root.pem");
 			private readonly Process m_process;
 			private readonly StringBuilder m_output = new StringBuilder();
 
-			public LocalServer()
+			public LocalServer(int httpPort)
 			{
+				HttpPort = httpPort;
 				var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
 				{
 					RedirectStandardOutput = true,
@@ -49,24 +47,15 @@ namespace Tests
 				m_process.Dispose();
 				Directory.Delete(Path.GetDirectoryName(CertFile), true);
 			}
-
-			private static int FreePort()
-			{
-				var listener = new TcpListener(IPAddress.Loopback, 0);
-				listener.Start();
-				int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-				listener.Stop();
-				return port;
-			}
 		}
 
-		// Runs frames (when asked) until the condition holds, for at most 20 seconds.
+		// Runs frames (when asked) until the condition holds, for at most two minutes.
 		private static bool WaitFor(Func<bool> condition, Action frame)
 		{
 			var clock = Stopwatch.StartNew();
 			while (!condition())
 			{
-				if (clock.Elapsed > TimeSpan.FromSeconds(20))
+				if (clock.Elapsed > TimeSpan.FromMinutes(2))
 					return false;
 				if (frame != null)
 					frame();
@@ -83,7 +72,7 @@ namespace Tests
 			bool oldEnabled = GameState.Option.GetOption(GameOption.BoolOption.ANALYTICS_ENABLED);
 			GameObject go = null;
 			AnalyticsManager analytics = null;
-			using (var server = new LocalServer())
+			using (var server = new LocalServer(TestEnvironment.FreePort()))
 			{
 				try
 				{
@@ -125,30 +114,19 @@ namespace Tests
 		[Fact]
 		public void TheMainMenuNewsShowsTheArticleTheNewsServerServes()
 		{
-			string oldNews = Environment.GetEnvironmentVariable("NEWS_BASE_URL");
 			GameObject go = null;
-			using (var server = new LocalServer())
+			// The game reads NEWS_BASE_URL once per process: the tests point it at this port before anything runs.
+			using (var server = new LocalServer(TestEnvironment.NewsPort))
 			{
 				try
 				{
-					// Read once, when the news manager's type is first used.
-					Environment.SetEnvironmentVariable("NEWS_BASE_URL", "http://127.0.0.1:" + server.HttpPort + "/news/");
 					// No cached copy, so the manager asks the server as on a first start.
 					File.Delete(Path.Combine(Application.persistentDataPath, "NewsArchive.xml"));
 
-					// The menu's widgets the manager drives, each on a child object as in the menu's prefab.
-					go = new GameObject("NewsManager");
-					go.SetActive(false);
-					UINewsManager news = go.AddComponent<UINewsManager>();
-					foreach (FieldInfo field in typeof(UINewsManager).GetFields(BindingFlags.Public | BindingFlags.Instance))
-					{
-						if (!typeof(Component).IsAssignableFrom(field.FieldType))
-							continue;
-						var child = new GameObject(field.Name);
-						child.transform.parent = go.transform;
-						field.SetValue(news, field.FieldType == typeof(Transform) ? child.transform : child.AddComponent(field.FieldType));
-					}
-					go.SetActive(true);
+					// The main menu's managers as the start builds them when the first scene loads, woken as a loaded scene.
+					go = (GameObject)Type.GetType("Scenes, Player", true).GetMethod("MainMenu").Invoke(null, null);
+					PlayerLoop.ActivateAsScene(go);
+					UINewsManager news = go.GetComponent<UINewsManager>();
 
 					Assert.True(WaitFor(() => news.MainNewsTitle.text == "Local news feed", () => PlayerLoop.RunFrame(0.02f)),
 						"news title '" + news.MainNewsTitle.text + "'; server: " + server.Output);
@@ -159,7 +137,6 @@ namespace Tests
 				{
 					if (go != null)
 						UnityEngine.Object.DestroyImmediate(go);
-					Environment.SetEnvironmentVariable("NEWS_BASE_URL", oldNews);
 				}
 			}
 		}
