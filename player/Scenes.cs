@@ -64,7 +64,7 @@ static class Scenes
 		GameObject root = Make("MasterUI", typeof(UIRoot), typeof(InGameUIManager), typeof(InGameUILayout), typeof(UIWindowManager),
 			typeof(InGameHUD), typeof(UILoadingScreen), typeof(FadeManager), typeof(UIDebug));
 		foreach (Type window in new[] { typeof(UITutorialBox), typeof(UIPartyManager) })
-			Make(window.Name, window).transform.SetParent(root.transform, false);
+			Child(root, Make(window.Name, window));
 		GameState.PersistAcrossSceneLoadsUntracked(root);
 		return root;
 	}
@@ -76,8 +76,7 @@ static class Scenes
 		RootObjectContainer container = root.GetComponent<RootObjectContainer>();
 		container.Type = RootObjectContainer.ContainerType.LocalScene;
 		container.SceneName = sceneName;
-		GameObject start = Make("PartySpawner", typeof(PartySpawner));
-		start.transform.SetParent(root.transform, false);
+		GameObject start = Child(root, Make("PartySpawner", typeof(PartySpawner)));
 		var setups = new List<DebugPartySetupGameData>();
 		ResourceManager.GetGameDataObjects(setups);
 		// The serialized party setup is a private field, which the engine fills from the scene file; here it is set the same way.
@@ -95,8 +94,9 @@ static class Scenes
 	}
 
 	// A manager's serialized references to its own objects and widgets, which the scene file would fill, each point at a blank
-	// child object (with the component the field names): no art, no text, no children of their own.
-	static void Placeholders(Component c)
+	// child object (with the component the field names): no art, no text. A child that is one of the game's own UI parts gets its
+	// own references the same way, two levels down at most.
+	static void Placeholders(Component c, int depth = 0)
 	{
 		for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
@@ -107,7 +107,16 @@ static class Scenes
 				var child = new GameObject(f.Name);
 				child.transform.SetParent(c.transform, false);
 				f.SetValue(c, ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : child.AddComponent(ft));
+				if (depth < 2 && ft.Assembly == typeof(GameState).Assembly && ft.Namespace == "Game.UI") Placeholders((Component)f.GetValue(c), depth + 1);
 			}
+	}
+
+	// A child of a scene's root object, woken with the root.
+	static GameObject Child(GameObject root, GameObject child)
+	{
+		child.transform.SetParent(root.transform, false);
+		child.SetActive(true);
+		return child;
 	}
 
 	static void Wake(Scene scene, GameObject root)
