@@ -8,6 +8,7 @@
 // "DesignGlobal"; the in-game managers in the in-game global prefab (GameUtilities.CreateInGameGlobalPrefabObject).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Game;
 using Game.GameData;
@@ -103,6 +104,9 @@ static class Scenes
 			{
 				bool serialized = f.IsPublic ? !f.IsNotSerialized : f.IsDefined(typeof(SerializeField));
 				Type ft = f.FieldType;
+				// A field of an abstract widget type (UIWidget) gets the first concrete widget of its library by name.
+				if (ft.IsAbstract && typeof(Component).IsAssignableFrom(ft))
+					ft = ft.Assembly.GetTypes().Where(x => ft.IsAssignableFrom(x) && !x.IsAbstract && !x.ContainsGenericParameters).OrderBy(x => x.Name).FirstOrDefault() ?? ft;
 				if (!serialized || f.IsInitOnly || !(ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters)) || (UnityEngine.Object)f.GetValue(c)) continue;
 				var child = new GameObject(f.Name);
 				child.transform.SetParent(c.transform, false);
