@@ -19,21 +19,15 @@ namespace Tests
 		private static readonly Guid BloodlustID = new Guid("7e570002-0000-4000-8000-000000000002");
 		private static readonly Guid FervorID = new Guid("7e570002-0000-4000-8000-000000000003");
 
-		// The data the repo doesn't ship, as a bundle would give it: the status effect manager's table of types (each
-		// adds to its stat, the multipliers multiply it), a damage shield of 10, an effect that gives its holder a
-		// child effect for the damage it deals, and that child.
+		// The test's own effects, as a bundle would give them (the table of types is data/'s): a damage shield of 10, an
+		// effect that gives its holder a child effect for the damage it deals, and that child.
 		private static void LoadData()
 		{
 			if (ResourceManager.GetGameDataObject(BloodlustID) != null) return;
-			List<string> rows = new List<string>();
-			foreach (StatusEffectType type in Enum.GetValues(typeof(StatusEffectType)))
-				rows.Add("{\"StatusEffectType\":\"" + type + "\",\"DataType\":\"UsesValue, UsesAttackFilter\",\"OperatorType\":\"" + (type.ToString().Contains("Mult") ? "Multiply" : "Add") + "\"}");
 			string effect = "{{\"$type\":\"Game.GameData.StatusEffectGameData, Assembly-CSharp\",\"DebugName\":\"{0}\",\"ID\":\"{1}\",\"Components\":[{{\"$type\":\"Game.GameData.StatusEffectComponent, Assembly-CSharp\","
 				+ "\"StatusEffectType\":\"{2}\",\"BaseValue\":{3},\"DurationType\":\"Infinite\",\"DamageTypeValue\":\"All\",\"StatusEffectsValueIDs\":[{4}],"
 				+ "\"DynamicValue\":{{}},\"TriggerAdjustment\":{{}},\"PowerLevelScaling\":{{}},\"AttackFilter\":{{\"ChanceToApply\":1,\"DefendedBy\":\"None\"}},\"AttackTargetFilter\":{{}},\"VisualEffects\":[]}}]}}";
-			string json = "{\"GameDataObjects\":[{\"$type\":\"Game.GameData.StatusEffectManagerGameData, Assembly-CSharp\",\"DebugName\":\"TestStatusEffects\",\"ID\":\"7e570002-0000-4000-8000-000000000004\","
-				+ "\"Components\":[{\"$type\":\"Game.GameData.StatusEffectManagerComponent, Assembly-CSharp\",\"StatusEffectTypeData\":[" + string.Join(",", rows) + "]}]},"
-				+ "{\"$type\":\"Game.GameData.GlobalReferencesGameData, Assembly-CSharp\",\"DebugName\":\"TestReferences\",\"ID\":\"7e570002-0000-4000-8000-000000000005\",\"Components\":[{\"$type\":\"Game.GameData.GlobalDataReferencesComponent, Assembly-CSharp\"}]},"
+			string json = "{\"GameDataObjects\":["
 				+ string.Format(effect, "TestShield", ShieldID, "DamageShield", 10, "") + ","
 				+ string.Format(effect, "TestFervor", FervorID, "MaxHealth", 0, "") + ","
 				+ string.Format(effect, "TestBloodlust", BloodlustID, "ApplyStatusEffectToSelfByDamageDealt", 1, "\"" + FervorID + "\"") + "]}";
