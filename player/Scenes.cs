@@ -56,6 +56,8 @@ static class Scenes
 		Persistence persistence = go.GetComponent<Persistence>();
 		persistence.IsGlobalObject = true;
 		persistence.IsNativeSceneObject = false;
+		// The audio manager's serialized settings reference, which the scene file holds: the AudioManagerSettings in data/.
+		go.GetComponent<GameAudioManager>().settingsData.ID = new Guid("5b0e2d61-7a3c-4f19-9c2e-1d4a6b8c0e10");
 	}
 
 	// The HUD: a UI root holding the in-game UI managers and the windows that commands open. It is kept across scene loads, as
