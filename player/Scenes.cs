@@ -65,7 +65,7 @@ static class Scenes
 	static GameObject MasterUI()
 	{
 		GameObject root = Make("MasterUI", typeof(UIRoot), typeof(InGameUIManager), typeof(InGameUILayout), typeof(UIWindowManager),
-			typeof(InGameHUD), typeof(UILoadingScreen), typeof(FadeManager), typeof(UIDebug));
+			typeof(InGameHUD), typeof(UILoadingScreen), typeof(FadeManager), typeof(UIDebug), typeof(UIAtlasManager));
 		foreach (Type window in new[] { typeof(UITutorialBox), typeof(UIPartyManager) })
 			Child(root, Make(window.Name, window));
 		GameState.PersistAcrossSceneLoadsUntracked(root);
