@@ -97,7 +97,7 @@ static class Scenes
 	}
 
 	// A manager's serialized references to its own objects and widgets, which the scene file would fill, each point at a blank
-	// child object (with the component the field names): no art, no text. A child that is one of the game's own UI parts gets its
+	// child object (with the component the field names): no art, no text. A child that is one of the game's own parts (Game, Game.UI) gets its
 	// own references the same way, two levels down at most.
 	static void Placeholders(Component c, int depth = 0)
 	{
@@ -113,7 +113,7 @@ static class Scenes
 				var child = new GameObject(f.Name);
 				child.transform.SetParent(c.transform, false);
 				f.SetValue(c, ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : child.AddComponent(ft));
-				if (depth < 2 && ft.Assembly == typeof(GameState).Assembly && ft.Namespace == "Game.UI") Placeholders((Component)f.GetValue(c), depth + 1);
+				if (depth < 2 && ft.Assembly == typeof(GameState).Assembly && (ft.Namespace == "Game.UI" || ft.Namespace == "Game")) Placeholders((Component)f.GetValue(c), depth + 1);
 			}
 	}
 
