@@ -113,6 +113,8 @@ static class Scenes
 				var child = new GameObject(f.Name);
 				child.transform.SetParent(c.transform, false);
 				f.SetValue(c, ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : child.AddComponent(ft));
+				// The movie widget plays through the video player that its object carries.
+				if (ft == typeof(MiniMovieManager)) child.AddComponent<UnityEngine.Video.VideoPlayer>();
 				if (depth < 2 && ft.Assembly == typeof(GameState).Assembly && (ft.Namespace == "Game.UI" || ft.Namespace == "Game")) Placeholders((Component)f.GetValue(c), depth + 1);
 			}
 	}
