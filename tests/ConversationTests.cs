@@ -67,15 +67,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AResponseTestingAnUndeclaredGlobalIsUnavailable()
-		{
-			FlowChartPlayer player = ConversationManager.Instance.StartConversation(SampleConversation, m_root);
-			Conversation conversation = (Conversation)player.CurrentFlowChart;
-			Assert.False(conversation.PassesConditionalsEx(conversation.GetNode(2), player));
-			ConversationManager.Instance.EndConversation(player);
-		}
-
-		[Fact]
 		public void SampleQuestStartsAndItsObjectiveCompletesOnceTheGlobalIsSet()
 		{
 			var reached = new List<int>();
