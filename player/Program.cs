@@ -49,8 +49,10 @@ static class Program
 		while (!PlayerLoop.quitRequested)
 		{
 			PlayerLoop.RunFrame();
-			if (lines.TryTake(out string line, 10)) Run(line);
-			else if (lines.IsCompleted && CommandLineRun.RunningBatchPrograms.Count == 0) Application.Quit();
+			// A typed line waits while a batch program runs, as the next line of that batch would.
+			if (CommandLineRun.RunningBatchPrograms.Count > 0) Thread.Sleep(1);
+			else if (lines.TryTake(out string line, 10)) Run(line);
+			else if (lines.IsCompleted) Application.Quit();
 		}
 		return PlayerLoop.exitCode;
 	}

@@ -63,9 +63,12 @@ static class Scenes
 	static GameObject MasterUI()
 	{
 		GameObject root = Make("MasterUI", typeof(UIRoot), typeof(InGameUIManager), typeof(InGameUILayout), typeof(UIWindowManager),
-			typeof(InGameHUD), typeof(UILoadingScreen), typeof(FadeManager), typeof(UIDebug));
+			typeof(InGameHUD), typeof(UILoadingScreen), typeof(FadeManager), typeof(UIDebug), typeof(UIGlobalColor));
 		foreach (Type window in new[] { typeof(UITutorialBox), typeof(UIPartyManager) })
 			Child(root, Make(window.Name, window));
+		// The HUD's marker prefabs carry the marker that each party member looks up on its copy.
+		root.GetComponent<InGameHUD>().DestinationCircle.AddComponent<DestinationCircle>();
+		root.GetComponent<InGameHUD>().TargetCircle.AddComponent<TargetCircle>();
 		GameState.PersistAcrossSceneLoadsUntracked(root);
 		return root;
 	}
@@ -77,7 +80,11 @@ static class Scenes
 		RootObjectContainer container = root.GetComponent<RootObjectContainer>();
 		container.Type = RootObjectContainer.ContainerType.LocalScene;
 		container.SceneName = sceneName;
-		GameObject start = Child(root, Make("PartySpawner", typeof(PartySpawner)));
+		// The start point carries only its party setup: its override slots stay empty, as a committed scene leaves them.
+		var start = new GameObject("PartySpawner");
+		start.SetActive(false);
+		start.AddComponent<PartySpawner>();
+		Child(root, start);
 		var setups = new List<DebugPartySetupGameData>();
 		ResourceManager.GetGameDataObjects(setups);
 		// The serialized party setup is a private field, which the engine fills from the scene file; here it is set the same way.

@@ -223,7 +223,7 @@ namespace Game
 			typeof(ShipManager), typeof(ShipCrewManager), typeof(ShipDuelManager), typeof(TacticalModeManager), typeof(RandomEncounterManager),
 			typeof(SevereInjuryManager), typeof(FormationManager), typeof(QuestManager), typeof(ChatterManager),
 			typeof(BestiaryManager), typeof(JournalBiographyManager), typeof(TutorialManager), typeof(CameraControl), typeof(FogOfWar),
-			typeof(PathFindingManager), typeof(ZoneManager), typeof(TeamManager), typeof(GrimoireCollectionManager),
+			typeof(PathFindingManager), typeof(ZoneManager), typeof(TeamManager), typeof(GrimoireCollectionManager), typeof(CharacterObjectManager),
 		};
 
 		public static void CreateInGameGlobalPrefabObject()
@@ -237,6 +237,9 @@ namespace Game
 			// The prefab's ShipManager names the ship the player starts with: here, the first ship in the data.
 			go.GetComponent<ShipManager>().StartingShip = new ShipGameDataReference();
 			go.GetComponent<ShipManager>().StartingShip.Assign(ResourceManager.GetFirstGameDataObject<ShipGameData>());
+			// Its TeamManager names the player's team (Team_Player in the data).
+			go.GetComponent<TeamManager>().PlayerTeam = new TeamGameDataReference();
+			go.GetComponent<TeamManager>().PlayerTeam.Assign(new Guid("7d1e4a20-3b5c-4d6e-8f70-1a2b3c4d5e01"));
 			Persistence persistence = go.AddComponent<Persistence>();
 			persistence.IsGlobalObject = true;
 			persistence.IsNativeSceneObject = false;

@@ -204,7 +204,8 @@ static class Cloner {
     if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.Assembly == typeof(Object).Assembly) return true;
     if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
     if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
-    return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !typeof(Delegate).IsAssignableFrom(t) && !t.IsGenericType; }
+    // A class of the .NET libraries (BitArray) is not serialized: the copy keeps the value its constructor gave it.
+    return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !typeof(Delegate).IsAssignableFrom(t) && !t.IsGenericType && !(t.IsClass && t.Namespace?.StartsWith("System") == true); }
   static object Copy(object v, Dictionary<Object, Object> map, bool engine, int depth) {
     switch (v) {
       case null: return null;
