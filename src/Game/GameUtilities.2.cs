@@ -244,7 +244,8 @@ namespace Game
 			persistence.IsGlobalObject = true;
 			persistence.IsNativeSceneObject = false;
 			go.AddComponent<InstanceID>();
-			Object.DontDestroyOnLoad(go);
+			// The prefab is made under the game's global objects, which a save keeps with GameState's.
+			RootObjectContainer.GetRootObjectContainer(RootObjectContainer.ContainerType.GameGlobal).ParentGameObjectToRootContainer(go);
 			go.SetActive(true);
 		}
 		#endregion

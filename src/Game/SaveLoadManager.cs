@@ -1276,6 +1276,8 @@ namespace Game
                     allPersistentComponents.Clear();
                     s_persistenceComponentsUnderObject[i].GetComponents(allPersistentComponents);
                     allPersistentComponents.RemoveNot(shouldSaveComponent);
+                    // The count in the header is of the components that SavePersistentData writes.
+                    allPersistentComponents.RemoveAll(c => !c.ShouldSave());
 
                     objectHeaderData.SetData(s_persistenceComponentsUnderObject[i], s_persistenceComponentsUnderObject[i].Prefab, allPersistentComponents.Count);
 
