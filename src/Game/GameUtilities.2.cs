@@ -223,7 +223,7 @@ namespace Game
 			typeof(ShipManager), typeof(ShipCrewManager), typeof(ShipDuelManager), typeof(TacticalModeManager), typeof(RandomEncounterManager),
 			typeof(SevereInjuryManager), typeof(FormationManager), typeof(QuestManager), typeof(ChatterManager),
 			typeof(BestiaryManager), typeof(JournalBiographyManager), typeof(TutorialManager), typeof(CameraControl), typeof(FogOfWar),
-			typeof(PathFindingManager), typeof(ZoneManager), typeof(TeamManager), typeof(GrimoireCollectionManager),
+			typeof(PathFindingManager), typeof(ZoneManager), typeof(TeamManager), typeof(GrimoireCollectionManager), typeof(CharacterObjectManager),
 		};
 
 		public static void CreateInGameGlobalPrefabObject()
@@ -244,7 +244,8 @@ namespace Game
 			persistence.IsGlobalObject = true;
 			persistence.IsNativeSceneObject = false;
 			go.AddComponent<InstanceID>();
-			Object.DontDestroyOnLoad(go);
+			// The prefab is made under the game's global objects, which a save keeps with GameState's.
+			RootObjectContainer.GetRootObjectContainer(RootObjectContainer.ContainerType.GameGlobal).ParentGameObjectToRootContainer(go);
 			go.SetActive(true);
 		}
 		#endregion
