@@ -200,6 +200,8 @@ namespace Game
 		{
 			PartyMember partyMember = ComponentUtils.GetComponent<PartyMember>(member) ?? (member != null ? member.AddComponent<PartyMember>() : null);
 			if (partyMember == null) return false;
+			// A member added to an object not yet woken (an imported character) finds its components now.
+			partyMember.CacheComponents();
 			if (type == PartyMemberType.Primary && IsActiveStatus(status) && GetActivePrimaryPartyMembers().Count >= MaxEffectivePrimaryPartyMembers)
 			{
 				if ((flags & AddToPartyFlags.AllowRedirectToBench) == 0) return false;
