@@ -71,6 +71,14 @@ static class Scenes
 		// The HUD's marker prefabs carry the marker that each party member looks up on its copy.
 		root.GetComponent<InGameHUD>().DestinationCircle.AddComponent<DestinationCircle>();
 		root.GetComponent<InGameHUD>().TargetCircle.AddComponent<TargetCircle>();
+		// The party screen's two columns clone a portrait icon, a button, which their template objects carry.
+		UIPartyManager party = root.GetComponentInChildren<UIPartyManager>(true);
+		foreach (UIPopulator column in new UIPopulator[] { party.Party, party.Roster })
+		{
+			Placeholders(column.RootPopulatedObject.AddComponent<UIMultiSpriteImageButton>());
+			Placeholders(column.RootPopulatedObject.AddComponent<UIPartyManagementIcon>());
+			column.RootPopulatedObject.GetComponent<UIPartyManagementIcon>().isRoster = column == party.Roster;
+		}
 		GameState.PersistAcrossSceneLoadsUntracked(root);
 		return root;
 	}
