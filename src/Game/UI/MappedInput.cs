@@ -1,5 +1,6 @@
 /*
- * The default key bindings, which the player's own bindings start from.
+ * The default key bindings, which the player's own bindings start from. The first commit holds no default
+ * mapping: the keys here are chosen.
  */
 using UnityEngine;
 
@@ -24,6 +25,8 @@ namespace Game.UI
 			mapping.Bind(MappedControl.STEALTH_TOGGLE, new KeyControl(KeyCode.LeftAlt));
 			mapping.Bind(MappedControl.ZOOM_IN, new KeyControl(KeyCode.KeypadPlus));
 			mapping.Bind(MappedControl.ZOOM_OUT, new KeyControl(KeyCode.KeypadMinus));
+			mapping.Bind(MappedControl.QUICKSAVE, new KeyControl(KeyCode.F5));
+			mapping.Bind(MappedControl.QUICKLOAD, new KeyControl(KeyCode.F9));
 			return mapping;
 		}
 	}
