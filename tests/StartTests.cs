@@ -1,5 +1,4 @@
-using System;
-using System.Diagnostics;
+using System.Collections.Generic;
 using System.IO;
 using Xunit;
 
@@ -12,37 +11,29 @@ namespace Tests
 		public void BootsToTheMainMenuAnswersTypedCommandsAndEndsAtEndOfInput()
 		{
 			string root = TestEnvironment.NewRoot();
-			var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
-			{
-				RedirectStandardInput = true,
-				RedirectStandardOutput = true,
-				RedirectStandardError = true,
-				UseShellExecute = false,
-			};
-			info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Player.dll"));
-			foreach (var pair in TestEnvironment.Folders(root))
-				info.Environment[pair.Key] = pair.Value;
 			try
 			{
-				using (Process player = Process.Start(info))
-				{
-					player.ErrorDataReceived += (s, e) => { };
-					player.BeginErrorReadLine();
-					player.StandardInput.WriteLine("PrintLoadedLevels");
-					player.StandardInput.WriteLine("IRoll20s");
-					player.StandardInput.WriteLine("PrintLoadedLevels");
-					player.StandardInput.WriteLine("Eval \"HasPackage LAX1\"");
-					player.StandardInput.WriteLine("NoSuchCommand");
-					player.StandardInput.Close();
-					var read = player.StandardOutput.ReadToEndAsync();
-					Assert.True(read.Wait(TimeSpan.FromMinutes(5)) && player.WaitForExit(60000), "the start did not end at the end of its input");
-					Assert.Equal(0, player.ExitCode);
-					string output = read.Result;
-					Assert.Contains("'PrintLoadedLevels' is a cheat", output);
-					Assert.Contains("-MainMenu", output);
-					Assert.Contains("HasPackage LAX1 = False", output);
-					Assert.Contains("Unknown command 'NoSuchCommand'.", output);
-				}
+				string output = TestEnvironment.RunStart(root, null, "PrintLoadedLevels", "IRoll20s", "PrintLoadedLevels", "Eval \"HasPackage LAX1\"", "NoSuchCommand");
+				Assert.Contains("'PrintLoadedLevels' is a cheat", output);
+				Assert.Contains("-MainMenu", output);
+				Assert.Contains("HasPackage LAX1 = False", output);
+				Assert.Contains("Unknown command 'NoSuchCommand'.", output);
+			}
+			finally
+			{
+				TestEnvironment.Delete(root);
+			}
+		}
+
+		// Options the player sets are saved to the preferences and in force at the next start with the same folders.
+		[Fact]
+		public void AnOptionSetInOneStartIsInForceInTheNext()
+		{
+			string root = TestEnvironment.NewRoot();
+			try
+			{
+				Assert.Contains("MultiSamples: 1", TestEnvironment.RunStart(root, null, "IRoll20s", "PrintMultiSamples", "MultiSamples 4"));
+				Assert.Contains("MultiSamples: 4", TestEnvironment.RunStart(root, null, "IRoll20s", "PrintMultiSamples"));
 			}
 			finally
 			{

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using Game;
@@ -11,7 +13,8 @@ using Xunit;
 namespace Tests
 {
 	// The game talking to its servers, pointed at the local replacement (stubs/servers/LocalServices) on 127.0.0.1:
-	// telemetry sent by the game's own client after its external-address lookup, and the main menu's news feed.
+	// telemetry sent by the game's own client from the start (session, cheat switch, end) after its external-address lookup,
+	// and the main menu's news feed.
 	[Collection("Engine")]
 	public class TelemetryTests
 	{
@@ -64,49 +67,43 @@ namespace Tests
 			return true;
 		}
 
-		[Fact]
-		public void AnOptedInPlayersSessionStartReachesTheTelemetryServerWithTheAddressItLookedUp()
+		// The lines the server printed for the telemetry messages of this type.
+		private static string Received(LocalServer server, AnalyticsManager.ETelemetry type)
 		{
-			string oldLookup = Environment.GetEnvironmentVariable("EXTERNAL_IP_LOOKUP_URL");
-			bool oldAsked = PlayerPrefs.HasKey("AskedToEnableAnalytics");
-			bool oldEnabled = GameState.Option.GetOption(GameOption.BoolOption.ANALYTICS_ENABLED);
-			GameObject go = null;
-			AnalyticsManager analytics = null;
+			string id = "\"ID\" : " + (int)type + ",";
+			return string.Join("\n", server.Output.Split('\n').Where(line => line.StartsWith("telemetry #") && line.Contains(id)));
+		}
+
+		[Fact]
+		public void AnOptedInPlayersStartSendsTheSessionStartTheCheatSwitchAndTheEndWithTheAddressItLookedUp()
+		{
+			string root = TestEnvironment.NewRoot();
 			using (var server = new LocalServer(TestEnvironment.FreePort()))
 			{
 				try
 				{
-					Environment.SetEnvironmentVariable("EXTERNAL_IP_LOOKUP_URL", "http://127.0.0.1:" + server.HttpPort + "/ip");
-					// The player answered the question and turned analytics on.
-					PlayerPrefs.SetInt("AskedToEnableAnalytics", 1);
-					GameState.Option.SetOption(GameOption.BoolOption.ANALYTICS_ENABLED, true);
+					// The player answered the question and turned analytics on, in the preferences the engine keeps.
+					string prefs = TestEnvironment.Folders(root)["UNITY_PERSISTENT_PATH"];
+					Directory.CreateDirectory(prefs);
+					File.WriteAllText(Path.Combine(prefs, "PlayerPrefs.json"), "{ \"AskedToEnableAnalytics\": 1, \"Options.ANALYTICS_ENABLED\": 1 }");
+					var settings = new Dictionary<string, string>
+					{
+						["TELEMETRY_HOST"] = "127.0.0.1",
+						["TELEMETRY_PORT"] = server.TelemetryPort.ToString(),
+						["TELEMETRY_CERT"] = server.CertFile,
+						["EXTERNAL_IP_LOOKUP_URL"] = "http://127.0.0.1:" + server.HttpPort + "/ip",
+					};
+					TestEnvironment.RunStart(root, settings, "IRoll20s");
 
-					go = new GameObject("AnalyticsManager");
-					go.SetActive(false);
-					analytics = go.AddComponent<AnalyticsManager>();
-					analytics.IpAddress = analytics.HostName = "127.0.0.1";
-					analytics.port = server.TelemetryPort;
-					analytics.tableTagDev = analytics.tableTagLive = "t-net.session";
-					analytics.certificatePath = Path.GetRelativePath(Application.streamingAssetsPath, server.CertFile);
-					go.SetActive(true);
-
-					Assert.True(WaitFor(() => server.Output.Contains("telemetry #1:"), () => PlayerLoop.RunFrame(0.02f)), server.Output);
-					string received = server.Output.Substring(server.Output.IndexOf("telemetry #1:"));
-					Assert.Contains("t-net.session", received);
-					Assert.Contains("\"ID\" : " + (int)AnalyticsManager.ETelemetry.ApplicationSessionBegin, received);
-					Assert.Contains("\"127.0.0.1\"", received);
+					Assert.True(WaitFor(() => Received(server, AnalyticsManager.ETelemetry.ApplicationSessionEnd) != "", null), server.Output);
 					Assert.Contains("GET /ip", server.Output);
+					Assert.Contains("\"127.0.0.1\"", Received(server, AnalyticsManager.ETelemetry.ApplicationSessionBegin));
+					Assert.Contains("\"I1\" : 1", Received(server, AnalyticsManager.ETelemetry.CheatsEnabled));
+					Assert.Contains("frontend exit", Received(server, AnalyticsManager.ETelemetry.ApplicationSessionEnd));
 				}
 				finally
 				{
-					if (analytics != null)
-						analytics.Shutdown();
-					if (go != null)
-						UnityEngine.Object.DestroyImmediate(go);
-					Environment.SetEnvironmentVariable("EXTERNAL_IP_LOOKUP_URL", oldLookup);
-					if (!oldAsked)
-						PlayerPrefs.DeleteKey("AskedToEnableAnalytics");
-					GameState.Option.SetOption(GameOption.BoolOption.ANALYTICS_ENABLED, oldEnabled);
+					TestEnvironment.Delete(root);
 				}
 			}
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -42,6 +43,37 @@ namespace Tests
 				["HOME"] = Path.Combine(root, "home"),
 				["XDG_CONFIG_HOME"] = Path.Combine(root, "config"),
 			};
+		}
+
+		/// <summary>Runs the start (the Player.dll beside the tests) as the README runs it, with the folders under this root and
+		/// the extra settings given, pipes the lines in, and answers what it printed once it ended at the end of its input.</summary>
+		public static string RunStart(string root, IDictionary<string, string> settings, params string[] lines)
+		{
+			var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
+			{
+				RedirectStandardInput = true,
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+				UseShellExecute = false,
+			};
+			info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Player.dll"));
+			foreach (var pair in Folders(root))
+				info.Environment[pair.Key] = pair.Value;
+			if (settings != null)
+				foreach (var pair in settings)
+					info.Environment[pair.Key] = pair.Value;
+			using (Process player = Process.Start(info))
+			{
+				player.ErrorDataReceived += (s, e) => { };
+				player.BeginErrorReadLine();
+				foreach (string line in lines)
+					player.StandardInput.WriteLine(line);
+				player.StandardInput.Close();
+				var read = player.StandardOutput.ReadToEndAsync();
+				Xunit.Assert.True(read.Wait(TimeSpan.FromMinutes(5)) && player.WaitForExit(60000), "the start did not end at the end of its input");
+				Xunit.Assert.Equal(0, player.ExitCode);
+				return read.Result;
+			}
 		}
 
 		public static void Delete(string root)
