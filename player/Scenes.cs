@@ -63,7 +63,7 @@ static class Scenes
 	static GameObject MasterUI()
 	{
 		GameObject root = Make("MasterUI", typeof(UIRoot), typeof(InGameUIManager), typeof(InGameUILayout), typeof(UIWindowManager),
-			typeof(InGameHUD), typeof(UILoadingScreen), typeof(FadeManager), typeof(UIDebug), typeof(UIGlobalColor));
+			typeof(InGameHUD), typeof(UILoadingScreen), typeof(FadeManager), typeof(UIDebug), typeof(UIGlobalColor), typeof(UIAtlasManager));
 		foreach (Type window in new[] { typeof(UITutorialBox), typeof(UIPartyManager) })
 			Child(root, Make(window.Name, window));
 		// The HUD's marker prefabs carry the marker that each party member looks up on its copy.

@@ -26,16 +26,8 @@ namespace Tests
 		public ConversationTests()
 		{
 			ScriptManager.LoadScripts();
-			// The quest manager of the in-game global prefab, made as a level load makes it, and the conversation manager among the
-			// global managers that the start puts on GameState's object.
-			GameUtilities.CreateInGameGlobalPrefabObject();
-			if (!ConversationManager.Instance)
-			{
-				var global = new GameObject("GameState globals");
-				global.SetActive(false);
-				Type.GetType("Scenes, Player", true).GetMethod("AddGlobal").Invoke(null, new object[] { global });
-				global.SetActive(true);
-			}
+			// The quest manager of the in-game global prefab and the conversation manager among the global managers.
+			TestEnvironment.Managers();
 			m_root = new GameObject("t-flow conversation");
 			m_root.AddComponent<GlobalVariables>();
 		}

@@ -45,18 +45,12 @@ namespace Tests
 			}
 		}
 
-		// A character as its prefab carries it.
-		private static CharacterStats Character(string name)
+		// A character made from its placeholder prefab as the game loads one, then instantiated (ResourceManager.InstantiateObject
+		// would leave it in the inactive temporary container, as no level's root is loaded here to take it).
+		private static CharacterStats Character(string prefabName)
 		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			go.AddComponent<InstanceID>();
-			go.AddComponent<Faction>();
-			go.AddComponent<StatusEffectManager>();
-			CharacterStats stats = go.AddComponent<CharacterStats>();
-			go.AddComponent<Health>();
-			go.SetActive(true);
-			return stats;
+			GameObject prefab = (GameObject)ResourceManager.LoadAsset(prefabName, AssetBundleHint.Characters);
+			return Object.Instantiate(prefab).GetComponent<CharacterStats>();
 		}
 
 		private static DamageInfo Hit(CharacterStats attacker, CharacterStats target)
@@ -68,19 +62,8 @@ namespace Tests
 		public void AShieldWearsDownOverTwoHitsAndTheAttackersDealtDamageEffectLandsOnTheAttacker()
 		{
 			LoadData();
-			// The managers the scenes hold.
-			GameObject managers = new GameObject("Managers");
-			managers.AddComponent<PartyManager>();
-			managers.AddComponent<GlobalAudioManager>();
-			managers.AddComponent<TacticalModeManager>();
-			managers.AddComponent<WorldTime>();
-			managers.AddComponent<CharacterObjectManager>();
-			managers.AddComponent<Game.UI.UIAtlasManager>();
-			new StatusEffectAudioManager();
-			GameObject player = new GameObject("Player");
-			player.SetActive(false);
-			GameState.PlayerCharacter = player.AddComponent<Player>();
-			CharacterStats attacker = Character("Attacker"), target = Character("Target");
+			TestEnvironment.Managers();
+			CharacterStats attacker = Character("player"), target = Character("creature_hostile");
 			try
 			{
 				PlayerLoop.RunFrame(0.1f);
@@ -99,9 +82,6 @@ namespace Tests
 			{
 				Object.DestroyImmediate(attacker.gameObject);
 				Object.DestroyImmediate(target.gameObject);
-				Object.DestroyImmediate(managers);
-				Object.DestroyImmediate(GameState.PlayerCharacter.gameObject);
-				GameState.PlayerCharacter = null;
 			}
 		}
 	}

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 
 namespace Tests
@@ -74,6 +75,27 @@ namespace Tests
 				Xunit.Assert.Equal(0, player.ExitCode);
 				return read.Result;
 			}
+		}
+
+		private static bool s_managersMade;
+
+		/// <summary>The game's managers as the program makes them, once in this process: the global ones that the start puts on
+		/// GameState's object (player/Scenes.cs) with the world clock beside them, the HUD's that the start builds when the game loads
+		/// its scene, and the in-game ones of the in-game global prefab, as a level load makes it.</summary>
+		public static void Managers()
+		{
+			if (!s_managersMade)
+			{
+				var global = new UnityEngine.GameObject("GameState globals");
+				global.SetActive(false);
+				Type.GetType("Scenes, Player", true).GetMethod("AddGlobal").Invoke(null, new object[] { global });
+				global.AddComponent<Game.WorldTime>();
+				global.SetActive(true);
+				var hud = (UnityEngine.GameObject)Type.GetType("Scenes, Player", true).GetMethod("MasterUI", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+				UnityEngine.PlayerLoop.ActivateAsScene(hud);
+				s_managersMade = true;
+			}
+			Game.GameUtilities.CreateInGameGlobalPrefabObject();
 		}
 
 		public static void Delete(string root)
