@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.IO;
 using Xunit;
 
 namespace Tests
@@ -34,6 +32,30 @@ namespace Tests
 			{
 				Assert.Contains("MultiSamples: 1", TestEnvironment.RunStart(root, null, "IRoll20s", "PrintMultiSamples", "MultiSamples 4"));
 				Assert.Contains("MultiSamples: 4", TestEnvironment.RunStart(root, null, "IRoll20s", "PrintMultiSamples"));
+			}
+			finally
+			{
+				TestEnvironment.Delete(root);
+			}
+		}
+
+		// A level load places the DebugPartySetup's party; a creature spawned from its placeholder prefab is found and answers the
+		// character commands by its ID.
+		[Fact]
+		public void ALevelLoadPlacesThePartyAndASpawnedCreatureAnswersTheCharacterCommands()
+		{
+			string root = TestEnvironment.NewRoot();
+			try
+			{
+				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "Eval \"CharactersInPartyCount GreaterThan 0\"",
+					"SpawnPrefabAtPoint creature_hostile 1 0 1", "FindCharacter creature", "FindObject creature",
+					"AttributeScore {creature_hostile} Might 14", "Eval \"IsDead {creature_hostile}\"", "Damage {creature_hostile} 10",
+					"Eval \"IsHealthPercentage {creature_hostile} LessThan 100\"", "KillAllEnemies", "Eval \"IsDead {creature_hostile}\"");
+				Assert.Contains("-ar_0002_vfx_test", output);
+				Assert.Contains("CharactersInPartyCount GreaterThan 0 = True", output);
+				Assert.Matches(@"Find characters named like 'creature':\s+creature_hostile\(Clone\)", output);
+				Assert.Contains("creature_hostile(Clone)' total Might score set to 14.", output);
+				Assert.Matches(@"IsDead \S+ = False[\s\S]*IsHealthPercentage \S+ LessThan 100 = True[\s\S]*IsDead \S+ = True", output);
 			}
 			finally
 			{

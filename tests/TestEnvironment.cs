@@ -5,6 +5,8 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Runtime.CompilerServices;
 
 namespace Tests
@@ -47,7 +49,8 @@ namespace Tests
 		}
 
 		/// <summary>Runs the start (the Player.dll beside the tests) as the README runs it, with the folders under this root and
-		/// the extra settings given, pipes the lines in, and answers what it printed once it ended at the end of its input.</summary>
+		/// the extra settings given, types the lines in, and answers what it printed once it ended at the end of its input. A line
+		/// may name an object's ID as {name}: it is typed once the game has printed that object with its ID (FindObject).</summary>
 		public static string RunStart(string root, IDictionary<string, string> settings, params string[] lines)
 		{
 			var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
@@ -63,17 +66,34 @@ namespace Tests
 			if (settings != null)
 				foreach (var pair in settings)
 					info.Environment[pair.Key] = pair.Value;
+			var output = new StringBuilder();
+			Func<string> printed = () => { lock (output) return output.ToString(); };
 			using (Process player = Process.Start(info))
 			{
+				var ended = new System.Threading.ManualResetEventSlim();
 				player.ErrorDataReceived += (s, e) => { };
+				player.OutputDataReceived += (s, e) => { if (e.Data == null) ended.Set(); else lock (output) output.AppendLine(e.Data); };
 				player.BeginErrorReadLine();
+				player.BeginOutputReadLine();
+				var clock = Stopwatch.StartNew();
 				foreach (string line in lines)
-					player.StandardInput.WriteLine(line);
+				{
+					string typed = line;
+					Match name = Regex.Match(line, @"\{(\w+)\}");
+					if (name.Success)
+					{
+						Regex printedID = new Regex(Regex.Escape(name.Groups[1].Value) + @"\S* \(([0-9a-f-]{36})\)");
+						while (!printedID.IsMatch(printed()) && clock.Elapsed < TimeSpan.FromMinutes(5) && !player.HasExited)
+							System.Threading.Thread.Sleep(50);
+						Xunit.Assert.Matches(printedID, printed());
+						typed = line.Replace(name.Value, printedID.Match(printed()).Groups[1].Value);
+					}
+					player.StandardInput.WriteLine(typed);
+				}
 				player.StandardInput.Close();
-				var read = player.StandardOutput.ReadToEndAsync();
-				Xunit.Assert.True(read.Wait(TimeSpan.FromMinutes(5)) && player.WaitForExit(60000), "the start did not end at the end of its input");
+				Xunit.Assert.True(ended.Wait(TimeSpan.FromMinutes(5)) && player.WaitForExit(60000), "the start did not end at the end of its input");
 				Xunit.Assert.Equal(0, player.ExitCode);
-				return read.Result;
+				return printed();
 			}
 		}
 
