@@ -45,14 +45,6 @@ namespace Tests
 			}
 		}
 
-		// A character made from its placeholder prefab as the game loads one, then instantiated (ResourceManager.InstantiateObject
-		// would leave it in the inactive temporary container, as no level's root is loaded here to take it).
-		private static CharacterStats Character(string prefabName)
-		{
-			GameObject prefab = (GameObject)ResourceManager.LoadAsset(prefabName, AssetBundleHint.Characters);
-			return Object.Instantiate(prefab).GetComponent<CharacterStats>();
-		}
-
 		private static DamageInfo Hit(CharacterStats attacker, CharacterStats target)
 		{
 			return new DamageInfo(target.gameObject, 6f, null) { Attacker = attacker.gameObject, DamageType = DamageType.Raw, AttackIsHostile = true };
@@ -63,7 +55,8 @@ namespace Tests
 		{
 			LoadData();
 			TestEnvironment.Managers();
-			CharacterStats attacker = Character("player"), target = Character("creature_hostile");
+			CharacterStats attacker = TestEnvironment.Character("player").GetComponent<CharacterStats>();
+			CharacterStats target = TestEnvironment.Character("creature_hostile").GetComponent<CharacterStats>();
 			try
 			{
 				PlayerLoop.RunFrame(0.1f);

@@ -118,6 +118,14 @@ namespace Tests
 			Game.GameUtilities.CreateInGameGlobalPrefabObject();
 		}
 
+		/// <summary>A character made from its placeholder prefab as the game loads one, then instantiated (ResourceManager.InstantiateObject
+		/// would leave it in the inactive temporary container, as no level's root is loaded here to take it).</summary>
+		public static UnityEngine.GameObject Character(string prefabName)
+		{
+			var prefab = (UnityEngine.GameObject)Game.ResourceManager.LoadAsset(prefabName, Game.AssetBundleHint.Characters);
+			return UnityEngine.Object.Instantiate(prefab);
+		}
+
 		public static void Delete(string root)
 		{
 			try { if (Directory.Exists(root)) Directory.Delete(root, true); }

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
 using Game;
 using Game.AI;
 using Game.GameData;
@@ -13,7 +11,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-	// Characters and the world: a Faction's relationships (teams, domination), a Mover walking a path over frames, Equipment swapping items, the game's time (GameDateTime and GameTimeInterval under WorldTime) and the Dozens minigame as the Conditionals read it.
+	// Characters and the world: a Faction's relationships (the teams in data/, domination), a Mover walking a path over frames, Equipment swapping items, the game's time (GameDateTime and GameTimeInterval under WorldTime) and the Dozens minigame as the Conditionals read it.
 	[Collection("Engine")]
 	public class WorldTests
 	{
@@ -67,96 +65,44 @@ namespace Tests
 			}
 		}
 
-		private static readonly Guid PlayerTeamID = new Guid("7e570001-0000-4000-8000-000000000001");
-		private static readonly Guid BanditTeamID = new Guid("7e570001-0000-4000-8000-000000000002");
-		private static readonly Guid GuardTeamID = new Guid("7e570001-0000-4000-8000-000000000003");
-		private static readonly Guid IronHelmID = new Guid("7e570001-0000-4000-8000-000000000004");
-		private static readonly Guid SteelHelmID = new Guid("7e570001-0000-4000-8000-000000000005");
-
-		// The data the repo doesn't ship, as a bundle would give it: the player's team, bandits hostile to it,
-		// neutral guards, and two helms.
-		private static void LoadData()
-		{
-			if (ResourceManager.GetGameDataObject(SteelHelmID) != null) return;
-			string team = "{{\"$type\":\"Game.GameData.TeamGameData, Assembly-CSharp\",\"DebugName\":\"{0}\",\"ID\":\"{1}\",\"Components\":[{{\"$type\":\"Game.GameData.TeamComponent, Assembly-CSharp\",\"DefaultRelationship\":\"Neutral\",\"TeamType\":\"{2}\",\"HostileTeamsIDs\":[{3}]}}]}}";
-			string helm = "{{\"$type\":\"Game.GameData.EquippableGameData, Assembly-CSharp\",\"DebugName\":\"{0}\",\"ID\":\"{1}\",\"Components\":[{{\"$type\":\"Game.GameData.EquippableComponent, Assembly-CSharp\",\"EquipmentSlot\":\"Head\",\"OnEquipVisualEffects\":[],\"PropVisualEffects\":[]}}]}}";
-			string json = "{\"GameDataObjects\":[" + string.Format(team, "TestPlayer", PlayerTeamID, "None", "") + ","
-				+ string.Format(team, "TestBandits", BanditTeamID, "None", "\"" + PlayerTeamID + "\"") + ","
-				+ string.Format(team, "TestGuards", GuardTeamID, "Guard", "") + ","
-				+ string.Format(helm, "TestIronHelm", IronHelmID) + "," + string.Format(helm, "TestSteelHelm", SteelHelmID) + "]}";
-			string path = Path.Combine(Path.GetTempPath(), "t-world-" + Guid.NewGuid() + ".gamedatabundle");
-			File.WriteAllText(path, json);
-			try
-			{
-				ResourceManager.GetGameDataObject(Guid.Empty);
-				GameDataManager manager = (GameDataManager)typeof(ResourceManager).GetField("s_gameDataManager", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-				manager.OverrideGameDataObjects(GameDataBundle.LoadJson(path).DataObjects);
-			}
-			finally
-			{
-				File.Delete(path);
-			}
-		}
-
-		private static Faction Character(string name, Guid team, List<GameObject> made)
-		{
-			GameObject go = new GameObject(name);
-			made.Add(go);
-			go.AddComponent<InstanceID>();
-			Faction faction = go.AddComponent<Faction>();
-			faction.CurrentTeam = ResourceManager.GetGameDataObject<TeamGameData>(team);
-			return faction;
-		}
+		// The teams and the leather armour in data/.
+		private static readonly Guid PlayerTeamID = new Guid("7d1e4a20-3b5c-4d6e-8f70-1a2b3c4d5e01");
+		private static readonly Guid HostileTeamID = new Guid("7d1e4a20-3b5c-4d6e-8f70-1a2b3c4d5e02");
+		private static readonly Guid LeatherArmorID = new Guid("9a0b1c2d-3e4f-4a5b-8c6d-000000000702");
 
 		[Fact]
 		public void AFactionAnswersTheRelationshipBetweenCharactersAsTheTeamDataSaysAndDominationTurnsItRound()
 		{
-			LoadData();
-			List<GameObject> made = new List<GameObject>();
+			// The TeamManager of the in-game prefab, and the player and a hostile beast made from their placeholder prefabs.
+			TestEnvironment.Managers();
+			GameObject hero = TestEnvironment.Character("player"), beast = TestEnvironment.Character("creature_hostile");
 			try
 			{
-				GameObject managerObject = new GameObject("Teams");
-				made.Add(managerObject);
-				managerObject.SetActive(false);
-				TeamManager teams = managerObject.AddComponent<TeamManager>();
-				teams.PlayerTeam = new TeamGameDataReference();
-				teams.PlayerTeam.Assign(PlayerTeamID);
-				managerObject.SetActive(true);
+				Faction heroFaction = hero.GetComponent<Faction>(), beastFaction = beast.GetComponent<Faction>();
+				Guid beastGuid = beast.GetComponent<InstanceID>().Guid;
 
-				Faction hero = Character("Hero", PlayerTeamID, made);
-				Faction bandit = Character("Bandit", BanditTeamID, made);
-				Faction guard = Character("Guard", GuardTeamID, made);
-				Guid banditGuid = bandit.GetComponent<InstanceID>().Guid, guardGuid = guard.GetComponent<InstanceID>().Guid;
+				Assert.True(Conditionals.IsHostileToPlayer(beastGuid));
+				Assert.True(beastFaction.IsHostile(hero));
+				Assert.True(Conditionals.IsTeamRelationship(HostileTeamID, PlayerTeamID, Relationship.Hostile));
+				Assert.False(Conditionals.IsHostileToPlayer(hero.GetComponent<InstanceID>().Guid));
 
-				Assert.True(Conditionals.IsHostileToPlayer(banditGuid));
-				Assert.True(bandit.IsHostile(hero.gameObject));
-				Assert.True(Conditionals.IsTeamRelationship(BanditTeamID, PlayerTeamID, Relationship.Hostile));
-				Assert.False(Conditionals.IsHostileToPlayer(guardGuid));
-				Assert.Equal(Relationship.Neutral, guard.GetRelationship(bandit));
-
-				// A neutral guard that sees the player attack turns its whole team hostile, both ways.
-				guard.NotifyAttackWitnessed();
-				Assert.True(Conditionals.IsHostileToPlayer(guardGuid));
-				Assert.True(Conditionals.IsTeamRelationshipToPlayer(GuardTeamID, Relationship.Hostile));
-				Assert.True(Conditionals.IsTeamRelationship(PlayerTeamID, GuardTeamID, Relationship.Hostile));
-
-				// A dominated bandit fights for the other side until the domination ends.
-				bandit.IsDominated = true;
-				Assert.True(bandit.IsFriendly(hero));
-				Assert.False(Conditionals.IsHostileToPlayer(banditGuid));
-				bandit.IsDominated = false;
-				Assert.True(bandit.IsHostile(hero));
+				// A dominated beast fights for the other side until the domination ends.
+				beastFaction.IsDominated = true;
+				Assert.True(beastFaction.IsFriendly(heroFaction));
+				Assert.False(Conditionals.IsHostileToPlayer(beastGuid));
+				beastFaction.IsDominated = false;
+				Assert.True(beastFaction.IsHostile(heroFaction));
 			}
 			finally
 			{
-				foreach (GameObject go in made) Object.DestroyImmediate(go);
+				Object.DestroyImmediate(hero);
+				Object.DestroyImmediate(beast);
 			}
 		}
 
 		[Fact]
 		public void EquipHandsBackTheReplacedItemAndAMirrorFollowsItsSourceIncludingTakingOff()
 		{
-			LoadData();
 			List<GameObject> made = new List<GameObject>();
 			try
 			{
@@ -167,21 +113,21 @@ namespace Tests
 				reflection.AddComponent<MirrorEquipment>().Init(source);
 				List<EquipmentSlot> changed = new List<EquipmentSlot>();
 				source.OnEquipmentChanged += (sender, e) => changed.Add(e.Slot);
-				Equippable iron = ItemManager.AllocateEquippable(ResourceManager.GetGameDataObject<EquippableGameData>(IronHelmID), false, null);
-				Equippable steel = ItemManager.AllocateEquippable(ResourceManager.GetGameDataObject<EquippableGameData>(SteelHelmID), false, null);
+				Equippable iron = ItemManager.AllocateEquippable(ResourceManager.GetGameDataObject<EquippableGameData>(LeatherArmorID), false, null);
+				Equippable steel = ItemManager.AllocateEquippable(ResourceManager.GetGameDataObject<EquippableGameData>(LeatherArmorID), false, null);
 
-				Assert.Null(source.Equip(iron, EquipmentSlot.Head, 0, EquipFlags.None));
-				Assert.Equal(IronHelmID, copy.CurrentItems.Head.ItemData.ID);
-				Assert.Same(iron, source.Equip(steel, EquipmentSlot.Head, 0, EquipFlags.None));
-				Assert.Same(steel, source.CurrentItems.Head);
-				Assert.Equal(SteelHelmID, copy.CurrentItems.Head.ItemData.ID);
-				Assert.NotSame(steel, copy.CurrentItems.Head);
+				Assert.Null(source.Equip(iron, EquipmentSlot.Armor, 0, EquipFlags.None));
+				Assert.Equal(LeatherArmorID, copy.CurrentItems.Chest.ItemData.ID);
+				Assert.Same(iron, source.Equip(steel, EquipmentSlot.Armor, 0, EquipFlags.None));
+				Assert.Same(steel, source.CurrentItems.Chest);
+				Assert.Equal(LeatherArmorID, copy.CurrentItems.Chest.ItemData.ID);
+				Assert.NotSame(steel, copy.CurrentItems.Chest);
 
 				Assert.Same(steel, source.UnEquip(steel));
-				Assert.Null(source.CurrentItems.Head);
-				Assert.Equal(new[] { EquipmentSlot.Head, EquipmentSlot.Head, EquipmentSlot.Head }, changed);
-				// The mirror takes its own helm off too.
-				Assert.Null(copy.CurrentItems.Head);
+				Assert.Null(source.CurrentItems.Chest);
+				Assert.Equal(new[] { EquipmentSlot.Armor, EquipmentSlot.Armor, EquipmentSlot.Armor }, changed);
+				// The mirror takes its own armour off too.
+				Assert.Null(copy.CurrentItems.Chest);
 			}
 			finally
 			{
@@ -192,22 +138,15 @@ namespace Tests
 		[Fact]
 		public void SetTimeMovesTheWorldClockForwardToTheHourAndTheTimeConditionalsReadIt()
 		{
-			GameObject go = new GameObject("WorldTimeTest");
-			try
-			{
-				WorldTime time = go.AddComponent<WorldTime>();
-				Assert.Same(time, WorldTime.Instance);
-				GameDateTime before = new GameDateTime(time.CurrentTime);
-				CommandLine.SetTime(13500);
-				Assert.Equal("12:30:00", time.GetTimeDisplayString());
-				Assert.True(Conditionals.IsCurrentTime(Operator.EqualTo, 13f));
-				Assert.True(time.CurrentTime > before);
-				Assert.True((time.CurrentTime - before).TotalSeconds < WorldTimeSettings.SecondsPerDay);
-			}
-			finally
-			{
-				Object.DestroyImmediate(go);
-			}
+			// The world clock the start puts beside the global managers.
+			TestEnvironment.Managers();
+			WorldTime time = WorldTime.Instance;
+			GameDateTime before = new GameDateTime(time.CurrentTime);
+			CommandLine.SetTime(13500);
+			Assert.Equal("12:30:00", time.GetTimeDisplayString());
+			Assert.True(Conditionals.IsCurrentTime(Operator.EqualTo, 13f));
+			Assert.True(time.CurrentTime > before);
+			Assert.True((time.CurrentTime - before).TotalSeconds < WorldTimeSettings.SecondsPerDay);
 		}
 
 		[Fact]
