@@ -7,7 +7,8 @@ using Xunit;
 
 namespace Tests
 {
-	// The HUD's window system: windows open, close and suspend through UIWindowManager; message boxes answer their opener.
+	// The HUD's window system, as the start builds the HUD: windows open, close and suspend through its UIWindowManager; message
+	// boxes made from its message-box prefab answer their opener.
 	[Collection("Engine")]
 	public class UIWindowTests : IDisposable
 	{
@@ -16,8 +17,10 @@ namespace Tests
 
 		public UIWindowTests()
 		{
+			TestEnvironment.Managers();
+			m_manager = UIWindowManager.Instance;
 			m_root = new GameObject("t-flow windows");
-			m_manager = m_root.AddComponent<UIWindowManager>();
+			m_root.transform.SetParent(m_manager.transform, false);
 		}
 
 		public void Dispose()
@@ -65,13 +68,6 @@ namespace Tests
 		[Fact]
 		public void AMessageBoxHandsThePlayersAnswerToItsOpener()
 		{
-			var prefab = new GameObject("MessageBox prefab");
-			prefab.transform.SetParent(m_root.transform, false);
-			UIMessageBox template = prefab.AddComponent<UIMessageBox>();
-			template.NegativeButton = new GameObject("No").AddComponent<UIMultiSpriteImageButton>();
-			template.NegativeButton.transform.SetParent(prefab.transform, false);
-			m_manager.MessageBoxPrefab = template;
-
 			UIMessageBox.Result? answer = null;
 			UIMessageBox box = UIWindowManager.ShowMessageBox(UIMessageBox.ButtonStyle.YesNo, "Title", "Text");
 			box.OnDialogEnd = (result, sender) => answer = result;
