@@ -56,6 +56,8 @@ static class Scenes
 		Persistence persistence = go.GetComponent<Persistence>();
 		persistence.IsGlobalObject = true;
 		persistence.IsNativeSceneObject = false;
+		// The audio manager's serialized settings reference, which the scene file holds: the AudioManagerSettings in data/.
+		go.GetComponent<GameAudioManager>().settingsData.ID = new Guid("5b0e2d61-7a3c-4f19-9c2e-1d4a6b8c0e10");
 	}
 
 	// The HUD: a UI root holding the in-game UI managers and the windows that commands open. It is kept across scene loads, as
@@ -63,7 +65,7 @@ static class Scenes
 	static GameObject MasterUI()
 	{
 		GameObject root = Make("MasterUI", typeof(UIRoot), typeof(InGameUIManager), typeof(InGameUILayout), typeof(UIWindowManager),
-			typeof(InGameHUD), typeof(UILoadingScreen), typeof(FadeManager), typeof(UIDebug), typeof(UIGlobalColor), typeof(UIAtlasManager));
+			typeof(InGameHUD), typeof(UILoadingScreen), typeof(FadeManager), typeof(UIDebug), typeof(UIAtlasManager), typeof(UIGlobalColor));
 		foreach (Type window in new[] { typeof(UITutorialBox), typeof(UIPartyManager) })
 			Child(root, Make(window.Name, window));
 		// The HUD's marker prefabs carry the marker that each party member looks up on its copy.
@@ -102,7 +104,7 @@ static class Scenes
 	}
 
 	// A manager's serialized references to its own objects and widgets, which the scene file would fill, each point at a blank
-	// child object (with the component the field names): no art, no text. A child that is one of the game's own UI parts gets its
+	// child object (with the component the field names): no art, no text. A child that is one of the game's own parts (Game, Game.UI) gets its
 	// own references the same way, two levels down at most.
 	static void Placeholders(Component c, int depth = 0)
 	{
@@ -118,7 +120,9 @@ static class Scenes
 				var child = new GameObject(f.Name);
 				child.transform.SetParent(c.transform, false);
 				f.SetValue(c, ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : child.AddComponent(ft));
-				if (depth < 2 && ft.Assembly == typeof(GameState).Assembly && ft.Namespace == "Game.UI") Placeholders((Component)f.GetValue(c), depth + 1);
+				// The movie widget plays through the video player that its object carries.
+				if (ft == typeof(MiniMovieManager)) child.AddComponent<UnityEngine.Video.VideoPlayer>();
+				if (depth < 2 && ft.Assembly == typeof(GameState).Assembly && (ft.Namespace == "Game.UI" || ft.Namespace == "Game")) Placeholders((Component)f.GetValue(c), depth + 1);
 			}
 	}
 
