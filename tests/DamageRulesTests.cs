@@ -45,20 +45,6 @@ namespace Tests
 			}
 		}
 
-		// A character as its prefab carries it.
-		private static CharacterStats Character(string name)
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			go.AddComponent<InstanceID>();
-			go.AddComponent<Faction>();
-			go.AddComponent<StatusEffectManager>();
-			CharacterStats stats = go.AddComponent<CharacterStats>();
-			go.AddComponent<Health>();
-			go.SetActive(true);
-			return stats;
-		}
-
 		private static DamageInfo Hit(CharacterStats attacker, CharacterStats target)
 		{
 			return new DamageInfo(target.gameObject, 6f, null) { Attacker = attacker.gameObject, DamageType = DamageType.Raw, AttackIsHostile = true };
@@ -68,19 +54,9 @@ namespace Tests
 		public void AShieldWearsDownOverTwoHitsAndTheAttackersDealtDamageEffectLandsOnTheAttacker()
 		{
 			LoadData();
-			// The managers the scenes hold.
-			GameObject managers = new GameObject("Managers");
-			managers.AddComponent<PartyManager>();
-			managers.AddComponent<GlobalAudioManager>();
-			managers.AddComponent<TacticalModeManager>();
-			managers.AddComponent<WorldTime>();
-			managers.AddComponent<CharacterObjectManager>();
-			managers.AddComponent<Game.UI.UIAtlasManager>();
-			new StatusEffectAudioManager();
-			GameObject player = new GameObject("Player");
-			player.SetActive(false);
-			GameState.PlayerCharacter = player.AddComponent<Player>();
-			CharacterStats attacker = Character("Attacker"), target = Character("Target");
+			TestEnvironment.Managers();
+			CharacterStats attacker = TestEnvironment.Character("player").GetComponent<CharacterStats>();
+			CharacterStats target = TestEnvironment.Character("creature_hostile").GetComponent<CharacterStats>();
 			try
 			{
 				PlayerLoop.RunFrame(0.1f);
@@ -99,9 +75,6 @@ namespace Tests
 			{
 				Object.DestroyImmediate(attacker.gameObject);
 				Object.DestroyImmediate(target.gameObject);
-				Object.DestroyImmediate(managers);
-				Object.DestroyImmediate(GameState.PlayerCharacter.gameObject);
-				GameState.PlayerCharacter = null;
 			}
 		}
 	}

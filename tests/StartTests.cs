@@ -1,6 +1,3 @@
-using System;
-using System.Diagnostics;
-using System.IO;
 using Xunit;
 
 namespace Tests
@@ -12,37 +9,53 @@ namespace Tests
 		public void BootsToTheMainMenuAnswersTypedCommandsAndEndsAtEndOfInput()
 		{
 			string root = TestEnvironment.NewRoot();
-			var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
-			{
-				RedirectStandardInput = true,
-				RedirectStandardOutput = true,
-				RedirectStandardError = true,
-				UseShellExecute = false,
-			};
-			info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Player.dll"));
-			foreach (var pair in TestEnvironment.Folders(root))
-				info.Environment[pair.Key] = pair.Value;
 			try
 			{
-				using (Process player = Process.Start(info))
-				{
-					player.ErrorDataReceived += (s, e) => { };
-					player.BeginErrorReadLine();
-					player.StandardInput.WriteLine("PrintLoadedLevels");
-					player.StandardInput.WriteLine("IRoll20s");
-					player.StandardInput.WriteLine("PrintLoadedLevels");
-					player.StandardInput.WriteLine("Eval \"HasPackage LAX1\"");
-					player.StandardInput.WriteLine("NoSuchCommand");
-					player.StandardInput.Close();
-					var read = player.StandardOutput.ReadToEndAsync();
-					Assert.True(read.Wait(TimeSpan.FromMinutes(5)) && player.WaitForExit(60000), "the start did not end at the end of its input");
-					Assert.Equal(0, player.ExitCode);
-					string output = read.Result;
-					Assert.Contains("'PrintLoadedLevels' is a cheat", output);
-					Assert.Contains("-MainMenu", output);
-					Assert.Contains("HasPackage LAX1 = False", output);
-					Assert.Contains("Unknown command 'NoSuchCommand'.", output);
-				}
+				string output = TestEnvironment.RunStart(root, null, "PrintLoadedLevels", "IRoll20s", "PrintLoadedLevels", "Eval \"HasPackage LAX1\"", "NoSuchCommand");
+				Assert.Contains("'PrintLoadedLevels' is a cheat", output);
+				Assert.Contains("-MainMenu", output);
+				Assert.Contains("HasPackage LAX1 = False", output);
+				Assert.Contains("Unknown command 'NoSuchCommand'.", output);
+			}
+			finally
+			{
+				TestEnvironment.Delete(root);
+			}
+		}
+
+		// Options the player sets are saved to the preferences and in force at the next start with the same folders.
+		[Fact]
+		public void AnOptionSetInOneStartIsInForceInTheNext()
+		{
+			string root = TestEnvironment.NewRoot();
+			try
+			{
+				Assert.Contains("MultiSamples: 1", TestEnvironment.RunStart(root, null, "IRoll20s", "PrintMultiSamples", "MultiSamples 4"));
+				Assert.Contains("MultiSamples: 4", TestEnvironment.RunStart(root, null, "IRoll20s", "PrintMultiSamples"));
+			}
+			finally
+			{
+				TestEnvironment.Delete(root);
+			}
+		}
+
+		// A level load places the DebugPartySetup's party; a creature spawned from its placeholder prefab is found and answers the
+		// character commands by its ID.
+		[Fact]
+		public void ALevelLoadPlacesThePartyAndASpawnedCreatureAnswersTheCharacterCommands()
+		{
+			string root = TestEnvironment.NewRoot();
+			try
+			{
+				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "Eval \"CharactersInPartyCount GreaterThan 0\"",
+					"SpawnPrefabAtPoint creature_hostile 1 0 1", "FindCharacter creature", "FindObject creature",
+					"AttributeScore {creature_hostile} Might 14", "Eval \"IsDead {creature_hostile}\"", "Damage {creature_hostile} 10",
+					"Eval \"IsHealthPercentage {creature_hostile} LessThan 100\"", "KillAllEnemies", "Eval \"IsDead {creature_hostile}\"");
+				Assert.Contains("-ar_0002_vfx_test", output);
+				Assert.Contains("CharactersInPartyCount GreaterThan 0 = True", output);
+				Assert.Matches(@"Find characters named like 'creature':\s+creature_hostile\(Clone\)", output);
+				Assert.Contains("creature_hostile(Clone)' total Might score set to 14.", output);
+				Assert.Matches(@"IsDead \S+ = False[\s\S]*IsHealthPercentage \S+ LessThan 100 = True[\s\S]*IsDead \S+ = True", output);
 			}
 			finally
 			{

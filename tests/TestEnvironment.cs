@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Runtime.CompilerServices;
 
 namespace Tests
@@ -42,6 +46,84 @@ namespace Tests
 				["HOME"] = Path.Combine(root, "home"),
 				["XDG_CONFIG_HOME"] = Path.Combine(root, "config"),
 			};
+		}
+
+		/// <summary>Runs the start (the Player.dll beside the tests) as the README runs it, with the folders under this root and
+		/// the extra settings given, types the lines in, and answers what it printed once it ended at the end of its input. A line
+		/// may name an object's ID as {name}: it is typed once the game has printed that object with its ID (FindObject).</summary>
+		public static string RunStart(string root, IDictionary<string, string> settings, params string[] lines)
+		{
+			var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
+			{
+				RedirectStandardInput = true,
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+				UseShellExecute = false,
+			};
+			info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Player.dll"));
+			foreach (var pair in Folders(root))
+				info.Environment[pair.Key] = pair.Value;
+			if (settings != null)
+				foreach (var pair in settings)
+					info.Environment[pair.Key] = pair.Value;
+			var output = new StringBuilder();
+			Func<string> printed = () => { lock (output) return output.ToString(); };
+			using (Process player = Process.Start(info))
+			{
+				var ended = new System.Threading.ManualResetEventSlim();
+				player.ErrorDataReceived += (s, e) => { };
+				player.OutputDataReceived += (s, e) => { if (e.Data == null) ended.Set(); else lock (output) output.AppendLine(e.Data); };
+				player.BeginErrorReadLine();
+				player.BeginOutputReadLine();
+				var clock = Stopwatch.StartNew();
+				foreach (string line in lines)
+				{
+					string typed = line;
+					Match name = Regex.Match(line, @"\{(\w+)\}");
+					if (name.Success)
+					{
+						Regex printedID = new Regex(Regex.Escape(name.Groups[1].Value) + @"\S* \(([0-9a-f-]{36})\)");
+						while (!printedID.IsMatch(printed()) && clock.Elapsed < TimeSpan.FromMinutes(5) && !player.HasExited)
+							System.Threading.Thread.Sleep(50);
+						Xunit.Assert.Matches(printedID, printed());
+						typed = line.Replace(name.Value, printedID.Match(printed()).Groups[1].Value);
+					}
+					player.StandardInput.WriteLine(typed);
+				}
+				player.StandardInput.Close();
+				Xunit.Assert.True(ended.Wait(TimeSpan.FromMinutes(5)) && player.WaitForExit(60000), "the start did not end at the end of its input");
+				Xunit.Assert.Equal(0, player.ExitCode);
+				return printed();
+			}
+		}
+
+		private static bool s_managersMade;
+
+		/// <summary>The game's managers as the program makes them, once in this process: the global ones that the start puts on
+		/// GameState's object (player/Scenes.cs) with the world clock beside them, the HUD's that the start builds when the game loads
+		/// its scene, and the in-game ones of the in-game global prefab, as a level load makes it.</summary>
+		public static void Managers()
+		{
+			if (!s_managersMade)
+			{
+				var global = new UnityEngine.GameObject("GameState globals");
+				global.SetActive(false);
+				Type.GetType("Scenes, Player", true).GetMethod("AddGlobal").Invoke(null, new object[] { global });
+				global.AddComponent<Game.WorldTime>();
+				global.SetActive(true);
+				var hud = (UnityEngine.GameObject)Type.GetType("Scenes, Player", true).GetMethod("MasterUI", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+				UnityEngine.PlayerLoop.ActivateAsScene(hud);
+				s_managersMade = true;
+			}
+			Game.GameUtilities.CreateInGameGlobalPrefabObject();
+		}
+
+		/// <summary>A character made from its placeholder prefab as the game loads one, then instantiated (ResourceManager.InstantiateObject
+		/// would leave it in the inactive temporary container, as no level's root is loaded here to take it).</summary>
+		public static UnityEngine.GameObject Character(string prefabName)
+		{
+			var prefab = (UnityEngine.GameObject)Game.ResourceManager.LoadAsset(prefabName, Game.AssetBundleHint.Characters);
+			return UnityEngine.Object.Instantiate(prefab);
 		}
 
 		public static void Delete(string root)
