@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace Tests
@@ -56,6 +57,27 @@ namespace Tests
 				Assert.Matches(@"Find characters named like 'creature':\s+creature_hostile\(Clone\)", output);
 				Assert.Contains("creature_hostile(Clone)' total Might score set to 14.", output);
 				Assert.Matches(@"IsDead \S+ = False[\s\S]*IsHealthPercentage \S+ LessThan 100 = True[\s\S]*IsDead \S+ = True", output);
+			}
+			finally
+			{
+				TestEnvironment.Delete(root);
+			}
+		}
+
+		// The quick-save and quick-load keys (F5 and F9 by default) save the game in its level and bring back the money and the
+		// party that it held.
+		[Fact]
+		public void TheQuickLoadKeyBringsBackTheGameTheQuickSaveKeySaved()
+		{
+			string root = TestEnvironment.NewRoot();
+			try
+			{
+				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "GiveMoney 50", "KeyPress F5", "GiveMoney 25",
+					"Eval \"HasMoneyPlayer EqualTo 75\"", "wait:HasMoneyPlayer EqualTo 75 = True", "KeyPress F9", "wait:-- Finalize Level Load",
+					"Eval \"HasMoneyPlayer EqualTo 50\"", "Eval \"CharactersInPartyCount GreaterThan 0\"");
+				Assert.Contains("HasMoneyPlayer EqualTo 50 = True", output);
+				Assert.Contains("CharactersInPartyCount GreaterThan 0 = True", output);
+				Assert.Single(Directory.GetFiles(TestEnvironment.Folders(root)["XDG_DATA_HOME"], "*quicksave.savegame", SearchOption.AllDirectories));
 			}
 			finally
 			{

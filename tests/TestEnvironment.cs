@@ -50,7 +50,8 @@ namespace Tests
 
 		/// <summary>Runs the start (the Player.dll beside the tests) as the README runs it, with the folders under this root and
 		/// the extra settings given, types the lines in, and answers what it printed once it ended at the end of its input. A line
-		/// may name an object's ID as {name}: it is typed once the game has printed that object with its ID (FindObject).</summary>
+		/// may name an object's ID as {name}: it is typed once the game has printed that object with its ID (FindObject). A line
+		/// "wait:text" is not typed: the next lines wait until the game has printed that text since the last such wait.</summary>
 		public static string RunStart(string root, IDictionary<string, string> settings, params string[] lines)
 		{
 			var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
@@ -76,8 +77,18 @@ namespace Tests
 				player.BeginErrorReadLine();
 				player.BeginOutputReadLine();
 				var clock = Stopwatch.StartNew();
+				int mark = 0;
 				foreach (string line in lines)
 				{
+					if (line.StartsWith("wait:"))
+					{
+						while (printed().IndexOf(line.Substring(5), mark, StringComparison.Ordinal) < 0 && clock.Elapsed < TimeSpan.FromMinutes(5) && !player.HasExited)
+							System.Threading.Thread.Sleep(50);
+						int at = printed().IndexOf(line.Substring(5), mark, StringComparison.Ordinal);
+						Xunit.Assert.True(at >= 0, "the game did not print '" + line.Substring(5) + "': " + printed());
+						mark = at + line.Length - 5;
+						continue;
+					}
 					string typed = line;
 					Match name = Regex.Match(line, @"\{(\w+)\}");
 					if (name.Success)
