@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
@@ -51,12 +52,16 @@ namespace Tests
 				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "Eval \"CharactersInPartyCount GreaterThan 0\"",
 					"SpawnPrefabAtPoint creature_hostile 1 0 1", "FindCharacter creature", "FindObject creature",
 					"AttributeScore {creature_hostile} Might 14", "Eval \"IsDead {creature_hostile}\"", "Damage {creature_hostile} 10",
-					"Eval \"IsHealthPercentage {creature_hostile} LessThan 100\"", "KillAllEnemies", "Eval \"IsDead {creature_hostile}\"");
+					"Eval \"IsHealthPercentage {creature_hostile} LessThan 100\"", "KillAllEnemies", "Eval \"IsDead {creature_hostile}\"", "SetForceCombat true", "Eval IsInCombat", "SetForceCombat false");
 				Assert.Contains("-ar_0002_vfx_test", output);
 				Assert.Contains("CharactersInPartyCount GreaterThan 0 = True", output);
 				Assert.Matches(@"Find characters named like 'creature':\s+creature_hostile\(Clone\)", output);
 				Assert.Contains("creature_hostile(Clone)' total Might score set to 14.", output);
 				Assert.Matches(@"IsDead \S+ = False[\s\S]*IsHealthPercentage \S+ LessThan 100 = True[\s\S]*IsDead \S+ = True", output);
+				// The new game's start-party batch runs to its end; forced combat, which auto-pauses on the main camera, throws nothing.
+				Assert.DoesNotContain("is a cheat", output);
+				Assert.Contains("forced_combat_mode is now OFF", output);
+				Assert.DoesNotContain("Exception", output);
 			}
 			finally
 			{
@@ -74,9 +79,11 @@ namespace Tests
 			{
 				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "GiveMoney 50", "KeyPress F5", "GiveMoney 25",
 					"Eval \"HasMoneyPlayer EqualTo 75\"", "wait:HasMoneyPlayer EqualTo 75 = True", "KeyPress F9", "wait:-- Finalize Level Load",
-					"Eval \"HasMoneyPlayer EqualTo 50\"", "Eval \"CharactersInPartyCount GreaterThan 0\"");
+					"Eval \"HasMoneyPlayer EqualTo 50\"", "Eval \"CharactersInPartyCount GreaterThan 0\"", "FindObject player");
 				Assert.Contains("HasMoneyPlayer EqualTo 50 = True", output);
 				Assert.Contains("CharactersInPartyCount GreaterThan 0 = True", output);
+				// The loaded game's player replaces the one in play: one player, not two.
+				Assert.Single(Regex.Matches(output.Substring(output.LastIndexOf("named like 'player'")), @"player\(Clone\) \("));
 				Assert.Single(Directory.GetFiles(TestEnvironment.Folders(root)["XDG_DATA_HOME"], "*quicksave.savegame", SearchOption.AllDirectories));
 			}
 			finally

@@ -121,6 +121,7 @@ public partial class GameState
         Debug.Log("\n");
         Debug.Log("------- LOAD TO MAIN MENU --------\n\n");
         global::Game.UI.UIMainMenuManager.s_ReturningToMainMenuFromError = true;
+        SaveLoadManager.WaitUntilSafeToSaveLoad();
         Instance.Reset(ResetStyle.FrontEnd);
         RootObjectContainer.GetRootObjectContainer(RootObjectContainer.ContainerType.CrossScene).DeletedAllObjectsInContainer();
         SceneLoadManager.Instance.LoadScene("MainMenu", SceneLoadMode.NonAdditive);
@@ -132,6 +133,7 @@ public partial class GameState
     public static void LoadGame(string filename)
     {
         Instance.Reset(ResetStyle.LoadedGame);
+        RootObjectContainer.GetRootObjectContainer(RootObjectContainer.ContainerType.CrossScene).DeletedAllObjectsInContainer();
         SaveGameMetadata metadata = SaveLoadManager.LoadSaveFileFromDisk(filename);
         if (metadata == null) { return; }
         LoadedGame = true;

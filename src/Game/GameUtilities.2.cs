@@ -222,7 +222,7 @@ namespace Game
 			typeof(PartyManager), typeof(ReputationManager), typeof(TimeController), typeof(WeatherManager), typeof(AIScheduleManager),
 			typeof(ShipManager), typeof(ShipCrewManager), typeof(ShipDuelManager), typeof(TacticalModeManager), typeof(RandomEncounterManager),
 			typeof(SevereInjuryManager), typeof(FormationManager), typeof(QuestManager), typeof(ChatterManager),
-			typeof(BestiaryManager), typeof(JournalBiographyManager), typeof(TutorialManager), typeof(CameraControl), typeof(FogOfWar),
+			typeof(BestiaryManager), typeof(JournalBiographyManager), typeof(TutorialManager), typeof(FogOfWar),
 			typeof(PathFindingManager), typeof(ZoneManager), typeof(TeamManager), typeof(GrimoireCollectionManager), typeof(CharacterObjectManager),
 		};
 
@@ -240,6 +240,15 @@ namespace Game
 			// Its TeamManager names the player's team: the team of the player's placeholder prefab in data/.
 			go.GetComponent<TeamManager>().PlayerTeam = new TeamGameDataReference();
 			go.GetComponent<TeamManager>().PlayerTeam.Assign(new Guid("7d1e4a20-3b5c-4d6e-8f70-1a2b3c4d5e01"));
+			// The main camera, which carries the game's camera control: placed above the ground and looking down on it.
+			var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+			camera.transform.SetParent(go.transform, false);
+			camera.transform.position = new Vector3(0f, 20f, -20f);
+			camera.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
+			camera.AddComponent<Camera>();
+			camera.AddComponent<OnyxMainCamera>();
+			camera.AddComponent<CameraControl>();
+			camera.AddComponent<SmartCamera>();
 			Persistence persistence = go.AddComponent<Persistence>();
 			persistence.IsGlobalObject = true;
 			persistence.IsNativeSceneObject = false;
