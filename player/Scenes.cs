@@ -65,7 +65,7 @@ static class Scenes
 	static GameObject MasterUI()
 	{
 		GameObject root = Make("MasterUI", typeof(UIRoot), typeof(InGameUIManager), typeof(InGameUILayout), typeof(UIWindowManager),
-			typeof(InGameHUD), typeof(UILoadingScreen), typeof(FadeManager), typeof(UIDebug), typeof(UIAtlasManager), typeof(UIGlobalColor));
+			typeof(InGameHUD), typeof(UILoadingScreen), typeof(FadeManager), typeof(UIAtlasManager), typeof(UIGlobalColor));
 		foreach (Type window in new[] { typeof(UITutorialBox), typeof(UIPartyManager) })
 			Child(root, Make(window.Name, window));
 		// The HUD's marker prefabs carry the marker that each party member looks up on its copy.
@@ -79,6 +79,19 @@ static class Scenes
 			Placeholders(column.RootPopulatedObject.AddComponent<UIPartyManagementIcon>());
 			column.RootPopulatedObject.GetComponent<UIPartyManagementIcon>().isRoster = column == party.Roster;
 		}
+		// The windows and pop-ups that inventory, crafting, store, tutorial, achievement and character creation jobs reach by Instance.
+		foreach (Type window in new[] { typeof(UIInventoryManager), typeof(UILootManager), typeof(UICharacterSheetManager), typeof(UICraftingManager),
+			typeof(UIEnchantingManager), typeof(UIStoreManager), typeof(UISaveLoadManager), typeof(UIOptionsManager), typeof(UIAchievementNotification) })
+			Child(root, Make(window.Name, window));
+		// The tutorial notification panel lays out by the anchor on its object; its grid clones a row that carries the row's part.
+		UITutorialNotificationManager tutorials = Child(root, Make("UITutorialNotificationManager", typeof(UIAnchor), typeof(UITutorialNotificationManager))).GetComponent<UITutorialNotificationManager>();
+		Placeholders(tutorials.TutorialGrid.RootPopulatedObject.AddComponent<UITutorialNotificationGridItem>());
+		// The character creation window: a companion made in it, or a player exported as one, takes the player's placeholder prefab.
+		// Nothing reads its attributes step, whose blank placeholder would wake a chain of blank steps: it is left out.
+		UICharacterCreationManager creation = Make("UICharacterCreationManager", typeof(UICharacterCreationManager)).GetComponent<UICharacterCreationManager>();
+		creation.NewCompanionPrefabString = "prefabs/characters/player";
+		UnityEngine.Object.DestroyImmediate(creation.AttributesController.gameObject);
+		Child(root, creation.gameObject);
 		GameState.PersistAcrossSceneLoadsUntracked(root);
 		return root;
 	}
