@@ -240,6 +240,8 @@ namespace Game
 			// Its TeamManager names the player's team: the team of the player's placeholder prefab in data/.
 			go.GetComponent<TeamManager>().PlayerTeam = new TeamGameDataReference();
 			go.GetComponent<TeamManager>().PlayerTeam.Assign(new Guid("7d1e4a20-3b5c-4d6e-8f70-1a2b3c4d5e01"));
+			// Its TutorialManager lists the tutorials that game events may trigger: those of the data.
+			ResourceManager.GetGameDataObjects(go.GetComponent<TutorialManager>().Tutorials);
 			Persistence persistence = go.AddComponent<Persistence>();
 			persistence.IsGlobalObject = true;
 			persistence.IsNativeSceneObject = false;
