@@ -251,7 +251,7 @@ namespace Game
         {
             return Allocate<PreparingToActParams>(AIBehaviorType.PreparingToAct, p =>
             {
-                p.Owner = owner; p.ForcedAction = action; p.IsAttackingParty = isAttackingParty;
+                p.Owner = owner; p.ForcedAction = action; p.CurrentAction = action; p.IsAttackingParty = isAttackingParty;
                 if (forceTarget && action != null && action.GetTarget() != null) p.ForcedHostileTarget = action.GetTarget().GetComponent<Faction>();
             });
         }

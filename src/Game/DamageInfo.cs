@@ -166,7 +166,7 @@ namespace Game
         /// <summary>Scales the damage by the outcome of the roll: nothing on a miss, less on a graze, more on a crit.</summary>
         public void ApplyHitTypeDamageMultiplier(StatBreakdown breakdown = null)
         {
-            DamageAmount.Multiply(StatBreakdown.AddMultiplicativeBonus(breakdown, GetHitTypeDamageMultiplier(), (IDisplayName)null));
+            DamageAmount.Multiply(StatBreakdown.AddMultiplicativeBonus(breakdown, GetHitTypeDamageMultiplier(), GuiStringTable.GetHitTypeString(HitType)));
         }
 
         /// <summary>The damage this hit would do to an amount rolled elsewhere.</summary>

@@ -112,11 +112,13 @@ namespace Game
         {
             base.OnyxEnable();
             if (!ActiveFactionComponents.Contains(this)) ActiveFactionComponents.Add(this);
+            if (RangeManager.Instance != null) RangeManager.Instance.SetFactions(ActiveFactionComponents);
         }
 
         protected override void OnyxDisable()
         {
             ActiveFactionComponents.Remove(this);
+            if (RangeManager.Instance != null) RangeManager.Instance.SetFactions(ActiveFactionComponents);
             base.OnyxDisable();
         }
 

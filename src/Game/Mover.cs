@@ -124,6 +124,7 @@ namespace Game
         {
             base.OnEnable();
             if (!Movers.Contains(this)) Movers.Add(this);
+            if (RangeManager.Instance != null) RangeManager.Instance.SetMovers(Movers);
             m_lastSafePosition = transform.position;
         }
 
@@ -131,6 +132,7 @@ namespace Game
         {
             base.OnDisable();
             Movers.Remove(this);
+            if (RangeManager.Instance != null) RangeManager.Instance.SetMovers(Movers);
             Stop();
         }
 

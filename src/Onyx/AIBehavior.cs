@@ -1,8 +1,8 @@
 /*
  * Runs one AI behaviour: a chart (AIBehaviorData) whose nodes are states. Entering the behaviour
  * enters its start node (node 0); each update runs the current state, and once the state is
- * finished the behaviour follows the first of the node's links whose conditionals (and the
- * target node's) hold. A finished state with no valid link waits there, re-checking its links
+ * finished (or the behaviour it pushed has popped) the behaviour follows the first of the node's
+ * links whose conditionals (and the target node's) hold. A finished state with no valid link waits there, re-checking its links
  * each frame. Nodes run their enter, update and exit scripts; the chart's behaviour script node
  * (-200) runs its scripts for the whole behaviour. The AI manager makes the state for each node.
  */
@@ -34,6 +34,7 @@ namespace Onyx
 		private const int StartNodeID = 0;
 
 		private bool m_isFirstStateUpdate;
+		private bool m_pushedBehaviorPopped;
 
 		public AIBehavior()
 		{
@@ -89,6 +90,7 @@ namespace Onyx
 		{
 			Owner = null;
 			CurrentState = null;
+			m_pushedBehaviorPopped = false;
 			HasBeenExecuted = false;
 			if (AIParams != null)
 			{
@@ -142,6 +144,7 @@ namespace Onyx
 				return;
 			}
 
+			bool isFirstUpdate = m_isFirstStateUpdate;
 			if (m_isFirstStateUpdate)
 			{
 				m_isFirstStateUpdate = false;
@@ -152,10 +155,14 @@ namespace Onyx
 				}
 			}
 
-			state.Update();
-			if (state != CurrentState)
+			// A state that finished in its first update is not updated.
+			if (!isFirstUpdate || !state.IsStateFinished)
 			{
-				return;
+				state.Update();
+				if (state != CurrentState)
+				{
+					return;
+				}
 			}
 
 			RunScripts(state.AIStateData.OnUpdateScripts);
@@ -165,14 +172,26 @@ namespace Onyx
 				RunScripts(scriptNode.OnUpdateScripts);
 			}
 
-			if (state == CurrentState && state.IsStateFinished)
+			if (state == CurrentState && (state.IsStateFinished || m_pushedBehaviorPopped))
 			{
+				m_pushedBehaviorPopped = false;
 				FlowChartNode next = GetNextNode(state.AIStateData);
 				if (next != null)
 				{
 					ExitCurrentState();
 					EnterNode(next);
 				}
+			}
+		}
+
+		/// <summary>
+		/// The behaviour above this one was popped: a state that pushed it follows its links.
+		/// </summary>
+		public void OnResume()
+		{
+			if (CurrentState != null && CurrentState.AIStateData != null && CurrentState.AIStateData.Component is AIPushBehaviorComponent)
+			{
+				m_pushedBehaviorPopped = true;
 			}
 		}
 
@@ -274,7 +293,12 @@ namespace Onyx
 			CurrentState = null;
 
 			AIStateData stateData = state.AIStateData;
-			state.OnExit();
+			// A state left before its first update never began, so it has nothing to end.
+			if (!m_isFirstStateUpdate)
+			{
+				state.OnExit();
+			}
+			m_isFirstStateUpdate = false;
 			if (stateData != null)
 			{
 				RunScripts(stateData.OnExitScripts);

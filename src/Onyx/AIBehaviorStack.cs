@@ -1,7 +1,7 @@
 /*
  * A character's behaviours as a stack: the bottom one is its default behaviour, the top one runs.
  * Pushing suspends the running behaviour (it resumes, where it was, when the ones above it are
- * popped); a popped behaviour is left and handed to OnBehaviorRemoved to be freed. Queued
+ * popped, and a state that pushed then follows its links); a popped behaviour is left and handed to OnBehaviorRemoved to be freed. Queued
  * behaviours wait: the first one is pushed when the running behaviour is popped, or as soon as
  * only the default behaviour is left.
  */
@@ -333,11 +333,16 @@ namespace Onyx
 			top.OnExit();
 			Removed(top);
 
-			// A behaviour that was placed below others without running starts now.
+			// A behaviour that was placed below others without running starts now; one that ran
+			// resumes.
 			AIBehavior current = CurrentBehavior;
 			if (current != null && !current.HasBeenExecuted)
 			{
 				current.OnEnter();
+			}
+			else if (current != null)
+			{
+				current.OnResume();
 			}
 		}
 

@@ -264,7 +264,7 @@ namespace Game.GameData
 			while ( jsonReader.Read() )
 			{
 				// Keep reading in values until we are done
-				if ( jsonReader.TokenType == JsonToken.String )
+				if ( jsonReader.TokenType == JsonToken.PropertyName )
 				{
 					string key = jsonReader.Value as string;
 
