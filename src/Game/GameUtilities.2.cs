@@ -220,8 +220,8 @@ namespace Game
 		static readonly Type[] s_inGameManagers =
 		{
 			typeof(PartyManager), typeof(ReputationManager), typeof(TimeController), typeof(WeatherManager), typeof(AIScheduleManager),
-			typeof(ShipManager), typeof(ShipCrewManager), typeof(ShipDuelManager), typeof(TacticalModeManager), typeof(RandomEncounterManager),
-			typeof(SevereInjuryManager), typeof(FormationManager), typeof(QuestManager), typeof(ChatterManager),
+			typeof(ShipCrewManager), typeof(ShipDuelManager), typeof(TacticalModeManager), typeof(RandomEncounterManager),
+			typeof(SevereInjuryManager), typeof(ShipManager), typeof(FormationManager), typeof(QuestManager), typeof(ChatterManager),
 			typeof(BestiaryManager), typeof(JournalBiographyManager), typeof(TutorialManager), typeof(CameraControl), typeof(FogOfWar),
 			typeof(PathFindingManager), typeof(ZoneManager), typeof(TeamManager), typeof(GrimoireCollectionManager), typeof(CharacterObjectManager),
 		};

@@ -43,14 +43,6 @@ namespace Onyx
 			return dataObject == null || dataObject.ID == Guid.Empty;
 		}
 
-		/// <summary>
-		/// True for an "Empty" stand-in (or a reference that points at nothing).
-		/// </summary>
-		public bool IsNullOrEmpty()
-		{
-			return ID == Guid.Empty;
-		}
-
 		public bool IsEmpty()
 		{
 			return ID == Guid.Empty;
@@ -97,5 +89,18 @@ namespace Onyx
 			}
 			return DataObjectType.None;
 		}
+	}
+}
+
+// Outside the namespace, as the game's other extenders are: its callers are in every namespace.
+public static class DataObjectExtender
+{
+	/// <summary>
+	/// True for null, an "Empty" stand-in, or a reference that points at nothing; callers call it on
+	/// data that may be null, as on a slot beyond its default items.
+	/// </summary>
+	public static bool IsNullOrEmpty(this Onyx.DataObject dataObject)
+	{
+		return Onyx.DataObject.IsNullOrEmpty(dataObject);
 	}
 }
