@@ -79,6 +79,8 @@ static class Scenes
 			Placeholders(column.RootPopulatedObject.AddComponent<UIPartyManagementIcon>());
 			column.RootPopulatedObject.GetComponent<UIPartyManagementIcon>().isRoster = column == party.Roster;
 		}
+		// Ship duels: the sea chase window, whose visibility the flee chance reads when the duel AI weighs fleeing.
+		Child(root, Make(nameof(UIShipPursuitManager), typeof(UIShipPursuitManager)));
 		GameState.PersistAcrossSceneLoadsUntracked(root);
 		return root;
 	}
