@@ -948,8 +948,8 @@ namespace Game
 			{
 				// This would be weird
 				Debug.LogWarning("Ship Duel AI attempted to select an action but the thread was already running.");
+				// Joined, the thread has ended: nothing is left to abort (and this runtime aborts no thread).
 				m_aiSelectActionThread.Join();
-				m_aiSelectActionThread.Abort();
 			}
 
 			ShipDuelState state = CurrentState.Clone(true);
