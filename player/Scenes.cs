@@ -92,6 +92,8 @@ static class Scenes
 		creation.NewCompanionPrefabString = "prefabs/characters/player";
 		UnityEngine.Object.DestroyImmediate(creation.AttributesController.gameObject);
 		Child(root, creation.gameObject);
+		// Ship duels: the sea chase window, whose visibility the flee chance reads when the duel AI weighs fleeing.
+		Child(root, Make(nameof(UIShipPursuitManager), typeof(UIShipPursuitManager)));
 		GameState.PersistAcrossSceneLoadsUntracked(root);
 		return root;
 	}
