@@ -22,6 +22,25 @@ namespace Tests
 			TestEnvironment.Managers();
 		}
 
+		// In a level of the start, the ship's default crew is aboard (its managers woke in turn) and the ship cheats run.
+		[Fact]
+		public void TheShipCheatsRunInALevelWithTheStartingCrewAboard()
+		{
+			string root = TestEnvironment.NewRoot();
+			try
+			{
+				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "wait:-ar_0002_vfx_test", "Eval \"IsAnyCrewCount GreaterThan 1\"",
+					"AddExperienceToActiveCrew 100", "RemovePlayerShipUpgrade Misc 0", "ClearSkies", "Eval \"IsAnyCrewCount GreaterThan 1\"");
+				Assert.Contains("IsAnyCrewCount GreaterThan 1 = True", output);
+				Assert.DoesNotContain("Exception", output);
+				Assert.DoesNotContain("' failed:", output);
+			}
+			finally
+			{
+				TestEnvironment.Delete(root);
+			}
+		}
+
 		[Fact]
 		public void AddExperienceToActiveCrewRaisesEachCrewMembersExperience()
 		{
