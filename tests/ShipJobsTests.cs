@@ -14,7 +14,7 @@ namespace Tests
 	public class ShipJobsTests
 	{
 		private static readonly Guid PirateCaptain = new Guid("e5a1c0de-5a17-4c0e-8a1f-000000000030");
-		private static readonly Guid SunnyForecast = new Guid("e5a1c0de-5a17-4c0e-8a1f-000000000050");
+		private static readonly Guid SunnyForecast = new Guid("5b0e2d61-7a3c-4f19-9c2e-1d4a6b8c0e01");
 
 		public ShipJobsTests()
 		{
