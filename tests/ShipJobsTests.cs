@@ -14,12 +14,31 @@ namespace Tests
 	public class ShipJobsTests
 	{
 		private static readonly Guid PirateCaptain = new Guid("e5a1c0de-5a17-4c0e-8a1f-000000000030");
-		private static readonly Guid SunnyForecast = new Guid("e5a1c0de-5a17-4c0e-8a1f-000000000050");
+		private static readonly Guid SunnyForecast = new Guid("5b0e2d61-7a3c-4f19-9c2e-1d4a6b8c0e01");
 
 		public ShipJobsTests()
 		{
 			// The in-game managers, whose ShipManager takes the starting ship with its default crew and upgrades.
 			TestEnvironment.Managers();
+		}
+
+		// In a level of the start, the ship's default crew is aboard (its managers woke in turn) and the ship cheats run.
+		[Fact]
+		public void TheShipCheatsRunInALevelWithTheStartingCrewAboard()
+		{
+			string root = TestEnvironment.NewRoot();
+			try
+			{
+				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "wait:-ar_0002_vfx_test", "Eval \"IsAnyCrewCount GreaterThan 1\"",
+					"AddExperienceToActiveCrew 100", "RemovePlayerShipUpgrade Misc 0", "ClearSkies", "Eval \"IsAnyCrewCount GreaterThan 1\"");
+				Assert.Contains("IsAnyCrewCount GreaterThan 1 = True", output);
+				Assert.DoesNotContain("Exception", output);
+				Assert.DoesNotContain("' failed:", output);
+			}
+			finally
+			{
+				TestEnvironment.Delete(root);
+			}
 		}
 
 		[Fact]
