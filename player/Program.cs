@@ -37,7 +37,11 @@ static class Program
 		gameState.AddComponent<WorldTime>();
 		gameState.AddComponent<GlobalVariables>();
 		Scenes.AddGlobal(gameState);
-		PlayerLoop.ActivateAsScene(gameState, Make<RootObjectContainer>("RootObjectContainer"), Make<ResolutionControllerBootstrap>("ResolutionControllerBootstrap"), Scenes.MainMenu());
+		// The main menu's root container: a UI scene's, named after the scene (not a level's, which the scene loader would take it for).
+		GameObject menuRoot = Make<RootObjectContainer>("RootObjectContainer");
+		menuRoot.GetComponent<RootObjectContainer>().Type = RootObjectContainer.ContainerType.UI;
+		menuRoot.GetComponent<RootObjectContainer>().SceneName = first.name;
+		PlayerLoop.ActivateAsScene(gameState, menuRoot, Make<ResolutionControllerBootstrap>("ResolutionControllerBootstrap"), Scenes.MainMenu());
 		PlayerLoop.RunInitializeOnLoadMethods(RuntimeInitializeLoadType.AfterSceneLoad, game);
 		// The scenes that the game loads by name from here on get their objects when they load; the HUD comes up with the game.
 		Scenes.Hook();

@@ -141,7 +141,6 @@ namespace Game
 			PlayerPrefs.SetFloat(Prefix + "MinZoom", MinZoom);
 			PlayerPrefs.SetFloat(Prefix + "MaxZoom", MaxZoom);
 			PlayerPrefs.SetInt(Prefix + "MultiSamples", MultiSamples);
-			PlayerPrefs.SetInt(Prefix + "TacticalMode", (int)TacticalMode);
 			PlayerPrefs.Save();
 			if (OptionsReloaded != null) OptionsReloaded(this);
 		}
@@ -159,7 +158,6 @@ namespace Game
 			MinZoom = PlayerPrefs.GetFloat(Prefix + "MinZoom", MinZoom);
 			MaxZoom = PlayerPrefs.GetFloat(Prefix + "MaxZoom", MaxZoom);
 			m_multiSamples = PlayerPrefs.GetInt(Prefix + "MultiSamples", m_multiSamples);
-			TacticalMode = (Game.GameData.TacticalMode)PlayerPrefs.GetInt(Prefix + "TacticalMode", (int)TacticalMode);
 		}
 
 		public enum KillCamFrequency
