@@ -33,7 +33,8 @@ static class Program
 		gameState.AddComponent<GOGManager>();
 		gameState.AddComponent<Game.Console>();
 		gameState.AddComponent<LootManager>();
-		gameState.AddComponent<WorldMap>();
+		// The world map manager's serialized reference to the world map's own map (FreeWorldMap in data/), which the scene file holds.
+		((Onyx.DataReference)typeof(WorldMap).GetField("WorldMapGameData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(gameState.AddComponent<WorldMap>())).Assign(new Guid("4c2a7e10-5b3d-4f6e-9a81-2d3c4b5a6e01"));
 		gameState.AddComponent<WorldTime>();
 		gameState.AddComponent<GlobalVariables>();
 		Scenes.AddGlobal(gameState);

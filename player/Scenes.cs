@@ -32,7 +32,10 @@ static class Scenes
 			case "Global": Wake(scene, Make("Global", Global)); break;
 			case "MasterUI": Wake(scene, MasterUI()); break;
 			case "DesignGlobal": Wake(scene, Make("DesignGlobal", typeof(ConditionalToggleManager))); break;
-			default: if (WorldMap.GetMapData(scene.name) != null) Wake(scene, Level(scene.name)); break;
+			default:
+				MapGameData map = WorldMap.GetMapData(scene.name);
+				if (map != null) Wake(scene, map.IsWorldMap() ? WorldMapScene(scene.name) : Level(scene.name));
+				break;
 		}
 	}
 
@@ -100,6 +103,50 @@ static class Scenes
 		// The serialized party setup is a private field, which the engine fills from the scene file; here it is set the same way.
 		var reference = (DebugPartySetupGameDataReference)typeof(PartySpawner).GetField("m_partySetup", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(start.GetComponent<PartySpawner>());
 		if (setups.Count > 0) reference.ID = setups[0].ID;
+		return root;
+	}
+
+	// The world map's scene: its root (a level's, with no party start point), the controller with the player's marker (its agent,
+	// its land and sea figures), the fog, the multi-zone encounter list and the camera's tracking that the code looks up, a scene icon for each map
+	// that the world map shows, placed in a row, and a sea encounter trigger, a box off the start (no icon inside), holding the world-map
+	// encounters in data/.
+	static GameObject WorldMapScene(string sceneName)
+	{
+		GameObject root = Make(sceneName, typeof(RootObjectContainer), typeof(LevelInfo), typeof(WorldMapFogOfWar), typeof(MultiZoneEncounterManager), typeof(SmartCamera), typeof(WorldMapController));
+		RootObjectContainer container = root.GetComponent<RootObjectContainer>();
+		container.Type = RootObjectContainer.ContainerType.LocalScene;
+		container.SceneName = sceneName;
+		WorldMapController controller = root.GetComponent<WorldMapController>();
+		WorldMapGameData worldMap = ResourceManager.GetFirstGameDataObject<WorldMapGameData>();
+		controller.WorldMapData.Assign(worldMap);
+		controller.Bounds = worldMap.TotalBounds;
+		controller.FogRevealMask = new Texture2D(1, 1);
+		controller.Player.gameObject.AddComponent<UnityEngine.AI.NavMeshAgent>();
+		controller.Player.gameObject.AddComponent<InstanceID>();
+		controller.Player.gameObject.AddComponent<SphereCollider>();
+		controller.Player.gameObject.AddComponent<Rigidbody>();
+		controller.Player.LandVisualChild.AddComponent<TweenAlpha>();
+		// The sea figure is the ship's world-map token.
+		controller.Player.WaterVisualChild.AddComponent<ShipAppearance>().LOD = ShipAppearance.LodType.Token;
+		int x = 0;
+		foreach (MapGameData map in WorldMap.GetAllMapDatas().OrderBy(m => m.DebugName))
+		{
+			if (map.IsWorldMap() || map.StartingVisibility == MapVisibilityType.Hidden) continue;
+			GameObject icon = Child(root, Make(map.SceneName, typeof(WorldMapSceneIcon)));
+			icon.GetComponent<WorldMapSceneIcon>().Location.Assign(map);
+			icon.GetComponent<WorldMapSceneIcon>().ShowDifficultyIcon = false;
+			icon.transform.position = new Vector3(x += 3, 0f, 0f);
+			Child(icon, new GameObject("Content"));
+		}
+		var encounters = new List<WorldMapEncounterGameData>();
+		ResourceManager.GetGameDataObjects(encounters);
+		GameObject trigger = Child(root, Make("EncounterTrigger", typeof(BoxCollider), typeof(WorldMapEncounterTrigger)));
+		trigger.transform.position = new Vector3(0f, 0f, 15f);
+		trigger.GetComponent<BoxCollider>().isTrigger = true;
+		trigger.GetComponent<BoxCollider>().size = new Vector3(10f, 2f, 10f);
+		trigger.GetComponent<WorldMapEncounterTrigger>().MinTimeToEncounter = 0.5f;
+		trigger.GetComponent<WorldMapEncounterTrigger>().MaxTimeToEncounter = 1f;
+		trigger.GetComponent<WorldMapEncounterTrigger>().Encounters = encounters.Select(e => { var r = new RandomEncounterData(); r.GameData.Assign(e); return r; }).ToArray();
 		return root;
 	}
 

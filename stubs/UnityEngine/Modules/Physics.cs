@@ -1,5 +1,6 @@
 // Stands in for the engine's physics module: colliders and bodies keep their values; queries test the colliders that
-// exist by their world bounds (a world with no level geometry, so mostly nothing is hit); nothing is simulated.
+// exist by their world bounds (a world with no level geometry, so mostly nothing is hit); nothing is simulated, but overlapping
+// triggers send their events.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -29,6 +30,26 @@ namespace UnityEngine
             Raycast(new Ray(start, end - start), out _, (end - start).magnitude, layerMask);
         public static Collider[] OverlapSphere(Vector3 position, float radius) =>
             Live(-1).Where(c => c.bounds.SqrDistance(position) <= radius * radius).ToArray();
+
+        // Trigger events, sent after each physics step as the engine sends them: where a trigger collider and another collider,
+        // one of the two with a Rigidbody on its object, start or stop overlapping by their world bounds, both objects get
+        // OnTriggerEnter or OnTriggerExit with the other collider.
+        static HashSet<(Collider, Collider)> s_touching = new HashSet<(Collider, Collider)>();
+        internal static void SendTriggerEvents()
+        {
+            Collider[] live = Live(-1).ToArray();
+            var now = new HashSet<(Collider, Collider)>();
+            foreach (Collider t in live)
+                if (t.isTrigger)
+                    foreach (Collider o in live)
+                        if (o.gameObject != t.gameObject && !(o.isTrigger && o.GetInstanceID() < t.GetInstanceID()) && (t.GetComponent<Rigidbody>() || o.GetComponent<Rigidbody>()) && t.bounds.Intersects(o.bounds))
+                            now.Add((t, o));
+            foreach (var (t, o) in now)
+                if (!s_touching.Contains((t, o))) { t.gameObject.SendMessage("OnTriggerEnter", o, SendMessageOptions.DontRequireReceiver); o.gameObject.SendMessage("OnTriggerEnter", t, SendMessageOptions.DontRequireReceiver); }
+            foreach (var (t, o) in s_touching)
+                if (!now.Contains((t, o)) && t && o) { t.gameObject.SendMessage("OnTriggerExit", o, SendMessageOptions.DontRequireReceiver); o.gameObject.SendMessage("OnTriggerExit", t, SendMessageOptions.DontRequireReceiver); }
+            s_touching = now;
+        }
 
         // Overlap of the two colliders' world bounds; the way out along the axis of least overlap.
         public static bool ComputePenetration(Collider colliderA, Vector3 positionA, Quaternion rotationA, Collider colliderB, Vector3 positionB, Quaternion rotationB, out Vector3 direction, out float distance)
