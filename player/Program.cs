@@ -33,11 +33,16 @@ static class Program
 		gameState.AddComponent<GOGManager>();
 		gameState.AddComponent<Game.Console>();
 		gameState.AddComponent<LootManager>();
-		gameState.AddComponent<WorldMap>();
+		// The world map manager's serialized reference to the world map's own map (FreeWorldMap in data/), which the scene file holds.
+		((Onyx.DataReference)typeof(WorldMap).GetField("WorldMapGameData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(gameState.AddComponent<WorldMap>())).Assign(new Guid("4c2a7e10-5b3d-4f6e-9a81-2d3c4b5a6e01"));
 		gameState.AddComponent<WorldTime>();
 		gameState.AddComponent<GlobalVariables>();
 		Scenes.AddGlobal(gameState);
-		PlayerLoop.ActivateAsScene(gameState, Make<RootObjectContainer>("RootObjectContainer"), Make<ResolutionControllerBootstrap>("ResolutionControllerBootstrap"), Scenes.MainMenu());
+		// The main menu's root container: a UI scene's, named after the scene (not a level's, which the scene loader would take it for).
+		GameObject menuRoot = Make<RootObjectContainer>("RootObjectContainer");
+		menuRoot.GetComponent<RootObjectContainer>().Type = RootObjectContainer.ContainerType.UI;
+		menuRoot.GetComponent<RootObjectContainer>().SceneName = first.name;
+		PlayerLoop.ActivateAsScene(gameState, menuRoot, Make<ResolutionControllerBootstrap>("ResolutionControllerBootstrap"), Scenes.MainMenu());
 		PlayerLoop.RunInitializeOnLoadMethods(RuntimeInitializeLoadType.AfterSceneLoad, game);
 		// The scenes that the game loads by name from here on get their objects when they load; the HUD comes up with the game.
 		Scenes.Hook();

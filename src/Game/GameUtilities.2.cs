@@ -225,6 +225,7 @@ namespace Game
 			typeof(BestiaryManager), typeof(JournalBiographyManager), typeof(TutorialManager), typeof(FogOfWar),
 			typeof(PathFindingManager), typeof(ZoneManager), typeof(TeamManager), typeof(GrimoireCollectionManager), typeof(CharacterObjectManager),
 			typeof(RangeManager), typeof(AfflictionData),
+			typeof(WorldMapGlobal),
 		};
 
 		public static void CreateInGameGlobalPrefabObject()
