@@ -79,8 +79,41 @@ static class Scenes
 			Placeholders(column.RootPopulatedObject.AddComponent<UIPartyManagementIcon>());
 			column.RootPopulatedObject.GetComponent<UIPartyManagementIcon>().isRoster = column == party.Roster;
 		}
+		// The conversation window, the bark strings and the UI camera that the conversation's response list reads.
+		Conversations(root);
 		GameState.PersistAcrossSceneLoadsUntracked(root);
 		return root;
+	}
+
+	// The conversation window as its code reads it: its response lists (a UITable inside the box's drag panel, each answer a
+	// UIConversationResponse whose label carries the button and the glossary label, the continue button with its label), its
+	// history (entries are conversation boxes) and its serialized arrays empty, as the engine leaves an empty array; the bark
+	// strings' manager, whose template bark stays off; the UI camera.
+	static void Conversations(GameObject root)
+	{
+		Child(root, Make("UICamera", typeof(Camera), typeof(UICamera)));
+		UIConversationManager window = Child(root, Make("UIConversationManager", typeof(UIConversationManager))).GetComponent<UIConversationManager>();
+		// The speaker's box shows the line (a box with no response list); the response box lists the answers.
+		UnityEngine.Object.DestroyImmediate(window.SpeakerBox.Responses.gameObject);
+		window.SpeakerBox.Responses = null;
+		UIConversationResponses responses = window.ResponseBox.Responses;
+		responses.transform.SetParent(window.ResponseBox.DragPanel.transform, false);
+		responses.gameObject.AddComponent<UITable>();
+		Placeholders(responses.ContinueButton);
+		Placeholders(responses.RootPopulatedObject.AddComponent<UIConversationResponse>());
+		TMPro.TextMeshPro label = responses.RootPopulatedObject.GetComponent<UIConversationResponse>().Label;
+		Placeholders(label.gameObject.AddComponent<UIImageButtonRevised>());
+		Placeholders(label.gameObject.AddComponent<UIGlossaryEnabledLabel>());
+		// The results' text types itself out.
+		Placeholders(window.Results.GetComponentInChildren<TMPro.TMP_Text>(true).gameObject.AddComponent<TypewriterText>());
+		Placeholders(window.HistoryPanel.ContentList.RootPopulatedObject.AddComponent<UIConversationBox>());
+		foreach (MonoBehaviour part in window.GetComponentsInChildren<MonoBehaviour>(true))
+			for (Type t = part.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+					if (f.FieldType.IsArray && f.GetValue(part) == null && (f.IsPublic ? !f.IsNotSerialized : f.IsDefined(typeof(SerializeField))))
+						f.SetValue(part, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+		UIBarkstringManager barks = Child(root, Make("UIBarkstringManager", typeof(UIBarkstringManager))).GetComponent<UIBarkstringManager>();
+		barks.BarkPrefab.gameObject.SetActive(false);
 	}
 
 	// A level's root object, with its LevelInfo and the PartySpawner start point set to the DebugPartySetup in data/.

@@ -61,6 +61,8 @@ namespace Tests
 		[Fact]
 		public void SampleQuestStartsAndItsObjectiveCompletesOnceTheGlobalIsSet()
 		{
+			// No quest begun yet (the sample conversation starts this one), as a save with no quests leaves the manager.
+			QuestManager.Instance.Load(new System.IO.BinaryReader(new System.IO.MemoryStream(new byte[4])), QuestManager.Instance.GetSaveVersion());
 			var reached = new List<int>();
 			QuestManager.Instance.OnQuestUpdated += (quest, node) => reached.Add(node.NodeID);
 			Scripts.SetGlobalValue("sample_talked", 0);

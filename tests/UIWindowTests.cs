@@ -30,14 +30,15 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AWindowOpensAndClosesThroughTheManagerAndOneThePlayerCantCloseNeedsAForcedHide()
+		public void AWindowOpensAndClosesThroughTheManagerAndOneThePlayerCantCloseClosesOnlyByTheGamesOwnHide()
 		{
 			UIProgressBarManager bar = UIWindowManager.ShowProgressBar(null);
 			Assert.True(bar.WindowActive());
 			Assert.True(m_manager.IsWindowActive(typeof(UIProgressBarManager)));
 			bar.CanDeactivate = false;
-			Assert.False(bar.HideWindow());
-			Assert.True(bar.HideWindow(true));
+			Assert.False(bar.Toggle());
+			Assert.True(bar.WindowActive());
+			Assert.True(bar.HideWindow());
 			Assert.False(m_manager.AnyWindowShowing());
 		}
 

@@ -85,7 +85,7 @@ namespace Game
 		{
 			m_messages.Add(message);
 			if (m_messages.Count > MaxMessages) m_messages.RemoveAt(0);
-			if (message.State != ConsoleState.Combat) m_dialogueMessages.Add(message);
+			if (message.State == ConsoleState.Dialogue || message.State == ConsoleState.Both) m_dialogueMessages.Add(message);
 			++MessageDelta;
 			if (OnMessageAdded != null) OnMessageAdded(message);
 		}

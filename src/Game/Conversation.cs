@@ -198,7 +198,7 @@ namespace Game
 			foreach (FlowChartLink link in node.Links)
 			{
 				PlayerResponseNode response = GetNode(link.ToNodeID) as PlayerResponseNode;
-				if (response != null && (includeUnavailable || LocalizationDebuggingEnabled || PassesConditionals(link.Conditionals, player))) result.Add(response);
+				if (response != null && (includeUnavailable || LocalizationDebuggingEnabled || (PassesConditionals(link.Conditionals, player) && PassesConditionalsEx(response, player)))) result.Add(response);
 			}
 			return result;
 		}

@@ -25,9 +25,16 @@ namespace Game
 			if (health != null) health.Kill(owner);
 		}
 
+		/// <summary>A party member other than the one the event is about (the fallen or attacked member), alive and awake, says
+		/// the event's chatter; the chatter's conditionals read that member back from the event's chatter variable.</summary>
 		public static void HaveRandomAlivePartyMemberSay(GameObject speaker, ChatterEventType eventType)
 		{
-			if (ChatterManager.Instance != null) ChatterManager.Instance.StartRandomPartyMemberChatter(eventType, false);
+			if (ChatterManager.Instance == null || PartyManager.Instance == null) return;
+			ChatterManager.Instance.SetChatterVariable(eventType, speaker, InstanceID.GetObjectID(speaker));
+			var alive = new List<GameObject>();
+			foreach (PartyMember member in PartyManager.Instance.GetActivePrimaryPartyMembers())
+				if (member.gameObject != speaker && !member.IsDead && !member.IsUnconscious) alive.Add(member.gameObject);
+			if (alive.Count > 0) ChatterManager.Instance.StartSoundSetChatter(eventType, alive[Random.Range(0, alive.Count)]);
 		}
 
 		public static bool IsPartyMemberBeingPerceivedBy(GameObject perceiver, GameObject partyMember)

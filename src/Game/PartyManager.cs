@@ -572,7 +572,7 @@ namespace Game
 
 		#region Relationships
 		/// <summary>Each companion's attitude (to the player and to the other companions), made when it joins the party.</summary>
-		CompanionAttitude Attitude(CompanionGameData companion)
+		public CompanionAttitude Attitude(CompanionGameData companion)
 		{
 			CompanionAttitude attitude;
 			return companion != null && m_attitudes.TryGetValue(companion, out attitude) ? attitude : null;

@@ -6,7 +6,7 @@ using OEIFormats.FlowCharts.Conversations;
 namespace OEIFormats.FlowCharts.Chatter
 {
 	/// <summary>The start of a chatter chain, fired by a game event; the game's subclass holds the event.</summary>
-	public class ChatterEventNode : FlowChartNode
+	public class ChatterEventNode : DialogueNode
 	{
 	}
 

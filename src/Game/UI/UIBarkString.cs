@@ -21,6 +21,9 @@ namespace Game.UI
 			Killed = false;
 			if (Label == null)
 				Label = GetComponentInChildren<TMP_Text>(true);
+			Chatter chatterFile = chatter.CurrentFlowChart as Chatter;
+			if (Label != null && chatterFile != null)
+				Label.text = chatterFile.GetNodeText(chatter, chatterFile.GetActiveNode(chatter));
 			gameObject.SetActive(true);
 		}
 

@@ -1,6 +1,7 @@
 /*
  * Shows a bark string over the speaker of each chatter the chatter manager plays in the world, and
- * removes it when its chatter ends. Conversations hide the barks by switching this object off.
+ * removes it when its chatter ends. Conversations hide the barks by switching this object off, so
+ * the instance stays known while the object is off (a SingletonBehavior forgets it when disabled).
  */
 using System.Collections.Generic;
 using Onyx;
@@ -8,8 +9,10 @@ using UnityEngine;
 
 namespace Game.UI
 {
-	public class UIBarkstringManager : SingletonBehavior<UIBarkstringManager>
+	public class UIBarkstringManager : OnyxBehavior
 	{
+		public static UIBarkstringManager Instance { get; private set; }
+
 		public UIBarkString BarkPrefab;
 
 		private readonly List<UIBarkString> m_active = new List<UIBarkString>();
@@ -24,6 +27,19 @@ namespace Game.UI
 		public void Remove(UIBarkString bark)
 		{
 			m_active.Remove(bark);
+		}
+
+		protected override void OnyxAwake()
+		{
+			base.OnyxAwake();
+			Instance = this;
+		}
+
+		protected override void OnyxDestroy()
+		{
+			if (Instance == this)
+				Instance = null;
+			base.OnyxDestroy();
 		}
 
 		protected override void OnyxUpdate()

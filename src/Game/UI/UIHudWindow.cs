@@ -33,7 +33,7 @@ namespace Game.UI
 		[Tooltip("Mouse clicks and hotkeys reach the world while this window shows.")]
 		public bool PassesInput;
 
-		/// When false, the player can't close the window; only a forced hide closes it.
+		/// When false, the player can't close the window (Toggle); the game's own code still hides it.
 		public bool CanDeactivate = true;
 
 		public event Action OnWindowShown;
@@ -106,7 +106,7 @@ namespace Game.UI
 		{
 			if (!IsVisible)
 				return true;
-			if (!forced && (!CanDeactivate || !Hide(false)))
+			if (!forced && !Hide(false))
 				return false;
 			if (forced)
 				Hide(true);
@@ -123,7 +123,7 @@ namespace Game.UI
 
 		public bool Toggle()
 		{
-			return WindowActive() ? HideWindow(false) : ShowWindow();
+			return WindowActive() ? CanDeactivate && HideWindow(false) : ShowWindow();
 		}
 
 		/// Shows the window in the given variation, or hides it when it already shows that one.

@@ -147,6 +147,7 @@ public struct Bounds : IEquatable<Bounds> {
   public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
   public Vector3 ClosestPoint(Vector3 p) => Vector3.Max(min, Vector3.Min(max, p));
   public float SqrDistance(Vector3 p) => (ClosestPoint(p) - p).sqrMagnitude;
+  public bool Intersects(Bounds b) => min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z;
   public bool IntersectRay(Ray r) => IntersectRay(r, out _);
   public bool IntersectRay(Ray r, out float dist) {
     float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity; var a = min; var b = max; dist = 0;

@@ -31,7 +31,7 @@ public static class PlayerLoop {
     for (int n = 0; Time.m_fixedTime + Time.fixedDeltaTime <= Time.m_time + 1e-5f; n++) {
       if (n > 50) { Time.m_fixedTime = Time.m_time; break; }
       Time.m_fixedTime += Time.fixedDeltaTime; Time.inFixedTimeStep = true;
-      try { Call("FixedUpdate"); Coroutines.Resume(Coroutines.Phase.Fixed); } finally { Time.inFixedTimeStep = false; } }
+      try { Call("FixedUpdate"); Physics.StepTriggers(); Coroutines.Resume(Coroutines.Phase.Fixed); } finally { Time.inFixedTimeStep = false; } }
     RunStarts();
     Call("Update");
     Invokes.Run();

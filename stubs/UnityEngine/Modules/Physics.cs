@@ -1,5 +1,6 @@
 // Stands in for the engine's physics module: colliders and bodies keep their values; queries test the colliders that
-// exist by their world bounds (a world with no level geometry, so mostly nothing is hit); nothing is simulated.
+// exist by their world bounds (a world with no level geometry, so mostly nothing is hit); nothing is simulated, but each fixed
+// step reports the trigger contacts that the colliders' bounds make.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -29,6 +30,30 @@ namespace UnityEngine
             Raycast(new Ray(start, end - start), out _, (end - start).magnitude, layerMask);
         public static Collider[] OverlapSphere(Vector3 position, float radius) =>
             Live(-1).Where(c => c.bounds.SqrDistance(position) <= radius * radius).ToArray();
+
+        // Trigger contacts, tested after each fixed step as the engine's physics step does: a collider moved by a rigid body (on its
+        // object or a parent) whose bounds come to overlap a trigger collider's sends OnTriggerEnter to both objects, and
+        // OnTriggerExit once they part (or one of them is switched off or gone).
+        static HashSet<(Collider trigger, Collider body)> s_contacts = new HashSet<(Collider, Collider)>();
+        internal static void StepTriggers()
+        {
+            Collider[] live = Live(-1).Where(c => c.gameObject.activeInHierarchy).ToArray();
+            var now = new HashSet<(Collider, Collider)>();
+            foreach (Collider trigger in live.Where(c => c.isTrigger))
+                foreach (Collider body in live)
+                {
+                    Rigidbody rb = body.GetComponentInParent<Rigidbody>();
+                    if (body != trigger && rb != null && rb != trigger.GetComponentInParent<Rigidbody>() && trigger.bounds.Intersects(body.bounds)) now.Add((trigger, body));
+                }
+            foreach (var contact in now) if (!s_contacts.Contains(contact)) SendContact(contact, "OnTriggerEnter");
+            foreach (var contact in s_contacts) if (!now.Contains(contact)) SendContact(contact, "OnTriggerExit");
+            s_contacts = now;
+        }
+        static void SendContact((Collider trigger, Collider body) contact, string message)
+        {
+            if (contact.trigger) contact.trigger.gameObject.SendMessage(message, contact.body, SendMessageOptions.DontRequireReceiver);
+            if (contact.body) contact.body.gameObject.SendMessage(message, contact.trigger, SendMessageOptions.DontRequireReceiver);
+        }
 
         // Overlap of the two colliders' world bounds; the way out along the axis of least overlap.
         public static bool ComputePenetration(Collider colliderA, Vector3 positionA, Quaternion rotationA, Collider colliderB, Vector3 positionB, Quaternion rotationB, out Vector3 direction, out float distance)
