@@ -5,11 +5,8 @@
  * the changes of a faction's reputation and of a companion's relationships.
  */
 using System;
-using System.Collections.Generic;
 using Game.GameData;
-using Game.UI;
 using Onyx;
-using UnityEngine;
 
 namespace Game
 {
