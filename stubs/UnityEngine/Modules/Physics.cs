@@ -1,6 +1,6 @@
 // Stands in for the engine's physics module: colliders and bodies keep their values; queries test the colliders that
-// exist by their world bounds (a world with no level geometry, so mostly nothing is hit); nothing is simulated, but overlapping
-// triggers send their events.
+// exist by their world bounds (a world with no level geometry, so mostly nothing is hit); nothing is simulated, but each fixed
+// step reports the trigger contacts that the colliders' bounds make.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -31,24 +31,28 @@ namespace UnityEngine
         public static Collider[] OverlapSphere(Vector3 position, float radius) =>
             Live(-1).Where(c => c.bounds.SqrDistance(position) <= radius * radius).ToArray();
 
-        // Trigger events, sent after each physics step as the engine sends them: where a trigger collider and another collider,
-        // one of the two with a Rigidbody on its object, start or stop overlapping by their world bounds, both objects get
-        // OnTriggerEnter or OnTriggerExit with the other collider.
-        static HashSet<(Collider, Collider)> s_touching = new HashSet<(Collider, Collider)>();
-        internal static void SendTriggerEvents()
+        // Trigger contacts, tested after each fixed step as the engine's physics step does: a collider moved by a rigid body (on its
+        // object or a parent) whose bounds come to overlap a trigger collider's sends OnTriggerEnter to both objects, and
+        // OnTriggerExit once they part (or one of them is switched off or gone).
+        static HashSet<(Collider trigger, Collider body)> s_contacts = new HashSet<(Collider, Collider)>();
+        internal static void StepTriggers()
         {
-            Collider[] live = Live(-1).ToArray();
+            Collider[] live = Live(-1).Where(c => c.gameObject.activeInHierarchy).ToArray();
             var now = new HashSet<(Collider, Collider)>();
-            foreach (Collider t in live)
-                if (t.isTrigger)
-                    foreach (Collider o in live)
-                        if (o.gameObject != t.gameObject && !(o.isTrigger && o.GetInstanceID() < t.GetInstanceID()) && (t.GetComponent<Rigidbody>() || o.GetComponent<Rigidbody>()) && t.bounds.Intersects(o.bounds))
-                            now.Add((t, o));
-            foreach (var (t, o) in now)
-                if (!s_touching.Contains((t, o))) { t.gameObject.SendMessage("OnTriggerEnter", o, SendMessageOptions.DontRequireReceiver); o.gameObject.SendMessage("OnTriggerEnter", t, SendMessageOptions.DontRequireReceiver); }
-            foreach (var (t, o) in s_touching)
-                if (!now.Contains((t, o)) && t && o) { t.gameObject.SendMessage("OnTriggerExit", o, SendMessageOptions.DontRequireReceiver); o.gameObject.SendMessage("OnTriggerExit", t, SendMessageOptions.DontRequireReceiver); }
-            s_touching = now;
+            foreach (Collider trigger in live.Where(c => c.isTrigger))
+                foreach (Collider body in live)
+                {
+                    Rigidbody rb = body.GetComponentInParent<Rigidbody>();
+                    if (body != trigger && rb != null && rb != trigger.GetComponentInParent<Rigidbody>() && trigger.bounds.Intersects(body.bounds)) now.Add((trigger, body));
+                }
+            foreach (var contact in now) if (!s_contacts.Contains(contact)) SendContact(contact, "OnTriggerEnter");
+            foreach (var contact in s_contacts) if (!now.Contains(contact)) SendContact(contact, "OnTriggerExit");
+            s_contacts = now;
+        }
+        static void SendContact((Collider trigger, Collider body) contact, string message)
+        {
+            if (contact.trigger) contact.trigger.gameObject.SendMessage(message, contact.body, SendMessageOptions.DontRequireReceiver);
+            if (contact.body) contact.body.gameObject.SendMessage(message, contact.trigger, SendMessageOptions.DontRequireReceiver);
         }
 
         // Overlap of the two colliders' world bounds; the way out along the axis of least overlap.
