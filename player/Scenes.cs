@@ -48,6 +48,7 @@ static class Scenes
 		typeof(Persistence), typeof(InstanceID), typeof(ExperienceTable), typeof(AchievementTracker), typeof(PromotionalUnlockTracker),
 		typeof(NewGameBonusManager), typeof(GameInput), typeof(GameCursor), typeof(GlobalAudioManager), typeof(GameAudioManager),
 		typeof(GameMusicManager), typeof(RichPresenceManager), typeof(ConversationManager),
+		typeof(GlobalMusicManager),
 	};
 
 	public static void AddGlobal(GameObject go)
@@ -56,8 +57,9 @@ static class Scenes
 		Persistence persistence = go.GetComponent<Persistence>();
 		persistence.IsGlobalObject = true;
 		persistence.IsNativeSceneObject = false;
-		// The audio manager's serialized settings reference, which the scene file holds: the AudioManagerSettings in data/.
+		// The audio and music managers' serialized settings reference, which the scene file holds: the AudioManagerSettings in data/.
 		go.GetComponent<GameAudioManager>().settingsData.ID = new Guid("5b0e2d61-7a3c-4f19-9c2e-1d4a6b8c0e10");
+		go.GetComponent<GlobalMusicManager>().settingsData.ID = go.GetComponent<GameAudioManager>().settingsData.ID;
 	}
 
 	// The HUD: a UI root holding the in-game UI managers and the windows that commands open. It is kept across scene loads, as
@@ -79,6 +81,8 @@ static class Scenes
 			Placeholders(column.RootPopulatedObject.AddComponent<UIPartyManagementIcon>());
 			column.RootPopulatedObject.GetComponent<UIPartyManagementIcon>().isRoster = column == party.Roster;
 		}
+		// The lockpicking window, which using a locked lock without its key opens.
+		Child(root, Make(nameof(UILockpickingManager), typeof(UILockpickingManager)));
 		GameState.PersistAcrossSceneLoadsUntracked(root);
 		return root;
 	}

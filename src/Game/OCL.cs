@@ -1,13 +1,17 @@
 /*
  * Something that opens, closes and locks: the base of doors and containers. Using it opens it when
- * closed and closes it when open; a locked one opens only for a party that holds its key (or when
- * the lock is ignored, as after picking it). A sealed one cannot be opened by the party at all.
- * Its state is saved.
+ * closed and closes it when open; a locked one opens for a party that holds its key (or when the
+ * lock is ignored, as after picking it). Using a locked one without its key, where a key is not a
+ * must, opens the lockpicking window, whose confirm picks the lock: with the user's Mechanics (and
+ * the party's assist) at the lock's difficulty, or lockpicks for each point short, which it takes;
+ * the party earns PickLockExperienceModifier times the difficulty, scaled by TrapLockXPMultiplier.
+ * A sealed one cannot be opened by the party at all. Its state is saved.
  */
 using System;
 using System.IO;
 using System.Text;
 using Game.GameData;
+using Game.UI;
 using Newtonsoft.Json;
 using Onyx;
 using UnityEngine;
@@ -45,7 +49,38 @@ namespace Game
         public override bool Use(GameObject user)
         {
             if (!IsUsable) return false;
+            if (CurrentState == OCLState.Locked && !MustHaveKey && !PartyHasKey() && UILockpickingManager.Instance != null)
+            {
+                CharacterStats stats = user != null ? user.GetComponent<CharacterStats>() : null;
+                Action<UIMessageBox.Result, UILockpickingManager> onComplete = null;
+                onComplete = (result, window) =>
+                {
+                    window.OnComplete.Unsubscribe(onComplete);
+                    if (result == UIMessageBox.Result.Affirmative && PrerequisiteAction(user)) Open(user, true);
+                };
+                UILockpickingManager.Instance.OpenWindow(stats, this).OnComplete.Subscribe(onComplete);
+                return false;
+            }
             return CurrentState == OCLState.Open ? Close(user) : Open(user, false);
+        }
+
+        /// <summary>Picks the lock for the user: refused where the lockpicks that its Mechanics falls short by are more than the party holds.</summary>
+        public override bool PrerequisiteAction(GameObject user)
+        {
+            CharacterStats stats = user != null ? user.GetComponent<CharacterStats>() : null;
+            if (CurrentState != OCLState.Locked || stats == null) return false;
+            ItemGameData lockpick = DataObject.IsNullOrEmpty(LockPickItem.Data) ? GlobalReferencesGameData.Instance.LockpickReference : LockPickItem.Data;
+            int lockpicks = RequiredLockpicks(stats.CalculateSkillWithAssists(SkillManager.MechanicsSkill));
+            PartyManager party = SingletonBehavior<PartyManager>.Instance;
+            if (lockpicks > 0 && (DataObject.IsNullOrEmpty(lockpick) || !party.PartyItemCountAtLeast(lockpick, lockpicks))) return false;
+            if (lockpicks > 0) party.PartyDestroyItems(lockpick, lockpicks, false);
+            Unlock();
+            int xp = Mathf.RoundToInt(ExperienceTable.GameData.PickLockExperienceModifier * LockDifficulty * ExperienceTable.GameData.TrapLockXPMultiplier);
+            ExperienceBreakdown breakdown = new ExperienceBreakdown();
+            breakdown.SetContent_Lock(this);
+            breakdown.SetTotalXP(party.GetSumTotalXPAssignedToParty(xp));
+            party.AssignXPToParty(xp, true, breakdown);
+            return true;
         }
 
         public virtual bool Open(GameObject user, bool ignoreLock)
