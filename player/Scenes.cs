@@ -79,6 +79,15 @@ static class Scenes
 			Placeholders(column.RootPopulatedObject.AddComponent<UIPartyManagementIcon>());
 			column.RootPopulatedObject.GetComponent<UIPartyManagementIcon>().isRoster = column == party.Roster;
 		}
+		// The death, rest, scripted-interaction and resting-movie windows; the rest window's sort headers carry the keys it sorts on.
+		foreach (Type window in new[] { typeof(UIDeathManager), typeof(UIRestManager), typeof(UIScriptedInteractionManager), typeof(UIMovieManager) })
+			Child(root, Make(window.Name, window));
+		UIColumnSortGroup restSort = root.GetComponentInChildren<UIRestManager>(true).SortHeaders;
+		restSort.DefaultSortHeader.Key = "Name";
+		Child(restSort.gameObject, Make("Value", typeof(UIColumnSortHeader))).GetComponent<UIColumnSortHeader>().Key = "Value";
+		// The scripted interaction's picture and cross-fader are driven by a tween on their own objects.
+		UIInteractionManager interaction = root.GetComponentInChildren<UIScriptedInteractionManager>(true).InteractionManager;
+		foreach (Component tweened in new Component[] { interaction.InteractionIllustration, interaction.CrossFader }) tweened.gameObject.AddComponent<TweenValue>();
 		GameState.PersistAcrossSceneLoadsUntracked(root);
 		return root;
 	}
