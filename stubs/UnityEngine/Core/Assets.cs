@@ -93,7 +93,8 @@ public static class Resources {
 
 public class AssetBundleRequest : AsyncOperation { internal Object[] m_assets; public Object asset => m_assets.Length > 0 ? m_assets[0] : null; public Object[] allAssets => m_assets; }
 
-/// <summary>A bundle file is read as a zip archive whose entries are its assets (TextAssets named by file name, lower case, no extension); any other file is
+/// <summary>A bundle file is read as a zip archive whose entries are its assets (TextAssets named by file name, lower case, no extension; a .shader
+/// entry is a Shader named as its source names it); any other file is
 /// a bundle of the placeholder prefabs in data/prefabs/&lt;bundle file name without extension&gt;/ (GameObjects, or a component of one where a component type is asked).</summary>
 public class AssetBundle : Object {
   static readonly List<AssetBundle> s_open = new List<AssetBundle>();
@@ -119,8 +120,12 @@ public class AssetBundle : Object {
     if (Prefab(k) is string pf) {
       if (!m_loaded.TryGetValue(k, out var g) || !g) m_loaded[k] = g = Prefabs.Load(pf, typeof(GameObject));
       return type.IsInstanceOfType(g) ? g : typeof(Component).IsAssignableFrom(type) ? ((GameObject)g).GetComponent(type) : null; }
-    if (!type.IsAssignableFrom(typeof(TextAsset)) || !m_entries.TryGetValue(k, out var e)) return null;
-    if (!m_loaded.TryGetValue(k, out var o) || !o) m_loaded[k] = o = new TextAsset(k, e.data);
+    if (!m_entries.TryGetValue(k, out var e)) return null;
+    // A shader's source (.shader) is a shader under the name that its source gives; it draws nothing.
+    bool shader = e.path.EndsWith(".shader", StringComparison.OrdinalIgnoreCase);
+    if (!type.IsAssignableFrom(shader ? typeof(Shader) : typeof(TextAsset))) return null;
+    if (!m_loaded.TryGetValue(k, out var o) || !o)
+      m_loaded[k] = o = shader ? new Shader { name = System.Text.RegularExpressions.Regex.Match(Encoding.UTF8.GetString(e.data), "\"([^\"]*)\"").Groups[1].Value } : new TextAsset(k, e.data);
     return o; }
   public AssetBundleRequest LoadAssetAsync(string name) => LoadAssetAsync(name, typeof(Object));
   public AssetBundleRequest LoadAssetAsync(string name, Type type) { var o = LoadAsset(name, type); return new AssetBundleRequest { m_assets = o ? new[] { o } : new Object[0] }; }
