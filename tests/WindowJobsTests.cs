@@ -5,7 +5,8 @@ namespace Tests
 {
 	// The jobs that reach the HUD's windows in a level, from the start: the level load queues the data's tutorial on entering the
 	// map; the inventory, character sheet and character creation commands find their windows; items given and removed pass the
-	// crafting window's refresh; the one on-screen errors switch toggles.
+	// crafting window's refresh; the one on-screen errors switch toggles; the hair shader, which the character creation window also
+	// sets, is found.
 	public class WindowJobsTests
 	{
 		const string Sword = "9a0b1c2d-3e4f-4a5b-8c6d-000000000701", Potion = "9a0b1c2d-3e4f-4a5b-8c6d-000000000703";
@@ -20,15 +21,16 @@ namespace Tests
 					"Eval \"HasTutorialBeenShown 9d3a5b7c-2e4f-4a61-8b03-3c5d7e9f1a02\"", "ToggleOnScreenErrors", "ToggleOnScreenErrors",
 					"OpenInventory {player}", "OpenInCharacterSheet {player}", "GiveItem " + Sword, "GiveItem " + Potion,
 					"Eval \"IsItemCount " + Sword + " EqualTo 1\"", "RemoveItem " + Potion, "Eval \"IsItemCount " + Potion + " EqualTo 0\"",
-					"CloseCharacterCreation");
+					"ToggleHairTransparency", "CloseCharacterCreation");
 				Assert.Contains("HasTutorialBeenShown 9d3a5b7c-2e4f-4a61-8b03-3c5d7e9f1a02 = True", output);
 				Assert.Matches(@"On-Screen Errors is now OFF\.\s+On-Screen Errors is now ON\.", output);
 				Assert.Contains("EqualTo 1 = True", output);
 				Assert.Contains("EqualTo 0 = True", output);
+				Assert.Contains("Hair Transparency In Game View is now OFF.", output);
 				Assert.DoesNotContain("' failed:", output);
 				// Closing character creation with none open fades out and then finds no character to apply: what comes before it
 				// raised no exception.
-				Assert.DoesNotContain("Exception", output.Substring(0, output.IndexOf("EqualTo 0 = True", StringComparison.Ordinal)));
+				Assert.DoesNotContain("Exception", output.Substring(0, output.IndexOf("Hair Transparency", StringComparison.Ordinal)));
 			}
 			finally
 			{
