@@ -27,7 +27,7 @@ namespace Tests
 			Assert.Equal(id, manager.FindConversationIDByName("sample"));
 			ConversationData conversation = manager.LoadConversationData(id);
 			Assert.Equal(id, conversation.ID);
-			Assert.Equal(4, conversation.Nodes.Count);
+			Assert.Equal(5, conversation.Nodes.Count);
 			Assert.Null(manager.LoadConversationData(Guid.NewGuid()));
 		}
 

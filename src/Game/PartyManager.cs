@@ -475,7 +475,7 @@ namespace Game
 				if (member.Inventory != null) yield return member.Inventory;
 			if (includeStash && GameState.PlayerCharacter != null)
 			{
-				PlayerInventory stash = GameState.PlayerCharacter.GetComponent<PlayerInventory>();
+				StashInventory stash = GameState.PlayerCharacter.GetComponent<StashInventory>();
 				if (stash != null) yield return stash;
 			}
 		}
@@ -485,7 +485,8 @@ namespace Game
 		public OnyxInt GetPartyItemCount(ItemGameData item)
 		{
 			OnyxInt count = 0;
-			foreach (BaseInventory inventory in PartyInventories(true)) count += inventory.GetItemCount(item);
+			// The player's inventory counts its stash too.
+			foreach (BaseInventory inventory in PartyInventories(false)) count += inventory.GetItemCount(item);
 			return count;
 		}
 
@@ -510,7 +511,7 @@ namespace Game
 			foreach (BaseInventory inventory in PartyInventories(true))
 			{
 				if (remaining <= 0) break;
-				remaining -= inventory.DestroyItems(item, remaining);
+				remaining = inventory.DestroyItems(item, remaining);
 			}
 		}
 

@@ -128,6 +128,14 @@ namespace Game
 			if (inventory != null && item != null) inventory.DestroyItems(item, count);
 		}
 
+		[Script("Open Store", @"Scripts\Items")]
+		[ScriptParam0("Object", "The object whose store opens (a vendor).", "", BrowserType.ObjectGuid)]
+		public static void OpenStore(Guid objectGuid)
+		{
+			Store store = GetComponentByGuid<Store>(objectGuid);
+			if (store != null) UISingletonHudWindow<UIStoreManager>.Instance.ShowWindow(store);
+		}
+
 		[Script("Add Player Ship Upgrade", @"Scripts\Ship")]
 		[ScriptParam0("Ship", "The ship to upgrade.", "", BrowserType.GameData)]
 		[ScriptParam1("Upgrade", "The upgrade to add.", "", BrowserType.GameData)]

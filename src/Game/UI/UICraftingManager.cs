@@ -1,6 +1,6 @@
 /*
  * The crafting window: recipes of the place where the party crafts (ForLocation), the selected
- * recipe's requirements for RecipeAmount copies, and crafting it. NeedsRecache is set when the
+ * recipe's requirements for RecipeAmount copies, and crafting it (the craft button). NeedsRecache is set when the
  * party's inventory changed, so the recipe list refreshes the next frame. A crafted recipe is
  * raised through OnRecipeCrafted. GetRecipeFailReasonDescription explains why a recipe can't be
  * made.
@@ -19,6 +19,7 @@ namespace Game.UI
 		}
 
 		public UICraftingRecipeList RecipeList;
+		public UIMultiSpriteImageButton CraftButton;
 		public Color ColorInvalid = new Color(0.7f, 0.15f, 0.1f, 1f);
 
 		private readonly OnyxEvent m_onRecipeCrafted = new OnyxEvent();
@@ -41,6 +42,28 @@ namespace Game.UI
 				RecipeAmount = 1;
 				m_onSelectedObjectChanged.Trigger();
 			}
+		}
+
+		protected override void OnyxAwake()
+		{
+			base.OnyxAwake();
+			CraftButton.onClick += OnCraft;
+		}
+
+		/// Crafts RecipeAmount copies of the selected recipe, each paying its cost and ingredients; stops at the first that
+		/// can't be made.
+		private void OnCraft(GameObject sender)
+		{
+			if (SelectedObject == null)
+				return;
+			RecipeData.WhyCannotCreate reason;
+			for (int i = 0; i < RecipeAmount; i++)
+				if (!SelectedObject.Create(ForLocation, out reason))
+				{
+					Console.AddMessage(GetRecipeFailReasonDescription(reason, SelectedObject, RecipeAmount, null));
+					break;
+				}
+			OnRecipeCrafted.Trigger();
 		}
 
 		protected override void OnyxUpdate()

@@ -1,5 +1,5 @@
 /*
- * One room offered by an inn in the store window: its name and price.
+ * One room offered by an inn in the store window: its name and price, and its rent button, which rents the room.
  */
 using Game.GameData;
 using Onyx;
@@ -11,9 +11,16 @@ namespace Game.UI
 	{
 		public TMP_Text NameLabel;
 		public TMP_Text CostLabel;
+		public UIMultiSpriteImageButton RentButton;
 
 		public InnRoomGameData Room { get; private set; }
 		public Inn Inn { get; private set; }
+
+		protected override void OnyxAwake()
+		{
+			base.OnyxAwake();
+			RentButton.onClick += sender => Inn.PurchaseRoom(Room);
+		}
 
 		public void Set(InnRoomGameData room, Inn inn)
 		{

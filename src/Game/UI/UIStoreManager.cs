@@ -48,6 +48,8 @@ namespace Game.UI
 		}
 
 		public StorePageView StorePage = new StorePageView();
+		public UIStoreInnPage InnPage;
+		public UIMultiSpriteImageButton AcceptButton;
 		public event Action<UIStorePageType> OnPageChanged;
 
 		private UIStorePageType m_page;
@@ -71,6 +73,39 @@ namespace Game.UI
 			return !GameState.InCombat && base.CanShow();
 		}
 
+		/// Opens the window on this store (a vendor's, which a conversation or the vendor's use names).
+		public void ShowWindow(Store store)
+		{
+			Store = store;
+			ShowWindow();
+		}
+
+		/// Settles the pending transaction: the party pays the store's price for what it buys and is paid the store's price for
+		/// what it sells, the bought items go to the party and the sold ones to the store. Refused, leaving both grids as they
+		/// are, when the party's money does not cover the difference.
+		public bool AcceptTransaction()
+		{
+			BaseInventory toBuy = StorePage.ToBuyGrid ? StorePage.ToBuyGrid.Inventory : null;
+			BaseInventory toSell = StorePage.ToSellGrid ? StorePage.ToSellGrid.Inventory : null;
+			if (!Store || !GameState.PlayerCharacter)
+				return false;
+			OnyxInt cost = 0;
+			if (toBuy)
+				foreach (Item item in toBuy)
+					cost += item.GetBuyValue(Store);
+			if (toSell)
+				foreach (Item item in toSell)
+					cost -= item.GetSellValue(Store);
+			if (!GameState.PlayerCharacter.CanAfford(cost))
+				return false;
+			GameState.PlayerCharacter.Inventory.Money -= cost;
+			if (Vendor)
+				Vendor.Money += cost;
+			ReturnAll(StorePage.ToBuyGrid, GameState.PlayerCharacter.Inventory);
+			ReturnAll(StorePage.ToSellGrid, Store.GetStoreInventory());
+			return true;
+		}
+
 		/// Puts back every item moved to the buy or sell grid.
 		public void CancelTransaction()
 		{
@@ -84,15 +119,35 @@ namespace Game.UI
 				grid.LootAll(owner);
 		}
 
+		protected override void OnyxAwake()
+		{
+			base.OnyxAwake();
+			AcceptButton.onClick += sender => AcceptTransaction();
+		}
+
 		protected override void Show()
 		{
 			base.Show();
+			if (Store)
+			{
+				Store.NotifyOpenedInUI();
+				// The pending purchase is a basket that holds what the party could carry; the pending sale a plain inventory.
+				if (StorePage.ToBuyGrid && !StorePage.ToBuyGrid.Inventory)
+					StorePage.ToBuyGrid.LoadInventory(ResourceManager.AddComponent<StorePendingBuyInventory>(StorePage.ToBuyGrid.gameObject));
+				if (StorePage.ToSellGrid && !StorePage.ToSellGrid.Inventory)
+					StorePage.ToSellGrid.LoadInventory(ResourceManager.AddComponent<BaseInventory>(StorePage.ToSellGrid.gameObject));
+				Inn inn = Store.GetComponent<Inn>();
+				if (inn && InnPage)
+					InnPage.Set(inn);
+			}
 			Page = UIStorePageType.Store;
 		}
 
 		protected override bool Hide(bool forced)
 		{
 			CancelTransaction();
+			if (Store)
+				Store.NotifyClosedInUI();
 			return base.Hide(forced);
 		}
 	}
