@@ -29,7 +29,7 @@ namespace Game
 		{
 			[NonSerialized]	public int SelectedWeaponSet;
 			[NonSerialized]	public WeaponSet[] WeaponSets = new WeaponSet[0];
-			[NonSerialized]	public Equippable[] Slots = new Equippable[(int)GameData.EquipmentSlot.Count];
+			[NonSerialized]	public Equippable[] Slots = new Equippable[(int)GameData.EquipmentSlot.PrimaryWeapon]; // the slots before the weapons, which lie in the weapon sets
 		}
 
 		// METHOD
@@ -460,8 +460,8 @@ namespace Game
 
 		public void ValidateArraySize()
 		{
-			if (Slots.Length != (int)GameData.EquipmentSlot.Count) {
-				var newSlots = new Equippable[(int)GameData.EquipmentSlot.Count];
+			if (Slots.Length != (int)GameData.EquipmentSlot.PrimaryWeapon) {
+				var newSlots = new Equippable[(int)GameData.EquipmentSlot.PrimaryWeapon];
 				for (int i = 0; i < Mathf.Min(newSlots.Length, Slots.Length); ++i) {
 					newSlots[i] = Slots[i];
 				}
