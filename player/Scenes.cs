@@ -92,6 +92,11 @@ static class Scenes
 		creation.NewCompanionPrefabString = "prefabs/characters/player";
 		UnityEngine.Object.DestroyImmediate(creation.AttributesController.gameObject);
 		Child(root, creation.gameObject);
+		// The store window's grids of the pending purchase and sale, and its inn page's row template, a row with its rent button.
+		UIStoreManager store = root.GetComponentInChildren<UIStoreManager>(true);
+		store.StorePage.ToBuyGrid = Child(store.gameObject, Make("ToBuyGrid", typeof(UIInventoryItemGrid))).GetComponent<UIInventoryItemGrid>();
+		store.StorePage.ToSellGrid = Child(store.gameObject, Make("ToSellGrid", typeof(UIInventoryItemGrid))).GetComponent<UIInventoryItemGrid>();
+		Placeholders(store.InnPage.RootPopulatedObject.AddComponent<UIStoreInnRow>());
 		GameState.PersistAcrossSceneLoadsUntracked(root);
 		return root;
 	}

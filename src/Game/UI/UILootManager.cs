@@ -1,7 +1,7 @@
 /*
  * The loot window: the contents of a container or, when pickpocketing, of a character's pockets,
- * looted by a party member. Items are dragged out one by one or all taken at once (TakeAll); what
- * doesn't fit stays.
+ * looted by a party member. Items are dragged out one by one or all taken at once (TakeAll, which the
+ * take-all button does for the party); what doesn't fit stays.
  */
 using Onyx;
 using UnityEngine;
@@ -16,6 +16,7 @@ namespace Game.UI
 		}
 
 		public UIInventoryItemGrid LootGrid;
+		public UIMultiSpriteImageButton TakeAllButton;
 
 		/// The contents are another character's pockets (taking is stealing).
 		public bool IsPickpocketing;
@@ -24,6 +25,12 @@ namespace Game.UI
 		public BaseInventory LootInventory { get; private set; }
 		public BaseInventory SecondaryInventory { get; private set; }
 		public GameObject LootOwner { get; private set; }
+
+		protected override void OnyxAwake()
+		{
+			base.OnyxAwake();
+			TakeAllButton.onClick += sender => TakeAll(GameState.PlayerCharacter.Inventory);
+		}
 
 		public void SetData(PartyMember looter, BaseInventory inventory, BaseInventory secondary, GameObject owner = null)
 		{
