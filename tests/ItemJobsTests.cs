@@ -137,6 +137,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void RentingTheInnRoomTakesItsCostAndPassesTheRestTime()
+		{
+			m_vendor = TestEnvironment.Character("vendor");
+			UIStoreManager store = UISingletonHudWindow<UIStoreManager>.Instance;
+			store.ShowWindow(m_vendor.GetComponent<Store>());
+			UIStoreInnRow row = store.InnPage.GetComponentsInChildren<UIStoreInnRow>(true).First(r => r.Room != null);
+			Inventory.Money = 100;
+			int before = WorldTime.Instance.CurrentTime.TotalSeconds;
+
+			row.RentButton.NotifyClick(null);
+			Assert.Equal(75, Inventory.Money.Value);
+			Assert.True(WorldTime.Instance.CurrentTime.TotalSeconds > before);
+		}
+
+		[Fact]
 		public void CraftingTakesTheIngredientsOnceAndIsRefusedWithoutThem()
 		{
 			UICraftingManager crafting = UISingletonHudWindow<UICraftingManager>.Instance;
