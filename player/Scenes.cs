@@ -103,6 +103,11 @@ static class Scenes
 		Conversations(root);
 		// The lockpicking window, which using a locked lock without its key opens.
 		Child(root, Make(nameof(UILockpickingManager), typeof(UILockpickingManager)));
+		// The store window's grids of the pending purchase and sale, and its inn page's row template, a row with its rent button.
+		UIStoreManager store = root.GetComponentInChildren<UIStoreManager>(true);
+		store.StorePage.ToBuyGrid = Child(store.gameObject, Make("ToBuyGrid", typeof(UIInventoryItemGrid))).GetComponent<UIInventoryItemGrid>();
+		store.StorePage.ToSellGrid = Child(store.gameObject, Make("ToSellGrid", typeof(UIInventoryItemGrid))).GetComponent<UIInventoryItemGrid>();
+		Placeholders(store.InnPage.RootPopulatedObject.AddComponent<UIStoreInnRow>());
 		// The death, rest, scripted-interaction and resting-movie windows; the rest window's sort headers carry the keys it sorts on.
 		foreach (Type window in new[] { typeof(UIDeathManager), typeof(UIRestManager), typeof(UIScriptedInteractionManager), typeof(UIMovieManager) })
 			Child(root, Make(window.Name, window));
