@@ -45,7 +45,7 @@ namespace Tests
 			Conversation conversation = Assert.IsType<Conversation>(player.CurrentFlowChart);
 			Assert.IsType<TalkNode>(conversation.GetActiveNode(player));
 			List<PlayerResponseNode> responses = conversation.GetResponseNodes(player);
-			Assert.Equal(new[] { 2, 3, 4 }, responses.Select(node => node.NodeID));
+			Assert.Equal(new[] { 2, 3, 5 }, responses.Select(node => node.NodeID));
 			Assert.True(conversation.PassesConditionalsEx(responses[0], player));
 
 			conversation.MoveToNode(responses[0].NodeID, player);

@@ -109,7 +109,7 @@ namespace Tests
 		{
 			m_vendor = TestEnvironment.Character("vendor");
 			FlowChartPlayer talk = ConversationManager.Instance.StartConversation(new Guid("6f0e6c1a-3b52-4c1e-9a77-0c0e5e7a1001"), m_vendor);
-			((Conversation)talk.CurrentFlowChart).MoveToNode(4, talk);
+			((Conversation)talk.CurrentFlowChart).MoveToNode(5, talk);
 			ConversationManager.Instance.EndConversation(talk);
 			UIStoreManager store = UISingletonHudWindow<UIStoreManager>.Instance;
 			Assert.True(store.IsVisible);
