@@ -24,7 +24,7 @@ namespace Tests
 			string root = TestEnvironment.NewRoot();
 			try
 			{
-				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "wait:Loaded Scenes:", "wait:Loaded Scenes:", "FindObject player",
+				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "wait:Loaded Scenes:", "FindObject player",
 					"SetPlayerGender c4a5e0d1-7b2f-4c3e-9d10-000000000001",
 					"SetPlayerRace 2a4c6e80-1b3d-4f50-9a11-000000000101 c4a5e0d1-7b2f-4c3e-9d10-000000000002",
 					"SetPlayerCulture c4a5e0d1-7b2f-4c3e-9d10-000000000003",
@@ -103,8 +103,6 @@ namespace Tests
 			// A new game with achievements on (another test may have typed the cheat in this process), the global record loaded as the start loads it.
 			AchievementTracker.Instance.ResetGameState();
 			GlobalAchievementTracker.LoadAllGlobalAchievementData();
-			// The pop-up that the unlock shows, where the HUD does not hold one.
-			GameObject popup = SingletonBehavior<UIAchievementNotification>.Instance ? null : new GameObject("UIAchievementNotification", typeof(UIAchievementNotification));
 			GameObject hero = TestEnvironment.Character("player"), beast = TestEnvironment.Character("creature_hostile");
 			try
 			{
@@ -118,7 +116,6 @@ namespace Tests
 			{
 				Object.DestroyImmediate(hero);
 				Object.DestroyImmediate(beast);
-				if (popup) Object.DestroyImmediate(popup);
 			}
 		}
 	}
