@@ -71,7 +71,7 @@ namespace Tests
 			ConversationManager.Instance.StartConversation(SampleConversation, 0, m_player);
 			Frames(3);
 			Assert.True(UIConversationManager.Instance.IsVisible);
-			Assert.Equal(new[] { "1. No. Let us talk.", "2. Farewell." }, Answers().Select(a => a.Label.text));
+			Assert.Equal(new[] { "1. No. Let us talk.", "2. Farewell.", "3. Show me your wares." }, Answers().Select(a => a.Label.text));
 			Answers()[0].gameObject.SendMessage("OnClick", SendMessageOptions.RequireReceiver);
 			Frames(3);
 			Assert.Empty(Answers());
@@ -90,7 +90,7 @@ namespace Tests
 
 			ConversationManager.Instance.StartConversation(SampleConversation, 0, m_player);
 			Frames(3);
-			Assert.Equal(new[] { "1. Farewell." }, Answers().Select(a => a.Label.text));
+			Assert.Equal(new[] { "1. Farewell.", "2. Show me your wares." }, Answers().Select(a => a.Label.text));
 			Answers()[0].gameObject.SendMessage("OnClick", SendMessageOptions.RequireReceiver);
 			Frames(3);
 			Assert.False(UIConversationManager.Instance.IsVisible);
@@ -106,17 +106,18 @@ namespace Tests
 			Assert.Equal("No! We have lost a friend!", bark.Label.text);
 		}
 
-		// In the start: the companion's death makes the player speak, and the chatter's variable names the fallen companion.
+		// In the start: the companion brought down makes the player speak, and the chatter's variable names the fallen companion.
 		[Fact]
-		public void AFallenCompanionIsTheOneTheDeathChatterNames()
+		public void AFallenCompanionIsTheOneTheChatterNames()
 		{
 			string root = TestEnvironment.NewRoot();
 			try
 			{
 				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "FindObject companion", "FindObject player",
-					"Eval \"ChatterIsPartyMemberDeath {companion}\"", "Damage {companion} 10000", "Eval \"ChatterIsPartyMemberDeath {companion}\"",
-					"Eval \"ChatterIsPartyMemberDeath {player}\"");
-				Assert.Matches(@"ChatterIsPartyMemberDeath \S+ = False[\s\S]*ChatterIsPartyMemberDeath \S+ = True[\s\S]*ChatterIsPartyMemberDeath \S+ = False", output);
+					"Eval \"ChatterIsPartyKnockOut {companion}\"", "Damage {companion} 10000", "Eval \"ChatterIsPartyKnockOut {companion}\"",
+					"Eval \"ChatterIsPartyKnockOut {player}\"", "Eval \"ChatterIsPartyMemberDeath {companion}\"");
+				// Brought to 0 health, a party member with injuries to spare is knocked out, not killed: the knock-out's variable names it.
+				Assert.Matches(@"ChatterIsPartyKnockOut \S+ = False[\s\S]*ChatterIsPartyKnockOut \S+ = True[\s\S]*ChatterIsPartyKnockOut \S+ = False[\s\S]*ChatterIsPartyMemberDeath \S+ = False", output);
 			}
 			finally
 			{

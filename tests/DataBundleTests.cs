@@ -27,7 +27,7 @@ namespace Tests
 			Assert.Equal(id, manager.FindConversationIDByName("sample"));
 			ConversationData conversation = manager.LoadConversationData(id);
 			Assert.Equal(id, conversation.ID);
-			Assert.Equal(5, conversation.Nodes.Count);
+			Assert.Equal(6, conversation.Nodes.Count);
 			Assert.Null(manager.LoadConversationData(Guid.NewGuid()));
 		}
 
@@ -43,7 +43,7 @@ namespace Tests
 		public void ChatterBundleReadsItsEventNodeWithTheGamesComponent()
 		{
 			ChatterData chatter = Assert.Single(ChatterBundle.LoadJson(Design("chatter/sample.chatterbundle")).DataObjects);
-			Assert.Equal(4, chatter.Nodes.Count);
+			Assert.Equal(5, chatter.Nodes.Count);
 			Assert.IsType<ChatterEventData>(chatter.GetNodeByID(0));
 		}
 	}
