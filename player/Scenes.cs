@@ -135,6 +135,8 @@ static class Scenes
 			GameObject icon = Child(root, Make(map.SceneName, typeof(WorldMapSceneIcon)));
 			icon.GetComponent<WorldMapSceneIcon>().Location.Assign(map);
 			icon.GetComponent<WorldMapSceneIcon>().ShowDifficultyIcon = false;
+			// Arrival places the party at the map's start point, the one that Level() names.
+			icon.GetComponent<WorldMapSceneIcon>().TransitionToSceneStartPoint = new StartPointID("PartySpawner");
 			icon.transform.position = new Vector3(x += 3, 0f, 0f);
 			Child(icon, new GameObject("Content"));
 		}

@@ -5,6 +5,7 @@ using System.Reflection;
 using Game;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Tests
 {
@@ -42,6 +43,87 @@ namespace Tests
 			int before = WorldTime.Instance.CurrentTime.TotalSeconds;
 			for (int i = 0; i < 5; i++) PlayerLoop.RunFrame(1f);
 			Assert.True(WorldTime.Instance.CurrentTime.TotalSeconds > before, "the clock stood still");
+		}
+
+		// The world map as its scene holds it (player/Scenes.cs): a travel click on the second map's icon sails there, and
+		// arrival changes the level to that map.
+		[Fact]
+		public void ATravelClickOnTheSecondMapsIconChangesTheLevelToItOnArrival()
+		{
+			OnTheWorldMap(player =>
+			{
+				// No encounter on the way (the marker may start where an earlier voyage left it, in the trigger).
+				MapEncounterData.DebugRandomEncountersDisabled = true;
+				WorldMapSceneIcon village = WorldMapSceneIcon.Instances.Single(icon => icon.name == "AR_0101_Village_Huana_Ext");
+				Assert.True(player.NavigateTo(village));
+				for (int i = 0; i < 150 && PendingMap() == null; i++) PlayerLoop.RunFrame(0.1f);
+				Assert.Equal("AR_0101_Village_Huana_Ext", PendingMap().SceneName);
+			});
+		}
+
+		// Sailing through the encounter trigger rolls its encounter, which changes the level to the encounter's map, only while
+		// random encounters are on.
+		[Fact]
+		public void SailingThroughTheEncounterTriggerRollsItsEncounterOnlyWhenEnabled()
+		{
+			OnTheWorldMap(player =>
+			{
+				RandomEncounterManager encounters = Onyx.SingletonBehavior<RandomEncounterManager>.Instance;
+				MapEncounterData.DebugRandomEncountersDisabled = true;
+				Assert.True(player.NavigateTo(new Vector3(0f, 0f, 18f)));
+				for (int i = 0; i < 150 && player.HasDestination; i++) PlayerLoop.RunFrame(0.1f);
+				Assert.False(player.HasDestination);
+				Assert.True(Onyx.DataObject.IsNullOrEmpty(encounters.ActiveEncounter));
+				Assert.Null(PendingMap());
+
+				// Sailing on within it with encounters on.
+				MapEncounterData.DebugRandomEncountersDisabled = false;
+				Assert.True(player.NavigateTo(new Vector3(0f, 0f, 10.5f)));
+				for (int i = 0; i < 150 && Onyx.DataObject.IsNullOrEmpty(encounters.ActiveEncounter); i++) PlayerLoop.RunFrame(0.1f);
+				Assert.Equal("Encounter_Sea_Raiders", encounters.ActiveEncounter.DebugName);
+				Assert.Equal("ar_0002_vfx_test", PendingMap().SceneName);
+			});
+		}
+
+		static readonly FieldInfo s_pendingMap = typeof(GameState).GetField("m_pendingMap", BindingFlags.NonPublic | BindingFlags.Static);
+
+		// The level that a change started in the game is fading out to.
+		static Game.GameData.MapGameData PendingMap()
+		{
+			return (Game.GameData.MapGameData)s_pendingMap.GetValue(null);
+		}
+
+		// The world map's scene as the start builds it when the game loads it, with the in-game managers, the game's state and
+		// world map manager that the start builds, at the world map, the player's character that the party spawner gives a
+		// game, and travel allowed (the map button's); afterwards the level change it started is dropped before its fade ends.
+		static void OnTheWorldMap(System.Action<WorldMapPlayer> travel)
+		{
+			TestEnvironment.Managers();
+			GameObject game = new GameObject("GameStateTest");
+			game.AddComponent<GameState>();
+			if (!WorldMap.Instance) game.AddComponent<WorldMap>();
+			GameState.Instance.SetActiveScene("FreeWorldMap");
+			GameState.PlayerCharacter = TestEnvironment.Character("player").GetComponent<Player>();
+			WorldMapGlobal.Instance.AllowTravel = true;
+			var root = (GameObject)System.Type.GetType("Scenes, Player", true).GetMethod("WorldMapScene", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { "FreeWorldMap" });
+			try
+			{
+				// The scene wakes with its root put aside, which the scene loader then activates.
+				PlayerLoop.ActivateAsScene(root);
+				root.GetComponent<RootObjectContainer>().ActivateRootObject();
+				PlayerLoop.RunFrame(0.1f);
+				travel(WorldMapController.Instance.Player);
+			}
+			finally
+			{
+				var changeLevel = (Game.UI.FadeManager.OnFadeEnd)typeof(GameState).GetField("s_changeLevelFadeEndAdded", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+				if (changeLevel != null) Game.UI.FadeManager.Instance.OnFadeEnded -= changeLevel;
+				s_pendingMap.SetValue(null, null);
+				MapEncounterData.DebugRandomEncountersDisabled = false;
+				Object.Destroy(root);
+				Object.Destroy(game);
+				PlayerLoop.RunFrame(0.1f);
+			}
 		}
 	}
 }
