@@ -51,7 +51,8 @@ namespace Tests
 		/// <summary>Runs the start (the Player.dll beside the tests) as the README runs it, with the folders under this root and
 		/// the extra settings given, types the lines in, and answers what it printed once it ended at the end of its input. A line
 		/// may name an object's ID as {name}: it is typed once the game has printed that object with its ID (FindObject). A line
-		/// "wait:text" is not typed: the next lines wait until the game has printed that text since the last such wait.</summary>
+		/// "wait:text" is not typed: the next lines wait until the game has printed that text since the last such wait; nor is
+		/// "sleep:seconds", after which the next lines are typed that many seconds later.</summary>
 		public static string RunStart(string root, IDictionary<string, string> settings, params string[] lines)
 		{
 			var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
@@ -87,6 +88,11 @@ namespace Tests
 						int at = printed().IndexOf(line.Substring(5), mark, StringComparison.Ordinal);
 						Xunit.Assert.True(at >= 0, "the game did not print '" + line.Substring(5) + "': " + printed());
 						mark = at + line.Length - 5;
+						continue;
+					}
+					if (line.StartsWith("sleep:"))
+					{
+						System.Threading.Thread.Sleep(TimeSpan.FromSeconds(double.Parse(line.Substring(6), System.Globalization.CultureInfo.InvariantCulture)));
 						continue;
 					}
 					string typed = line;

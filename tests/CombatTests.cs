@@ -1,0 +1,94 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using Game;
+using Game.GameData;
+using Onyx;
+using Xunit;
+
+namespace Tests
+{
+	// The fight: a hostile beside the party starts combat by itself, both sides roll their attacks and deal damage, the creature
+	// dies and combat ends; then the party walks where it is sent.
+	public class CombatTests
+	{
+		[Fact]
+		public void AHostileBesideThePartyIsFoughtUntilItDiesAndCombatEnds()
+		{
+			string root = TestEnvironment.NewRoot();
+			try
+			{
+				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "wait:-ar_0002_vfx_test", "wait:-ar_0002_vfx_test",
+					"SpawnPrefabAtPoint creature_hostile 2 0 2", "sleep:2", "Eval IsInCombat", "Pause false",
+					"wait:has been killed by", "sleep:20", "Eval IsInCombat", "FindObject creature", "Eval \"IsDead {creature_hostile}\"",
+					"PartyPathToPoint 4 0 3", "sleep:4", "GetTransform player(Clone)");
+				string log = Regex.Replace(output, "<[^>]*>", "");
+				Assert.Matches(@"Wild Boar attacks Watcher: (Graze|Hit|Crit) for [1-9]\d* damage\.", log);
+				Assert.Matches(@"Watcher attacks Wild Boar: (Graze|Hit|Crit) for [1-9]\d* damage\.", log);
+				Assert.Matches(@"IsInCombat = True[\s\S]*Wild Boar has been killed by Watcher\.[\s\S]*IsInCombat = False[\s\S]*IsDead \S+ = True", log);
+				// The party moves in its formation, the player beside the point it was sent to.
+				Match at = Regex.Match(log, @"World Position: (\S+), \S+, (\S+)\s[\s\S]*\z");
+				Assert.True(System.Math.Abs(float.Parse(at.Groups[1].Value.TrimEnd(',')) - 4f) < 2f && System.Math.Abs(float.Parse(at.Groups[2].Value) - 3f) < 2f, log);
+				// Until the main camera is built, only the combat auto-pause's own call may throw.
+				foreach (Match e in Regex.Matches(log, @"Exception: .*\n\s+at (\S+)"))
+					Assert.StartsWith("Game.GameState.AutoPause", e.Groups[1].Value);
+			}
+			finally
+			{
+				TestEnvironment.Delete(root);
+			}
+		}
+	}
+
+	// The rules the fight rests on, through the game's own data and state machine.
+	[Collection("Engine")]
+	public class CombatRulesTests
+	{
+		// An attack's damage range is read from its data (the unarmed attack's 4 to 6).
+		[Fact]
+		public void AnAttacksDamageRangeIsReadFromItsData()
+		{
+			var unarmed = ResourceManager.GetGameDataObject(new Guid("2a4c6e80-1b3d-4f50-9a11-000000001011")) as AttackBaseGameData;
+			Assert.NotNull(unarmed);
+			Assert.Equal(4f, unarmed.DamageData.Minimum);
+			Assert.Equal(6f, unarmed.DamageData.Maximum);
+		}
+
+		// A behaviour whose state pushed another follows that state's link once the pushed one pops.
+		[Fact]
+		public void APushStateFollowsItsLinkOnceThePushedBehaviourPops()
+		{
+			string chart = "{{\"$type\":\"Game.GameData.AIBehaviorData, Assembly-CSharp\",\"ID\":\"{0}\",\"Filename\":\"t\",\"Component\":{{\"$type\":\"Game.GameData.AIBehaviorDataComponent, Assembly-CSharp\","
+				+ "\"DebugName\":\"T\",\"BehaviorType\":\"{1}\",\"Priority\":\"Combat\",\"InCombatBehavior\":\"NotInCombat\",\"AIParamsType\":\"None\"}},\"Nodes\":[{2}]}}";
+			string idle = "{{\"$type\":\"Game.AIStateData, Assembly-CSharp\",\"NodeID\":{0},\"Component\":{{\"$type\":\"Game.GameData.AIIdleComponent, Assembly-CSharp\"}}}}";
+			string push = "{\"$type\":\"Game.AIStateData, Assembly-CSharp\",\"NodeID\":0,\"Links\":[{\"$type\":\"OEIFormats.FlowCharts.AI.AIDecisionTreeLink, OEIFormats\",\"FromNodeID\":0,\"ToNodeID\":1}],"
+				+ "\"Component\":{\"$type\":\"Game.GameData.AIPushBehaviorComponent, Assembly-CSharp\",\"Behavior\":\"7e570003-0000-4000-8000-000000000002\",\"PassTargetObject\":\"false\","
+				+ "\"PassTargetPosition\":\"false\",\"PassCurrentAction\":\"false\",\"ReplaceCurrentBehavior\":\"false\"}}";
+			string json = "{\"AIBehaviors\":[" + string.Format(chart, "7e570003-0000-4000-8000-000000000001", "Investigate", push + "," + string.Format(idle, 1)) + ","
+				+ string.Format(chart, "7e570003-0000-4000-8000-000000000002", "Investigate", string.Format(idle, 0)) + "]}";
+			string path = Path.Combine(Path.GetTempPath(), "t-push-" + Guid.NewGuid() + ".aibehaviorbundle");
+			File.WriteAllText(path, json);
+			UnityEngine.GameObject player = null;
+			try
+			{
+				TestEnvironment.Managers();
+				ResourceManager.AIManager.AddAIBehaviorData(AIBehaviorBundle.LoadJson(path).DataObjects);
+				player = TestEnvironment.Character("player");
+				UnityEngine.PlayerLoop.RunFrame();
+				AIBehaviorStack stack = player.GetComponent<AIController>().BehaviorStack;
+				AIBehavior parent = ResourceManager.AIManager.AllocateAIBehavior(ResourceManager.AIManager.GetAIBehaviorData(new Guid("7e570003-0000-4000-8000-000000000001")));
+				stack.PushBehavior(parent, true);
+				Assert.NotSame(parent, stack.CurrentBehavior);
+				stack.PopCurrentBehavior();
+				Assert.Same(parent, stack.CurrentBehavior);
+				stack.Update();
+				Assert.Equal(1, parent.CurrentState.AIStateData.NodeID);
+			}
+			finally
+			{
+				File.Delete(path);
+				if (player != null) UnityEngine.Object.Destroy(player);
+			}
+		}
+	}
+}
