@@ -19,7 +19,7 @@ namespace Tests
 			try
 			{
 				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "wait:-ar_0002_vfx_test", "wait:-ar_0002_vfx_test",
-					"SpawnPrefabAtPoint creature_hostile 2 0 2", "sleep:2", "Eval IsInCombat", "Pause false",
+					"SpawnPrefabAtPoint creature_hostile 2 0 2", "wait:attacks", "Eval IsInCombat", "Pause false",
 					"wait:has been killed by", "sleep:20", "Eval IsInCombat", "FindObject creature", "Eval \"IsDead {creature_hostile}\"",
 					"PartyPathToPoint 4 0 3", "sleep:4", "GetTransform player(Clone)");
 				string log = Regex.Replace(output, "<[^>]*>", "");
