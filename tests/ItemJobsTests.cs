@@ -38,6 +38,8 @@ namespace Tests
 		public void Dispose()
 		{
 			UIWindowManager.Instance.CloseAllWindows();
+			// The rest's time line waits for the next conversation window's results; none opens here to fetch it.
+			Game.Console.Instance.ClearDialogueMessages();
 			PartyManager.Instance.RemoveFromParty(m_player);
 			UnityEngine.Object.DestroyImmediate(m_player);
 			UnityEngine.Object.DestroyImmediate(m_globals);

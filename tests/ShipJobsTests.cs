@@ -120,6 +120,8 @@ namespace Tests
 			}
 			finally
 			{
+				// The duel's log lines wait for its scripted interaction window, which here never opens; closing, it clears them.
+				Game.Console.Instance.ClearDialogueMessages();
 				GameState.PlayerCharacter = previous;
 				GameState.MainThread = previousMain;
 				UnityEngine.Object.DestroyImmediate(player);
