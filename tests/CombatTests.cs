@@ -19,7 +19,7 @@ namespace Tests
 			string root = TestEnvironment.NewRoot();
 			try
 			{
-				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "wait:-ar_0002_vfx_test", "wait:-ar_0002_vfx_test",
+				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level",
 					"SpawnPrefabAtPoint creature_hostile 2 0 2", "sleep:2", "Pause false", "sleep:2", "Pause false", "wait:attacks", "Eval IsInCombat",
 					"wait:has been killed by", "sleep:20", "Eval IsInCombat", "FindObject creature", "Eval \"IsDead {creature_hostile}\"",
 					"PartyPathToPoint 4 0 3", "sleep:4", "GetTransform player(Clone)");
