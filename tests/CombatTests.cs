@@ -20,7 +20,8 @@ namespace Tests
 			try
 			{
 				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level",
-					"SpawnPrefabAtPoint creature_hostile 2 0 2", "sleep:2", "Pause false", "sleep:2", "Pause false", "wait:attacks", "Eval IsInCombat",
+					"SpawnPrefabAtPoint creature_hostile 2 0 2", "FindObject creature", "wait:creature_hostile(Clone)",
+					"sleep:2", "Pause false", "sleep:2", "Pause false", "sleep:2", "Pause false", "wait:attacks", "Eval IsInCombat",
 					"wait:has been killed by", "sleep:20", "Eval IsInCombat", "FindObject creature", "Eval \"IsDead {creature_hostile}\"",
 					"PartyPathToPoint 4 0 3", "sleep:4", "GetTransform player(Clone)");
 				string log = Regex.Replace(output, "<[^>]*>", "");
