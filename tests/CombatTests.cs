@@ -19,7 +19,7 @@ namespace Tests
 			string root = TestEnvironment.NewRoot();
 			try
 			{
-				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "wait:-ar_0002_vfx_test", "wait:-ar_0002_vfx_test",
+				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "wait:-ar_0002_vfx_test",
 					"SpawnPrefabAtPoint creature_hostile 2 0 2", "sleep:2", "Pause false", "sleep:2", "Pause false", "wait:attacks", "Eval IsInCombat",
 					"wait:has been killed by", "sleep:20", "Eval IsInCombat", "FindObject creature", "Eval \"IsDead {creature_hostile}\"",
 					"PartyPathToPoint 4 0 3", "sleep:4", "GetTransform player(Clone)");
@@ -31,9 +31,7 @@ namespace Tests
 				// The party moves in its formation, the player beside the point it was sent to.
 				Match at = Regex.Match(log, @"World Position: (\S+), \S+, (\S+)\s[\s\S]*\z");
 				Assert.True(System.Math.Abs(float.Parse(at.Groups[1].Value.TrimEnd(',')) - 4f) < 2f && System.Math.Abs(float.Parse(at.Groups[2].Value) - 3f) < 2f, log);
-				// Until the main camera is built, only the combat auto-pause's own call may throw.
-				foreach (Match e in Regex.Matches(log, @"Exception: .*\n\s+at (\S+)"))
-					Assert.StartsWith("Game.GameState.AutoPause", e.Groups[1].Value);
+				Assert.DoesNotContain("Exception", log);
 			}
 			finally
 			{

@@ -126,6 +126,7 @@ namespace Game
             if (!Movers.Contains(this)) Movers.Add(this);
             if (RangeManager.Instance != null) RangeManager.Instance.SetMovers(Movers);
             m_lastSafePosition = transform.position;
+            CalculateDesiredSpeed();
         }
 
         public new void OnDisable()
