@@ -84,9 +84,12 @@ static class Scenes
 			Placeholders(column.RootPopulatedObject.AddComponent<UIPartyManagementIcon>());
 			column.RootPopulatedObject.GetComponent<UIPartyManagementIcon>().isRoster = column == party.Roster;
 		}
-		// The windows and pop-ups that inventory, crafting, store, tutorial, achievement and character creation jobs reach by Instance.
+		// The windows and pop-ups that the inventory, crafting, store, achievement, ship duel (whose flee chance reads the sea chase
+		// window's visibility), lock (using a locked lock without its key), death and rest jobs reach by Instance.
 		foreach (Type window in new[] { typeof(UIInventoryManager), typeof(UILootManager), typeof(UICharacterSheetManager), typeof(UICraftingManager),
-			typeof(UIEnchantingManager), typeof(UIStoreManager), typeof(UISaveLoadManager), typeof(UIOptionsManager), typeof(UIAchievementNotification) })
+			typeof(UIEnchantingManager), typeof(UIStoreManager), typeof(UISaveLoadManager), typeof(UIOptionsManager), typeof(UIAchievementNotification),
+			typeof(UIShipPursuitManager), typeof(UILockpickingManager), typeof(UIDeathManager), typeof(UIRestManager), typeof(UIScriptedInteractionManager),
+			typeof(UIMovieManager) })
 			Child(root, Make(window.Name, window));
 		// The tutorial notification panel lays out by the anchor on its object; its grid clones a row that carries the row's part.
 		UITutorialNotificationManager tutorials = Child(root, Make("UITutorialNotificationManager", typeof(UIAnchor), typeof(UITutorialNotificationManager))).GetComponent<UITutorialNotificationManager>();
@@ -97,20 +100,14 @@ static class Scenes
 		creation.NewCompanionPrefabString = "prefabs/characters/player";
 		UnityEngine.Object.DestroyImmediate(creation.AttributesController.gameObject);
 		Child(root, creation.gameObject);
-		// Ship duels: the sea chase window, whose visibility the flee chance reads when the duel AI weighs fleeing.
-		Child(root, Make(nameof(UIShipPursuitManager), typeof(UIShipPursuitManager)));
 		// The conversation window, the bark strings and the UI camera that the conversation's response list reads.
 		Conversations(root);
-		// The lockpicking window, which using a locked lock without its key opens.
-		Child(root, Make(nameof(UILockpickingManager), typeof(UILockpickingManager)));
 		// The store window's grids of the pending purchase and sale, and its inn page's row template, a row with its rent button.
 		UIStoreManager store = root.GetComponentInChildren<UIStoreManager>(true);
 		store.StorePage.ToBuyGrid = Child(store.gameObject, Make("ToBuyGrid", typeof(UIInventoryItemGrid))).GetComponent<UIInventoryItemGrid>();
 		store.StorePage.ToSellGrid = Child(store.gameObject, Make("ToSellGrid", typeof(UIInventoryItemGrid))).GetComponent<UIInventoryItemGrid>();
 		Placeholders(store.InnPage.RootPopulatedObject.AddComponent<UIStoreInnRow>());
-		// The death, rest, scripted-interaction and resting-movie windows; the rest window's sort headers carry the keys it sorts on.
-		foreach (Type window in new[] { typeof(UIDeathManager), typeof(UIRestManager), typeof(UIScriptedInteractionManager), typeof(UIMovieManager) })
-			Child(root, Make(window.Name, window));
+		// The rest window's sort headers carry the keys it sorts on.
 		UIColumnSortGroup restSort = root.GetComponentInChildren<UIRestManager>(true).SortHeaders;
 		restSort.DefaultSortHeader.Key = "Name";
 		Child(restSort.gameObject, Make("Value", typeof(UIColumnSortHeader))).GetComponent<UIColumnSortHeader>().Key = "Value";
@@ -155,10 +152,7 @@ static class Scenes
 	// A level's root object, with its LevelInfo and the PartySpawner start point set to the DebugPartySetup in data/.
 	static GameObject Level(string sceneName)
 	{
-		GameObject root = Make(sceneName, typeof(RootObjectContainer), typeof(LevelInfo));
-		RootObjectContainer container = root.GetComponent<RootObjectContainer>();
-		container.Type = RootObjectContainer.ContainerType.LocalScene;
-		container.SceneName = sceneName;
+		GameObject root = LevelRoot(sceneName);
 		// The start point carries only its party setup: its override slots stay empty, as a committed scene leaves them.
 		var start = new GameObject("PartySpawner");
 		start.SetActive(false);
@@ -178,10 +172,7 @@ static class Scenes
 	// encounters in data/.
 	static GameObject WorldMapScene(string sceneName)
 	{
-		GameObject root = Make(sceneName, typeof(RootObjectContainer), typeof(LevelInfo), typeof(WorldMapFogOfWar), typeof(MultiZoneEncounterManager), typeof(SmartCamera), typeof(WorldMapController));
-		RootObjectContainer container = root.GetComponent<RootObjectContainer>();
-		container.Type = RootObjectContainer.ContainerType.LocalScene;
-		container.SceneName = sceneName;
+		GameObject root = LevelRoot(sceneName, typeof(WorldMapFogOfWar), typeof(MultiZoneEncounterManager), typeof(SmartCamera), typeof(WorldMapController));
 		WorldMapController controller = root.GetComponent<WorldMapController>();
 		WorldMapGameData worldMap = ResourceManager.GetFirstGameDataObject<WorldMapGameData>();
 		controller.WorldMapData.Assign(worldMap);
@@ -215,6 +206,16 @@ static class Scenes
 		trigger.GetComponent<WorldMapEncounterTrigger>().MinTimeToEncounter = 0.5f;
 		trigger.GetComponent<WorldMapEncounterTrigger>().MaxTimeToEncounter = 1f;
 		trigger.GetComponent<WorldMapEncounterTrigger>().Encounters = encounters.Select(e => { var r = new RandomEncounterData(); r.GameData.Assign(e); return r; }).ToArray();
+		return root;
+	}
+
+	// A level scene's root object: its RootObjectContainer, named after the scene, its LevelInfo and the components given.
+	static GameObject LevelRoot(string sceneName, params Type[] components)
+	{
+		GameObject root = Make(sceneName, new[] { typeof(RootObjectContainer), typeof(LevelInfo) }.Concat(components).ToArray());
+		RootObjectContainer container = root.GetComponent<RootObjectContainer>();
+		container.Type = RootObjectContainer.ContainerType.LocalScene;
+		container.SceneName = sceneName;
 		return root;
 	}
 
