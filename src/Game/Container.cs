@@ -1,9 +1,10 @@
 /*
  * A container of loot (a chest, a corpse's remains): an OCL whose items the party takes through
- * the loot window. Dropped containers can be looted by walking near them and vanish when emptied.
+ * the loot window, which opening it shows. Dropped containers can be looted by walking near them and vanish when emptied.
  */
 using System.Collections.Generic;
 using Game.GameData;
+using Game.UI;
 using Onyx;
 using UnityEngine;
 
@@ -29,6 +30,10 @@ namespace Game
         {
             if (!base.Open(user, ignoreLock)) return false;
             HasInteracted = true;
+            UILootManager loot = UISingletonHudWindow<UILootManager>.Instance;
+            loot.IsPickpocketing = false;
+            loot.SetData(ComponentUtils.GetComponent<PartyMember>(user), GetComponent<BaseInventory>(), null);
+            loot.ShowWindow();
             return true;
         }
     }
