@@ -333,11 +333,12 @@ namespace Game
 			return list.Count > 0 ? (PartyMember)list.GetByIndex(0) : null;
 		}
 
-		public PartyMember GetClosestSelectedPrimaryMember(Vector3 position) { return GetClosestSelectedPrimaryMember(position, false); }
+		public PartyMember GetClosestSelectedPrimaryMember(Vector3 position) { return GetClosestSelectedPrimaryMember(position, true); }
 
-		public PartyMember GetClosestSelectedPrimaryMember(Vector3 position, bool stealthedOnly)
+		/// <summary>Where someone is in stealth, its callers let the others (not primary) be chosen too.</summary>
+		public PartyMember GetClosestSelectedPrimaryMember(Vector3 position, bool primaryOnly)
 		{
-			return GetSelectedPartyMembers().Where(m => m.IsPrimaryPartyMember() && (!stealthedOnly || IsInStealth(m)))
+			return GetSelectedPartyMembers().Where(m => !primaryOnly || m.IsPrimaryPartyMember())
 				.OrderBy(m => (m.transform.position - position).sqrMagnitude).FirstOrDefault();
 		}
 
