@@ -2491,6 +2491,7 @@ namespace Game
         {
             AIBehavior dead = AIBehaviorManager.AllocateDeadBehavior();
             BehaviorStack.PushBehavior(dead, true);
+            m_delayedCombatParams.Reset();
 
             Faction selfFaction = GetComponent<Faction>();
             Faction attackerFaction = ComponentUtils.GetComponent<Faction>(args.Attacker);
