@@ -70,7 +70,7 @@ namespace Tests
 		}
 
 		// The quick-save and quick-load keys (F5 and F9 by default) save the game in its level and bring back the money and the
-		// party that it held.
+		// party that it held; loaded twice, the members keep their party data (read when a member goes) and DesignGlobal is loaded once.
 		[Fact]
 		public void TheQuickLoadKeyBringsBackTheGameTheQuickSaveKeySaved()
 		{
@@ -79,9 +79,12 @@ namespace Tests
 			{
 				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "GiveMoney 50", "KeyPress F5", "GiveMoney 25",
 					"Eval \"HasMoneyPlayer EqualTo 75\"", "wait:HasMoneyPlayer EqualTo 75 = True", "KeyPress F9", "wait:-- Finalize Level Load",
-					"Eval \"HasMoneyPlayer EqualTo 50\"", "Eval \"CharactersInPartyCount GreaterThan 0\"", "FindObject player");
+					"KeyPress F9", "wait:-- Finalize Level Load", "Eval \"HasMoneyPlayer EqualTo 50\"", "Eval \"CharactersInPartyCount GreaterThan 0\"",
+					"PrintLoadedLevels", "FindObject player");
 				Assert.Contains("HasMoneyPlayer EqualTo 50 = True", output);
 				Assert.Contains("CharactersInPartyCount GreaterThan 0 = True", output);
+				Assert.DoesNotContain("Exception", output);
+				Assert.Single(Regex.Matches(output.Substring(output.LastIndexOf("Loaded Scenes:")), "-DesignGlobal"));
 				// The loaded game's player replaces the one in play: one player, not two.
 				Assert.Single(Regex.Matches(output.Substring(output.LastIndexOf("named like 'player'")), @"player\(Clone\) \("));
 				Assert.Single(Directory.GetFiles(TestEnvironment.Folders(root)["XDG_DATA_HOME"], "*quicksave.savegame", SearchOption.AllDirectories));

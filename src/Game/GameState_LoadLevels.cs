@@ -133,6 +133,8 @@ public partial class GameState
     public static void LoadGame(string filename)
     {
         Instance.Reset(ResetStyle.LoadedGame);
+        // The reset makes the next scene load the first, which loads DesignGlobal again: the one loaded goes.
+        UnityEngine.SceneManagement.SceneManager.UnloadScene("DesignGlobal");
         RootObjectContainer.GetRootObjectContainer(RootObjectContainer.ContainerType.CrossScene).DeletedAllObjectsInContainer();
         SaveGameMetadata metadata = SaveLoadManager.LoadSaveFileFromDisk(filename);
         if (metadata == null) { return; }

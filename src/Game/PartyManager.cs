@@ -647,7 +647,12 @@ namespace Game
 		public int GetSaveVersion() { return 1; }
 		public void PreSave() { }
 		public bool ShouldSave() { return true; }
-		public void PostLoad() { }
+		/// <summary>Each loaded member's data, linked to its member by its own PostLoad, is handed to that member, as AddToParty does.</summary>
+		public void PostLoad()
+		{
+			foreach (PartyMemberData data in m_members)
+				if (data.PartyMemberReference != null) data.PartyMemberReference.PartyMemberData = data;
+		}
 
 		public void Save(BinaryWriter writer)
 		{
@@ -688,6 +693,7 @@ namespace Game
 
 		public void Load(BinaryReader reader, int version)
 		{
+			SaveLoadManager.RegisterIPersistentDataObjectLoaded(this, version);
 			m_members.Clear();
 			int count = reader.ReadInt();
 			for (int i = 0; i < count; ++i)
@@ -720,6 +726,7 @@ namespace Game
 
 		public void LoadJson(JsonTextReader reader)
 		{
+			SaveLoadManager.RegisterIPersistentDataObjectLoaded(this, 1);
 			m_members.Clear();
 			while (reader.Read())
 			{
