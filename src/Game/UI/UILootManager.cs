@@ -1,7 +1,7 @@
 /*
  * The loot window: the contents of a container or, when pickpocketing, of a character's pockets,
  * looted by a party member. Items are dragged out one by one or all taken at once (TakeAll, which the
- * take-all button does for the party); what doesn't fit stays.
+ * take-all button does for the looter); what doesn't fit stays.
  */
 using Onyx;
 using UnityEngine;
@@ -29,7 +29,8 @@ namespace Game.UI
 		protected override void OnyxAwake()
 		{
 			base.OnyxAwake();
-			TakeAllButton.onClick += sender => TakeAll(GameState.PlayerCharacter.Inventory);
+			// The console's OpenInventory names no looter: then the player takes.
+			TakeAllButton.onClick += sender => TakeAll(Looter ? Looter.Inventory : GameState.PlayerCharacter.Inventory);
 		}
 
 		public void SetData(PartyMember looter, BaseInventory inventory, BaseInventory secondary, GameObject owner = null)
