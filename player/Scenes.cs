@@ -114,8 +114,74 @@ static class Scenes
 		// The scripted interaction's picture and cross-fader are driven by a tween on their own objects.
 		UIInteractionManager interaction = root.GetComponentInChildren<UIScriptedInteractionManager>(true).InteractionManager;
 		foreach (Component tweened in new Component[] { interaction.InteractionIllustration, interaction.CrossFader }) tweened.gameObject.AddComponent<TweenValue>();
+		ActionBar(root);
 		GameState.PersistAcrossSceneLoadsUntracked(root);
 		return root;
+	}
+
+	// The HUD's action bar: a button (UIActionBarOnClick on a multi-sprite button, whose sprite the alerts flash) for each action,
+	// its hotkey the control of that action; the speed and stealth keys are read by the time controller and the player, so those
+	// buttons only name theirs. Beside it the windows that its buttons open (the journal's rows carry the quest indicators), the
+	// formation row (closed), the keeper of the dragged item that the rest window's crafting button reads, the area map's button
+	// that loads the world map, and the world map's overview with its world map (the one in data/) and the fog texture's layout.
+	// A window closes by its own key through its close button, which the key triggers while the window takes the input.
+	static void ActionBar(GameObject root)
+	{
+		foreach (Type window in new[] { typeof(UIFormationSet), typeof(UIGlobalInventory), typeof(UIAreaMapManager), typeof(UIWorldMapOverviewManager),
+			typeof(UIShipManagementManager), typeof(UIWaitManager), typeof(UIJournalManager) })
+			Child(root, Make(window.Name, window));
+		root.GetComponentInChildren<UIFormationSet>(true).Content.SetActive(false);
+		Placeholders(root.GetComponentInChildren<UIJournalManager>(true).TreeList.ItemPrefab.gameObject.AddComponent<UITreeListQuestGetter>());
+		Child(root.GetComponentInChildren<UIAreaMapManager>(true).Window, Make("LoadWorldMapButton", typeof(UIMultiSpriteImageButton), typeof(UILoadWorldMapButton)));
+		UIWorldMapOverviewManager overview = root.GetComponentInChildren<UIWorldMapOverviewManager>(true);
+		((Onyx.DataReference)typeof(UIWorldMapOverviewManager).GetField("m_worldMap", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(overview)).Assign(ResourceManager.GetFirstGameDataObject<WorldMapGameData>());
+		GameObject fog = ((UITexture)typeof(UIWorldMapOverviewManager).GetField("m_fogTexture", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(overview)).gameObject;
+		foreach (Type t in new[] { typeof(UIClippedTexture), typeof(UIStretch), typeof(UIAnchor) }) Placeholders(fog.AddComponent(t));
+		overview.Legend.Toggles = new UIWorldMapOverviewLegendToggle[0];
+		// The wait window's slider moves its puck; the overview's, the wait window's and the journal's parts show with their content.
+		UIWaitManager wait = root.GetComponentInChildren<UIWaitManager>(true);
+		Placeholders(wait.GetComponentInChildren<UIWaitTimeSlider>(true).gameObject.AddComponent<UILinearPuckSlider>());
+		foreach (UIHudWindow window in new UIHudWindow[] { overview, wait, root.GetComponentInChildren<UIJournalManager>(true) })
+			foreach (Transform part in window.transform.Cast<Transform>().Where(t => t.gameObject != window.Window).ToList())
+				part.SetParent(window.Window.transform, false);
+		var closeKeys = new Dictionary<Type, MappedControl>
+		{
+			{ typeof(UIInventoryManager), MappedControl.INVENTORY }, { typeof(UIJournalManager), MappedControl.JOURNAL }, { typeof(UIAreaMapManager), MappedControl.AREAMAP },
+			{ typeof(UICharacterSheetManager), MappedControl.CHARACTER_SHEET }, { typeof(UIPartyManager), MappedControl.PARTY_MANAGER },
+			{ typeof(UIOptionsManager), MappedControl.OPTIONS }, { typeof(UIShipManagementManager), MappedControl.STRONGHOLD },
+		};
+		foreach (KeyValuePair<Type, MappedControl> close in closeKeys)
+		{
+			// Its window is the one above it, which it finds itself.
+			var button = new GameObject(close.Value + " CloseButton");
+			button.SetActive(false);
+			button.AddComponent<UIHideWindowButton>();
+			button.AddComponent<UITriggerButtonByHotkey>().MappedControl = close.Value;
+			Child(((UIHudWindow)root.GetComponentInChildren(close.Key, true)).Window, button);
+		}
+		var hotkeys = new Dictionary<UIActionBarOnClick.ActionType, MappedControl>
+		{
+			{ UIActionBarOnClick.ActionType.Attack, MappedControl.ATTACK_CURSOR }, { UIActionBarOnClick.ActionType.Cancel, MappedControl.CANCEL_ACTION },
+			{ UIActionBarOnClick.ActionType.Stealth, MappedControl.STEALTH_TOGGLE }, { UIActionBarOnClick.ActionType.Formation, MappedControl.FORMATIONS },
+			{ UIActionBarOnClick.ActionType.SelectAll, MappedControl.SELECT_ALL }, { UIActionBarOnClick.ActionType.Inventory, MappedControl.INVENTORY },
+			{ UIActionBarOnClick.ActionType.Journal, MappedControl.JOURNAL }, { UIActionBarOnClick.ActionType.Map, MappedControl.AREAMAP },
+			{ UIActionBarOnClick.ActionType.Pause, MappedControl.PAUSE }, { UIActionBarOnClick.ActionType.Options, MappedControl.OPTIONS },
+			{ UIActionBarOnClick.ActionType.Character, MappedControl.CHARACTER_SHEET }, { UIActionBarOnClick.ActionType.ResetCamera, MappedControl.RESET_ZOOM },
+			{ UIActionBarOnClick.ActionType.ShipManagement, MappedControl.STRONGHOLD }, { UIActionBarOnClick.ActionType.SlowMo, MappedControl.SLOW_TOGGLE },
+			{ UIActionBarOnClick.ActionType.RestOrWait, MappedControl.REST_OR_WAIT }, { UIActionBarOnClick.ActionType.FastMo, MappedControl.FAST_TOGGLE },
+			{ UIActionBarOnClick.ActionType.Party, MappedControl.PARTY_MANAGER },
+		};
+		GameObject bar = Child(root, new GameObject("ActionBar"));
+		foreach (KeyValuePair<UIActionBarOnClick.ActionType, MappedControl> hotkey in hotkeys)
+		{
+			GameObject button = Make(hotkey.Key.ToString(), typeof(UIMultiSpriteImageButton), typeof(UIActionBarOnClick));
+			UIActionBarOnClick onClick = button.GetComponent<UIActionBarOnClick>();
+			typeof(UIActionBarOnClick).GetField("m_action", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(onClick, hotkey.Key);
+			onClick.Hotkey = hotkey.Value;
+			onClick.TriggerByHotkey = hotkey.Value != MappedControl.SLOW_TOGGLE && hotkey.Value != MappedControl.FAST_TOGGLE && hotkey.Value != MappedControl.STEALTH_TOGGLE;
+			onClick.AlertTarget.AddComponent<UISprite>();
+			Child(bar, button);
+		}
 	}
 
 	// The conversation window as its code reads it: its response lists (a UITable inside the box's drag panel, each answer a

@@ -37,5 +37,26 @@ namespace Tests
 				TestEnvironment.Delete(root);
 			}
 		}
+
+		// The HUD's action bar in a level: a window's hotkey opens it, and the same key closes it through its close button; the map
+		// key opens the area map, which holds the button that loads the world map.
+		[Fact]
+		public void TheActionBarsHotkeysOpenAndCloseTheirWindows()
+		{
+			string root = TestEnvironment.NewRoot();
+			try
+			{
+				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "wait:-ar_0002_vfx_test", "KeyPress I", "sleep:0.5",
+					"FindObject \"INVENTORY CloseButton\"", "KeyPress I", "sleep:0.5", "FindObject \"INVENTORY CloseButton\"", "KeyPress M", "sleep:0.5",
+					"FindObject LoadWorldMapButton");
+				Assert.Matches(@"'INVENTORY CloseButton':\s+INVENTORY CloseButton\s+Find objects named like 'INVENTORY CloseButton':\s+No objects found\.\s+"
+					+ @"Find objects named like 'LoadWorldMapButton':\s+LoadWorldMapButton", output);
+				Assert.DoesNotContain("Exception", output);
+			}
+			finally
+			{
+				TestEnvironment.Delete(root);
+			}
+		}
 	}
 }

@@ -48,6 +48,9 @@ namespace Game
 		static readonly HashSet<KeyCode> s_handled = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> s_forced = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> s_forcedDown = new HashSet<KeyCode>();
+		// A forced key's release reads as up for one frame, the frame after the one that read it down.
+		static readonly HashSet<KeyCode> s_forcedUp = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> s_forcedUpNext = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> s_dragging = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> s_dragEnded = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> s_dragStarted = new HashSet<KeyCode>();
@@ -62,6 +65,9 @@ namespace Game
 		{
 			s_handled.Clear();
 			s_forcedDown.Clear();
+			s_forcedUp.Clear();
+			s_forcedUp.UnionWith(s_forcedUpNext);
+			s_forcedUpNext.Clear();
 			s_dragStarted.Clear();
 			s_dragEnded.Clear();
 			s_allClicksHandled = false;
@@ -106,6 +112,7 @@ namespace Game
 
 		static bool Held(KeyCode key) { return Input.GetKey(key) || s_forced.Contains(key); }
 		static bool Down(KeyCode key) { return Input.GetKeyDown(key) || s_forcedDown.Contains(key); }
+		static bool Up(KeyCode key) { return Input.GetKeyUp(key) || s_forcedUp.Contains(key); }
 
 		public static bool GetShiftkey() { return Held(KeyCode.LeftShift) || Held(KeyCode.RightShift); }
 		public static bool GetControlkey() { return Held(KeyCode.LeftControl) || Held(KeyCode.RightControl); }
@@ -148,7 +155,7 @@ namespace Game
 
 		public static bool GetControlUp(MappedControl control, bool checkMouseHeld = false)
 		{
-			return Any(control, k => Input.GetKeyUp(k.KeyCode) && !s_dragEnded.Contains(k.KeyCode)) && Handle(control, checkMouseHeld);
+			return Any(control, k => Up(k.KeyCode) && !s_dragEnded.Contains(k.KeyCode)) && Handle(control, checkMouseHeld);
 		}
 
 		public static bool GetControlDragEnd(MappedControl control) { return Any(control, k => s_dragEnded.Contains(k.KeyCode)); }
@@ -160,7 +167,7 @@ namespace Game
 
 		public static bool GetControlUp(KeyControl key, bool handle)
 		{
-			return !key.IsEmpty && Usable(key.KeyCode) && Input.GetKeyUp(key.KeyCode) && Take(key.KeyCode, handle);
+			return !key.IsEmpty && Usable(key.KeyCode) && Up(key.KeyCode) && Take(key.KeyCode, handle);
 		}
 
 		public static void ForceKeyDown(KeyCode key)
@@ -168,7 +175,10 @@ namespace Game
 			if (s_forced.Add(key)) s_forcedDown.Add(key);
 		}
 
-		public static void ReleaseForcedKey(KeyCode key) { s_forced.Remove(key); }
+		public static void ReleaseForcedKey(KeyCode key)
+		{
+			if (s_forced.Remove(key)) (s_forcedDown.Contains(key) ? s_forcedUpNext : s_forcedUp).Add(key);
+		}
 
 		public static void HandleAllClicks() { s_allClicksHandled = true; }
 		public static void HandleAllKeys() { s_allKeysHandled = true; }

@@ -27,6 +27,22 @@ namespace Game.UI
 			mapping.Bind(MappedControl.ZOOM_OUT, new KeyControl(KeyCode.KeypadMinus));
 			mapping.Bind(MappedControl.QUICKSAVE, new KeyControl(KeyCode.F5));
 			mapping.Bind(MappedControl.QUICKLOAD, new KeyControl(KeyCode.F9));
+			// The HUD's action bar (UIActionBarOnClick) and the windows it opens.
+			mapping.Bind(MappedControl.ATTACK_CURSOR, new KeyControl(KeyCode.A));
+			mapping.Bind(MappedControl.CANCEL_ACTION, new KeyControl(KeyCode.X));
+			mapping.Bind(MappedControl.FORMATIONS, new KeyControl(KeyCode.F));
+			mapping.Bind(MappedControl.INVENTORY, new KeyControl(KeyCode.I));
+			mapping.Bind(MappedControl.JOURNAL, new KeyControl(KeyCode.J));
+			mapping.Bind(MappedControl.AREAMAP, new KeyControl(KeyCode.M));
+			mapping.Bind(MappedControl.PAUSE, new KeyControl(KeyCode.Space));
+			mapping.Bind(MappedControl.OPTIONS, new KeyControl(KeyCode.O));
+			mapping.Bind(MappedControl.CHARACTER_SHEET, new KeyControl(KeyCode.C));
+			mapping.Bind(MappedControl.RESET_ZOOM, new KeyControl(KeyCode.Home));
+			mapping.Bind(MappedControl.STRONGHOLD, new KeyControl(KeyCode.H));
+			mapping.Bind(MappedControl.SLOW_TOGGLE, new KeyControl(KeyCode.S));
+			mapping.Bind(MappedControl.FAST_TOGGLE, new KeyControl(KeyCode.D));
+			mapping.Bind(MappedControl.REST_OR_WAIT, new KeyControl(KeyCode.R));
+			mapping.Bind(MappedControl.PARTY_MANAGER, new KeyControl(KeyCode.P));
 			return mapping;
 		}
 	}

@@ -67,7 +67,7 @@ namespace Game.UI
 			base.HandleInput();
 
 			// Pressing a rest key while the window is open closes it.
-			if( GameInput.GetControlDown( MappedControl.REST ) || GameInput.GetControlDown( MappedControl.REST_OR_WAIT ) )
+			if( GameInput.GetControlDown( MappedControl.REST, true ) || GameInput.GetControlDown( MappedControl.REST_OR_WAIT, true ) )
 			{
 				HideWindow( false );
 			}

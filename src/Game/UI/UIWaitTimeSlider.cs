@@ -115,7 +115,7 @@ namespace Game.UI
 		UILinearPuckSlider m_slider;
 
 		GameDateTime m_waitStartTime;
-		GameTimeInterval m_waitDuration;
+		GameTimeInterval m_waitDuration = new GameTimeInterval();
 		UIWaitTimeSliderMarker[] m_markers;
 		#endregion
 	}
