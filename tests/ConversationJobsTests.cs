@@ -85,6 +85,10 @@ namespace Tests
 			Assert.False(Conditionals.HasConversationNodeBeenPlayed(SampleConversation, 3));
 			Assert.True(Conditionals.IsQuestCompleted(SampleQuest));
 			Assert.Equal("A Word with a Stranger", QuestManager.Instance.GetLoadedQuestList().Single().GetQuestTitle());
+			// The journal, opened as its HUD button opens it, lists the quest by its title on its Quests screen.
+			Assert.True(UISingletonHudWindow<UIJournalManager>.Instance.Toggle());
+			Assert.Equal(new[] { "A Word with a Stranger" }, UIJournalManager.Instance.TreeList.RootItem.Children.Select(row => row.Text));
+			UIJournalManager.Instance.HideWindow();
 			Assert.True(Conditionals.IsReputation(Townsfolk, RankType.Good, 1, Operator.EqualTo));
 			Assert.Equal(3, PartyManager.Instance.GetPlayerRelationshipValue(companion));
 

@@ -16,7 +16,7 @@ using OEIFormats.FlowCharts.Quests;
 
 namespace Game
 {
-	public class Quest : FlowChart
+	public class Quest : FlowChart, ITreeListContent
 	{
 		public List<int> ActiveStates = new List<int>();
 		public int QuestDescriptionID;
@@ -42,6 +42,9 @@ namespace Game
 		}
 
 		public string GetQuestTitle() { return StringTableManager.GetText(StringTableName, 0); }
+
+		/// <summary>The journal's quest list shows a quest by its title.</summary>
+		public string GetTreeListDisplayName() { return GetQuestTitle(); }
 
 		public QuestType GetQuestType() { return QuestType; }
 

@@ -56,7 +56,7 @@ namespace Game.UI
 				case JournalScreen.Notes: TreeList.Load(new JournalTreeListNotesPage()); break;
 				case JournalScreen.Tutorials: TreeList.Load(new JournalTreeListTutorialsPage()); break;
 				case JournalScreen.Biography: TreeList.Load(new JournalTreeListBiographyPage()); break;
-				default: TreeList.RootItem.Clear(); break;
+				default: TreeList.Load(new JournalTreeListQuestsPage()); break;
 			}
 		}
 
