@@ -70,14 +70,15 @@ namespace Tests
 		}
 
 		// The quick-save and quick-load keys (F5 and F9 by default) save the game in its level and bring back the money and the
-		// party that it held; loaded twice, the members keep their party data (read when a member goes) and DesignGlobal is loaded once.
+		// party that it held; loaded twice, the members keep their party data (which a member read
+		// when it goes at the second load) and DesignGlobal is loaded once.
 		[Fact]
 		public void TheQuickLoadKeyBringsBackTheGameTheQuickSaveKeySaved()
 		{
 			string root = TestEnvironment.NewRoot();
 			try
 			{
-				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "GiveMoney 50", "KeyPress F5", "GiveMoney 25",
+				string output = TestEnvironment.RunStart(root, null, "errors:", "IRoll20s", "Exec level", "GiveMoney 50", "KeyPress F5", "GiveMoney 25",
 					"Eval \"HasMoneyPlayer EqualTo 75\"", "wait:HasMoneyPlayer EqualTo 75 = True", "KeyPress F9", "wait:-- Finalize Level Load",
 					"KeyPress F9", "wait:-- Finalize Level Load", "Eval \"HasMoneyPlayer EqualTo 50\"", "Eval \"CharactersInPartyCount GreaterThan 0\"",
 					"PrintLoadedLevels", "FindObject player");
