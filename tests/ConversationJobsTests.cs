@@ -58,11 +58,12 @@ namespace Tests
 		}
 
 		// The answers' clicks play the conversation to its end: its scripts set the global, start and complete the quest, raise the
-		// faction's reputation and the companion's relationship with the player; a second run no longer shows the failing answer.
+		// faction's reputation (whose new rank runs the faction's global script) and the companion's relationship with the player; a second run no longer shows the failing answer.
 		[Fact]
 		public void TheSampleConversationClickedThroughItsWindowRunsItsScriptsAndHidesTheAnswerThatNoLongerPasses()
 		{
 			Scripts.SetGlobalValue("sample_talked", 0);
+			Scripts.SetGlobalValue("sample_townsfolk_liked", 0);
 			QuestManager.Instance.Load(new System.IO.BinaryReader(new System.IO.MemoryStream(new byte[4])), QuestManager.Instance.GetSaveVersion());
 			CompanionGameData companion = CompanionManager.GetCompanionData(CompanionID);
 			ReputationManager.Instance.GetReputation(ResourceManager.GetGameDataObject<FactionGameData>(Townsfolk)).Positive = 0;
@@ -86,6 +87,8 @@ namespace Tests
 			Assert.True(Conditionals.IsQuestCompleted(SampleQuest));
 			Assert.Equal("A Word with a Stranger", QuestManager.Instance.GetLoadedQuestList().Single().GetQuestTitle());
 			Assert.True(Conditionals.IsReputation(Townsfolk, RankType.Good, 1, Operator.EqualTo));
+			// The rank that the change reaches runs the faction's global script for it.
+			Assert.Equal(1, GlobalVariables.Instance.GetVariable("sample_townsfolk_liked"));
 			Assert.Equal(3, PartyManager.Instance.GetPlayerRelationshipValue(companion));
 
 			ConversationManager.Instance.StartConversation(SampleConversation, 0, m_player);
