@@ -1133,7 +1133,7 @@ namespace Game
 
 		private static string[] s_CommandLineArgs;
 
-		public static List<string> s_TestCommandLineArgs; // used for testing purposes
+		public static List<string> s_TestCommandLineArgs = new List<string>(); // used for testing purposes
 
 		#endregion Player
 
@@ -1173,8 +1173,8 @@ namespace Game
 
         #region Scripted Ability
 
-        private static List<StatusEffectInstance> s_statusEffectInstances;
-        private static List<GenericAbility> s_abilityList;
+        private static List<StatusEffectInstance> s_statusEffectInstances = new List<StatusEffectInstance>();
+        private static List<GenericAbility> s_abilityList = new List<GenericAbility>();
 
         #endregion Scripted Ability
     }
