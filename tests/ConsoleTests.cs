@@ -130,6 +130,35 @@ namespace Tests
 			return added;
 		}
 
+		// Unbinding the last binding rewrites the preference, so the binding does not come back at the next start.
+		[Fact]
+		public void UnbindingTheLastBindingRewritesThePreference()
+		{
+			Run("BindCommand F11 \"Test\"");
+			Assert.Equal("'F11' is now unbound.", Assert.Single(Run("UnbindCommand F11")).Message);
+			Assert.Equal(string.Empty, PlayerPrefs.GetString("DebugHotkeyBinds"));
+		}
+
+		// In the start: the typed ID picks TransferControl's Guid overload, and the conditionals that fill the class's lists answer.
+		[Fact]
+		public void TransferControlTakesATypedIDAndTheListFillingConditionalsAnswer()
+		{
+			string root = TestEnvironment.NewRoot();
+			try
+			{
+				string output = TestEnvironment.RunStart(root, null, "errors:", "IRoll20s", "Exec level", "FindObject player",
+					"Eval \"HasActiveAbility {player} 2a4c6e80-1b3d-4f50-9a11-000000001001\"", "Eval \"HasBeneficialEffectWithDuration {player} GreaterThan 0\"",
+					"Eval \"HasHostileEffectWithDuration {player} GreaterThan 0\"", "Eval \"CommandLineArg foo\"", "TransferControl 6f0e6c1a-3b52-4c1e-9a77-0c0e5e7a5004");
+				Assert.Equal(4, System.Text.RegularExpressions.Regex.Matches(output, @"^(HasActiveAbility|Has\w+WithDuration|CommandLineArg) .* = False\r?$", System.Text.RegularExpressions.RegexOptions.Multiline).Count);
+				Assert.Matches("Sample Companion.* has joined the party", output.Substring(output.IndexOf("CommandLineArg foo = False")));
+				Assert.DoesNotContain("Exception", output);
+			}
+			finally
+			{
+				TestEnvironment.Delete(root);
+			}
+		}
+
 		[Fact]
 		public void AConditionalComparesAGlobalVariableAndANegationOrAnUnknownNameAnswers()
 		{

@@ -172,7 +172,8 @@ namespace Game
 			string name = parts[0];
 			parts.RemoveAt(0);
 			MethodInfo[] named = methods.Where(m => m.Name.Equals(name, StringComparison.OrdinalIgnoreCase)).ToArray();
-			MethodInfo method = named.FirstOrDefault(m => m.GetParameters().Length == parts.Count);
+			// Typed words convert to strings and value types (numbers, IDs, enums): an overload taking an object is not for typing.
+			MethodInfo method = named.FirstOrDefault(m => m.GetParameters().Length == parts.Count && m.GetParameters().All(p => p.ParameterType == typeof(string) || p.ParameterType.IsValueType));
 			if (method == null)
 			{
 				// A last string parameter takes the rest of the line, so expressions need no quotes: "BatchLetVar x x + 1".

@@ -111,8 +111,9 @@ namespace Onyx
 				serialized.Append(kvp.Value);
 				serialized.Append('|');
 			}
-			// Drops the trailing separator.
-			serialized.Remove(serialized.Length - 1, 1);
+			// Drops the trailing separator (none when nothing is bound).
+			if (serialized.Length > 0)
+				serialized.Remove(serialized.Length - 1, 1);
 			UnityEngine.PlayerPrefs.SetString(PrefName, serialized.ToString());
 		}
 
