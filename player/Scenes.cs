@@ -114,6 +114,17 @@ static class Scenes
 		// The scripted interaction's picture and cross-fader are driven by a tween on their own objects.
 		UIInteractionManager interaction = root.GetComponentInChildren<UIScriptedInteractionManager>(true).InteractionManager;
 		foreach (Component tweened in new Component[] { interaction.InteractionIllustration, interaction.CrossFader }) tweened.gameObject.AddComponent<TweenValue>();
+		// The HUD's managers that the game hands work to: combat tooltips, popcorn text over characters (a text with its label is
+		// the pool's template), retargeting markers (a template marker), the narrator's barks, the watched conversation's borders,
+		// the layout pass, a check's result in a scripted interaction, and ship resource notices (a grid of notices).
+		foreach (Type manager in new[] { typeof(UICombatTooltipManager), typeof(UIPopcornTextManager), typeof(UIRetargetingManager), typeof(UIDisembodiedBark),
+			typeof(UIConversationWatcherMovie), typeof(UILayoutManager), typeof(UIScriptedInteractionSuccessNotification), typeof(UIShipResourceNotificationManager) })
+			Child(root, Make(manager.Name, manager));
+		Placeholders(root.GetComponentInChildren<UIPopcornTextManager>(true).HealthStringPrefab.AddComponent<UIPopcornText>());
+		UIShipResourceNotificationManager shipNotices = root.GetComponentInChildren<UIShipResourceNotificationManager>(true);
+		shipNotices.ParentObject.AddComponent<UIGrid>();
+		Placeholders(shipNotices.RootPopulatedObject.AddComponent<UIShipResourceNotification>());
+		shipNotices.RootPopulatedObject.AddComponent<TweenValue>();
 		GameState.PersistAcrossSceneLoadsUntracked(root);
 		return root;
 	}

@@ -175,7 +175,5 @@ namespace Game
 				if (camera != null) camera.transform.position += Random.insideUnitSphere * m_shakeStrength;
 			}
 		}
-
-		void LateUpdate() { UpdateCamera(); }
 	}
 }

@@ -63,7 +63,8 @@ namespace Game
 
 		public GameMode()
 		{
-			foreach (GameOption.BoolOption option in new[] { GameOption.BoolOption.SHOW_TUTORIALS, GameOption.BoolOption.COMBAT_TEXT, GameOption.BoolOption.QUEST_UPDATES_UI, GameOption.BoolOption.COMBAT_TOOLTIPS_UI, GameOption.BoolOption.AUTO_LEVEL_COMPANIONS, GameOption.BoolOption.DISPLAY_INTERACTION_QUALIFIER, GameOption.BoolOption.DISPLAY_COMPANION_RELATIONSHIP_INFO, GameOption.BoolOption.SHOW_DIFFICULTY_INDICATORS })
+			foreach (GameOption.BoolOption option in new[] { GameOption.BoolOption.SHOW_TUTORIALS, GameOption.BoolOption.COMBAT_TEXT, GameOption.BoolOption.QUEST_UPDATES_UI, GameOption.BoolOption.COMBAT_TOOLTIPS_UI, GameOption.BoolOption.AUTO_LEVEL_COMPANIONS, GameOption.BoolOption.DISPLAY_INTERACTION_QUALIFIER, GameOption.BoolOption.DISPLAY_COMPANION_RELATIONSHIP_INFO, GameOption.BoolOption.SHOW_DIFFICULTY_INDICATORS,
+				GameOption.BoolOption.LIGHTS, GameOption.BoolOption.HAIR_TRANSPARENCY, GameOption.BoolOption.VEGETATION })
 				m_options[(int)option] = true;
 			LoadFromPrefs();
 		}

@@ -226,6 +226,7 @@ namespace Game
 			typeof(PathFindingManager), typeof(ZoneManager), typeof(TeamManager), typeof(GrimoireCollectionManager), typeof(CharacterObjectManager),
 			typeof(RangeManager), typeof(AfflictionData),
 			typeof(WorldMapGlobal),
+			typeof(CombatEventManager), typeof(AttackManager), typeof(CyclopediaManager),
 		};
 
 		public static void CreateInGameGlobalPrefabObject()
@@ -253,6 +254,8 @@ namespace Game
 			camera.AddComponent<OnyxMainCamera>();
 			camera.AddComponent<CameraControl>();
 			camera.AddComponent<SmartCamera>();
+			// The level's render settings, which read the camera and its control on their own object.
+			camera.AddComponent<GameRender>();
 			Persistence persistence = go.AddComponent<Persistence>();
 			persistence.IsGlobalObject = true;
 			persistence.IsNativeSceneObject = false;
