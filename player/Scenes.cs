@@ -174,6 +174,8 @@ static class Scenes
 		// The serialized party setup is a private field, which the engine fills from the scene file; here it is set the same way.
 		var reference = (DebugPartySetupGameDataReference)typeof(PartySpawner).GetField("m_partySetup", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(start.GetComponent<PartySpawner>());
 		if (setups.Count > 0) reference.ID = setups[0].ID;
+		// The level's fog of war drawing, whose object's active state turns the fog on and off.
+		Child(root, Make("FogOfWarRender", typeof(FogOfWarRender)));
 		return root;
 	}
 
@@ -207,6 +209,22 @@ static class Scenes
 			icon.GetComponent<WorldMapSceneIcon>().TransitionToSceneStartPoint = new StartPointID("PartySpawner");
 			icon.transform.position = new Vector3(x += 3, 0f, 0f);
 			Child(icon, new GameObject("Content"));
+		}
+		// The world map's render settings, with the settings asset's own values, and the marker at a travel click's destination,
+		// whose panel starts hidden and fades in and out by the two alpha tweens on it.
+		Child(root, Make("WorldMapRender", typeof(WorldMapRender))).GetComponent<WorldMapRender>().RenderSettings = ScriptableObject.CreateInstance<WorldMapRenderSettings>();
+		UIWorldMapPlayerDestinationNugget nugget = Child(root, Make("UIWorldMapPlayerDestinationNugget", typeof(UIWorldMapPlayerDestinationNugget))).GetComponent<UIWorldMapPlayerDestinationNugget>();
+		Func<string, FieldInfo> field = name => typeof(UIWorldMapPlayerDestinationNugget).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+		UIPanel panel = (UIPanel)field("m_parentPanel").GetValue(nugget);
+		panel.alpha = 0f;
+		foreach (var (name, from) in new[] { ("m_panelFadeInTweener", 0f), ("m_panelFadeOutTweener", 1f) })
+		{
+			UnityEngine.Object.DestroyImmediate(((Component)field(name).GetValue(nugget)).gameObject);
+			TweenAlpha fade = panel.gameObject.AddComponent<TweenAlpha>();
+			fade.from = from;
+			fade.to = 1f - from;
+			fade.enabled = false;
+			field(name).SetValue(nugget, fade);
 		}
 		var encounters = new List<WorldMapEncounterGameData>();
 		ResourceManager.GetGameDataObjects(encounters);
