@@ -41,6 +41,38 @@ namespace Tests
 		}
 	}
 
+	// What a kill hands on, with the HUD and in-game managers that the start builds: the damage shows as popcorn text over the
+	// victim, and the death reaches the combat event manager, whose events the camera follows.
+	[Collection("Engine")]
+	public class CombatNoticeTests
+	{
+		[Fact]
+		public void AKillShowsItsDamageOverTheVictimAndReachesTheCombatEventManager()
+		{
+			TestEnvironment.Managers();
+			UnityEngine.GameObject creature = TestEnvironment.Character("creature_hostile");
+			var events = new System.Collections.Generic.List<string>();
+			System.Action<ScriptEvent.ScriptEvents, UnityEngine.GameObject> heard = (e, source) => events.Add(e + " " + (source == creature));
+			CombatEventManager.Instance.OnCombatEvent.Subscribe(heard);
+			try
+			{
+				UnityEngine.PlayerLoop.RunFrame(0.1f);
+				// What the Damage command calls: the number shown is the health lost.
+				Health health = creature.GetComponent<Health>();
+				string lost = UnityEngine.Mathf.RoundToInt(health.CurrentHealth).ToString();
+				health.AddHealth(-10000f, null);
+				UnityEngine.PlayerLoop.RunFrame(0.1f);
+				Assert.Contains("OnHostileDeath True", events);
+				Assert.Contains(UnityEngine.Object.FindObjectsOfType<Game.UI.UIPopcornText>(), t => t.Target == creature && t.Label.text == lost);
+			}
+			finally
+			{
+				CombatEventManager.Instance.OnCombatEvent.Unsubscribe(heard);
+				UnityEngine.Object.DestroyImmediate(creature);
+			}
+		}
+	}
+
 	// The rules the fight rests on, through the game's own data and state machine.
 	[Collection("Engine")]
 	public class CombatRulesTests
