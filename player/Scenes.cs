@@ -116,11 +116,16 @@ static class Scenes
 		foreach (Component tweened in new Component[] { interaction.InteractionIllustration, interaction.CrossFader }) tweened.gameObject.AddComponent<TweenValue>();
 		// The HUD's managers that the game hands work to: combat tooltips, popcorn text over characters (a text with its label is
 		// the pool's template), retargeting markers (a template marker), the narrator's barks, the watched conversation's borders,
-		// the layout pass, a check's result in a scripted interaction, and ship resource notices (a grid of notices).
+		// the layout pass, a check's result in a scripted interaction, ship resource notices (a grid of notices), and the casting aids
+		// on the ground that the markers and the player's aiming draw.
 		foreach (Type manager in new[] { typeof(UICombatTooltipManager), typeof(UIPopcornTextManager), typeof(UIRetargetingManager), typeof(UIDisembodiedBark),
-			typeof(UIConversationWatcherMovie), typeof(UILayoutManager), typeof(UIScriptedInteractionSuccessNotification), typeof(UIShipResourceNotificationManager) })
+			typeof(UIConversationWatcherMovie), typeof(UILayoutManager), typeof(UIScriptedInteractionSuccessNotification), typeof(UIShipResourceNotificationManager),
+			typeof(GUICastingManager) })
 			Child(root, Make(manager.Name, manager));
 		Placeholders(root.GetComponentInChildren<UIPopcornTextManager>(true).HealthStringPrefab.AddComponent<UIPopcornText>());
+		// The template marker's icon, which shows the targeted ability.
+		UIRetargetingElement marker = root.GetComponentInChildren<UIRetargetingElement>(true);
+		typeof(UIRetargetingElement).GetField("m_iconSprites", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(marker, new[] { Child(marker.gameObject, Make("Icon", typeof(UISprite))).GetComponent<UISprite>() });
 		UIShipResourceNotificationManager shipNotices = root.GetComponentInChildren<UIShipResourceNotificationManager>(true);
 		shipNotices.ParentObject.AddComponent<UIGrid>();
 		Placeholders(shipNotices.RootPopulatedObject.AddComponent<UIShipResourceNotification>());
