@@ -2,7 +2,7 @@
 // the start builds the manager objects that the code looks up in it (through Instance or FindObjectOfType), with no art and
 // nothing placed in a level, and wakes them as the engine wakes a loaded scene. A level scene (one that a map's data names) gets
 // only what the code requires of every level: its root object with a RootObjectContainer, the LevelInfo, and the PartySpawner
-// start point whose party setup is the DebugPartySetup in data/. Which scene holds which manager the code does not say; the
+// start point whose party setup is the DebugPartySetup in data/, and its fog of war drawing. Which scene holds which manager the code does not say; the
 // start chooses: the main menu's own managers in "MainMenu"; the global ones on GameState's object of the first scene, which
 // "Global" holds when the game loads it; the HUD and window managers in "MasterUI"; the scene-wide design behaviours in
 // "DesignGlobal"; the in-game managers in the in-game global prefab (GameUtilities.CreateInGameGlobalPrefabObject).
