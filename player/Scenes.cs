@@ -2,7 +2,7 @@
 // the start builds the manager objects that the code looks up in it (through Instance or FindObjectOfType), with no art and
 // nothing placed in a level, and wakes them as the engine wakes a loaded scene. A level scene (one that a map's data names) gets
 // only what the code requires of every level: its root object with a RootObjectContainer, the LevelInfo, and the PartySpawner
-// start point whose party setup is the DebugPartySetup in data/. Which scene holds which manager the code does not say; the
+// start point whose party setup is the DebugPartySetup in data/, and its fog of war drawing. Which scene holds which manager the code does not say; the
 // start chooses: the main menu's own managers in "MainMenu"; the global ones on GameState's object of the first scene, which
 // "Global" holds when the game loads it; the HUD and window managers in "MasterUI"; the scene-wide design behaviours in
 // "DesignGlobal"; the in-game managers in the in-game global prefab (GameUtilities.CreateInGameGlobalPrefabObject).
@@ -114,6 +114,22 @@ static class Scenes
 		// The scripted interaction's picture and cross-fader are driven by a tween on their own objects.
 		UIInteractionManager interaction = root.GetComponentInChildren<UIScriptedInteractionManager>(true).InteractionManager;
 		foreach (Component tweened in new Component[] { interaction.InteractionIllustration, interaction.CrossFader }) tweened.gameObject.AddComponent<TweenValue>();
+		// The HUD's managers that the game hands work to: combat tooltips, popcorn text over characters (a text with its label is
+		// the pool's template), retargeting markers (a template marker), the narrator's barks, the watched conversation's borders,
+		// the layout pass, a check's result in a scripted interaction, ship resource notices (a grid of notices), and the casting aids
+		// on the ground that the markers and the player's aiming draw.
+		foreach (Type manager in new[] { typeof(UICombatTooltipManager), typeof(UIPopcornTextManager), typeof(UIRetargetingManager), typeof(UIDisembodiedBark),
+			typeof(UIConversationWatcherMovie), typeof(UILayoutManager), typeof(UIScriptedInteractionSuccessNotification), typeof(UIShipResourceNotificationManager),
+			typeof(GUICastingManager) })
+			Child(root, Make(manager.Name, manager));
+		Placeholders(root.GetComponentInChildren<UIPopcornTextManager>(true).HealthStringPrefab.AddComponent<UIPopcornText>());
+		// The template marker's icon, which shows the targeted ability.
+		UIRetargetingElement marker = root.GetComponentInChildren<UIRetargetingElement>(true);
+		typeof(UIRetargetingElement).GetField("m_iconSprites", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(marker, new[] { Child(marker.gameObject, Make("Icon", typeof(UISprite))).GetComponent<UISprite>() });
+		UIShipResourceNotificationManager shipNotices = root.GetComponentInChildren<UIShipResourceNotificationManager>(true);
+		shipNotices.ParentObject.AddComponent<UIGrid>();
+		Placeholders(shipNotices.RootPopulatedObject.AddComponent<UIShipResourceNotification>());
+		shipNotices.RootPopulatedObject.AddComponent<TweenValue>();
 		ActionBar(root);
 		GameState.PersistAcrossSceneLoadsUntracked(root);
 		return root;
@@ -229,6 +245,8 @@ static class Scenes
 		// The serialized party setup is a private field, which the engine fills from the scene file; here it is set the same way.
 		var reference = (DebugPartySetupGameDataReference)typeof(PartySpawner).GetField("m_partySetup", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(start.GetComponent<PartySpawner>());
 		if (setups.Count > 0) reference.ID = setups[0].ID;
+		// The level's fog of war drawing, whose object's active state turns the fog on and off.
+		Child(root, Make("FogOfWarRender", typeof(FogOfWarRender)));
 		return root;
 	}
 
@@ -262,6 +280,22 @@ static class Scenes
 			icon.GetComponent<WorldMapSceneIcon>().TransitionToSceneStartPoint = new StartPointID("PartySpawner");
 			icon.transform.position = new Vector3(x += 3, 0f, 0f);
 			Child(icon, new GameObject("Content"));
+		}
+		// The world map's render settings, with the settings asset's own values, and the marker at a travel click's destination,
+		// whose panel starts hidden and fades in and out by the two alpha tweens on it.
+		Child(root, Make("WorldMapRender", typeof(WorldMapRender))).GetComponent<WorldMapRender>().RenderSettings = ScriptableObject.CreateInstance<WorldMapRenderSettings>();
+		UIWorldMapPlayerDestinationNugget nugget = Child(root, Make("UIWorldMapPlayerDestinationNugget", typeof(UIWorldMapPlayerDestinationNugget))).GetComponent<UIWorldMapPlayerDestinationNugget>();
+		Func<string, FieldInfo> field = name => typeof(UIWorldMapPlayerDestinationNugget).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+		UIPanel panel = (UIPanel)field("m_parentPanel").GetValue(nugget);
+		panel.alpha = 0f;
+		foreach (var (name, from) in new[] { ("m_panelFadeInTweener", 0f), ("m_panelFadeOutTweener", 1f) })
+		{
+			UnityEngine.Object.DestroyImmediate(((Component)field(name).GetValue(nugget)).gameObject);
+			TweenAlpha fade = panel.gameObject.AddComponent<TweenAlpha>();
+			fade.from = from;
+			fade.to = 1f - from;
+			fade.enabled = false;
+			field(name).SetValue(nugget, fade);
 		}
 		var encounters = new List<WorldMapEncounterGameData>();
 		ResourceManager.GetGameDataObjects(encounters);
