@@ -39,10 +39,13 @@ static class Scenes
 		}
 	}
 
-	// The main menu's managers (the menu itself, its news feed and the package popup).
+	// The main menu's managers (the menu itself, its news feed and the package popup) and the new-game challenge window that its
+	// new-game button shows.
 	public static GameObject MainMenu()
 	{
-		return Make("MainMenu", typeof(UIMainMenuManager), typeof(UINewsManager), typeof(UIPackagePopup));
+		GameObject menu = Make("MainMenu", typeof(UIMainMenuManager), typeof(UINewsManager), typeof(UIPackagePopup));
+		Child(menu, Make("UIChallengesManager", typeof(UIChallengesManager)));
+		return menu;
 	}
 
 	// The global managers that outlive a scene change: with the first scene they sit on GameState's object.
@@ -95,11 +98,18 @@ static class Scenes
 		UITutorialNotificationManager tutorials = Child(root, Make("UITutorialNotificationManager", typeof(UIAnchor), typeof(UITutorialNotificationManager))).GetComponent<UITutorialNotificationManager>();
 		Placeholders(tutorials.TutorialGrid.RootPopulatedObject.AddComponent<UITutorialNotificationGridItem>());
 		// The character creation window: a companion made in it, or a player exported as one, takes the player's placeholder prefab.
-		// Nothing reads its attributes step, whose blank placeholder would wake a chain of blank steps: it is left out.
 		UICharacterCreationManager creation = Make("UICharacterCreationManager", typeof(UICharacterCreationManager)).GetComponent<UICharacterCreationManager>();
 		creation.NewCompanionPrefabString = "prefabs/characters/player";
-		UnityEngine.Object.DestroyImmediate(creation.AttributesController.gameObject);
+		CharacterCreation(creation);
 		Child(root, creation.gameObject);
+		// The level-up's ability selection window; the HUD's party portraits, one for each member the party fields, each with its level-up button.
+		// Its ability tree shows inside its window object.
+		UIAbilitySelectionManager abilities = Make("UIAbilitySelectionManager", typeof(UIAbilitySelectionManager)).GetComponent<UIAbilitySelectionManager>();
+		abilities.AbilityTree.transform.SetParent(abilities.Window.transform, false);
+		Child(root, abilities.gameObject);
+		UIPartyPortraitBar portraits = Child(root, Make("UIPartyPortraitBar", typeof(UIPartyPortraitBar))).GetComponent<UIPartyPortraitBar>();
+		for (int i = 0; i < PartyManager.MaxEffectivePrimaryPartyMembers; ++i)
+			portraits.Portraits.Add(Child(portraits.gameObject, Make("UIPartyPortrait" + i, typeof(UIPartyPortrait))).GetComponent<UIPartyPortrait>());
 		// The conversation window, the bark strings and the UI camera that the conversation's response list reads.
 		Conversations(root);
 		// The store window's grids of the pending purchase and sale, and its inn page's row template, a row with its rent button.
@@ -116,6 +126,70 @@ static class Scenes
 		foreach (Component tweened in new Component[] { interaction.InteractionIllustration, interaction.CrossFader }) tweened.gameObject.AddComponent<TweenValue>();
 		GameState.PersistAcrossSceneLoadsUntracked(root);
 		return root;
+	}
+
+	// Character creation's steps (its stage controllers), off inside its window object until the window walks to them: a root step
+	// for each kind of creation (new player, new companion, level-up), which the window starts from. A new character's steps follow
+	// the root: race and subrace (the races valid for creation and their subraces, cloned by their populators), gender (a button for
+	// each gender in data), culture (one for each culture), background (the culture's, cloned), class (each class, cloned), the
+	// attributes (a score for each) and the name (an input field). A level-up's step shows the ability tree. Each step's description
+	// panel and each element get blank widgets; the serialized arrays that the window reads are empty.
+	static void CharacterCreation(UICharacterCreationManager creation)
+	{
+		creation.StartsDisabled = new GameObject[0];
+		creation.ControllerSubtitles = new TMPro.TextMeshPro[0];
+		// A second character to apply the choices to is set only by its opener.
+		UnityEngine.Object.DestroyImmediate(creation.AdditionalTargetCharacter);
+		creation.AdditionalTargetCharacter = null;
+		// The attributes step's blank placeholder would wake a chain of blank steps: it is built below with the others.
+		UnityEngine.Object.DestroyImmediate(creation.AttributesController.gameObject);
+		Func<string, int, UICharacterCreationController> step = (name, stage) =>
+		{
+			var go = new GameObject(name);
+			go.SetActive(false);
+			go.transform.SetParent(creation.Window.transform, false);
+			UICharacterCreationController controller = go.AddComponent<UICharacterCreationController>();
+			controller.StageIndex = stage;
+			controller.DescriptionWindow = Child(go, Make("DescriptionWindow", typeof(UICharacterCreationDescriptionWindow))).GetComponent<UICharacterCreationDescriptionWindow>();
+			return controller;
+		};
+		Func<UICharacterCreationController, string, Type[], GameObject> element = (controller, name, types) => Child(controller.gameObject, Make(name, types));
+		// A populator whose template carries the setter that it clones.
+		Action<UICharacterCreationController, Type, Type> populator = (controller, type, setter) =>
+			Placeholders(element(controller, type.Name, new[] { type }).GetComponent<UIPopulator>().RootPopulatedObject.AddComponent(setter));
+		UICharacterCreationController newPlayer = step("NewPlayer", 0), race = step("Race", 0), gender = step("Gender", 1), culture = step("Culture", 2),
+			background = step("Background", 3), characterClass = step("Class", 4), attributes = step("Attributes", 5), name = step("Name", 6);
+		creation.RootControllers = new[] { newPlayer, step("NewCompanion", 0), step("LevelUp", 0) };
+		creation.AttributesController = attributes;
+		newPlayer.SucceededBy = race; race.SucceededBy = gender; gender.SucceededBy = culture; culture.SucceededBy = background;
+		background.SucceededBy = characterClass; characterClass.SucceededBy = attributes; attributes.SucceededBy = name;
+		creation.RootControllers[1].SucceededBy = race;
+		populator(race, typeof(UICharacterCreationRacePopulator), typeof(UICharacterCreationRaceSetter));
+		populator(race, typeof(UICharacterCreationSubracePopulator), typeof(UICharacterCreationSubraceSetter));
+		var genders = new List<GenderGameData>();
+		ResourceManager.GetGameDataObjects(genders);
+		foreach (GenderGameData g in genders)
+		{
+			UICharacterCreationEnumSetter setter = element(gender, g.DebugName, new[] { typeof(UICharacterCreationEnumSetter) }).GetComponent<UICharacterCreationEnumSetter>();
+			setter.SetType = UICharacterCreationEnumSetter.EnumType.Gender;
+			setter.Gender = g;
+		}
+		var cultures = new List<CultureGameData>();
+		ResourceManager.GetGameDataObjects(cultures);
+		foreach (CultureGameData c in cultures)
+		{
+			UICharacterCreationEnumSetter setter = element(culture, c.DebugName, new[] { typeof(UICharacterCreationEnumSetter) }).GetComponent<UICharacterCreationEnumSetter>();
+			setter.SetType = UICharacterCreationEnumSetter.EnumType.Culture;
+			setter.Culture = c;
+		}
+		populator(background, typeof(UICharacterCreationBackgroundPopulator), typeof(UICharacterCreationBackgroundSetter));
+		populator(characterClass, typeof(UIClassesPopulator), typeof(UICharacterCreationClassSetter));
+		foreach (AttributeType attribute in new[] { AttributeType.Might, AttributeType.Constitution, AttributeType.Dexterity, AttributeType.Perception, AttributeType.Intellect, AttributeType.Resolve })
+			element(attributes, attribute.ToString(), new[] { typeof(TMPro.TextMeshPro), typeof(UICharacterCreationAttributeGetter) }).GetComponent<UICharacterCreationAttributeGetter>().DataSource = attribute;
+		element(name, "Name", new[] { typeof(TMPro.TMP_InputField), typeof(UICharacterCreationNameSetter) });
+		UICharacterCreationController levelUp = step("Abilities", 0);
+		creation.RootControllers[2].SucceededBy = levelUp;
+		element(levelUp, "AbilityTree", new[] { typeof(UICharacterCreationShowAbilityTree) });
 	}
 
 	// The conversation window as its code reads it: its response lists (a UITable inside the box's drag panel, each answer a

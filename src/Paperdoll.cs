@@ -71,12 +71,19 @@ public class Paperdoll : MonoBehaviour
     {
         EnsureStage();
         GameObject copy = new GameObject(source.name + " (Paperdoll)");
+        copy.SetActive(false);
         copy.transform.parent = Instance.transform;
         copy.transform.position = StagePosition;
+        // The copy carries the parts that its appearance is rebuilt from: the appearance, the stats, the equipment, the bone mapper and
+        // the animation controller that plays its equip animation.
+        copy.AddComponent<NPCAppearance>();
+        copy.AddComponent<CharacterStatsMutable>();
+        copy.AddComponent<Equipment>();
+        copy.AddComponent<Game.GameData.AnimationBoneMapper>();
+        copy.AddComponent<AnimationController>();
         SetPaperdollLayer(copy, true);
         PaperdollCharacter character = copy.AddComponent<PaperdollCharacter>();
         character.Register(source);
-        copy.SetActive(false);
         return character;
     }
 

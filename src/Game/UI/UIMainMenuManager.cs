@@ -1,6 +1,7 @@
 /*
  * The main menu: its buttons (new game, load, options, quit...) and whether the menu takes input
- * (MenuActive). Returning to it after an error is flagged so the menu can say so.
+ * (MenuActive). Returning to it after an error is flagged so the menu can say so. The new-game
+ * button shows the new-game challenge window.
  */
 using System.Collections.Generic;
 using Onyx;
@@ -14,6 +15,8 @@ namespace Game.UI
 		public static bool s_ReturningToMainMenuFromError;
 
 		public List<UIIsButton> Buttons = new List<UIIsButton>();
+
+		public UIMultiSpriteImageButton NewGameButton;
 
 		private bool m_menuActive = true;
 
@@ -40,6 +43,17 @@ namespace Game.UI
 		{
 			base.OnyxEnable();
 			MenuActive = true;
+		}
+
+		protected override void OnyxStart()
+		{
+			base.OnyxStart();
+			NewGameButton.onClick += OnNewGameClick;
+		}
+
+		private void OnNewGameClick(GameObject sender)
+		{
+			UIChallengesManager.Instance.ShowWindow();
 		}
 	}
 }

@@ -1,7 +1,8 @@
 /*
  * The options window. Its controls edit the game's options (Options) directly; its layout differs between the main menu and a game in progress (new-game mode also lets the
  * difficulty be changed). ToggleGameMode switches between the game options and the difficulty
- * (game mode) settings.
+ * (game mode) settings; from the main menu it opens the window in the new-game layout, whose start
+ * button begins the new game.
  */
 using Game.GameData;
 using Onyx;
@@ -25,6 +26,7 @@ namespace Game.UI
 
 		public GameObject GameOptionsContent;
 		public GameObject GameModeContent;
+		public UIMultiSpriteImageButton NewGameStartButton;
 
 		public OptionsMenuLayout MenuLayout { get; private set; }
 		public bool InGame { get { return MenuLayout == OptionsMenuLayout.InGame; } }
@@ -52,6 +54,21 @@ namespace Game.UI
 			ShowingGameMode = !ShowingGameMode;
 			if (GameOptionsContent) GameOptionsContent.SetActive(!ShowingGameMode);
 			if (GameModeContent) GameModeContent.SetActive(ShowingGameMode);
+			if (ShowingGameMode && !IsVisible) ShowWindowNewGame();
+		}
+
+		protected override void OnyxStart()
+		{
+			base.OnyxStart();
+			NewGameStartButton.onClick += OnNewGameStartClick;
+		}
+
+		private void OnNewGameStartClick(GameObject sender)
+		{
+			if (MenuLayout != OptionsMenuLayout.NewGame)
+				return;
+			FrontEndTitleIntroductionManager.Start();
+			HideWindow();
 		}
 
 		/// The difficulty is chosen freely for a new game; in a game it can't change.

@@ -1,5 +1,6 @@
 /*
- * The HUD's bar of party portraits: RefreshPortraits shows one portrait per active party member.
+ * The HUD's bar of party portraits: RefreshPortraits shows one portrait per active party member and
+ * hands each its member.
  */
 using System.Collections.Generic;
 using Onyx;
@@ -12,11 +13,15 @@ namespace Game.UI
 
 		public void RefreshPortraits()
 		{
-			int count = PartyManager.Instance ? PartyManager.Instance.GetNumPartyMembers() : 0;
+			List<PartyMember> members = PartyManager.Instance ? PartyManager.Instance.GetActivePrimaryPartyMembers() : new List<PartyMember>();
+			int count = members.Count;
 			for (int i = 0; i < Portraits.Count; ++i)
 			{
 				if (Portraits[i])
+				{
 					Portraits[i].gameObject.SetActive(i < count);
+					Portraits[i].PartyMember = i < count ? members[i] : null;
+				}
 			}
 		}
 	}
