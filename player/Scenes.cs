@@ -103,9 +103,13 @@ static class Scenes
 		CharacterCreation(creation);
 		Child(root, creation.gameObject);
 		// The level-up's ability selection window; the HUD's party portraits, one for each member the party fields, each with its level-up button.
-		// Its ability tree shows inside its window object.
+		// Its ability tree shows inside its window object; the tree's row populator clones a background row, whose new-level marker
+		// carries its tooltip.
 		UIAbilitySelectionManager abilities = Make("UIAbilitySelectionManager", typeof(UIAbilitySelectionManager)).GetComponent<UIAbilitySelectionManager>();
 		abilities.AbilityTree.transform.SetParent(abilities.Window.transform, false);
+		GameObject row = abilities.AbilityTree.GetComponentInChildren<UICharacterCreationAbilityTreeRowPopulator>(true).RootPopulatedObject;
+		Placeholders(row.AddComponent<UICharacterCreationAbilityTreeBackgroundRow>());
+		Placeholders(row.transform.Find("m_newPowerLevel").gameObject.AddComponent<UIActionBarTooltipTrigger>());
 		Child(root, abilities.gameObject);
 		UIPartyPortraitBar portraits = Child(root, Make("UIPartyPortraitBar", typeof(UIPartyPortraitBar))).GetComponent<UIPartyPortraitBar>();
 		for (int i = 0; i < PartyManager.MaxEffectivePrimaryPartyMembers; ++i)
