@@ -102,15 +102,15 @@ static class Scenes
 		creation.NewCompanionPrefabString = "prefabs/characters/player";
 		CharacterCreation(creation);
 		Child(root, creation.gameObject);
-		// The level-up's ability selection window; the HUD's party portraits, one for each member the party fields, each with its level-up button.
-		// Its ability tree shows inside its window object; the tree's row populator clones a background row, whose new-level marker
-		// carries its tooltip.
+		// The level-up's ability selection window: its ability tree shows inside its window object; the tree's row populator clones a
+		// background row, whose new-level marker carries its tooltip.
 		UIAbilitySelectionManager abilities = Make("UIAbilitySelectionManager", typeof(UIAbilitySelectionManager)).GetComponent<UIAbilitySelectionManager>();
 		abilities.AbilityTree.transform.SetParent(abilities.Window.transform, false);
 		GameObject row = abilities.AbilityTree.GetComponentInChildren<UICharacterCreationAbilityTreeRowPopulator>(true).RootPopulatedObject;
 		Placeholders(row.AddComponent<UICharacterCreationAbilityTreeBackgroundRow>());
 		Placeholders(row.transform.Find("m_newPowerLevel").gameObject.AddComponent<UIActionBarTooltipTrigger>());
 		Child(root, abilities.gameObject);
+		// The HUD's party portraits, one for each member the party fields, each with its level-up button.
 		UIPartyPortraitBar portraits = Child(root, Make("UIPartyPortraitBar", typeof(UIPartyPortraitBar))).GetComponent<UIPartyPortraitBar>();
 		for (int i = 0; i < PartyManager.MaxEffectivePrimaryPartyMembers; ++i)
 			portraits.Portraits.Add(Child(portraits.gameObject, Make("UIPartyPortrait" + i, typeof(UIPartyPortrait))).GetComponent<UIPartyPortrait>());
