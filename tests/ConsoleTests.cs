@@ -146,7 +146,7 @@ namespace Tests
 			string root = TestEnvironment.NewRoot();
 			try
 			{
-				string output = TestEnvironment.RunStart(root, null, "errors:", "IRoll20s", "Exec level", "FindObject player",
+				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "FindObject player",
 					"Eval \"HasActiveAbility {player} 2a4c6e80-1b3d-4f50-9a11-000000001001\"", "Eval \"HasBeneficialEffectWithDuration {player} GreaterThan 0\"",
 					"Eval \"HasHostileEffectWithDuration {player} GreaterThan 0\"", "Eval \"CommandLineArg foo\"", "TransferControl 6f0e6c1a-3b52-4c1e-9a77-0c0e5e7a5004");
 				Assert.Equal(4, System.Text.RegularExpressions.Regex.Matches(output, @"^(HasActiveAbility|Has\w+WithDuration|CommandLineArg) .* = False\r?$", System.Text.RegularExpressions.RegexOptions.Multiline).Count);

@@ -78,7 +78,7 @@ namespace Tests
 			string root = TestEnvironment.NewRoot();
 			try
 			{
-				string output = TestEnvironment.RunStart(root, null, "errors:", "IRoll20s", "Exec level", "GiveMoney 50", "KeyPress F5", "sleep:3", "GiveMoney 25",
+				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "GiveMoney 50", "KeyPress F5", "sleep:3", "GiveMoney 25",
 					"Eval \"HasMoneyPlayer EqualTo 75\"", "wait:HasMoneyPlayer EqualTo 75 = True", "KeyPress F9", "wait:-- Finalize Level Load",
 					"KeyPress F9", "wait:-- Finalize Level Load", "Eval \"HasMoneyPlayer EqualTo 50\"", "Eval \"CharactersInPartyCount GreaterThan 0\"",
 					"PrintLoadedLevels", "FindObject player");

@@ -52,8 +52,8 @@ namespace Tests
 		/// the extra settings given, types the lines in, and answers what it printed once it ended at the end of its input. A line
 		/// may name an object's ID as {name}: it is typed once the game has printed that object with its ID (FindObject). A line
 		/// "wait:text" is not typed: the next lines wait until the game has printed that text since the last such wait; nor is
-		/// "sleep:seconds", after which the next lines are typed that many seconds later; nor is "errors:", after which what the game
-		/// writes to standard error (the exceptions it logs) is in the output too.</summary>
+		/// "sleep:seconds", after which the next lines are typed that many seconds later. What the game writes to standard error (the
+		/// exceptions it logs) is in the output too.</summary>
 		public static string RunStart(string root, IDictionary<string, string> settings, params string[] lines)
 		{
 			var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
@@ -74,8 +74,7 @@ namespace Tests
 			using (Process player = Process.Start(info))
 			{
 				var ended = new System.Threading.ManualResetEventSlim();
-				bool errors = false;
-				player.ErrorDataReceived += (s, e) => { if (e.Data != null && errors) lock (output) output.AppendLine(e.Data); };
+				player.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
 				player.OutputDataReceived += (s, e) => { if (e.Data == null) ended.Set(); else lock (output) output.AppendLine(e.Data); };
 				player.BeginErrorReadLine();
 				player.BeginOutputReadLine();
@@ -90,11 +89,6 @@ namespace Tests
 						int at = printed().IndexOf(line.Substring(5), mark, StringComparison.Ordinal);
 						Xunit.Assert.True(at >= 0, "the game did not print '" + line.Substring(5) + "': " + printed());
 						mark = at + line.Length - 5;
-						continue;
-					}
-					if (line == "errors:")
-					{
-						errors = true;
 						continue;
 					}
 					if (line.StartsWith("sleep:"))
