@@ -137,6 +137,8 @@ namespace Tests
 			Run("BindCommand F11 \"Test\"");
 			Assert.Equal("'F11' is now unbound.", Assert.Single(Run("UnbindCommand F11")).Message);
 			Assert.Equal(string.Empty, PlayerPrefs.GetString("DebugHotkeyBinds"));
+			// The first read of no bindings started the default bindings' batch, which no frame of this test runs.
+			CommandLineRun.StopAllBatchPrograms();
 		}
 
 		// In the start: the typed ID picks TransferControl's Guid overload, and the conditionals that fill the class's lists answer.
