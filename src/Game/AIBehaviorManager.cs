@@ -25,6 +25,24 @@ namespace Game
 
         private static readonly Dictionary<AIBehaviorType, AIBehaviorData> s_dataByType = new Dictionary<AIBehaviorType, AIBehaviorData>();
 
+        static AIBehaviorManager()
+        {
+            AIBehavior.OnBehaviorEnter += SetPreparingToActOwner;
+        }
+
+        /// <summary>
+        /// The preferred-target and help-request allocators are not told whom the behaviour is for: it is the character
+        /// that starts it.
+        /// </summary>
+        private static void SetPreparingToActOwner(AIBehavior behavior)
+        {
+            PreparingToActParams parameters = behavior.AIParams as PreparingToActParams;
+            if (parameters != null && parameters.Owner == null && behavior.Owner != null)
+            {
+                parameters.Owner = behavior.Owner.GetComponent<AIController>();
+            }
+        }
+
         private static AIBehaviorData GetData(AIBehaviorType type)
         {
             AIBehaviorData data;

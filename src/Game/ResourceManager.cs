@@ -1006,13 +1006,6 @@ namespace Game
 		//===============================================================================
 		static void OnBehaviorEnter( AIBehavior aiBehavior )
 		{
-			// The preferred-target and help-request allocators don't know whom the behaviour is for.
-			PreparingToActParams preparingToActParams = aiBehavior != null ? aiBehavior.AIParams as PreparingToActParams : null;
-			if ( preparingToActParams != null && preparingToActParams.Owner == null && aiBehavior.Owner != null )
-			{
-				preparingToActParams.Owner = aiBehavior.Owner.GetComponent< AIController >();
-			}
-
 			// Stop the movement of the AI if required by the associated behavior.
 			if ( aiBehavior != null && aiBehavior.AIBehaviorData.StopMovementOnEnter )
 			{
