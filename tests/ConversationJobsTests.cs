@@ -96,6 +96,31 @@ namespace Tests
 			Assert.False(UIConversationManager.Instance.IsVisible);
 		}
 
+		// A conversation started while a hostile prepares to act holds it in its cinematic idle; once the conversation ends and its
+		// window closes, the creature's fight is on top again.
+		[Fact]
+		public void AConversationBesideAHostileHoldsItIdleUntilItClosesAndItsFightGoesOn()
+		{
+			GameObject beast = TestEnvironment.Character("creature_hostile");
+			try
+			{
+				Frames(2);
+				AIController ai = beast.GetComponent<AIController>();
+				ai.BehaviorStack.PushBehavior(AIBehaviorManager.AllocatePreparingToActBehaviorWithPreferredTarget(m_player, true), true);
+				ConversationManager.Instance.StartConversation(SampleConversation, 0, m_player);
+				Frames(3);
+				Assert.Equal(AIBehaviorType.CinematicIdle, ai.GetCurrentBehaviorType());
+				UIConversationManager.Instance.End();
+				Frames(3);
+				Assert.False(UIConversationManager.Instance.IsVisible);
+				Assert.Equal(AIBehaviorType.PreparingToAct, ai.GetCurrentBehaviorType());
+			}
+			finally
+			{
+				UnityEngine.Object.DestroyImmediate(beast);
+			}
+		}
+
 		[Fact]
 		public void AChatterEventThatTheSpeakersFileHoldsIsBarkedWithItsLine()
 		{
