@@ -1,6 +1,6 @@
 /*
  * The game utilities about characters: summons and animal companions, the creatures in range or
- * along a beam (from the active factions), enemies near a character, and who perceives whom.
+ * along a beam (from the active factions), enemies near a character (the living), and who perceives whom.
  */
 using System.Collections.Generic;
 using Game.GameData;
@@ -73,7 +73,7 @@ namespace Game
 			Faction self = ComponentUtils.GetComponent<Faction>(character);
 			if (self == null) return;
 			foreach (Faction faction in Faction.ActiveFactionComponents)
-				if (faction != null && faction != self && self.IsHostile(faction) && (faction.transform.position - character.transform.position).sqrMagnitude <= range * range)
+				if (faction != null && faction != self && self.IsHostile(faction) && !(faction.GetComponent<Health>() && faction.GetComponent<Health>().IsDead) && (faction.transform.position - character.transform.position).sqrMagnitude <= range * range)
 					enemies.Add(faction.gameObject);
 		}
 
