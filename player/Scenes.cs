@@ -91,6 +91,15 @@ static class Scenes
 			typeof(UIShipPursuitManager), typeof(UILockpickingManager), typeof(UIDeathManager), typeof(UIRestManager), typeof(UIScriptedInteractionManager),
 			typeof(UIMovieManager) })
 			Child(root, Make(window.Name, window));
+		// The ship duel's status window: its accept button's label shows a string, and each of its modes (in ShipStatusMode's order)
+		// shows its own contents, the fire and report modes labelling the accept button; and the duel's results window.
+		UIShipStatusManager status = Make("UIShipStatusManager", typeof(UIShipStatusManager)).GetComponent<UIShipStatusManager>();
+		var accept = (UIMultiSpriteImageButton)typeof(UIShipStatusManager).GetField("m_acceptButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(status);
+		Placeholders(accept.TextLabel.gameObject.AddComponent<DatabaseStringLabel>());
+		typeof(UIShipStatusManager).GetField("m_modes", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(status, Enum.GetValues(typeof(UIShipStatusManager.ShipStatusMode)).Cast<UIShipStatusManager.ShipStatusMode>()
+			.Select(mode => new UIShipStatusManager.ModeData { ContentParents = new[] { Child(status.gameObject, new GameObject(mode.ToString())) }, ButtonLabel = new GUIDatabaseString(mode == UIShipStatusManager.ShipStatusMode.ViewStatus ? -1 : 27) }).ToArray());
+		Child(root, status.gameObject);
+		Child(root, Make("UIShipDuelResultsManager", typeof(UIShipDuelResultsManager)));
 		// The tutorial notification panel lays out by the anchor on its object; its grid clones a row that carries the row's part.
 		UITutorialNotificationManager tutorials = Child(root, Make("UITutorialNotificationManager", typeof(UIAnchor), typeof(UITutorialNotificationManager))).GetComponent<UITutorialNotificationManager>();
 		Placeholders(tutorials.TutorialGrid.RootPopulatedObject.AddComponent<UITutorialNotificationGridItem>());
@@ -114,6 +123,19 @@ static class Scenes
 		// The scripted interaction's picture and cross-fader are driven by a tween on their own objects.
 		UIInteractionManager interaction = root.GetComponentInChildren<UIScriptedInteractionManager>(true).InteractionManager;
 		foreach (Component tweened in new Component[] { interaction.InteractionIllustration, interaction.CrossFader }) tweened.gameObject.AddComponent<TweenValue>();
+		// Its answers are listed as the conversation window's are, its picture laid out by a stretch and an anchor and its text by a stretch, its party selection
+		// lists portraits, and its text is placed by a text location for each layout.
+		UIScriptedInteractionManager scripted = root.GetComponentInChildren<UIScriptedInteractionManager>(true);
+		Answers(scripted.Responses, Child(scripted.gameObject, Make("DragPanel", typeof(UIDraggablePanel))));
+		foreach (Type layout in new[] { typeof(UIStretch), typeof(UIAnchor) }) Placeholders(interaction.InteractionIllustration.gameObject.AddComponent(layout));
+		Placeholders(interaction.ContentSize.gameObject.AddComponent<UIStretch>());
+		UIScriptedInteractionPartyPortrait portrait = interaction.SelectionPopulator.RootPopulatedObject.AddComponent<UIScriptedInteractionPartyPortrait>();
+		Placeholders(portrait);
+		Placeholders(portrait.Frame.gameObject.AddComponent<UIImageButtonRevised>());
+		// Its contents wake when the window first shows, its portraits with the party members they show.
+		interaction.transform.SetParent(scripted.Window.transform, false);
+		foreach (ScriptedInteractionTextStyle style in Enum.GetValues(typeof(ScriptedInteractionTextStyle)).Cast<ScriptedInteractionTextStyle>().Where(style => style != ScriptedInteractionTextStyle.Count))
+			Child(interaction.gameObject, Make(style.ToString(), typeof(UIContainer), typeof(UIScriptedInteractionTextLocation))).GetComponent<UIScriptedInteractionTextLocation>().Style = style;
 		GameState.PersistAcrossSceneLoadsUntracked(root);
 		return root;
 	}
@@ -147,6 +169,19 @@ static class Scenes
 						f.SetValue(part, Array.CreateInstance(f.FieldType.GetElementType(), 0));
 		UIBarkstringManager barks = Child(root, Make("UIBarkstringManager", typeof(UIBarkstringManager))).GetComponent<UIBarkstringManager>();
 		barks.BarkPrefab.gameObject.SetActive(false);
+	}
+
+	// A window's answer list in its drag panel, as the conversation window's: a table, each answer a UIConversationResponse whose
+	// label carries the button and the glossary label, and the continue button.
+	static void Answers(UIConversationResponses responses, GameObject dragPanel)
+	{
+		responses.transform.SetParent(dragPanel.transform, false);
+		responses.gameObject.AddComponent<UITable>();
+		Placeholders(responses.ContinueButton);
+		Placeholders(responses.RootPopulatedObject.AddComponent<UIConversationResponse>());
+		TMPro.TextMeshPro label = responses.RootPopulatedObject.GetComponent<UIConversationResponse>().Label;
+		Placeholders(label.gameObject.AddComponent<UIImageButtonRevised>());
+		Placeholders(label.gameObject.AddComponent<UIGlossaryEnabledLabel>());
 	}
 
 	// A level's root object, with its LevelInfo and the PartySpawner start point set to the DebugPartySetup in data/.
@@ -200,7 +235,7 @@ static class Scenes
 		var encounters = new List<WorldMapEncounterGameData>();
 		ResourceManager.GetGameDataObjects(encounters);
 		GameObject trigger = Child(root, Make("EncounterTrigger", typeof(BoxCollider), typeof(WorldMapEncounterTrigger)));
-		trigger.transform.position = new Vector3(0f, 0f, 15f);
+		trigger.transform.position = new Vector3(0f, 0f, 10f);
 		trigger.GetComponent<BoxCollider>().isTrigger = true;
 		trigger.GetComponent<BoxCollider>().size = new Vector3(10f, 2f, 10f);
 		trigger.GetComponent<WorldMapEncounterTrigger>().MinTimeToEncounter = 0.5f;

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Game;
+using Game.UI;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -61,8 +62,8 @@ namespace Tests
 			});
 		}
 
-		// Sailing through the encounter trigger rolls its encounter, which changes the level to the encounter's map, only while
-		// random encounters are on.
+		// Sailing through the encounter trigger rolls its encounter only while random encounters are on: the sea encounter begins
+		// its ship duel in the scripted interaction window, which the duel's end closes.
 		[Fact]
 		public void SailingThroughTheEncounterTriggerRollsItsEncounterOnlyWhenEnabled()
 		{
@@ -70,18 +71,24 @@ namespace Tests
 			{
 				RandomEncounterManager encounters = Onyx.SingletonBehavior<RandomEncounterManager>.Instance;
 				MapEncounterData.DebugRandomEncountersDisabled = true;
-				Assert.True(player.NavigateTo(new Vector3(0f, 0f, 18f)));
+				Assert.True(player.NavigateTo(new Vector3(0f, 0f, 14f)));
 				for (int i = 0; i < 150 && player.HasDestination; i++) PlayerLoop.RunFrame(0.1f);
 				Assert.False(player.HasDestination);
 				Assert.True(Onyx.DataObject.IsNullOrEmpty(encounters.ActiveEncounter));
-				Assert.Null(PendingMap());
 
 				// Sailing on within it with encounters on.
 				MapEncounterData.DebugRandomEncountersDisabled = false;
-				Assert.True(player.NavigateTo(new Vector3(0f, 0f, 10.5f)));
+				Assert.True(player.NavigateTo(new Vector3(0f, 0f, 6f)));
 				for (int i = 0; i < 150 && Onyx.DataObject.IsNullOrEmpty(encounters.ActiveEncounter); i++) PlayerLoop.RunFrame(0.1f);
 				Assert.Equal("Encounter_Sea_Raiders", encounters.ActiveEncounter.DebugName);
-				Assert.Equal("ar_0002_vfx_test", PendingMap().SceneName);
+				for (int i = 0; i < 100 && !UIScriptedInteractionManager.Instance.IsVisible; i++) PlayerLoop.RunFrame(0.1f);
+				Assert.True(ShipDuelManager.IsInCombatEncounter());
+				Assert.Equal(FlowChartPlayer.DisplayMode.ShipDuel, UIScriptedInteractionManager.Instance.GetFlowChartPlayer().FlowChartDisplayMode);
+				// Put aside (the window's closing fade would wait for real time).
+				ConversationManager.Instance.KillAll();
+				ShipDuelManager.Instance.EndCombatEncounter();
+				UIScriptedInteractionManager.Instance.HideWindow(true);
+				Game.UI.FadeManager.Instance.FadeFromBlack(Game.UI.FadeManager.FadeType.Script, 0f, AudioFadeMode.None);
 			});
 		}
 

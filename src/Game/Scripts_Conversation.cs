@@ -1,6 +1,7 @@
 /*
  * The scripts that conversation answers call: the player ship's duel actions (the answer's window,
- * UIShipStatusManager, chooses the cannons and the crew's posts first), the interaction's choice of
+ * UIShipStatusManager, chooses the cannons and the crew's posts first) and the duel's own steps
+ * (begin, turns, the opponent's move, surrender, end), the interaction's choice of
  * a party member (the interaction window specifies the one the player picks), the quest step, and
  * the changes of a faction's reputation and of a companion's relationships.
  */
@@ -35,6 +36,52 @@ namespace Game
 		{
 			// The crew's new posts are already set in the ship status window.
 			SingletonBehavior<ShipDuelManager>.Instance.DoAction(ShipDuelParticipant.Player, ShipDuelActionType.Report);
+		}
+
+		[Script("Begin Ship Duel", @"Scripts\Ship Duel")]
+		[ScriptParam0("Captain", "The captain whose ship the player fights.", "", BrowserType.GameData)]
+		public static void BeginShipDuel(Guid captainGuid)
+		{
+			SingletonBehavior<ShipDuelManager>.Instance.BeginShipDuel(GetGameDataByGuid<ShipCaptainGameData>(captainGuid));
+		}
+
+		[Script("Ship Duel Advance Turn", @"Scripts\Ship Duel")]
+		public static void ShipDuelAdvanceTurn()
+		{
+			SingletonBehavior<ShipDuelManager>.Instance.AdvanceTurn();
+		}
+
+		[Script("Ship Duel AI Action", @"Scripts\Ship Duel")]
+		public static void ShipDuelAIAction()
+		{
+			// The opponent's move is chosen on the AI's own thread.
+			ShipDuelManager.BlockForAIThread();
+			SingletonBehavior<ShipDuelManager>.Instance.DoAction(ShipDuelParticipant.Opponent, ShipDuelManager.AIAction);
+		}
+
+		[Script("Ship Duel Continue Ongoing Action", @"Scripts\Ship Duel")]
+		[ScriptParam0("Target", "Participant whose action goes on.", ShipDuelParticipant.Player)]
+		public static void ShipDuelContinueOngoingAction(ShipDuelParticipant participant)
+		{
+			SingletonBehavior<ShipDuelManager>.Instance.ContinueOngoingAction(participant);
+		}
+
+		[Script("Show Ship SI Image", @"Scripts\Ship Duel")]
+		public static void ShowShipSIImage()
+		{
+			SingletonBehavior<ShipDuelManager>.Instance.ShowShipSIImage();
+		}
+
+		[Script("Ship Duel Surrender", @"Scripts\Ship Duel")]
+		public static void ShipDuelSurrender()
+		{
+			SingletonBehavior<ShipDuelManager>.Instance.DeductSurrenderCost();
+		}
+
+		[Script("End Ship Duel", @"Scripts\Ship Duel")]
+		public static void EndShipDuel()
+		{
+			SingletonBehavior<ShipDuelManager>.Instance.EndCombatEncounter();
 		}
 		#endregion
 

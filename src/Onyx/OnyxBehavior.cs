@@ -79,6 +79,10 @@ namespace Onyx
 
 		protected void OnDisable()
 		{
+			if (m_isDestroyed)
+			{
+				return;
+			}
 			OnyxBehaviorManager.Unregister(this);
 			OnyxDisable();
 			if (m_disabledEvent != null)
@@ -161,13 +165,18 @@ namespace Onyx
 
 		/// <summary>
 		/// Runs OnyxDestroy once, also for a behaviour that was initialized while its object was
-		/// inactive and is unloaded without ever having been awake.
+		/// inactive and is unloaded without ever having been awake; an enabled one is disabled
+		/// first, as the engine does, and a destroyed one is not disabled again.
 		/// </summary>
 		public void EnsureProperDestruction()
 		{
 			if (m_isDestroyed)
 			{
 				return;
+			}
+			if (isActiveAndEnabled)
+			{
+				OnDisable();
 			}
 			m_isDestroyed = true;
 			OnyxBehaviorManager.Unregister(this);

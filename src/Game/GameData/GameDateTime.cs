@@ -212,7 +212,8 @@ namespace Game.GameData
 
         public override string ToString() { return GetTime() + " " + Day + "/" + Month + "/" + Year; }
 
-        public static GameDateTime operator +(GameDateTime time, GameTimeInterval interval) { return new GameDateTime(time.TotalSeconds + interval.TotalSeconds); }
+        // An unset time (null) is the Empty time, as for ==.
+        public static GameDateTime operator +(GameDateTime time, GameTimeInterval interval) { return new GameDateTime((time ?? Empty).TotalSeconds + interval.TotalSeconds); }
         public static GameTimeInterval operator -(GameDateTime a, GameDateTime b) { return new GameTimeInterval(a.TotalSeconds - b.TotalSeconds); }
         public static bool operator <(GameDateTime a, GameDateTime b) { return a.TotalSeconds < b.TotalSeconds; }
         public static bool operator >(GameDateTime a, GameDateTime b) { return a.TotalSeconds > b.TotalSeconds; }

@@ -45,12 +45,13 @@ namespace Game.UI
 			base.OnyxDestroy();
 		}
 
-		/// Binds to the nearest selector above, dropping any earlier one, and pushes its selection.
+		/// Binds to the nearest selector above, dropping any earlier one, and pushes a new one's selection.
 		public virtual void FindParent()
 		{
 			m_init = true;
 			if (this == null)
 				return;
+			ISelectAnObject<T> previous = m_parentSelector;
 			if (m_parentSelector != null)
 			{
 				m_parentSelector.OnSelectedObjectChanged.UnsubscribeSafe(NotifySelectionChanged);
@@ -60,7 +61,10 @@ namespace Game.UI
 			if (m_parentSelector != null)
 			{
 				m_parentSelector.OnSelectedObjectChanged.Subscribe(NotifySelectionChanged);
-				NotifySelectionChanged();
+				// A new parent's selection is pushed; the same parent's is held already (a listener that refreshes by finding its
+				// parent again, as the interaction's party portrait does, would otherwise refresh itself without end).
+				if (m_parentSelector != previous)
+					NotifySelectionChanged();
 			}
 			else if (IsParentRequired)
 			{
