@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
 	// Ships: the active ship's crew and upgrades from the ship data (as the cheats reach them), the forecast ClearSkies names,
-	// and a ship duel begun as its scripted interaction begins one, through the player's volley and the opponent's turn.
+	// and a ship duel played through its scripts to its end.
 	[Collection("Engine")]
 	public class ShipJobsTests
 	{
@@ -70,8 +70,10 @@ namespace Tests
 			Assert.Contains(SunnyForecast.ToString(), saved.ToString());
 		}
 
+		// A duel played as its scripted interaction plays it, through the duel's scripts: the player turns to bring a broadside to
+		// bear and fires it, the opponent takes its turns, until a ship is sunk or flees.
 		[Fact]
-		public void ADuelResolvesThePlayersVolleyAndTheOpponentsTurn()
+		public void ADuelPlayedThroughItsScriptsEndsWithAShipSunkOrFled()
 		{
 			Player previous = GameState.PlayerCharacter;
 			System.Threading.Thread previousMain = GameState.MainThread;
@@ -84,39 +86,33 @@ namespace Tests
 			{
 				CommandLine.RefillShipSupplies();
 				ShipDuelManager duel = ShipDuelManager.Instance;
-				duel.BeginShipDuel((ShipCaptainGameData)ResourceManager.GetGameDataObject(PirateCaptain));
+				Scripts.BeginShipDuel(PirateCaptain);
 				Assert.True(ShipDuelManager.IsInCombatEncounter());
-				ShipState opponent = duel.CurrentState.Opponent;
 				bool volleyFired = false, opponentActed = false;
-				for (int turn = 0; turn < 8 && !(volleyFired && opponentActed); turn++)
+				Scripts.ShipDuelAdvanceTurn();
+				bool fled = false;
+				for (int turn = 0; turn < 200 && duel.CurrentState.Opponent.CurrentHullHealth > 0 && duel.CurrentState.Player.CurrentHullHealth > 0 && !fled; turn++)
 				{
-					duel.AdvanceTurn();
 					if (duel.CurrentState.WhoseTurn == ShipDuelParticipant.Opponent)
 					{
-						// The AI picks its move on its own thread.
-						ShipDuelManager.BlockForAIThread();
-						Assert.False(ShipDuelManager.AIActionIs(ShipDuelActionType.None));
-						duel.DoAction(ShipDuelParticipant.Opponent, ShipDuelManager.AIAction);
+						Scripts.ShipDuelAIAction();
 						opponentActed = true;
+						fled = Conditionals.ShipDuelAIActionIs(ShipDuelActionType.Flee) && Conditionals.IsAtShipRetreatDistance();
 					}
-					else if (duel.CurrentState.Player.BearingToOther == ShipCombatRelativeBearing.Fore || duel.CurrentState.Player.BearingToOther == ShipCombatRelativeBearing.Aft)
+					else if (Conditionals.IsActionValid(ShipDuelParticipant.Player, ShipDuelActionType.FireCannons))
 					{
-						// The duel starts bow on: a turn brings the port or starboard cannons to bear.
-						duel.DoAction(ShipDuelParticipant.Player, new ShipDuelActionKey(ShipDuelActionType.TurnPort));
+						Scripts.PlayerShipActionFireCannons();
+						volleyFired = true;
 					}
 					else
 					{
-						int ammunition = ShipManager.Instance.GetCurrentSupplyCount(ShipSupplyType.Ammunition);
-						ShipDuelActionKey volley = new ShipDuelActionKey(ShipDuelActionType.FireCannons);
-						volley.SetFireCannon(0, true);
-						volley.AmmoType = ShipDuelManager.StandardAmmoTypes[0];
-						duel.DoAction(ShipDuelParticipant.Player, volley);
-						Assert.Equal(1, duel.LastResult[(int)ShipDuelParticipant.Player].GetDamageInfoCount());
-						Assert.Equal(ammunition - 1, ShipManager.Instance.GetCurrentSupplyCount(ShipSupplyType.Ammunition));
-						volleyFired = true;
+						// The duel starts bow on: a turn brings the port or starboard cannons to bear.
+						Scripts.PlayerShipAction(duel.CurrentState.Player.BearingToOther == ShipCombatRelativeBearing.Fore || duel.CurrentState.Player.BearingToOther == ShipCombatRelativeBearing.Aft ? ShipDuelActionType.TurnPort : ShipDuelActionType.Hold);
 					}
+					Scripts.ShipDuelAdvanceTurn();
 				}
 				Assert.True(volleyFired && opponentActed);
+				Assert.True(duel.CurrentState.Opponent.CurrentHullHealth <= 0 || duel.CurrentState.Player.CurrentHullHealth <= 0 || fled, "the duel did not end");
 			}
 			finally
 			{
