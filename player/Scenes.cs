@@ -132,6 +132,9 @@ static class Scenes
 		UIScriptedInteractionPartyPortrait portrait = interaction.SelectionPopulator.RootPopulatedObject.AddComponent<UIScriptedInteractionPartyPortrait>();
 		Placeholders(portrait);
 		Placeholders(portrait.Frame.gameObject.AddComponent<UIImageButtonRevised>());
+		foreach (Type part in new[] { typeof(UISprite), typeof(UIActionBarTooltipTrigger) }) Placeholders(portrait.StatusIcon.gameObject.AddComponent(part));
+		// Its results' text types itself out.
+		Placeholders(scripted.Results.GetComponentInChildren<TMPro.TMP_Text>(true).gameObject.AddComponent<TypewriterText>());
 		// Its contents wake when the window first shows, its portraits with the party members they show.
 		interaction.transform.SetParent(scripted.Window.transform, false);
 		foreach (ScriptedInteractionTextStyle style in Enum.GetValues(typeof(ScriptedInteractionTextStyle)).Cast<ScriptedInteractionTextStyle>().Where(style => style != ScriptedInteractionTextStyle.Count))
