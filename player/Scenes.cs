@@ -133,6 +133,7 @@ static class Scenes
 		Placeholders(portrait);
 		Placeholders(portrait.Frame.gameObject.AddComponent<UIImageButtonRevised>());
 		foreach (Type part in new[] { typeof(UISprite), typeof(UIActionBarTooltipTrigger) }) Placeholders(portrait.StatusIcon.gameObject.AddComponent(part));
+		portrait.Portrait.material = new Material((Shader)null);
 		// Its results' text types itself out.
 		Placeholders(scripted.Results.GetComponentInChildren<TMPro.TMP_Text>(true).gameObject.AddComponent<TypewriterText>());
 		// Its contents wake when the window first shows, its portraits with the party members they show.
