@@ -69,7 +69,7 @@ namespace Tests
 			}
 		}
 
-		// The quick-save and quick-load keys (F5 and F9 by default; the save is written on its own thread, given its seconds) save the game in its level and bring back the money and the
+		// The quick-save and quick-load keys (F5 and F9 by default; the save, written on its own thread, and the load's fading screen are given their seconds) save the game in its level and bring back the money and the
 		// party that it held; loaded twice, the members keep their party data (which a member read
 		// when it goes at the second load) and DesignGlobal is loaded once.
 		[Fact]
@@ -80,7 +80,7 @@ namespace Tests
 			{
 				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "GiveMoney 50", "KeyPress F5", "sleep:3", "GiveMoney 25",
 					"Eval \"HasMoneyPlayer EqualTo 75\"", "wait:HasMoneyPlayer EqualTo 75 = True", "KeyPress F9", "wait:-- Finalize Level Load",
-					"KeyPress F9", "wait:-- Finalize Level Load", "Eval \"HasMoneyPlayer EqualTo 50\"", "Eval \"CharactersInPartyCount GreaterThan 0\"",
+					"sleep:2", "KeyPress F9", "wait:-- Finalize Level Load", "Eval \"HasMoneyPlayer EqualTo 50\"", "Eval \"CharactersInPartyCount GreaterThan 0\"",
 					"PrintLoadedLevels", "FindObject player");
 				Assert.Contains("HasMoneyPlayer EqualTo 50 = True", output);
 				Assert.Contains("CharactersInPartyCount GreaterThan 0 = True", output);
