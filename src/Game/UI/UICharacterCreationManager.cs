@@ -824,6 +824,8 @@ namespace Game.UI
             {
                 Debug.Log("\n");
                 Debug.Log("------- LOAD TO MAIN MENU --------\n\n");
+                GameState.Instance.Reset(GameState.ResetStyle.FrontEnd);
+                RootObjectContainer.GetRootObjectContainer(RootObjectContainer.ContainerType.CrossScene).DeletedAllObjectsInContainer();
                 SceneLoadManager.Instance.LoadScene("MainMenu", SceneLoadMode.NonAdditive);
                 return;
             }
