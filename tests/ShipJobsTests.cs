@@ -71,7 +71,7 @@ namespace Tests
 		}
 
 		// A duel played as its scripted interaction plays it, through the duel's scripts: the player turns to bring a broadside to
-		// bear and fires it, the opponent takes its turns, until a ship is sunk or flees.
+		// bear and fires it, the opponent takes its turns, until a ship is sunk, boarded or flees.
 		[Fact]
 		public void ADuelPlayedThroughItsScriptsEndsWithAShipSunkOrFled()
 		{
@@ -91,9 +91,12 @@ namespace Tests
 				bool volleyFired = false, opponentActed = false;
 				Scripts.ShipDuelAdvanceTurn();
 				bool fled = false;
-				for (int turn = 0; turn < 200 && duel.CurrentState.Opponent.CurrentHullHealth > 0 && duel.CurrentState.Player.CurrentHullHealth > 0 && !fled; turn++)
+				for (int turn = 0; turn < 200 && !duel.CurrentState.IsTerminalState() && !fled; turn++)
 				{
-					if (duel.CurrentState.WhoseTurn == ShipDuelParticipant.Opponent)
+					// An action that goes on (a turn, a boarding) is continued, as the interaction does, before a new one is chosen.
+					if (Conditionals.HasOngoingAction(duel.CurrentState.WhoseTurn))
+						Scripts.ShipDuelContinueOngoingAction(duel.CurrentState.WhoseTurn);
+					else if (duel.CurrentState.WhoseTurn == ShipDuelParticipant.Opponent)
 					{
 						Scripts.ShipDuelAIAction();
 						opponentActed = true;
@@ -112,7 +115,8 @@ namespace Tests
 					Scripts.ShipDuelAdvanceTurn();
 				}
 				Assert.True(volleyFired && opponentActed);
-				Assert.True(duel.CurrentState.Opponent.CurrentHullHealth <= 0 || duel.CurrentState.Player.CurrentHullHealth <= 0 || fled, "the duel did not end");
+				// A ship sunk, the ships met (boarding) or out of reach: the duel's end.
+				Assert.True(duel.CurrentState.IsTerminalState() || fled, "the duel did not end");
 			}
 			finally
 			{
