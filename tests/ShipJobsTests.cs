@@ -51,6 +51,16 @@ namespace Tests
 			Assert.Equal(before.Select(xp => xp + 100), crew.Select(member => member.Experience));
 		}
 
+		// The duel's results window gives the sea encounter's experience (by its type and level in the experience table) to the crew.
+		[Fact]
+		public void TheSeaEncountersExperienceReachesTheCrew()
+		{
+			ShipCrewMember[] crew = ShipManager.Instance.GetActivePlayerShip().GetCrewMembers().ToArray();
+			int[] before = crew.Select(member => member.Experience).ToArray();
+			ShipCrewManager.Instance.GiveEncounterExperience(new Guid("4c2a7e10-5b3d-4f6e-9a81-2d3c4b5a6e04").GetGameDataByGuid<WorldMapEncounterGameData>());
+			Assert.All(crew.Zip(before), pair => Assert.True(pair.First.Experience > pair.Second));
+		}
+
 		[Fact]
 		public void RemovePlayerShipUpgradeEmptiesTheSlotWhereNoPlaceholderStands()
 		{
