@@ -278,22 +278,19 @@ static class Scenes
 		creation.RootControllers[1].SucceededBy = race;
 		populator(race, typeof(UICharacterCreationRacePopulator), typeof(UICharacterCreationRaceSetter));
 		populator(race, typeof(UICharacterCreationSubracePopulator), typeof(UICharacterCreationSubraceSetter));
+		// A button (an enum setter) for each gender and each culture in data.
+		Func<UICharacterCreationController, string, UICharacterCreationEnumSetter.EnumType, UICharacterCreationEnumSetter> enumSetter = (controller, setterName, type) =>
+		{
+			UICharacterCreationEnumSetter setter = element(controller, setterName, new[] { typeof(UICharacterCreationEnumSetter) }).GetComponent<UICharacterCreationEnumSetter>();
+			setter.SetType = type;
+			return setter;
+		};
 		var genders = new List<GenderGameData>();
 		ResourceManager.GetGameDataObjects(genders);
-		foreach (GenderGameData g in genders)
-		{
-			UICharacterCreationEnumSetter setter = element(gender, g.DebugName, new[] { typeof(UICharacterCreationEnumSetter) }).GetComponent<UICharacterCreationEnumSetter>();
-			setter.SetType = UICharacterCreationEnumSetter.EnumType.Gender;
-			setter.Gender = g;
-		}
+		foreach (GenderGameData g in genders) enumSetter(gender, g.DebugName, UICharacterCreationEnumSetter.EnumType.Gender).Gender = g;
 		var cultures = new List<CultureGameData>();
 		ResourceManager.GetGameDataObjects(cultures);
-		foreach (CultureGameData c in cultures)
-		{
-			UICharacterCreationEnumSetter setter = element(culture, c.DebugName, new[] { typeof(UICharacterCreationEnumSetter) }).GetComponent<UICharacterCreationEnumSetter>();
-			setter.SetType = UICharacterCreationEnumSetter.EnumType.Culture;
-			setter.Culture = c;
-		}
+		foreach (CultureGameData c in cultures) enumSetter(culture, c.DebugName, UICharacterCreationEnumSetter.EnumType.Culture).Culture = c;
 		populator(background, typeof(UICharacterCreationBackgroundPopulator), typeof(UICharacterCreationBackgroundSetter));
 		populator(characterClass, typeof(UIClassesPopulator), typeof(UICharacterCreationClassSetter));
 		foreach (AttributeType attribute in new[] { AttributeType.Might, AttributeType.Constitution, AttributeType.Dexterity, AttributeType.Perception, AttributeType.Intellect, AttributeType.Resolve })
