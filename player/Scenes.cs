@@ -148,9 +148,14 @@ static class Scenes
 		Placeholders(portrait.Frame.gameObject.AddComponent<UIImageButtonRevised>());
 		foreach (Type part in new[] { typeof(UISprite), typeof(UIActionBarTooltipTrigger) }) Placeholders(portrait.StatusIcon.gameObject.AddComponent(part));
 		portrait.Portrait.material = new Material((Shader)null);
+		// Its ability selector lists the member's abilities as icons.
+		Placeholders(portrait.AbilitySelector.RootPopulatedObject.AddComponent<UIIconDisplay>());
 		// Its results' text types itself out.
 		Placeholders(scripted.Results.GetComponentInChildren<TMPro.TMP_Text>(true).gameObject.AddComponent<TypewriterText>());
-		// Its contents wake when the window first shows, its portraits with the party members they show.
+		// Its contents wake when the window first shows, its portraits with the party members they show; the portraits sit in the
+		// party selection row, hidden until the window's style shows it (a standard interaction, not a ship duel).
+		interaction.SelectionPopulator.ParentObject.transform.SetParent(interaction.PartySelectionParent.transform, false);
+		interaction.PartySelectionParent.SetActive(false);
 		interaction.transform.SetParent(scripted.Window.transform, false);
 		foreach (ScriptedInteractionTextStyle style in Enum.GetValues(typeof(ScriptedInteractionTextStyle)).Cast<ScriptedInteractionTextStyle>().Where(style => style != ScriptedInteractionTextStyle.Count))
 			Child(interaction.gameObject, Make(style.ToString(), typeof(UIContainer), typeof(UIScriptedInteractionTextLocation))).GetComponent<UIScriptedInteractionTextLocation>().Style = style;

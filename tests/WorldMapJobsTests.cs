@@ -76,7 +76,12 @@ namespace Tests
 				Assert.False(player.HasDestination);
 				Assert.True(Onyx.DataObject.IsNullOrEmpty(encounters.ActiveEncounter));
 
-				// Sailing on within it with encounters on.
+				// Sailing on within it with encounters on, the player in the party that the window's portraits show: the window opens and
+				// closes with no exception logged by its contents (the audio manager's, missing the scene loader here, aside).
+				PartyManager.Instance.AddToParty(GameState.PlayerCharacter.gameObject, Game.GameData.PartyMemberType.Primary, Game.GameData.PartyMemberStatus.Active, PartyManager.AddToPartyFlags.None);
+				var exceptions = new List<string>();
+				Application.LogCallback hear = (text, trace, type) => { if (type == LogType.Exception && trace.Contains("Game.UI.")) exceptions.Add(text + trace); };
+				Application.logMessageReceivedThreaded += hear;
 				MapEncounterData.DebugRandomEncountersDisabled = false;
 				Assert.True(player.NavigateTo(new Vector3(0f, 0f, 6f)));
 				for (int i = 0; i < 150 && Onyx.DataObject.IsNullOrEmpty(encounters.ActiveEncounter); i++) PlayerLoop.RunFrame(0.1f);
@@ -89,6 +94,9 @@ namespace Tests
 				ShipDuelManager.Instance.EndCombatEncounter();
 				UIScriptedInteractionManager.Instance.HideWindow(true);
 				Game.UI.FadeManager.Instance.FadeFromBlack(Game.UI.FadeManager.FadeType.Script, 0f, AudioFadeMode.None);
+				Application.logMessageReceivedThreaded -= hear;
+				PartyManager.Instance.RemoveFromParty(GameState.PlayerCharacter.gameObject);
+				Assert.Empty(exceptions);
 			});
 		}
 
