@@ -317,14 +317,7 @@ static class Scenes
 		// The speaker's box shows the line (a box with no response list); the response box lists the answers.
 		UnityEngine.Object.DestroyImmediate(window.SpeakerBox.Responses.gameObject);
 		window.SpeakerBox.Responses = null;
-		UIConversationResponses responses = window.ResponseBox.Responses;
-		responses.transform.SetParent(window.ResponseBox.DragPanel.transform, false);
-		responses.gameObject.AddComponent<UITable>();
-		Placeholders(responses.ContinueButton);
-		Placeholders(responses.RootPopulatedObject.AddComponent<UIConversationResponse>());
-		TMPro.TextMeshPro label = responses.RootPopulatedObject.GetComponent<UIConversationResponse>().Label;
-		Placeholders(label.gameObject.AddComponent<UIImageButtonRevised>());
-		Placeholders(label.gameObject.AddComponent<UIGlossaryEnabledLabel>());
+		Answers(window.ResponseBox.Responses, window.ResponseBox.DragPanel.gameObject);
 		// The results' text types itself out.
 		Placeholders(window.Results.GetComponentInChildren<TMPro.TMP_Text>(true).gameObject.AddComponent<TypewriterText>());
 		Placeholders(window.HistoryPanel.ContentList.RootPopulatedObject.AddComponent<UIConversationBox>());
