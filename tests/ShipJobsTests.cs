@@ -8,8 +8,8 @@ using Xunit;
 
 namespace Tests
 {
-	// Ships: the active ship's crew and upgrades from the ship data (as the cheats reach them), the forecast ClearSkies names,
-	// and a ship duel played through its scripts to its end.
+	// Ships: the active ship's crew and upgrades from the ship data (as the cheats reach them), the captain's and crew's ranks,
+	// the forecast ClearSkies names, and a ship duel played through its scripts to its end.
 	[Collection("Engine")]
 	public class ShipJobsTests
 	{
@@ -59,6 +59,49 @@ namespace Tests
 			int[] before = crew.Select(member => member.Experience).ToArray();
 			ShipCrewManager.Instance.GiveEncounterExperience(new Guid("4c2a7e10-5b3d-4f6e-9a81-2d3c4b5a6e04").GetGameDataByGuid<WorldMapEncounterGameData>());
 			Assert.All(crew.Zip(before), pair => Assert.True(pair.First.Experience > pair.Second));
+		}
+
+		// The captain's rank follows the player's sailor tales through the settings' trait unlock rows.
+		[Fact]
+		public void SetPlayerCaptainLevelGivesLevelTwosTalesAndTheCaptainTraitsRank()
+		{
+			Player previous = GameState.PlayerCharacter;
+			GameObject player = TestEnvironment.Character("player");
+			GameState.PlayerCharacter = player.GetComponent<Player>();
+			try
+			{
+				CommandLine.SetPlayerCaptainLevel(2);
+				Assert.Equal(GlobalShipSettingsGameData.Instance.CrewTraitUnlockRequirements[2].SailorTales, GameState.PlayerCharacter.SailorTales);
+				Assert.True(GameState.PlayerCharacter.SailorTales > 0);
+				Assert.Equal(2, ShipManager.Instance.GetActivePlayerShip().GetCaptainTrait().Rank);
+			}
+			finally
+			{
+				GameState.PlayerCharacter = previous;
+				UnityEngine.Object.DestroyImmediate(player);
+			}
+		}
+
+		// Sailor tales, the crew's reward of an encounter, raise a crew member's trait in its job.
+		[Fact]
+		public void SailorTalesRaiseACrewMembersTraitInItsJob()
+		{
+			Player previous = GameState.PlayerCharacter;
+			GameObject player = TestEnvironment.Character("player");
+			GameState.PlayerCharacter = player.GetComponent<Player>();
+			try
+			{
+				ShipCrewMember member = ShipManager.Instance.GetActivePlayerShip().GetCrewMembers().First(crew => crew.AssignedJob == ShipCrewJobType.Deckhand);
+				int rank = member.GetJobLevel(ShipCrewJobType.Deckhand).Rank;
+				Assert.True(rank < GlobalShipSettingsGameData.Instance.GetMaxTraitLevel(ShipCrewJobType.Deckhand));
+				ShipCrewManager.Instance.AddSailorTalesToActiveCrew(GlobalShipSettingsGameData.Instance.GetSailorTalesForTraitLevel(rank + 1) - member.SailorTales);
+				Assert.Equal(rank + 1, member.GetJobLevel(ShipCrewJobType.Deckhand).Rank);
+			}
+			finally
+			{
+				GameState.PlayerCharacter = previous;
+				UnityEngine.Object.DestroyImmediate(player);
+			}
 		}
 
 		[Fact]
