@@ -1,8 +1,9 @@
 /*
  * Fades the screen to black and back: for scripts, area transitions and cutscenes. A fade runs
  * over real time; when it ends, OnFadeEnded is raised. While black (Full) the screen stays black
- * until a fade from black. The audio fade mode tells the audio managers whether the music and
- * the sound effects fade along (FadeMusic, FadeAudio).
+ * until a fade from black; an area transition's black fades back once the level it leads to has
+ * loaded. The audio fade mode tells the audio managers whether the music and the sound effects
+ * fade along (FadeMusic, FadeAudio).
  */
 using Game.GameData;
 using Onyx;
@@ -45,6 +46,25 @@ namespace Game.UI
 		FadeState m_state = FadeState.None;
 		FadeType m_type;
 		float m_fadeTime;
+		AudioFadeMode m_audioFadeMode;
+
+		protected override void OnyxStart()
+		{
+			base.OnyxStart();
+			GameState.OnLevelLoaded += OnLevelLoaded;
+		}
+
+		protected override void OnyxDestroy()
+		{
+			base.OnyxDestroy();
+			GameState.OnLevelLoaded -= OnLevelLoaded;
+		}
+
+		void OnLevelLoaded(string sceneName)
+		{
+			if (m_type == FadeType.AreaTransition && m_state == FadeState.Full)
+				FadeFromBlack(FadeType.AreaTransition, DefaultFadeTime, m_audioFadeMode);
+		}
 
 		public FadeState GetCurrentFadeState() { return m_state; }
 
@@ -93,6 +113,7 @@ namespace Game.UI
 			m_type = type;
 			m_state = state;
 			m_fadeTime = Mathf.Max(0f, time);
+			m_audioFadeMode = audioFadeMode;
 			FadeMusic = audioFadeMode == AudioFadeMode.Music || audioFadeMode == AudioFadeMode.MusicAndFx;
 			FadeAudio = audioFadeMode == AudioFadeMode.Fx || audioFadeMode == AudioFadeMode.MusicAndFx;
 			if (FadeTarget != null) FadeTarget.enabled = true;
