@@ -62,6 +62,27 @@ namespace Tests
 			});
 		}
 
+		// The area transition's black (the map button's and a travel's, full when the load begins) fades back once the level it
+		// leads to has loaded, and the ship then reads as sailing while it sails.
+		[Fact]
+		public void TheAreaTransitionsFadeEndsOnceTheMapHasLoadedAndTheShipSails()
+		{
+			OnTheWorldMap(player =>
+			{
+				MapEncounterData.DebugRandomEncountersDisabled = true;
+				FadeManager.Instance.FadeToBlack(FadeManager.FadeType.AreaTransition, 0f, AudioFadeMode.MusicAndFx);
+				Assert.Equal(FadeManager.FadeState.Full, FadeManager.Instance.GetCurrentFadeState());
+				// What the scene loader's end of a level load raises (GameState.FinalizeLevelLoad).
+				GameState.OnLevelLoaded.Trigger("FreeWorldMap");
+				for (int i = 0; i < 20 && FadeManager.Instance.IsFadeActive(); i++) PlayerLoop.RunFrame(0.1f);
+				Assert.Equal(FadeManager.FadeState.None, FadeManager.Instance.GetCurrentFadeState());
+				// Off the icons and the encounter trigger, where no other voyage leaves the marker.
+				Assert.True(player.NavigateTo(new Vector3(-6f, 0f, -6f)));
+				for (int i = 0; i < 5; i++) PlayerLoop.RunFrame(0.1f);
+				Assert.Equal(Game.GameData.ShipDockedState.Sailing, ShipCrewManager.Instance.DockedState);
+			});
+		}
+
 		// Sailing through the encounter trigger rolls its encounter only while random encounters are on: the sea encounter begins
 		// its ship duel in the scripted interaction window, which the duel's end closes.
 		[Fact]
