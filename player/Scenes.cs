@@ -176,6 +176,7 @@ static class Scenes
 		Placeholders(shipNotices.RootPopulatedObject.AddComponent<UIShipResourceNotification>());
 		shipNotices.RootPopulatedObject.AddComponent<TweenValue>();
 		ActionBar(root);
+		AbilityBar(root);
 		GameState.PersistAcrossSceneLoadsUntracked(root);
 		return root;
 	}
@@ -243,6 +244,29 @@ static class Scenes
 			onClick.AlertTarget.AddComponent<UISprite>();
 			Child(bar, button);
 		}
+	}
+
+	// The HUD's ability bar, the selector of the selected member that its rows show: its main row and the rows that open above it
+	// (closed), in a grid; each row clones a button set, whose leader icon carries its tooltip, and the bar clones its buttons (a
+	// button, or a submenu button, each with its button part) from templates that stay off.
+	static void AbilityBar(GameObject root)
+	{
+		UIAbilityBar bar = Make("UIAbilityBar", typeof(UIAbilityBar)).GetComponent<UIAbilityBar>();
+		GameObject grid = Child(bar.gameObject, Make("Rows", typeof(UIGrid)));
+		bar.Rows = Enumerable.Range(0, 3).Select(level => Child(grid, Make("Row" + level, typeof(UIAbilityBarRow))).GetComponent<UIAbilityBarRow>()).ToArray();
+		foreach (UIAbilityBarRow row in bar.Rows)
+		{
+			UIAbilityBarButtonSet set = row.RootPopulatedObject.AddComponent<UIAbilityBarButtonSet>();
+			Placeholders(set);
+			Placeholders(set.LeaderIcon.Background.gameObject.AddComponent<UIActionBarTooltipTrigger>());
+			row.gameObject.SetActive(row == bar.Rows[0]);
+		}
+		foreach (UIAbilityBarButton button in new[] { bar.ButtonPrefab, bar.SubmenuButtonPrefab })
+		{
+			Placeholders(button.gameObject.AddComponent<UIImageButtonRevised>());
+			button.gameObject.SetActive(false);
+		}
+		Child(root, bar.gameObject);
 	}
 
 	// Character creation's steps (its stage controllers), off inside its window object until the window walks to them: a root step

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Reflection;
 using Game;
 using Game.GameData;
 using Game.UI;
@@ -8,7 +10,7 @@ using Xunit;
 namespace Tests
 {
 	// The HUD's window system, as the start builds the HUD: windows open, close and suspend through its UIWindowManager; message
-	// boxes made from its message-box prefab answer their opener.
+	// boxes made from its message-box prefab answer their opener; its ability bar answers its clicks.
 	[Collection("Engine")]
 	public class UIWindowTests : IDisposable
 	{
@@ -98,6 +100,37 @@ namespace Tests
 			Assert.Equal(UIMessageBox.Result.Cancel, yesNo);
 			Assert.Equal(UIMessageBox.Result.Affirmative, ok);
 			Assert.True(window.ShowWindow());
+		}
+
+		// The HUD's ability bar shows the one selected member's abilities; a click on one casts it for that member (a use of it spent).
+		[Fact]
+		public void TheAbilityBarShowsTheSelectedMembersAbilitiesAndAClickCastsOne()
+		{
+			GameObject game = new GameObject("t-bar game"), hero = TestEnvironment.Character("player");
+			game.AddComponent<GameState>();
+			try
+			{
+				PartyManager.Instance.AddToParty(hero, PartyMemberType.Primary, PartyMemberStatus.Active, PartyManager.AddToPartyFlags.None);
+				PlayerLoop.RunFrame(0.1f);
+				PartyManager.Instance.ExclusiveSelectPartyMember(hero.GetComponent<PartyMember>());
+				Assert.Equal(hero.GetComponent<CharacterStats>(), UIAbilityBar.Instance.SelectedObject);
+				UIAbilityBarButton secondWind = UIAbilityBar.Instance.Rows[0].GetComponentsInChildren<UIAbilityBarButton>()
+					.First(b => typeof(UIAbilityBarButton).GetField("m_target", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(b) is GenericAbility a && a.IsInstanceOf(GlobalReferencesGameData.Instance.SecondWindAbility));
+				GenericAbility ability = (GenericAbility)typeof(UIAbilityBarButton).GetField("m_target", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(secondWind);
+				Assert.Equal(hero, ability.Owner);
+				int uses = ability.UsesLeft();
+				typeof(UIAbilityBarButton).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(secondWind, null);
+				for (int i = 0; i < 40 && ability.UsesLeft() == uses; ++i)
+					PlayerLoop.RunFrame(0.1f);
+				Assert.Equal(uses - 1, (int)ability.UsesLeft());
+			}
+			finally
+			{
+				PartyManager.Instance.RemoveFromParty(hero);
+				UnityEngine.Object.DestroyImmediate(hero);
+				UnityEngine.Object.Destroy(game);
+				PlayerLoop.RunFrame(0.1f);
+			}
 		}
 	}
 }
