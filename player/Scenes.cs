@@ -248,7 +248,9 @@ static class Scenes
 
 	// The HUD's ability bar, the selector of the selected member that its rows show: its main row and the rows that open above it
 	// (closed), in a grid; each row clones a button set, whose leader icon carries its tooltip, and the bar clones its buttons (a
-	// button, or a submenu button, each with its button part) from templates that stay off.
+	// button, or a submenu button, each with its button part) from templates that stay off. Beside it the action bar's formation
+	// row gets its buttons, one for each of the formation manager's five formations, and the formations window that a right click
+	// on one opens.
 	static void AbilityBar(GameObject root)
 	{
 		UIAbilityBar bar = Make("UIAbilityBar", typeof(UIAbilityBar)).GetComponent<UIAbilityBar>();
@@ -267,6 +269,10 @@ static class Scenes
 			button.gameObject.SetActive(false);
 		}
 		Child(root, bar.gameObject);
+		GameObject formations = root.GetComponentInChildren<UIFormationSet>(true).Content;
+		for (int i = 0; i < 5; ++i)
+			Child(formations, Make("UIFormationButton" + i, typeof(UIFormationButton)));
+		Child(root, Make("UIFormationsManager", typeof(UIFormationsManager)));
 	}
 
 	// Character creation's steps (its stage controllers), off inside its window object until the window walks to them: a root step

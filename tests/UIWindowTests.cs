@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests
 {
 	// The HUD's window system, as the start builds the HUD: windows open, close and suspend through its UIWindowManager; message
-	// boxes made from its message-box prefab answer their opener; its ability bar answers its clicks.
+	// boxes made from its message-box prefab answer their opener; its ability bar and the action bar's formation row answer their clicks.
 	[Collection("Engine")]
 	public class UIWindowTests : IDisposable
 	{
@@ -131,6 +131,22 @@ namespace Tests
 				UnityEngine.Object.Destroy(game);
 				PlayerLoop.RunFrame(0.1f);
 			}
+		}
+
+		// The action bar's formation button opens the formation row, a button for each of the party's formations; a click on one
+		// sets the party's formation and closes the row.
+		[Fact]
+		public void TheFormationRowHoldsEachFormationAndAClickSetsItAndClosesTheRow()
+		{
+			UIActionBarOnClick formation = UIWindowManager.Instance.GetComponentsInChildren<UIActionBarOnClick>().First(b => b.name == "Formation");
+			typeof(UIActionBarOnClick).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(formation, null);
+			Assert.True(UIFormationSet.Instance.IsOpen);
+			UIFormationButton[] buttons = UIFormationSet.Instance.Content.GetComponentsInChildren<UIFormationButton>();
+			Assert.Equal(FormationManager.Instance.GetFormationCount(), buttons.Length);
+			typeof(UIFormationButton).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(buttons[2], null);
+			Assert.Equal(2, FormationManager.Instance.CurrentFormationIndex);
+			Assert.False(UIFormationSet.Instance.IsOpen);
+			FormationManager.Instance.CurrentFormationIndex = 0;
 		}
 	}
 }

@@ -1,6 +1,7 @@
 /*
- * The popup row of formation buttons on the action bar: Toggle opens or closes it; a click on one
- * of its buttons closes it; hovering keeps it open.
+ * The popup row of formation buttons on the action bar: Toggle opens or closes it, each of its
+ * buttons bound to its formation as it opens; a click on one of its buttons closes it; hovering
+ * keeps it open.
  */
 using Onyx;
 using UnityEngine;
@@ -21,8 +22,16 @@ namespace Game.UI
 
 		private void SetOpen(bool open)
 		{
-			if (Content)
-				Content.SetActive(open);
+			if (!Content)
+				return;
+			// The row's buttons are handed their formations in order, once the formation manager holds them.
+			if (open && FormationManager.Instance)
+			{
+				UIFormationButton[] buttons = Content.GetComponentsInChildren<UIFormationButton>(true);
+				for (int i = 0; i < buttons.Length && i < FormationManager.Instance.GetFormationCount(); ++i)
+					buttons[i].SetFormation(i);
+			}
+			Content.SetActive(open);
 		}
 
 		public void OnChildClick(GameObject child)
