@@ -627,6 +627,10 @@ namespace Game
 				GrantVictoryMorale();
 				Game.UI.UISingletonHudWindow<Game.UI.UIShipDuelResultsManager>.Instance.ShowWindow(ShipDuelVictoryType.Sunk);
 			}
+			else if (IsInCombatEncounter() && CurrentState.Player.CurrentHullHealth <= 0.0f)
+			{
+				GameState.DoGameOver();
+			}
 		}
 
 		private void GrantVictoryMorale()
