@@ -89,8 +89,10 @@ namespace Tests
 				for (int i = 0; i < 100 && !UIScriptedInteractionManager.Instance.IsVisible; i++) PlayerLoop.RunFrame(0.1f);
 				Assert.True(ShipDuelManager.IsInCombatEncounter());
 				Assert.Equal(FlowChartPlayer.DisplayMode.ShipDuel, UIScriptedInteractionManager.Instance.GetFlowChartPlayer().FlowChartDisplayMode);
-				// Put aside (the window's closing fade would wait for real time).
+				// Put aside (the window's closing fade would wait for real time), once the opponent's move in thought is chosen (its
+				// thread reads the duel that the end resets).
 				ConversationManager.Instance.KillAll();
+				ShipDuelManager.BlockForAIThread();
 				ShipDuelManager.Instance.EndCombatEncounter();
 				UIScriptedInteractionManager.Instance.HideWindow(true);
 				Game.UI.FadeManager.Instance.FadeFromBlack(Game.UI.FadeManager.FadeType.Script, 0f, AudioFadeMode.None);
@@ -98,6 +100,91 @@ namespace Tests
 				PartyManager.Instance.RemoveFromParty(GameState.PlayerCharacter.gameObject);
 				Assert.Empty(exceptions);
 			});
+		}
+
+		// Issue 40: the sea encounter's duel played through its window's answers. The player comes about until the stern faces the
+		// sloop and sails away, past the retreat distance: the chart ends the duel there (the sloop out of range), no exception logged.
+		[Fact]
+		public void ADuelSailedOutOfReachEndsThroughItsChart()
+		{
+			List<string> exceptions = PlayTheSeaDuel(duel => duel.CurrentState.Player.BearingToOther == Game.GameData.ShipCombatRelativeBearing.Aft ? 6 : 7, () => !ShipDuelManager.IsInCombatEncounter() && !UIScriptedInteractionManager.Instance.IsVisible);
+			Assert.Empty(exceptions);
+			Assert.True(Conditionals.HasConversationNodeBeenPlayed(SeaDuel, 22));
+		}
+
+		// The player's ship, down to its last hull point, holds its course under the sloop's guns until it sinks: the window closes
+		// and the game ends with the death window, no exception logged.
+		[Fact]
+		public void ADuelLostEndsTheGameWithTheDeathWindow()
+		{
+			try
+			{
+				List<string> exceptions = PlayTheSeaDuel(duel =>
+				{
+					duel.CurrentState.Player.CurrentHullHealth = Mathf.Min(duel.CurrentState.Player.CurrentHullHealth, 1f);
+					return 9;
+				}, () => UIDeathManager.Instance.IsVisible);
+				Assert.Empty(exceptions);
+				Assert.True(Conditionals.HasConversationNodeBeenPlayed(SeaDuel, 21));
+				Assert.True(GameState.GameOver);
+				Assert.True(UIDeathManager.Instance.IsVisible);
+			}
+			finally
+			{
+				GameState.GameOver = false;
+				UIDeathManager.Instance.HideWindow(true);
+				ShipConfiguration ship = ShipManager.Instance.GetActivePlayerShip();
+				ship.CurrentHullHealth = ship.GetMaxHullHealth();
+			}
+		}
+
+		static readonly System.Guid SeaDuel = new System.Guid("e5a1c0de-5a17-4c0e-8a1f-000000000050");
+
+		// On the world map, sails into the encounter trigger and answers the duel's window with the answer node that pick names
+		// (the continue button where there are none) until done; returns the exceptions logged on the way.
+		static List<string> PlayTheSeaDuel(System.Func<ShipDuelManager, int> pick, System.Func<bool> done)
+		{
+			var exceptions = new List<string>();
+			OnTheWorldMap(player =>
+			{
+				MapEncounterData.DebugRandomEncountersDisabled = true;
+				Assert.True(player.NavigateTo(new Vector3(0f, 0f, 14f)));
+				for (int i = 0; i < 150 && player.HasDestination; i++) PlayerLoop.RunFrame(0.1f);
+				PartyManager.Instance.AddToParty(GameState.PlayerCharacter.gameObject, Game.GameData.PartyMemberType.Primary, Game.GameData.PartyMemberStatus.Active, PartyManager.AddToPartyFlags.None);
+				// The exceptions logged (the audio manager's, missing the scene loader here, aside).
+				Application.LogCallback hear = (text, trace, type) => { if (type == LogType.Exception && !trace.Contains("GameStateAudioManager")) exceptions.Add(text + trace); };
+				Application.logMessageReceivedThreaded += hear;
+				try
+				{
+					MapEncounterData.DebugRandomEncountersDisabled = false;
+					Assert.True(player.NavigateTo(new Vector3(0f, 0f, 6f)));
+					for (int i = 0; i < 150 && !UIScriptedInteractionManager.Instance.IsVisible; i++) PlayerLoop.RunFrame(0.1f);
+					Assert.True(ShipDuelManager.IsInCombatEncounter());
+					// The window's fades run on real time: the frames are spaced out.
+					for (int i = 0; i < 4000 && !done(); i++)
+					{
+						PlayerLoop.RunFrame(0.1f);
+						System.Threading.Thread.Sleep(5);
+						if (i % 3 != 0 || UIScriptedInteractionManager.Instance.GetFlowChartPlayer() == null) continue;
+						UIConversationResponse[] answers = UIScriptedInteractionManager.Instance.Responses.GetComponentsInChildren<UIConversationResponse>(false).Where(r => r.Node != null).ToArray();
+						GameObject button = answers.Length == 0 ? UIScriptedInteractionManager.Instance.Responses.ContinueButton.gameObject : answers.First(a => a.Node.NodeID == pick(ShipDuelManager.Instance)).gameObject;
+						if (button.activeInHierarchy) button.SendMessage("OnClick", SendMessageOptions.RequireReceiver);
+					}
+					Assert.True(done(), "the duel did not reach its end");
+				}
+				finally
+				{
+					Application.logMessageReceivedThreaded -= hear;
+					// A duel left open (a lost one, which the game over leaves) and its window put aside.
+					ShipDuelManager.BlockForAIThread();
+					if (ShipDuelManager.IsInCombatEncounter()) ShipDuelManager.Instance.EndCombatEncounter();
+					ConversationManager.Instance.KillAll();
+					UIScriptedInteractionManager.Instance.HideWindow(true);
+					Game.UI.FadeManager.Instance.FadeFromBlack(Game.UI.FadeManager.FadeType.Script, 0f, AudioFadeMode.None);
+					PartyManager.Instance.RemoveFromParty(GameState.PlayerCharacter.gameObject);
+				}
+			});
+			return exceptions;
 		}
 
 		static readonly FieldInfo s_pendingMap = typeof(GameState).GetField("m_pendingMap", BindingFlags.NonPublic | BindingFlags.Static);
