@@ -159,6 +159,40 @@ namespace Tests
 			}
 		}
 
+		// The player's volleys (the fire answer, accepted in the ship status window), brought to bear by turning, until a ship sinks:
+		// each hit is dealt once, as its line shows after the answer, before the turn advances (no "not queued" error logged).
+		[Fact]
+		public void EachVolleyOfADuelPlayedInItsWindowIsDealtOnce()
+		{
+			TestEnvironment.Managers();
+			CommandLine.RefillShipSupplies();
+			var errors = new List<string>();
+			Application.LogCallback hear = (text, trace, type) => { if (type == LogType.Error) errors.Add(text); };
+			Application.logMessageReceivedThreaded += hear;
+			try
+			{
+				List<string> exceptions = PlayTheSeaDuel(duel => Conditionals.IsActionValid(ShipDuelParticipant.Player, Game.GameData.ShipDuelActionType.FireCannons) ? 4
+					: duel.CurrentState.Player.BearingToOther == Game.GameData.ShipCombatRelativeBearing.Fore || duel.CurrentState.Player.BearingToOther == Game.GameData.ShipCombatRelativeBearing.Aft ? 7 : 9, () =>
+				{
+					if (UIShipStatusManager.Instance.IsVisible)
+						typeof(UIShipStatusManager).GetMethod("OnAcceptClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(UIShipStatusManager.Instance, new object[] { null });
+					return Conditionals.HasConversationNodeBeenPlayed(SeaDuel, 20) || Conditionals.HasConversationNodeBeenPlayed(SeaDuel, 21) || !ShipDuelManager.IsInCombatEncounter();
+				});
+				Assert.True(Conditionals.HasConversationNodeBeenPlayed(SeaDuel, 4));
+				Assert.Empty(exceptions);
+				Assert.DoesNotContain(errors, e => e.Contains("not queued"));
+			}
+			finally
+			{
+				Application.logMessageReceivedThreaded -= hear;
+				GameState.GameOver = false;
+				UIDeathManager.Instance.HideWindow(true);
+				UISingletonHudWindow<UIShipDuelResultsManager>.Instance.HideWindow(true);
+				ShipConfiguration ship = ShipManager.Instance.GetActivePlayerShip();
+				ship.CurrentHullHealth = ship.GetMaxHullHealth();
+			}
+		}
+
 		static readonly System.Guid SeaDuel = new System.Guid("e5a1c0de-5a17-4c0e-8a1f-000000000050");
 
 		// On the world map, sails into the encounter trigger and answers the duel's window with the answer node that pick names
