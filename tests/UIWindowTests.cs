@@ -99,5 +99,22 @@ namespace Tests
 			Assert.Equal(UIMessageBox.Result.Affirmative, ok);
 			Assert.True(window.ShowWindow());
 		}
+
+		// The journal's Notes screen lists the notes of the in-game prefab's NotesManager under its new-note button, whose click
+		// adds one.
+		[Fact]
+		public void TheJournalsNewNoteButtonAddsANoteToItsNotesScreen()
+		{
+			UIJournalManager journal = UISingletonHudWindow<UIJournalManager>.Instance;
+			int notes = NotesManager.Instance.Notes.Count;
+			Assert.True(journal.ShowWindow());
+			journal.ChangeScreen(UIJournalManager.JournalScreen.Notes);
+			UITreeListItem notesRow = journal.TreeList.RootItem.Children[0];
+			notesRow.Click();
+			notesRow.Children[0].Click();
+			journal.TreeList.RootItem.Children[0].Click();
+			Assert.Equal(notes + 1, NotesManager.Instance.Notes.Count);
+			Assert.Contains(journal.TreeList.RootItem.Children[0].Children, row => row.Data == NotesManager.Instance.Notes[notes]);
+		}
 	}
 }

@@ -226,7 +226,7 @@ namespace Game
 			typeof(PathFindingManager), typeof(ZoneManager), typeof(TeamManager), typeof(GrimoireCollectionManager), typeof(CharacterObjectManager),
 			typeof(RangeManager), typeof(AfflictionData),
 			typeof(WorldMapGlobal),
-			typeof(CombatEventManager), typeof(AttackManager), typeof(CyclopediaManager),
+			typeof(CombatEventManager), typeof(AttackManager), typeof(CyclopediaManager), typeof(NotesManager),
 		};
 
 		public static void CreateInGameGlobalPrefabObject()
