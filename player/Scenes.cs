@@ -54,7 +54,7 @@ static class Scenes
 		typeof(Persistence), typeof(InstanceID), typeof(ExperienceTable), typeof(AchievementTracker), typeof(PromotionalUnlockTracker),
 		typeof(NewGameBonusManager), typeof(GameInput), typeof(GameCursor), typeof(GlobalAudioManager), typeof(GameAudioManager),
 		typeof(GameMusicManager), typeof(RichPresenceManager), typeof(ConversationManager),
-		typeof(GlobalMusicManager),
+		typeof(GlobalMusicManager), typeof(IMGUIHelper),
 	};
 
 	public static void AddGlobal(GameObject go)

@@ -58,5 +58,23 @@ namespace Tests
 				TestEnvironment.Delete(root);
 			}
 		}
+
+		// With cheats on, F11 shows the debug transition window, which draws through the global IMGUIHelper each frame, and a
+		// second F11 hides it.
+		[Fact]
+		public void F11ShowsAndHidesTheDebugTransitionWindow()
+		{
+			string root = TestEnvironment.NewRoot();
+			try
+			{
+				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "wait:-ar_0002_vfx_test", "KeyPress F11", "sleep:1",
+					"KeyPress F11", "sleep:0.5");
+				Assert.DoesNotContain("Exception", output);
+			}
+			finally
+			{
+				TestEnvironment.Delete(root);
+			}
+		}
 	}
 }
