@@ -87,6 +87,31 @@ namespace Tests
 			Assert.Equal(6f, unarmed.DamageData.Maximum);
 		}
 
+		// A creature killed while its swing is under way: its death ends the swing, whose hit then never comes.
+		[Fact]
+		public void ACreatureKilledDuringItsSwingNeverReachesItsHit()
+		{
+			TestEnvironment.Managers();
+			UnityEngine.GameObject creature = TestEnvironment.Character("creature_hostile");
+			int hits = 0;
+			try
+			{
+				UnityEngine.PlayerLoop.RunFrame(0.1f);
+				AnimationController animation = creature.GetComponent<AnimationController>();
+				animation.OnEventHit += go => hits++;
+				// The swing as the attack state starts it, then the killing blow.
+				animation.PlayAnimation(AnimationType.Attack, 0, 1f, false);
+				creature.GetComponent<Health>().AddHealth(-10000f, null);
+				Assert.Equal(AnimationType.None, animation.CurrentAnimationType);
+				UnityEngine.PlayerLoop.RunFrame(animation.ActionDuration);
+				Assert.Equal(0, hits);
+			}
+			finally
+			{
+				UnityEngine.Object.DestroyImmediate(creature);
+			}
+		}
+
 		// A behaviour whose state pushed another follows that state's link once the pushed one pops.
 		[Fact]
 		public void APushStateFollowsItsLinkOnceThePushedBehaviourPops()

@@ -268,7 +268,8 @@ namespace Game
             if (reaction == ReactionType.Jump) OnEventJumpStart.Trigger(gameObject);
         }
 
-        public void ClearReactions() { m_reaction = ReactionType.None; }
+        /// <summary>Ends the reactions and the current clip: the dead state calls it on entering, as a death's reaction replaces the clip (whose hit then never comes).</summary>
+        public void ClearReactions() { ClearCurrentAnimation(); m_reaction = ReactionType.None; }
 
         public void PlayTrigger(AnimationTrigger trigger)
         {
