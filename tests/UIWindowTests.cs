@@ -157,13 +157,22 @@ namespace Tests
 			UIJournalManager journal = UISingletonHudWindow<UIJournalManager>.Instance;
 			int notes = NotesManager.Instance.Notes.Count;
 			Assert.True(journal.ShowWindow());
-			journal.ChangeScreen(UIJournalManager.JournalScreen.Notes);
-			UITreeListItem notesRow = journal.TreeList.RootItem.Children[0];
-			notesRow.Click();
-			notesRow.Children[0].Click();
-			journal.TreeList.RootItem.Children[0].Click();
-			Assert.Equal(notes + 1, NotesManager.Instance.Notes.Count);
-			Assert.Contains(journal.TreeList.RootItem.Children[0].Children, row => row.Data == NotesManager.Instance.Notes[notes]);
+			try
+			{
+				journal.ChangeScreen(UIJournalManager.JournalScreen.Notes);
+				UITreeListItem notesRow = journal.TreeList.RootItem.Children[0];
+				notesRow.Click();
+				notesRow.Children[0].Click();
+				journal.TreeList.RootItem.Children[0].Click();
+				Assert.Equal(notes + 1, NotesManager.Instance.Notes.Count);
+				Assert.Contains(journal.TreeList.RootItem.Children[0].Children, row => row.Data == NotesManager.Instance.Notes[notes]);
+			}
+			finally
+			{
+				// The journal opens on its Quests screen again.
+				journal.ChangeScreen(UIJournalManager.JournalScreen.Quests);
+				journal.HideWindow(true);
+			}
 		}
 	}
 }

@@ -176,7 +176,7 @@ namespace Tests
 				{
 					if (UIShipStatusManager.Instance.IsVisible)
 						typeof(UIShipStatusManager).GetMethod("OnAcceptClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(UIShipStatusManager.Instance, new object[] { null });
-					return Conditionals.HasConversationNodeBeenPlayed(SeaDuel, 20) || Conditionals.HasConversationNodeBeenPlayed(SeaDuel, 21) || !ShipDuelManager.IsInCombatEncounter();
+					return ShipDuelManager.Instance.CurrentState.IsTerminalState() || !ShipDuelManager.IsInCombatEncounter();
 				});
 				Assert.True(Conditionals.HasConversationNodeBeenPlayed(SeaDuel, 4));
 				Assert.Empty(exceptions);
@@ -206,8 +206,9 @@ namespace Tests
 				Assert.True(player.NavigateTo(new Vector3(0f, 0f, 14f)));
 				for (int i = 0; i < 150 && player.HasDestination; i++) PlayerLoop.RunFrame(0.1f);
 				PartyManager.Instance.AddToParty(GameState.PlayerCharacter.gameObject, Game.GameData.PartyMemberType.Primary, Game.GameData.PartyMemberStatus.Active, PartyManager.AddToPartyFlags.None);
-				// The exceptions logged (the audio manager's, missing the scene loader here, aside).
-				Application.LogCallback hear = (text, trace, type) => { if (type == LogType.Exception && !trace.Contains("GameStateAudioManager")) exceptions.Add(text + trace); };
+				// The exceptions logged (the audio manager's, missing the scene loader here, and the world clock's call, as the duel passes
+				// time, to the party members of earlier tests that were destroyed beside it, aside).
+				Application.LogCallback hear = (text, trace, type) => { if (type == LogType.Exception && !trace.Contains("GameStateAudioManager") && !trace.Contains("PartyMember.StatsOnTimePass")) exceptions.Add(text + trace); };
 				Application.logMessageReceivedThreaded += hear;
 				try
 				{

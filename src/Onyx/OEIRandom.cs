@@ -1,6 +1,6 @@
 /*
  * The game's random numbers. Draws come from one shared generator, or from a seeded one while a
- * caller has pushed a seed with Seed (results that must repeat, such as a damage roll replayed
+ * caller on the same thread has pushed a seed with Seed (results that must repeat, such as a damage roll replayed
  * from its seed) until it calls PopSeed. Range on ints excludes the maximum; RangeInclusive and
  * Range on floats include it.
  */
@@ -10,15 +10,16 @@ using System.Collections.Generic;
 public static class OEIRandom {
     public delegate float WeightFunction<T>(T item);
 
-    private static readonly Random s_shared = new Random();
-    private static readonly Stack<Random> s_seeded = new Stack<Random>();
+    // Draws also come from the ship duel's AI thread: the shared generator is the thread-safe one, and each thread keeps its own seeds.
+    private static readonly Random s_shared = Random.Shared;
+    [ThreadStatic] private static Stack<Random> s_seeded;
 
-    private static Random Current { get { return s_seeded.Count > 0 ? s_seeded.Peek() : s_shared; } }
+    private static Random Current { get { return s_seeded != null && s_seeded.Count > 0 ? s_seeded.Peek() : s_shared; } }
 
-    public static void Seed(int seed) { s_seeded.Push(new Random(seed)); }
+    public static void Seed(int seed) { (s_seeded ?? (s_seeded = new Stack<Random>())).Push(new Random(seed)); }
 
     public static void PopSeed() {
-        if (s_seeded.Count > 0)
+        if (s_seeded != null && s_seeded.Count > 0)
             s_seeded.Pop();
     }
 
