@@ -63,6 +63,9 @@ public class AbilityAudioManager
 
     public void PlayEndCastEarly(GenericAbility ability, GameObject caster)
     {
+        if (ability == null || DataObject.IsNullOrEmpty(ability.AudioEventList))
+            return;
+
         GlobalAudioManager.Instance.StopGameDataEvents(ability.AudioEventList.CastingAudioEvents, caster);
     }
 
