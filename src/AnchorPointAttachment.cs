@@ -133,15 +133,23 @@ public class AnchorPointAttachment : MonoBehaviour
     {
         GameObject[] anchorPoints = GameObject.FindGameObjectsWithTag(AnchorPointTag);
 
+        GameObject closest = null;
+        float closestDist = snapDist;
         foreach (GameObject anchorPt in anchorPoints)
         {
             float dist = Vector3.Distance(anchorPt.transform.position, transform.position);
-            if ( dist > 0.001f && dist < snapDist)
+            if (dist < closestDist)
             {
-                AnchorPointName = anchorPt.name;
-                m_anchorPointObject = anchorPt;
-                UpdateTransform();
+                closest = anchorPt;
+                closestDist = dist;
             }
+        }
+
+        if (closest != null && closestDist > 0.001f)
+        {
+            AnchorPointName = closest.name;
+            m_anchorPointObject = closest;
+            UpdateTransform();
         }
     }
 
