@@ -35,6 +35,15 @@ public class BackgroundPass : MonoBehaviour
 		m_gaussianBlurMat.SetFloat(m_ColorMaskId, (float)Game.Graphics.GraphicsPipeline.ColorMask.RGB);
 	}
 	
+	private void OnDestroy()
+	{
+		if (m_gaussianBlurMat != null)
+		{
+			Destroy(m_gaussianBlurMat);
+			m_gaussianBlurMat = null;
+		}
+	}
+	
 	private void OnPreRender()
 	{
 		m_camera.targetTexture = RenderTargets.Current.ColorMap;
