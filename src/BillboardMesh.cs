@@ -72,8 +72,12 @@ public class BillboardMesh : MonoBehaviour
 		normal.Normalize();
 		// For a unit up, screenUpY works out to 1 / up.z, the stretch that vertical edges need
 		// under a downward-looking camera; a 45 degree pitch gives about 1.414.
-		float normalScale = normal.z / up.z;
-		float screenUpY = normal.y + -up.y * normalScale;
+		float screenUpY = 1.0f;
+		if (up.z > 0.0f)
+		{
+			float normalScale = normal.z / up.z;
+			screenUpY = normal.y + -up.y * normalScale;
+		}
 			
 		MeshRenderer meshRenderer = gameObject.GetComponent<MeshRenderer>();
 		Material material = meshRenderer.sharedMaterial;
