@@ -51,6 +51,7 @@ namespace Ceto{
 		/// Called when the script instance is being loaded.
 		/// </summary>
 		void Awake () {
+			m_rigidBody = GetComponent<Rigidbody>();
 			if (m_rigidBody == null) {
 				m_rigidBody = gameObject.AddComponent<Rigidbody>();
 			}
