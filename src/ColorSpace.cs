@@ -25,7 +25,7 @@ public static class ColorSpace
 		{
 			// Hue × 6 selects one of six sectors. Example: h 0.5, s 1, v 1 gives sector 3, with sp
 			// 0 and sp2 1, which yields (0, 1, 1).
-			float h6 = h * 6.0f;
+			float h6 = (h * 6.0f) % 6.0f;
 			float h6Floor = Mathf.Floor(h6);
 			float sp = v * (1.0f - s);
 			float sp2 = v * (1.0f - (s * (h6 - h6Floor)));
