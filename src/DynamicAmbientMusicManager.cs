@@ -148,7 +148,7 @@ public class DynamicAmbientMusicManager : DynamicMusicSubManager<AmbientMusicSta
     {
         if (!GameState.Option.GetOption(GameOption.BoolOption.REACTIVE_MUSIC))
         {
-            m_stateCategory = AmbientMusicStateType.Conversation;
+            m_stateCategory = AmbientMusicStateType.Default;
             return;
         }
 
