@@ -55,7 +55,7 @@ public class CombatMusicState : IDynamicMusicState
 
     public override int GetHashCode()
     {
-        return ID.GetHashCode();
+        return StringComparer.OrdinalIgnoreCase.GetHashCode(ID);
     }
 
     public override string ToString()
