@@ -126,7 +126,7 @@ public class DynamicLightning : DynamicWeatherProperty<LightningSetting, Lightni
 		float soundDelay = PickFlashSoundDelay();
 		if (UnityEngine.Random.value < m_vfxSettings.ThunderClusterProbability)
 		{
-			int thunderAmount = UnityEngine.Random.Range(m_vfxSettings.ThunderClusterMinCount, m_vfxSettings.ThunderClusterMaxCount);
+			int thunderAmount = UnityEngine.Random.Range(m_vfxSettings.ThunderClusterMinCount, m_vfxSettings.ThunderClusterMaxCount + 1);
 			m_thunderCluster.Initialize(soundDelay, thunderAmount, m_vfxSettings.ThunderClusterMinTimeBetween, m_vfxSettings.ThunderClusterMaxTimeBetween);
 		}
 		else
