@@ -195,7 +195,10 @@ public abstract class DynamicMusicSubManager<T, U> where T : class, IDynamicMusi
 
 		//If no transition is specified between the two states, then this must play immediately
 		if ( m_transition == null )
+		{
+			TransitionImmediately(false);
 			return;
+		}
 		
 		
 		//If this is a damn instantaneous transition, then don't bother queuing it up
