@@ -170,7 +170,7 @@ public class DynamicWind : DynamicWeatherProperty<WindSetting, WindSetting.WindT
                 float distSqr = vector.sqrMagnitude;
                 float radiusSqr = windZone.radius * windZone.radius;
 
-                direction = -vector.normalized;
+                direction = vector.normalized;
                 power = Mathf.Clamp(1f - distSqr / radiusSqr, 0f, 1f);
             }
 
