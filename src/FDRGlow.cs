@@ -96,6 +96,17 @@ public class FDRGlow : MonoBehaviour
     private void OnDestroy()
     {
         GameState.Option.OptionsReloaded -= OnOptionsReloaded;
+
+        if (m_gaussianBlurMat != null)
+        {
+            for (int i = 0; i < k_BlurMips; ++i)
+            {
+                if (m_gaussianBlurMat[i] != null) Destroy(m_gaussianBlurMat[i]);
+            }
+        }
+        if (m_resolveFDR != null) Destroy(m_resolveFDR);
+        if (m_applyFDRMat != null) Destroy(m_applyFDRMat);
+        if (m_downsampleBox4Mat != null) Destroy(m_downsampleBox4Mat);
     }
 
     private void OnOptionsReloaded(GameMode options)
