@@ -90,8 +90,13 @@ namespace FluentdNetIO
                 return; 
             }
 
-            Entries[messageIndex].TimeStamp = timeStamp;
+            Entries[messageIndex].Clear();
             Entries[messageIndex].GenerateData(msg);
+            if (Entries[messageIndex].Message.Count == 0)
+            {
+                return;
+            }
+            Entries[messageIndex].TimeStamp = timeStamp;
             messageIndex++;
         }
 
@@ -110,7 +115,12 @@ namespace FluentdNetIO
                     return;
             }
 
+            Entries[messageIndex].Clear();
             Entries[messageIndex].GenerateKey(msg);
+            if (Entries[messageIndex].Message.Count == 0)
+            {
+                return;
+            }
             messageIndex++;
         }
 
@@ -219,6 +229,14 @@ namespace FluentdNetIO
         /// </summary>
         public void GenerateKey(TeleMsg msg)
         {
+            if (msg.Ints.Count > m_stringInts.Length || 
+                msg.Dbls.Count > m_stringDbls.Length || 
+                msg.Strs.Count > m_stringStrs.Length)
+            {
+                Game.UIDebug.LogOnScreenWarning("ANALYTICS: Event " + msg.Name + " has exceeded allowed data types to be sent", Game.UIDebug.Department.Programming, 10.0f);
+                return;
+            }
+
             Message.Clear();
             ID = msg.ID;
 
