@@ -22,7 +22,7 @@ public class FogEffects
             m_depthFogColorLevels.Initialize ();
             m_volumeFogColorLevels.Initialize ();
 
-            m_fog = m_fogParent.GetComponentInChildren<Game.Fog> ();
+            m_fog = m_fogParent.GetComponentInChildren<Game.Fog> (true);
             m_fog.gameObject.SetActive (false);
 
             //We need the parent active so we can capture the child game object.
