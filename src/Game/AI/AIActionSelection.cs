@@ -131,7 +131,7 @@ namespace Game.AI {
 								if (!hasDefaultAction) {
 									s_filteredDecisionTreeActions.Clear();
 								}
-								s_filteredDecisionTreeActions.Add(bestActionFromEachTree[0]);
+								s_filteredDecisionTreeActions.Add(bestActionFromEachTree[t]);
 								hasDefaultAction = true;
 							}
 						}
