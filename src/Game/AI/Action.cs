@@ -106,6 +106,9 @@ namespace Game.AI
 			if(m_target != other.m_target)
 				return false;
 
+			if(m_target == null && m_targetPosition != other.m_targetPosition)
+				return false;
+
 			if(m_ownerAIController != other.m_ownerAIController)
 				return false;
 
@@ -222,6 +225,8 @@ namespace Game.AI
 		public void SetTargetPosition(Vector3 targetPos, bool propagateToAttack = false)
 		{
 			m_target = null;
+			m_targetAIController = null;
+			m_targetFaction = null;
 			m_targetPosition = targetPos;
 
 			if(propagateToAttack && Attack != null)
