@@ -67,6 +67,7 @@ namespace Game.AI
 			base.Reset();
 
 			m_ability = null;
+			m_attack = null;
 			m_isAbilityTriggered = false;
 			m_animationVariation = 0;
 		}
@@ -87,7 +88,7 @@ namespace Game.AI
 					AttackBase attack = m_ownerAIController.GetPrimaryAttack();
 
 					if (attack != null)
-						m_attack = m_ability.Attack;
+						m_attack = attack;
 				}
 				else
 				{
