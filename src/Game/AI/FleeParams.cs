@@ -28,6 +28,7 @@ namespace Game.AI
 
 		public override void Reset()
 		{
+			base.Reset();
 			Waypoint = null;
 			Guard = null;
 			Enemy = null;
