@@ -31,6 +31,7 @@ namespace Game.AI
         {
             base.Reset();
             m_fleeParams = null;
+            m_townie = null;
         }
 
         public override void OnEnter()
