@@ -39,6 +39,7 @@ namespace Game.AI
         public override void Update()
         {
             base.Update();
+            if (m_guard != null)
             {
                 if (m_guard.AIController.GetCurrentBehaviorType() ==AIBehaviorType.Investigate ||
                     m_guard.AIController.IsFighting)
