@@ -64,7 +64,7 @@ namespace Game.AI
             m_followComponent = m_aiStateData.Component as AIFollowComponent;
 
             // setup pathing params
-            m_pathingParams.Destination = m_summonerMover.Goal;
+            m_pathingParams.Destination = m_summonerMover.Goal.sqrMagnitude > float.Epsilon ? m_summonerMover.Goal : m_summonerMover.transform.position;
             m_pathingParams.ArrivalDistance = m_followComponent.ArrivalDistance;
             m_pathingParams.MovementType = MovementType.Walk;
 
