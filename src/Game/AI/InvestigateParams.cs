@@ -36,6 +36,7 @@ namespace Game.AI
 			ReturnMovementType = GameData.MovementType.Walk;
 			Range = 0f;
 			IsReturning = false;
+			IsHostile = false;
 		}
 
 		public override Vector3 GetPosition()
