@@ -112,7 +112,7 @@ namespace Game.AI
 				Debug.LogWarning("No jump travel time registered for given jump animation variation");
 			}
 
-			m_speed = distance / travelTime;
+			m_speed = (travelTime > 0.0f) ? distance / travelTime : float.MaxValue;
 
 			m_moveDir = delta.normalized;
 
@@ -136,9 +136,8 @@ namespace Game.AI
 			{
 				Vector3 position = m_transform.position + (m_moveDir * m_speed * Time.deltaTime);
 				
-				Vector3 dir;
-				dir = (m_end - position).normalized;
-				dir.Normalize();
+				// Unnormalized, as the length of a no-travel-time step would overflow to infinity.
+				Vector3 dir = m_end - position;
 
 				bool goingPastGoal = Vector3.Dot(m_moveDir, dir) < 0.0f;
 
