@@ -9,6 +9,7 @@ namespace Game.AI
 	{
 		private Waypoint m_waypoint;
 		private AnimationController m_animationController;
+		private bool m_baseEntered;
 
 		public MoveToWaypointState() : base()
 		{	
@@ -58,6 +59,7 @@ namespace Game.AI
 			if (m_waypoint == null)
 			{
 				m_isStateFinished = true;
+				m_baseEntered = false;
 				return;
 			}
 
@@ -65,6 +67,7 @@ namespace Game.AI
 			
 			m_waypoint.Reserve();
 
+			m_baseEntered = true;
 			base.OnEnter();
 		}
 
@@ -80,7 +83,10 @@ namespace Game.AI
 
 		public override void OnExit()
 		{
-			base.OnExit();
+			if (m_baseEntered)
+			{
+				base.OnExit();
+			}
 			
 			if (m_waypoint == null)
 			{
