@@ -24,6 +24,9 @@ namespace Game.AI
 
         public override void Reset ()
         {
+            if (m_pathingController.Mover != null) {
+                m_pathingController.Mover.OnMovementBlocked -= OnMovementBlocked;
+            }
             base.Reset ();
             m_summoner = null;
             m_mover = null;
