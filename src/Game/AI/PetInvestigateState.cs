@@ -38,7 +38,7 @@ namespace Game.AI
             Vector3 validPos = destObject.transform.position;
 
             for (int index = 0; index < maxAngeleTries && !foundDestination; ++index) {
-                m_pathingParams.Destination = destObject.transform.position + Onyx.Math.ToVector3 (Random.insideUnitCircle * Random.Range (minRange, maxRange));
+                m_pathingParams.Destination = destObject.transform.position + Onyx.Math.ToVector3 (Random.insideUnitCircle.normalized * Random.Range (minRange, maxRange));
                 bool hasLineOfSight = GameUtilities.LineofSight (destObject.transform.position, m_pathingParams.Destination);
                 bool hasValidPos = NavMeshUtility.GetPositionOnNavMesh (m_pathingParams.Destination, mover, out validPos);
                 foundDestination = hasLineOfSight && hasValidPos;
