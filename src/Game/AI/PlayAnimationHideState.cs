@@ -30,8 +30,11 @@ namespace Game.AI
 
         public override void OnExit ()
         {
-            m_animController.OnEventShowSlot -= anim_OnShowSlot;
-            m_animController.OnEventHideSlot -= anim_OnHideSlot;
+            if (m_animController != null)
+            {
+                m_animController.OnEventShowSlot -= anim_OnShowSlot;
+                m_animController.OnEventHideSlot -= anim_OnHideSlot;
+            }
 
             if (m_hiddenSlots.Count > 0)
             {
