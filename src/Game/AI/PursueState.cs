@@ -51,6 +51,7 @@ namespace Game.AI
             GameObject target = m_aiController.CurrentTarget;
             if (target == null)
             {
+                m_worldMapAIController = null;
                 m_isStateFinished = true;
                 return;
             }
