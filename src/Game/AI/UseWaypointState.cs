@@ -187,7 +187,7 @@ namespace Game.AI
                     m_waypoint.IsTalking = false;
                 }
 
-                if (m_animController.IsTalking)
+                if (m_animController != null && m_animController.IsTalking)
                 {
                     m_animController.IsTalking = false;
                 }
@@ -250,7 +250,7 @@ namespace Game.AI
                 return;
             }
 
-            if (m_waypoint.InteractionType == Waypoint.WaypointInteractionType.Meeting && m_animController.IsInitialized
+            if (m_waypoint.InteractionType == Waypoint.WaypointInteractionType.Meeting && m_animController != null && m_animController.IsInitialized
                 && m_animController.IsTalking != m_waypoint.IsTalking)
             {
                 m_animController.IsTalking = m_waypoint.IsTalking;
@@ -347,7 +347,7 @@ namespace Game.AI
                 return;
             }
 
-            if (m_waypoint != null && !m_waypoint.AmbientAnimation.IsEmpty())
+            if (m_waypoint != null && !m_isReadyToExit && !m_waypoint.AmbientAnimation.IsEmpty())
             {
                 m_timeToExit = m_waypoint.AmbientAnimation.ExitTime;
 
