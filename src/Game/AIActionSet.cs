@@ -119,7 +119,7 @@ namespace Game {
 
         public bool CanRunAction(CharacterStats owner) {
             if (ActionType == GameData.CustomAIActionType.UseAbility) {
-                GenericAbility ability = owner.FindAbilityInstance(AbilityReference);
+                GenericAbility ability = owner.FindAbilityInstance(Onyx.DataObject.IsNullOrEmpty(AbilityPackageReference) ? AbilityReference : AbilityPackageReference.BaseAbilityReference);
                 if (ability != null) {
                     return ability.GetWhyNotReadyDecisionTree() == GenericAbilityContext.ReadyDecisionTreeCode.Ready;
                 }
