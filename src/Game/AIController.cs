@@ -2435,7 +2435,7 @@ namespace Game
                         float distSq = Onyx.Math.Distance2DSquared(noiseLocation, investigatePosition);
                         const float range = 10.0f;
 
-                        if (distSq > range)
+                        if (distSq > range * range)
                         {
                             originalPosition = investigateParams.OriginalPosition;
                             BehaviorStack.PopCurrentBehavior();
@@ -4627,7 +4627,7 @@ namespace Game
                 for (int i = factionRange.m_start; i < factionRange.m_end && EngagedEnemies.Count < m_cachedEngagementLimit; ++i)
                 {
                     Faction otherFaction = rangeManager.GetFaction(i);
-                    if (otherFaction.AIController == null || otherFaction.AIController == this)
+                    if (otherFaction == null || otherFaction.AIController == null || otherFaction.AIController == this)
                     {
                         continue;
                     }
@@ -5200,7 +5200,7 @@ namespace Game
                 return false;
             }
 
-            return GetCurrentBehaviorType() == GameData.AIBehaviorType.PushedBack;
+            return character.GetCurrentBehaviorType() == GameData.AIBehaviorType.PushedBack;
         }
         #endregion
 
