@@ -203,7 +203,10 @@ namespace Game
 					float minutesPerHour = WorldTime.Instance.MinutesPerHour;
 					float secondsPerMinute = WorldTime.Instance.SecondsPerMinute;
 					m_waitTimer = OEIRandom.FloatValue() * interactionObject.StartTransitionDelay * minutesPerHour * secondsPerMinute; 
-					m_previousTimeSliceIndex = currentTimeSliceIndex;
+					if ( m_previousTimeSliceIndex == InvalidTimeSliceIndex )
+					{
+						m_previousTimeSliceIndex = GetPreviousTimeSliceIndex( currentTimeSliceIndex );
+					}
 				}
             }
 		}
@@ -333,7 +336,7 @@ namespace Game
                     {
                         break;
                     }
-                    currentNode = ZoneManager.Instance.GetNextPathObject(currentNode, desiredNode);
+                    currentNode = ZoneManager.Instance ? ZoneManager.Instance.GetNextPathObject(currentNode, desiredNode) : desiredNode;
 
 				}
 				text += GetNodeDebugText( desiredNode ) + "\n";
@@ -645,7 +648,7 @@ namespace Game
 			}
 			else
 			{
-				timeElapsedSinceLastTimeSlice = hours + ( WorldTime.Instance.HoursPerDay + 1 - previousTimeSliceEnd );
+				timeElapsedSinceLastTimeSlice = hours + ( WorldTime.Instance.HoursPerDay - previousTimeSliceEnd );
 			}
 
 			AIController.ScheduleInteractionObjectSet.TimeSliceInteractionObject currentInteractionObject = m_aiController.ScheduleInteractionObjects.InteractionObjects[currentTimeSliceIndex];
