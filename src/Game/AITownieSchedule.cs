@@ -220,7 +220,7 @@ namespace Game
 
 		private void PlaceOnSchedule()
 		{
-			if( s_midSchedule )
+			if( s_midSchedule && m_currentWaypoint != null )
 			{
 				// Get the total distance between the spawn and current waypoints
 				float travelDistance = CalculateTravelDistance( m_spawnWaypoint, m_currentWaypoint );
@@ -422,9 +422,10 @@ namespace Game
 				waypoint = waypoints[ j ].GetWaypoint();
 				if( waypoint == null || waypoint.IsReservedOrOccupied || !waypoint.gameObject.activeSelf ) continue;
 
-				bias += GetWeight( waypoints[ j ], waypoint );
+				float weight = GetWeight( waypoints[ j ], waypoint );
+				bias += weight;
 
-				if( seed <= bias )
+				if( weight > 0f && seed <= bias )
 				{
 					return waypoints[ j ];
 				}
