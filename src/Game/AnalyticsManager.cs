@@ -298,8 +298,8 @@ namespace Game
 					if(m_gameSessionGuid != Guid.Empty)
 					{
 						Instance.GameSessionEnd(EGameEndType.EndTelemetryDisabled);
-						Instance.ApplicationSessionEnd(EApplicationEndType.EndTelemetryDisabled);
 					}
+					Instance.ApplicationSessionEnd(EApplicationEndType.EndTelemetryDisabled);
 				}
 			}
 		}
@@ -723,6 +723,7 @@ namespace Game
 			m_combatEventId		= 0;
 			m_abilityUseId		= 0;
 			m_combatPauseId		= 0;
+			m_unconsciousId		= 0;
 			m_enemyKilledId		= 0;
 			m_itemAcquiredId	= 0;
 			m_itemUsedId		= 0;
