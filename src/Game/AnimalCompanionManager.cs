@@ -608,12 +608,19 @@ namespace Game
 
 		public T FindAbilityByType<T>() where T : GenericAbility
 		{
-			for (int i = Abilities.Count - 1; i >= 0; --i)
+			if (AnimalCompanion != null)
 			{
-				T ability = (object)Abilities[i] as T;
-				if (ability != null)
+				AbilityList animalCompanionAbilityList = AnimalCompanion.GetComponent<AbilityList>();
+				if (animalCompanionAbilityList != null)
 				{
-					return ability;
+					for (int i = animalCompanionAbilityList.Abilities.Count - 1; i >= 0; --i)
+					{
+						T ability = animalCompanionAbilityList.Abilities[i] as T;
+						if (ability != null)
+						{
+							return ability;
+						}
+					}
 				}
 			}
 			
