@@ -984,7 +984,7 @@ namespace Game
             if (extraStraightBounces)
             {
                 if (lastTarget == null
-                    || Vector3.Dot(lastTarget.transform.position - Owner.transform.position, target.transform.position - lastTarget.transform.position) < 0.7071f)
+                    || Vector3.Dot((lastTarget.transform.position - Owner.transform.position).normalized, (target.transform.position - lastTarget.transform.position).normalized) < 0.7071f)
                 {
                     return false;
                 }
@@ -1329,15 +1329,15 @@ namespace Game
                 }
             }
 
-            if (hitInfo.HitType >= InterruptsOn)
+            if (statsCalc != null && hitInfo.HitType >= InterruptsOn)
             {
                 statsCalc.Interrupt(hitInfo, InterruptType, StatusEffectType.None);
             }
-            else if (m_ownerStats && m_ownerStats.StatusEffectManager.HasStatusEffectForAttack(StatusEffectType.AttacksInterrupt, this) && !hitInfo.IsMiss)
+            else if (statsCalc != null && m_ownerStats && m_ownerStats.StatusEffectManager.HasStatusEffectForAttack(StatusEffectType.AttacksInterrupt, this) && !hitInfo.IsMiss)
             {
                 statsCalc.Interrupt(hitInfo, InterruptType, StatusEffectType.AttacksInterrupt);
             }
-			else if (m_ownerStats && m_ownerStats.StatusEffectManager.HasStatusEffectForAttack(StatusEffectType.AttacksInterruptOnCrit, this) && hitInfo.IsCriticalHit)
+			else if (statsCalc != null && m_ownerStats && m_ownerStats.StatusEffectManager.HasStatusEffectForAttack(StatusEffectType.AttacksInterruptOnCrit, this) && hitInfo.IsCriticalHit)
             {
                 statsCalc.Interrupt(hitInfo, InterruptType, StatusEffectType.AttacksInterruptOnCrit);
             }
