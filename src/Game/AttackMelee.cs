@@ -91,7 +91,7 @@ namespace Game
                     totalDistance = ownerStats.StatusEffectManager.CalculateStatValueForAttack(totalDistance, Game.GameData.StatusEffectType.MeleeAttackDistanceMultiplier, this);
                 }
 
-                return Mathf.Min(MinIdealAttackDistance, (float)totalDistance);
+                return Mathf.Max(MinIdealAttackDistance, (float)totalDistance);
             }
         }
 
