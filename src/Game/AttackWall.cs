@@ -97,7 +97,7 @@ namespace Game
                 m_wallAngleVec = ownerTransform.forward;
 
                 BoxCollider ownerBox = Owner.GetComponent<BoxCollider>();
-                float boxWidth = m_box.size.x;
+                float boxWidth = m_box != null ? m_box.size.x : 0.0f;
 
                 if (ownerBox)
                 {
