@@ -262,6 +262,7 @@ namespace Game
 		{
 			if (target == null)
 			{
+				m_auraTargetsApplied.Remove(target);
 				return;
 			}
 
