@@ -194,7 +194,7 @@ namespace Game
                     return meshName;
                 }
             }
-            return meshName;
+            return string.Empty;
         }
 
         //------------------------------------------------------------------------
