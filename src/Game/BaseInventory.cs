@@ -1104,7 +1104,7 @@ namespace Game
                 return null;
             }
 
-            newItem.UiSlot = forceSlot;
+            newItem.UiSlot = forceSlot >= 0 ? forceSlot : FirstFreeSlot();
             AddItemHelper(newItem);
             return null;
         }
