@@ -261,6 +261,12 @@ namespace Game
 			KillCountKeys.AddRange(KillCounts.Keys);
 			KillCountValues.Clear();
 			KillCountValues.AddRange(KillCounts.Values);
+			KillCountTimestampValues.Clear();
+			foreach (Guid key in KillCountKeys)
+			{
+				int timestamp;
+				KillCountTimestampValues.Add(KillCountTimestamps.TryGetValue(key, out timestamp) ? timestamp : 0);
+			}
 		}
 
 		public void PostLoad()
@@ -277,6 +283,11 @@ namespace Game
 			for (int i = 0; i < Mathf.Min(KillCountKeys.Count, KillCountValues.Count); ++i)
 			{
 				KillCounts[KillCountKeys[i]] = KillCountValues[i];
+			}
+
+			for (int i = 0; i < Mathf.Min(KillCountKeys.Count, KillCountTimestampValues.Count); ++i)
+			{
+				KillCountTimestamps[KillCountKeys[i]] = KillCountTimestampValues[i];
 			}
 		}
 
