@@ -247,7 +247,7 @@ public class BumpSteering
             float distSq = Onyx.Math.Distance2DSquared(obstacle.transform.position, moverPos);
             if (distSq > AvoidanceCastDistanceSq) { continue; }
             AIController ai = obstacle.AIController;
-            if (ai == null || m_mover.IsJumping) { continue; }
+            if (ai == null || obstacle.IsJumping) { continue; }
             m_obstacles.Add(obstacle);
         }
 
