@@ -298,6 +298,7 @@ namespace Game
 				}
 			}
 
+			WaitForCachingThread();
 			FileUtility.ClearDirectory(ZipTempDirectory);
 
 			InstanceID instanceId = character.GetComponent<InstanceID>();
@@ -384,6 +385,7 @@ namespace Game
 			{
 				// Presume it's an actual zip and not a directory.
 				string tempDirectory = FileUtility.CombinePath(Application.temporaryCachePath, "characterexport");
+				WaitForCachingThread();
 				FileUtility.ClearDirectory(tempDirectory);
 				using(var zip = new ZipFile(characterPath, Encoding.UTF8))
 				{
