@@ -49,7 +49,7 @@ namespace Game
 			case "BACKGROUND":
 				return FormatBackground(arg, specifier);
 			}
-			throw new NotImplementedException("Unsupported character format parameter '" + format + "'");
+			return HandleOtherFormats(format, arg);
 		}
 
 		public string FormatName(object arg, string specifier = "")
