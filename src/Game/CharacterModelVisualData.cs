@@ -188,7 +188,7 @@ namespace Game
 
             bool hadStateMaterials = false;
 
-            bool isEditorInAwake = true;
+            bool isEditorInAwake = !Application.isEditor || Application.isPlaying;
 
             var skinnedMeshRenderers = model.GetComponentsInChildren<SkinnedMeshRenderer>();
             for (var i = 0; i < skinnedMeshRenderers.Length; i++)
