@@ -63,7 +63,7 @@ public class CharacterObjectManager : SingletonBehavior<CharacterObjectManager>
             m_fadingCharacters[i].Update();
             if (m_fadingCharacters[i].IsTime)
             {
-                DestroyCharacter(m_fadingCharacters[i].Target);
+                DestroyCharacter(m_fadingCharacters[i].Target, 0.0f);
                 m_fadingCharacters.RemoveAt(i);
             }
         }
