@@ -1002,7 +1002,7 @@ public partial class CharacterStats : OnyxBehavior, IPersistentData, IPersistent
             {
                 if (used[i] > 0)
                 {
-                    if (maxLevel == 0 || i <= maxLevel)
+                    if (maxLevel == 0 || i < maxLevel)
                         potentialLevels.Add(i);
                 }
             }
