@@ -106,7 +106,7 @@ namespace Game
             {
                 ac.Hide();
             }
-            else
+            else if (m_invisState == 0)
             {
                 ac.Show();
             }
