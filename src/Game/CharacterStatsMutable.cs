@@ -507,7 +507,7 @@ namespace Game
             }
             for (int i = 0; i < skillCount; i++)
             {
-                m_skillsList.Add(skills[i], values[i]);
+                m_skillsList[skills[i]] = values[i];
             }
 
             m_persistentCharacterStatsMutable.m_personalityGameDataOverride = ResourceManager.GetGameDataObject(PersistentUtils.ReadGuid(reader)) as PersonalityGameData;
@@ -593,7 +593,7 @@ namespace Game
             }
             for (int i = 0; i < skillCount; i++)
             {
-                m_skillsList.Add(skills[i], values[i]);
+                m_skillsList[skills[i]] = values[i];
             }
 
             m_persistentCharacterStatsMutable.m_personalityGameDataOverride = ResourceManager.GetGameDataObject(PersistentUtils.ReadGuid(reader)) as PersonalityGameData;
@@ -679,7 +679,7 @@ namespace Game
             }
             for (int i = 0; i < skillCount; i++)
             {
-                m_skillsList.Add(skills[i], values[i]);
+                m_skillsList[skills[i]] = values[i];
             }
 
             m_persistentCharacterStatsMutable.m_personalityGameDataOverride = ResourceManager.GetGameDataObject(PersistentUtils.ReadGuid(reader)) as PersonalityGameData;
@@ -759,7 +759,7 @@ namespace Game
             }
             for (int i = 0; i < skillCount; i++)
             {
-                m_skillsList.Add(skills[i], values[i]);
+                m_skillsList[skills[i]] = values[i];
             }
 
             m_persistentCharacterStatsMutable.m_personalityGameDataOverride = ResourceManager.GetGameDataObject(PersistentUtils.ReadGuid(reader)) as PersonalityGameData;
@@ -833,7 +833,7 @@ namespace Game
             }
             for (int i = 0; i < skillCount; i++)
             {
-                m_skillsList.Add(skills[i], values[i]);
+                m_skillsList[skills[i]] = values[i];
             }
         }
 
