@@ -391,7 +391,7 @@ namespace Game
             PartyMemberData partyMember = SingletonBehavior<PartyManager>.Instance.GetPartyMemberData(obj);
             if (partyMember != null)
             {
-                charName = IDisplayNameUtilities.GetName(partyMember);
+                charName = "<xg>" + IDisplayNameUtilities.GetName(partyMember) + "</xg>";
                 return true;
             }
 
