@@ -192,7 +192,7 @@ namespace Game
 			Gender gender = Gender.Male;
 			int textID = node.NodeID % 10000;
 			int stringTableID = 0;
-			if (node.NodeID > 10000)
+			if (node.NodeID >= 10000)
 				stringTableID = node.NodeID / 10000;
 
 			if (stringTableID < m_chatterData.StringTableFilenames.Count)
