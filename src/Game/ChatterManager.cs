@@ -363,6 +363,10 @@ public FlowChartPlayerDelegate FlowChartPlayerRemoved;
 		
 		m_activeChatterPlayers.Clear();
 		ActiveChatterFiles.Clear();
+
+		// Queued events reference the unloaded chatters - recycle them
+		m_availableQueueEvents.AddRange(m_chatterEventQueue);
+		m_chatterEventQueue.Clear();
 	}
 	
 	//**********************************************************************
@@ -936,9 +940,9 @@ public FlowChartPlayerDelegate FlowChartPlayerRemoved;
 			QueuedChatterEvent queuedEvent			= m_chatterEventQueue[queuedIndex];
 			queuedEvent.MaxWaitTime					-= TimeController.UnscaledDeltaTime;
 
-			if (queuedEvent.MaxWaitTime <= 0.0f)
+			if (queuedEvent.MaxWaitTime <= 0.0f || queuedEvent.Owner == null)
 			{
-				// The event has expired - recycle
+				// The event has expired or its owner is gone - recycle
 				m_availableQueueEvents.Add(queuedEvent);
 				m_chatterEventQueue.RemoveAt(queuedIndex);
 			}
