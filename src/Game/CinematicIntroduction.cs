@@ -165,8 +165,7 @@ namespace Game
 
         public void ScriptTrigger()
         {
-            if (RunOnSceneEntered &&
-                m_currentPlayMode != CinematicIntroductionPlayMode.None &&
+            if (m_currentPlayMode != CinematicIntroductionPlayMode.None &&
                 Application.isPlaying)
             {
                 Run();
