@@ -61,7 +61,7 @@ namespace Game
     /// </summary>
     private void BroadcastEvent(ScriptEvent.ScriptEvents evnt, GameObject source)
     {
-      foreach (var listener in this.listeners)
+      foreach (var listener in this.listeners.ToArray())
       {
         if (listener != null)
         {
