@@ -133,7 +133,7 @@ namespace Game
         {
             private CombinedInventory m_inventory;
             private int m_currentInventory = -1;
-            private int m_currentItem;
+            private int m_currentItem = -1;
 
             object IEnumerator.Current
             {
@@ -200,7 +200,7 @@ namespace Game
             public void Reset()
             {
                 m_currentInventory = -1;
-                m_currentItem = 0;
+                m_currentItem = -1;
             }
 
             public void Dispose()
@@ -366,8 +366,8 @@ namespace Game
             }
 
             // Take the item out
-            base.RemoveItem( item, quantity );
-            return inventory.RemoveItem( item, quantity );
+            Item removed = base.RemoveItem( item, quantity );
+            return inventory != null ? inventory.RemoveItem( item, quantity ) : removed;
         }
 
         public override Item AddItem( Item newItem, int forceSlot, StackBehavior stackBehavior )
