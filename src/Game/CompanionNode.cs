@@ -116,10 +116,10 @@ namespace Game
 		{
 			if (CompanionObj != null)
 			{
-				ResourceManager.DestroyGameObjectImmediate(CompanionObj);
 				// Frees the guid so another adventurer node can claim this companion on a later
 				// placement.
 				s_spawnedAdventurers.Remove(InstanceID.GetObjectID(CompanionObj));
+				ResourceManager.DestroyGameObjectImmediate(CompanionObj);
 				CompanionObj = null;
 			}
 		}
@@ -184,6 +184,8 @@ namespace Game
 
 		private void HandleOnDeath(GameObject self, CombatEventArgs args)
 		{
+			if (self != CompanionObj)
+				return;
 			PartyManager.Instance.RemoveFromParty(CompanionObj);
 			CompanionObj = null;
 		}
