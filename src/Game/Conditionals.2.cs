@@ -336,7 +336,7 @@ namespace Game
 				List<PartyMember> activeMembers = PartyManager.Instance.GetActivePartyMembers();
 				for (int i = 0; i < activeMembers.Count; ++i)
 				{
-					if (Onyx.Math.Distance2DSquared(obj.transform.position, activeMembers[i].transform.position) < distanceSquared)
+					if (activeMembers[i].gameObject != obj && Onyx.Math.Distance2DSquared(obj.transform.position, activeMembers[i].transform.position) < distanceSquared)
 					{
 						return false;
 					}
