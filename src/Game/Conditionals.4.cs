@@ -36,7 +36,11 @@ namespace Game
         public static bool AbilityPenetrationRatingIs(System.Guid abilityGuid, Operator op, float target)
         {
             var ability = Scripts.GetGameDataByGuid<GenericAbilityGameData>(abilityGuid);
-            var pen = ability.Attack.PenetrationRating;
+            float pen = 0;
+            if (!DataObject.IsNullOrEmpty(ability.Attack))
+            {
+                pen = ability.Attack.PenetrationRating;
+            }
             return CompareFloat(pen, target, op);
         }
 
@@ -63,7 +67,7 @@ namespace Game
                 int maxBounces = ability.Attack.GetMaxBounces(null, null, ability, false, null);
                 if (maxBounces > 0)
                 {
-                    numTargets *= ability.Attack.BounceData.Bounces;
+                    numTargets *= maxBounces;
                 }
             }
             return CompareInt(numTargets, target, op);
