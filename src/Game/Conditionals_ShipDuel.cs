@@ -309,7 +309,7 @@ namespace Game
             if (attack == null)
                 attack = animal.GetComponent<Equipment>().PrimaryAttack;
 
-            if (attack == null)
+            if (attack == null || target == null)
                 return false;
 
             return attack.IsInRange(target.gameObject);
@@ -324,6 +324,8 @@ namespace Game
             GameData.GenericAbilityGameData ability = Scripts.GetGameDataByGuid<GameData.GenericAbilityGameData>(abilityGuid);
 
             CharacterStats stats = Scripts.TryGetComponentByGuid<CharacterStats>(objectGuid);
+            if (stats == null)
+                return false;
             s_abilityList.Clear();
             stats.AbilityList.FindAbilityInstances(ability, s_abilityList);
 
