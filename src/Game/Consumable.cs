@@ -558,7 +558,7 @@ namespace Game
 		{
 			get
 			{
-				return Consumable.IsIngestibleType(this.ConsumableType);
+				return this.ConsumableType == ConsumableType.Potion || Consumable.IsIngestibleType(this.ConsumableType);
 			}
 		}
 
