@@ -425,7 +425,7 @@ namespace Game
                         expression = conditionalScriptSet.ConditionalScripts.Clone() as ConditionalExpression;
                         for (int i = 0; i < expression.Components.Count; ++i)
                         {
-                            (expression.Components[i] as ConditionalCall).Not = true;
+                            (expression.Components[i] as ConditionalCall).Not = !(expression.Components[i] as ConditionalCall).Not;
                             (expression.Components[i] as ConditionalCall).Operator = (expression.Components[i] as ConditionalCall).Operator == LogicalOperator.And ? LogicalOperator.Or : LogicalOperator.And;
                         }
                     }
@@ -544,7 +544,7 @@ namespace Game
                         expression = conditionalScriptSet.ConditionalScripts.Clone() as ConditionalExpression;
                         for (int i = 0; i < expression.Components.Count; ++i)
                         {
-                            (expression.Components[i] as ConditionalCall).Not = true;
+                            (expression.Components[i] as ConditionalCall).Not = !(expression.Components[i] as ConditionalCall).Not;
                             (expression.Components[i] as ConditionalCall).Operator = (expression.Components[i] as ConditionalCall).Operator == LogicalOperator.And ? LogicalOperator.Or : LogicalOperator.And;
                         }
                     }
@@ -662,6 +662,7 @@ namespace Game
                                 if (conditionalActionSet.ActionSets.Count == 0)
                                 {
                                     ConditionalActionSets.RemoveAt(index);
+                                    setIndex = 0;
                                 }
                             }
                         }
