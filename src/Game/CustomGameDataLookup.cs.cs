@@ -47,6 +47,10 @@ namespace Game
             s_modalGroups = null;
             s_recipesReadOnly = null;
             s_gendersReadOnly = null;
+            s_shipJobsReadOnly = null;
+            s_shipJobsStandardReadOnly = null;
+            s_talkingItems = null;
+            s_godChallengesReadOnly = null;
 
             var equippableObjectDatas = new List<EquippableGameData>();
             ResourceManager.GetGameDataObjects(equippableObjectDatas);
