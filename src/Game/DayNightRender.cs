@@ -166,6 +166,10 @@ namespace Game
         protected override void OnyxUpdate()
         {
             base.OnyxUpdate();
+            if (!IsValid())
+            {
+                return;
+            }
 
             // Scales the seconds elapsed today to hours and wraps the result into [0, 24); for
             // example, 48600 seconds gives 48600 / 97200 * 24 = 12.
