@@ -264,6 +264,9 @@ namespace Game
 			public override void Draw()
 			{
 				// Keep track of # of text per target
+				if ( Target == null )
+					return;
+
 				int count;
 				s_characterTextCounter.TryGetValue( Target, out count );
 				s_characterTextCounter[Target] = (count + 1);
@@ -297,6 +300,9 @@ namespace Game
 			public override void Draw()
 			{
 				// Keep track of # of text per target
+				if ( Target == null )
+					return;
+
 				int count;
 				s_characterTextCounter.TryGetValue( Target, out count );
 				s_characterTextCounter[Target] = ( count + 1 );
