@@ -116,10 +116,10 @@ namespace Game
 
         public void ApplyStatusEffectsOnHit(GameObject enemy)
         {
-            ApplyStatusEffects(); // Apply statuseffects instantly.
-
             DamageInfo damageInfo = new DamageInfo(enemy, DefenseType.None, this);
             damageInfo.Attacker = Owner;
+
+            ApplyStatusEffectsTo(enemy); // Apply statuseffects instantly.
         }
 
         protected override bool OverrideEffectApplication
