@@ -346,7 +346,7 @@ namespace Game
                 }
             }
 
-            if (finished == true)
+            if (finished == true && (LightFaders == null || LightFaders.Count == 0) && (TextureFaders == null || TextureFaders.Count == 0))
             {
                 ResourceManager.DestroyGameObject(gameObject);
             }
@@ -385,6 +385,10 @@ namespace Game
                         LightFaders[i].LightComponent.intensity = (1 - percent) * LightFaders[i].OriginalValue + percent * LightFaders[i].TargetValue;
                         LightFaders[i].Timer += dt;
                     }
+                    else
+                    {
+                        LightFaders.RemoveAt(i);
+                    }
                 }
             }
 
@@ -403,6 +407,10 @@ namespace Game
                         }
                         TextureFaders[i].ProjectionComponent.fade = (1 - percent) * TextureFaders[i].OriginalValue + percent * TextureFaders[i].TargetValue;
                         TextureFaders[i].Timer += dt;
+                    }
+                    else
+                    {
+                        TextureFaders.RemoveAt(i);
                     }
                 }
             }
