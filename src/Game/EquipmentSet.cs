@@ -636,7 +636,7 @@ namespace Game
 		{
 			SetOwner(owner);
 			ValidateSlots();
-			DestroyAll(includeWeapons: true);
+			DestroyAll(includeWeapons);
             
 			var equipment = Owner.GetComponent<Equipment>();
 
@@ -1205,11 +1205,11 @@ namespace Game
 					destroyItem.UnEquip(Owner, slot);
 				}
 			} else if (slot == GameData.EquipmentSlot.SecondaryProp) {
-				var destroyProp = SecondaryProp;
+				destroyItem = SecondaryProp;
 				SecondaryProp = null;
 
-				if (destroyProp != null) {
-					destroyProp.UnEquip(Owner, slot);
+				if (destroyItem != null) {
+					destroyItem.UnEquip(Owner, slot);
 				}
 			}
 
