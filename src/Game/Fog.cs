@@ -407,7 +407,7 @@ namespace Game
 			Material fogMat = FogMaterial;
 
 			Vector3 sunDir = SunDir();
-			Vector3 sunDirWS = cam.transform.TransformVector(sunDir);
+			Vector3 sunDirWS = sunDir;
 			fogMat.SetVector(m_SunLightDirectionId, new Vector4(sunDirWS.x, sunDirWS.y, sunDirWS.z, lightRayLength));
 
 			Vector3 lightRayStep = sunDirWS * lightRayLength * (1.0f / (float)NumConeSamples);
@@ -427,7 +427,7 @@ namespace Game
 			Matrix4x4 viewProjectionMatrix = GL.GetGPUProjectionMatrix(cam.projectionMatrix, true) * cam.worldToCameraMatrix;
 			fogMat.SetMatrix(m_ViewProjectionId, viewProjectionMatrix);
 			fogMat.SetMatrix(m_PrevViewProjectionMatrixId, m_prevViewProjectionMatrix);
-			m_prevViewProjectionMatrix = cam.projectionMatrix * cam.worldToCameraMatrix;
+			m_prevViewProjectionMatrix = viewProjectionMatrix;
 
 			float curlFrequency = CurlFrequency;
 
@@ -472,7 +472,7 @@ namespace Game
 			
 			fogMat.SetTexture(m_PrevFogTexId, m_fogRT[1 - m_currentBufferIndex]);
 			fogMat.SetVector(m_TemporalControlsId, new Vector4(temporalAlpha,
-				((float)m_frameCounter / (float)(numTemporalFrames - 1)),
+				((float)m_frameCounter / (float)Mathf.Max(1, numTemporalFrames - 1)),
 	                numTemporalFrames,
 	                enableTemporalSampling ? 1.0f : 0.0f));
 
@@ -542,6 +542,13 @@ namespace Game
 			if ((null == m_fogDensityRT) ||
 				(m_fogDensityRT.width != downsampledWidth) || (m_fogDensityRT.height != downsampledHeight))
 			{
+				for (int i = 0; i < m_fogRT.Length; i++)
+				{
+					if (m_fogRT[i] != null) m_fogRT[i].Release();
+					if (m_fogBlurRT[i] != null) m_fogBlurRT[i].Release();
+				}
+				if (m_fogDensityRT != null) m_fogDensityRT.Release();
+
 				m_fogRT[0] = CreateFogBuffer(downsampledWidth, downsampledHeight);
 				m_fogRT[1] = CreateFogBuffer(downsampledWidth, downsampledHeight);
 
