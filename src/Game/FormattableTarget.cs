@@ -20,6 +20,8 @@ namespace Game
             this.m_StandaloneOverride = other.m_StandaloneOverride;
             this.m_QualifiedOverride = other.m_QualifiedOverride;
             this.m_LayerType = other.m_LayerType;
+            this.ExtraFormatParameter = other.ExtraFormatParameter;
+            this.AdditionalFormatCall = other.AdditionalFormatCall;
         }
 
         public FormattableTarget(int standalone) : this(standalone, -1)
