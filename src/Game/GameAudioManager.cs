@@ -228,6 +228,11 @@ namespace Game
         protected override void OnyxDestroy()
         {
             OnyxEventUtility.UnsubscribeSafe<System.Action<string>>(ResourceManager.OnGameDataReloaded, OnGameDataReloaded);
+            GameState.OnFirstLevelLoaded -= OnFirstLevelLoaded;
+            if (SceneLoadManager.Instance != null)
+            {
+                OnyxEventUtility.UnsubscribeSafe<System.Action>(SceneLoadManager.Instance.OnScenesPreactivated, OnScenesPreactivated);
+            }
 
             base.OnyxDestroy();
         }
