@@ -207,7 +207,7 @@ namespace Game.GameData
 			// overrides whatever CheckInvalidGuids set earlier.
 			ContainsInvalidGuids = DataObject.IsNullOrEmpty(ability);
 			Ability = ability;
-			AbilityID = ability.ID;
+			AbilityID = ability != null ? ability.ID : Guid.Empty;
 		}
 
 		public void OverrideSetWeaponSwitchType(WeaponSetSwitchType weaponSwitchType)
