@@ -92,7 +92,7 @@ namespace Game.GameData
 
 		public string GetName(Gender gender)
 		{
-			return GetDisplayString();
+			return GetDisplayString(gender);
 		}
 
 		public SpriteKey GetSpriteIcon()
