@@ -110,7 +110,7 @@ namespace Game.GameData
 			{
 				return DisplayName.CompareTo(other.DisplayName);
 			}
-			return ArenaCategoryComponent.Priority.CompareTo(other.ArenaCategoryComponent.Priority);
+			return other.ArenaCategoryComponent.Priority.CompareTo(ArenaCategoryComponent.Priority);
 		}
 
 	}
