@@ -260,7 +260,7 @@ public class AttackRangedGameData : AttackBaseGameData
 			list.Add(aoeString);
 		}
 
-		if (rangedInstance != null && IsMultiHit)
+		if (rangedInstance == null ? IsMultiHit : rangedInstance.IsMultiHit)
 		{
 			StatBreakdown multiBreakdown = new StatBreakdown(StringTableType.Gui, -1);
 			multiBreakdown.SetFormatMeters();
