@@ -77,8 +77,8 @@ namespace Game.GameData
 
         #region AttackBaseComponent Property Redirects
 
-        public List<KeywordGameData> Keywords { get; private set; }
-        public List<Guid> KeywordsIDs { get; private set; }
+        public List<KeywordGameData> Keywords { get { return m_attackBaseComponent.Keywords; } }
+        public List<Guid> KeywordsIDs { get { return m_attackBaseComponent.KeywordsIDs; } }
         public float AttackDistance { get { return m_attackBaseComponent.AttackDistance; } }
         public float MinAttackDistance { get { return m_attackBaseComponent.MinAttackDistance; } }
         public AttackVariationGameData AttackVariation { get { return m_attackBaseComponent.AttackVariation; } }
@@ -96,10 +96,10 @@ namespace Game.GameData
         public float PenetrationRating { get { return m_attackBaseComponent.PenetrationRating; } }
         public DamageData DamageData { get { return m_attackBaseComponent.DamageData; } }
         public bool RequiresHitObject { get { return m_attackBaseComponent.RequiresHitObject; } }
-        public List<KeywordGameData> StatusEffectKeywords { get; private set; }
-        public List<Guid> StatusEffectKeywordsIDs { get; private set; }
-        public List<StatusEffectGameData> StatusEffects { get; private set; }
-        public List<Guid> StatusEffectsIDs { get; private set; }
+        public List<KeywordGameData> StatusEffectKeywords { get { return m_attackBaseComponent.StatusEffectKeywords; } }
+        public List<Guid> StatusEffectKeywordsIDs { get { return m_attackBaseComponent.StatusEffectKeywordsIDs; } }
+        public List<StatusEffectGameData> StatusEffects { get { return m_attackBaseComponent.StatusEffects; } }
+        public List<Guid> StatusEffectsIDs { get { return m_attackBaseComponent.StatusEffectsIDs; } }
         public bool RandomizeStatusEffect { get { return m_attackBaseComponent.RandomizeStatusEffect; } }
         public bool CanGraze { get { return m_attackBaseComponent.CanGraze; } }
         public bool CanCrit { get { return m_attackBaseComponent.CanCrit; } }
