@@ -130,10 +130,10 @@ namespace Game.GameData
 
 		public bool IsValidForCharacter(Game.CharacterStats.CoreData character)
 		{
-			// Returns false at once when Culture compares equal, as an Onyx.DataObject, to
+			// Returns false at once when Culture differs, as an Onyx.DataObject, from
 			// UICharacterCreationEnumSetter.s_PendingCulture, or when either one is null or empty
 			// by Onyx.DataObject.IsNullOrEmpty.
-			if ((Onyx.DataObject)this.Culture == (Onyx.DataObject)Game.UI.UICharacterCreationEnumSetter.s_PendingCulture || Onyx.DataObject.IsNullOrEmpty(Game.UI.UICharacterCreationEnumSetter.s_PendingCulture) || Onyx.DataObject.IsNullOrEmpty(this.Culture))
+			if ((Onyx.DataObject)this.Culture != (Onyx.DataObject)Game.UI.UICharacterCreationEnumSetter.s_PendingCulture || Onyx.DataObject.IsNullOrEmpty(Game.UI.UICharacterCreationEnumSetter.s_PendingCulture) || Onyx.DataObject.IsNullOrEmpty(this.Culture))
 			{
 				return false;
 			}
