@@ -89,6 +89,10 @@ namespace Game.GameData
             {
                 structureArray = this.FemaleAppearances;
             }
+            if (structureArray == null)
+            {
+                return null;
+            }
             foreach (CharacterCreationAppearanceStructure structure in structureArray)
             {
                 if (structure.Subrace == subrace.Type)
