@@ -99,6 +99,9 @@ namespace Game.GameData
             this.GovenmentType = -1;
             this.Imports = -1;
             this.Exports = -1;
+            this.Religions = new CyclopediaDatabaseString[0];
+            this.Races = new CityAlmanacRatioEntry[0];
+            this.Ruler = new CityAlmanacRulerStructure[0];
         }
         public override void Parse(JsonTextReader jsonReader)
         {
