@@ -65,6 +65,11 @@ namespace Game.GameData
 
         public IEnumerable<ProgressionPointUnlock> GetLevelAbilityPoints(int level)
         {
+            if (AbilityPointUnlocks == null)
+            {
+                yield break;
+            }
+
             foreach (ProgressionPointUnlock unlock in AbilityPointUnlocks)
             {
                 if (unlock.Level == level)
