@@ -71,7 +71,7 @@ namespace Game.GameData
 
         public string GetName(Gender gender)
         {
-            return this.GetDisplayString();
+            return this.GetDisplayString(gender);
         }
 
         public SpriteKey GetSpriteIcon()
