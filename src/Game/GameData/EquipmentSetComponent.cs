@@ -295,8 +295,11 @@ namespace Game.GameData
                     if (armorComponent != null)
                     {
                         float newArmorRating = armorComponent.GetArmorRating(dmgType, wearer, null);
+                        if (maxArmorItem == null || newArmorRating > maxArmor)
+                        {
+                            maxArmorItem = equippable;
+                        }
                         maxArmor = Mathf.Max(maxArmor, newArmorRating);
-                        maxArmorItem = equippable;
                     }
                 }
             }
