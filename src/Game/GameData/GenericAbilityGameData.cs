@@ -857,7 +857,7 @@ namespace Game.GameData
       if (opposingKeywords.Any())
       {
         // Get keywords and their icons.
-        hadAssetCheckerMarker = opposingKeywords.Any(KeywordGameData.HasNameAndIconLambda);
+        hadAssetCheckerMarker |= opposingKeywords.Any(KeywordGameData.HasNameAndIconLambda);
 
         // Create keyword string.
         string keywordsString;
