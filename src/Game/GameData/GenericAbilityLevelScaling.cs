@@ -62,7 +62,7 @@ namespace Game.GameData
 
         public bool IsEmpty
         {
-            get { return DamageAdjustment == 1.0f && DurationAdjustment == 1.0f && BounceCountAdjustment == 0.0f && ProjectileCountAdjustment == 0.0f && AccuracyAdjustment == 0; }
+            get { return DamageAdjustment == 1.0f && DurationAdjustment == 1.0f && BounceCountAdjustment == 0.0f && ProjectileCountAdjustment == 0.0f && AccuracyAdjustment == 0 && PenetrationAdjustment == 0.0f; }
         }
 
         public AdjustedValue AdjustDamage( AdjustedValue baseValue, int currentLevel, GenericAbilityGameData abilityData, StatBreakdown breakdown = null )
