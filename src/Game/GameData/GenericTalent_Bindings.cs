@@ -159,7 +159,6 @@ namespace Game.GameData
 					}
 				}
 				sb.AppendLine();
-				sb.AppendLine(AbilityMods[i].Ability.GetName());
 			}
 			
 			return sb.ToString().Trim();
