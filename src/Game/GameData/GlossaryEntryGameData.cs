@@ -127,7 +127,7 @@ namespace Game.GameData
 		{
 			get
 			{
-				return CyclopediaManager.Instance.GetChildren(this).Any();
+				return GetChildren().Any();
 			}
 		}
 		
