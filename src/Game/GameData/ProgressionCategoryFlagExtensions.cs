@@ -19,10 +19,10 @@ namespace Game.GameData
         public static bool HasAny(this ProgressionCategoryFlag firstCategory, ProgressionCategoryFlag category)
         { return ((firstCategory & category) != 0); }
 
-        public static void Add(this ProgressionCategoryFlag firstCategory, ProgressionCategoryFlag category)
+        public static void Add(ref this ProgressionCategoryFlag firstCategory, ProgressionCategoryFlag category)
         { firstCategory |= category; }
 
-        public static void Remove(this ProgressionCategoryFlag firstCategory, ProgressionCategoryFlag category)
+        public static void Remove(ref this ProgressionCategoryFlag firstCategory, ProgressionCategoryFlag category)
         {
             if (firstCategory.Has(category))
             {
