@@ -44,7 +44,8 @@ namespace Game.GameData
 		
 		public override void UpdateReferences(IGameDataProvider gameDataManager)
 		{
-			SkillRequirement.UpdateReferences( gameDataManager );
+			if ( SkillRequirement != null )
+				SkillRequirement.UpdateReferences( gameDataManager );
 		}
 
 		protected override void InitEmptyComponent()
