@@ -300,7 +300,7 @@ namespace Game.GameData
 
 		public string GetName(Gender gender)
 		{
-			return GetShipName();
+			return GetShipName(gender);
 		}
 
 		public SpriteKey GetSpriteIcon()
