@@ -92,7 +92,7 @@ namespace Game.GameData
 
 		public string GetName(Gender gender)
 		{
-			return this.GetDisplayName();
+			return this.GetDisplayName(gender);
 		}
 
 		public SpriteKey GetSpriteIcon()
