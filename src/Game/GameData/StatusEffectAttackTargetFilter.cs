@@ -154,9 +154,12 @@ namespace Game.GameData
                     DistanceOperator.GetSymbol(), TextUtils.FormatDistance(Distance)));
             }
 
-            foreach (GuiDatabaseString guiDbString in displayStyle.IntrinsicAttackFilters)
+            if (displayStyle.IntrinsicAttackFilters != null)
             {
-                lineComponents.Add(guiDbString.GetString());
+                foreach (GuiDatabaseString guiDbString in displayStyle.IntrinsicAttackFilters)
+                {
+                    lineComponents.Add(guiDbString.GetString());
+                }
             }
 
             if (this.Race != Race.None)
