@@ -10,13 +10,13 @@ namespace Game.GameData
     {
         public enum RequirementsFailed
         {
-            None,
-            InvalidSelectionState,
-            IncorrectCategory,
-            EmptyCharacter,
-            LevelRequirements,
-            RequiresAbility,
-            Conditionals
+            None = 0,
+            InvalidSelectionState = 1,
+            IncorrectCategory = 2,
+            EmptyCharacter = 4,
+            LevelRequirements = 8,
+            RequiresAbility = 16,
+            Conditionals = 32
         };
 
         [EnumFlags]
