@@ -181,7 +181,7 @@ namespace Game.GameData
                     }
                     else if (elementName.Equals("UnloadStateID"))
                     {
-                        UnloadStateID = new Guid(jsonReader.ReadAsString());
+                        UnloadStateID = new Guid(jsonReader.ReadAsString() ?? Guid.Empty.ToString());
                     }
                     else if (elementName.Equals("VisualEffects"))
                     {
