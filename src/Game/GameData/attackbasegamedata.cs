@@ -803,7 +803,7 @@ namespace Game.GameData
             }
 
             //Special non targetable status being checked
-            if ((caster.GetRelationship(target) == Relationship.Hostile) && (targetStats.StatusEffectManager.HasStatusEffectByType(StatusEffectType.NonTargetable)))
+            if ((caster.GetRelationship(target) == Relationship.Hostile) && targetStats != null && (targetStats.StatusEffectManager.HasStatusEffectByType(StatusEffectType.NonTargetable)))
             {
                 return false;
             }
