@@ -1984,7 +1984,7 @@ namespace Game
         {
             get
             {
-                float retVal = m_cooldownTimer;
+                float retVal = m_cooldownDuration;
                 if (GenericAbilityData.IsModal && OwnerStats != null)
                 {
                     retVal = Mathf.Max(retVal, GlobalGameSettingsGameData.Instance.ModalRecoveryTime);
@@ -2823,7 +2823,7 @@ namespace Game
         /// <exclude />
         public String GetStatBlock(GameObject owner)
         {
-            return GenericAbilityData.GetStatBlockHelper(this, Owner);
+            return GenericAbilityData.GetStatBlockHelper(this, owner != null ? owner : Owner);
         }
 
         /// <exclude />
