@@ -82,6 +82,9 @@ namespace Game
                     else if (entries[existingKey].IsRedirect)
                     {
                         // New entry is not a redirect, existing is. Replace with the new one.
+                        Game.GameData.GlossaryEntryGameData redirectEntry = entries[existingKey];
+                        s_entryData.RemoveAll(d => d.GameData == redirectEntry);
+                        s_entryData.Add(newData);
                         entries[existingKey] = entry;
                     }
                     else if(!string.IsNullOrEmpty(newData.TargetString))
@@ -415,6 +418,7 @@ namespace Game
                                 if (text[k] == '>')
                                 {
                                     text = text.Remove(i, (k - i) + 1);
+                                    --i;
                                     break;
                                 }
                             }
