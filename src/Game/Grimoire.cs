@@ -141,6 +141,7 @@ namespace Game
             Onyx.PersistentUtils.WriteJsonGuid(writer, "OwnerItemID", m_persistentGrimoire.OwnerItemID);
             
             Onyx.PersistentUtils.WriteJsonComma(writer);
+            Onyx.PersistentUtils.WriteJsonArrayBegin(writer, "ModifiedSpellLevels");
             if (m_persistentGrimoire.ModifiedSpellLevels != null)
             {
                 for (int i = 0; i < m_persistentGrimoire.ModifiedSpellLevels.Length; ++i)
@@ -150,6 +151,7 @@ namespace Game
                     Onyx.PersistentUtils.WriteJsonArrayValue(writer, (m_persistentGrimoire.ModifiedSpellLevels[i]).ToString());
                 }
             }
+            Onyx.PersistentUtils.WriteJsonArrayEnd(writer);
 
             Onyx.PersistentUtils.WriteJsonComma(writer);
             Onyx.PersistentUtils.WriteJsonArrayBegin(writer, "SpellsFlat");
