@@ -710,7 +710,7 @@ namespace Game
                     {
                         sourceName = IDisplayNameUtilities.GetName(sourceEffect);
                     }
-                    if (string.IsNullOrEmpty(sourceName) && source)
+                    if ((sourceEffect == null || string.IsNullOrEmpty(sourceName)) && source)
                     {
                         sourceName = CharacterStatsUtility.NameColored(source);
                     }
