@@ -162,7 +162,11 @@ namespace Game
             get { return m_guid; }
             private set
             {
-                s_extantObjects.Remove(m_guid);
+                GameObject previousGuidObject = null;
+                if (s_extantObjects.TryGetValue(m_guid, out previousGuidObject) && previousGuidObject == gameObject)
+                {
+                    s_extantObjects.Remove(m_guid);
+                }
                 m_guid = value;
                 if (m_guid == Guid.Empty)
                 {
@@ -403,6 +407,10 @@ namespace Game
                     {
                         AssignNewGUID(this);
                     }
+                }
+                else
+                {
+                    s_extantObjects[Guid] = gameObject;
                 }
             }
         }
