@@ -1089,7 +1089,7 @@ namespace Game
 			// if the item is currency it has no value
 			if (ItemData.IsCurrency)
 			{
-				return GetValueBlock();
+				return ItemData.GetStatBlockHelper(this, owner);
 			}
 
 			return GetValueBlock() + "\n" + ItemData.GetStatBlockHelper(this, owner);
