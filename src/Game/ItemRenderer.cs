@@ -562,6 +562,7 @@ namespace Game
                         if (tChild != attachParent)
                         {
                             tChild.parent = attachParent;
+                            i--;
                         }
                     }
                     attachParent.localPosition = Vector3.zero;
