@@ -253,8 +253,8 @@ namespace Game
                         LegacyGameHistories.Add(history);
 
                         // Seeds the cached default with the first built-in history when none is
-                        // cached yet.
-                        if (s_defaultHistory == null)
+                        // cached yet and no override name is set.
+                        if (s_defaultHistory == null && string.IsNullOrEmpty(OverrideDefaultHistoryFileName))
                         {
                             s_defaultHistory = history;
                         }
@@ -307,7 +307,7 @@ namespace Game
                 File.Delete(history.FileName);
             }
 
-            string newFileName = history.Name + LegacyGameHistoryFileExtention;
+            string newFileName = GetSafeFileName(history.Name) + LegacyGameHistoryFileExtention;
             history.FileName = FileUtility.CombinePath(LegacyGameHistorySaveFolder, newFileName);
 
             // Appends _1, _2 and so on until the path is free, changing Name as well. For example,
@@ -319,11 +319,25 @@ namespace Game
             {
                 i++;
                 history.Name = oldName + "_" + i;
-                newFileName = history.Name + LegacyGameHistoryFileExtention;
+                newFileName = GetSafeFileName(history.Name) + LegacyGameHistoryFileExtention;
                 history.FileName = FileUtility.CombinePath(LegacyGameHistorySaveFolder, newFileName);
             }
 
             SaveLoadManager.SaveAllPersistentDataForStructure(history, history.FileName);
+        }
+
+        private static string GetSafeFileName(string name)
+        {
+            char[] invalid = Path.GetInvalidFileNameChars();
+            char[] chars = name.ToCharArray();
+            for (int c = 0; c < chars.Length; ++c)
+            {
+                if (Array.IndexOf(invalid, chars[c]) >= 0 || chars[c] == Path.DirectorySeparatorChar || chars[c] == Path.AltDirectorySeparatorChar)
+                {
+                    chars[c] = '_';
+                }
+            }
+            return new string(chars);
         }
 
         /// <summary>
