@@ -914,7 +914,10 @@ namespace Game
             s_stringBuilder.Append(LegacyCulture.ToString());
 
             s_stringBuilder.Append("\nClass: ");
-            s_stringBuilder.Append(LegacyClass.ToString());
+            if (LegacyClass != null)
+            {
+                s_stringBuilder.Append(LegacyClass.ToString());
+            }
 
             s_stringBuilder.Append("\nDeity: ");
             if (LegacyDeity != null)
