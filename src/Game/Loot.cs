@@ -429,7 +429,8 @@ namespace Game
 				alphaControl.FadeIn(1f, AlphaControl.FadeType.Misc);
 			}
 
-			parentInventory.ClearInventory(false);
+			if (parentInventory != null)
+				parentInventory.ClearInventory(false);
 		}
 
 		/// <summary>
