@@ -139,13 +139,17 @@ namespace Game
             for(int f = 0; f < flood; ++f)
             {
                 int start = 0;
-                int x, y;
-                IntVector2 direction;
-                int dirVal;
+                int x = 0, y = 0;
+                IntVector2 direction = new IntVector2();
+                int dirVal = -1;
                 while (true)
                 {
                     // Empty-bodied loop: moves start forward to the next cell carrying label f.
                     for (; start < floodBuffer.Length && floodBuffer[start] != f; ++start);
+                    if (start >= floodBuffer.Length)
+                    {
+                        break;
+                    }
                     x = start % width;
                     y = start / width;
 
@@ -157,10 +161,10 @@ namespace Game
                         IntVector2 dir2 = DirectionToVector(i);
                         IntVector2 dirpo = DirectionToVector((i + 1) % 8);
                         IntVector2 dirmo = DirectionToVector((i + 7) % 8);
-                        if (floodBuffer[GetIndex(x + dir2.x, y + dir2.y, width)] == f)
+                        if (LabelAt(floodBuffer, x + dir2.x, y + dir2.y, width, height) == f)
                         {
-                            if (floodBuffer[GetIndex(x + dirpo.x, y + dirpo.y, width)] != f ||
-                                floodBuffer[GetIndex(x + dirmo.x, y + dirmo.y, width)] != f)
+                            if (LabelAt(floodBuffer, x + dirpo.x, y + dirpo.y, width, height) != f ||
+                                LabelAt(floodBuffer, x + dirmo.x, y + dirmo.y, width, height) != f)
                             {
                                 direction = dir2;
                                 dirVal = i;
@@ -175,6 +179,11 @@ namespace Game
 
                     // No edge neighbour here, so the search resumes from the next cell.
                     ++start;
+                }
+
+                if (dirVal == -1)
+                {
+                    continue;
                 }
 
                 int originalX = x;
@@ -243,6 +252,12 @@ namespace Game
         private static int GetIndex(int x, int y, int width)
         {
             return x + (y * width);
+        }
+
+        private static int LabelAt(int[] buffer, int x, int y, int width, int height)
+        {
+            if (x < 0 || x >= width || y < 0 || y >= height) return -1;
+            return buffer[GetIndex(x, y, width)];
         }
         
         /// <summary>
