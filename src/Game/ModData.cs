@@ -23,6 +23,8 @@ namespace Game
             Enabled = enabled;
             if (!dirInfo.Exists)
             {
+                Manifest = new ModManifest();
+                Manifest.AbsolutePath = absolutePath;
                 return;
             }
 
