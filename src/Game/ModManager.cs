@@ -75,7 +75,7 @@ namespace Game
         {
             if (result.m_unAppID.m_AppId == (uint)560130)
             {
-                SignalModsChanged();
+                Refresh();
             }
         }
         
@@ -210,7 +210,7 @@ namespace Game
         
         private static void Validate()
         {
-            for (int num = s_installedMods.Count - 1; num > 0; num--)
+            for (int num = s_installedMods.Count - 1; num >= 0; num--)
             {
                 if (!s_installedMods[num].Exists)
                 {
