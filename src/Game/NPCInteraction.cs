@@ -435,7 +435,7 @@ namespace Game
                 GameState.LastPersonToUseScriptedInteraction = user;
             }
 
-            Stealth stealth = user.GetComponent<Stealth>();
+            Stealth stealth = user != null ? user.GetComponent<Stealth>() : null;
             CharacterStats stats = GetComponent<CharacterStats>();
             if (CanPickpocket && stats != null && stealth != null && stealth.IsInStealthMode(false))
             {
