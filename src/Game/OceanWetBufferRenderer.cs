@@ -167,6 +167,8 @@ namespace Game
 
 			m_wetBuffers = new RenderTexture[2];
 
+			if( null != m_wetBufferMaterial ) UnityEngine.Object.Destroy( m_wetBufferMaterial );
+			if( null != m_foamBlurMaterial ) UnityEngine.Object.Destroy( m_foamBlurMaterial );
 			m_wetBufferMaterial = new Material( ResourceManager.LoadShader( "Game/OceanWetBufferShader" ) );
 			m_foamBlurMaterial = new Material( ResourceManager.LoadShader( "Game/OceanFoamBlur") );
 		}
