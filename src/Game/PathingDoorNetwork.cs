@@ -86,6 +86,13 @@ namespace Game
 
       // Get doors.
       CollectDoors();
+      if (s_nodes.Length < s_doorList.Count + 2)
+      {
+        int oldLength = s_nodes.Length;
+        System.Array.Resize(ref s_nodes, s_doorList.Count + 2);
+        for (int i = oldLength; i < s_nodes.Length; ++i)
+          s_nodes[i] = new Node();
+      }
 
       // Create path nodes. Index 0 will be the starting location.
       Node startNode = s_nodes[0];
