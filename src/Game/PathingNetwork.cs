@@ -207,7 +207,7 @@ namespace Game
                 PathFindingManager.Obstacle obstacle = obstacles[obstacleIndex];
 
                 Node obstacleNode;
-                obstacleNode = s_nodes[s_nodeCount];
+                obstacleNode = GetNode(s_nodeCount);
                 s_nodeCount++;
                 obstacleNode.Clear();
 
@@ -256,7 +256,7 @@ namespace Game
                         if (NavMeshUtility.GetPositionOnNavMesh(adjustmentPositionFrom, pather, out navMeshPosition))
                         {
                             Vertex vertex;
-                            vertex = s_vertices[vertexIndex];
+                            vertex = GetVertex(vertexIndex);
                             vertex.Set(navMeshPosition, false, penalty);
                             obstacleNode.Vertices.Add(vertex);
                             vertexIndex++;
@@ -277,7 +277,7 @@ namespace Game
                         float distanceSq = (vertices[vertexIndex2].Position - vertices[vertexIndex3].Position).sqrMagnitude;
                         if (distanceSq <= linkRadiusSq)
                         {
-                            Link link = s_links[linkIndex];
+                            Link link = GetLink(linkIndex);
                             link.Set(vertices[vertexIndex2], vertices[vertexIndex3]);
                             vertices[vertexIndex2].Links.Add(link);
                             vertices[vertexIndex3].Links.Add(link);
@@ -336,27 +336,27 @@ namespace Game
                 float sideLength = Onyx.Math.Distance2D(areaInfoStartRight, areaInfoStartLeft);
                 int segmentCount = Mathf.CeilToInt(sideLength / 0.5f);
 
-                Node linkNode = s_nodes[s_nodeCount];
+                Node linkNode = GetNode(s_nodeCount);
                 linkNode.Clear();
                 s_nodeCount++;
 
                 for (int sI = 0; sI < segmentCount; sI++)
                 {
-                    Vector3 subLinkStart = areaInfoStartLeft + (areaInfoStartRight - areaInfoStartLeft) * (sI / (float)(segmentCount - 1));
-                    Vector3 subLinkEnd = areaInfoEndLeft + (areaInfoEndRight - areaInfoEndLeft) * (sI / (float)(segmentCount - 1));
+                    Vector3 subLinkStart = areaInfoStartLeft + (areaInfoStartRight - areaInfoStartLeft) * (sI / (float)Mathf.Max(segmentCount - 1, 1));
+                    Vector3 subLinkEnd = areaInfoEndLeft + (areaInfoEndRight - areaInfoEndLeft) * (sI / (float)Mathf.Max(segmentCount - 1, 1));
 
-                    Vertex v1 = s_vertices[vertexIndex];
+                    Vertex v1 = GetVertex(vertexIndex);
                     v1.Set(subLinkStart, true, 0f);
                     vertexIndex++;
 
-                    Vertex v2 = s_vertices[vertexIndex];
+                    Vertex v2 = GetVertex(vertexIndex);
                     v2.Set(subLinkEnd, false, 0f);
                     vertexIndex++;
 
                     linkNode.Vertices.Add(v1);
                     linkNode.Vertices.Add(v2);
 
-                    Link link = s_links[linkIndex];
+                    Link link = GetLink(linkIndex);
                     link.Set(v1, v2);
                     v1.Links.Add(link);
                     v2.Links.Add(link);
@@ -371,7 +371,7 @@ namespace Game
                 List<Vertex> v1List = n.Vertices;
 
                 List<PathFindingManager.Obstacle> nodeObstacles = obstacles;
-                if (ni == s_goalNodeIndex)
+                if (ni == 0)
                 {
                     s_finalObstacles.Clear();
                     s_finalObstacles.AddRange(obstacles);
@@ -398,6 +398,7 @@ namespace Game
                         nodeObstacles.Remove(overObstacle);
                     }
                 }
+                nodeObstacles = ni == s_goalNodeIndex ? s_finalObstacles : obstacles;
 
                 for (int fi = (ni + 1); fi < s_nodeCount; fi++)
                 {
@@ -415,7 +416,7 @@ namespace Game
                         {
                             if (v1List[0].IsNavMeshLink)
                             {
-                                Link linkPull = s_links[linkIndex];
+                                Link linkPull = GetLink(linkIndex);
                                 linkPull.Set(v1List[0], v2List[0]);
                                 v1List[0].Links.Add(linkPull);
                                 v2List[0].Links.Add(linkPull);
@@ -436,13 +437,13 @@ namespace Game
                             }
 
                             //see if we're crossing an obstacle
-                            if (IntersectsObstacle(v1List[v1i].Position, v2List[v2i].Position, nodeObstacles))
+                            if (IntersectsObstacle(v1List[v1i].Position, v2List[v2i].Position, fi == s_goalNodeIndex ? s_finalObstacles : nodeObstacles))
                             {
                                 continue;
                             }
 
                             //Add Link
-                            Link link = s_links[linkIndex];
+                            Link link = GetLink(linkIndex);
                             link.Set(v1List[v1i], v2List[v2i]);
                             v1List[v1i].Links.Add(link);
                             v2List[v2i].Links.Add(link);
@@ -592,6 +593,48 @@ namespace Game
             return true;
         }
 
+        private static Node GetNode(int index)
+        {
+            if (index >= s_nodes.Length)
+            {
+                int oldLength = s_nodes.Length;
+                System.Array.Resize(ref s_nodes, System.Math.Max(oldLength * 2, index + 1));
+                for (int i = oldLength; i < s_nodes.Length; i++)
+                {
+                    s_nodes[i] = new Node();
+                }
+            }
+            return s_nodes[index];
+        }
+
+        private static Vertex GetVertex(int index)
+        {
+            if (index >= s_vertices.Length)
+            {
+                int oldLength = s_vertices.Length;
+                System.Array.Resize(ref s_vertices, System.Math.Max(oldLength * 2, index + 1));
+                for (int i = oldLength; i < s_vertices.Length; i++)
+                {
+                    s_vertices[i] = new Vertex();
+                }
+            }
+            return s_vertices[index];
+        }
+
+        private static Link GetLink(int index)
+        {
+            if (index >= s_links.Length)
+            {
+                int oldLength = s_links.Length;
+                System.Array.Resize(ref s_links, System.Math.Max(oldLength * 2, index + 1));
+                for (int i = oldLength; i < s_links.Length; i++)
+                {
+                    s_links[i] = new Link();
+                }
+            }
+            return s_links[index];
+        }
+
         private void ConstructPath(List<Vertex> finalPath, Vertex currentVertex)
         {
             finalPath.Insert(0, currentVertex);
@@ -647,7 +690,7 @@ namespace Game
                     }
                 }
                 
-                Vector2 closestPosition = start + direction * t;
+                Vector2 closestPosition = start + direction * Mathf.Clamp(t, 0f, distance);
 
                 float closestDistToObstacle = (obstacle.Position - closestPosition).sqrMagnitude;
                 if (closestDistToObstacle <= obstacle.RadiusSq - 0.001f)
