@@ -1163,7 +1163,7 @@ namespace Game
                 {
                     // fallback to purecalc
                     NavMeshHit hit;
-                    if (!NavMeshUtility.SamplePosition(this.transform.position, out hit, 2.0f, selectedMember.AIController.Mover))
+                    if (!NavMeshUtility.SamplePosition(selectedMember.transform.position, out hit, 2.0f, selectedMember.AIController.Mover))
                     {
                         continue;
                     }
@@ -2580,7 +2580,10 @@ namespace Game
                 this.m_castEmpowered = empower;
                 this.ShapeAdjust = m_desiredAdjust = 1f;
                 this.CastingAttack.ShapeAdjust = 1f;
-                this.CastingAbility.ShapeAdjust = 1f;
+                if (this.CastingAbility != null)
+                {
+                    this.CastingAbility.ShapeAdjust = 1f;
+                }
                 if (TacticalModeManager.IsInTacticalCombat() &&
                     this.CastingAttack.IsLongCast && TacticalModeManager.Instance.WhoseTurn == m_castPartyMember.AIController)
                 {
