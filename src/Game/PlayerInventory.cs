@@ -579,7 +579,8 @@ namespace Game
 				item.ItemData.IsOfType(Game.ItemType.Food) ||
 				item.ItemData.IsOfType(Game.ItemType.Drink) ||
 				item.ItemData.IsOfType(Game.ItemType.ShipSupply) ||
-				item.ItemData.IsOfType(Game.ItemType.ShipUpgrade))
+				item.ItemData.IsOfType(Game.ItemType.ShipUpgrade) ||
+				item.ItemData.IsOfType(Game.ItemType.Ship))
 			{
 				return StashInventory.CanAddItem(item);
 			}
@@ -599,7 +600,7 @@ namespace Game
 				if (member != null)
 				{
 					Inventory memberInventory =	member.GetComponent<Inventory>();
-					if ((memberInventory is PlayerInventory) == false)
+					if ((memberInventory is PlayerInventory) == false && memberInventory)
 					{
 						countCanFit += memberInventory.CanAddItem(item);
 					}
