@@ -271,7 +271,7 @@ namespace Game
 							* (DataObject.IsNullOrEmpty(GameState.Instance.CurrentMap)
 								? 1
 								: GameState.Instance.CurrentMap.ExpectedPlayerLevel);
-						if (GameState.Instance.CurrentMap.IsWorldMap() && OverrideXPLevel > 0)
+						if (!DataObject.IsNullOrEmpty(GameState.Instance.CurrentMap) && GameState.Instance.CurrentMap.IsWorldMap() && OverrideXPLevel > 0)
 						{
 							xp = ExperienceTable.GameData.MapMarkerDiscoveryExperience * OverrideXPLevel;
 						}
