@@ -156,6 +156,8 @@ namespace Game
 
         private static bool IsSpellcaster(Faction target)
         {
+            if (target.CharacterStats == null)
+                return false;
             var allClassData = target.CharacterStats.GetAllClassLevelData();
             foreach (var c in allClassData)
             {
@@ -478,7 +480,7 @@ namespace Game
         private static bool IsStunned(Faction target)
         {
             CharacterStats characterStats = target.CharacterStats;
-            return characterStats.StatusEffectManager.HasStatusEffectByType(StatusEffectType.Stunned);
+            return characterStats != null && characterStats.StatusEffectManager.HasStatusEffectByType(StatusEffectType.Stunned);
         }
         #endregion
 
@@ -564,7 +566,7 @@ namespace Game
         static List<GameObject> s_aoeTargets = new List<GameObject>();
         private static int? GetNumberOfTargetsInAOE(Faction target)
         {
-            if (ActionComponent == null)
+            if (ActionComponent == null || ActionComponent.Ability == null || ActionComponent.Ability.Attack == null)
                 return null;
             AttackAOEGameData attaackAOE = ActionComponent.Ability.Attack.GetAttackAOEGameData();
             if (attaackAOE == null)
@@ -667,6 +669,8 @@ namespace Game
         private static float? GetArmorRating(Faction target)
         {
             CharacterStats stats = target.CharacterStats;
+            if (stats == null)
+                return null;
             return stats.CalculateArmorRating(m_damageType, null);
         }
         #endregion
@@ -688,6 +692,8 @@ namespace Game
         private static float? GetDefense(Faction target)
         {
             CharacterStats stats = target.CharacterStats;
+            if (stats == null)
+                return null;
             return stats.CalculateDefense(m_defenseType);
         }
         #endregion
@@ -706,6 +712,8 @@ namespace Game
 
         private static float? GetNumberOfEngagers(Faction target)
         {
+            if (target.AIController == null)
+                return null;
             int count = target.AIController.EngagedBy.Count;
             if (AttackingAIController.IsEngaging(target.AIController))
                 --count;
@@ -727,6 +735,8 @@ namespace Game
 
         private static float? GetNumberOfThreats(Faction target)
         {
+            if (target.AIController == null)
+                return null;
             int count = target.AIController.ThreatenedBy.Count;
             if (AttackingAIController.IsThreatening(target.AIController))
                 --count;
@@ -748,6 +758,8 @@ namespace Game
 
         private static float? GetClassSpeed(Faction target)
         {
+            if (target.CharacterStats == null)
+                return null;
             float found = 0;
             int count = 0;
             foreach (var c in target.CharacterStats.GetAllClassLevelData())
@@ -779,6 +791,8 @@ namespace Game
 
         private static float? GetStatusEffectTargetPreferenceCount(Faction target)
         {
+            if (target.CharacterStats == null)
+                return null;
             StatusEffectManager stats = target.CharacterStats.StatusEffectManager;
             
             if (m_statusEffectTargetPreferenceType == StatusEffectTargetPreferenceType.Hostile)
