@@ -128,9 +128,12 @@ namespace Game
 
         public virtual void SaveJson(StringBuilder writer)
         {
+            writer.Append("\"startTime\":{");
             m_persistentQuestTimestamps.startTime.PreSave();
             m_persistentQuestTimestamps.startTime.SaveJson(writer);
+            writer.Append('}');
             PersistentUtils.WriteJsonComma(writer);
+            writer.Append("\"objectiveTimestamps\":[");
             if (m_persistentQuestTimestamps.objectiveTimestamps != null)
             {
                 for (int i = 0; i < m_persistentQuestTimestamps.objectiveTimestamps.Length; ++i)
@@ -140,12 +143,16 @@ namespace Game
                         PersistentUtils.WriteJsonComma(writer);
                     }
 
+                    writer.Append('{');
                     m_persistentQuestTimestamps.objectiveTimestamps[i].PreSave();
                     m_persistentQuestTimestamps.objectiveTimestamps[i].SaveJson(writer);
+                    writer.Append('}');
                 }
             }
             
+            writer.Append(']');
             PersistentUtils.WriteJsonComma(writer);
+            writer.Append("\"addendumTimestamps\":[");
             if (m_persistentQuestTimestamps.addendumTimestamps != null)
             {
                 for (int i = 0; i < m_persistentQuestTimestamps.addendumTimestamps.Length; ++i)
@@ -155,10 +162,13 @@ namespace Game
                         PersistentUtils.WriteJsonComma(writer);
                     }
 
+                    writer.Append('{');
                     m_persistentQuestTimestamps.addendumTimestamps[i].PreSave();
                     m_persistentQuestTimestamps.addendumTimestamps[i].SaveJson(writer);
+                    writer.Append('}');
                 }
             }
+            writer.Append(']');
         }
 
         public virtual void Load(BinaryReader reader, int version)
