@@ -22,7 +22,7 @@ namespace Game
                 return;
             }
 
-            ConversationManager.Instance.StartConversation(Conversation.ID, 0, Owner, false);
+            ConversationManager.Instance.StartConversation(Conversation.ID, Node, Owner, false);
             ++m_triggeredCount;
         }
     }
