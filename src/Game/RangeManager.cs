@@ -421,11 +421,12 @@ namespace Game
 
             if (li)
             {
-                Vector3 min = li.m_backgroundQuadOrigin - (li.m_backgroundQuadAxisY * li.m_backgroundQuadHeight)/2 + (li.m_backgroundQuadAxisX * li.m_backgroundQuadWidth)/2;
-                Vector3 max = min + (li.m_backgroundQuadAxisY * li.m_backgroundQuadHeight * 2);
+                // The quad spans origin + a * width * AxisX + b * height * AxisY for a, b in [0, 1].
+                Vector3 axisX = li.m_backgroundQuadAxisX * li.m_backgroundQuadWidth;
+                Vector3 axisY = li.m_backgroundQuadAxisY * li.m_backgroundQuadHeight;
 
-                m_sceneMin = max.x; // the quad is built left to right, but based on position. It's oriented for Blender
-                m_sceneMax = min.x;
+                m_sceneMin = li.m_backgroundQuadOrigin.x + Mathf.Min(0f, axisX.x) + Mathf.Min(0f, axisY.x);
+                m_sceneMax = li.m_backgroundQuadOrigin.x + Mathf.Max(0f, axisX.x) + Mathf.Max(0f, axisY.x);
 
                 m_sceneMin = RoundDown(m_sceneMin, IntervalSlice);
                 m_sceneMax = RoundUp(m_sceneMax, IntervalSlice);
