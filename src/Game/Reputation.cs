@@ -363,7 +363,11 @@ namespace Game {
         }
 
         public Reputation Clone() {
-            return ( Reputation )MemberwiseClone();
+            Reputation clone = ( Reputation )MemberwiseClone();
+            clone.m_persistentReputation = new PersistentData();
+            clone.m_persistentReputation.Positive = m_persistentReputation.Positive;
+            clone.m_persistentReputation.Negative = m_persistentReputation.Negative;
+            return clone;
         }
     }
 }
