@@ -345,8 +345,7 @@ namespace Game
         /// </summary>
         public bool AddReputation(FactionGameData id, Axis axis, ChangeStrengthGameData strength)
         {
-            AddReputation(GetReputation(id), axis, strength);
-            return true;
+            return AddReputation(GetReputation(id), axis, strength);
         }
 
         /// <summary>
