@@ -1265,8 +1265,9 @@ namespace Game
 
 					OnGameDataReloaded.Trigger( filename );
 				}
-				catch
+				catch ( Exception e )
 				{
+					Debug.LogException( e );
 				}
 			}
 		}
@@ -1282,8 +1283,9 @@ namespace Game
 				{
 					s_conversationDataManager.ReloadConversationBundle( filename );
 				}
-				catch
+				catch ( Exception e )
 				{
+					Debug.LogException( e );
 				}
 			}
 		}
@@ -1301,8 +1303,9 @@ namespace Game
 
 					s_questDataManager.OverrideQuestObjects( bundle.DataObjects );
 				}
-				catch
+				catch ( Exception e )
 				{
+					Debug.LogException( e );
 				}
 			}
 		}
@@ -1322,8 +1325,9 @@ namespace Game
 					s_globalScriptDataManager.AddGlobalExpressionData( bundle.GlobalExpressions );
 					s_globalScriptDataManager.AddGlobalPreferenceData( bundle.GlobalPreferences );
 				}
-				catch
+				catch ( Exception e )
 				{
+					Debug.LogException( e );
 				}
 			}
 		}
