@@ -30,6 +30,8 @@ namespace Game
         {
             base.OnyxDestroy();
 
+            GameState.OnLevelLoaded.Unsubscribe(OnLevelLoaded);
+
             DiscordRpc.ClearPresence();
             DiscordRpc.Shutdown();
 
