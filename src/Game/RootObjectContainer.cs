@@ -535,7 +535,10 @@ namespace Game
 						s_currentLocalSceneRootObjectContainerInstance = null;
 					}
 
-					s_localSceneRootDictionary.Remove( SceneName.ToLowerInvariant() );
+					RootObjectContainer registered = null;
+					if ( s_localSceneRootDictionary.TryGetValue( SceneName.ToLowerInvariant(), out registered ) && registered == this ) {
+						s_localSceneRootDictionary.Remove( SceneName.ToLowerInvariant() );
+					}
 					SceneName = string.Empty;
 					break;
 				}
