@@ -80,14 +80,14 @@ namespace Game
                     break;
 
                 case TimeUnit.HourHalfDay:
-                    // Hour units divide by a fixed 3600 seconds, not by SecondsPerMinute and
+                    // Hour units divide by the seconds in one hour, from SecondsPerMinute and
                     // MinutesPerHour.
-                    time = seconds / 3600;
+                    time = seconds / (SingletonBehavior< WorldTime >.Instance.SecondsPerMinute * SingletonBehavior< WorldTime >.Instance.MinutesPerHour);
                     partsPerWhole = SingletonBehavior<WorldTime>.Instance.HoursPerDay / 2;
                     break;
 
                 case TimeUnit.HourFullDay:
-                    time = seconds / 3600;
+                    time = seconds / (SingletonBehavior< WorldTime >.Instance.SecondsPerMinute * SingletonBehavior< WorldTime >.Instance.MinutesPerHour);
                     partsPerWhole = SingletonBehavior<WorldTime>.Instance.HoursPerDay;
                     break;
 
