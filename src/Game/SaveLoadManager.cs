@@ -920,6 +920,7 @@ namespace Game
                     Thread.Sleep(10);
                 }
                 s_cachingThread = null;
+                s_abortThreadSignaled = false;
             }
         }
 
@@ -948,7 +949,7 @@ namespace Game
         /// </summary>
         public static void CacheSaveGameMetadata()
         {
-            if (s_cachedSaveMetadataLoaded)
+            if (s_cachedSaveMetadataLoaded || (s_cachingThread != null && s_cachingThread.IsAlive))
             {
                 return;
             }
