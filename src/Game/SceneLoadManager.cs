@@ -770,7 +770,7 @@ namespace Game
 
         public void HaltSceneStreaming(bool halt)
         {
-            m_haltSceneStreaming = false;
+            m_haltSceneStreaming = halt;
         }
 
         public string GetSceneLoadDebugString()
@@ -943,29 +943,29 @@ namespace Game
 
         public IEnumerator SetInitialOnyxBehaviorValuesForGameObjectRoutine(GameObject gameObject, RootObjectContainer rootObjectContainer = null)
         {
-            s_onyxBehaviorComponents.Clear();
-            gameObject.GetComponents<OnyxBehavior>(s_onyxBehaviorComponents);
+            List<OnyxBehavior> onyxBehaviorComponents = new List<OnyxBehavior>();
+            gameObject.GetComponents<OnyxBehavior>(onyxBehaviorComponents);
             yield return null;
 
             //Ensures the proper components get initialized in theorder that they should be initialized in
-            s_onyxBehaviorComponents.Sort(ScriptExecutionOrder.Instance);
+            onyxBehaviorComponents.Sort(ScriptExecutionOrder.Instance);
 
-            for (int i = 0; i < s_onyxBehaviorComponents.Count; ++i)
+            for (int i = 0; i < onyxBehaviorComponents.Count; ++i)
             {
-                s_onyxBehaviorComponents[i].EnsureDefaultValuesSet();
+                onyxBehaviorComponents[i].EnsureDefaultValuesSet();
 
                 if (rootObjectContainer != null)
                 {
                     LoadedScene scene = GetLoadedSceneForRootObjectContainer(rootObjectContainer);
                     if (scene != null)
                     {
-                        scene.RegisterInitializedOnyxBehavior(s_onyxBehaviorComponents[i]);
+                        scene.RegisterInitializedOnyxBehavior(onyxBehaviorComponents[i]);
                     }
                 }
                 yield return null;
             }
 
-            s_onyxBehaviorComponents.Clear();
+            onyxBehaviorComponents.Clear();
         }
 
         private void SetupStartingScenes()
@@ -1280,6 +1280,7 @@ namespace Game
                 }
                 else if (sceneToActivate.CurrentLoadState == SceneLoadState.Active)
                 {
+                    ClearAsyncCoroutine();
                     yield break;
                 }
 
