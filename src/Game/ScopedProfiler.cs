@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Game
 {
-	public class ScopedProfiler
+	public class ScopedProfiler : System.IDisposable
 	{
 		public ScopedProfiler(string label)
 		{
@@ -11,7 +11,7 @@ namespace Game
 #endif
 		}
 
-		~ScopedProfiler()
+		public void Dispose()
 		{
 #if UNITY_EDITOR
 			Profiler.EndSample();
