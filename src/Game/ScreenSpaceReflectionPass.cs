@@ -158,6 +158,8 @@ namespace Game
 			}
 
 			ResourceManager.SetGlobalShaderTexture("Ceto_OEI_SSRTexture", m_ssrTexture);
+
+			UnityEngine.Graphics.Blit(source, destination);
 		}
 
 		private void BlurGlossy(RenderTexture source)
@@ -259,6 +261,13 @@ namespace Game
 			if (Instance == this)
 				Instance = null;
 
+			ReleaseTexture(m_ssrTexture);
+			if (m_glossy != null)
+			{
+				ReleaseTexture(m_glossy[0]);
+				ReleaseTexture(m_glossy[1]);
+			}
+
 			ComponentUtils.NullOutObjectReferences(this);
 		}
 
@@ -301,6 +310,14 @@ namespace Game
 			// Recorded last, so the size check stops triggering only after all the targets exist.
 			m_screenWidth = screenWidth;
 			m_screenHeight = screenHeight;
+		}
+
+		private static void ReleaseTexture(RenderTexture rt)
+		{
+			if (rt == null)
+				return;
+			rt.Release();
+			Destroy(rt);
 		}
 
 		private RenderTexture CreateGlossyRenderTexture(int size)
