@@ -60,7 +60,7 @@ namespace Game
                 }
                 else if (fullName[i] == '(' || i == (fullName.Length - 1))
                 {
-                    return fullName.Substring(startIndex, i - startIndex);
+                    return fullName.Substring(startIndex, (fullName[i] == '(' ? i : i + 1) - startIndex);
                 }
             }
             return fullName;
