@@ -171,7 +171,7 @@ namespace Game
 
 		/// <summary>
 		/// Defaults the user to the player character if Use set no one. OnTriggered runs before the
-		/// player is registered as the special User instance, and OnUsed runs after, so only OnUsed
+		/// user is registered as the special User instance, and OnUsed runs after, so only OnUsed
 		/// scripts can refer to that user.
 		/// </summary>
 		protected override bool NotifyAllUsersPresent()
@@ -186,7 +186,7 @@ namespace Game
 			if (scriptEvent)
 			{
 				scriptEvent.ExecuteScript(ScriptEvent.ScriptEvents.OnTriggered);
-				Game.SpecialCharacterInstanceID.Add(GameState.PlayerCharacter.gameObject, SpecialCharacterInstanceID.SpecialCharacterInstance.User);
+				Game.SpecialCharacterInstanceID.Add(GameState.LastPersonToUseScriptedInteraction, SpecialCharacterInstanceID.SpecialCharacterInstance.User);
 				scriptEvent.ExecuteScript(ScriptEvent.ScriptEvents.OnUsed);
 			}
 
