@@ -257,6 +257,10 @@ namespace Game
 		
 		void ApplyTints()
 		{
+			if (m_model == null)
+			{
+				return;
+			}
 			Renderer[] renderers = m_model.GetComponentsInChildren<Renderer>();
 			foreach (Renderer renderer in renderers)
 			{
@@ -427,6 +431,7 @@ namespace Game
 						GameObject triumphModel = ResourceManager.LoadAsset(triumph.Prefab, AssetBundleHint.Ships, true, RootObjectContainer.ContainerType.LocalScene) as GameObject;
 						if (triumphModel == null)
 						{
+							++i;
 							continue;
 						}
 						triumphModel.layer = LayerUtility.DynamicsLayerIndex;
