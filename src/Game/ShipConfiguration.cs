@@ -1601,7 +1601,7 @@ namespace Game
 		/// </summary>
 		public int GetTotalJobRanks( ShipCrewJobType jobType, ShipState shipState = null )
 		{
-			ShipCrewMember[] crew = CrewLayout.GetCrewInJob( jobType );
+			ShipCrewMember[] crew = GetCrewLayout( shipState ).GetCrewInJob( jobType );
 			int totalRank = 0;
 			if ( crew != null )
 			{
