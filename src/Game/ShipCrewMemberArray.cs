@@ -104,14 +104,16 @@ namespace Game
     {
       if (m_persistentShipCrewMemberArray.CrewMembers != null)
       {
+        bool written = false;
         for (int i = 0; i < m_persistentShipCrewMemberArray.CrewMembers.Length; ++i)
         {
-          if (i != 0)
-          {
-            PersistentUtils.WriteJsonComma(writer);
-          }
           if (m_persistentShipCrewMemberArray.CrewMembers[i] != null)
           {
+            if (written)
+            {
+              PersistentUtils.WriteJsonComma(writer);
+            }
+            written = true;
             PersistentUtils.WriteJsonGuid(writer, "Type", m_persistentShipCrewMemberArray.CrewMembers[i].GetTypeID());
             m_persistentShipCrewMemberArray.CrewMembers[i].PreSave();
             m_persistentShipCrewMemberArray.CrewMembers[i].SaveJson(writer);
@@ -176,7 +178,7 @@ namespace Game
 
     public override int GetHashCode()
     {
-      return CrewMembers.GetHashCode();
+      return CrewMembers == null ? 0 : CrewMembers.GetHashCode();
     }
 
     public static bool operator ==(ShipCrewMemberArray a, ShipCrewMemberArray b)
