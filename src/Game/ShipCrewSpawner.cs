@@ -116,7 +116,7 @@ namespace Game
 
 					// Update team to be OverrideTeam (if there is one).
 					Faction faction = m_spawnedObject.GetComponent<Faction>();
-					if (faction)
+					if (faction && !DataReference.IsNullOrEmpty(OverrideTeam))
 					{
 						faction.CurrentTeam = OverrideTeam.Data;
 					}
