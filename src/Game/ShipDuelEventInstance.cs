@@ -41,6 +41,7 @@ namespace Game
 			Progress = other.Progress;
 
 			NextTickTime = other.NextTickTime;
+			OverboardCrewMember = other.OverboardCrewMember;
 
 			if(other.CrewAssigned != null)
 			{
