@@ -1821,7 +1821,7 @@ namespace Game
 		{
 			Onyx.SingletonBehavior<Onyx.GlobalAudioManager>.Instance.SetParameter("ship_duel_event_perspective", (float)participant);
 			Onyx.SingletonBehavior<Onyx.GlobalAudioManager>.Instance.SetParameter("ship_duel_event_actor_ship_type", this.GetShipConfiguration(participant).ShipData.RTPCValue);
-			Onyx.SingletonBehavior<Onyx.GlobalAudioManager>.Instance.SetParameter("ship_duel_event_other_ship_type", this.GetShipConfiguration(participant).ShipData.RTPCValue);
+			Onyx.SingletonBehavior<Onyx.GlobalAudioManager>.Instance.SetParameter("ship_duel_event_other_ship_type", this.GetShipConfiguration(CurrentState.FlattenParticipant(participant) == ShipDuelParticipant.Player ? ShipDuelParticipant.Opponent : ShipDuelParticipant.Player).ShipData.RTPCValue);
 			Onyx.SingletonBehavior<Onyx.GlobalAudioManager>.Instance.PlayEvent(eventName, delay, ignorePause);
 		}
 		
