@@ -418,7 +418,7 @@ namespace Game {
 
             if (Opponent.IsDead) {
                 // Evaluation is bad for the player if the opponent dies.
-                evaluation = -globalWeights.SelfDeathWeight * opponentWeights.SelfDeathWeight;
+                evaluation -= globalWeights.SelfDeathWeight * opponentWeights.SelfDeathWeight;
             } else {
                 // Evaluation is bad for the player if opponent's hull is full.
                 evaluation += Opponent.GetHullHealthRatio() * globalWeights.SelfHullDamageWeight * opponentWeights.SelfHullDamageWeight;
