@@ -42,7 +42,7 @@ namespace Game
 
 		public override bool Equals( object obj )
 		{
-			return State.Equals(obj);
+			return obj is ShipGameTreeNode && State.Equals(((ShipGameTreeNode)obj).State);
 		}
 	}
 }
