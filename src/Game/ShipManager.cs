@@ -168,6 +168,7 @@ namespace Game
       PersistentUtils.WriteJsonComma(writer);
 
       // Save the current ship supplies.
+      PersistentUtils.WriteJsonArrayBegin(writer, "CurrentSupplies");
       if (CurrentSupplies != null)
       {
         for (int i = 0; i < CurrentSupplies.Length; ++i)
@@ -178,10 +179,12 @@ namespace Game
           PersistentUtils.WriteJsonArrayValue(writer, CurrentSupplies[i].ToString());
         }
       }
+      PersistentUtils.WriteJsonArrayEnd(writer);
 
       PersistentUtils.WriteJsonComma(writer);
 
       // Save the spare ship supplies.
+      PersistentUtils.WriteJsonArrayBegin(writer, "SpareSupplies");
       if (SpareSupplies != null)
       {
         for (int i = 0; i < SpareSupplies.Length; ++i)
@@ -192,6 +195,7 @@ namespace Game
           PersistentUtils.WriteJsonArrayValue(writer, SpareSupplies[i].ToString());
         }
       }
+      PersistentUtils.WriteJsonArrayEnd(writer);
 
       PersistentUtils.WriteJsonComma(writer);
       PersistentUtils.WriteJsonFloat(writer, "RepairUnitTimeRemaining", RepairUnitTimeRemaining);
@@ -735,7 +739,7 @@ namespace Game
     public bool PlayerShipNeedsRepair()
     {
       ShipConfiguration shipConfig;
-      if (!m_ships.TryGetValue(ActiveShipType, out shipConfig))
+      if (ActiveShipType == null || !m_ships.TryGetValue(ActiveShipType, out shipConfig))
         return false;
 
       return shipConfig.NeedsRepair;
