@@ -20,7 +20,17 @@ namespace Game
 		{
 			base.OnyxEnable();
 			gameObject.layer = LayerUtility.DynamicsNoShadowLayerIndex;
+			GameState.Option.OnMultiSamplesChanged -= OnMultiSamplesChanged;
 			GameState.Option.OnMultiSamplesChanged += OnMultiSamplesChanged;
+			if (m_shipConfig != null)
+			{
+				m_shipConfig.OnShipNameChanged.Unsubscribe(OnShipNameChanged);
+				m_shipConfig.OnColorChanged.Unsubscribe(OnColorChanged);
+				m_shipConfig.OnDisplayShipNameChanged.Unsubscribe(OnDisplayShipNameChanged);
+				m_shipConfig.OnShipNameChanged.Subscribe(OnShipNameChanged);
+				m_shipConfig.OnColorChanged.Subscribe(OnColorChanged);
+				m_shipConfig.OnDisplayShipNameChanged.Subscribe(OnDisplayShipNameChanged);
+			}
 			RefreshNameVisibility();
 		}
 
@@ -62,6 +72,7 @@ namespace Game
 		{
 			if (m_namePlateRenderTexture != null && m_namePlateRenderTexture.IsCreated() )
 			{
+				m_namePlateRenderTexture.Release();
 				m_namePlateRenderTexture.antiAliasing = value;
 			}
 		}
