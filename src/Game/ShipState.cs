@@ -446,7 +446,7 @@ namespace Game
                 }
                 foreach (ShipDuelEventInstance other2 in other.m_shipEvents)
                 {
-                    ShipDuelEventInstance item = other2.Clone(other);
+                    ShipDuelEventInstance item = other2.Clone(this);
                     this.m_shipEvents.Add(item); 
                 }
             }
