@@ -278,7 +278,7 @@ namespace Game
 			
 			if (!Activated || TacticalModeManager.IsInTacticalCombat())
 			{
-				bool passesPrereqs = false;
+				bool passesPrereqs = true;
 				bool passesDistance = false;
 
 
@@ -329,7 +329,7 @@ namespace Game
 		private void OnTurnStart(AIController sender)
 		{
             // Destroyed sigils don't fire.
-			if (this.Destroyed)
+			if (this.Destroyed || !this.Activated)
 			{
 				return;
 			}
