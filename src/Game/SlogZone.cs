@@ -129,7 +129,7 @@ namespace Game
         private void OnTriggerEnter( Collider other )
         {
             var mover = other.GetComponent<Mover>();
-            if (mover)
+            if (mover && !m_moversInside.ContainsKey(mover))
             {
                 var slogger = new Slogger();
                 if (mover.WillPlayEffectInSlog)
