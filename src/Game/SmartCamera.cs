@@ -640,7 +640,15 @@ namespace Game
             else
             {
                 int objHash = obj.GetHashCode();
-                if(!m_delayedRemoveObjectHashes.Contains(objHash))
+                bool alreadyQueued = false;
+                for (int i = 0; i < m_delayedRemoveObjectHashes.Count; ++i)
+                {
+                    if (m_delayedRemoveObjectHashes[i] == objHash && m_delayedRemoveObjectTypes[i] == targetType)
+                    {
+                        alreadyQueued = true;
+                    }
+                }
+                if(!alreadyQueued)
                 {
                     m_delayedRemoveObjectHashes.Add(objHash);
                     m_delayedRemoveObjectTimers.Add(cooldown);
@@ -1169,7 +1177,7 @@ namespace Game
         {
             if (DisableFollowOnCameraPan)
             {
-                m_followActive = false;
+                CancelFollow();
             }
             m_preventTrackingTimer = PanDisableTime;
             m_timeToUseStrongSpring = 0.0f;
@@ -1189,7 +1197,12 @@ namespace Game
         {
             if(EnableFollowOnPartyMoveCommand)
             {
+                bool oldVal = m_followActive;
                 m_followActive = true;
+                if (oldVal != m_followActive)
+                {
+                    OnFollowActiveChanged.Trigger(m_followActive);
+                }
             }
             
 
