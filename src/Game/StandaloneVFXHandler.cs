@@ -48,7 +48,7 @@ namespace Game
 				{
 					int randomIndex = OEIRandom.Index(Effects);
 
-					while (Effects[randomIndex] == m_lastEffect)
+					while (Effects[randomIndex] == m_lastEffect && Effects.Any(e => e != m_lastEffect))
 					{
 						randomIndex = OEIRandom.Index(Effects);
 					}
@@ -68,6 +68,7 @@ namespace Game
 		void Start()
 		{
 			m_errorFree = CheckForErrors();
+			m_timer = UseInterval ? Interval : OEIRandom.RangeInclusive(RandomInterval.x, RandomInterval.y);
 
 			// Only fire off on start if the we are error free and the flag is true
 			if (m_errorFree && RunOnStart)
