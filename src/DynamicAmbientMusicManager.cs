@@ -57,7 +57,7 @@ public class AmbientMusicState : IDynamicMusicState
 
     public override int GetHashCode()
     {
-        return Category.GetHashCode() ^ ID.GetHashCode();
+        return Category.GetHashCode() ^ StringComparer.OrdinalIgnoreCase.GetHashCode(ID);
     }
 
     public override string ToString()
