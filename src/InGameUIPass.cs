@@ -41,6 +41,12 @@ public class InGameUIPass : MonoBehaviour {
         m_applyUIMat.SetVectorArray(m_KernelTapId, initialTaps);
     }
 
+    void OnDestroy() {
+
+        if (m_gaussianBlurMat != null) Destroy(m_gaussianBlurMat);
+        if (m_applyUIMat != null) Destroy(m_applyUIMat);
+    }
+
     void OnPreRender() {
 
         m_camera.targetTexture = null;
