@@ -30,7 +30,7 @@ namespace Game.UI
 			if (activeClass != null)
 			{
 				var progression = ProgressionTableManagerGameData.Instance.GetClassProgressionTable(activeClass);
-				if (!progression.IsNullOrEmpty())
+				if (!progression.IsNullOrEmpty() && progression.AbilityPointUnlocks != null)
 				{
 					for (int i = 0; i < progression.AbilityPointUnlocks.Length; i++)
 					{
