@@ -243,9 +243,12 @@ namespace Game.GameData
                 lineComponents.Add(GuiStringTable.GetText(GuiDisplayString.RANGED));
             }
 
-            foreach (GuiDatabaseString guiDbString in displayStyle.IntrinsicAttackFilters)
+            if (displayStyle.IntrinsicAttackFilters != null)
             {
-                lineComponents.Add(guiDbString.GetString());
+                foreach (GuiDatabaseString guiDbString in displayStyle.IntrinsicAttackFilters)
+                {
+                    lineComponents.Add(guiDbString.GetString());
+                }
             }
 
             if (!DataObject.IsNullOrEmpty(this.ClassType))
