@@ -179,4 +179,9 @@ public class MainPass : MonoBehaviour {
         m_camera.targetTexture = null;
     }
 
+    void OnDestroy() {
+
+        if (m_aoMtl != null) Destroy(m_aoMtl);
+    }
+
 }
