@@ -307,7 +307,7 @@ namespace Game
                 File.Delete(history.FileName);
             }
 
-            string newFileName = GetSafeFileName(history.Name) + LegacyGameHistoryFileExtention;
+            string newFileName = string.Join("_", history.Name.Split(Path.GetInvalidFileNameChars())) + LegacyGameHistoryFileExtention;
             history.FileName = FileUtility.CombinePath(LegacyGameHistorySaveFolder, newFileName);
 
             // Appends _1, _2 and so on until the path is free, changing Name as well. For example,
@@ -319,25 +319,11 @@ namespace Game
             {
                 i++;
                 history.Name = oldName + "_" + i;
-                newFileName = GetSafeFileName(history.Name) + LegacyGameHistoryFileExtention;
+                newFileName = string.Join("_", history.Name.Split(Path.GetInvalidFileNameChars())) + LegacyGameHistoryFileExtention;
                 history.FileName = FileUtility.CombinePath(LegacyGameHistorySaveFolder, newFileName);
             }
 
             SaveLoadManager.SaveAllPersistentDataForStructure(history, history.FileName);
-        }
-
-        private static string GetSafeFileName(string name)
-        {
-            char[] invalid = Path.GetInvalidFileNameChars();
-            char[] chars = name.ToCharArray();
-            for (int c = 0; c < chars.Length; ++c)
-            {
-                if (Array.IndexOf(invalid, chars[c]) >= 0 || chars[c] == Path.DirectorySeparatorChar || chars[c] == Path.AltDirectorySeparatorChar)
-                {
-                    chars[c] = '_';
-                }
-            }
-            return new string(chars);
         }
 
         /// <summary>
