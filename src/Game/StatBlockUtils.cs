@@ -165,10 +165,6 @@ namespace Game
                         primary = !firstForSecondary.ConsiderSecondary;
                         bool hostile = group.Any<StringEffect>(effect => effect.Hostile);
                         string effectText = TextUtils.FuncJoin<StringEffect>(ae => ae.ToString(), group, comma);
-                        if (hasPrevious)
-                        {
-                            groupBuilder.Append(GuiStringTable.Comma());
-                        }
                         DefenseType defenseType = DefenseType.None;
                         if (primary && (key.OverrideDefenseType != DefenseType.None))
                         {
