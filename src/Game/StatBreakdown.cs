@@ -357,7 +357,7 @@ namespace Game
         {
             StringBuilder builder = new StringBuilder();
 
-            Range1D total = m_baseValue;
+            Range1D total = m_baseValue * this.HiddenMultiplier;
 
             if (m_hasBaseValue)
             {
@@ -526,7 +526,9 @@ namespace Game
 
         public Range1D CalculateValue()
         {
-            Range1D value = m_baseValue;
+            Range1D value = m_baseValue * this.HiddenMultiplier;
+            value += GetAdditiveBonus(AdditiveStage.AddBaseValue);
+            value *= GetMultiplier(MultiplyStage.MultiplyBaseValue);
             value += GetAdditiveBonus(AdditiveStage.AddPreMultiply);
             value *= GetMultiplier(MultiplyStage.Multiply);
             value += GetAdditiveBonus(AdditiveStage.Add);
