@@ -161,7 +161,9 @@ namespace Game
 			{
 				// If the origin is not null then we will ensure the same prefab it came from is the same before combining
 				if ( !DataObject.IsNullOrEmpty( statusEffect.CachedGameDataOrigin ) &&
-					 myStatusEffect.CachedDisplayNameOrigin == statusEffect.CachedDisplayNameOrigin )
+					 myStatusEffect.CachedGameDataOrigin == statusEffect.CachedGameDataOrigin &&
+					 myStatusEffect.CachedDisplayNameOrigin == statusEffect.CachedDisplayNameOrigin &&
+					 myStatusEffect.BundleId == statusEffect.BundleId )
 				{
 					return true;
 				}
