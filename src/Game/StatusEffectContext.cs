@@ -149,6 +149,11 @@ namespace Game
 			// Inject attack filter into stat calculation
 			queryParams.FilterAttack = attack;
 
+			if( IgnoreStatusEffectStatModification )
+			{
+				return value;
+			}
+
 			// Continue with regular calculation
 			TryRebuildAllSourcesList();
 
