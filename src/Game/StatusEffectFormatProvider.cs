@@ -109,7 +109,7 @@ namespace Game
 
             if (specifier.EqualOrdinal("percent", true))
             {
-                return TextUtils.RatioAsPercent(value);
+                return TextUtils.RatioAsPercent(formatMultiplier * value);
             }
 
             if (specifier.EqualOrdinal("bonuspercentbonus", true))
@@ -166,7 +166,7 @@ namespace Game
 
             if (specifier.EqualOrdinal("damageproc", true))
             {
-                return TextUtils.MultiplierAsPercentBonus(1f + value);
+                return TextUtils.MultiplierAsPercentBonus(1f + formatMultiplier * value);
             }
 
             if (String.IsNullOrEmpty(specifier))
