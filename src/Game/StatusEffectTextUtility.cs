@@ -103,7 +103,7 @@ namespace Game
                 float effectDuration;
                 if (showDefaultTimeRemaining)
                 {
-                    effectDuration = effect.BaseDuration;
+                    effectDuration = effect.GetDurationLeft (formatProvider.EffectFormatProvider.Origin);
                 }
                 else
                 {
