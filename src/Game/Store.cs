@@ -676,7 +676,12 @@ namespace Game
             CheckInventory(PrimaryInventory);
             for (int i = 0; i < AdditionalInventories.Count; i++)
             {
-                CheckInventory(Scripts.GetComponentByGuid<BaseInventory>(AdditionalInventories[i]));
+                // A missing inventory is skipped here; NotifyOpenedInUI logs it afterwards.
+                BaseInventory additionalInventory = Scripts.GetComponentByGuid<BaseInventory>(AdditionalInventories[i]);
+                if (additionalInventory != null)
+                {
+                    CheckInventory(additionalInventory);
+                }
             }
         }
 
