@@ -133,6 +133,7 @@ namespace Game
 			// We set the cullingMask to 0 so it never renders anything
 			//-------------------------------------------------------------------------------------
 			m_camera.cullingMask = 0;
+			m_camera.enabled = false;
 			
 			// Move us into the background layer
 			gameObject.layer = LayerUtility.BackgroundLayerIndex;
