@@ -51,7 +51,7 @@ namespace Game.TacticalMode
 		{
 			AttackState = attackState;
 			CastIntroState castIntro = attackState as CastIntroState;
-			if ( IsSurpriseRound )
+			if ( !IsSurpriseRound )
 			{
 				if ( castIntro != null)
 				{
