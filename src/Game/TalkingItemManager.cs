@@ -338,11 +338,15 @@ namespace Game
                         {
                             // not found, create it anew
                             equip.TalkingItem = AddTalkingItem( equip, gameData );
-                            equip.TalkingItem.Item = equip;
+                            if( equip.TalkingItem != null )
+                                equip.TalkingItem.Item = equip;
                             continue;
                         }
                     }
                 }
+
+                if( itemObject == null )
+                    continue;
 
                 // readd our talking item to our list.
                 TalkingItems.Add( equip, itemObject );
