@@ -291,8 +291,7 @@ namespace Game
 			string openTag = "[url=";
 			string closeTag = "[/url]";
 
-			// Only the opening tag is matched case-insensitively; the search for the closing tag
-			// uses the default case-sensitive comparison.
+			// Both the opening and the closing tag are matched case-insensitively.
 			for (
 				int foundTagOpenIdx = text.IndexOf(openTag, StringComparison.InvariantCultureIgnoreCase);
 				foundTagOpenIdx >= 0;
@@ -308,7 +307,7 @@ namespace Game
 				// there to the next "[/url]". So "See [url=abc]Read[/url]." gives url abc and text
 				// Read, and becomes See <link="abc">Read</link>.
 				string url = text.Substring(innerOpenStartRaw, innerOpenStart - innerOpenStartRaw);
-				int innerCloseStart = text.IndexOf(closeTag, innerOpenStart);
+				int innerCloseStart = text.IndexOf(closeTag, innerOpenStart, StringComparison.InvariantCultureIgnoreCase);
 				string innerText = text.Substring(innerOpenStart + 1, innerCloseStart - innerOpenStart - 1);
 
 				// LinkProtocol.None adds no prefix, so the url is only symbol-stripped and
