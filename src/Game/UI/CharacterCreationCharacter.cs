@@ -294,6 +294,7 @@ namespace Game.UI {
 			copy.HairColor2 = HairColor2;
 			copy.MajorColor = MajorColor;
 			copy.MinorColor = MinorColor;
+			copy.EyeColor = EyeColor;
 
 			copy.CharacterPortraitSmallPath = CharacterPortraitSmallPath;
 
@@ -540,7 +541,7 @@ namespace Game.UI {
 
 		public void SetDefaultAppearance(SubraceGameData subrace, Gender gender) {
 			if (DataObject.IsNullOrEmpty(subrace)) {
-				SetDefaultAppearance(UISingletonHudWindow<UICharacterCreationManager>.Instance.GetLastPickedSubraceForRace(Race), (Gender)Gender);
+				SetDefaultAppearance(UISingletonHudWindow<UICharacterCreationManager>.Instance.GetLastPickedSubraceForRace(Race), gender);
 				return;
 			}
 
@@ -561,7 +562,7 @@ namespace Game.UI {
 				SkinColor = UIColorPairSelector.GetRandomColor(CharacterColorType.Skin, subrace);
 				SkinColor2 = UIColorPairSelector.GetRandomColor(CharacterColorType.Skin2, subrace);
 				HairColor = UIColorPairSelector.GetRandomColor(CharacterColorType.Hair, subrace);
-				HairColor2 = UIColorPairSelector.GetRandomColor(CharacterColorType.Hair, subrace);
+				HairColor2 = UIColorPairSelector.GetRandomColor(CharacterColorType.Hair2, subrace);
 				EyeColor = UIColorPairSelector.GetRandomColor(CharacterColorType.Eye, subrace);
 			}
 
