@@ -16,7 +16,10 @@ namespace Game.UI
         {
             base.OnyxValidate();
 
-            WarpText();
+            if (m_textComponent != null)
+                m_textComponent.SetVerticesDirty();
+            else
+                WarpText();
         }
 
         protected override void OnyxStart()

@@ -97,6 +97,9 @@ namespace TMPro
 			if (m_infoDirty) Reposition();
 		}
 
+		/// The mesh is made again by the next frame's layout.
+		public void SetVerticesDirty() { m_infoDirty = true; }
+
 		public void UpdateVertexData() { }
 
 		public void UpdateVertexData(TMP_VertexDataUpdateFlags flags) { }
