@@ -207,16 +207,38 @@ namespace Game.UI
                 {
                     UnityEngine.SceneManagement.SceneManager.LoadScene("MasterUI", UnityEngine.SceneManagement.LoadSceneMode.Additive);
 
-                    masterHudRoot = UIRoot.GetFirstUIRoot();
                     // Both the new root and the engagement manager are kept alive across later
                     // scene loads. The engagement manager is created only when none exists.
-                    GameState.PersistAcrossSceneLoadsUntracked(masterHudRoot);
+                    GameState.Instance.StartCoroutine(PersistMasterHudRootCoroutine());
                     if (!HudEngagementManager.Instance)
                     {
                         var hudEngagementManager = new UnityEngine.GameObject("HudEngagementManager");
                         hudEngagementManager.AddComponent<HudEngagementManager>();
                         GameState.PersistAcrossSceneLoadsUntracked(hudEngagementManager);
                     }
+                }
+            }
+        }
+
+        private static IEnumerator PersistMasterHudRootCoroutine()
+        {
+            UnityEngine.SceneManagement.Scene scene;
+            do
+            {
+                yield return null;
+                scene = UnityEngine.SceneManagement.SceneManager.GetSceneByName("MasterUI");
+            } while (scene.IsValid() && !scene.isLoaded);
+            if (!scene.isLoaded)
+            {
+                yield break;
+            }
+            foreach (UnityEngine.GameObject go in scene.GetRootGameObjects())
+            {
+                UIRoot root = go.GetComponentInChildren<UIRoot>(true);
+                if (root != null)
+                {
+                    GameState.PersistAcrossSceneLoadsUntracked(root);
+                    break;
                 }
             }
         }
