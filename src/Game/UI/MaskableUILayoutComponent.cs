@@ -27,6 +27,7 @@ namespace Game.UI
 
         protected override void OnEnable ()
         {
+            base.OnEnable();
             GetUILayoutData().SetDirty(0, UILayoutData.DependencyAll);
         }
 
