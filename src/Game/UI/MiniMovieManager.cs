@@ -165,6 +165,12 @@ namespace Game.UI
             }
             else
             {
+                if (m_videoClip != null)
+                {
+                    m_videoPlayer.Stop();
+                    m_videoPlayer.clip = null;
+                    Resources.UnloadAsset(m_videoClip);
+                }
                 m_videoClip = ResourceManager.LoadAsset(path, AssetBundleHint.Movies, false, RootObjectContainer.ContainerType.LocalScene) as VideoClip;
                 if (m_videoClip == null)
                 {
@@ -183,6 +189,12 @@ namespace Game.UI
                     m_renderTexture.width != (m_renderWidth == 0 ? RenderWidth : m_renderWidth) ||
                     m_renderTexture.height != (m_renderHeight == 0 ? RenderHeight : m_renderHeight))
                 {
+                    if (m_renderTexture != null)
+                    {
+                        if (RenderTexture.active == m_renderTexture)
+                            RenderTexture.active = null;
+                        ResourceManager.DestroyTexture(m_renderTexture);
+                    }
                     m_renderTexture = new RenderTexture(m_renderWidth == 0 ? RenderWidth : m_renderWidth,
                                                         m_renderHeight == 0 ? RenderHeight : m_renderHeight,
                                                         0,
