@@ -46,12 +46,13 @@ namespace Game.UI
 
 		protected override void OnUpdate (float factor, bool isFinished)
 		{
-            Size = from * (1f - factor) + to * factor;
+            Vector2 size = from * (1f - factor) + to * factor;
+            Size = size;
             // x and y are copied from the panel so the clip centre stays put.
             m_clipRange.x = Panel.clipRange.x;
             m_clipRange.y = Panel.clipRange.y;
-            m_clipRange.z = Size.x;
-            m_clipRange.w = Size.y;
+            m_clipRange.z = size.x;
+            m_clipRange.w = size.y;
             Panel.clipRange = m_clipRange;
 		}
 
