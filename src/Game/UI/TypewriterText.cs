@@ -210,9 +210,9 @@ namespace Game.UI
 					}
 				}
 
-				// Progress is fractional, and the speed factor scales both deltaTime and this
-				// step.
-				m_characterProgress += RevealSpeed * speedMult * deltaTime;
+				// Progress is fractional, and the speed factor is already applied through
+				// deltaTime.
+				m_characterProgress += RevealSpeed * deltaTime;
 			}
 			public bool IsCharacterHidden(int index) {
 				// Hidden from the first unreached index through EndIndex. With StartIndex 10,
