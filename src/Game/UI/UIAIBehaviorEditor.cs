@@ -234,7 +234,7 @@ namespace Game.UI {
 
       // refresh the buttons
       var current = m_currentBehavior;
-      CustomBehaviorsGrid.SetBehaviors(Behaviors, m_currentClassFilter, m_currentClassFilter);
+      CustomBehaviorsGrid.SetBehaviors(Behaviors, m_currentClassFilter, m_currentClassFilter2);
       SetCurrentBehavior(current);
     }
 
