@@ -99,6 +99,7 @@ namespace Game.UI
             {
                 m_selectedPartyMember = null;
                 m_Dropdown.Options = null;
+                m_Dropdown.SelectedItem = null;
                 SelectedSelectionType = AIDecisionTreeSelectionType.RandomOrder;
                 return;
             }
