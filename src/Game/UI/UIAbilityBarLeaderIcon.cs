@@ -93,6 +93,7 @@ namespace Game.UI
 					this.Label.color = Color.white;
 					break;
 			}
+			this.m_lastQuantity = (OnyxInt)(-1);
 			this.UpdateQuantityLabel();
 		}
 
