@@ -232,7 +232,7 @@ namespace Game.UI
 
         public void NotifySubrowHidden()
         {
-            if (Subrow != null)
+            if (Subrow != null && Subrow.SubrowOwner == this)
             {
                 // Clears the row's back-reference to this button before the local reference is
                 // dropped.
