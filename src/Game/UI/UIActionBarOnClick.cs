@@ -150,10 +150,10 @@ namespace Game.UI
             if (m_Alerter)
             {
                 // The tween is rewound and stopped, and then the widget is left showing the
-                // tween's end colour.
+                // tween's start colour.
                 m_Alerter.ResetToStart();
                 m_Alerter.enabled = false;
-                m_Alerter.GetComponent<UIWidget>().color = m_Alerter.to;
+                m_Alerter.GetComponent<UIWidget>().color = m_Alerter.from;
             }
         }
 
