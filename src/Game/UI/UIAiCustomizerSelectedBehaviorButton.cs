@@ -100,7 +100,10 @@ namespace Game.UI
             {
                 //Write To Party Member
                 var behaviorSettings = UISingletonHudWindow<UIAiCustomizerManager>.Instance.GetOrInitializePartyMemberBehaviorSettings(m_selectedPartyMember.GetComponent<CharacterStats>());
-                behaviorSettings.Behaviors[AIIndex] = behavior;
+                if (behaviorSettings.Behaviors.Count > AIIndex)
+                {
+                    behaviorSettings.Behaviors[AIIndex] = behavior;
+                }
             }
         }
 
@@ -109,6 +112,7 @@ namespace Game.UI
             if (!stats)
             {
                 m_selectedPartyMember = null;
+                this.SetBehavior(null);
                 return;
             }
 
