@@ -52,6 +52,7 @@ namespace Game.UI
 		private BaseInventory m_toStashInventory;
 		private CombinedInventory m_combinedLootInventory;
 		private BaseInventory m_generatedLootInventory;
+		private BaseInventory m_selectedStorageInventory;
 		#endregion
 
 		#region Public Properties
@@ -100,7 +101,8 @@ namespace Game.UI
 
 					m_isStashSelected = false;
 					m_portraitParent.gameObject.SetActive(true);					
-					PartyGrid.LoadInventory(storage.Inventory);
+					m_selectedStorageInventory = storage.Inventory;
+					PartyGrid.LoadInventory(m_selectedStorageInventory);
 				}
 				else
 				{
@@ -226,9 +228,9 @@ namespace Game.UI
 				// rather than the holding area.
 				TakeAll(GameState.PlayerCharacter.Inventory.StashInventory);
 			}
-			else
+			else if (SelectedObject != null)
 			{
-				TakeAll(SelectedObject.GetComponent<Inventory>());
+				TakeAll(m_selectedStorageInventory);
 			}
 		}
 
