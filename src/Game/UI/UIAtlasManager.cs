@@ -69,6 +69,11 @@ namespace Game.UI
                 ResourceManager.DestroyMaterial(circleClippedAtlas.spriteMaterial);
                 ResourceManager.DestroyGameObject(circleClippedAtlas.gameObject);
             }
+            foreach (UIAtlas desaturatedAtlas in m_desaturatedAtlases.Values)
+            {
+                ResourceManager.DestroyMaterial(desaturatedAtlas.spriteMaterial);
+                ResourceManager.DestroyGameObject(desaturatedAtlas.gameObject);
+            }
 
             // Unsubscribes the same method group that OnyxAwake subscribed, so later reload events
             // no longer reach this manager.
@@ -189,11 +194,13 @@ namespace Game.UI
             {
                 ResourceManager.DestroyMaterial(derived.spriteMaterial);
                 ResourceManager.DestroyGameObject(derived.gameObject);
+                m_circleClippedAtlases.Remove(atlas);
             }
             if (m_desaturatedAtlases.TryGetValue(atlas, out derived))
             {
                 ResourceManager.DestroyMaterial(derived.spriteMaterial);
                 ResourceManager.DestroyGameObject(derived.gameObject);
+                m_desaturatedAtlases.Remove(atlas);
             }
         }
 
