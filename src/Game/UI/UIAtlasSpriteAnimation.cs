@@ -19,6 +19,11 @@ namespace Game.UI
 
         private void Update()
         {
+            if (this.SpriteNames.Length == 0)
+            {
+                return;
+            }
+
             m_frameTime += TimeController.UnscaledDeltaTime;
 
             bool changed = false;
