@@ -157,6 +157,7 @@ namespace Game.UI
 		public void Show(Rect world)
 		{
 			this.IsVisible = true;
+			this.AnchoredTo = null;
 			this.UnanchoredPosition = world;
 
 			this.Panel.alpha = 1;
