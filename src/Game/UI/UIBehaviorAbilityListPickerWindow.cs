@@ -24,6 +24,7 @@ namespace Game.UI
       this.gameObject.SetActive(true);
       this.m_sourceActionSetItem = source;
       this.SelectedGenericAbility = null;
+      m_selectedAbility = null;
       m_deleteActionSetOnCancel = deleteActionSetOnCancel;
     }
 
@@ -76,6 +77,8 @@ namespace Game.UI
 
     private void OnAcceptClicked(UnityEngine.GameObject go)
     {
+      if (m_selectedAbility == null)
+        return;
       OnAbilitySelected(m_selectedAbility);
     }
 
