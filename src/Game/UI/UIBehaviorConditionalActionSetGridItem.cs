@@ -1,6 +1,7 @@
 using Game.GameData;
 using Onyx;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -39,7 +40,11 @@ namespace Game.UI
 
 		private void OnCooldownAccept(string value)
 		{
-			m_conditionalActionSet.SetCooldown(int.Parse(value, TextUtils.CurrentCulture));
+			int cooldown;
+			if (int.TryParse(value, NumberStyles.Integer, TextUtils.CurrentCulture, out cooldown))
+			{
+				m_conditionalActionSet.SetCooldown(cooldown);
+			}
 		}
 
 		public void SetConditionalActionSet(UIBehaviorConditionalActionSetItemGrid parent, AIConditionalActionSet conditionalActionSet, int index)
