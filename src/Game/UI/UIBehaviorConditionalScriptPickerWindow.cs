@@ -20,6 +20,7 @@ namespace Game.UI
             gameObject.SetActive(true);
             m_sourceConditionalSetItem = source;
             m_deleteConditionalOnCancel = deleteConditionalOnCancel;
+            m_selectedScript = null;
         }
 
         public void Hide()
@@ -53,6 +54,10 @@ namespace Game.UI
 
         private void OnAcceptClicked(GameObject go)
         {
+            if (m_selectedScript == null)
+            {
+                return;
+            }
             m_sourceConditionalSetItem.SetConditional(m_selectedScript.ConditionalScriptData);
             Hide(false);
         }
@@ -62,6 +67,7 @@ namespace Game.UI
             if (m_deleteConditionalOnCancel) 
             {
                 m_sourceConditionalSetItem.Delete();
+                m_deleteConditionalOnCancel = false;
             }
             Hide(true);
 
