@@ -34,6 +34,7 @@ namespace Game.UI
             // Set before SetActive so that the grid's enable handler builds its list for this
             // character.
             this.SourceCharacter = sourceCharacter;
+            m_selectedBehavior = null;
             this.TitleLabel.text = GuiStringTable.Format(4064, GuiStringTable.GetText(sourceCharacter.GetClassTitleStringID()));
             gameObject.SetActive(true);
             m_sourceSelectedBehaviorItem = source;
