@@ -18,6 +18,7 @@ namespace Game.UI
         public void Show(UIBehaviorActionSetGridItem source)
         {            
             m_sourceActionSetItem = source;
+            m_selectedTargetPreference = null;
             gameObject.SetActive(true);
         }
 
@@ -46,7 +47,8 @@ namespace Game.UI
 
         private void OnAcceptClicked(GameObject go)
         {            
-            m_sourceActionSetItem.OnPreferenceChanged(m_selectedTargetPreference.TargetPreferenceData);
+            if (m_selectedTargetPreference != null)
+                m_sourceActionSetItem.OnPreferenceChanged(m_selectedTargetPreference.TargetPreferenceData);
             Hide();
         }
 
