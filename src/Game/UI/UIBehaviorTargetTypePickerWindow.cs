@@ -18,6 +18,7 @@ namespace Game.UI
         public void Show(UIBehaviorActionSetGridItem source)
         {            
             m_sourceActionSetItem = source;
+            m_selectedTargetFilter = null;
             gameObject.SetActive(true);
         }
 
@@ -58,7 +59,10 @@ namespace Game.UI
 
         private void OnAcceptClicked(GameObject go)
         {            
-            m_sourceActionSetItem.OnTargetingFilterChanged(m_selectedTargetFilter.TargetFilterData);
+            if (m_selectedTargetFilter != null)
+            {
+                m_sourceActionSetItem.OnTargetingFilterChanged(m_selectedTargetFilter.TargetFilterData);
+            }
             Hide();
         }
 
