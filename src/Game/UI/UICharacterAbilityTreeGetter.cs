@@ -30,7 +30,7 @@ namespace Game.UI
 
 		protected override void OnyxAwake()
 		{
-			base.OnyxStart();
+			base.OnyxAwake();
 			UISingletonHudWindow<UIAbilitySelectionManager>.Instance.OnAbilitySelected.Subscribe(OnSelectionChanged);
 			UISingletonHudWindow<UIAbilitySelectionManager>.Instance.OnAbilityDeselected.Subscribe(OnSelectionChanged);
 			m_parentCharacterSelector = UIWindowManager.FindParentISelectAnObject<CharacterCreationCharacter>(base.transform);
