@@ -41,7 +41,10 @@ namespace Game.UI
 			{
 				m_subscribedCharacter.AbilityList.OnListChanged -= OnAbilitiesChanged;
 			}
-			selection.AbilityList.OnListChanged += OnAbilitiesChanged;
+			if (selection != null)
+			{
+				selection.AbilityList.OnListChanged += OnAbilitiesChanged;
+			}
 			m_subscribedCharacter = selection;
 			base.NotifySelectionChanged(selection);
 		}
