@@ -39,6 +39,10 @@ namespace Game.UI
       {
         m_background = ParentDataSelector.SelectedObject.Background;
       }
+      else
+      {
+        m_background = null;
+      }
 
       // IsNullOrEmpty guards against both a missing and an empty background before its icon and
       // name are read.
