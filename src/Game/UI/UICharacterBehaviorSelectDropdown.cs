@@ -72,6 +72,7 @@ namespace Game.UI
 				if (m_selectedPartyMember.AutoAttackSettings.DecisionTrees != null && m_selectedPartyMember.AutoAttackSettings.DecisionTrees.Length > AIIndex)
 				{
 					CustomAIBehavior behavior = CustomAIBehaviorManager.GetBehavior(m_selectedPartyMember.AutoAttackSettings.DecisionTrees[AIIndex].ID);
+					m_selectedData = null;
 					for (int i = 0; i < m_Dropdown.Options.Length; i++)
 					{
 						UICharacterBehaviorSelectDropdownData uICharacterBehaviorSelectDropdownData = (UICharacterBehaviorSelectDropdownData)m_Dropdown.Options[i];
