@@ -53,6 +53,7 @@ namespace Game.UI
       var isMulticlass = false;
       var isPartyMember = false;
       var overallLevel = 0;
+      s_selectedClasses.Clear();
       if (ParentInstanceSelector != null && ParentInstanceSelector.SelectedObject != null)
       {
         GetClasses(m_characterStats.GetAllClassLevelData());
