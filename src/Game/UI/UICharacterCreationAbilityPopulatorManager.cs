@@ -81,6 +81,8 @@ namespace Game.UI
 		
 		void Repopulate()
 		{
+			// Resolve the class before clearing any populator, as resolving it may repopulate.
+			ClassProgressionTableGameData progressionTable = m_selectedAbilitiesOnly ? null : m_progressionTable;
 			for (int i = 0; i < m_unlockPopulators.Length; ++i)
 			{
 				UICharacterCreationAbilityPopulator populator = m_unlockPopulators[i];
@@ -137,7 +139,7 @@ namespace Game.UI
 				// Populate all ability categories that pass validation
 				else
 				{
-					foreach (var ability in m_progressionTable.GetAbilities())
+					foreach (var ability in progressionTable.GetAbilities())
 					{
 						if (ability.Category.Has(category) && ValidateAbility(ability, populator))
 						{
