@@ -97,9 +97,15 @@ namespace Game.UI
 					{
 						this.PopulateLabel(selectionState);
 					}
-					break;
+					return;
 				}
 			}
+
+			if (m_label == null)
+			{
+				m_label = GetComponent<TextMeshPro>();
+			}
+			m_label.text = string.Empty;
 		}
 
 		void PopulateLabel(UICharacterCreationManager.AbilitySelectionState selectionState)
