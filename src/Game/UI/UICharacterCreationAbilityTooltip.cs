@@ -51,8 +51,6 @@ namespace Game.UI
 			return SpriteKey.Empty;
 		}
 
-		static StringBuilder s_stringBuilder = new StringBuilder();
-
 		public string GetTooltipContent(GameObject owner, bool advancedMode)
 		{
 			IAbilityTooltipContent tooltipObject = m_ability.GetTooltipObject();
@@ -150,7 +148,7 @@ namespace Game.UI
 			{
 				return string.Empty;
 			}
-			s_stringBuilder.Clear();
+			StringBuilder builder = new StringBuilder();
 			foreach (ExpressionComponent component in failedComponents)
 			{
 				if (component is ConditionalCall)
@@ -161,11 +159,11 @@ namespace Game.UI
 						CharacterSubClassGameData subclass = ResourceManager.GetGameDataObject(new System.Guid(scriptCall.Parameters[0])) as CharacterSubClassGameData;
 						if ((component as ConditionalCall).Not)
 						{
-							s_stringBuilder.AppendLine(GuiStringTable.InvalidSubclass(subclass.GetName()));
+							builder.AppendLine(GuiStringTable.InvalidSubclass(subclass.GetName()));
 						}
 						else
 						{
-							s_stringBuilder.AppendLine(GuiStringTable.RequiresSubclass(subclass.GetName()));
+							builder.AppendLine(GuiStringTable.RequiresSubclass(subclass.GetName()));
 						}
 					}
 					else if (scriptCall.FullName.Equals("Boolean ProgressionTableHasAbility(Guid)"))
@@ -173,17 +171,17 @@ namespace Game.UI
 						GenericAbilityGameData ability = ResourceManager.GetGameDataObject(new System.Guid(scriptCall.Parameters[0])) as GenericAbilityGameData;
 						if ((component as ConditionalCall).Not)
 						{
-							s_stringBuilder.AppendLine(GuiStringTable.MutuallyExclusiveWithAbiilty(ability.GetDisplayName()));
+							builder.AppendLine(GuiStringTable.MutuallyExclusiveWithAbiilty(ability.GetDisplayName()));
 						}
 						else
 						{
-							s_stringBuilder.AppendLine(GuiStringTable.RequiresAbility(ability.GetDisplayName()));
+							builder.AppendLine(GuiStringTable.RequiresAbility(ability.GetDisplayName()));
 						}
 					}
 					else if (scriptCall.FullName.Equals("Boolean LevelUPIsAbilitySelected(Guid)"))
 					{
 						GenericAbilityGameData ability = ResourceManager.GetGameDataObject(new System.Guid(scriptCall.Parameters[0])) as GenericAbilityGameData;
-						s_stringBuilder.AppendLine(GuiStringTable.MutuallyExclusiveWithAbiilty(ability.GetDisplayName()));
+						builder.AppendLine(GuiStringTable.MutuallyExclusiveWithAbiilty(ability.GetDisplayName()));
 					}
 				}
 				else if (component is ConditionalExpression)
@@ -191,12 +189,12 @@ namespace Game.UI
 					string componentString = GetPrerequisiteConditionalsFromExpressions((component as ConditionalExpression).Components);
 					if (!string.IsNullOrEmpty(componentString))
 					{
-						s_stringBuilder.AppendLine(componentString);
+						builder.AppendLine(componentString);
 					}
 				}
 			}
 
-			return s_stringBuilder.ToString();
+			return builder.ToString();
 		}
 
 		private bool PassesMutualExclusive()
