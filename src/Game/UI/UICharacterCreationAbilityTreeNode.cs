@@ -73,7 +73,7 @@ namespace Game.UI
 					{
 						character = ParentInstanceSelector.SelectedObject;
 					}
-					if( ParentCreationSelector != null )
+					if( ParentCreationSelector != null && ParentCreationSelector.SelectedObject != null )
 					{
 						characterCreation = ParentCreationSelector.SelectedObject;
 						character = ParentCreationSelector.SelectedObject.Character;
@@ -87,6 +87,7 @@ namespace Game.UI
 					// A runtime ability is allocated only for non-passive generic abilities when a
 					// character is known, and only UpdateTacticalIcon reads it.
 					var genericAbility = m_selectedObject != null ? m_selectedObject.AddAbility as GenericAbilityGameData : null;
+					m_ability = null;
 					if ( (!GameDataObject.IsNullOrEmpty(genericAbility) )
 						 && (!genericAbility.IsPassive)
 						 && (character != null ) )
