@@ -114,7 +114,7 @@ namespace Game.UI
             {
                 SetSkillAssistContent((SkillGameData)content);
             }
-            else if (!(content is CharacterClassGameData) && m_skillAssistContent)
+            else if (m_skillAssistContent)
             {
                 m_skillAssistContent.gameObject.SetActive(false);
             }
