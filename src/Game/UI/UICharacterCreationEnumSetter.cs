@@ -121,7 +121,7 @@ namespace Game.UI
                     Owner.SignalValueChanged(CharacterCreationValueType.Subrace);
                     break;
                 case EnumType.Culture:
-                    if(!DataObject.IsNullOrEmpty(s_PendingCulture))
+                    if(DataObject.IsNullOrEmpty(s_PendingCulture))
                     {
                         s_PendingCulture = Culture;
                         m_character.Culture = s_PendingCulture;
