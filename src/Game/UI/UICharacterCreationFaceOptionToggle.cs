@@ -44,7 +44,7 @@ namespace Game.UI
             {
                 HeadApperance.SetActive(false);
             }
-            else
+            else if (HeadApperance)
             {
                 HeadApperance.SetActive(true);
             }
@@ -55,7 +55,7 @@ namespace Game.UI
             {
                 HairAppearance.SetActive(false);
             }
-            else
+            else if (HairAppearance)
             {
                 HairAppearance.SetActive(true);
             }
@@ -66,7 +66,7 @@ namespace Game.UI
             {
                 FacialHairAppearance.SetActive(false);
             }
-            else
+            else if (FacialHairAppearance)
             {
                 FacialHairAppearance.SetActive(true);
             }
