@@ -59,6 +59,12 @@ namespace Game.UI
             }
         }
 
+        protected override void OnyxDestroy()
+        {
+            UnloadTexture();
+            base.OnyxDestroy();
+        }
+
         private void UnloadTexture()
         {
             if (m_smallTexture != null)
