@@ -34,7 +34,7 @@ namespace Game.UI
         {
             base.SignalValueChanged(type);
 
-            if (type == TriggerEvent)
+            if ((TriggerEvent & type) != 0)
             {
                 if (!PlayOnce || !m_alreadyPlayed)
                 {
