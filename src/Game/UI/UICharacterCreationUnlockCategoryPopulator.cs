@@ -170,13 +170,8 @@ namespace Game.UI
                     }
                 }
 
-                if (!ability.RequirementsMet(GetCoreData()))
-                {
-                    continue;
-                }
-
                 bool hasAbility = false;
-                bool isUnavailable = false;
+                bool isUnavailable = !ability.RequirementsMet(GetCoreData());
                 if (ParentInstanceSelector != null && ParentInstanceSelector.SelectedObject != null)
                 {
                     hasAbility = BaseProgressionTableGameData.CharacterHasAbility(ability.AddAbility, ParentInstanceSelector.SelectedObject);
@@ -216,10 +211,7 @@ namespace Game.UI
                 }
             }
 
-            if (m_populator.ActiveChildCount == 0)
-            {
-                gameObject.SetActive(false);
-            }
+            gameObject.SetActive(m_populator.ActiveChildCount > 0);
 
             m_progressionTableChanged = false;
         }
