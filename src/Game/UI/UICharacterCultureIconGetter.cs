@@ -56,6 +56,10 @@ namespace Game.UI
             {
                 m_culture = ParentDataSelector.SelectedObject.Culture;
             }
+            else
+            {
+                m_culture = default(CultureGameData);
+            }
 
             // The label is tested with Unity's implicit bool conversion, so a missing or destroyed
             // component skips both writes.
