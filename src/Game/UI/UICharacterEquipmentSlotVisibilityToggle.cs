@@ -82,6 +82,7 @@ namespace Game.UI
                 m_button.SetEnabled(false);
                 return;
             }
+            m_button.SetEnabled(true);
             m_button.SetToggleState(appearance.GetSlotVisibility(m_slot));
         }
         #endregion
