@@ -39,6 +39,11 @@ namespace Game.UI
                 return;
             }
 
+            if (m_selectedStats == null)
+            {
+                return;
+            }
+
             float Initiative = m_selectedStats.CalculateInitiative(null);
 
             bool numbersAllowedToBeDisplayed = true;
