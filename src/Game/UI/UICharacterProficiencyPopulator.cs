@@ -38,6 +38,10 @@ namespace Game.UI
 			// Resets the clone list to zero entries before activating one clone per selected
 			// ability.
 			Populate(0);
+			if (character == null)
+			{
+				return;
+			}
 
 			for (int i = 0; i < character.AbilitySelectionStates.Count; ++i)
 			{
