@@ -33,7 +33,8 @@ namespace Game.UI
 
         private void Refresh()
         {
-            this.Bonus.text = GetBonusTextLine(this.Skill.Data, base.ParentSelector.SelectedObject.CalculateSkill(this.Skill.Data, null));
+            CharacterStats selected = base.ParentSelector.SelectedObject;
+            this.Bonus.text = (selected != null) ? GetBonusTextLine(this.Skill.Data, selected.CalculateSkill(this.Skill.Data, null)) : string.Empty;
             this.Name.text = (((this.m_showSkillIcon && !DataObject.IsNullOrEmpty(this.Skill.Data)) ? (TextTagging.CreateSpriteTag(this.Skill.Data.GetSpriteIcon().SpriteName, this.m_iconColor) + " ") : string.Empty) + this.Skill.GetDisplayName());
         }
 
