@@ -21,7 +21,7 @@ namespace Game.UI
             base.Populate(0);
             int c = 0;
             this.LoadTalentsFrom(stats, ref c);
-            GameObject obj2 = (stats == null) ? null : GameUtilities.FindAnimalCompanion(base.gameObject);
+            GameObject obj2 = (stats == null) ? null : GameUtilities.FindAnimalCompanion(stats.gameObject);
             if (obj2)
             {
                 this.LoadTalentsFrom(obj2.GetComponent<CharacterStats>(), ref c);
