@@ -40,7 +40,10 @@ namespace Game.UI
                 gender = (Gender)ParentCreationSelector.SelectedObject.Gender;
             }
 
-            m_label.SetString(m_parentSubclassSelector.SelectedObject.CharacterSubClassComponent.DisplayNameStringTable, m_parentSubclassSelector.SelectedObject.DisplayName, gender);
+            if (m_parentSubclassSelector != null && m_parentSubclassSelector.SelectedObject != null)
+            {
+                m_label.SetString(m_parentSubclassSelector.SelectedObject.CharacterSubClassComponent.DisplayNameStringTable, m_parentSubclassSelector.SelectedObject.DisplayName, gender);
+            }
         }
     }
 }
