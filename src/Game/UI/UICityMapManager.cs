@@ -362,17 +362,17 @@ namespace Game.UI
 
         protected override bool Hide(bool forced)
         {
+            if (!forced && this.Mover.IsMoving)
+            {
+                return false;
+            }
+
+            if (!forced && MustTravelBeforeClosingMap)
+            {
+                return false;
+            }
+
             IsCityMapShowing = false;
-
-            if (this.Mover.IsMoving)
-            {
-                return false;
-            }
-
-            if (MustTravelBeforeClosingMap)
-            {
-                return false;
-            }
 
             UIWindowManager.Instance.StopBlackoutBackground();
 
