@@ -54,7 +54,7 @@ namespace Game.UI
                         }
                         else if (startPoint.Point == StartPoint.PointLocation.ReferenceByName)
                         {
-                            if (startPoint.Name.Equals(mapPoint.name))
+                            if (startPoint.Name.Equals(mapPoint.StartPoint.Name))
                             {
                                 return mapPoint;
                             }
