@@ -68,7 +68,7 @@ namespace Game.UI
             {
                 m_button = GetComponent<UIMultiSpriteImageButton>();
             }
-            m_button.SetToggleState(selection.Equals(SelectedObject));
+            m_button.SetToggleState(selection != null && selection.Equals(SelectedObject));
         }
 
         public void SetEnable(bool enable)
