@@ -55,5 +55,16 @@ namespace Game.UI
 
             base.FindParent();
         }
+
+        protected override void OnyxDestroy()
+        {
+            if (m_parentClassSelector != null)
+            {
+                m_parentClassSelector.OnSelectedObjectChanged.Unsubscribe(NotifySelectionChanged);
+                m_parentClassSelector = null;
+            }
+
+            base.OnyxDestroy();
+        }
     }
 }
