@@ -63,7 +63,7 @@ namespace Game.UI
                 CharacterClassLevelData classLevelData;
                 if (character.AllClassLevelData.TryGetValue(selection, out classLevelData))
                 {
-                    classPowerPoints = classLevelData.GetClassPowerPoints();
+                    classPowerPointsWithLevelUpPrediction = classPowerPoints = classLevelData.GetClassPowerPoints();
                     if (IncludeLevelUpPrediction)
                     {
                         classPowerPointsWithLevelUpPrediction = classPowerPoints;
