@@ -63,7 +63,7 @@ namespace Game.UI
         {
             if (SingletonBehavior<TimeController>.Instance == null) 
             {
-                throw new InvalidOperationException();
+                return;
             }
 
             float fastTime = SingletonBehavior<TimeController>.Instance.FastTime;
