@@ -27,6 +27,7 @@ namespace Game.UI
 			set
 			{
 				UnregisterDependent();
+                layoutContainer = null;
                 UIWidget widgetContainer = value.GetComponentUnlikely<UIWidget>();
                 if (widgetContainer) 
                 {
