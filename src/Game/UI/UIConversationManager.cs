@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using OEIFormats.FlowCharts.Conversations;
 using UnityEngine;
 using Onyx;
@@ -65,6 +66,7 @@ namespace Game.UI
 		#region Privates
 		private Faction m_pulsingSpeaker; //if not null it is pulsing
 		private Vector3 m_lastSpeakerPos;
+		private List<Timer> m_pausedTimers = new List<Timer>(); //timers disabled for the conversation
 		#endregion
 
 		#region Functions
@@ -286,6 +288,7 @@ namespace Game.UI
 				Timer[] timers = scene.GetComponentsInChildren<Timer>();
 				foreach (Timer timer in timers)
 				{
+					if (timer.enabled) { m_pausedTimers.Add(timer); }
 					timer.enabled = false;
 				}
 			}
@@ -312,9 +315,10 @@ namespace Game.UI
 				Timer[] timers = scene.GetComponentsInChildren<Timer>();
 				foreach (Timer timer in timers)
 				{
-					timer.enabled = true;
+					if (m_pausedTimers.Contains(timer)) { timer.enabled = true; }
 				}
 			}
+			m_pausedTimers.Clear();
 		}
 
 		protected override void OnWillAdvanceToPlayerResponse(string processedText)
