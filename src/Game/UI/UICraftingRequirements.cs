@@ -44,6 +44,9 @@ namespace Game.UI
                 return;
             }
             
+            if(RequiresLabel != null)
+                RequiresLabel.gameObject.SetActive(true);
+
             // Populate Ingredients
             int i = 0;
             for (; i < recipe.Ingredients.Length; i++)
