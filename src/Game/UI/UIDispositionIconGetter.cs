@@ -21,6 +21,10 @@ namespace Game.UI
                 selection.GetCircularSpriteIcon().CopyDataToSprite(m_sprite);
                 m_sprite.alpha = 1;
             }
+            else
+            {
+                m_sprite.alpha = 0;
+            }
         }
     }
 }
