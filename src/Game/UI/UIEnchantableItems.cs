@@ -77,11 +77,12 @@ namespace Game.UI
                     int insetIndex = m_sortableEnchantableItems.BinarySearch(sortItem, EnchantableItemComparer.Instance);
 
                     // A result of zero from the comparer, meaning the same enchant flag and the
-                    // same display name, skips the item, so such items appear only once.
+                    // same display name, still inserts the item beside the equal entry.
                     if (insetIndex < 0)
                     {
-                        m_sortableEnchantableItems.Insert(~insetIndex, sortItem);
+                        insetIndex = ~insetIndex;
                     }
+                    m_sortableEnchantableItems.Insert(insetIndex, sortItem);
                 }
             }
 
