@@ -227,6 +227,7 @@ namespace Game.UI
             else
             {
                 ShowErrorMessage(GetRecipeFailReasonDescription(reason));
+                return;
             }
             var message = GuiStringTable.Format(4759, IDisplayNameUtilities.GetName(EnchantTarget), SelectedObject.GetDisplayName());
             var formattedMessage = Glossary.AddUrlTags(message, GlossaryInsertParams.ForMechanics);
