@@ -190,12 +190,13 @@ namespace Game.UI
                     }
                 }
             }
-            var selected = UISingletonHudWindow<UIEnchantingManager>.Instance.SelectedObject == SelectedObject;
+            UIEnchantingManager manager = UISingletonHudWindow<UIEnchantingManager>.Instance;
+            var selected = manager != null && manager.SelectedObject == SelectedObject;
             m_receiverNugget.spriteName = !AlreadyHasEnchantment ? "enchant_nugget_inactive" : "enchant_nugget_active";
             m_senderNugget.spriteName = !AlreadyHasEnchantment ? "enchant_nugget_inactive" : "enchant_nugget_active";
             m_button.SetToggleState(selected);
             m_frameSprite.ChangeNormalSprite(!AlreadyHasEnchantment ? "abl_square_border" : "abl_square_upgraded");
-            bool canBeWhiteForged = recipe != null && recipe.CanCreate(UISingletonHudWindow<UIEnchantingManager>.Instance.EnchantTarget, UISingletonHudWindow<UIEnchantingManager>.Instance.ForLocation);
+            bool canBeWhiteForged = recipe != null && manager != null && recipe.CanCreate(manager.EnchantTarget, manager.ForLocation);
             bool isEnabled = !AlreadyHasEnchantment && base.enabled;
             m_button.SetEnabled(isEnabled);
             if (isEnabled)
