@@ -113,6 +113,11 @@ namespace Game.UI
 
         private void Reload()
         {
+            if (this.m_cachedObject != null)
+            {
+                Destroy(this.m_cachedObject);
+                this.m_cachedObject = null;
+            }
             CharacterExportMetadata exportedCharacter = CharacterExporter.GetExportedCharacter(this.SelectedObject.PartyMemberReferenceGuid);
             bool flag = (exportedCharacter != null) && (exportedCharacter.LoadedStatus == UserGeneratedContentMetadata.Status.PackagedWithGame);
             this.m_exportToFileButton.gameObject.SetActive(!flag);
