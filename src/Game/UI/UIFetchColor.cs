@@ -34,6 +34,15 @@ namespace Game.UI
             SetColor();
         }
 
+        protected override void OnyxDestroy()
+        {
+            base.OnyxDestroy();
+            if (UIGlobalColor.Instance)
+            {
+                UIGlobalColor.Instance.OnColorChanged -= OnColorChanged;
+            }
+        }
+
         private void OnColorChanged()
         {
             SetColor();
