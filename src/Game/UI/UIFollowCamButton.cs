@@ -79,7 +79,8 @@ namespace Game.UI
 				m_button.TextLabel.text = GuiStringTable.GetText(active?3232:3233);
             
             // Stores the state so the next enable restores the toggle to it.
-            SingletonBehavior<WorldMapGlobal>.Instance.FollowCam = active;
+            if (SingletonBehavior<WorldMapGlobal>.Instance != null)
+                SingletonBehavior<WorldMapGlobal>.Instance.FollowCam = active;
 			// Sets the toggle only when it differs from the camera's state.
 			if(m_button.ToggleState!=active)
 				m_button.SetToggleState(active);
