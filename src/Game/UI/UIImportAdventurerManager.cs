@@ -5,7 +5,7 @@
  * Reload sums the value of the gear and fills the title, both cost labels and the weapon-set
  * panels. The without-equipment checkbox chooses which cost applies, dims the other label and
  * decides whether Accept is enabled. Accept blocks characters from cheat games unless cheats are
- * on and asks for confirmation when kept gear holds a unique item. RecruitCharacter then adds the
+ * on and asks for confirmation when dropped gear holds a unique item. RecruitCharacter then adds the
  * hero to the party and charges the cost.
  */
 using UnityEngine;
@@ -110,9 +110,9 @@ namespace Game.UI
 			// We show a nag message if they're trying to import a unique char without preserving their gear.
 
 			Equipment equipment = SelectedObject.GetComponent<Equipment>();			
-			// Confirmation is needed only when the gear is kept and at least one equipped item is
+			// Confirmation is needed only when the gear is dropped and at least one equipped item is
 			// unique. Otherwise recruiting happens at once.
-			if (!m_withoutEquipmentCheckbox.ToggleState &&
+			if (m_withoutEquipmentCheckbox.ToggleState &&
 			     equipment.Any(Item.IsUnique))
 			{
                 UIMessageBox msgBox = UIWindowManager.ShowMessageBox(UIMessageBox.ButtonStyle.AcceptCancel, GuiStringTable.GetText(5026), GuiStringTable.GetText(5067));
