@@ -87,6 +87,7 @@ namespace Game.UI
 
             if (count == 0)
             {
+                UIBaseTooltip.GlobalHide();
                 return;
             }
 
