@@ -582,6 +582,7 @@ namespace Game.UI
 
                 hovered = hovered || port.Frame.GetComponent<UIImageButtonRevised>().Hovered;
 
+                UIEventListener.Get(port.Frame).onHover -= OnPortraitHovered;
                 UIEventListener.Get(port.Frame).onHover += OnPortraitHovered;
             }
 
