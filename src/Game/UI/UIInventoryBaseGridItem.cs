@@ -1320,7 +1320,7 @@ namespace Game.UI
         {
             error = string.Empty;
 
-            if (item == null)
+            if (item == null && Onyx.DataObject.IsNullOrEmpty(itemData))
             {
                 return true;
             }
@@ -1335,7 +1335,7 @@ namespace Game.UI
                 return true;
             }
 
-            if (!ItemTransferValid(item, itemData, from, to == null ? null : to.Owner, out error, alreadyHeld))
+            if (from.Owner != null && !ItemTransferValid(item, itemData, from, to == null ? null : to.Owner, out error, alreadyHeld))
             {
                 return false;
             }
@@ -1474,7 +1474,7 @@ namespace Game.UI
                 }
             }
 
-            if (to && to.RestrictByFilter != ItemFilter.None && (item.ItemData.FilterType & to.RestrictByFilter) == 0)
+            if (to && to.RestrictByFilter != ItemFilter.None && (itemData.FilterType & to.RestrictByFilter) == 0)
             {
                 var eq = item as Equippable;
                 if (to.OrAllowEquipment != EquipmentSlot.None && eq != null && eq.CanUseSlot(to.OrAllowEquipment))
