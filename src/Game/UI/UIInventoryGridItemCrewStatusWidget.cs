@@ -32,6 +32,16 @@ namespace Game.UI
 			base.FindParent();
 		}
 
+		protected override void OnyxDestroy()
+		{
+			if (m_subscribedCrewmember != null)
+			{
+				m_subscribedCrewmember.OnEventAssignmentChanged.Unsubscribe(OnCrewEventAssignmentChanged);
+				m_subscribedCrewmember = null;
+			}
+			base.OnyxDestroy();
+		}
+
 		private void OnCrewEventAssignmentChanged(ShipCrewMember crewMember)
 		{
 			Reload(ParentGridItem);
