@@ -13,6 +13,7 @@ namespace Game.UI
 		{
 			base.OnyxEnable();
 			UpdateAlpha();
+			ShipManager.OnActiveShipChanged.Unsubscribe(OnActiveShipChanged);
 			ShipManager.OnActiveShipChanged.Subscribe(OnActiveShipChanged);
 		}
 
