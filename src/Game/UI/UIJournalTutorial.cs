@@ -48,7 +48,7 @@ namespace Game.UI
         {
             this.Clear();
             UISingletonHudWindow<UIJournalManager>.Instance.SetTitle((this.m_currentTutorial != null) ? this.m_currentTutorial.GetTitle() : string.Empty);
-            for (int i = 0; i < this.m_currentTutorial.Display.Length; i++)
+            for (int i = 0; (this.m_currentTutorial != null) && (i < this.m_currentTutorial.Display.Length); i++)
             {
                 UIJournalTutorialPage child = this.GetChild(i, true);
                 child.Load(this.m_currentTutorial.Display[i], i, this.m_currentTutorial.Display.Length);
