@@ -203,18 +203,18 @@ namespace Game.UI
 
             typeFlags = SourceUILayoutComponent.GetOutgoingFlags(typeFlags);
 
-            s_tempList.Clear();
-            self.GetComponents<IUILayoutComponent>(s_tempList);
-            for (int i = 0; i < s_tempList.Count; i++)
+            List<IUILayoutComponent> components = new List<IUILayoutComponent>();
+            self.GetComponents<IUILayoutComponent>(components);
+            for (int i = 0; i < components.Count; i++)
             {
-                if (s_tempList[i] == null)
+                if (components[i] == null)
                 {
                     continue;
                 }
-                UILayoutData noHooker = s_tempList[i].GetUILayoutData();
+                UILayoutData noHooker = components[i].GetUILayoutData();
                 if (noHooker != null && noHooker.SourceBehaviour != null && noHooker != exclude)
                 {
-                    var listenField = typeFlags & s_tempList[i].IListenFor;
+                    var listenField = typeFlags & components[i].IListenFor;
                     if (listenField != 0)
                     {
                         noHooker.SetDirtyHelper(layoutDepth, listenField, debugEdges);
