@@ -42,7 +42,7 @@ namespace Game.UI
 		void LateUpdate ()
 		{
 			//for each dependency type, sort by layout depth and reposition in order from the lowest depth to the highest
-			if (s_dirtyLayouts.Count > 0)
+			if (s_dirtyLayouts.Count > 0 || s_skipLayouts.Count > 0)
 			{
 				for (DependencyType layoutType = DependencyType.Size; layoutType >= DependencyType.Position; layoutType--)
 				{
