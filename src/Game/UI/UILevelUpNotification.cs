@@ -76,7 +76,7 @@ namespace Game.UI {
 
 				if (pointsToGrant > 0) {
 					m_proficiencyLabel.gameObject.SetActive(true);
-					m_proficiencyLabel.text = string.Format(TextUtils.CurrentCulture, " • " + GuiStringTable.GetText(4286), 1);
+					m_proficiencyLabel.text = string.Format(TextUtils.CurrentCulture, " • " + GuiStringTable.GetText(4286), pointsToGrant);
 				}
 				else {
 					m_proficiencyLabel.gameObject.SetActive(false);
