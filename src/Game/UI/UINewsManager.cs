@@ -110,6 +110,7 @@ namespace Game.UI
 		private string m_LoadedLanguage;
 
 		private bool m_open = true;
+		private int m_startupRunning;
 		private float m_carouselTimer;
 		private int m_currentIndex;
 
@@ -209,7 +210,8 @@ namespace Game.UI
 
 			m_open = open;
 
-			StopAllCoroutines();
+			if (m_startupRunning == 0)
+				StopAllCoroutines();
 
             var uiMainMenuManager = Onyx.SingletonBehavior<UIMainMenuManager>.Instance;
             NewsPanelAlpha.Play(open && uiMainMenuManager && uiMainMenuManager.MenuActive);
@@ -294,6 +296,7 @@ namespace Game.UI
 		{
 			//we want to give control back to unity for a sec so the loading controller can hide
 			//otherwise we will see some strange popup dewings on boot
+			m_startupRunning++;
 			yield return null;
 			
 			//null xml doc means that we did not load one local or remote.
@@ -321,6 +324,7 @@ namespace Game.UI
 			AnimBigPanelMover.gameObject.SetActive(m_OurXMLDoc != null);
 			RefreshNewsPips();
 			SetupStaticNews();
+			m_startupRunning--;
 			//auto display the news when it had articles
 			DisplayAnimation(m_expandOnStart && m_OurXMLDoc != null);
 		}
@@ -401,6 +405,7 @@ namespace Game.UI
 				Debug.Log ("Unable to load news articles at url '" + webURL + "'. Falling back on v1 '" + StringTableManager.DefaultLanguage.Name + "'.");
 
 				webURL = string.Format(NewsWebURL_Format, polledLanguage);
+				wwwRequest.Dispose();
 				wwwRequest = new WWW(webURL);
 				yield return wwwRequest;
 
@@ -411,6 +416,7 @@ namespace Game.UI
 
 					polledLanguage = StringTableManager.DefaultLanguage.Name;
 					webURL = string.Format(NewsWebURL_Format, polledLanguage);
+					wwwRequest.Dispose();
 					wwwRequest = new WWW(webURL);
 					yield return wwwRequest;
 
@@ -418,6 +424,7 @@ namespace Game.UI
 					if(!string.IsNullOrEmpty(wwwRequest.error))
 					{
 						Debug.LogWarning("Unable to load default news articles at url: " + webURL);
+						wwwRequest.Dispose();
 						yield break;
 					}
 				}
@@ -689,8 +696,14 @@ namespace Game.UI
 
 		void RefreshNewsPips()
 		{
-			if (m_CarouselPips == null)
+			if (m_CarouselPips == null || m_CarouselPips.Length != m_NewsModels.Count)
 			{
+				if (m_CarouselPips != null)
+				{
+					foreach (var oldPip in m_CarouselPips)
+						if (oldPip)
+							Destroy(oldPip.gameObject);
+				}
 				m_CarouselPips = new UIMultiSpriteImageButton[m_NewsModels.Count];
 				for (int i = 0; i < m_NewsModels.Count; i++)
 				{
