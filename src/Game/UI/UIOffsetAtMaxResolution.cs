@@ -1,6 +1,6 @@
 /*
  * Each frame, and once at Awake, when the screen is at least TriggerHeight pixels tall, Offset is
- * set as the anchor's pixel offset or added to the local position.
+ * set as the anchor's pixel offset, or else added once to the local position.
  */
 using UnityEngine;
 
@@ -10,6 +10,8 @@ namespace Game.UI
 	{
 		public Vector2 Offset;
 		public int TriggerHeight = 900;
+
+		private bool m_offsetApplied;
 
 		void Awake()
 		{
@@ -25,9 +27,10 @@ namespace Game.UI
 				{
 					anchor.PixelOffset = Offset;
 				}
-				else
+				else if (!m_offsetApplied)
 				{
 					transform.localPosition += (Vector3)Offset;
+					m_offsetApplied = true;
 				}
 			}
 		}
