@@ -21,6 +21,6 @@ namespace Game.UI
 			} 
 		}
 
-		OnyxEvent ISelectAnObject<CompanionGameData>.OnSelectedObjectChanged {  get { return m_onSelectedObjectChanged; } }
+		OnyxEvent ISelectAnObject<CompanionGameData>.OnSelectedObjectChanged {  get { return OnSelectedObjectChanged; } }
 	}
 }
