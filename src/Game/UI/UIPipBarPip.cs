@@ -49,8 +49,8 @@ namespace Game.UI
 
 				if (m_tweener != null)
 				{
-					// The tweener runs only while the pip is below full.
-					m_tweener.enabled = m_subProgress < 1;
+					// The tweener runs only while the pip is partly filled.
+					m_tweener.enabled = m_subProgress > 0 && m_subProgress < 1;
 				}
 			}
         }
