@@ -106,8 +106,8 @@ namespace Game.UI
 
 		public bool IsEmpty
 		{
-			// Reads only slot 0, which fits lists filled from index 0 upward as Populate does.
-			get { return m_clones.Count == 0 || !m_clones[0].activeSelf; }
+			// Counts every slot, skipping null gaps and hidden copies.
+			get { return ActiveChildCount == 0; }
 		}
 
 		protected override void OnyxAwake()
@@ -251,11 +251,15 @@ namespace Game.UI
 		{
 			if (index < m_clones.Count && m_clones[index] != null)
 			{
-				// OnChildRemoved fires even if this copy was already hidden, since there is no
-				// check like ActivateClone's added flag.
+				// OnChildRemoved fires only if this copy was active, like ActivateClone's added
+				// flag.
+				bool removed = m_clones[index].activeSelf;
 				m_clones[index].SetActive(false);
 				UpdateEmptyObject();
-				OnChildRemoved.Trigger(this, m_clones[index]);
+				if (removed)
+				{
+					OnChildRemoved.Trigger(this, m_clones[index]);
+				}
 				UpdateDividers();
 				UpdatePlaceholderObjects();
 				return m_clones[index];
@@ -300,7 +304,14 @@ namespace Game.UI
 
 			// The hook runs before insertion, so the copy is not yet in m_clones.
 			InitClone(clone);
-			m_clones.Insert(index, clone);
+			if (index < m_clones.Count)
+			{
+				m_clones[index] = clone;
+			}
+			else
+			{
+				m_clones.Insert(index, clone);
+			}
 			return clone;
 		}
 
