@@ -152,7 +152,7 @@ namespace Game.UI
         public void SendToBuyGrid()
         {
             // Buys only a positive amount, and only when the store page has a buy grid.
-            if(Amount > 0 && UIStoreManager.Instance != null &&  UIStoreManager.Instance.StorePage.ToBuyGrid != null)
+            if(Amount > 0 && Item != null && UIStoreManager.Instance != null &&  UIStoreManager.Instance.StorePage.ToBuyGrid != null)
             {
                 var newItem = Item.SplitStack(Amount);
                 UIStoreManager.Instance.StorePage.ToBuyGrid.AddItem(newItem);
