@@ -207,7 +207,11 @@ namespace Game.UI
             m_originalMouseWorld = GameInput.WorldMousePosition;
             // The drag origin is recorded at press so that OnDrag can move the target by the
             // mouse's travel instead of snapping it to the cursor.
-            m_originalTargetPosition = GetAction().GetTargetPosition();
+            Action currentAction = GetAction();
+            if (currentAction != null)
+            {
+                m_originalTargetPosition = currentAction.GetTargetPosition();
+            }
 
             if (!state)
             {
