@@ -31,6 +31,16 @@ namespace Game.UI
 			UpdateColor();
 		}
 
+		protected override void OnyxDestroy()
+		{
+			if (m_subscribedShip != null)
+			{
+				m_subscribedShip.OnColorChanged.Unsubscribe(OnColorChanged);
+				m_subscribedShip = null;
+			}
+			base.OnyxDestroy();
+		}
+
 		protected override void NotifySelectionChanged(ShipConfiguration selection)
 		{
 			base.NotifySelectionChanged(selection);
