@@ -207,6 +207,8 @@ namespace Game.UI
         {
             TryCancel();
 
+            Result = UIMessageBox.Result.Cancel;
+
             SelectedObject = shipConfig;
 
             ShowWindow();
