@@ -37,9 +37,10 @@ namespace Game.UI
 
 			// don't show the meter at all if healed to max
 			float alpha = ( currentProgress >= 1.0f ) ? 0.0f : 1.0f;
-			m_barFrame.alpha = alpha;
-			m_projectedProgressBar.alpha = alpha;
-			m_progressBar.alpha = alpha;
+			if ( m_barFrame != null ) { m_barFrame.alpha = alpha; }
+			if ( m_projectedProgressBar != null ) { m_projectedProgressBar.alpha = alpha; }
+			if ( m_projectedProgressBar2 != null ) { m_projectedProgressBar2.alpha = alpha; }
+			if ( m_progressBar != null ) { m_progressBar.alpha = alpha; }
 		}
 	}
 }
