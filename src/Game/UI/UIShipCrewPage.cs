@@ -20,9 +20,8 @@ namespace Game.UI
             if (PlayerPortraitObject)
             {
                 var captain = Game.ShipManager.Instance.GetActivePlayerShip().GetCrewMembers(Game.GameData.ShipCrewJobType.Captain).FirstOrDefault();
-                if (captain == null) return;
                 var portraitSelectable = PlayerPortraitObject.GetComponent<ISelectAnObjectMutable<ShipCrewMember>>();
-                if (portraitSelectable != null && portraitSelectable.SelectedObject == null)
+                if (captain != null && portraitSelectable != null && portraitSelectable.SelectedObject == null)
                 {
                     portraitSelectable.SelectedObject = captain;
                 }
