@@ -28,6 +28,7 @@ namespace Game.UI
 
 			if (selection == null)
 			{
+				m_Sprite.enabled = false;
 				return;
 			}
 
