@@ -24,6 +24,12 @@ namespace Game.UI
 
 			int defenderCount = 0;
 
+			if (selection == null)
+			{
+				m_label.text = string.Empty;
+				return;
+			}
+
 			if (selection.IsPlayerShip)
 			{
 				defenderCount = SingletonBehavior<ShipCrewManager>.Instance.GetShipDefenderCount();
