@@ -76,6 +76,8 @@ namespace Game.UI
                 SingletonBehavior<ShipDuelManager>.Instance.OnTurnStart.UnsubscribeSafe(OnTurnStart);
                 SingletonBehavior<ShipDuelManager>.Instance.OnRoundStart.UnsubscribeSafe(OnRoundStart);
             }
+
+            UIConversationResponses.OnAnyResponseHovered.UnsubscribeSafe(OnResponseHovered);
         }
 
         public void Set(ShipDuelTurnKey turn)
