@@ -71,12 +71,14 @@ namespace Game.UI
             TweenRotation tw = m_playerShipShipWidget.GetComponent<TweenRotation>();
             if (tw != null)
             {
+                tw.enabled = false;
                 tw.ResetToStart();
             }
 
             tw = m_opponentShipParent.GetComponent<TweenRotation>();
             if (tw != null)
             {
+                tw.enabled = false;
                 tw.ResetToStart();
             }
 
