@@ -58,13 +58,17 @@ namespace Game.UI
       }
       set
       {
-        m_isStashSelected = true;
-        SelectedObject = null;
+        m_isStashSelected = value;
+        if (value)
+        {
+          SelectedObject = null;
+        }
       }
     }
 
     private CharacterStats m_selectedObject = null;
 
+    private BaseInventory m_selectedStorageInventory = null;
     private BaseInventory m_toStashInventory = null;
     private CombinedInventory m_combinedLootInventory = null;
     private BaseInventory m_generatedLootInventory = null;
@@ -97,7 +101,8 @@ namespace Game.UI
           m_isStashSelected = false;
 
           m_portraitParent.gameObject.SetActive(true);
-          PartyGrid.LoadInventory(partyMember.Inventory);
+          m_selectedStorageInventory = partyMember.Inventory;
+          PartyGrid.LoadInventory(m_selectedStorageInventory);
         }
         else
         {
@@ -235,7 +240,11 @@ namespace Game.UI
       }
       else
       {
-        TakeAll(SelectedObject.GetComponent<Inventory>());
+        if (SelectedObject == null)
+        {
+          return;
+        }
+        TakeAll(m_selectedStorageInventory);
       }
     }
 
