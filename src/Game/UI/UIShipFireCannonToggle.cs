@@ -127,7 +127,7 @@ namespace Game.UI
         /// </summary>
         public void UpdateAmmoType()
         {
-            if (m_parentSelector.SelectedObject != null)
+            if (m_parentSelector != null && m_parentSelector.SelectedObject != null)
             {
                 var upgradeItem = m_parentSelector.SelectedObject.GetUpgradeInSlot(ParentGridItem.GetShipUpgradeSlotKey());
                 if (upgradeItem != null)
