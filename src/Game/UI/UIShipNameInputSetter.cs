@@ -33,6 +33,7 @@ namespace Game.UI
 
       m_input.onSubmit.RemoveListener(OnSubmit);
       m_input.onDeselect.RemoveListener(OnDeselect);
+      UIEventListener.Get(m_editButton).onClick -= OnEdit;
     }
 
     private void OnEdit(GameObject sender)
