@@ -36,7 +36,8 @@ namespace Game.UI
 
             // The target window is looked up again every frame, so the enabled state follows map
             // changes.
-            m_button.SetEnabled(GetTargetWindow().CanShow());
+            UIHudWindow window = GetTargetWindow();
+            m_button.SetEnabled(window != null && window.CanShow());
         }
 
         void OnClick()
