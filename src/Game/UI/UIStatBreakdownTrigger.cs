@@ -86,9 +86,12 @@ namespace Game.UI
                     Equipment equipment = stats.GetComponent<Equipment>();
                     AttackBase attackBase = equipment ? (Offhand ? equipment.SecondaryAttack : equipment.PrimaryAttack) : null;
                     breakdown = new StatBreakdown(StringTableType.Gui, (int)GuiStrings.Damage);
-                    breakdown.BaseValueRange = attackBase.AttackData.DamageData.Range;
-                    var damageInfo = new DamageInfo(null, 0, attackBase);
-                    stats.AdjustDamageDealt(damageInfo.Target, damageInfo, breakdown);
+                    if (attackBase != null)
+                    {
+                        breakdown.BaseValueRange = attackBase.AttackData.DamageData.Range;
+                        var damageInfo = new DamageInfo(null, 0, attackBase);
+                        stats.AdjustDamageDealt(damageInfo.Target, damageInfo, breakdown);
+                    }
                     break;
                 case Style.ArmorRating:
                     breakdown = StatBreakdownUtility.AllocateArmorBreakdown();
