@@ -210,14 +210,14 @@ namespace Game.UI
                     if ( m_wallMeshes[wmI].Filter == null )
                         continue;
 
-                    Vector3     meshOffset = m_wallMeshes[wmI].Filter.transform.position;
+                    Transform   meshTransform = m_wallMeshes[wmI].Filter.transform;
                     int[]       triangles = m_wallMeshes[wmI].Triangles;
                     Vector3[]   vertices = m_wallMeshes[wmI].Vertices;
                     for ( int triI = 0; triI < triangles.Length; triI += 3 )
                     {
-                        Vector3 A = vertices[triangles[triI + 0]] + meshOffset;
-                        Vector3 B = vertices[triangles[triI + 1]] + meshOffset;
-                        Vector3 C = vertices[triangles[triI + 2]] + meshOffset;
+                        Vector3 A = meshTransform.TransformPoint( vertices[triangles[triI + 0]] );
+                        Vector3 B = meshTransform.TransformPoint( vertices[triangles[triI + 1]] );
+                        Vector3 C = meshTransform.TransformPoint( vertices[triangles[triI + 2]] );
 
                         Vector3 hitPoint;
                         if ( A.y != B.y && GetEdgePlaneIntersection( A, B, xzUpPlane, out hitPoint ) )
@@ -358,7 +358,7 @@ namespace Game.UI
 
                 int arcEdgeEnd = 50;  // safeguard
 
-                for ( int arcI = 0, arcCount = m_arcVerts.Count; arcI < arcCount; ++arcI )
+                for ( int arcI = 0; arcI < m_arcVerts.Count; ++arcI )
                 {
                     Vector3 vert = m_arcVerts[arcI] - losHeight;
 
