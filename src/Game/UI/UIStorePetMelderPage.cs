@@ -194,7 +194,7 @@ namespace Game.UI
                 if (!BonusItem.GetItemData().IsNullOrEmpty())
                 {
                     EquippableGameData bonus = BonusItem.GetItemData() as EquippableGameData;
-                    for (int i = 0; i < bonus.ItemMods.Count; ++i)
+                    for (int i = 0; bonus != null && i < bonus.ItemMods.Count; ++i)
                     {
                         equippable.AttachItemMod(bonus.ItemMods[i]);
                     }                    
