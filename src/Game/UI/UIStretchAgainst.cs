@@ -48,7 +48,14 @@ namespace Game.UI {
     protected override void OnyxValidate() {
       base.OnyxValidate();
 
+      bool linked = isActiveAndEnabled;
+      if(linked) {
+        LinkNeighbours(false);
+      }
       FindContainerComponents();
+      if(linked) {
+        LinkNeighbours(true);
+      }
 
       if(m_stretch == null) {
         m_stretch = GetComponent<UIStretch>();
@@ -89,18 +96,7 @@ namespace Game.UI {
       // The lists must be rebuilt before registering so that neighbours added in the inspector are
       // linked too.
       FindContainerComponents();
-
-      foreach(IUIContainer otherContainer in m_againstContainerComponents) {
-        if(otherContainer != null) {
-          IUILayoutExtender.RegisterDependent(otherContainer, this, DependencyType.Size);
-        }
-      }
-
-      foreach(IUIWidget otherWidget in m_againstWidgetComponents) {
-        if(otherWidget != null) {
-          IUILayoutExtender.RegisterDependent(otherWidget, this, DependencyType.Size);
-        }
-      }
+      LinkNeighbours(true);
       
       base.OnyxEnable();
     }
@@ -114,23 +110,35 @@ namespace Game.UI {
         IUILayoutExtender.UnregisterDependent(this, m_stretch, DependencyTypeFlags.Size);
       }
 
-      // Unregisters whatever the last FindContainerComponents call collected, which matches what
-      // OnyxEnable registered unless the array was edited in between.
+      // Unregisters whatever the last FindContainerComponents call collected, which OnyxEnable or
+      // OnyxValidate registered.
+      LinkNeighbours(false);
+
+      base.OnyxDisable();
+    }
+
+
+    private void LinkNeighbours(bool register) {
       foreach(IUIContainer otherContainer in m_againstContainerComponents) {
         if(otherContainer != null) {
-          IUILayoutExtender.UnregisterDependent(otherContainer, this, DependencyTypeFlags.Size);
+          if(register) {
+            IUILayoutExtender.RegisterDependent(otherContainer, this, DependencyType.Size);
+          } else {
+            IUILayoutExtender.UnregisterDependent(otherContainer, this, DependencyTypeFlags.Size);
+          }
         }
       }
 
       foreach(IUIWidget otherWidget in m_againstWidgetComponents) {
         if(otherWidget != null) {
-          IUILayoutExtender.UnregisterDependent(otherWidget, this, DependencyTypeFlags.Size);
+          if(register) {
+            IUILayoutExtender.RegisterDependent(otherWidget, this, DependencyType.Size);
+          } else {
+            IUILayoutExtender.UnregisterDependent(otherWidget, this, DependencyTypeFlags.Size);
+          }
         }
       }
-
-      base.OnyxDisable();
     }
-
 
     private void FindContainerComponents() {
       // A null array leaves the lists from the previous call in place rather than emptying them.
