@@ -75,6 +75,12 @@ namespace Game.UI
                     m_turnMarker.Reload(m_event);
                 }
             }
+            else
+            {
+                m_roundMarker.SetActive(false);
+                m_turnMarker.gameObject.SetActive(false);
+                m_castMarker.gameObject.SetActive(false);
+            }
         }
     }
 }
