@@ -34,9 +34,9 @@ namespace Game.UI
         string m_capitularText;
 
         /// <summary>
-        /// Set from input in OnyxUpdate and read by the coroutine. Only the wait between paragraphs
-        /// clears it, so a press during the last fade or the final hold also makes the fade-out
-        /// instant.
+        /// Set from input in OnyxUpdate and read by the coroutine. Only the start of a roll and the
+        /// wait between paragraphs clear it, so a press during the last fade or the final hold also
+        /// makes the fade-out instant.
         /// </summary>
         bool m_skipParagraphPressed = false;
 
@@ -111,6 +111,7 @@ namespace Game.UI
         IEnumerator RunTextRollRoutine(TextRollSettingsGameData settings)
         {
             m_musicPushed = false;
+            m_skipParagraphPressed = false;
             m_settings = settings;
             ShowWindow();
             ResetTextRoll();
