@@ -20,7 +20,7 @@ namespace Game.UI
 			var length = direction.magnitude;
 			direction.Normalize();
 
-			line.transform.localPosition = direction;
+			line.transform.localPosition = a;
 			// The sprite runs along local -Y, so a=(0,0), b=(0,-100) needs no rotation and gets Y
 			// scale 100.
 			line.transform.localRotation = Quaternion.FromToRotation(new Vector3(0, -1, 0), direction);
