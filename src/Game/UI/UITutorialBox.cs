@@ -113,7 +113,8 @@ namespace Game.UI
 			if ((GameState.InCombat) && !TacticalModeManager.IsInTacticalCombat() && (Onyx.SingletonBehavior<TimeController>.Instance != null))
                 Onyx.SingletonBehavior<TimeController>.Instance.IsSafePaused = true;
 
-			// m_currentIndex is reset only by Hide, not here.
+			// m_currentIndex is reset here as well as by Hide, so a new tutorial opens on its first page.
+			m_currentIndex = 0;
 			m_CurrentTutorial = tutorial;
 			ShowWindow ();
 
