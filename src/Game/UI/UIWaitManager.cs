@@ -207,7 +207,7 @@ namespace Game.UI
         private int InterruptionSequenceComparison(WaitInterruptionData a, WaitInterruptionData b)
         {
             // Offset the hours by upcoming midnight
-            var nowTime = ((WorldTime.Instance.TotalSecondsToday / 3600.0f) + 1.0f);
+            var nowTime = (WorldTime.Instance.TotalSecondsToday / 3600.0f);
             var aTime = ((a.InterruptAtHour));
             var bTime = ((b.InterruptAtHour));
 
