@@ -83,7 +83,7 @@ namespace Game.UI
 
         private void OnToggleStateChanged(Game.UIMultiSpriteImageButton sender, bool toggleState)
         {
-            if (sender == AllToggle.Checkbox)
+            if (AllToggle != null && sender == AllToggle.Checkbox)
             {
                 SetToggleStates(toggleState);
             }
