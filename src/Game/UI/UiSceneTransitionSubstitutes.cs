@@ -13,6 +13,7 @@ namespace Game.UI
         private void Awake()
         {
             Instance = this;
+            OnStart();
         }
 
         private void OnStart()
