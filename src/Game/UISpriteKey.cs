@@ -65,8 +65,9 @@ namespace Game
 
 		public void		GetDataFromSprite( UISprite sprite )
 		{
-			this.SpriteName		= sprite.name;
+			this.SpriteName		= sprite.spriteName;
 			this.m_atlas		= sprite.atlas;
+			this.AtlasType		= Game.UI.AtlasType.None;
 		}
 
 		public string GetInlineTag()
