@@ -755,7 +755,7 @@ namespace Game
 				Vector3 size = m_collider2D.Bounds.size;
 				position.y += size.y * IconYOffset;
 				position.z += size.z * IconZOffset;
-				position.x += size.z * IconXOffset;
+				position.x += size.x * IconXOffset;
 			}
 			else
 			{
