@@ -327,7 +327,6 @@ namespace Game
             }
 
             var newMesh = Mesh.Instantiate(skinnedMesh.sharedMesh);
-            newMesh = skinnedMesh.sharedMesh;
 
             // Disable skinned mesh and add mesh filiter
             skinnedMesh.enabled = false;
@@ -425,7 +424,7 @@ namespace Game
                         m_sphereColliders[ i ].d2 = m_sphereColliders[ i ].d.sqrMagnitude;
                         
                     }
-                }else {
+                }else if ( m_sphereColliders[ i ].a.t ) {
                     m_sphereColliders[ i ].a.p = m_sphereColliders[ i ].a.t.transform.TransformPoint( m_sphereColliders[ i ].a.t.center );
                     if ( !m_sphereColliders[ i ].single ) {
                         m_sphereColliders[ i ].b.p = m_sphereColliders[ i ].b.t.transform.TransformPoint( m_sphereColliders[ i ].b.t.center );
@@ -543,7 +542,7 @@ namespace Game
             Gizmos.color = Color.black;
             Vector3 huh = new Vector3(0.04f, 0.04f, 0.04f);
             for ( int i = 0; i < m_particles.Length; i++ ) {
-                Gizmos.DrawCube( transform.position + m_particles[ i ].m_currentPosition, huh );
+                Gizmos.DrawCube( m_particles[ i ].m_currentPosition, huh );
             }
         }
         
@@ -551,7 +550,7 @@ namespace Game
             Gizmos.color = Color.red;
             for ( int i = 0; i < m_particles.Length; i++ ) {
                 for ( int j = 0; j < m_particles[ i ].m_constraintCount; j++ ) {
-                    Gizmos.DrawLine( transform.position + m_particles[ i ].m_currentPosition, transform.position + m_particles[ m_particles[ i ].m_constraints[ j ].m_otherParticleIndex ].m_currentPosition );
+                    Gizmos.DrawLine( m_particles[ i ].m_currentPosition, m_particles[ m_particles[ i ].m_constraints[ j ].m_otherParticleIndex ].m_currentPosition );
                 }
             }
         }
