@@ -124,10 +124,10 @@ namespace Game
 				AttackBase primary = OwnerAI.GetPrimaryAttack();
 				AttackBase secondary = OwnerAI.GetSecondaryAttack();
 				
-				// Defaults used when no range check below picks an attack: a non-matching primary
-				// stays as m_attack.
-				m_attack = primary;
-				m_secondaryAttack = secondary;
+				// Defaults used when no range check below picks an attack: a non-matching attack
+				// is not used.
+				m_attack = null;
+				m_secondaryAttack = null;
 
 				// Example: the range is Ranged, the primary attack is melee and the secondary is
 				// ranged; the secondary becomes m_attack and m_secondaryAttack is always cleared.
