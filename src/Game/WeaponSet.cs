@@ -174,9 +174,11 @@ namespace Game
 		public virtual void SaveJson(StringBuilder writer)
 		{
 			SaveWeaponJson(writer, m_persistentWeaponSet.m_primaryWeapon);
-			PersistentUtils.WriteJsonComma(writer);
+			if (m_persistentWeaponSet.m_primaryWeapon != null)
+				PersistentUtils.WriteJsonComma(writer);
 			SaveWeaponJson(writer, m_persistentWeaponSet.m_secondaryWeapon);
-			PersistentUtils.WriteJsonComma(writer);
+			if (m_persistentWeaponSet.m_secondaryWeapon != null)
+				PersistentUtils.WriteJsonComma(writer);
 			m_persistentWeaponSet.PrimaryWeaponPointer.PreSave();
 			m_persistentWeaponSet.PrimaryWeaponPointer.SaveJson(writer);
 			PersistentUtils.WriteJsonComma(writer);
