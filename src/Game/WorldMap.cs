@@ -351,7 +351,7 @@ namespace Game
 			}
 			for (int i = 0; i < numMaps; i++)
 			{
-				VisibilityOverrides.Add(maps[i], visibilities[i]);
+				VisibilityOverrides[maps[i]] = visibilities[i];
 			}
 
 			// Load VisitedMaps
@@ -413,7 +413,7 @@ namespace Game
 			}
 			for (int i = 0; i < numRestMaps; i++)
 			{
-				RestOverrides.Add(restMaps[i], restTypes[i]);
+				RestOverrides[restMaps[i]] = restTypes[i];
 			}
 
 			// Load Wait Overrides
@@ -435,7 +435,7 @@ namespace Game
 			}
 			for (int i = 0; i < numWaitOverrides; i++)
 			{
-				WaitOverrides.Add(waitMaps[i], waitTypes[i]);
+				WaitOverrides[waitMaps[i]] = waitTypes[i];
 			}
 
 			// Load CanCampOverrides
@@ -457,7 +457,7 @@ namespace Game
 			}
 			for (int i = 0; i < numCanCampMaps; i++)
 			{
-				CanCampOverrides.Add(canCampMaps[i], canCampTypes[i]);
+				CanCampOverrides[canCampMaps[i]] = canCampTypes[i];
 			}
 		}
 
@@ -488,7 +488,7 @@ namespace Game
 			}
 			for (int i = 0; i < numMaps; i++)
 			{
-				VisibilityOverrides.Add(maps[i], visibilities[i]);
+				VisibilityOverrides[maps[i]] = visibilities[i];
 			}
 
 			// Load VisitedMaps
@@ -550,7 +550,7 @@ namespace Game
 			}
 			for (int i = 0; i < numRestMaps; i++)
 			{
-				RestOverrides.Add(restMaps[i], restTypes[i]);
+				RestOverrides[restMaps[i]] = restTypes[i];
 			}
 
 			// Load Wait Overrides
@@ -572,7 +572,7 @@ namespace Game
 			}
 			for (int i = 0; i < numWaitOverrides; i++)
 			{
-				WaitOverrides.Add(waitMaps[i], waitTypes[i]);
+				WaitOverrides[waitMaps[i]] = waitTypes[i];
 			}
 		}
 
@@ -603,7 +603,7 @@ namespace Game
 			}
 			for (int i = 0; i < numMaps; i++)
 			{
-				VisibilityOverrides.Add(maps[i], visibilities[i]);
+				VisibilityOverrides[maps[i]] = visibilities[i];
 			}
 
 			// Load VisitedMaps
@@ -653,7 +653,7 @@ namespace Game
 			}
 			for (int i = 0; i < numRestMaps; i++)
 			{
-				RestOverrides.Add(restMaps[i], restTypes[i]);
+				RestOverrides[restMaps[i]] = restTypes[i];
 			}
 
 			// Load Wait Overrides
@@ -675,7 +675,7 @@ namespace Game
 			}
 			for (int i = 0; i < numWaitOverrides; i++)
 			{
-				WaitOverrides.Add(waitMaps[i], waitTypes[i]);
+				WaitOverrides[waitMaps[i]] = waitTypes[i];
 			}
 		}
 
@@ -706,7 +706,7 @@ namespace Game
 			}
 			for (int i = 0; i < numMaps; i++)
 			{
-				VisibilityOverrides.Add(maps[i], visibilities[i]);
+				VisibilityOverrides[maps[i]] = visibilities[i];
 			}
 
 			// Load VisitedMaps
@@ -756,7 +756,7 @@ namespace Game
 			}
 			for (int i = 0; i < numRestMaps; i++)
 			{
-				RestOverrides.Add(restMaps[i], restTypes[i]);
+				RestOverrides[restMaps[i]] = restTypes[i];
 			}
 		}
 
@@ -787,7 +787,7 @@ namespace Game
 			}
 			for (int i = 0; i < numMaps; i++)
 			{
-				VisibilityOverrides.Add(maps[i], visibilities[i]);
+				VisibilityOverrides[maps[i]] = visibilities[i];
 			}
 
 			// Load VisitedMaps
@@ -993,6 +993,7 @@ namespace Game
 
 		public static MapGameData GetMasterSceneForAdditiveScene(MapType additiveSceneMapType)
 		{
+			InitializeMapList();
 			foreach (var pair in s_maps)
 			{
 				for(int i = 0; i < pair.Value.AdditiveSceneLayers.Count; i++ )
