@@ -27,7 +27,7 @@ namespace Game
                 return s_m_propertyBlock;
             }
         }
-        private static int                      s_propertiesSetShaderId;
+        private static int                      s_propertiesSetShaderId = Shader.PropertyToID("_ShaderPropertiesSet");
         private static MaterialPropertyBlock    s_m_propertyBlock;
         
         [RuntimeInitializeOnLoadMethod]
