@@ -8,6 +8,7 @@ namespace Game
     public class WorldMapFogDecal : WorldMapDecal
     {
         private static float    m_scrollAmount = 0.0f;
+        private static int      s_lastScrollFrame = -1;
         private static int      s_repeatShaderId;
         private static int      s_scrollAmountShaderId;
 
@@ -22,7 +23,11 @@ namespace Game
         {
             base.OnyxUpdate();
 
-            m_scrollAmount += Time.deltaTime * SingletonBehavior<WorldMapRender>.Instance.RenderSettings.FogScrollSpeed;
+            if (s_lastScrollFrame != Time.frameCount)
+            {
+                s_lastScrollFrame = Time.frameCount;
+                m_scrollAmount += Time.deltaTime * SingletonBehavior<WorldMapRender>.Instance.RenderSettings.FogScrollSpeed;
+            }
 
             if (m_renderer)
             {
