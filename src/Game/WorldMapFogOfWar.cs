@@ -156,6 +156,8 @@ namespace Game
 			if (outfile == null)
 				return;
 
+			try
+			{
 			outfile.Write(FOG_OF_WAR_VERSION);
 
 			int numvals = m_fogTexturePixels.Length;
@@ -171,7 +173,11 @@ namespace Game
 				outfile.Write(m_fogTexturePixels[i].a);
 			}
 
-			outfile.Close();
+			}
+			finally
+			{
+				outfile.Close();
+			}
 		}
 
 		static Texture2D LoadFogFile(string filename)
@@ -200,11 +206,15 @@ namespace Game
 			catch
 			{
 				Debug.LogError("Failed to load any fog of war for world map. Returning empty map data to prevent failure!");
+				if (infile != null)
+					infile.Close();
 				return new Texture2D(1, 1);
 			}
 
 			if (version == 1)
 			{
+				try
+				{
 				int numvals = infile.ReadInt32();
 				float bx = infile.ReadSingle();
 				float by = infile.ReadSingle();
@@ -230,9 +240,12 @@ namespace Game
                 fogTexture.SetPixels32(fogTexturePixels);
                 fogTexture.Apply();
 
-                infile.Close();
-
                 return fogTexture;
+				}
+				finally
+				{
+					infile.Close();
+				}
 			}
 			else
 			{
