@@ -630,7 +630,7 @@ namespace Game
 
             for (int idx = 0; idx < numPlayerEnteredNames; ++idx)
             {
-                PlayerEnteredNames.Add(emPlayerEnteredKeys[idx], emPlayerEnteredValues[idx]);
+                PlayerEnteredNames[emPlayerEnteredKeys[idx]] = emPlayerEnteredValues[idx];
             }
 
             /// area map stage
@@ -653,7 +653,7 @@ namespace Game
 
             for (int idx = 0; idx < numAreaMapStages; ++idx)
             {
-                AreaMapStage.Add(areaMapKeys[idx], areaMapValues[idx]);
+                AreaMapStage[areaMapKeys[idx]] = areaMapValues[idx];
             }
 
             m_persistentWorldMapGlobal.FollowCam = PersistentUtils.ReadBool(reader);
@@ -748,7 +748,7 @@ namespace Game
 
             for (int idx = 0; idx < numPlayerEnteredNames; ++idx)
             {
-                PlayerEnteredNames.Add(emPlayerEnteredKeys[idx], emPlayerEnteredValues[idx]);
+                PlayerEnteredNames[emPlayerEnteredKeys[idx]] = emPlayerEnteredValues[idx];
             }
 
             /// area map stage
@@ -771,7 +771,7 @@ namespace Game
 
             for (int idx = 0; idx < numAreaMapStages; ++idx)
             {
-                AreaMapStage.Add(areaMapKeys[idx], areaMapValues[idx]);
+                AreaMapStage[areaMapKeys[idx]] = areaMapValues[idx];
             }
 
             m_persistentWorldMapGlobal.FollowCam = PersistentUtils.ReadBool(reader);
@@ -858,7 +858,7 @@ namespace Game
 
             for (int idx = 0; idx < numPlayerEnteredNames; ++idx)
             {
-                PlayerEnteredNames.Add(emPlayerEnteredKeys[idx], emPlayerEnteredValues[idx]);
+                PlayerEnteredNames[emPlayerEnteredKeys[idx]] = emPlayerEnteredValues[idx];
             }
 
             /// area map stage
@@ -881,7 +881,7 @@ namespace Game
 
             for (int idx = 0; idx < numAreaMapStages; ++idx)
             {
-                AreaMapStage.Add(areaMapKeys[idx], areaMapValues[idx]);
+                AreaMapStage[areaMapKeys[idx]] = areaMapValues[idx];
             }
 
             m_persistentWorldMapGlobal.FollowCam = PersistentUtils.ReadBool(reader);
@@ -969,7 +969,7 @@ namespace Game
 
             for (int idx = 0; idx < numPlayerEnteredNames; ++idx)
             {
-                PlayerEnteredNames.Add(emPlayerEnteredKeys[idx], emPlayerEnteredValues[idx]);
+                PlayerEnteredNames[emPlayerEnteredKeys[idx]] = emPlayerEnteredValues[idx];
             }
 
             /// area map stage
@@ -992,7 +992,7 @@ namespace Game
 
             for (int idx = 0; idx < numAreaMapStages; ++idx)
             {
-                AreaMapStage.Add(areaMapKeys[idx], areaMapValues[idx]);
+                AreaMapStage[areaMapKeys[idx]] = areaMapValues[idx];
             }
 
             m_persistentWorldMapGlobal.FollowCam = PersistentUtils.ReadBool(reader);
@@ -1078,7 +1078,7 @@ namespace Game
 
             for (int idx = 0; idx < numPlayerEnteredNames; ++idx)
             {
-                PlayerEnteredNames.Add(emPlayerEnteredKeys[idx], emPlayerEnteredValues[idx]);
+                PlayerEnteredNames[emPlayerEnteredKeys[idx]] = emPlayerEnteredValues[idx];
             }
         }
 
