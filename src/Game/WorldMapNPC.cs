@@ -724,7 +724,7 @@ namespace Game
             }
 
             returnStr += this.ShipCaptain.Data.Faction.GetDisplayName() + " ";
-            returnStr += this.m_encounter.Data.GetEncounterLevelString();
+            returnStr += GetDifficultyText();
 
             returnStr += "\n" + this.ShipCaptain.Data.Ship.GetShipName() + " (" + this.ShipCaptain.Data.Ship.GetShipTypeName() + ")";
 
