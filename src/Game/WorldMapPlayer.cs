@@ -79,12 +79,11 @@ namespace Game
                 if (container)
                 {
                     s_instance = container.GetComponentInChildren<WorldMapPlayer>(true);
-
-                    if (s_instance)
-                    {
-                        OnInstanceFound.Trigger(s_instance);
-                    }
                 }
+            }
+            if (s_instance)
+            {
+                OnInstanceFound.Trigger(s_instance);
             }
         }
 
@@ -157,6 +156,12 @@ namespace Game
             UIOffscreenObjectManager.RemovePointer(gameObject);
 			
 			Onyx.OnyxEventUtility.UnsubscribeSafe<System.Action<ShipGameData>>(ShipManager.OnActiveShipChanged, OnActiveShipChanged);
+
+            if (m_subscribedShipConfig != null)
+            {
+                m_subscribedShipConfig.OnColorChanged.Unsubscribe(OnShipColorChanged);
+                m_subscribedShipConfig = null;
+            }
 
             if (HasDestination)
             {
