@@ -452,7 +452,7 @@ namespace Game
         }
         public bool ForceIdentify()
         {
-            DiscoverFromMapImpl();
+            ForceDiscover();
             if (IdentifyFromMapImpl())
             {
                 var component = GetComponent<ScriptEvent>();
