@@ -32,8 +32,8 @@ namespace Game
 			}
 		}
 
-		static int s_runAgroundRefractionRepeatShaderId;
-		static int s_animScrollShaderId;
+		static int s_runAgroundRefractionRepeatShaderId = Shader.PropertyToID("_RunAgroundRefractionRepeat");
+		static int s_animScrollShaderId = Shader.PropertyToID("_AnimScroll");
 
 		protected override void SetMaterialPropertiesCommon()
 		{
