@@ -356,7 +356,7 @@ namespace Game
 
         public void OverrideTime(GameDateTime overrideTime)
         {
-            GameTimeInterval timeElapsed = CurrentTime - overrideTime;
+            GameTimeInterval timeElapsed = overrideTime - CurrentTime;
             CurrentTime = new GameDateTime(overrideTime);
             AdventureStart = new GameDateTime(WorldTimeSettings.TimeComponent.StartTime);
             NotifyTimeJump(timeElapsed, WorldTimeJumpType.Default, true);
