@@ -412,7 +412,9 @@ namespace Game {
 				}
 
 				for(int iLinks = 0; iLinks < node1.LinkedNodes.Count; iLinks++) {
-					if(NavMesh.CalculatePath(node1Destination.transform.position, node1.LinkedNodes[iLinks].NodeLinkedTo.GetPathDestinationGameObject().transform.position, Node.GetPathFindingNavMeshMask(), s_debugNavMeshPath)) {
+					GameObject destinationGameObject = node1.LinkedNodes[iLinks].NodeLinkedTo.GetPathDestinationGameObject();
+					if(destinationGameObject == null) continue;
+					if(NavMesh.CalculatePath(node1Destination.transform.position, destinationGameObject.transform.position, Node.GetPathFindingNavMeshMask(), s_debugNavMeshPath)) {
 						Vector3[] Corners = NavMeshUtility.s_corners;
 						int CornerCount = s_debugNavMeshPath.GetCornersNonAlloc(Corners);
 						// The first line joins the node to the first corner, the loop joins each
