@@ -492,6 +492,7 @@ namespace Game
 
         public void SetActiveMap( string activeMapName )
         {
+            this.ActiveScene = MapType.None;
             for( int i = 0; i < ZoneRoots.Count; ++i )
             {
                 bool isActiveMap = ZoneRoots[i].RootMap.ToString().EqualOrdinal( activeMapName, true );
