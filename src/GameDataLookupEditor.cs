@@ -36,10 +36,10 @@ public static class GameDataLookupEditor
     /// These four report on the lookup the update thread is running; when none is running they give
     /// "Waiting", FindNewFiles, 0 and 0.
     /// </summary>
-    static public string CurrentUpdateType => CurrentLookup == null ? "Waiting" : CurrentLookup.SourceExtension;
-    static public GameDataLookupType.TaskType CurrentTask => CurrentLookup == null ? GameDataLookupType.TaskType.FindNewFiles : CurrentLookup.CurrentTask;
-    static public int CurrentProgress => CurrentLookup == null ? 0 : CurrentLookup.CurrentProgress;
-    static public int CurrentTotal => CurrentLookup == null ? 0 : CurrentLookup.CurrentTotal;
+    static public string CurrentUpdateType { get { var lookup = CurrentLookup; return lookup == null ? "Waiting" : lookup.SourceExtension; } }
+    static public GameDataLookupType.TaskType CurrentTask { get { var lookup = CurrentLookup; return lookup == null ? GameDataLookupType.TaskType.FindNewFiles : lookup.CurrentTask; } }
+    static public int CurrentProgress { get { var lookup = CurrentLookup; return lookup == null ? 0 : lookup.CurrentProgress; } }
+    static public int CurrentTotal { get { var lookup = CurrentLookup; return lookup == null ? 0 : lookup.CurrentTotal; } }
 
     /// <summary>
     /// Written only by UpdateThread: set before each lookup's refresh and cleared after the last
@@ -199,6 +199,8 @@ public static class GameDataLookupEditor
             // We aren't doing any build tasks
             CurrentLookup = null;
         }
+
+        CurrentLookup = null;
     }
 
     /// <summary>
