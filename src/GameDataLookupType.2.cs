@@ -150,6 +150,10 @@ public abstract class GameDataLookupType<DataType, BundleType> : GameDataLookupT
 
         if (sigAbort != null && sigAbort == true)
         {
+            if (showProgress)
+            {
+                EditorSceneUtility.ClearProgressBar();
+            }
             return;
         }
 
@@ -167,6 +171,10 @@ public abstract class GameDataLookupType<DataType, BundleType> : GameDataLookupT
 
         if (sigAbort != null && sigAbort == true)
         {
+            if (showProgress)
+            {
+                EditorSceneUtility.ClearProgressBar();
+            }
             return;
         }
 
@@ -198,6 +206,10 @@ public abstract class GameDataLookupType<DataType, BundleType> : GameDataLookupT
 
             if (sigAbort != null && sigAbort == true)
             {
+                if (showProgress)
+                {
+                    EditorSceneUtility.ClearProgressBar();
+                }
                 return;
             }
 
@@ -373,7 +385,10 @@ public abstract class GameDataLookupType<DataType, BundleType> : GameDataLookupT
                     try
                     {
                         if (lookupEntry != null)
+                        {
                             this.EntryLookup.Entries.Remove(lookupEntry);
+                            this.LookupCache.Remove(lookupEntry.ID);
+                        }
 
                         this.EntryLookup.Entries.Add(gameDataEntry);
                         if (!this.LookupCache.ContainsKey(gameDataEntry.ID))
