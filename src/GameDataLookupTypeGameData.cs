@@ -156,6 +156,13 @@ public class GameDataLookupTypeGameData : GameDataLookupType<Onyx.GameDataObject
                         {
                             // Remove this one, since it will be replaced with the updated one.
                             this.EntryLookup.Entries.Remove(oldEntry);
+                            this.LookupCache.Remove(oldEntry.ID);
+
+                            List<OEIFormats.Tools.GameDataEntry> oldDataLookup;
+                            if (this.DataTypeLookup.TryGetValue(oldEntry.DataType, out oldDataLookup) && oldDataLookup != null)
+                            {
+                                oldDataLookup.Remove(oldEntry);
+                            }
                         }
 
                         // Add the new entries.
