@@ -255,6 +255,15 @@ public class GameRender : BaseRender
 
     private static HashSet<int> s_disabledShadows = new HashSet<int>();
 
+    private struct ShadowSettings
+    {
+        public UnityEngine.Rendering.LightProbeUsage lightProbeUsage;
+        public UnityEngine.Rendering.ShadowCastingMode shadowCastingMode;
+        public bool receiveShadows;
+    }
+
+    private static Dictionary<int, ShadowSettings> s_disabledShadowSettings = new Dictionary<int, ShadowSettings>();
+
     private static HashSet<int> s_disabledVegetation = new HashSet<int>();
 
     private static string s_disableSceneName = string.Empty;
@@ -489,6 +498,11 @@ public class GameRender : BaseRender
             m_renderTargets.Dispose();
             m_renderTargets = null;
         }
+
+        ReleaseObject(m_defaultShadowTexture);
+        ReleaseObject(m_defaultSpecularGlossTexture);
+        ReleaseObject(m_defaultWhiteTexture);
+        ReleaseObject(m_identityColorGradeLut);
 
         GameState.OnLevelLoaded.UnsubscribeSafe(OnLevelLoaded);
         
@@ -782,6 +796,10 @@ public class GameRender : BaseRender
 	public void UpdateAmbientMapValues()
 	{
 		Camera camera = OnyxMainCamera.MainCamera;
+		if (m_cameraControl == null)
+		{
+			return;
+		}
 
 		// compute the ambient shadow map dimensions
 		// at the near plane we can directly use these for the computation
@@ -974,6 +992,22 @@ public class GameRender : BaseRender
         return result;
     }
 
+    private static void ReleaseObject(UnityEngine.Object obj)
+    {
+        if (obj == null)
+        {
+            return;
+        }
+        if (Application.isPlaying)
+        {
+            Destroy(obj);
+        }
+        else
+        {
+            DestroyImmediate(obj);
+        }
+    }
+
     public static Texture3D CreateIdentityColorGradeLut()
     {
         int lutSize = 16;
@@ -1114,6 +1148,14 @@ public class GameRender : BaseRender
         }
         else
         {
+            DrawRendererParams removedData;
+            if (TransparentRenderers.TryGetValue(renderer, out removedData) && removedData.materials != null)
+            {
+                for (int i = 0; i < removedData.materials.Length; i++)
+                {
+                    ReleaseObject(removedData.materials[i]);
+                }
+            }
             TransparentRenderers.Remove(renderer);
         }
     }
@@ -1304,6 +1346,7 @@ public class GameRender : BaseRender
         s_disabledLights.Clear();
         s_disabledParticles.Clear();
         s_disabledShadows.Clear();
+        s_disabledShadowSettings.Clear();
         s_disabledVegetation.Clear();
     }
     
@@ -1434,6 +1477,12 @@ public class GameRender : BaseRender
                     continue;
                 }
                 s_disabledShadows.Add(instanceId);
+                s_disabledShadowSettings[instanceId] = new ShadowSettings
+                {
+                    lightProbeUsage = renderer.lightProbeUsage,
+                    shadowCastingMode = renderer.shadowCastingMode,
+                    receiveShadows = renderer.receiveShadows
+                };
 
                 renderer.lightProbeUsage = UnityEngine.Rendering.LightProbeUsage.Off;
                 renderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
@@ -1444,6 +1493,14 @@ public class GameRender : BaseRender
                 if (!s_disabledShadows.Contains(instanceId))
                 {
                     continue;
+                }
+                ShadowSettings settings;
+                if (s_disabledShadowSettings.TryGetValue(instanceId, out settings))
+                {
+                    renderer.lightProbeUsage = settings.lightProbeUsage;
+                    renderer.shadowCastingMode = settings.shadowCastingMode;
+                    renderer.receiveShadows = settings.receiveShadows;
+                    s_disabledShadowSettings.Remove(instanceId);
                 }
                 s_disabledShadows.Remove(instanceId);
             }
@@ -1525,7 +1582,7 @@ public class GameRender : BaseRender
     {
         if (meshRenderer != null)
         {
-            var material = meshRenderer.material;
+            var material = meshRenderer.sharedMaterial;
             if (material != null)
             {
                 if (material.shader.name.Contains("VegetationTrunk3D") ||
