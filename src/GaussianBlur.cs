@@ -66,9 +66,11 @@ public class GaussianBlur {
 
 			// Build a list of each pixel and its weight, then pack them.
 
-			int taps = 1 + ( kernelSize - 1 ) / 2 / 2;
+			// The widest accepted kernel, KernelMaxTaps * 4 - 1, has one weight more than the taps
+			// can hold; only there is the outermost weight left out.
+			int taps = Mathf.Min( 1 + ( ( kernelSize - 1 ) / 2 + 1 ) / 2, KernelMaxTaps );
 
-			if ( taps > KernelMaxTaps ) {
+			if ( kernelSize > KernelMaxTaps * 4 - 1 ) {
 
 				Debug.LogError( "taps must be <= " + KernelMaxTaps );
 
@@ -98,8 +100,9 @@ public class GaussianBlur {
 				// a kernel < 3 * sigma as if it were > 3 * sigma.  Removing redundancy can make
 				// a small kernel picture-perfect at a fraction of the bandwidth!
 
-				vectors[ i ].y = weights[ i * 2 - 1 ] + weights[ i * 2 ];
-				vectors[ i ].x = ( ( i * 2 - 1 ) * (float) weights[ i * 2 - 1 ] + ( i * 2 ) * (float) weights[ i * 2 ] ) / vectors[ i ].y;
+				float w2 = ( i * 2 < weights.Length ) ? weights[ i * 2 ] : 0f;
+				vectors[ i ].y = weights[ i * 2 - 1 ] + w2;
+				vectors[ i ].x = ( ( i * 2 - 1 ) * (float) weights[ i * 2 - 1 ] + ( i * 2 ) * w2 ) / vectors[ i ].y;
 			}
 
 			return vectors;
