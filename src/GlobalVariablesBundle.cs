@@ -52,7 +52,9 @@ public class GlobalVariablesBundle
 				}
 			}
 		}
-		return new GlobalVariablesBundle();
+		GlobalVariablesBundle emptyBundle = new GlobalVariablesBundle();
+		emptyBundle.GlobalVariablesSets = new GlobalVariablesBundle.GlobalVariableSet[] { new GlobalVariablesBundle.GlobalVariableSet() };
+		return emptyBundle;
 	}
 
 	private GlobalVariablesBundle.GlobalVariableSet[] GlobalVariablesSets;
