@@ -28,6 +28,20 @@ public class GradientMap : MonoBehaviour {
 	void Awake () {
 	}
 
+    void OnDestroy() {
+        ReleaseTex();
+    }
+
+    private void ReleaseTex() {
+        if (m_tex == null)
+            return;
+        if (Application.isPlaying)
+            Destroy(m_tex);
+        else
+            DestroyImmediate(m_tex);
+        m_tex = null;
+    }
+
 	void OnValidate () {
         Instance = this;
         if (Rows != null && Rows.Length > 0) {
@@ -46,6 +60,7 @@ public class GradientMap : MonoBehaviour {
             return;
 
         if (m_tex == null || m_tex.height != Rows.Length) {
+            ReleaseTex();
             m_tex = new Texture2D(k_gradientTexWidth, Rows.Length, TextureFormat.ARGB32, false, false);
             m_tex.name = "Gradient Map";
             m_tex.filterMode = FilterMode.Bilinear;
