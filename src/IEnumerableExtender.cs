@@ -45,9 +45,12 @@ public static class IEnumerableExtender
     {
         using (IEnumerator<T> enumerator = enumerable.GetEnumerator())
         {
-            while (enumerator.MoveNext() && enumerator.Current != null)
+            while (enumerator.MoveNext())
             {
-                yield return enumerator.Current;
+                if (enumerator.Current != null)
+                {
+                    yield return enumerator.Current;
+                }
             }
         }
     }
