@@ -43,9 +43,9 @@ public static class IListExtender
     public static void Shuffle<T>(this IList<T> list)
     {
         int i = list.Count - 1;
-        while (i > 1)
+        while (i > 0)
         {
-            int index = OEIRandom.Range(0, i);
+            int index = OEIRandom.RangeInclusive(0, i);
             T value = list[index];
             list[index] = list[i];
             list[i] = value;
@@ -59,9 +59,9 @@ public static class IListExtender
     public static IList<T> CloneShuffle<T>(this IList<T> list)
     {
         IList<T> list2 = new List<T>(list);
-        for (int i = list2.Count - 1; i > 1; i--)
+        for (int i = list2.Count - 1; i > 0; i--)
         {
-            int index = OEIRandom.Range(0, i);
+            int index = OEIRandom.RangeInclusive(0, i);
             T value = list2[index];
             list2[index] = list2[i];
             list2[i] = value;
@@ -247,14 +247,16 @@ public static class IListExtender
         {
             return false;
         }
+        bool[] matched = new bool[other.Count];
         for (int i = 0, c = list.Count; i < c; i++)
         {
             bool found = false;
             int j = 0, otherCount = other.Count;
             while (j < otherCount)
             {
-                if (list[i].Equals(other[j]))
+                if (!matched[j] && (list[i] == null ? other[j] == null : list[i].Equals(other[j])))
                 {
+                    matched[j] = true;
                     found = true;
                     break;
                 }
