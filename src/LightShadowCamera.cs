@@ -66,7 +66,7 @@ public class LightShadowCamera : SingletonBehavior<LightShadowCamera>
 
         m_light = GameRender.FindSceneDirectionalLight();
 
-        m_needsPosition = m_light.name.Contains("SPRB");
+        m_needsPosition = m_light != null && m_light.name.Contains("SPRB");
 
         foreach (GameObject wlk in GameObject.FindGameObjectsWithTag("Walkable"))
         {
