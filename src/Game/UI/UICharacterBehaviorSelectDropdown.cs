@@ -60,6 +60,7 @@ namespace Game.UI
 			{
 				m_selectedPartyMember = null;
 				m_Dropdown.Options = null;
+				m_Dropdown.SelectedItem = null;
 				m_selectedData = null;
 				return;
 			}
