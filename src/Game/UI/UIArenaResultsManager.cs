@@ -61,13 +61,15 @@ namespace Game.UI
 		public bool IsStashSelected
 		{
 			get { return m_isStashSelected; }
-			// Any assignment selects the stash side: it stores true and clears SelectedObject,
-			// which hides the portraits; SelectStash pairs this with loading the holding
-			// inventory.
+			// Setting true selects the stash side and clears SelectedObject, which hides the
+			// portraits; SelectStash pairs this with loading the holding inventory.
 			set
 			{
-				m_isStashSelected = true;
-				SelectedObject = null;
+				m_isStashSelected = value;
+				if (value)
+				{
+					SelectedObject = null;
+				}
 			}
 		}
 
