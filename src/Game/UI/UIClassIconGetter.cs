@@ -18,10 +18,12 @@ namespace Game.UI
             }
             if (selection == null)
             {
+                m_sprite.alpha = 0;
                 return;
             }
 
             selection.GetSpriteIcon().CopyDataToSprite(m_sprite);
+            m_sprite.alpha = 1;
         }
     }
 }
