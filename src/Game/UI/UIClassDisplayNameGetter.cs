@@ -40,7 +40,21 @@ namespace Game.UI
                 gender = (Gender)ParentCreationSelector.SelectedObject.Gender;
             }
 
-            m_label.SetString(m_parentClassSelector.SelectedObject.CharacterClassComponent.DisplayNameStringTable, m_parentClassSelector.SelectedObject.DisplayName, gender);
+            if (m_parentClassSelector != null && m_parentClassSelector.SelectedObject != null)
+            {
+                m_label.SetString(m_parentClassSelector.SelectedObject.CharacterClassComponent.DisplayNameStringTable, m_parentClassSelector.SelectedObject.DisplayName, gender);
+            }
+        }
+
+        protected override void OnyxDestroy()
+        {
+            if (m_parentClassSelector != null)
+            {
+                m_parentClassSelector.OnSelectedObjectChanged.Unsubscribe(OnSelectedCharacterClassChanged);
+                m_parentClassSelector = null;
+            }
+
+            base.OnyxDestroy();
         }
     }
 }
