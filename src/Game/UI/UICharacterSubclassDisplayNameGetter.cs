@@ -45,5 +45,16 @@ namespace Game.UI
                 m_label.SetString(m_parentSubclassSelector.SelectedObject.CharacterSubClassComponent.DisplayNameStringTable, m_parentSubclassSelector.SelectedObject.DisplayName, gender);
             }
         }
+
+        protected override void OnyxDestroy()
+        {
+            if (m_parentSubclassSelector != null)
+            {
+                m_parentSubclassSelector.OnSelectedObjectChanged.Unsubscribe(OnSelectedCharacterSubclassChanged);
+                m_parentSubclassSelector = null;
+            }
+
+            base.OnyxDestroy();
+        }
     }
 }
