@@ -47,14 +47,17 @@ namespace Game.UI
             if (ParentInstanceSelector != null) 
             {
                 // Get Level for 'live' characters.
-                level = ParentInstanceSelector.SelectedObject.GetClassLevel(m_parentClassSelector.SelectedObject);
+                if (m_parentClassSelector.SelectedObject != null)
+                {
+                    level = ParentInstanceSelector.SelectedObject.GetClassLevel(m_parentClassSelector.SelectedObject);
+                }
                 was_player = PartyManager.Instance.IsActivePartyMember(ParentInstanceSelector.SelectedObject);
             }
             else if (ParentCreationSelector != null)
             {
                 // Get Level for character creation.
                 CharacterClassLevelData classLevel;
-                if (ParentCreationSelector.SelectedObject.AllClassLevelData.TryGetValue(
+                if (m_parentClassSelector.SelectedObject != null && ParentCreationSelector.SelectedObject.AllClassLevelData.TryGetValue(
                     m_parentClassSelector.SelectedObject, out classLevel))
                 {
                     level = classLevel.GetClassLevel();
