@@ -26,6 +26,11 @@ namespace Game.UI
             {
                 m_label = GetComponent<TMPro.TextMeshPro>();
             }
+            if (m_parentClassSelector.SelectedObject == null)
+            {
+                m_label.text = string.Empty;
+                return;
+            }
             int powerLevel = 0;
             CharacterClassLevelData classLevelData;
             if (ParentInstanceSelector != null) 
