@@ -56,5 +56,14 @@ namespace Game.UI
 
             m_portraitPreview.mainTexture = m_largeTexture = ResourceManager.LoadTextureFromPath(Portrait.GetLargePath(smallPath));
         }
+
+        protected override void OnyxDestroy()
+        {
+            if (m_largeTexture != null)
+            {
+                ResourceManager.DestroyTexture(m_largeTexture);
+            }
+            base.OnyxDestroy();
+        }
     }
 }
