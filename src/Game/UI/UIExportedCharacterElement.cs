@@ -78,6 +78,8 @@ namespace Game.UI
 		[SerializeField]
 		private UITexture m_portrait;
 
+		private Texture m_portraitTexture;
+
 		[SerializeField]
 		private TMPro.TMP_Text m_nameLabel;
 
@@ -196,6 +198,10 @@ namespace Game.UI
 			{
 				ResourceManager.DestroyGameObject(m_cachedCharacter);
 			}
+			if ((UnityEngine.Object)m_portraitTexture != (UnityEngine.Object)null)
+			{
+				ResourceManager.DestroyTexture(m_portraitTexture);
+			}
 		}
 
 		/// <summary>
@@ -207,7 +213,11 @@ namespace Game.UI
 			if ((Onyx.OnyxBehavior)m_portrait != (Onyx.OnyxBehavior)null)
 			{
 				string portraitPath = m_character.GetPortraitPath(m_portraitStyle);
-				m_portrait.mainTexture = ResourceManager.LoadTextureFromPath(portraitPath);
+				if ((UnityEngine.Object)m_portraitTexture != (UnityEngine.Object)null)
+				{
+					ResourceManager.DestroyTexture(m_portraitTexture);
+				}
+				m_portrait.mainTexture = m_portraitTexture = ResourceManager.LoadTextureFromPath(portraitPath);
 			}
 			if ((UnityEngine.Object)m_nameLabel != (UnityEngine.Object)null)
 			{
