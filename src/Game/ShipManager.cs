@@ -337,7 +337,7 @@ namespace Game
 
       //Now put the two lists together into the Dictionary.
       for (int i = 0; i < shipCount; ++i)    
-        m_ships.Add(shipGameDatas[i], shipConfigurations[i]);
+        m_ships[shipGameDatas[i]] = shipConfigurations[i];
 
       Triumphs.Clear();
       int triumphCount = PersistentUtils.ReadInt(reader);
