@@ -62,7 +62,7 @@ namespace Game
 			}
 			for (int i = 0; i < iModalTimers; ++i)
 			{
-				ModalCooldownTimers.Add(modalKeys[i], modalValues[i]);
+				ModalCooldownTimers[modalKeys[i]] = modalValues[i];
 			}
 			// END ModalCooldownTimers
 
@@ -122,7 +122,7 @@ namespace Game
 			// Place Key/Value within the cleared Dictionary
 			for (int i = 0; i < spellsUsedCount; ++i)
 			{
-				SpellCastsUsed.Add(spellUsedKeys[i], spellUsedValues[i]);
+				SpellCastsUsed[spellUsedKeys[i]] = spellUsedValues[i];
 			}
 
 			// AbilityPoolPointsUsed
@@ -145,7 +145,7 @@ namespace Game
 			// Place Key/Value within the cleared Dictionary
 			for (int i = 0; i < abilityPoolPointsUsedCount; ++i)
 			{
-				AbilityPoolPointsUsed.Add(abilityPoolPointsUsedKeys[i], abilityPoolPointsUsedValues[i]);
+				AbilityPoolPointsUsed[abilityPoolPointsUsedKeys[i]] = abilityPoolPointsUsedValues[i];
 			}
 
 			// PerEncounterResetTimer
@@ -201,7 +201,7 @@ namespace Game
 			}
 			for (int i = 0; i < iModalTimers; ++i)
 			{
-				ModalCooldownTimers.Add(modalKeys[i], modalValues[i]);
+				ModalCooldownTimers[modalKeys[i]] = modalValues[i];
 			}
 			// END ModalCooldownTimers
 
@@ -286,7 +286,7 @@ namespace Game
 			}
 			for (int i = 0; i < iModalTimers; ++i)
 			{
-				ModalCooldownTimers.Add(modalKeys[i], modalValues[i]);
+				ModalCooldownTimers[modalKeys[i]] = modalValues[i];
 			}
 			// END ModalCooldownTimers
 
@@ -363,7 +363,7 @@ namespace Game
 			}
 			for (int i = 0; i < iModalTimers; ++i)
 			{
-				ModalCooldownTimers.Add(modalKeys[i], modalValues[i]);
+				ModalCooldownTimers[modalKeys[i]] = modalValues[i];
 			}
 			// END ModalCooldownTimers
 
@@ -431,7 +431,7 @@ namespace Game
 			}
 			for (int i = 0; i < iModalTimers; ++i)
 			{
-				ModalCooldownTimers.Add(modalKeys[i], modalValues[i]);
+				ModalCooldownTimers[modalKeys[i]] = modalValues[i];
 			}
 			// END ModalCooldownTimers
 
