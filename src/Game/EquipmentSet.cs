@@ -115,18 +115,14 @@ namespace Game
 		{
 			// Hurtful Auto-Code --
 			PersistentUtils.WriteJsonInt(writer, "SelectedWeaponSet", m_persistentEquipmentSet.SelectedWeaponSet);
-			PersistentUtils.WriteJsonComma(writer);
 			{
 				if (m_persistentEquipmentSet.WeaponSets != null)
 				{
 					for (int i = 0; i < m_persistentEquipmentSet.WeaponSets.Length; i++)
 					{
-						if (i != 0)
-						{
-							PersistentUtils.WriteJsonComma(writer);
-						}
 						if (m_persistentEquipmentSet.WeaponSets[i] != null)
 						{
+							PersistentUtils.WriteJsonComma(writer);
 							PersistentUtils.WriteJsonGuid(writer, "Type", m_persistentEquipmentSet.WeaponSets[i].GetTypeID());
 							m_persistentEquipmentSet.WeaponSets[i].PreSave();
 							m_persistentEquipmentSet.WeaponSets[i].SaveJson(writer);
@@ -134,18 +130,14 @@ namespace Game
 					}
 				}
 			}
-			PersistentUtils.WriteJsonComma(writer);
 			{
 				if (m_persistentEquipmentSet.Slots != null)
 				{
 					for (int i = 0; i < m_persistentEquipmentSet.Slots.Length; i++)
 					{
-						if (i != 0)
-						{
-							PersistentUtils.WriteJsonComma(writer);
-						}
 						if (m_persistentEquipmentSet.Slots[i] != null)
 						{
+							PersistentUtils.WriteJsonComma(writer);
 							PersistentUtils.WriteJsonGuid(writer, "Type", m_persistentEquipmentSet.Slots[i].GetTypeID());
 							m_persistentEquipmentSet.Slots[i].PreSave();
 							m_persistentEquipmentSet.Slots[i].SaveJson(writer);
