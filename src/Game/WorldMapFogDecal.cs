@@ -9,8 +9,8 @@ namespace Game
     {
         private static float    m_scrollAmount = 0.0f;
         private static int      s_lastScrollFrame = -1;
-        private static int      s_repeatShaderId;
-        private static int      s_scrollAmountShaderId;
+        private static int      s_repeatShaderId = Shader.PropertyToID("_Repeat");
+        private static int      s_scrollAmountShaderId = Shader.PropertyToID("_ScrollAmount");
 
         [RuntimeInitializeOnLoadMethod]
         private static void InitializeShaderIDs()
