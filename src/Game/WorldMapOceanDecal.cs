@@ -47,19 +47,19 @@ namespace Game
 			}
 		}
 
-		static int s_stormRepeatShaderId;
-		static int s_runAgroundRepeatShaderId;
-		static int s_runAgroundRefractionRepeatShaderId;
-		static int s_shallowRepeatShaderId;
-		static int s_shallowRepeat2ShaderId;
-		static int s_deepRepeatShaderId;
-		static int s_deepRepeat2ShaderId;
-		static int s_animScrollShaderId;
-		static int s_animScroll2ShaderId;
-		static int s_animOffsetFade;
-		static int s_breakupRepeatShaderId;
-		static int s_breakup1ShaderId;
-		static int s_breakup2ShaderId;
+		static int s_stormRepeatShaderId = Shader.PropertyToID("_StormRepeat");
+		static int s_runAgroundRepeatShaderId = Shader.PropertyToID("_RunAgroundRepeat");
+		static int s_runAgroundRefractionRepeatShaderId = Shader.PropertyToID("_RunAgroundRefractionRepeat");
+		static int s_shallowRepeatShaderId = Shader.PropertyToID("_ShallowRepeat");
+		static int s_shallowRepeat2ShaderId = Shader.PropertyToID("_ShallowRepeat2");
+		static int s_deepRepeatShaderId = Shader.PropertyToID("_DeepRepeat");
+		static int s_deepRepeat2ShaderId = Shader.PropertyToID("_DeepRepeat2");
+		static int s_animScrollShaderId = Shader.PropertyToID("_AnimScroll");
+		static int s_animScroll2ShaderId = Shader.PropertyToID("_AnimScroll2");
+		static int s_animOffsetFade = Shader.PropertyToID("_AnimOffsetFade");
+		static int s_breakupRepeatShaderId = Shader.PropertyToID("_BreakupRepeat");
+		static int s_breakup1ShaderId = Shader.PropertyToID("_Breakup1");
+		static int s_breakup2ShaderId = Shader.PropertyToID("_Breakup2");
 
 		protected override void SetMaterialPropertiesCommon()
 		{
