@@ -23,8 +23,8 @@ namespace Game
 
 		WorldMapController m_controller;
 
-        static int s_shaderFogTexIndex;
-        static int s_shaderFogTexSizeIndex;
+        static int s_shaderFogTexIndex = Shader.PropertyToID("_WorldMapFogTex");
+        static int s_shaderFogTexSizeIndex = Shader.PropertyToID("_WorldMapFogTexSize");
 
 		/// <summary>
 		/// Gets the fog texture.
