@@ -313,41 +313,41 @@ public class GameRender : BaseRender
         s_Game_WindZone_Params2      = Shader.PropertyToID("Game_WindZone_Params2");
     }
     #region Shader Property IDs
-    static int s_Game_CameraDirection    = -1;
-    static int s_Game_HighPlaneRay00     = -1;
-    static int s_Game_HighPlaneRay10     = -1;
-    static int s_Game_HighPlaneRay01     = -1;
-    static int s_Game_HighPlaneRay11     = -1;
-    static int s_Game_FrustumCorner00    = -1;
-    static int s_Game_FrustumAxisX       = -1;
-    static int s_Game_FrustumAxisY       = -1;
-    static int s_Game_PlaneScaleBias     = -1;
-    static int s_Game_ScreenPixelSize    = -1;
+    static int s_Game_CameraDirection    = Shader.PropertyToID("Game_CameraDirection");
+    static int s_Game_HighPlaneRay00     = Shader.PropertyToID("Game_HighPlaneRay00");
+    static int s_Game_HighPlaneRay10     = Shader.PropertyToID("Game_HighPlaneRay10");
+    static int s_Game_HighPlaneRay01     = Shader.PropertyToID("Game_HighPlaneRay01");
+    static int s_Game_HighPlaneRay11     = Shader.PropertyToID("Game_HighPlaneRay11");
+    static int s_Game_FrustumCorner00    = Shader.PropertyToID("Game_FrustumCorner00");
+    static int s_Game_FrustumAxisX       = Shader.PropertyToID("Game_FrustumAxisX");
+    static int s_Game_FrustumAxisY       = Shader.PropertyToID("Game_FrustumAxisY");
+    static int s_Game_PlaneScaleBias     = Shader.PropertyToID("Game_PlaneScaleBias");
+    static int s_Game_ScreenPixelSize    = Shader.PropertyToID("Game_ScreenPixelSize");
                                          
-    static int s_MainTex                 = -1;
-    static int s_Cull                    = -1;
-    static int s_AlphaRef                = -1;
-    static int s_Alpha                   = -1;
+    static int s_MainTex                 = Shader.PropertyToID("_MainTex");
+    static int s_Cull                    = Shader.PropertyToID("_Cull");
+    static int s_AlphaRef                = Shader.PropertyToID("_AlphaRef");
+    static int s_Alpha                   = Shader.PropertyToID("_Alpha");
                                          
-    static int s_Game_Time               = -1;
-    static int s_Game_FadeFX             = -1;
-    static int s_Game_CursorPos          = -1;
-    static int s_Game_LevelShadow        = -1;
-    static int s_Game_LevelShadowMVP     = -1;
-    static int s_Game_GIScale            = -1;
-    static int s_Game_DebugShadowScale   = -1;
-    static int s_Game_SpecGlowScale      = -1;
-    static int s_Game_InteriorShadow     = -1;
-    static int s_Game_AmbientShadowMapOffsets = -1;
-    static int s_Game_GlobalMapOffsets        = -1;
-    static int s_Game_DayNight_Parameters = -1;
-    static int s_Game_DayNight_TintColor  = -1;
-    static int s_Game_DayNight_ColorLut0  = -1;
-    static int s_Game_DayNight_ColorLut1  = -1;
+    static int s_Game_Time               = Shader.PropertyToID("Game_Time");
+    static int s_Game_FadeFX             = Shader.PropertyToID("Game_FadeFX");
+    static int s_Game_CursorPos          = Shader.PropertyToID("Game_CursorPos");
+    static int s_Game_LevelShadow        = Shader.PropertyToID("Game_LevelShadow");
+    static int s_Game_LevelShadowMVP     = Shader.PropertyToID("Game_LevelShadowMVP");
+    static int s_Game_GIScale            = Shader.PropertyToID("Game_GIScale");
+    static int s_Game_DebugShadowScale   = Shader.PropertyToID("Game_DebugShadowScale");
+    static int s_Game_SpecGlowScale      = Shader.PropertyToID("Game_SpecGlowScale");
+    static int s_Game_InteriorShadow     = Shader.PropertyToID("Game_InteriorShadow");
+    static int s_Game_AmbientShadowMapOffsets = Shader.PropertyToID("Game_AmbientShadowMapOffsets");
+    static int s_Game_GlobalMapOffsets        = Shader.PropertyToID("Game_GlobalMapOffsets");
+    static int s_Game_DayNight_Parameters = Shader.PropertyToID("Game_DayNight_Parameters");
+    static int s_Game_DayNight_TintColor  = Shader.PropertyToID("Game_DayNight_TintColor");
+    static int s_Game_DayNight_ColorLut0  = Shader.PropertyToID("Game_DayNight_ColorLut0");
+    static int s_Game_DayNight_ColorLut1  = Shader.PropertyToID("Game_DayNight_ColorLut1");
 
-    static int s_Game_WindZone_Direction = -1;
-    static int s_Game_WindZone_Params1 = -1;
-    static int s_Game_WindZone_Params2 = -1;
+    static int s_Game_WindZone_Direction = Shader.PropertyToID("Game_WindZone_Direction");
+    static int s_Game_WindZone_Params1 = Shader.PropertyToID("Game_WindZone_Params1");
+    static int s_Game_WindZone_Params2 = Shader.PropertyToID("Game_WindZone_Params2");
 
     static Vector4[] Game_WindZone_Direction = new Vector4[MAX_WIND_ZONES];
     static Vector4[] Game_WindZone_Params1 = new Vector4[MAX_WIND_ZONES];
