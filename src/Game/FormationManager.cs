@@ -265,7 +265,7 @@ namespace Game
                 {
                    PersistentUtils.WriteJsonComma(writer);
                 }
-				WriteJsonVector3Value(writer, m_persistentFormationManager.m_serializedCustomFormation1[i]);
+				PersistentUtils.WriteJsonVector3(writer, m_persistentFormationManager.m_serializedCustomFormation1[i]);
 			}
 			PersistentUtils.WriteJsonArrayEnd(writer);
 			PersistentUtils.WriteJsonComma(writer);
@@ -278,14 +278,9 @@ namespace Game
                 {
                    PersistentUtils.WriteJsonComma(writer);
                 }
-				WriteJsonVector3Value(writer, m_persistentFormationManager.m_serializedCustomFormation2[i]);
+				PersistentUtils.WriteJsonVector3(writer, m_persistentFormationManager.m_serializedCustomFormation2[i]);
 			}
 			PersistentUtils.WriteJsonArrayEnd(writer);
-		}
-
-		private static void WriteJsonVector3Value(StringBuilder writer, Vector3 value)
-		{
-			writer.Append(string.Format("{{ \"x\":\"{0}\", \"y\":\"{1}\", \"z\":\"{2}\" }}", value.x, value.y, value.z));
 		}
 	
 		public virtual void Load(BinaryReader reader, int version)

@@ -265,7 +265,14 @@ namespace Onyx
 
         public static void WriteJsonVector3( StringBuilder writer, string propertyName, Vector3 value )
         {
-            writer.Append( string.Format( "\"{0}\":{{ \"x\":\"{1}\", \"y\":\"{2}\", \"z\":\"{3}\" }}", propertyName, value.x, value.y, value.z ) );
+            writer.Append( string.Format( "\"{0}\":", propertyName ) );
+            WriteJsonVector3( writer, value );
+        }
+
+        /// An unnamed vector, as an element of an array.
+        public static void WriteJsonVector3( StringBuilder writer, Vector3 value )
+        {
+            writer.Append( string.Format( "{{ \"x\":\"{0}\", \"y\":\"{1}\", \"z\":\"{2}\" }}", value.x, value.y, value.z ) );
         }
 
         public static Vector3 ReadVector3( BinaryReader reader )
