@@ -59,7 +59,7 @@ public class LightningFlashVfx : MonoBehaviour
 
     public void Initialize(float distance)
     {
-        transform.rotation = Quaternion.Euler(transform.rotation.x, UnityEngine.Random.Range(0, 360), transform.rotation.z);
+        transform.rotation = Quaternion.Euler(transform.eulerAngles.x, UnityEngine.Random.Range(0, 360), transform.eulerAngles.z);
 
         m_intensity = Mathf.Lerp(m_maxIntensity, m_minIntensity, distance);
         m_exitTime = m_quickExitTime;
