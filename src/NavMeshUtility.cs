@@ -148,7 +148,7 @@ public class NavMeshUtility
         {
             return false;
         }
-        Ray mouseRay = mainCamera.ScreenPointToRay(GameInput.MousePosition);
+        Ray mouseRay = mainCamera.ScreenPointToRay(position);
         RaycastHit hit;
         if (GameUtilities.Raycast(mouseRay, out hit, Mathf.Infinity, LayerUtility.WalkableLayersMask) && IsPositionOnNavMesh(hit.point, mover))
         {
