@@ -72,7 +72,12 @@ namespace Onyx
 
             if (m_blendGraph.playableCount >= 2)
             {
+                PlayableHandle previousPlayable = m_mixer.GetInput(1);
                 m_blendGraph.Disconnect(m_mixer, 1);
+                if (previousPlayable.IsValid() && previousPlayable != DefaultPlayable)
+                {
+                    previousPlayable.Destroy();
+                }
             }
 
             CurrentPlayable = m_blendGraph.CreateAnimatorControllerPlayable(controller);
@@ -82,7 +87,7 @@ namespace Onyx
 
             m_blendGraph.Connect(CurrentPlayable, 0, m_mixer, 1);
             
-            m_startingPlayableBlendIndex = m_targetPlayableBlendIndex;
+            m_startingPlayableBlendIndex = 0;
             m_targetPlayableBlendIndex = 1;
 
             if (transitionDuration == 0.0f)

@@ -197,6 +197,7 @@ namespace UnityEngine.Experimental.Director
         public object GetObject() => IsValid() ? node.target : null;
         public T GetObject<T>() where T : class => GetObject() as T;
         public float GetInputWeight(int inputIndex) => IsValid() && node.weights.TryGetValue(inputIndex, out float w) ? w : 0f;
+        public PlayableHandle GetInput(int inputPort) => IsValid() && node.inputs.TryGetValue(inputPort, out var n) ? new PlayableHandle { node = n } : default;
         public void SetInputWeight(int inputIndex, float weight) { if (IsValid()) node.weights[inputIndex] = weight; }
         public void Destroy() { if (node != null) { node.destroyed = true; node.graph?.Remove(node); } }
         public static bool operator ==(PlayableHandle a, PlayableHandle b) => a.node == b.node;
