@@ -62,6 +62,11 @@ namespace Onyx
 		/// Frames left to skip before the next update does any work.
 		/// </summary>
 		int m_throttleUpdateTicks;
+		/// <summary>
+		/// Time accumulated over skipped frames, and the total time covered by the current update.
+		/// </summary>
+		float m_skippedTime;
+		float m_workDeltaTime;
 
 		// ===============================================================================
 		// Initialize Methods
@@ -157,12 +162,15 @@ namespace Onyx
 			if(m_throttleUpdateTicks > 0)
 			{
 				--m_throttleUpdateTicks;
+				m_skippedTime += Time.deltaTime;
 				return;
 			}
 			// Random.Range with ints excludes the maximum, so 2, 3 or 4 frames are skipped and the
 			// work runs every third to fifth frame; emitters that wake together therefore drift
 			// onto different frames.
 			m_throttleUpdateTicks = Random.Range(MinUpdateTicksDelay, MaxUpdateTicksDelay);
+			m_workDeltaTime = m_skippedTime + Time.deltaTime;
+			m_skippedTime = 0f;
 
 			// Update auxiliary send values
 			if (m_envData != null)
@@ -277,14 +285,14 @@ namespace Onyx
 			{
 				// Rising occlusion fades the sound out, so it uses the fade-out rate, and falling
 				// occlusion uses the fade-in rate. Example: level 1, target 0, fade-in rate 2 and
-				// a 0.016 s frame give 1 - 0.032 = 0.968; MoveTowards never overshoots the target.
+				// 0.016 s since the last update give 1 - 0.032 = 0.968; MoveTowards never overshoots the target.
 				if (targetOcclusionLevel > m_occlusionLevel)
 				{
-					m_occlusionLevel = Mathf.MoveTowards(m_occlusionLevel, targetOcclusionLevel, s_occlusionFadeOutRate * Time.deltaTime);
+					m_occlusionLevel = Mathf.MoveTowards(m_occlusionLevel, targetOcclusionLevel, s_occlusionFadeOutRate * m_workDeltaTime);
 				}
 				else
 				{
-					m_occlusionLevel = Mathf.MoveTowards(m_occlusionLevel, targetOcclusionLevel, s_occlusionFadeInRate * Time.deltaTime);
+					m_occlusionLevel = Mathf.MoveTowards(m_occlusionLevel, targetOcclusionLevel, s_occlusionFadeInRate * m_workDeltaTime);
 				}
 				AkSoundEngine.SetObjectObstructionAndOcclusion(gameObject, 0, 0.0f, m_occlusionLevel);
 			}
