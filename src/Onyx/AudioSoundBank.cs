@@ -164,7 +164,7 @@ namespace Onyx
 			}
 			
 			// Ensure all banks are unloaded
-			for (int i = 0; i < m_soundBanks.Count; ++i)
+			for (int i = m_soundBanks.Count - 1; i >= 0; --i)
 			{
 				UnloadBank(m_soundBanks[i]);
 			}
