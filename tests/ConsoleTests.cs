@@ -141,6 +141,17 @@ namespace Tests
 			CommandLineRun.StopAllBatchPrograms();
 		}
 
+		// A bound command may hold the separator '|': the next start reads the binding back without failing.
+		[Fact]
+		public void ABindingWhoseCommandHoldsTheSeparatorIsReadBackAtTheNextStart()
+		{
+			Run("BindCommand F11 \"Test|x\"");
+			// As at the next start, the bindings are read from the preference again.
+			typeof(Onyx.DebugHotkeyBindings).GetField("s_bindings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+			Assert.True(Onyx.DebugHotkeyBindings.IsBound(KeyControl.ParseNatural("F11")));
+			Run("UnbindCommand F11");
+		}
+
 		// In the start: the typed ID picks TransferControl's Guid overload, and the conditionals that fill the class's lists answer.
 		[Fact]
 		public void TransferControlTakesATypedIDAndTheListFillingConditionalsAnswer()

@@ -87,7 +87,7 @@ namespace Onyx
 				string[] words = serialized.Split('|');
 				// Entries are read in pairs: even indices hold keys and odd indices hold their
 				// commands.
-				for (int i = 0; i < words.Length; i += 2)
+				for (int i = 0; i + 1 < words.Length; i += 2)
 				{
 					s_bindings[new Game.KeyControl(words[i])] = (words[i + 1]);
 				}
