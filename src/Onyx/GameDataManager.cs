@@ -74,8 +74,9 @@ namespace Onyx
 
 		public static string GetGameDataBundleByTypeId(Guid id)
 		{
-			string result = string.Empty;
-			m_gameDataBundleNameLookup.TryGetValue(id, out result);
+			string result;
+			if (!m_gameDataBundleNameLookup.TryGetValue(id, out result))
+				result = string.Empty;
 
 			return result;
 		}
@@ -222,7 +223,15 @@ namespace Onyx
 
 		public IEnumerable<GameDataObject> GetGameDataObjects()
 		{
-			return this.m_gameDataObjectList;
+			this.m_gameDataLock.EnterReadLock();
+			try
+			{
+				return new List<GameDataObject>(this.m_gameDataObjectList);
+			}
+			finally
+			{
+				this.m_gameDataLock.ExitReadLock();
+			}
 		}
 
 		public void GetGameDataObjects<T>(List<T> buffer) where T : GameDataObject
