@@ -249,7 +249,7 @@ namespace Onyx
 			else
 			{
 				emitter.name = monoName;
-				m_activeGlobalAudioEmitters.Add(monoName, emitter);
+				m_activeGlobalAudioEmitters[monoName] = emitter;
 			}
 		}
 
@@ -558,15 +558,23 @@ namespace Onyx
 		/// </summary>
 		private void UpdateDelayedEvents()
 		{
-			for(int i = m_delayedEvents.Count - 1; i >= 0; --i)
+			var events = m_delayedEvents.ToArray();
+			for(int i = events.Length - 1; i >= 0; --i)
 			{
-				var active = m_delayedEvents[i];
+				var active = events[i];
+				if(!m_delayedEvents.Contains(active))
+					continue;
+
 				active.Update();
 
+				int index = m_delayedEvents.IndexOf(events[i]);
+				if(index < 0)
+					continue;
+
 				if(active.IsComplete)
-					m_delayedEvents.RemoveAt(i);
+					m_delayedEvents.RemoveAt(index);
 				else
-					m_delayedEvents[i] = active;
+					m_delayedEvents[index] = active;
 			}
 		}
 
