@@ -17,8 +17,8 @@ namespace Onyx
         /// </summary>
         public static void DiscardNextBlock(JsonTextReader jsonReader)
         {
-            int bracketCount = 0;
-            int curlyBracketCount = 0;
+            int bracketCount = jsonReader.TokenType == JsonToken.StartArray ? 1 : 0;
+            int curlyBracketCount = jsonReader.TokenType == JsonToken.StartObject ? 1 : 0;
             while (jsonReader.Read())
             {
                 switch (jsonReader.TokenType)
