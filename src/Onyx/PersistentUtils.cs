@@ -1,5 +1,6 @@
 using System.IO;
 using System.Text;
+using Newtonsoft.Json;
 using UnityEngine;
 
 namespace Onyx
@@ -212,7 +213,7 @@ namespace Onyx
 
         public static void WriteJsonString( StringBuilder writer, string propertyName, string value )
         {
-            writer.Append( string.Format( "\"{0}\":\"{1}\"", propertyName, value ) );
+            writer.Append( string.Format( "\"{0}\":{1}", propertyName, JsonConvert.ToString( value ) ) );
         }
 
         public static string ReadString( BinaryReader reader )
@@ -316,7 +317,7 @@ namespace Onyx
 
         public static void WriteJsonArrayValue( this StringBuilder writer, string value )
         {
-            writer.Append( string.Format( "\"{0}\"", value ) );
+            writer.Append( JsonConvert.ToString( value ) );
         }
 
         public static void WriteJsonKeyValuePair( StringBuilder writer, object key, object value )
