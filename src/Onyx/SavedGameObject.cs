@@ -133,7 +133,8 @@ namespace Onyx
 
 		public override int GetHashCode()
 		{
-			return GameObject.GetHashCode();
+			GameObject gameObject = GameObject;
+			return (gameObject != null) ? gameObject.GetHashCode() : 0;
 		}
 
 		#endregion
