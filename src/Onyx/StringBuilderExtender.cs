@@ -23,7 +23,7 @@ namespace Onyx
         public static StringBuilder TrimEnd(this StringBuilder sb)
         {
             // Scans back to the last non-white-space character and cuts everything after it; an
-            // empty or all-white-space builder is left unchanged.
+            // all-white-space builder is emptied.
             for (int i = sb.Length - 1; i >= 0; i--)
             {
                 if (!Char.IsWhiteSpace(sb[i]))
@@ -32,6 +32,7 @@ namespace Onyx
                     return sb;
                 }
             }
+            sb.Length = 0;
             return sb;
         }
 
