@@ -598,10 +598,10 @@ namespace Onyx
                     this.m_isAnimationPending = true;
                     if (this.OnAnimationSet != null)
                     {
-                        this.m_args.AnimationType = this.m_currentAnimation.AnimationType;
-                        this.m_args.AnimationName = this.m_currentAnimation.AnimationName;
-                        this.m_args.Variation = this.m_currentAnimation.Variation;
-                        this.m_args.TimeScale = this.m_currentAnimation.TimeScale;
+                        this.m_args.AnimationType = this.m_desiredAnimation.AnimationType;
+                        this.m_args.AnimationName = this.m_desiredAnimation.AnimationName;
+                        this.m_args.Variation = this.m_desiredAnimation.Variation;
+                        this.m_args.TimeScale = this.m_desiredAnimation.TimeScale;
                         this.OnAnimationSet(this, this.m_args);
                     }
                 }
@@ -833,7 +833,7 @@ namespace Onyx
             }
             for (int j = 0; j < childCount; j++)
             {
-                transform = GetBoneTransform(boneName, parent.GetChild(j));
+                transform = GetBoneTransformCaseInsensitive(boneName, parent.GetChild(j));
                 if (transform != null)
                 {
                     return transform;
