@@ -52,4 +52,14 @@ public class PaperdollRender : BaseRender
     {
         m_camera.targetTexture = null;
     }
+
+    protected override void OnyxDestroy()
+    {
+        base.OnyxDestroy();
+
+        if (m_blitMtl != null)
+        {
+            Game.ResourceManager.DestroyMaterial(m_blitMtl);
+        }
+    }
 }
