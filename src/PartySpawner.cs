@@ -172,7 +172,10 @@ public class PartySpawner : Onyx.OnyxBehavior
         
 		// The first entry is the first non-empty slot. If slot 0 was empty, slot 1's character
 		// becomes the player, provided it has a Player component.
-		Game.GameState.PlayerCharacter = m_createdPartyMembers[0].GetComponent<Game.Player>();
+		if (m_createdPartyMembers.Count > 0)
+		{
+			Game.GameState.PlayerCharacter = m_createdPartyMembers[0].GetComponent<Game.Player>();
+		}
 
         if ((Game.GameState.Instance.CurrentMap != null) &&
 			(Game.GameState.Instance.CurrentMap.IsRandomEncounterMap) &&
