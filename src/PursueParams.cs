@@ -60,6 +60,7 @@ public class PursueParams : AIPositionRadiusParams
 		base.Reset();
 
 		m_tetherDistance = 0;
+		m_triggerDistance = 0;
 		m_target = null;
 		m_nodeID = -1;
 		m_decisionTreeGuid = System.Guid.Empty;
