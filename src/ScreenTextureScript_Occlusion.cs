@@ -108,6 +108,12 @@ public class ScreenTextureScript_Occlusion : MonoBehaviour
 	private void OnDestroy()
 	{
 		GameState.Option.OptionsReloaded -= OnOptionsReloaded;
+		ResourceManager.DestroyMesh(m_screenMesh);
+		ResourceManager.DestroyMaterial(m_extractMat);
+		ResourceManager.DestroyMaterial(m_clearMat);
+		ResourceManager.DestroyMaterial(m_blurHorzMat);
+		ResourceManager.DestroyMaterial(m_blurVertMat);
+		ResourceManager.DestroyMaterial(m_applyOcclusionlMat);
 	}
 
 	void OnOptionsReloaded(GameMode optionsUpdated)
