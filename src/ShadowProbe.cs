@@ -76,6 +76,21 @@ public class ShadowProbe : OnyxBehavior
 
 	protected override void OnyxDestroy()
 	{
+		if (m_commandBuffer != null)
+		{
+			if (m_light)
+				m_light.RemoveCommandBuffer(LightEvent.AfterShadowMap, m_commandBuffer);
+			m_commandBuffer.Release();
+			m_commandBuffer = null;
+		}
+
+		if (m_depthTarget)
+		{
+			m_depthTarget.Release();
+			Game.ResourceManager.DestroyTexture(m_depthTarget);
+			m_depthTarget = null;
+		}
+
 		if (m_mesh)
 		{
 			Game.ResourceManager.DestroyMesh(m_mesh);

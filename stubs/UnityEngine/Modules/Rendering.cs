@@ -20,6 +20,7 @@ namespace UnityEngine
         public float spotAngle { get; set; } = 30f;
         readonly List<CommandBuffer> commandBuffers = new List<CommandBuffer>();
         public void AddCommandBuffer(LightEvent evt, CommandBuffer buffer) => commandBuffers.Add(buffer);
+        public void RemoveCommandBuffer(LightEvent evt, CommandBuffer buffer) => commandBuffers.Remove(buffer);
     }
 
     public class LightProbes : Object

@@ -39,6 +39,7 @@ namespace UnityEngine.Rendering
     {
         public string name { get; set; }
         public void Clear() { }
+        public void Release() { }
         public void Blit(RenderTargetIdentifier source, RenderTargetIdentifier dest, Material mat, int pass) { }
         public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material) { }
         public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int submeshIndex) { }
