@@ -403,7 +403,10 @@ public static class StatusEffectUtility
 					if (instance.HasKeyword(attackFilter.Keywords[i]))
 					{
 						hasAppropriateValue = true;
-						break;
+						if (attackFilter.KeywordLogic != LogicalOperator.And)
+						{
+							break;
+						}
 					}
 					else if (attackFilter.KeywordLogic == LogicalOperator.And) // needs all values
 					{
@@ -418,7 +421,10 @@ public static class StatusEffectUtility
 					if (gameData.HasKeyword(attackFilter.Keywords[i]))
 					{
 						hasAppropriateValue = true;
-						break;
+						if (attackFilter.KeywordLogic != LogicalOperator.And)
+						{
+							break;
+						}
 					}
 					else if (attackFilter.KeywordLogic == LogicalOperator.And) // needs all values
 					{
@@ -633,7 +639,10 @@ public static class StatusEffectUtility
 					if (characterTarget.HasKeyword(targetFilter.Keywords[i]) || characterTarget.StatusEffectManager.HasStatusEffectWithKeyword(targetFilter.Keywords[i]))
 					{
 						hasAppropriateValue = true;
-						break;
+						if (targetFilter.KeywordLogic != LogicalOperator.And)
+						{
+							break;
+						}
 					}
 					else if (targetFilter.KeywordLogic == LogicalOperator.And) // needs all values
 					{
