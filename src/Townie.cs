@@ -385,7 +385,7 @@ public class Townie : OnyxBehavior
             pointDir.Normalize();
             float dot = Onyx.Math.Dot2D(combatDir, pointDir);
 
-            if (dot <= s_cosMinFleeAngle && distSq < bestDistSq)
+            if (dot <= s_cosMinFleeAngle && (angleBackupIsUsed || distSq < bestDistSq))
             {
                 bestPoint = curPointComponent;
                 bestDistSq = distSq;
