@@ -270,7 +270,7 @@ public class VegetationMesh : MonoBehaviour
 				pixels = outPixels;
 			}
 
-			outPixels = new Color32[width * height / 2];
+			outPixels = new Color32[width * height / 4];
 			for (int i = 0; i < height; i = i + 2)
 			{
 				for (int k = 0; k < width; k = k + 2)
@@ -329,6 +329,7 @@ public class VegetationMesh : MonoBehaviour
 			float pixHeight = GetPixelHeight(pixels[i]);
 			if (pixHeight <= minHeightVal0)
 			{
+				minHeightVal1 = minHeightVal0;
 				minHeightVal0 = pixHeight;
 			} else if (pixHeight < minHeightVal1) {
 				minHeightVal1 = pixHeight;
@@ -344,8 +345,8 @@ public class VegetationMesh : MonoBehaviour
 	Vector3 GetOffsetPosition(Vector3 startPosition,  Vector2 uv, Vector3 viewDir, 
 		ref Color32[] heights, int bufferWidth, int bufferHeight, float minHeight, float maxHeight)
 	{
-		int xVal = (int) (uv.x * bufferWidth );
-		int yVal = (int) (uv.y * bufferHeight );
+		int xVal = Mathf.Min((int) (uv.x * bufferWidth ), bufferWidth - 1);
+		int yVal = Mathf.Min((int) (uv.y * bufferHeight ), bufferHeight - 1);
 		float heightVal = GetPixelHeight(heights[xVal + yVal * bufferWidth]);
 		
 		heightVal = Mathf.Clamp01( (heightVal - minHeight) / (maxHeight - minHeight) );
