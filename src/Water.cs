@@ -96,6 +96,18 @@ public class Water : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        if (m_colorMap)
+        {
+            if (Application.isPlaying)
+                Game.ResourceManager.DestroyTexture(m_colorMap);
+            else
+                Game.ResourceManager.DestroyTextureImmediate(m_colorMap);
+            m_colorMap = null;
+        }
+    }
+
     Vector3 SphericalCoordsToDir(float thetaDegrees, float phiDegrees, float r)
     {
         const float Deg2Rad = Mathf.PI / 180.0f;
@@ -107,7 +119,7 @@ public class Water : MonoBehaviour
         var sinTheta = Mathf.Cos(phi);
         var cosPhi = Mathf.Sin(phi);
 
-        return new Vector3(cosTheta * sinTheta, sinTheta, cosTheta * cosPhi) * r;
+        return new Vector3(cosTheta * sinTheta, Mathf.Cos(theta), cosTheta * cosPhi) * r;
     }
 
 	void UpdateMaterialStatic(Material mtl)
