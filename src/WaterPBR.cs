@@ -65,9 +65,33 @@ public class WaterPBR : MonoBehaviour
 		UpdateColorMap();
 
 		Renderer renderer = GetComponent<Renderer>();
+		if (!renderer)
+		{
+			return;
+		}
 		Material mtl = renderer.sharedMaterial;
+		if (!mtl)
+		{
+			return;
+		}
 
 		UpdateMaterialStatic(mtl);
+	}
+
+	void OnDestroy()
+	{
+		if (m_colorMap)
+		{
+			if (Application.isPlaying)
+			{
+				Game.ResourceManager.DestroyTexture(m_colorMap);
+			}
+			else
+			{
+				Game.ResourceManager.DestroyTextureImmediate(m_colorMap);
+			}
+		}
+		m_colorMap = null;
 	}
 
 	void UpdateColorMap()
