@@ -69,7 +69,7 @@ public class Waypoint : MonoBehaviour, IWaypoint
             return AmbientUseForConversation == AmbientUseForConversationMode.MaintainAmbientAndFace ||
                     AmbientUseForConversation == AmbientUseForConversationMode.BreakAmbientAndFace ||
                     ( AmbientUseForConversation == AmbientUseForConversationMode.UseAmbientAnimationSetting &&
-                      ( AmbientAnimation.AnimationConversationSetting == AmbientAnimationConversationSetting.BreakAndDontFace ||
+                      ( AmbientAnimation.AnimationConversationSetting == AmbientAnimationConversationSetting.MaintainAndFace ||
                         AmbientAnimation.AnimationConversationSetting == AmbientAnimationConversationSetting.BreakAndFace ) );
         }
     }
