@@ -7,6 +7,7 @@ public class DynamicDust
 {
 	private Fog m_fog;
 	private Color m_fogColor;
+	private bool m_fogInUse;
 
 	private AnimationCurve m_fogDensityCurve;
 	private AnimationCurve m_fogMinDepthDensityCurve;
@@ -162,7 +163,7 @@ public class DynamicDust
 			m_fog.minDepthFogDensity = m_fogMinDepthDensityCurve.Evaluate(strength);
 			m_fog.depthFogDensity = m_fogDepthDensityCurve.Evaluate(strength);
 		}
-		else if (m_fog.gameObject.activeSelf)
+		else if (m_fogInUse && m_fog.gameObject.activeSelf)
 		{
 			m_fog.gameObject.SetActive(false);
 		}
@@ -170,6 +171,7 @@ public class DynamicDust
 
 	public void OnActivate()
 	{
+		m_fogInUse = true;
 		if (m_fog != null)
 		{
 			m_fog.fogColor = m_fogColor;
@@ -182,6 +184,11 @@ public class DynamicDust
 
 	public void OnDeactivate()
 	{
+		if (m_fog != null && m_fogInUse)
+		{
+			m_fog.gameObject.SetActive(false);
+		}
+		m_fogInUse = false;
 		WeatherAudioManager.Instance.ExecuteEvent(WeatherAudioManager.EventType.Dust, WeatherAudioManager.EventAction.Deactivate);
 	}
 }
