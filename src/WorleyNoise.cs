@@ -21,9 +21,9 @@ public static class WorleyNoise
 
     public static float EuclidianDistanceFunc(Vector3 p1, Vector3 p2)
     {
-        // Returns the true distance scaled by 1.2, so it is not interchangeable with the squared
+        // Returns the true distance, so it is not interchangeable with the squared
         // variant above.
-        return (p1 - p2).magnitude * 1.2f;
+        return (p1 - p2).magnitude;
     }
 
     public static float ManhattanDistanceFunc(Vector3 p1, Vector3 p2)
