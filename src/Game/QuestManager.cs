@@ -132,7 +132,7 @@ namespace Game
 			foreach (Quest quest in m_quests.Values)
 			{
 				if (!first) writer.WriteJsonComma();
-				writer.WriteJsonArrayValue("\"" + quest.ID + ":" + string.Join(",", quest.ActiveStates) + ":" + (quest.Completed ? 1 : 0) + (quest.Failed ? 1 : 0) + "\"");
+				writer.WriteJsonArrayValue(quest.ID + ":" + string.Join(",", quest.ActiveStates) + ":" + (quest.Completed ? 1 : 0) + (quest.Failed ? 1 : 0));
 				first = false;
 			}
 			writer.WriteJsonArrayEnd();
