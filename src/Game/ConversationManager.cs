@@ -210,7 +210,7 @@ namespace Game
 				foreach (int id in pair.Value)
 				{
 					if (!first) writer.WriteJsonComma();
-					writer.WriteJsonArrayValue("\"" + pair.Key + ":" + id + "\"");
+					writer.WriteJsonArrayValue(pair.Key + ":" + id);
 					first = false;
 				}
 			writer.WriteJsonArrayEnd();
