@@ -59,7 +59,7 @@ public class LightningFlashVfx : MonoBehaviour
 
     public void Initialize(float distance)
     {
-        transform.rotation = Quaternion.Euler(transform.eulerAngles.x, UnityEngine.Random.Range(0, 360), transform.eulerAngles.z);
+        transform.rotation = Quaternion.Euler(transform.rotation.eulerAngles.x, UnityEngine.Random.Range(0, 360), transform.rotation.eulerAngles.z);
 
         m_intensity = Mathf.Lerp(m_maxIntensity, m_minIntensity, distance);
         m_exitTime = m_quickExitTime;

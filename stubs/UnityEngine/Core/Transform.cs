@@ -23,7 +23,6 @@ public class Transform : Component, IEnumerable {
   public Quaternion rotation {
     get => m_parent == null ? m_lr : m_parent.rotation * m_lr;
     set => localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
-  public Vector3 eulerAngles => rotation.eulerAngles;
   public Vector3 lossyScale => m_parent == null ? m_ls : Vector3.Scale(m_parent.lossyScale, m_ls);
   public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
   public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
