@@ -112,6 +112,39 @@ namespace Tests
 			}
 		}
 
+		// A dead creature perceives no one, not even a party member standing on its very spot: it stays dead and enters no combat
+		// (with the pause lifted, as "Pause false" does).
+		[Fact]
+		public void ADeadCreatureDoesNotPerceiveAPartyMemberOnItsOwnSpot()
+		{
+			TestEnvironment.Managers();
+			UnityEngine.GameObject game = new UnityEngine.GameObject("t-dead game"), creature = TestEnvironment.Character("creature_hostile"), hero = TestEnvironment.Character("player");
+			game.AddComponent<GameState>();
+			bool paused = TimeController.Instance.IsPlayerPaused;
+			try
+			{
+				PartyManager.Instance.AddToParty(hero, PartyMemberType.Primary, PartyMemberStatus.Active, PartyManager.AddToPartyFlags.None);
+				UnityEngine.PlayerLoop.RunFrame(0.1f);
+				TimeController.Instance.IsSafePaused = false;
+				creature.GetComponent<Health>().AddHealth(-10000f, null);
+				for (int i = 0; i < 30; i++)
+				{
+					hero.transform.position = creature.transform.position;
+					UnityEngine.PlayerLoop.RunFrame(0.1f);
+				}
+				Assert.Equal(AIBehaviorType.Dead, creature.GetComponent<AIController>().GetCurrentBehaviorType());
+			}
+			finally
+			{
+				TimeController.Instance.IsSafePaused = paused;
+				PartyManager.Instance.RemoveFromParty(hero);
+				UnityEngine.Object.DestroyImmediate(hero);
+				UnityEngine.Object.DestroyImmediate(creature);
+				UnityEngine.Object.Destroy(game);
+				UnityEngine.PlayerLoop.RunFrame(0.1f);
+			}
+		}
+
 		// A behaviour whose state pushed another follows that state's link once the pushed one pops.
 		[Fact]
 		public void APushStateFollowsItsLinkOnceThePushedBehaviourPops()

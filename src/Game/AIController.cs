@@ -5385,7 +5385,7 @@ namespace Game
                         }
 
                         float distSq = Onyx.Math.Distance2DSquared(this.transform.position, partyAIController.transform.position);
-                        if (distSq > visionDistance)
+                        if (distSq >= visionDistance)
                         {
                             continue;
                         }
