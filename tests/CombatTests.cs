@@ -10,7 +10,8 @@ namespace Tests
 {
 	// The fight: two hostiles beside the party start combat by themselves (the second one hears the first's fight), both sides
 	// roll their attacks and deal damage, the creatures die one after the other, neither attacks once dead, and combat ends; then
-	// the party walks where it is sent. "Pause false" lifts the auto-pauses of the enemy spotted and of combat's start.
+	// the party walks where it is sent. The companion's auto-attack is turned on too, so that two fight two. "Pause false" lifts
+	// the auto-pauses of the enemy spotted and of combat's start.
 	public class CombatTests
 	{
 		[Fact]
@@ -19,16 +20,16 @@ namespace Tests
 			string root = TestEnvironment.NewRoot();
 			try
 			{
-				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level",
+				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "FindObject companion", "SetAutoAttackState {companion} AutoAttack",
 					"SpawnPrefabAtPoint creature_hostile 2 0 2", "SpawnPrefabAtPoint creature_hostile -2 0 2", "FindObject creature", "wait:creature_hostile(Clone)",
 					"sleep:2", "Pause false", "sleep:2", "Pause false", "sleep:2", "Pause false", "wait:attacks", "Eval IsInCombat",
 					"wait:has been killed by", "wait:has been killed by", "sleep:20", "Eval IsInCombat", "FindObject creature", "Eval \"IsDead {creature_hostile}\"",
 					"PartyPathToPoint 4 0 3", "sleep:4", "GetTransform player(Clone)");
 				string log = Regex.Replace(output, "<[^>]*>", "");
-				Assert.Matches(@"Wild Boar attacks Watcher: (Graze|Hit|Crit) for [1-9]\d* damage\.", log);
-				Assert.Matches(@"Watcher attacks Wild Boar: (Graze|Hit|Crit) for [1-9]\d* damage\.", log);
+				Assert.Matches(@"Wild Boar attacks (Watcher|Sample Companion): (Graze|Hit|Crit) for [1-9]\d* damage\.", log);
+				Assert.Matches(@"(Watcher|Sample Companion) attacks Wild Boar: (Graze|Hit|Crit) for [1-9]\d* damage\.", log);
 				Assert.Contains("IsInCombat = True", log);
-				Assert.Matches(@"Wild Boar has been killed by Watcher\.[\s\S]*Wild Boar has been killed by Watcher\.[\s\S]*IsInCombat = False(?![\s\S]*Wild Boar attacks)[\s\S]*IsDead \S+ = True", log);
+				Assert.Matches(@"Wild Boar has been killed by (Watcher|Sample Companion)\.[\s\S]*Wild Boar has been killed by (Watcher|Sample Companion)\.[\s\S]*IsInCombat = False(?![\s\S]*Wild Boar attacks)[\s\S]*IsDead \S+ = True", log);
 				// The party moves in its formation, the player beside the point it was sent to.
 				Match at = Regex.Match(log, @"World Position: (\S+), \S+, (\S+)\s[\s\S]*\z");
 				Assert.True(System.Math.Abs(float.Parse(at.Groups[1].Value.TrimEnd(',')) - 4f) < 2f && System.Math.Abs(float.Parse(at.Groups[2].Value) - 3f) < 2f, log);
