@@ -146,6 +146,35 @@ namespace Tests
 			}
 		}
 
+		// A state entered during a pause gets no paused update before its first update, where it sets itself up (an attack's intro
+		// reads its action there).
+		[Fact]
+		public void AStateEnteredDuringAPauseWaitsForItsFirstUpdate()
+		{
+			string json = "{\"AIBehaviors\":[{\"$type\":\"Game.GameData.AIBehaviorData, Assembly-CSharp\",\"ID\":\"7e570003-0000-4000-8000-000000000003\",\"Filename\":\"t\",\"Component\":{\"$type\":\"Game.GameData.AIBehaviorDataComponent, Assembly-CSharp\","
+				+ "\"DebugName\":\"T\",\"BehaviorType\":\"Attack\",\"Priority\":\"Combat\",\"InCombatBehavior\":\"NotInCombat\",\"AIParamsType\":\"None\"},\"Nodes\":[{\"$type\":\"Game.AIStateData, Assembly-CSharp\",\"NodeID\":0,"
+				+ "\"Component\":{\"$type\":\"Game.GameData.AIAttackIntroComponent, Assembly-CSharp\"}}]}]}";
+			string path = Path.Combine(Path.GetTempPath(), "t-paused-" + Guid.NewGuid() + ".aibehaviorbundle");
+			File.WriteAllText(path, json);
+			UnityEngine.GameObject creature = null;
+			try
+			{
+				TestEnvironment.Managers();
+				ResourceManager.AIManager.AddAIBehaviorData(AIBehaviorBundle.LoadJson(path).DataObjects);
+				creature = TestEnvironment.Character("creature_hostile");
+				UnityEngine.PlayerLoop.RunFrame();
+				AIBehaviorStack stack = creature.GetComponent<AIController>().BehaviorStack;
+				stack.PushBehavior(ResourceManager.AIManager.AllocateAIBehavior(ResourceManager.AIManager.GetAIBehaviorData(new Guid("7e570003-0000-4000-8000-000000000003"))), true);
+				stack.UpdateWhenPaused();
+				Assert.IsType<Game.AI.AttackIntroState>(stack.CurrentBehavior.CurrentState);
+			}
+			finally
+			{
+				File.Delete(path);
+				if (creature != null) UnityEngine.Object.DestroyImmediate(creature);
+			}
+		}
+
 		// A behaviour whose state pushed another follows that state's link once the pushed one pops.
 		[Fact]
 		public void APushStateFollowsItsLinkOnceThePushedBehaviourPops()

@@ -138,9 +138,13 @@ namespace Onyx
 				return;
 			}
 
+			// A state that has not had its first update yet (it sets itself up there) waits for it.
 			if (isPaused)
 			{
-				state.UpdateWhenPaused();
+				if (!m_isFirstStateUpdate)
+				{
+					state.UpdateWhenPaused();
+				}
 				return;
 			}
 
