@@ -146,6 +146,40 @@ namespace Tests
 			}
 		}
 
+		// A knocked-out party member lying on a dead creature's very spot gets up once combat is over: the dead perceive no one.
+		[Fact]
+		public void AKnockedOutMemberOnADeadCreaturesSpotGetsUpOutOfCombat()
+		{
+			TestEnvironment.Managers();
+			UnityEngine.GameObject game = new UnityEngine.GameObject("t-ko game"), creature = TestEnvironment.Character("creature_hostile"), hero = TestEnvironment.Character("player");
+			game.AddComponent<GameState>();
+			bool paused = TimeController.Instance.IsPlayerPaused;
+			try
+			{
+				PartyManager.Instance.AddToParty(hero, PartyMemberType.Primary, PartyMemberStatus.Active, PartyManager.AddToPartyFlags.None);
+				UnityEngine.PlayerLoop.RunFrame(0.1f);
+				TimeController.Instance.IsSafePaused = false;
+				creature.GetComponent<Health>().AddHealth(-10000f, null);
+				hero.GetComponent<Health>().AddHealth(-10000f, creature);
+				Assert.True(hero.GetComponent<Health>().IsUnconscious);
+				for (int i = 0; i < 60; i++)
+				{
+					hero.transform.position = creature.transform.position;
+					UnityEngine.PlayerLoop.RunFrame(0.1f);
+				}
+				Assert.False(hero.GetComponent<Health>().IsUnconscious);
+			}
+			finally
+			{
+				TimeController.Instance.IsSafePaused = paused;
+				PartyManager.Instance.RemoveFromParty(hero);
+				UnityEngine.Object.DestroyImmediate(hero);
+				UnityEngine.Object.DestroyImmediate(creature);
+				UnityEngine.Object.Destroy(game);
+				UnityEngine.PlayerLoop.RunFrame(0.1f);
+			}
+		}
+
 		// A state entered during a pause gets no paused update before its first update, where it sets itself up (an attack's intro
 		// reads its action there).
 		[Fact]

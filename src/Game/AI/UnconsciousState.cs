@@ -233,7 +233,7 @@ namespace Game.AI
 				
 				float perceptionDistance = aiNearby.PerceptionDistance;
 				float distanceSquared = Math.Distance2DSquared( Owner.transform.position, factionNearby.transform.position );
-				if ( distanceSquared <= perceptionDistance * perceptionDistance &&
+				if ( distanceSquared < perceptionDistance * perceptionDistance &&
 					GameUtilities.LineofSight( Owner.transform.position, aiNearby.gameObject ) )
 				{
 					return true;
