@@ -9,9 +9,9 @@ using Xunit;
 namespace Tests
 {
 	// The fight: two hostiles beside the party start combat by themselves (the second one hears the first's fight), both sides
-	// roll their attacks and deal damage, the creatures die one after the other, neither attacks once dead, and combat ends; then
-	// the party walks where it is sent. The companion's auto-attack is turned on too, so that two fight two. "Pause false" lifts
-	// the auto-pauses of the enemy spotted and of combat's start.
+	// roll their attacks, the party's deal damage (the creatures' may all miss before they fall), the creatures die one after the
+	// other, neither attacks once dead, and combat ends; then the party walks where it is sent. The companion's auto-attack is
+	// turned on too, so that two fight two. "Pause false" lifts the auto-pauses of the enemy spotted and of combat's start.
 	public class CombatTests
 	{
 		[Fact]
@@ -26,7 +26,7 @@ namespace Tests
 					"wait:has been killed by", "wait:has been killed by", "sleep:20", "Eval IsInCombat", "FindObject creature", "Eval \"IsDead {creature_hostile}\"",
 					"PartyPathToPoint 4 0 3", "sleep:4", "GetTransform player(Clone)");
 				string log = Regex.Replace(output, "<[^>]*>", "");
-				Assert.Matches(@"Wild Boar attacks (Watcher|Sample Companion): (Graze|Hit|Crit) for [1-9]\d* damage\.", log);
+				Assert.Matches(@"Wild Boar attacks (Watcher|Sample Companion): (Miss|Graze|Hit|Crit)", log);
 				Assert.Matches(@"(Watcher|Sample Companion) attacks Wild Boar: (Graze|Hit|Crit) for [1-9]\d* damage\.", log);
 				Assert.Contains("IsInCombat = True", log);
 				Assert.Matches(@"Wild Boar has been killed by (Watcher|Sample Companion)\.[\s\S]*Wild Boar has been killed by (Watcher|Sample Companion)\.[\s\S]*IsInCombat = False(?![\s\S]*Wild Boar attacks)[\s\S]*IsDead \S+ = True", log);
