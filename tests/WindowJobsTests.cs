@@ -46,8 +46,8 @@ namespace Tests
 			string root = TestEnvironment.NewRoot();
 			try
 			{
-				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "wait:-ar_0002_vfx_test", "KeyPress I", "sleep:0.5",
-					"FindObject \"INVENTORY CloseButton\"", "KeyPress I", "sleep:0.5", "FindObject \"INVENTORY CloseButton\"", "KeyPress M", "sleep:0.5",
+				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "wait:-ar_0002_vfx_test", "KeyPress I", "sleep:2",
+					"FindObject \"INVENTORY CloseButton\"", "KeyPress I", "sleep:2", "FindObject \"INVENTORY CloseButton\"", "KeyPress M", "sleep:2",
 					"FindObject LoadWorldMapButton");
 				Assert.Matches(@"'INVENTORY CloseButton':\s+INVENTORY CloseButton\s+Find objects named like 'INVENTORY CloseButton':\s+No objects found\.\s+"
 					+ @"Find objects named like 'LoadWorldMapButton':\s+LoadWorldMapButton", output);
