@@ -113,27 +113,36 @@ namespace Tests
 			}
 		}
 
-		// A dead creature perceives no one, not even a party member standing on its very spot: it stays dead and enters no combat
-		// (with the pause lifted, as "Pause false" does).
+		// A dead creature perceives no one, not even a party member standing on its very spot: it stays dead and enters no combat;
+		// and a member knocked out on that spot gets up once combat is over (with the pause lifted, as "Pause false" does).
 		[Fact]
-		public void ADeadCreatureDoesNotPerceiveAPartyMemberOnItsOwnSpot()
+		public void ADeadCreatureNeitherPerceivesNorHoldsDownAPartyMemberOnItsOwnSpot()
 		{
 			TestEnvironment.Managers();
 			UnityEngine.GameObject game = new UnityEngine.GameObject("t-dead game"), creature = TestEnvironment.Character("creature_hostile"), hero = TestEnvironment.Character("player");
 			game.AddComponent<GameState>();
 			bool paused = TimeController.Instance.IsPlayerPaused;
+			Health heroHealth = hero.GetComponent<Health>();
+			System.Action<int> onTheSpot = frames =>
+			{
+				for (int i = 0; i < frames; i++)
+				{
+					hero.transform.position = creature.transform.position;
+					UnityEngine.PlayerLoop.RunFrame(0.1f);
+				}
+			};
 			try
 			{
 				PartyManager.Instance.AddToParty(hero, PartyMemberType.Primary, PartyMemberStatus.Active, PartyManager.AddToPartyFlags.None);
 				UnityEngine.PlayerLoop.RunFrame(0.1f);
 				TimeController.Instance.IsSafePaused = false;
 				creature.GetComponent<Health>().AddHealth(-10000f, null);
-				for (int i = 0; i < 30; i++)
-				{
-					hero.transform.position = creature.transform.position;
-					UnityEngine.PlayerLoop.RunFrame(0.1f);
-				}
+				onTheSpot(30);
 				Assert.Equal(AIBehaviorType.Dead, creature.GetComponent<AIController>().GetCurrentBehaviorType());
+				heroHealth.AddHealth(-10000f, creature);
+				Assert.True(heroHealth.IsUnconscious);
+				onTheSpot(60);
+				Assert.False(heroHealth.IsUnconscious);
 			}
 			finally
 			{
@@ -146,37 +155,23 @@ namespace Tests
 			}
 		}
 
-		// A knocked-out party member lying on a dead creature's very spot gets up once combat is over: the dead perceive no one.
-		[Fact]
-		public void AKnockedOutMemberOnADeadCreaturesSpotGetsUpOutOfCombat()
+		// A behaviour chart as a bundle gives it: {0} its ID, {1} its type, {2} its nodes.
+		private const string Chart = "{{\"$type\":\"Game.GameData.AIBehaviorData, Assembly-CSharp\",\"ID\":\"{0}\",\"Filename\":\"t\",\"Component\":{{\"$type\":\"Game.GameData.AIBehaviorDataComponent, Assembly-CSharp\","
+			+ "\"DebugName\":\"T\",\"BehaviorType\":\"{1}\",\"Priority\":\"Combat\",\"InCombatBehavior\":\"NotInCombat\",\"AIParamsType\":\"None\"}},\"Nodes\":[{2}]}}";
+
+		// Loads the charts from a bundle file, as the game loads its own, into the AI manager that the start makes.
+		private static void AddCharts(params string[] charts)
 		{
-			TestEnvironment.Managers();
-			UnityEngine.GameObject game = new UnityEngine.GameObject("t-ko game"), creature = TestEnvironment.Character("creature_hostile"), hero = TestEnvironment.Character("player");
-			game.AddComponent<GameState>();
-			bool paused = TimeController.Instance.IsPlayerPaused;
+			string path = Path.Combine(Path.GetTempPath(), "t-ai-" + Guid.NewGuid() + ".aibehaviorbundle");
+			File.WriteAllText(path, "{\"AIBehaviors\":[" + string.Join(",", charts) + "]}");
 			try
 			{
-				PartyManager.Instance.AddToParty(hero, PartyMemberType.Primary, PartyMemberStatus.Active, PartyManager.AddToPartyFlags.None);
-				UnityEngine.PlayerLoop.RunFrame(0.1f);
-				TimeController.Instance.IsSafePaused = false;
-				creature.GetComponent<Health>().AddHealth(-10000f, null);
-				hero.GetComponent<Health>().AddHealth(-10000f, creature);
-				Assert.True(hero.GetComponent<Health>().IsUnconscious);
-				for (int i = 0; i < 60; i++)
-				{
-					hero.transform.position = creature.transform.position;
-					UnityEngine.PlayerLoop.RunFrame(0.1f);
-				}
-				Assert.False(hero.GetComponent<Health>().IsUnconscious);
+				TestEnvironment.Managers();
+				ResourceManager.AIManager.AddAIBehaviorData(AIBehaviorBundle.LoadJson(path).DataObjects);
 			}
 			finally
 			{
-				TimeController.Instance.IsSafePaused = paused;
-				PartyManager.Instance.RemoveFromParty(hero);
-				UnityEngine.Object.DestroyImmediate(hero);
-				UnityEngine.Object.DestroyImmediate(creature);
-				UnityEngine.Object.Destroy(game);
-				UnityEngine.PlayerLoop.RunFrame(0.1f);
+				File.Delete(path);
 			}
 		}
 
@@ -185,17 +180,11 @@ namespace Tests
 		[Fact]
 		public void AStateEnteredDuringAPauseWaitsForItsFirstUpdate()
 		{
-			string json = "{\"AIBehaviors\":[{\"$type\":\"Game.GameData.AIBehaviorData, Assembly-CSharp\",\"ID\":\"7e570003-0000-4000-8000-000000000003\",\"Filename\":\"t\",\"Component\":{\"$type\":\"Game.GameData.AIBehaviorDataComponent, Assembly-CSharp\","
-				+ "\"DebugName\":\"T\",\"BehaviorType\":\"Attack\",\"Priority\":\"Combat\",\"InCombatBehavior\":\"NotInCombat\",\"AIParamsType\":\"None\"},\"Nodes\":[{\"$type\":\"Game.AIStateData, Assembly-CSharp\",\"NodeID\":0,"
-				+ "\"Component\":{\"$type\":\"Game.GameData.AIAttackIntroComponent, Assembly-CSharp\"}}]}]}";
-			string path = Path.Combine(Path.GetTempPath(), "t-paused-" + Guid.NewGuid() + ".aibehaviorbundle");
-			File.WriteAllText(path, json);
-			UnityEngine.GameObject creature = null;
+			AddCharts(string.Format(Chart, "7e570003-0000-4000-8000-000000000003", "Attack",
+				"{\"$type\":\"Game.AIStateData, Assembly-CSharp\",\"NodeID\":0,\"Component\":{\"$type\":\"Game.GameData.AIAttackIntroComponent, Assembly-CSharp\"}}"));
+			UnityEngine.GameObject creature = TestEnvironment.Character("creature_hostile");
 			try
 			{
-				TestEnvironment.Managers();
-				ResourceManager.AIManager.AddAIBehaviorData(AIBehaviorBundle.LoadJson(path).DataObjects);
-				creature = TestEnvironment.Character("creature_hostile");
 				UnityEngine.PlayerLoop.RunFrame();
 				AIBehaviorStack stack = creature.GetComponent<AIController>().BehaviorStack;
 				stack.PushBehavior(ResourceManager.AIManager.AllocateAIBehavior(ResourceManager.AIManager.GetAIBehaviorData(new Guid("7e570003-0000-4000-8000-000000000003"))), true);
@@ -204,8 +193,7 @@ namespace Tests
 			}
 			finally
 			{
-				File.Delete(path);
-				if (creature != null) UnityEngine.Object.DestroyImmediate(creature);
+				UnityEngine.Object.DestroyImmediate(creature);
 			}
 		}
 
@@ -213,22 +201,15 @@ namespace Tests
 		[Fact]
 		public void APushStateFollowsItsLinkOnceThePushedBehaviourPops()
 		{
-			string chart = "{{\"$type\":\"Game.GameData.AIBehaviorData, Assembly-CSharp\",\"ID\":\"{0}\",\"Filename\":\"t\",\"Component\":{{\"$type\":\"Game.GameData.AIBehaviorDataComponent, Assembly-CSharp\","
-				+ "\"DebugName\":\"T\",\"BehaviorType\":\"{1}\",\"Priority\":\"Combat\",\"InCombatBehavior\":\"NotInCombat\",\"AIParamsType\":\"None\"}},\"Nodes\":[{2}]}}";
 			string idle = "{{\"$type\":\"Game.AIStateData, Assembly-CSharp\",\"NodeID\":{0},\"Component\":{{\"$type\":\"Game.GameData.AIIdleComponent, Assembly-CSharp\"}}}}";
 			string push = "{\"$type\":\"Game.AIStateData, Assembly-CSharp\",\"NodeID\":0,\"Links\":[{\"$type\":\"OEIFormats.FlowCharts.AI.AIDecisionTreeLink, OEIFormats\",\"FromNodeID\":0,\"ToNodeID\":1}],"
 				+ "\"Component\":{\"$type\":\"Game.GameData.AIPushBehaviorComponent, Assembly-CSharp\",\"Behavior\":\"7e570003-0000-4000-8000-000000000002\",\"PassTargetObject\":\"false\","
 				+ "\"PassTargetPosition\":\"false\",\"PassCurrentAction\":\"false\",\"ReplaceCurrentBehavior\":\"false\"}}";
-			string json = "{\"AIBehaviors\":[" + string.Format(chart, "7e570003-0000-4000-8000-000000000001", "Investigate", push + "," + string.Format(idle, 1)) + ","
-				+ string.Format(chart, "7e570003-0000-4000-8000-000000000002", "Investigate", string.Format(idle, 0)) + "]}";
-			string path = Path.Combine(Path.GetTempPath(), "t-push-" + Guid.NewGuid() + ".aibehaviorbundle");
-			File.WriteAllText(path, json);
-			UnityEngine.GameObject player = null;
+			AddCharts(string.Format(Chart, "7e570003-0000-4000-8000-000000000001", "Investigate", push + "," + string.Format(idle, 1)),
+				string.Format(Chart, "7e570003-0000-4000-8000-000000000002", "Investigate", string.Format(idle, 0)));
+			UnityEngine.GameObject player = TestEnvironment.Character("player");
 			try
 			{
-				TestEnvironment.Managers();
-				ResourceManager.AIManager.AddAIBehaviorData(AIBehaviorBundle.LoadJson(path).DataObjects);
-				player = TestEnvironment.Character("player");
 				UnityEngine.PlayerLoop.RunFrame();
 				AIBehaviorStack stack = player.GetComponent<AIController>().BehaviorStack;
 				AIBehavior parent = ResourceManager.AIManager.AllocateAIBehavior(ResourceManager.AIManager.GetAIBehaviorData(new Guid("7e570003-0000-4000-8000-000000000001")));
@@ -241,8 +222,7 @@ namespace Tests
 			}
 			finally
 			{
-				File.Delete(path);
-				if (player != null) UnityEngine.Object.Destroy(player);
+				UnityEngine.Object.Destroy(player);
 			}
 		}
 	}
