@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-	// Issue 31: a usable clicked (Usable.TriggerUse, what the mouse's click calls) is used by a party member that the
+	// A usable clicked (Usable.TriggerUse, what the mouse's click calls) is used by a party member that the
 	// UseObject behaviour walks there.
 	[Collection("Engine")]
 	public class UseObjectTests

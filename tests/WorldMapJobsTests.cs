@@ -10,7 +10,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-	// Issue 27's world jobs: the tactical-mode package gate against the preferences, the world clock in a level, and the world
+	// The world jobs: the tactical-mode package gate against the preferences, the world clock in a level, and the world
 	// map's travel and encounters as its scene (player/Scenes.cs) holds them.
 	[Collection("Engine")]
 	public class WorldMapJobsTests
@@ -123,7 +123,7 @@ namespace Tests
 			});
 		}
 
-		// Issue 40: the sea encounter's duel played through its window's answers. The player comes about until the stern faces the
+		// The sea encounter's duel played through its window's answers. The player comes about until the stern faces the
 		// sloop and sails away, past the retreat distance: the chart ends the duel there (the sloop out of range), no exception logged.
 		[Fact]
 		public void ADuelSailedOutOfReachEndsThroughItsChart()
