@@ -1,5 +1,5 @@
 /*
- * A pair of values, First and Second, beside the three-field Tuple (in Onyx/EmpyrionLoader.cs).
+ * A pair of values, First and Second, beside the three-field Tuple (in Onyx/StringUtility.cs).
  */
 using System;
 

@@ -4,7 +4,7 @@
  * them. Batched messages report one attack: the attack messages of one resolution are counted
  * (MessageDelta, reset before each attack) so a later report can be inserted before them.
  * Everything added is also raised through OnMessageAdded, which the console window and the
- * text front end listen to. The batched attack messages are in Console.2.cs.
+ * text front end listen to. The batched attack messages are in Console.BatchedAttackMessages.cs.
  */
 using System;
 using System.Collections.Generic;

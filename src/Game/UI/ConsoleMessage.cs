@@ -1,7 +1,7 @@
 /*
  * One line of the game's console (the combat and dialogue log): its text, the longer text its
  * tooltip shows, the character it is about, which log it belongs to, its colour, what clicking it does and any data
- * its window attaches (the attack a batched message reports is in Console.2.cs).
+ * its window attaches (the attack a batched message reports is in Console.BatchedAttackMessages.cs).
  */
 using UnityEngine;
 

@@ -1,73 +1,119 @@
 using System;
+using UnityEngine;
 using Game.GameData;
 using Onyx;
-using UnityEngine;
+using TMPro;
 
 namespace Game.UI
 {
-	public struct ShipConsumptionRateBreakdown : IAbilityTooltipContent, IDisplayName, IIcon
-	{
-		private DailyResourceType m_supplyType;
+    public class UIShipSupplyTooltipTrigger : OnyxBehavior
+    {
+        [Tooltip("The supply type to display.")]
+        public AbstractedShipSupplyType SupplyType;
 
-		public ShipConsumptionRateBreakdown(DailyResourceType supplyType)
-		{
-			m_supplyType = supplyType;
-		}
+        [Tooltip("The supply type to display, if SupplyType is Supply.")]
+        public ShipSupplyType ShipSupplyType;
 
-		private IAbilityTooltipContent BaseContent
-		{
-			get { return UIShipSupplyTooltipTrigger.GetGlossaryEntry(m_supplyType.GetShipSupplyType(), ShipSupplyType.Count); }
-		}
+        public UIWidget Anchor;
+        public TMP_Text AnchorText;
 
-		public string GetName(GameData.Gender gender)
-		{
-			return BaseContent.GetName(gender);
-		}
+        private void OnTooltip(bool over)
+        {
+            if (over)
+            {
+                IUIWidget owner;
+                if (Anchor)
+                {
+                    owner = Anchor;
+                }
+                else
+                {
+                    owner = AnchorText;
+                }
 
-		public SpriteKey GetSpriteIcon()
-		{
-			return BaseContent.GetSpriteIcon();
-		}
+                UIAbilityTooltip.GlobalShow(owner, GetSupplyTooltip(this.SupplyType, this.ShipSupplyType));
+            }
+            else
+            {
+                UIBaseTooltip.GlobalHide();
+            }
+        }
 
-		public string GetTooltipContent(GameObject owner, bool advancedMode)
-		{
-			var breakdown = new StatBreakdown((IDisplayName)BaseContent);
-			int dailyUsage = -SingletonBehavior<ShipManager>.Instance.GetActivePlayerShip().GetDailyUsage(m_supplyType, breakdown);
+        public static string GetSupplyIcon(AbstractedShipSupplyType supplyType, ShipSupplyType shipSupplyType)
+        {
+            switch (supplyType)
+            {
+                case AbstractedShipSupplyType.Supply:
+                    {
+                        return CustomGameDataLookup.GetShipSupplyDataObject(shipSupplyType).GetSpriteIcon().SpriteName;
+                    }
+                case AbstractedShipSupplyType.Morale:
+                    {
+                        return "icon_ship_morale";
+                    }
+                case AbstractedShipSupplyType.Food:
+                    {
+                        return "icon_ship_food";
+                    }
+                case AbstractedShipSupplyType.Drink:
+                    {
+                        return "icon_ship_water";
+                    }
+                case AbstractedShipSupplyType.Wages:
+                    {
+                        return "icon_ship_currency";
+                    }
+                default:
+                    throw new NotImplementedException();
+            }
+        }
 
-			string totalMaintenance = breakdown.GetString("\n", false);
-			totalMaintenance = TextUtils.Join("\n", totalMaintenance, "<b><i>" + GuiStringTable.Format(3277, dailyUsage.ToStringObfuscate()) + "</b></i>");
-			totalMaintenance = TextUtils.Join("\n\n", totalMaintenance, BaseContent.GetTooltipContent(owner, advancedMode));
-			return totalMaintenance;
-		}
-	}
+        public static IAbilityTooltipContent GetGlossaryEntry(AbstractedShipSupplyType supplyType, ShipSupplyType shipSupplyType)
+        {
+            switch (supplyType)
+            {
+                case AbstractedShipSupplyType.Supply:
+                {
+                    return CustomGameDataLookup.GetShipSupplyDataObject(shipSupplyType);
+                }
+                case AbstractedShipSupplyType.Morale:
+                {
+                    return GlobalShipSettingsGameData.Instance.MoraleGlossaryEntry;
+                }
+                case AbstractedShipSupplyType.Food:
+                {
+                    return GlobalShipSettingsGameData.Instance.FoodGlossaryEntry;
+                }
+                case AbstractedShipSupplyType.Drink:
+                {
+                    return GlobalShipSettingsGameData.Instance.DrinkGlossaryEntry;
+                }
+                case AbstractedShipSupplyType.Wages:
+                {
+                    return GlobalReferencesGameData.Instance.MoneyGlossaryEntry;
+                }
+                default:
+                    throw new NotImplementedException();
+            }
+        }
 
-	public class ShipMoraleTooltip : IAbilityTooltipContent, IDisplayName, IIcon
-	{
-		private IAbilityTooltipContent BaseContent
-		{
-			get { return UIShipSupplyTooltipTrigger.GetGlossaryEntry(AbstractedShipSupplyType.Morale, ShipSupplyType.Count); }
-		}
-
-		public string GetName(GameData.Gender gender)
-		{
-			return BaseContent.GetName(gender);
-		}
-
-		public SpriteKey GetSpriteIcon()
-		{
-			return BaseContent.GetSpriteIcon();
-		}
-
-		public string GetTooltipContent(GameObject owner, bool advancedMode)
-		{
-			string moraleName = StatBlockUtils.FormatPropertyWC(GuiStringTable.GetText(756),
-				StatBlockUtils.StringKeyColors.Default, SingletonBehavior<ShipCrewManager>.Instance.GetCurrentMoraleStateData().GetName());
-			string moraleBonus = StatBlockUtils.FormatPropertyWC(GuiStringTable.GetText(3922),
-				StatBlockUtils.StringKeyColors.Default,
-				TextUtils.MultiplierAsPercentBonus(SingletonBehavior<ShipCrewManager>.Instance.GetCurrentMoraleStateData().ExperienceMultiplier));
-			string totalContent = moraleName + "\n" + moraleBonus;
-			totalContent = TextUtils.Join("\n\n", totalContent, BaseContent.GetTooltipContent(owner, advancedMode));
-			return totalContent;
-		}
-	}
+        public static IAbilityTooltipContent GetSupplyTooltip(AbstractedShipSupplyType supplyType, ShipSupplyType shipSupplyType)
+        {
+            switch (supplyType)
+            {
+                case AbstractedShipSupplyType.Food:
+                case AbstractedShipSupplyType.Drink:
+                case AbstractedShipSupplyType.Wages:
+                {
+                    return new ShipConsumptionRateBreakdown(supplyType.GetDailyResourceType());
+                }
+                case AbstractedShipSupplyType.Morale:
+                {
+                    return new ShipMoraleTooltip();
+                }
+                default:
+                    return GetGlossaryEntry(supplyType, shipSupplyType);
+            }
+        }
+    }
 }

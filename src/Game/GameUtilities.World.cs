@@ -5,7 +5,7 @@
  * launching and ending visual effects, looking up bones and children by name, and debug names.
  * The base game is always active; a pack the code marks free is active when its data is
  * installed; a pack that must be bought is active only when a store reports it owned. The
- * helpers about characters are in GameUtilities.3.cs.
+ * helpers about characters are in GameUtilities.Characters.cs.
  */
 using System;
 using System.Collections;
