@@ -146,9 +146,9 @@ public class AbilityAudioManager
             return;
 
         if (ability.AudioEventList.ScriptedInteractionAudioEvents != null && ability.AudioEventList.ScriptedInteractionAudioEvents.Length > 0)
-            GlobalAudioManager.Instance.PlayGameDataEvents(ability.AudioEventList.ScriptedInteractionAudioEvents, (GameObject)null);
+            GlobalAudioManager.Instance.PlayGameDataEvents(ability.AudioEventList.ScriptedInteractionAudioEvents, null);
         else
-            GlobalAudioManager.Instance.PlayGameDataEvents(ability.AudioEventList.ActivateTargetAudioEvents, (GameObject)null);
+            GlobalAudioManager.Instance.PlayGameDataEvents(ability.AudioEventList.ActivateTargetAudioEvents, null);
     }
 
     public void PlayToggleActivate(GenericAbility ability, GameObject caster)

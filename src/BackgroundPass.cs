@@ -56,13 +56,13 @@ public class BackgroundPass : MonoBehaviour
 			int widthFor1080p = (1 + ParallaxManager.Instance._BackgroundBlurRadius * 2); // Based on a 1080p resolution game
 			// Example: radius 10 gives width 21; on a 2560-wide screen that is 21 / 1920 * 2560 =
 			// 28.
-			int pixelToBlur = Mathf.FloorToInt(((float)widthFor1080p / 1920f) * (float)Screen.width); // so the blur radius will adapt to the players resolution and have a similar effect that a result has in 1080p
+			int pixelToBlur = Mathf.FloorToInt((widthFor1080p / 1920f) * Screen.width); // so the blur radius will adapt to the players resolution and have a similar effect that a result has in 1080p
 			// The value is clamped to the range 3 to 127 and then OR-ed with 1 to make it odd, so
 			// the 28 above becomes 29.
 			int kernelWidth = System.Math.Max(3, System.Math.Min(127, pixelToBlur)) | 0x01; // ensure we are in a valid range of widths and ensure the kernel is odd
 			Vector4[] blurUniforms = GaussianBlur.GetUniforms(kernelWidth, true);
 			
-			m_gaussianBlurMat.SetFloat(m_KernelWidthId, (float)blurUniforms.Length);
+			m_gaussianBlurMat.SetFloat(m_KernelWidthId, blurUniforms.Length);
 			m_gaussianBlurMat.SetVectorArray(m_KernelTapId, blurUniforms);
 			
 			// One texel step along x gives the horizontal pass; the step along y below gives the

@@ -104,11 +104,11 @@ public class BillboardMesh : MonoBehaviour
 
 		int[] triangles = new int[6 * countX * countY];
 
-		float xScale = 1.0f / (float)countX;
-		float yScale = 1.0f / (float)countY;
+		float xScale = 1.0f / countX;
+		float yScale = 1.0f / countY;
 
-		float tu = 1.0f/ (float)countX;
-		float tv = 1.0f/ (float)countY;
+		float tu = 1.0f/ countX;
+		float tv = 1.0f/ countY;
 
 		float bo = 0;
 		float lo = -0.50f;
@@ -123,7 +123,7 @@ public class BillboardMesh : MonoBehaviour
 		tv *= m_texelWidth * textureWidth;
 		lo *= tv;
 		// Lowers the bottom edge by bottom_row plus the Y pixel offset, measured in texels.
-		bo -= ((float)m_bottomRow + (float)m_originPixelOffsetY) * m_texelWidth;
+		bo -= (m_bottomRow + (float)m_originPixelOffsetY) * m_texelWidth;
 			
 		tu *= m_texelWidth * textureHeight;
 			
@@ -131,11 +131,11 @@ public class BillboardMesh : MonoBehaviour
 		{
 			for (int j = 0; j < colCountPlusOne; j++)
 			{
-				Vector2 xy = new Vector2(yScale * (float)j, xScale * (float)i);
+				Vector2 xy = new Vector2(yScale * j, xScale * i);
 				uv[i * colCountPlusOne + j] = xy;
 
 				// Vertical positions are also multiplied by screenUpY.
-				Vector3 vert = new Vector3(lo + tv * (float)j, bo + tu * (float)i * screenUpY, 0.0f);
+				Vector3 vert = new Vector3(lo + tv * j, bo + tu * i * screenUpY, 0.0f);
 				vertices[i * colCountPlusOne + j] = vert;
 
 				if (i < countX && j < countY)
@@ -226,7 +226,7 @@ public class BillboardMesh : MonoBehaviour
 		LevelInfo levelInfo = SingletonBehavior<LevelInfo>.Instance;
 		if(levelInfo != null)
 		{
-			float atlasWidth = (float)levelInfo.m_TotalTexWidth / (float)levelInfo.m_TileWidth;
+			float atlasWidth = levelInfo.m_TotalTexWidth / (float)levelInfo.m_TileWidth;
 			// Tile width times tiles per row equals the total texture width, so the texel size is
 			// the background quad width divided by the total texture width.
 			m_texelWidth = (levelInfo.m_backgroundQuadWidth / (levelInfo.m_TileWidth * atlasWidth));

@@ -84,7 +84,7 @@ public class CameraEffectsAudioManager
             }
             else if (m_currentFatigueLevel == Game.GameData.FatigueLevel.None)
             {
-                GlobalAudioManager.Instance.PlayGameDataEvent(m_fatigueWhisperData.LoopingAudioEvent, (GameObject)null);
+                GlobalAudioManager.Instance.PlayGameDataEvent(m_fatigueWhisperData.LoopingAudioEvent, null);
             }
 
             m_currentFatigueLevel = fatigueLevel;
@@ -117,14 +117,14 @@ public class CameraEffectsAudioManager
 
     public void PlaySoulVisionBegin()
     {
-        GlobalAudioManager.Instance.PlayGameDataEvent(m_soulVisionData.LoopingAudioEvent, (GameObject)null);
-        GlobalAudioManager.Instance.PlayGameDataEvent(m_soulVisionData.BeginAudioEvent, (GameObject)null);
+        GlobalAudioManager.Instance.PlayGameDataEvent(m_soulVisionData.LoopingAudioEvent, null);
+        GlobalAudioManager.Instance.PlayGameDataEvent(m_soulVisionData.BeginAudioEvent, null);
     }
 
     public void PlaySoulVisionEnd()
     {
         GlobalAudioManager.Instance.StopGameDataEvent(m_soulVisionData.LoopingAudioEvent, null);
-        GlobalAudioManager.Instance.PlayGameDataEvent(m_soulVisionData.EndAudioEvent, (GameObject)null);
+        GlobalAudioManager.Instance.PlayGameDataEvent(m_soulVisionData.EndAudioEvent, null);
     }
 
     private Game.GameData.FatigueWhispersAudioEventListStructure m_fatigueWhisperData;

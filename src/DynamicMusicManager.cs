@@ -107,7 +107,7 @@ public class DynamicMusicManager
     //-------------------------    
 	private void HandleMusicEventCallback( object cookie, AkCallbackType type, object info )
 	{
-		if ( ( type & (AkCallbackType)m_musicEventCallbackTypes ) == (AkCallbackType)0 )
+		if ( ( type & (AkCallbackType)m_musicEventCallbackTypes ) == 0)
 			return;
 
 		AkCallbackManager.AkMusicSyncCallbackInfo callbackInfo = null;

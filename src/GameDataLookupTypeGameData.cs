@@ -201,7 +201,7 @@ public class GameDataLookupTypeGameData : GameDataLookupType<Onyx.GameDataObject
             this.CurrentProgress++;
             if (showProgress)
             {
-                EditorSceneUtility.DisplayProgressBar("Updating " + this.SourceExtension + " Cache...", "Finding new files...", (float)this.CurrentProgress / (float)this.CurrentTotal);
+                EditorSceneUtility.DisplayProgressBar("Updating " + this.SourceExtension + " Cache...", "Finding new files...", CurrentProgress / (float)this.CurrentTotal);
             }
         }
 

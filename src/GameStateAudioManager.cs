@@ -160,7 +160,7 @@ public class GameStateAudioManager
 	//-------------------------
 	private void UpdateWindowStates()
 	{
-		WindowType? activeWindowType = SingletonBehavior<UIWindowManager>.Instance ? SingletonBehavior<UIWindowManager>.Instance.GetActiveWindowType() : (WindowType?)null;
+		WindowType? activeWindowType = SingletonBehavior<UIWindowManager>.Instance ? SingletonBehavior<UIWindowManager>.Instance.GetActiveWindowType() : null;
 
 		//The window state reserves 0 for "no window", so every window type is shifted up by one
 		if ( !activeWindowType.HasValue )

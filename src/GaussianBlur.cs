@@ -50,7 +50,7 @@ public class GaussianBlur {
 
 		for ( var i = 1; i < weights.Length; ++i ) {
 
-			weights[ i ] = Onyx.Math.GaussianDistribution( (float) i, 0, kernelSigma );
+			weights[ i ] = Onyx.Math.GaussianDistribution(i, 0, kernelSigma );
 
 			error += ( weights[ i ] * 2.0f );
 		}
@@ -133,7 +133,7 @@ public class GaussianBlur {
 
 			for ( var i = 0; i < taps; ++i ) {
 
-				vectors[ i ].x = (float) i;
+				vectors[ i ].x = i;
 				vectors[ i ].y = weights[ i ];
 
 			}

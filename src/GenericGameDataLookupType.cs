@@ -282,7 +282,7 @@ public abstract class GameDataLookupType<DataType, BundleType> : GameDataLookupT
                 ++this.CurrentProgress;
                 if (showProgress)
                 {
-                    EditorSceneUtility.DisplayProgressBar("Updating " + this.SourceExtension + " Cache...", "Finding out-of-date files...", (float)this.CurrentProgress / (float)this.CurrentTotal);
+                    EditorSceneUtility.DisplayProgressBar("Updating " + this.SourceExtension + " Cache...", "Finding out-of-date files...", CurrentProgress / (float)this.CurrentTotal);
                 }
             }
 
@@ -408,7 +408,7 @@ public abstract class GameDataLookupType<DataType, BundleType> : GameDataLookupT
             ++this.CurrentProgress;
             if (showProgress)
             {
-                EditorSceneUtility.DisplayProgressBar("Updating " + this.SourceExtension + " Cache...", "Finding new files...", (float)this.CurrentProgress / (float)this.CurrentTotal);
+                EditorSceneUtility.DisplayProgressBar("Updating " + this.SourceExtension + " Cache...", "Finding new files...", CurrentProgress / (float)this.CurrentTotal);
             }
         }
 

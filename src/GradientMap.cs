@@ -75,7 +75,7 @@ public class GradientMap : MonoBehaviour {
         for (int rowIndex = 0; rowIndex < Rows.Length; rowIndex++) {
 
             for (int x = 0; x < k_gradientTexWidth; x++) {
-                row[x] = Rows[rowIndex].Gradient.Evaluate((float)x / (float)(k_gradientTexWidth - 1));
+                row[x] = Rows[rowIndex].Gradient.Evaluate(x / (float)(k_gradientTexWidth - 1));
             }
 
             m_tex.SetPixels(0, rowIndex, k_gradientTexWidth, 1, row);

@@ -96,7 +96,7 @@ public static class IEnumerableExtender
             // count is even, average two middle elements
             float a = arrayFloat[count / 2 - 1];
             float b = arrayFloat[count / 2];
-            return (a + b) / (float)2;
+            return (a + b) / 2;
         }
         else
         {

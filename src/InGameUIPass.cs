@@ -60,7 +60,7 @@ public class InGameUIPass : MonoBehaviour {
         blurredUI = RenderTexture.GetTemporary(RenderTargets.Current.Size.x, RenderTargets.Current.Size.y, 0, RenderTextureFormat.ARGB32);
 
         int blurPixels = 1 + BackgroundBlurRadius * 2;
-        float r =  ((float)blurPixels / (float)k_BlurResolution) * Screen.width;
+        float r =  (blurPixels / (float)k_BlurResolution) * Screen.width;
 
         int KernelWidth = Mathf.FloorToInt(r);
 

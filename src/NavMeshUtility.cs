@@ -205,7 +205,7 @@ public class NavMeshUtility
     {
         RaycastHit hit;
         if (GameUtilities.Raycast(origin + Vector3.up * maxHeight, Vector3.down, out hit, maxDistance,
-            mover ? mover.NavMeshLayerMask : (int)LayerUtility.WalkableLayersMask)) // mover.NavMeshLayerMask also includes moving platforms
+            mover ? mover.NavMeshLayerMask : LayerUtility.WalkableLayersMask)) // mover.NavMeshLayerMask also includes moving platforms
         {
             // If the hit is a moving platform, don't count it. Otherwise counting another mover is probably a bug too, but I'm
             // hesitant to remove moving platforms from the NavMeshLayerMask for fear of breaking something else.
@@ -230,7 +230,7 @@ public class NavMeshUtility
         float startingAngle = UnityEngine.Random.Range(0, Mathf.PI * 2f);
         for (int i = 0; i < kNumAxes; ++i)
         {
-            float theta = startingAngle + ((float)i / (float)kNumAxes) * 2f * Mathf.PI;
+            float theta = startingAngle + (i / (float)kNumAxes) * 2f * Mathf.PI;
             Vector3 direction = new Vector3(Mathf.Cos(theta), 0f, Mathf.Sin(theta));
             Vector3 end = startPosition + direction * maxDistance;
             Raycast(startPosition, end, out s_tempNavMeshHit, mover);
@@ -245,7 +245,7 @@ public class NavMeshUtility
         Vector3 farthestPosition = Vector3.zero;
         for (int i = 0; i < kNumAxes; ++i)
         {
-            float theta = startingAngle + ((float)i / (float)kNumAxes) * 2f * Mathf.PI;
+            float theta = startingAngle + (i / (float)kNumAxes) * 2f * Mathf.PI;
             Vector3 direction = new Vector3(Mathf.Cos(theta), 0f, Mathf.Sin(theta));
             Vector3 end = startPosition + direction * maxDistance;
             Raycast(startPosition, end, out s_tempNavMeshHit, mover);

@@ -52,7 +52,7 @@ public struct ProductVersion : IEquatable< ProductVersion >, IComparable< Produc
 		for( int i = 0; i < parts.Length; i++ )
 			if( !int.TryParse( parts[i], System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out numbers[i] ) )
 				return false;
-		version = new ProductVersion( numbers[0], parts.Length > 1 ? numbers[1] : (int?)null, parts.Length > 2 ? numbers[2] : (int?)null );
+		version = new ProductVersion( numbers[0], parts.Length > 1 ? numbers[1] : null, parts.Length > 2 ? numbers[2] : null);
 		return true;
 	}
 

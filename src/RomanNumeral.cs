@@ -37,7 +37,7 @@ public static class RomanNumeral
                 // At thousands and above, each digit becomes repeated M, the digit times 10 to the
                 // power place minus four, e.g. in 12000 the 1 at place five adds ten M and the 2
                 // at place four adds two, twelve in all.
-                var numLeft = (((int)numberString[i] - '0') * (int)(Math.Pow(10, place - 4)));
+                var numLeft = ((numberString[i] - '0') * (int)(Math.Pow(10, place - 4)));
                 for(var j = 0; j < numLeft; j++)
                     sb.Append("M");
             }
@@ -50,7 +50,7 @@ public static class RomanNumeral
     /// write five followed by up to three ones, and 0 writes nothing.
     /// </summary>
     private static void AppendDigit(StringBuilder sb, char digit, string one, string five, string ten) {
-        switch((int)digit - '0') {
+        switch(digit - '0') {
             case 0:
                 return;
             case 1:

@@ -81,8 +81,8 @@ public class Spline {
         if(segment == p0)
             return points[segment].zoomValue;
         
-        float segBy = (float)segment / (float)(points.Count - 1);
-        float p0By = (float)p0 / (float)(points.Count - 1);
+        float segBy = segment / (float)(points.Count - 1);
+        float p0By = p0 / (float)(points.Count - 1);
 
         float diffT = t - segBy;
         float diffP0 = p0By - segBy;

@@ -355,7 +355,7 @@ public class Townie : OnyxBehavior
                 {
                     continue;
                 }
-                curPointComponent = (Component)fleeFactions[i];
+                curPointComponent = fleeFactions[i];
             }
             else
             {
@@ -363,7 +363,7 @@ public class Townie : OnyxBehavior
                 {
                     continue;
                 }
-                curPointComponent = (Component)fleeWaypoints[i];
+                curPointComponent = fleeWaypoints[i];
             }
 
             Vector3 point = curPointComponent.transform.position;

@@ -104,7 +104,7 @@ public class UIGrid : UILayoutComponent
 			// Despite the names, lineCount holds cells per line and perLineCount the number of
 			// lines; for example, 7 children with maxPerLine 3 give 3 and ceil(7/3) = 3.
 			lineCount = Mathf.Min(this.childCount, maxPerLine);
-			perLineCount = Mathf.CeilToInt((float)childCount / (float)maxPerLine);
+			perLineCount = Mathf.CeilToInt(childCount / (float)maxPerLine);
 		}
 
 		// 2. vertical, swap
@@ -117,10 +117,10 @@ public class UIGrid : UILayoutComponent
 		}
 
 		// 3. alignment bias
-		float fhBias = -GetAlignmentOffset(horizontalAlignment, ((float)lineCount - 1f) * cellWidth); 
+		float fhBias = -GetAlignmentOffset(horizontalAlignment, (lineCount - 1f) * cellWidth); 
 		// This takes the opposite sign because rows go downward: Positive puts the grid above the
 		// origin and Negative below it.
-		float fvBias = GetAlignmentOffset(verticalAlignment, ((float)perLineCount - 1f) * cellHeight); 
+		float fvBias = GetAlignmentOffset(verticalAlignment, (perLineCount - 1f) * cellHeight); 
 		
 		if (sorted) {
 			List<Transform> list = new List<Transform>();

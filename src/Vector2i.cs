@@ -103,7 +103,7 @@ public struct Vector2i
 	/// conversion is exact for magnitudes up to 2^24.
 	/// </summary>
 	public static implicit operator Vector2i( Vector2 v ) { return new Vector2i( (int)v.x, (int)v.y ); }
-	public static implicit operator Vector2( Vector2i v ) { return new Vector2( (float)v.x, (float)v.y ); } 
+	public static implicit operator Vector2( Vector2i v ) { return new Vector2(v.x, v.y); } 
 
 	/// <summary>
 	/// Returns a vector containing the lower of each term

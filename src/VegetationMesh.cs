@@ -313,7 +313,7 @@ public class VegetationMesh : MonoBehaviour
 
 	float GetPixelHeight(Color32 pixel)
 	{
-		return (float)pixel.a/255.0f + (float)pixel.g/255.0f/255.0f;
+		return pixel.a / 255.0f + pixel.g / 255.0f/255.0f;
 	}
 
 	void GetMinMaxHeight(ref Color32[] pixels, out float minHeight, out float maxHeight)
@@ -440,7 +440,7 @@ public class VegetationMesh : MonoBehaviour
 
 		LevelInfo info = LevelInfo.Instance;
 		if( info != null ) {
-			float numTiles = (float)info.m_TotalTexWidth / (float)info.m_TileWidth;
+			float numTiles = info.m_TotalTexWidth / (float)info.m_TileWidth;
 			m_texelWidth = (info.m_backgroundQuadWidth / (info.m_TileWidth * numTiles));// original fixed value 0.015625f * 5.0f;
 		} else {
 			Debug.LogError("VegetationMesh::ParseMetadata() Level meta data not found!");

@@ -199,27 +199,27 @@ namespace FluentdNetIO
             
             Message.Clear();
 
-            Message.Add("ID", (object)msg.ID);
-            Message.Add("Version", (object)msg.Version);
+            Message.Add("ID", msg.ID);
+            Message.Add("Version", msg.Version);
             
             // The counter always equals i, so keys run from index 0 upward. Example: 3 ints and 1
             // double give ID, Version, I0, I1, I2 and R0.
             var counter = 0;
             for (int i = 0; i < msg.Ints.Count; i++)
             {
-                Message.Add(m_stringInts[counter++], (object)msg.Ints[i].Int);
+                Message.Add(m_stringInts[counter++], msg.Ints[i].Int);
             }
 
             counter = 0;
             for (int i = 0; i < msg.Dbls.Count; i++)
             {
-                Message.Add(m_stringDbls[counter++], (object)msg.Dbls[i].Dbl);
+                Message.Add(m_stringDbls[counter++], msg.Dbls[i].Dbl);
             }
 
             counter = 0;
             for (int i = 0; i < msg.Strs.Count; i++)
             {
-                Message.Add(m_stringStrs[counter++], (object)(string)msg.Strs[i].Str);
+                Message.Add(m_stringStrs[counter++], msg.Strs[i].Str);
             }
         }
 
@@ -240,26 +240,26 @@ namespace FluentdNetIO
             Message.Clear();
             ID = msg.ID;
 
-            Message.Add("ID", (object)msg.ID);
-            Message.Add("Version", (object)msg.Version);
-            Message.Add("Name", (object)(string)msg.Name);
+            Message.Add("ID", msg.ID);
+            Message.Add("Version", msg.Version);
+            Message.Add("Name", msg.Name);
 
             var counter = 0;
             for (int i = 0; i < msg.Ints.Count; i++)
             {
-                Message.Add(m_stringInts[counter++], (object)(string)msg.Ints[i].Name);
+                Message.Add(m_stringInts[counter++], msg.Ints[i].Name);
             }
 
             counter = 0;
             for (int i = 0; i < msg.Dbls.Count; i++)
             {
-                Message.Add(m_stringDbls[counter++], (object)(string)msg.Dbls[i].Name);
+                Message.Add(m_stringDbls[counter++], msg.Dbls[i].Name);
             }
 
             counter = 0;
             for (int i = 0; i < msg.Strs.Count; i++)
             {
-                Message.Add(m_stringStrs[counter++], (object)(string)msg.Strs[i].Name);
+                Message.Add(m_stringStrs[counter++], msg.Strs[i].Name);
             }
         }
      

@@ -2271,7 +2271,7 @@ namespace Game
                             effectOrigin = info.Ability;
                         }
 
-                        string effectsText = StatusEffectTextUtility.ListToString(new StatusEffectListFormatProvider(StatusEffectFormatMode.CombatLog, (IStatusEffectOriginLite)effectOrigin), s_statusEffectBuffer);
+                        string effectsText = StatusEffectTextUtility.ListToString(new StatusEffectListFormatProvider(StatusEffectFormatMode.CombatLog, effectOrigin), s_statusEffectBuffer);
 
                         for (int ii = 0; ii < appliedEffects.Count; ii++)
                         {
@@ -2405,9 +2405,9 @@ namespace Game
         {
             if (defender != null && attacker != null && defender.IsInPlayerFaction)
             {
-                return (Color)(attacker.IsInPlayerFaction ? SingletonBehavior<InGameHUD>.Instance.FriendlyCombatLogColor : SingletonBehavior<InGameHUD>.Instance.FoeCombatLogColor);
+                return attacker.IsInPlayerFaction ? SingletonBehavior<InGameHUD>.Instance.FriendlyCombatLogColor : SingletonBehavior<InGameHUD>.Instance.FoeCombatLogColor;
             }
-            return (Color)SingletonBehavior<InGameHUD>.Instance.FriendlyCombatLogColor;
+            return SingletonBehavior<InGameHUD>.Instance.FriendlyCombatLogColor;
         }
 
         public DamageInfo CalculateDamage(GameObject enemy, StatBreakdown breakdown = null)
@@ -2434,7 +2434,7 @@ namespace Game
             }
 
             damage.DamageBase = StatBreakdown.SetBaseValue(breakdown, damage.Damage.RollDamage(m_ownerStats, this, (float)damageSkew));
-            damage.DamageAmount.Multiply(StatBreakdown.AddMultiplicativeBonus(breakdown, DamageMultiplier, (IDisplayName)this));
+            damage.DamageAmount.Multiply(StatBreakdown.AddMultiplicativeBonus(breakdown, DamageMultiplier, this));
 
             Trap trap = ComponentUtils.GetComponent<Trap>(Owner);
             if (trap != null && trap.FromItem)

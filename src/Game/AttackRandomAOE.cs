@@ -69,7 +69,7 @@ namespace Game
                             // -1 for finishing message hit at time of full elapsed duration
                             hitCount -= 1;
                         }
-                        return AttackRandomAOEData.Duration / (float)hitCount;
+                        return AttackRandomAOEData.Duration / hitCount;
                     }
                     else
                     {

@@ -360,7 +360,7 @@ namespace Game
 			case AutoAttackState.On:
 				return 2372;
 			default:
-				return (int) -1;
+				return -1;
 			}
 		}
 

@@ -530,7 +530,7 @@ namespace Game
 		/// </summary>
 		public Int32 GetStatusEffectPowerLevelBonuses()
 		{
-			return (int)StatusEffectManager.CalculateValueForStat(StatusEffectType.PowerLevel, (StatBreakdown)null);
+			return (int)StatusEffectManager.CalculateValueForStat(StatusEffectType.PowerLevel, null);
 		}
 
 		/// <summary>
@@ -591,7 +591,7 @@ namespace Game
 				}
 
 				// StatusEffect computations for PowerLevels is 'closer to home'.
-				powerLevel += (int)StatusEffectManager.CalculateValueForStat(StatusEffectType.PowerLevel, new StatusEffectQueryParams { Class = ability.AbilityClass, KeywordSource = ability }, (StatBreakdown)null);
+				powerLevel += (int)StatusEffectManager.CalculateValueForStat(StatusEffectType.PowerLevel, new StatusEffectQueryParams { Class = ability.AbilityClass, KeywordSource = ability }, null);
 
 				// Empower gives some extra bonus.
 				if (empowered)
@@ -807,7 +807,7 @@ namespace Game
 			{
 				if (damageInfo != null)
 				{
-					Console.AddBatchedMessage(Console.Format(GuiStringTable.GetTextWithLinks(2848, Gender.Neuter), CharacterStatsUtility.NameColored((Component)this), CharacterStatsUtility.NameColored(damageInfo.Attacker)), gameObject, AttackBase.GetMessageColor(damageInfo.Attacker.GetComponent<Faction>(), GetComponent<Faction>()), damageInfo.Attack);
+					Console.AddBatchedMessage(Console.Format(GuiStringTable.GetTextWithLinks(2848, Gender.Neuter), CharacterStatsUtility.NameColored(this), CharacterStatsUtility.NameColored(damageInfo.Attacker)), gameObject, AttackBase.GetMessageColor(damageInfo.Attacker.GetComponent<Faction>(), GetComponent<Faction>()), damageInfo.Attack);
 				}
 
 				// If we ignored the Interrupt (by Concentration) return false.
@@ -887,7 +887,7 @@ namespace Game
 					statusEffectName = IDisplayNameUtilities.GetName(damageInfo);
 				}
 				Console.AddBatchedMessage(Console.Format(GuiStringTable.GetTextWithLinks(3236, Gender.Neuter),
-					   CharacterStatsUtility.NameColored((Component)this),
+					   CharacterStatsUtility.NameColored(this),
 					   CharacterStatsUtility.NameColored(damageInfo.Attacker),
 					   actionName,
 					   GuiStringTable.Format(1731, statusEffectName)), 

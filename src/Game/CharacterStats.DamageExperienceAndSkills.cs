@@ -663,7 +663,7 @@ public partial class CharacterStats : OnyxBehavior, IPersistentData, IPersistent
 
     public float CalculateFogRevealRadiusBonus()
     {
-        return StatusEffectManager.CalculateValueForStat(StatusEffectType.FogRevealRadiusBonus, (StatBreakdown)null);
+        return StatusEffectManager.CalculateValueForStat(StatusEffectType.FogRevealRadiusBonus, null);
     }
 
     public int GetMinimumLevelThatCanEngageMe()

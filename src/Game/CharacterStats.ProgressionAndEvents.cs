@@ -141,7 +141,7 @@ namespace Game
 
             for (int i = 0; i < GuiStringTable.AttributeDisplayOrder.Length; i++)
             {
-                AttributeGameData att = CustomGameDataLookup.GetAttributeGameDataObject(GuiStringTable.AttributeDisplayOrder[i]) as AttributeGameData;
+                AttributeGameData att = CustomGameDataLookup.GetAttributeGameDataObject(GuiStringTable.AttributeDisplayOrder[i]);
 
                 sb.Append(att.GetDisplayName());
                 sb.Append(": ");
@@ -252,7 +252,7 @@ namespace Game
             {
                 // Calculate ability attack speed modification.
                 float abilityAttackModTimeMultiplier = (float)att.AbilityOrigin.AdjustValueByAbilityMods((AdjustedValue)1f, AbilityModType.AttackSpeedMultiplier, null);
-                time.Multiply(StatBreakdown.AddMultiplicativeBonus(breakdown, 1f / abilityAttackModTimeMultiplier, (IDisplayName)att.AbilityOrigin));
+                time.Multiply(StatBreakdown.AddMultiplicativeBonus(breakdown, 1f / abilityAttackModTimeMultiplier, att.AbilityOrigin));
                 // Calculate quick item mod
                 if (att.AbilityOrigin.ConsumableOrigin != null)
                 {

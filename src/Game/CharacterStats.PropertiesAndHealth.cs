@@ -126,7 +126,7 @@ namespace Game
         {
             if (GameState.Instance && GameState.Instance.IsDifficultyStoryTime )
             {
-                if (!(OnyxBehavior)target)
+                if (!target)
                 {
                     return 1.0f;
                 }
@@ -180,7 +180,7 @@ namespace Game
                     var globalGameSettings = GlobalGameSettingsGameData.Instance;
                     if (globalGameSettings.LevelScalingArmorLevelIncrement > 0)
                     {
-                        return (int)(LevelAdjustment / globalGameSettings.LevelScalingArmorLevelIncrement) * globalGameSettings.LevelScalingArmorModifier;
+                        return LevelAdjustment / globalGameSettings.LevelScalingArmorLevelIncrement * globalGameSettings.LevelScalingArmorModifier;
                     }
                 }
                 return 0;
@@ -199,7 +199,7 @@ namespace Game
                     var globalGameSettings = GlobalGameSettingsGameData.Instance;
                     if (globalGameSettings.LevelScalingPenetrationLevelIncrement > 0)
                     {
-                        return (int)(LevelAdjustment / globalGameSettings.LevelScalingPenetrationLevelIncrement) * globalGameSettings.LevelScalingPenetrationModifier;
+                        return LevelAdjustment / globalGameSettings.LevelScalingPenetrationLevelIncrement * globalGameSettings.LevelScalingPenetrationModifier;
                     }
                 }
                 return 0;

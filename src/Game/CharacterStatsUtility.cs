@@ -49,7 +49,7 @@ namespace Game
 
         public static int GetDefenseBonusFromLevel(int level)
         {
-            return (Mathf.Max(level, 1) - 1) * (int)GlobalGameSettingsGameData.Instance.DefensePerLevel;
+            return (Mathf.Max(level, 1) - 1) * GlobalGameSettingsGameData.Instance.DefensePerLevel;
         }
 
         // This was initially implemented during a game balance pass to give players more chance to hit eazily killable
@@ -57,7 +57,7 @@ namespace Game
         // but had only 1 to HP.
         public static int GetAccuracyBonusFromLevel(int level)
         {
-            return (Mathf.Max(level, 1) - 1) * (int)GlobalGameSettingsGameData.Instance.AccuracyPerLevel;
+            return (Mathf.Max(level, 1) - 1) * GlobalGameSettingsGameData.Instance.AccuracyPerLevel;
         }
 
         public static float GetDifficultyHealthMult(bool isPartyMember)
@@ -146,7 +146,7 @@ namespace Game
         /// </summary>
         public static float GetStatDamageHealMultiplierRelative(int mightBonus)
         {
-            return 1f + ((float)mightBonus) * GlobalGameSettingsGameData.Instance.AttributeDamageMultiplier;
+            return 1f + mightBonus * GlobalGameSettingsGameData.Instance.AttributeDamageMultiplier;
         }
 
         /// <summary>
@@ -173,7 +173,7 @@ namespace Game
 
         public static float GetStatSurvivalDurationMultiplier(int skill)
         {
-            return 1f + ((float)skill * GlobalGameSettingsGameData.Instance.IngestibleDurationMultiplier);
+            return 1f + (skill * GlobalGameSettingsGameData.Instance.IngestibleDurationMultiplier);
         }
 
         /// <summary>

@@ -2030,7 +2030,7 @@ namespace Game
 
 		public static void GetTransform(string objectName)
 		{
-			var obj = (GameObject[])ResourceManager.FindObjectsOfType<GameObject>();
+			var obj = ResourceManager.FindObjectsOfType<GameObject>();
 
 			string transform = string.Empty;
 

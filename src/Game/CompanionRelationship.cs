@@ -214,7 +214,7 @@ namespace Game
 			{
 				// The read order mirrors Save: the node's version first, then its type id, then
 				// its data.
-				int saveVersion = (int)reader.ReadInt();
+				int saveVersion = reader.ReadInt();
 				Type nodeType = SaveLoadManager.GetObjectTypeForIPersistentGuid(reader.ReadGuid());
 				// The type id is mapped to a class, which is created with its parameterless
 				// constructor and then loads its own fields using the stored version.

@@ -32,11 +32,11 @@ namespace Game
 			object parameterValue = this.GetParameterValue(call, paramName);
 			if (parameterValue is T)
 			{
-				return (T)((object)parameterValue);
+				return (T)parameterValue;
 			}
 			try
 			{
-				return (T)((object)Convert.ChangeType(parameterValue, typeof(T)));
+				return (T)Convert.ChangeType(parameterValue, typeof(T));
 			}
 			catch (Exception)
 			{

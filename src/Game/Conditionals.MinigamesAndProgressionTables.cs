@@ -313,7 +313,7 @@ namespace Game
         [ScriptParam0("Race", "The race to check.", "", "00fef633-262a-46a3-91bd-b4a0d0b84bc3", Scripts.BrowserType.GameData)]
         public static bool ProgressionTableIsRace(Guid val)
         {
-            return ProgressionTableThis != null && (RaceGameData)val.GetGameDataByGuid<RaceGameData>() == ProgressionTableThis.Race;
+            return ProgressionTableThis != null && val.GetGameDataByGuid<RaceGameData>() == ProgressionTableThis.Race;
         }
 
         [ConditionalScript("(Progression Table) Is Subrace", "Conditionals\\Progression Table")]
@@ -327,7 +327,7 @@ namespace Game
         [ScriptParam0("Background", "The background to check.", "", "ee60e785-dd39-48ee-a8b1-a63c6a6be146", Scripts.BrowserType.GameData)]
         public static bool ProgressionTableIsBackground(Guid val)
         {
-            return ProgressionTableThis != null && (BackgroundGameData)val.GetGameDataByGuid<BackgroundGameData>() == ProgressionTableThis.Background;
+            return ProgressionTableThis != null && val.GetGameDataByGuid<BackgroundGameData>() == ProgressionTableThis.Background;
         }
 
         [ConditionalScript("(Progression Table) Is Subclass", "Conditionals\\Progression Table")]
@@ -371,7 +371,7 @@ namespace Game
         [ScriptParam0("Culture", "The culture to check.", "", "f825c334-8f97-44a2-bb5e-da1178af67c1", Scripts.BrowserType.GameData)]
         public static bool ProgressionTableIsCulture(Guid val)
         {
-            return ProgressionTableThis != null && (CultureGameData)val.GetGameDataByGuid<CultureGameData>() == ProgressionTableThis.Culture;
+            return ProgressionTableThis != null && val.GetGameDataByGuid<CultureGameData>() == ProgressionTableThis.Culture;
         }
 
         [ConditionalScript("(Progression Table) Is Party Member", "Conditionals\\Progression Table")]

@@ -25,7 +25,7 @@ namespace Game
 		{
 			CharacterStats obj = Scripts.TryGetComponentByGuid<CharacterStats>(objectGuid);
 			KeywordGameData keyword = ResourceManager.GetGameDataObject<KeywordGameData>(keywordGuid);
-			return ((OnyxBehavior)obj) && obj.HasKeyword(keyword);
+			return obj && obj.HasKeyword(keyword);
 		}
 
 		[ConditionalScript("Has Status Effect With Keyword", "Conditionals\\RPG")]
@@ -35,7 +35,7 @@ namespace Game
 		{
 			CharacterStats obj = Scripts.TryGetComponentByGuid<CharacterStats>(objectGuid);
 			KeywordGameData keyword = ResourceManager.GetGameDataObject<KeywordGameData>(keywordGuid);
-			return ((OnyxBehavior)obj) && obj.StatusEffectManager.HasStatusEffectWithKeyword(keyword);
+			return obj && obj.StatusEffectManager.HasStatusEffectWithKeyword(keyword);
 		}
 
 		[ConditionalScript("Is Accrued Resource Below Max", "Conditionals\\RPG")]
@@ -46,7 +46,7 @@ namespace Game
 		{
 			CharacterStats stats = Scripts.TryGetComponentByGuid<CharacterStats>(objectGuid);
 			CharacterClassGameData characterClass = Scripts.GetGameDataByGuid<CharacterClassGameData>(classGuid);
-			return ((OnyxBehavior)stats) && stats.GetAccruedResource(characterClass) < stats.GetAccruedResourceMax(characterClass);
+			return stats && stats.GetAccruedResource(characterClass) < stats.GetAccruedResourceMax(characterClass);
 		}
 
 		public static string IsAccruedResourceBelowMaxGetString(Guid objectGuid, Guid classGuid)
@@ -62,7 +62,7 @@ namespace Game
 		{
 			CharacterStats stats = Scripts.TryGetComponentByGuid<CharacterStats>(objectGuid);
 			CreatureTypeGameData creatureType = Scripts.GetGameDataByGuid<CreatureTypeGameData>(creatureTypeGuid);
-			return ((OnyxBehavior)stats != null && (DataObject)creatureType != null && (stats.CreatureType.ID == creatureType.ID));
+			return (stats != null && creatureType != null && (stats.CreatureType.ID == creatureType.ID));
 		}
 
 		[ConditionalScript("Is Chanting", "Conditionals\\RPG")]
@@ -71,7 +71,7 @@ namespace Game
 		public static bool IsChanting(Guid objectGuid)
 		{
 			CharacterStats stats = Scripts.TryGetComponentByGuid<CharacterStats>(objectGuid);
-			if ((OnyxBehavior)stats)
+			if (stats)
 			{
 				var chanter = stats.AbilityList.FindAbilityByType<ChanterTrait>();
 				return chanter != null && chanter.IsChanting();
@@ -92,7 +92,7 @@ namespace Game
 		public static bool IsChanterPhraseCount(Guid objectGuid, Operator op, int value)
 		{
 			CharacterStats stats = Scripts.TryGetComponentByGuid<CharacterStats>(objectGuid);
-			if ((OnyxBehavior)stats)
+			if (stats)
 			{
 				var chanter = stats.AbilityList.FindAbilityByType<ChanterTrait>();
 				if (chanter != null)
@@ -178,7 +178,7 @@ namespace Game
 		{
 			CharacterStats stats = Scripts.TryGetComponentByGuid<CharacterStats>(objectGuid);
 			CharacterClassGameData characterClass = Scripts.GetGameDataByGuid<CharacterClassGameData>(classId);
-			if ((OnyxBehavior)stats)
+			if (stats)
 			{
 				OnyxInt resources = stats.GetAccruedResource(characterClass);
 				return CompareInt(resources, value, op);
@@ -196,7 +196,7 @@ namespace Game
 		{
 			CharacterStats stats = Scripts.TryGetComponentByGuid<CharacterStats>(objectGuid);
 			CharacterClassGameData characterClass = Scripts.GetGameDataByGuid<CharacterClassGameData>(classId);
-			if ((OnyxBehavior)stats)
+			if (stats)
 			{
 				OnyxInt resources = stats.GetClassPowerPoolPointsAvailable(characterClass);
 				return CompareInt(resources, value, op);
@@ -431,7 +431,7 @@ namespace Game
         [ScriptParam1("Personality", "Personality to test for", "", "4ae4504a-78c7-4fa0-b5b4-c2575cc7c58d", Scripts.BrowserType.GameData)]
         public static bool CrewMemberHasPersonality(Guid crewMemberID, Guid personalityID)
         {
-            if ((bool)(OnyxBehavior)SingletonBehavior<ShipCrewManager>.Instance)
+            if ((bool)SingletonBehavior<ShipCrewManager>.Instance)
             {
                 GameObject gameObject = InstanceID.GetObjectByID(crewMemberID);
                 GameData.ShipCrewPersonalityGameData personalityData = ResourceManager.GetGameDataObject<GameData.ShipCrewPersonalityGameData>(personalityID);

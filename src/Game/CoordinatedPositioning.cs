@@ -284,7 +284,7 @@ namespace Game
             {
                 for (int i = 0; i < OwnerAI.ThreatenedBy.Count; i++) // Loop over attackers.
                 {
-                    AIController attacker = OwnerAI.ThreatenedBy[i] as AIController;
+                    AIController attacker = OwnerAI.ThreatenedBy[i];
                     if (attacker == null)
                     {
                         continue; //Null attackers are possible

@@ -183,7 +183,7 @@ namespace Game
 
         public IStatusEffectOrigin GetOrigin()
         {
-            return Attack != null ? (IStatusEffectOrigin)Attack : Ability;
+            return Attack != null ? Attack : Ability;
         }
 
         private static readonly KeywordGameData[] s_noKeywords = new KeywordGameData[0];

@@ -207,7 +207,7 @@ namespace Game
 
             for (int i = 0; i < AttachedItemMods.Count; i++)
             {
-                PersistentUtils.WriteInt(writer, (Int32)AttachedItemMods[i].GetSaveVersion());
+                PersistentUtils.WriteInt(writer, AttachedItemMods[i].GetSaveVersion());
                 PersistentUtils.WriteGuid(writer, AttachedItemMods[i].GetTypeID());
 
                 AttachedItemMods[i].PreSave();
@@ -223,7 +223,7 @@ namespace Game
             {
                 PersistentUtils.WriteBool(writer, true);
 
-                PersistentUtils.WriteInt(writer, (Int32)Grimoire.GetSaveVersion());
+                PersistentUtils.WriteInt(writer, Grimoire.GetSaveVersion());
                 PersistentUtils.WriteGuid(writer, Grimoire.GetTypeID());
 
                 Grimoire.PreSave();
@@ -239,7 +239,7 @@ namespace Game
             {
                 PersistentUtils.WriteBool(writer, true);
 
-                PersistentUtils.WriteInt(writer, (Int32)Soulbind.GetSaveVersion());
+                PersistentUtils.WriteInt(writer, Soulbind.GetSaveVersion());
                 PersistentUtils.WriteGuid(writer, Soulbind.GetTypeID());
 
                 Soulbind.PreSave();
@@ -383,7 +383,7 @@ namespace Game
         private void LoadVersion6(BinaryReader reader)
         {
             // Versioning is taken care of outside this class.
-            int version = (Int32)PersistentUtils.ReadInt(reader);
+            int version = PersistentUtils.ReadInt(reader);
             base.Load(reader, version);
 
             m_persistentEquippable.Clear();
@@ -394,7 +394,7 @@ namespace Game
             var itemModCount = PersistentUtils.ReadInt(reader);
             for (int i = 0; i < itemModCount; i++)
             {
-                var modVersion = (Int32)PersistentUtils.ReadInt(reader);
+                var modVersion = PersistentUtils.ReadInt(reader);
                 var modType = SaveLoadManager.GetObjectTypeForIPersistentGuid(PersistentUtils.ReadGuid(reader));
                 var newMod = Activator.CreateInstance(modType) as ItemMod;
                 newMod.Load(reader, modVersion);
@@ -405,7 +405,7 @@ namespace Game
             bool hasGrimoire = PersistentUtils.ReadBool(reader);
             if (hasGrimoire)
             {
-                var grimoireVersion = (Int32)PersistentUtils.ReadInt(reader);
+                var grimoireVersion = PersistentUtils.ReadInt(reader);
                 var grimoireType = SaveLoadManager.GetObjectTypeForIPersistentGuid(PersistentUtils.ReadGuid(reader));
                 m_persistentEquippable.Grimoire = Activator.CreateInstance(grimoireType) as Grimoire;
                 m_persistentEquippable.Grimoire.Load(reader, grimoireVersion);
@@ -415,7 +415,7 @@ namespace Game
             bool hasSoulbind = PersistentUtils.ReadBool(reader);
             if (hasSoulbind)
             {
-                var soulbindVersion = (Int32)PersistentUtils.ReadInt(reader);
+                var soulbindVersion = PersistentUtils.ReadInt(reader);
                 var soulbindType = SaveLoadManager.GetObjectTypeForIPersistentGuid(PersistentUtils.ReadGuid(reader));
                 m_persistentEquippable.Soulbind = Activator.CreateInstance(soulbindType) as Soulbind;
                 m_persistentEquippable.Soulbind.Load(reader, soulbindVersion);
@@ -448,7 +448,7 @@ namespace Game
         private void LoadVersion5(BinaryReader reader)
         {
             // Versioning is taken care of outside this class.
-            int version = (Int32)PersistentUtils.ReadInt(reader);
+            int version = PersistentUtils.ReadInt(reader);
             base.Load(reader, version);
 
             m_persistentEquippable.Clear();
@@ -459,7 +459,7 @@ namespace Game
             var itemModCount = PersistentUtils.ReadInt(reader);
             for (int i = 0; i < itemModCount; i++)
             {
-                var modVersion = (Int32)PersistentUtils.ReadInt(reader);
+                var modVersion = PersistentUtils.ReadInt(reader);
                 var modType = SaveLoadManager.GetObjectTypeForIPersistentGuid(PersistentUtils.ReadGuid(reader));
                 var newMod = Activator.CreateInstance(modType) as ItemMod;
                 newMod.Load(reader, modVersion);
@@ -470,7 +470,7 @@ namespace Game
             bool hasGrimoire = PersistentUtils.ReadBool(reader);
             if (hasGrimoire)
             {
-                var grimoireVersion = (Int32)PersistentUtils.ReadInt(reader);
+                var grimoireVersion = PersistentUtils.ReadInt(reader);
                 var grimoireType = SaveLoadManager.GetObjectTypeForIPersistentGuid(PersistentUtils.ReadGuid(reader));
                 m_persistentEquippable.Grimoire = Activator.CreateInstance(grimoireType) as Grimoire;
                 m_persistentEquippable.Grimoire.Load(reader, grimoireVersion);
@@ -480,7 +480,7 @@ namespace Game
             bool hasSoulbind = PersistentUtils.ReadBool(reader);
             if (hasSoulbind)
             {
-                var soulbindVersion = (Int32)PersistentUtils.ReadInt(reader);
+                var soulbindVersion = PersistentUtils.ReadInt(reader);
                 var soulbindType = SaveLoadManager.GetObjectTypeForIPersistentGuid(PersistentUtils.ReadGuid(reader));
                 m_persistentEquippable.Soulbind = Activator.CreateInstance(soulbindType) as Soulbind;
                 m_persistentEquippable.Soulbind.Load(reader, soulbindVersion);
@@ -506,7 +506,7 @@ namespace Game
         private void LoadVersion4(BinaryReader reader)
         {
             // Versioning is taken care of outside this class.
-            int version = (Int32)PersistentUtils.ReadInt(reader);
+            int version = PersistentUtils.ReadInt(reader);
             base.Load(reader, version);
 
             m_persistentEquippable.Clear();
@@ -517,7 +517,7 @@ namespace Game
             var itemModCount = PersistentUtils.ReadInt(reader);
             for (int i = 0; i < itemModCount; i++)
             {
-                var modVersion = (Int32)PersistentUtils.ReadInt(reader);
+                var modVersion = PersistentUtils.ReadInt(reader);
                 var modType = SaveLoadManager.GetObjectTypeForIPersistentGuid(PersistentUtils.ReadGuid(reader));
                 var newMod = Activator.CreateInstance(modType) as ItemMod;
                 newMod.Load(reader, modVersion);
@@ -528,7 +528,7 @@ namespace Game
             bool hasGrimoire = PersistentUtils.ReadBool(reader);
             if (hasGrimoire)
             {
-                var grimoireVersion = (Int32)PersistentUtils.ReadInt(reader);
+                var grimoireVersion = PersistentUtils.ReadInt(reader);
                 var grimoireType = SaveLoadManager.GetObjectTypeForIPersistentGuid(PersistentUtils.ReadGuid(reader));
                 m_persistentEquippable.Grimoire = Activator.CreateInstance(grimoireType) as Grimoire;
                 m_persistentEquippable.Grimoire.Load(reader, grimoireVersion);
@@ -538,7 +538,7 @@ namespace Game
             bool hasSoulbind = PersistentUtils.ReadBool(reader);
             if (hasSoulbind)
             {
-                var soulbindVersion = (Int32)PersistentUtils.ReadInt(reader);
+                var soulbindVersion = PersistentUtils.ReadInt(reader);
                 var soulbindType = SaveLoadManager.GetObjectTypeForIPersistentGuid(PersistentUtils.ReadGuid(reader));
                 m_persistentEquippable.Soulbind = Activator.CreateInstance(soulbindType) as Soulbind;
                 m_persistentEquippable.Soulbind.Load(reader, soulbindVersion);
@@ -564,7 +564,7 @@ namespace Game
         private void LoadVersion3(BinaryReader reader)
         {
             // Versioning is taken care of outside this class.
-            int version = (Int32)PersistentUtils.ReadInt(reader);
+            int version = PersistentUtils.ReadInt(reader);
             base.Load(reader, version);
 
             m_persistentEquippable.Clear();
@@ -575,7 +575,7 @@ namespace Game
             var itemModCount = PersistentUtils.ReadInt(reader);
             for (int i = 0; i < itemModCount; i++)
             {
-                var modVersion = (Int32)PersistentUtils.ReadInt(reader);
+                var modVersion = PersistentUtils.ReadInt(reader);
                 var modType = SaveLoadManager.GetObjectTypeForIPersistentGuid(PersistentUtils.ReadGuid(reader));
                 var newMod = Activator.CreateInstance(modType) as ItemMod;
                 newMod.Load(reader, modVersion);
@@ -586,7 +586,7 @@ namespace Game
             bool hasGrimoire = PersistentUtils.ReadBool(reader);
             if (hasGrimoire)
             {
-                var grimoireVersion = (Int32)PersistentUtils.ReadInt(reader);
+                var grimoireVersion = PersistentUtils.ReadInt(reader);
                 var grimoireType = SaveLoadManager.GetObjectTypeForIPersistentGuid(PersistentUtils.ReadGuid(reader));
                 m_persistentEquippable.Grimoire = Activator.CreateInstance(grimoireType) as Grimoire;
                 m_persistentEquippable.Grimoire.Load(reader, grimoireVersion);
@@ -596,7 +596,7 @@ namespace Game
             bool hasSoulbind = PersistentUtils.ReadBool(reader);
             if (hasSoulbind)
             {
-                var soulbindVersion = (Int32)PersistentUtils.ReadInt(reader);
+                var soulbindVersion = PersistentUtils.ReadInt(reader);
                 var soulbindType = SaveLoadManager.GetObjectTypeForIPersistentGuid(PersistentUtils.ReadGuid(reader));
                 m_persistentEquippable.Soulbind = Activator.CreateInstance(soulbindType) as Soulbind;
                 m_persistentEquippable.Soulbind.Load(reader, soulbindVersion);
@@ -621,7 +621,7 @@ namespace Game
         private void LoadVersion2(BinaryReader reader)
         {
             // Versioning is taken care of outside this class.
-            int version = (Int32)PersistentUtils.ReadInt(reader);
+            int version = PersistentUtils.ReadInt(reader);
             base.Load(reader, version);
 
             m_persistentEquippable.Clear();
@@ -632,7 +632,7 @@ namespace Game
             var itemModCount = PersistentUtils.ReadInt(reader);
             for (int i = 0; i < itemModCount; i++)
             {
-                var modVersion = (Int32)PersistentUtils.ReadInt(reader);
+                var modVersion = PersistentUtils.ReadInt(reader);
                 var modType = SaveLoadManager.GetObjectTypeForIPersistentGuid(PersistentUtils.ReadGuid(reader));
                 var newMod = Activator.CreateInstance(modType) as ItemMod;
                 newMod.Load(reader, modVersion);
@@ -643,7 +643,7 @@ namespace Game
             bool hasGrimoire = PersistentUtils.ReadBool(reader);
             if (hasGrimoire)
             {
-                var grimoireVersion = (Int32)PersistentUtils.ReadInt(reader);
+                var grimoireVersion = PersistentUtils.ReadInt(reader);
                 var grimoireType = SaveLoadManager.GetObjectTypeForIPersistentGuid(PersistentUtils.ReadGuid(reader));
                 m_persistentEquippable.Grimoire = Activator.CreateInstance(grimoireType) as Grimoire;
                 m_persistentEquippable.Grimoire.Load(reader, grimoireVersion);
@@ -653,7 +653,7 @@ namespace Game
             bool hasSoulbind = PersistentUtils.ReadBool(reader);
             if (hasSoulbind)
             {
-                var soulbindVersion = (Int32)PersistentUtils.ReadInt(reader);
+                var soulbindVersion = PersistentUtils.ReadInt(reader);
                 var soulbindType = SaveLoadManager.GetObjectTypeForIPersistentGuid(PersistentUtils.ReadGuid(reader));
                 m_persistentEquippable.Soulbind = Activator.CreateInstance(soulbindType) as Soulbind;
                 m_persistentEquippable.Soulbind.Load(reader, soulbindVersion);
@@ -673,7 +673,7 @@ namespace Game
             bool hasSummon = PersistentUtils.ReadBool(reader);
             if (hasSummon)
             {
-                var summonVersion = (Int32)PersistentUtils.ReadInt(reader);
+                var summonVersion = PersistentUtils.ReadInt(reader);
                 PersistentUtils.ReadGuid(reader);
                 var newSummon = new AttackSummon();
                 newSummon.Load(reader, summonVersion);
@@ -687,7 +687,7 @@ namespace Game
         private void LoadVersion1(BinaryReader reader)
         {
             // Versioning is taken care of outside this class.
-            int version = (Int32)PersistentUtils.ReadInt(reader);
+            int version = PersistentUtils.ReadInt(reader);
             base.Load(reader, version);
 
             m_persistentEquippable.Clear();
@@ -698,7 +698,7 @@ namespace Game
             var itemModCount = PersistentUtils.ReadInt(reader);
             for (int i = 0; i < itemModCount; i++)
             {
-                var modVersion = (Int32)PersistentUtils.ReadInt(reader);
+                var modVersion = PersistentUtils.ReadInt(reader);
                 var modType = SaveLoadManager.GetObjectTypeForIPersistentGuid(PersistentUtils.ReadGuid(reader));
                 var newMod = Activator.CreateInstance(modType) as ItemMod;
                 newMod.Load(reader, modVersion);
@@ -709,7 +709,7 @@ namespace Game
             bool hasGrimoire = PersistentUtils.ReadBool(reader);
             if (hasGrimoire)
             {
-                var grimoireVersion = (Int32)PersistentUtils.ReadInt(reader);
+                var grimoireVersion = PersistentUtils.ReadInt(reader);
                 var grimoireType = SaveLoadManager.GetObjectTypeForIPersistentGuid(PersistentUtils.ReadGuid(reader));
                 m_persistentEquippable.Grimoire = Activator.CreateInstance(grimoireType) as Grimoire;
                 m_persistentEquippable.Grimoire.Load(reader, grimoireVersion);
@@ -719,7 +719,7 @@ namespace Game
             bool hasSoulbind = PersistentUtils.ReadBool(reader);
             if (hasSoulbind)
             {
-                var soulbindVersion = (Int32)PersistentUtils.ReadInt(reader);
+                var soulbindVersion = PersistentUtils.ReadInt(reader);
                 var soulbindType = SaveLoadManager.GetObjectTypeForIPersistentGuid(PersistentUtils.ReadGuid(reader));
                 m_persistentEquippable.Soulbind = Activator.CreateInstance(soulbindType) as Soulbind;
                 m_persistentEquippable.Soulbind.Load(reader, soulbindVersion);
@@ -739,7 +739,7 @@ namespace Game
             bool hasSummon = PersistentUtils.ReadBool(reader);
             if (hasSummon)
             {
-                var summonVersion = (Int32)PersistentUtils.ReadInt(reader);
+                var summonVersion = PersistentUtils.ReadInt(reader);
                 PersistentUtils.ReadGuid(reader);
                 var newSummon = new AttackSummon();
                 newSummon.Load(reader, summonVersion);
@@ -1240,7 +1240,7 @@ namespace Game
                 {
                     continue;
                 }
-                if (recipe.CanCreate((Item)this, CraftingLocation.None))
+                if (recipe.CanCreate(this, CraftingLocation.None))
                 {
                     return true;
                 }

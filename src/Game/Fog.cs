@@ -410,7 +410,7 @@ namespace Game
 			Vector3 sunDirWS = sunDir;
 			fogMat.SetVector(m_SunLightDirectionId, new Vector4(sunDirWS.x, sunDirWS.y, sunDirWS.z, lightRayLength));
 
-			Vector3 lightRayStep = sunDirWS * lightRayLength * (1.0f / (float)NumConeSamples);
+			Vector3 lightRayStep = sunDirWS * lightRayLength * (1.0f / NumConeSamples);
 			fogMat.SetVector(m_SunLightRayStepId, new Vector4(lightRayStep.x, lightRayStep.y, lightRayStep.z, lightConeSpread));
 			fogMat.SetVector(m_ConeNoise0Id, m_coneNoise[0]);
 			fogMat.SetVector(m_ConeNoise1Id, m_coneNoise[1]);
@@ -472,7 +472,7 @@ namespace Game
 			
 			fogMat.SetTexture(m_PrevFogTexId, m_fogRT[1 - m_currentBufferIndex]);
 			fogMat.SetVector(m_TemporalControlsId, new Vector4(temporalAlpha,
-				((float)m_frameCounter / (float)Mathf.Max(1, numTemporalFrames - 1)),
+				(m_frameCounter / (float)Mathf.Max(1, numTemporalFrames - 1)),
 	                numTemporalFrames,
 	                enableTemporalSampling ? 1.0f : 0.0f));
 

@@ -362,7 +362,7 @@ namespace Game
         /// <exclude />
         public static string Name(GenericAbility abil)
         {
-            return IDisplayNameUtilities.GetName(abil as IDisplayName);
+            return IDisplayNameUtilities.GetName(abil);
         }
 
         /// <exclude />
@@ -610,7 +610,7 @@ namespace Game
         /// <exclude />
         public TacticalActionType ActionType
         {
-            get { return (Attack != null) ? (TacticalActionType)Attack.GetTacticalActionType() : TacticalActionType.Free; }
+            get { return (Attack != null) ? Attack.GetTacticalActionType() : TacticalActionType.Free; }
         }
         /// <exclude />
         public float IngestibleDurationMultiplier

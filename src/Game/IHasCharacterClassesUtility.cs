@@ -156,7 +156,7 @@ namespace Game
             CharacterClassGameData primary = CharacterClassGameData.Empty;
             CharacterClassGameData secondary = CharacterClassGameData.Empty;
 
-            (classData as IHasCharacterClasses).GetPrimarySecondaryClasses(out primary, out secondary);
+            classData.GetPrimarySecondaryClasses(out primary, out secondary);
 
             // No class at all gives -1, one class gives that class's display name ID, and two
             // classes ask for the hybrid title of the ordered primary and secondary pair.
@@ -167,7 +167,7 @@ namespace Game
 
             if (DataObject.IsNullOrEmpty(secondary))
             {
-                return (int)primary.DisplayName;
+                return primary.DisplayName;
             }
 
             var titleID = CharacterProgressionGameData.Instance.GetHybridClassTitleID(primary, secondary);

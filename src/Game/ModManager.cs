@@ -73,7 +73,7 @@ namespace Game
         
         private static void OnSteamWorkshopItemInstalled(ItemInstalled_t result)
         {
-            if (result.m_unAppID.m_AppId == (uint)560130)
+            if (result.m_unAppID.m_AppId == 560130)
             {
                 Refresh();
             }

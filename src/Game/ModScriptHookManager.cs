@@ -206,7 +206,7 @@ namespace Game
 		{
 			foreach (var hook in m_hooks)
 			{
-				if ((GameData.ModScriptHookGameData)null == hook)
+				if (null == hook)
 				{
 					continue;
 				}

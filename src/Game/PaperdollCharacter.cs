@@ -528,7 +528,7 @@ namespace Game
 				m_equipAnimationRequired |= m_queuedEquipAnimationRequired;
 
 				m_regenerating = true;
-				m_queuedRegenerate = (RegenerateFlags)0;
+				m_queuedRegenerate = 0;
 				m_queuedEquipAnimationRequired = false;
 
 				if( Paperdoll.Instance && Paperdoll.ActivePaperdollCharacter == this )

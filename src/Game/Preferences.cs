@@ -175,7 +175,7 @@ namespace Game
         /// <summary>
         /// Is the target currently casting a spell.
         /// </summary>
-        [PreferenceScriptAttribute(@"Is Target Casting", @"Preferences\Targeting"), ScriptParam0Attribute(@"Operator", @"Operator to use.", (System.Object)Game.GameData.Operator.GreaterThan), ScriptParam1Attribute(@"Time Remaining", @"The cast time remaining.", (System.Object)@"1")]
+        [PreferenceScriptAttribute(@"Is Target Casting", @"Preferences\Targeting"), ScriptParam0Attribute(@"Operator", @"Operator to use.", GameData.Operator.GreaterThan), ScriptParam1Attribute(@"Time Remaining", @"The cast time remaining.", (System.Object)@"1")]
         public static void IsTargetCasting(Game.GameData.Operator op, float timeRemaining)
         {
             m_operator = op;
@@ -506,7 +506,7 @@ namespace Game
         /// </summary>
         /// <param name="targetingOperator"></param>
         /// <param name="healthPercentage"></param>
-        [PreferenceScriptAttribute(@"Is Target Health", @"Preferences\Targeting"), ScriptParam0Attribute(@"Operator", @"Comparison type to test health against.", (System.Object)Game.GameData.Operator.LessThan), ScriptParam1Attribute(@"Health Percentage", @"Compare the target's health against this percentage.", @"0")]
+        [PreferenceScriptAttribute(@"Is Target Health", @"Preferences\Targeting"), ScriptParam0Attribute(@"Operator", @"Comparison type to test health against.", GameData.Operator.LessThan), ScriptParam1Attribute(@"Health Percentage", @"Compare the target's health against this percentage.", @"0")]
         public static void IsTargetHealth(Game.Targeting.Operator targetingOperator, float healthPercentage)
         {
             var operatorLocal = targetingOperator;
@@ -520,7 +520,7 @@ namespace Game
         /// </summary>
         /// <param name="targetingOperator"></param>
         /// <param name="distance"></param>
-        [PreferenceScriptAttribute(@"Is Distance To Target", @"Preferences\Targeting"), ScriptParam0Attribute(@"Operator", @"Comparison type to test distance against.", (System.Object)Game.GameData.Operator.LessThan), ScriptParam1Attribute(@"Distance", @"Compare the target's actual distance against this distance.", (System.Object)@"1")]
+        [PreferenceScriptAttribute(@"Is Distance To Target", @"Preferences\Targeting"), ScriptParam0Attribute(@"Operator", @"Comparison type to test distance against.", GameData.Operator.LessThan), ScriptParam1Attribute(@"Distance", @"Compare the target's actual distance against this distance.", (System.Object)@"1")]
         public static void IsDistanceToTarget(Game.Targeting.Operator targetingOperator, float distance)
         {
             var operatorLocal = targetingOperator;
@@ -539,7 +539,7 @@ namespace Game
         /// </summary>
         /// <param name="targetingOperator"></param>
         /// <param name="count"></param>
-        [PreferenceScriptAttribute(@"Is Number Of Targets In AOE", @"Preferences\Targeting"), ScriptParam0Attribute(@"Target Type", @"Target type.", "Hostile"), ScriptParam1Attribute(@"Operator", @"Comparison type to test number of targets in AOE against.", (System.Object)Game.GameData.Operator.GreaterThanOrEqualTo), ScriptParam2Attribute(@"Count", @"Compare the number of targets in AOE against this count.", (System.Object)@"2")]
+        [PreferenceScriptAttribute(@"Is Number Of Targets In AOE", @"Preferences\Targeting"), ScriptParam0Attribute(@"Target Type", @"Target type.", "Hostile"), ScriptParam1Attribute(@"Operator", @"Comparison type to test number of targets in AOE against.", GameData.Operator.GreaterThanOrEqualTo), ScriptParam2Attribute(@"Count", @"Compare the number of targets in AOE against this count.", (System.Object)@"2")]
         public static void IsNumberOfTargetsInAOE(AutoTargetingType targetType, Game.Targeting.Operator targetingOperator, int count)
         {
             m_aoeTargetType = targetType;
@@ -717,7 +717,7 @@ namespace Game
             int count = target.AIController.EngagedBy.Count;
             if (AttackingAIController.IsEngaging(target.AIController))
                 --count;
-            return (float)count;
+            return count;
         }
         #endregion
 
@@ -740,7 +740,7 @@ namespace Game
             int count = target.AIController.ThreatenedBy.Count;
             if (AttackingAIController.IsThreatening(target.AIController))
                 --count;
-            return (float)count;
+            return count;
         }
         #endregion
 

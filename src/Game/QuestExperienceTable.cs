@@ -151,7 +151,7 @@ namespace Game
 										{
 											num = 1f;
 										}
-										return new Tuple<QuestReference, int>(questReference, (int)((float)questsAndExperience[j].ExperienceAmount * questData[i].ExperienceMultiplier * num));
+										return new Tuple<QuestReference, int>(questReference, (int)(questsAndExperience[j].ExperienceAmount * questData[i].ExperienceMultiplier * num));
 									}
 								}
 							}

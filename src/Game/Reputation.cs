@@ -276,9 +276,9 @@ namespace Game {
         public float GetReputationPct( Axis axis ) {
             switch ( axis ) {
                 case Axis.Positive:
-                    return ( float )( Positive )/( float )Faction.Scale;
+                    return Positive / ( float )Faction.Scale;
                 case Axis.Negative:
-                    return ( float )( Negative )/( float )Faction.Scale;
+                    return Negative / ( float )Faction.Scale;
                 default:
                     return 0;
             }

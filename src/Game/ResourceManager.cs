@@ -567,7 +567,7 @@ namespace Game
 						for( int j = 0, count = files.Length; j < count; ++j )
 						{
 							loadMethod( files[ j ] );
-							EditorSceneUtility.DisplayProgressBar( "Loading", loadingText, (float)j / (float)count );
+							EditorSceneUtility.DisplayProgressBar( "Loading", loadingText, j / (float)count );
 						}
 					}
 				}
@@ -594,7 +594,7 @@ namespace Game
 					for( int i = 0, count = files.Length; i < count; ++i )
 					{
 						loadMethod( files[ i ] );
-						EditorSceneUtility.DisplayProgressBar( "Loading", "Loading override bundles...", (float)i / (float)count );
+						EditorSceneUtility.DisplayProgressBar( "Loading", "Loading override bundles...", i / (float)count );
 					}
 				}
 			}
@@ -619,7 +619,7 @@ namespace Game
 					for( int i = 0, count = files.Length; i < count; ++i )
 					{
 						partialLoadMethod( files[ i ] );
-						EditorSceneUtility.DisplayProgressBar( "Loading", "Loading mod bundles...", (float)i / (float)count );
+						EditorSceneUtility.DisplayProgressBar( "Loading", "Loading mod bundles...", i / (float)count );
 					}
 				}
 			}
@@ -905,7 +905,7 @@ namespace Game
 		{
 			for( int i = 0; i < aiBehaviorBundle.DataObjects.Count; ++i )
 			{
-				AIBehaviorData aiBehaviorData = aiBehaviorBundle.DataObjects[ i ] as AIBehaviorData;
+				AIBehaviorData aiBehaviorData = aiBehaviorBundle.DataObjects[ i ];
 
 				if( aiBehaviorData != null )
 				{
@@ -940,7 +940,7 @@ namespace Game
 		{
 			for ( int i = 0; i < aiDecisionTreeBundle.DataObjects.Count; ++i )
 			{
-				AIDecisionTreeData aiDecisionTreeData = aiDecisionTreeBundle.DataObjects[ i ] as AIDecisionTreeData;
+				AIDecisionTreeData aiDecisionTreeData = aiDecisionTreeBundle.DataObjects[ i ];
 
 				if ( aiDecisionTreeData != null )
 				{
@@ -1254,7 +1254,7 @@ namespace Game
 
 					for ( int i = 0; i < gameDataBundle.DataObjects.Count; ++i )
 					{
-						GameDataObject gameDataObject = s_gameDataManager.GetGameDataObject( ( gameDataBundle.DataObjects[ i ] as GameDataObject ).ID );
+						GameDataObject gameDataObject = s_gameDataManager.GetGameDataObject(  gameDataBundle.DataObjects[ i ] .ID );
 						
 						if ( gameDataObject != null )
 						{
@@ -1776,16 +1776,16 @@ namespace Game
 				{
 					// Instantiate our clone in Temporary, which will disable the object if it's not explicitly parented elsewhere
 					RootObjectContainer Tempcontainer = RootObjectContainer.GetRootObjectContainer( RootObjectContainer.ContainerType.Temporary );
-					clone = UnityEngine.Component.Instantiate( replacement, position, rotation, Tempcontainer.gameObject.transform ) as T;
+					clone = UnityEngine.Component.Instantiate( replacement, position, rotation, Tempcontainer.gameObject.transform );
 				}
 				else
 				{
-					clone = UnityEngine.Component.Instantiate( replacement, position, rotation ) as T;
+					clone = UnityEngine.Component.Instantiate( replacement, position, rotation );
 				}
 			}
 			else
 			{
-				clone = UnityEngine.Object.Instantiate( replacement ) as T;
+				clone = UnityEngine.Object.Instantiate( replacement );
 			}
 
 			GameObject cloneGO = null;

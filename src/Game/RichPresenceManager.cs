@@ -109,7 +109,7 @@ namespace Game
                 }
                 else if (!DataObject.IsNullOrEmpty(secondaryClass))
                 {
-                    string classTitle = GuiStringTable.GetText((int)stats.GetClassTitleStringID()) + GuiStringTable.Format(1731, GuiStringTable.Format(4023, primaryClass.GetDisplayName(stats.Gender), secondaryClass.GetDisplayName(stats.Gender)));
+                    string classTitle = GuiStringTable.GetText(stats.GetClassTitleStringID()) + GuiStringTable.Format(1731, GuiStringTable.Format(4023, primaryClass.GetDisplayName(stats.Gender), secondaryClass.GetDisplayName(stats.Gender)));
                     classText = classTitle;
                     m_richPresence.smallImageKey = "class_" + primaryClass.ToString().ToLowerInvariant();
                     m_richPresence.smallImageText = GuiStringTable.Format(1485, Ordinal.Get(stats.Level), classTitle);

@@ -121,8 +121,8 @@ namespace Game
 			// Sends the reciprocal with the count, so 20 iterations gives 20 and 0.05.
 			ResourceManager.SetGlobalShaderVector( "SSR_Params2", 
 				new Vector4(
-						(float)iterations,
-						(1f / (float)iterations),
+                        iterations,
+						(1f / iterations),
 						0f,
 						0f
 				)
@@ -138,10 +138,10 @@ namespace Game
 			);
 			ResourceManager.SetGlobalShaderVector("SSR_BufferSize", 
 				new Vector4(
-						(float)bufferWidth,
-						(float)bufferHeight,
-						(1f / (float)bufferWidth),
-						(1f / (float)bufferHeight)
+                        bufferWidth,
+                        bufferHeight,
+						(1f / bufferWidth),
+						(1f / bufferHeight)
 				)
 			);
 
@@ -179,7 +179,7 @@ namespace Game
 				//Horizontal pass
 				float pixelWidth = 1f / (m_glossy[0].width >> mipLevel2);
 				float pixelHeight = 1f / (m_glossy[0].width >> mipLevel2);
-				m_glossyBlurMaterial.SetVector("_BlurParams", new Vector4(pixelWidth, pixelHeight, (float)mipLevel2, glossyBlurScale));
+				m_glossyBlurMaterial.SetVector("_BlurParams", new Vector4(pixelWidth, pixelHeight, mipLevel2, glossyBlurScale));
 				//on the first pass we use the scene texture
 				if (i == 0)
 				{
@@ -200,7 +200,7 @@ namespace Game
 				// size uses level i.
 				pixelWidth = 1f / (m_glossy[0].width >> i);
 				pixelHeight = 1f / (m_glossy[0].width >> i);
-				m_glossyBlurMaterial.SetVector("_BlurParams", new Vector4(pixelWidth, pixelHeight, (float)i, glossyBlurScale));
+				m_glossyBlurMaterial.SetVector("_BlurParams", new Vector4(pixelWidth, pixelHeight, i, glossyBlurScale));
 				m_glossyBlurMaterial.mainTexture = m_glossy[1];
 
 				//render to mip level i

@@ -1209,7 +1209,7 @@ public class ShipCrewManager : SingletonBehavior<ShipCrewManager>, IPersistentDa
 			throw new ArgumentException("supplyDeductionsPerDay must be greater than 0");
 		}
 
-		float hoursBetweenSchedule = (float)WorldTime.Instance.HoursPerDay / (float)supplyDeductionsPerDay;
+		float hoursBetweenSchedule = WorldTime.Instance.HoursPerDay / (float)supplyDeductionsPerDay;
 
 		float startHourTime = WorldTimeSettings.GetHourOfKeyTime(KeyTimeOfDay.Dawn);
 		float startTime = GetNextScheduleHour(startHourTime, hoursBetweenSchedule);

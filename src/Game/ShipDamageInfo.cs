@@ -96,7 +96,7 @@ namespace Game
 					if(attackerBearingToTarget == ShipCombatRelativeBearing.Fore || attackerBearingToTarget == ShipCombatRelativeBearing.Aft)
 					{
 						IsRakingFire = true;
-						damageAmount *= StatBreakdown.AddMultiplicativeBonus(DamageBreakdown, ShipDuelSettingsGameData.Instance.GetRakingFireDamageMultiplier(DamageType), StringTableType.Gui, (int)GuiStrings.RAKING_FIRE_BRACKET);
+						damageAmount *= StatBreakdown.AddMultiplicativeBonus(DamageBreakdown, ShipDuelSettingsGameData.Instance.GetRakingFireDamageMultiplier(DamageType), StringTableType.Gui, GuiStrings.RAKING_FIRE_BRACKET);
 					}
 				}
 
@@ -200,7 +200,7 @@ namespace Game
 				else
 				{
 					builder.AppendLine();
-					builder.AppendGuiFormat((int)GuiStrings.SHIP_DAMAGE_GENERIC, DamageAmount, GuiStringTable.GetShipDamageTypeString(DamageType));
+					builder.AppendGuiFormat(GuiStrings.SHIP_DAMAGE_GENERIC, DamageAmount, GuiStringTable.GetShipDamageTypeString(DamageType));
 					builder.AppendLine();
 				}
 			}

@@ -98,7 +98,7 @@ namespace Game
 				builder.Append( '(' );
 				builder.Append( TextUtils.NumberBonus( -ShipDuelSettingsGameData.Instance.GetMovementDefenseBonus(MovementDistance) ) );
 				builder.Append( ' ' );
-				builder.Append( GuiStringTable.GetText( (int)GuiStrings.DEFENSE ) );
+				builder.Append( GuiStringTable.GetText(GuiStrings.DEFENSE) );
 				builder.Append( ')' );
 				builder.AppendLine();
 			}
@@ -106,20 +106,20 @@ namespace Game
 			switch(ActionType)
 			{
 				case ShipDuelActionType.Hold:
-					builder.AppendGuiFormat( (int)GuiStrings.SHIP_DUEL_ACTION_BASE, TextUtils.NumberBonus( ShipDuelSettingsGameData.Instance.HoldAccuracyBonus ) + " " + GuiStringTable.GetText( (int)GuiStrings.ACCURACY ) );
+					builder.AppendGuiFormat(GuiStrings.SHIP_DUEL_ACTION_BASE, TextUtils.NumberBonus( ShipDuelSettingsGameData.Instance.HoldAccuracyBonus ) + " " + GuiStringTable.GetText(GuiStrings.ACCURACY) );
 					builder.AppendLine();
 					break;
 				case ShipDuelActionType.TurnStarboard:
 				case ShipDuelActionType.TurnPort:
 				case ShipDuelActionType.TurnReverse:
-					builder.AppendGuiFormat((int)GuiStrings.SHIP_DUEL_ACTION_BASE, TextUtils.NumberBonus( -ShipDuelSettingsGameData.Instance.TurnDefenseBonus ) + " " + GuiStringTable.GetText( (int)GuiStrings.DEFENSE ));
+					builder.AppendGuiFormat(GuiStrings.SHIP_DUEL_ACTION_BASE, TextUtils.NumberBonus( -ShipDuelSettingsGameData.Instance.TurnDefenseBonus ) + " " + GuiStringTable.GetText(GuiStrings.DEFENSE));
 					builder.AppendLine();
 					break;
 				case ShipDuelActionType.BraceForImpact:
-					builder.AppendGuiFormat( (int)GuiStrings.SHIP_DUEL_ACTION_BASE, GuiStringTable.Format((int)GuiStrings.BRACE_FOR_IMPACT_ACTION_TOOLTIP, TextUtils.RatioAsPercent( ShipDuelSettingsGameData.Instance.BraceForImpactInjuryPreventionChance )) );
+					builder.AppendGuiFormat(GuiStrings.SHIP_DUEL_ACTION_BASE, GuiStringTable.Format(GuiStrings.BRACE_FOR_IMPACT_ACTION_TOOLTIP, TextUtils.RatioAsPercent( ShipDuelSettingsGameData.Instance.BraceForImpactInjuryPreventionChance )) );
 					break;
 				case ShipDuelActionType.Flee:
-					builder.AppendGuiFormat( (int)GuiStrings.SHIP_DUEL_ACTION_BASE, TextUtils.RatioAsPercent( ShipDuelManager.GetFleeChance() ) );
+					builder.AppendGuiFormat(GuiStrings.SHIP_DUEL_ACTION_BASE, TextUtils.RatioAsPercent( ShipDuelManager.GetFleeChance() ) );
 					break;
 			}
 

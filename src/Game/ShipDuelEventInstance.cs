@@ -294,7 +294,7 @@ namespace Game
 		}
 		public string GetTickString()
 		{
-			return GuiStringTable.Format((int)GuiStrings.SHIP_ACTION_ON_EVENT_TICK, IDisplayNameUtilities.GetName(this));
+			return GuiStringTable.Format(GuiStrings.SHIP_ACTION_ON_EVENT_TICK, IDisplayNameUtilities.GetName(this));
 		}
 		#endregion
 
@@ -317,7 +317,7 @@ namespace Game
 			#region Implementation of ShipState.IEvent
 			public string GetTickString()
 			{
-				return GuiStringTable.Format((int)GuiStrings.SHIP_ACTION_ON_EVENT_RESOLUTION, IDisplayNameUtilities.GetName(EventInstance));
+				return GuiStringTable.Format(GuiStrings.SHIP_ACTION_ON_EVENT_RESOLUTION, IDisplayNameUtilities.GetName(EventInstance));
 			}
 
 			public bool TicksOnTurn(ShipDuelTurnKey turnKey)

@@ -649,7 +649,7 @@ namespace Game
         return;
       }
 
-      RepairUnitTimeRemaining -= (float)elapsedTime.TotalSeconds;
+      RepairUnitTimeRemaining -= elapsedTime.TotalSeconds;
 
       while (RepairUnitTimeRemaining <= 0.0f)
       {

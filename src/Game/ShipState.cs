@@ -336,8 +336,8 @@ namespace Game
         public void Initialize(global::Game.ShipConfiguration configuration)
         {
             this.Configuration = configuration;
-            this.CurrentHullHealth = (float)this.Configuration.CurrentHullHealth;
-            this.CurrentSailHealth = (float)this.Configuration.CurrentSailHealth;
+            this.CurrentHullHealth = Configuration.CurrentHullHealth;
+            this.CurrentSailHealth = Configuration.CurrentSailHealth;
             if (configuration.IsPlayerShip)
             {
                 this.Ammunition = SingletonBehavior<ShipManager>.Instance.GetCurrentSupplyCount(ShipSupplyType.Ammunition);
@@ -558,7 +558,7 @@ namespace Game
             {
                 for (int i = this.m_cannonReloadEvents.Count - 1; i >= 0; i--)
                 {
-                    if (((ShipState.CannonReloadEvent)this.m_cannonReloadEvents[i]).ReloadedOnTurn <= this.ParentState.CurrentTurn)
+                    if (this.m_cannonReloadEvents[i].ReloadedOnTurn <= this.ParentState.CurrentTurn)
                     {
                         this.m_cannonReloadEvents.RemoveAt(i);
                     }
@@ -594,7 +594,7 @@ namespace Game
                         if (injuredCrewmanEvent.Crewman == crewInSlot)
                         {
                             injuredCrewmanEvent.Progress += healPerTurn;
-                            if ((double)injuredCrewmanEvent.Progress >= 1.0)
+                            if (injuredCrewmanEvent.Progress >= 1.0)
                             {
                                 healPerTurn = injuredCrewmanEvent.Progress - 1f;
                                 this.m_injuredCrewmen.RemoveAt(j);
@@ -612,7 +612,7 @@ namespace Game
 
         public float GetSurgeonHealAmount(ShipCrewMember member)
         {
-            float num = this.Configuration.GetTotalSurgeonHealAmount(this) / (float)this.TurnsPerRound;
+            float num = this.Configuration.GetTotalSurgeonHealAmount(this) / TurnsPerRound;
             if (this.m_injuredCrewmen == null)
             {
                 return 0f;
@@ -644,7 +644,7 @@ namespace Game
         {
 
             float num = 0f;
-            float num2 = this.Configuration.GetTotalSurgeonHealAmount(this) / (float)this.TurnsPerRound;
+            float num2 = this.Configuration.GetTotalSurgeonHealAmount(this) / TurnsPerRound;
             if (this.m_injuredCrewmen == null)
             {
                 return 0;
@@ -814,7 +814,7 @@ namespace Game
             int count = this.m_cannonReloadEvents.Count;
             while (i < count)
             {
-                ShipState.CannonReloadEvent cannonReloadEvent = (ShipState.CannonReloadEvent)this.m_cannonReloadEvents[i];
+                ShipState.CannonReloadEvent cannonReloadEvent = this.m_cannonReloadEvents[i];
                 if (cannonReloadEvent.Cannon.Equals(slot))
                 {
                     return cannonReloadEvent.ReloadedOnTurn <= currentTurn;
@@ -835,7 +835,7 @@ namespace Game
             int count = this.m_cannonReloadEvents.Count;
             while (i < count)
             {
-                ShipState.CannonReloadEvent cannonReloadEvent = (ShipState.CannonReloadEvent)this.m_cannonReloadEvents[i];
+                ShipState.CannonReloadEvent cannonReloadEvent = this.m_cannonReloadEvents[i];
                 int amount;
                 ShipDuelTurnKey reloadedOnTurn = cannonReloadEvent.ReloadedOnTurn;
                 amount = reloadedOnTurn.Turn - currentTurn.Turn;
@@ -856,7 +856,7 @@ namespace Game
             int count = this.m_cannonReloadEvents.Count;
             while (i < count)
             {
-                ShipState.CannonReloadEvent cannonReloadEvent = (ShipState.CannonReloadEvent)this.m_cannonReloadEvents[i];
+                ShipState.CannonReloadEvent cannonReloadEvent = this.m_cannonReloadEvents[i];
                 if (cannonReloadEvent.Cannon.Equals(slot))
                 {
                     int amount;
@@ -1040,7 +1040,7 @@ namespace Game
         {
             ShipDuelActionResult result = new ShipDuelActionResult(ShipDuelActionType.Board);
             
-            this.LastMovementDistance = (float) this.ParentState.Distance;
+            this.LastMovementDistance = ParentState.Distance;
             this.ParentState.Distance = 0;
             
             result = this.PostExecutedAction(result);
@@ -1280,7 +1280,7 @@ namespace Game
             int rand = OEIRandom.DieRoll(100) + Mathf.CeilToInt(num);
             damageInfo.SetToHitRoll(rand > ShipDuelSettingsGameData.Instance.CannonHitThreshold, OEIRandom.Chance(num2));
             damageInfo.RollDamage(otherShip);
-            if (!this.IsPlayer && ShipDuelSettingsGameData.Instance.GetDifficultySettings(GameState.Option.Difficulty).PlayerCannotSink && damageInfo.DamageType == ShipDuelDamageType.Hull && this.ParentState.GetOtherShip(this.ParticipantType).CurrentHullHealth <= (float)damageInfo.DamageAmount)
+            if (!this.IsPlayer && ShipDuelSettingsGameData.Instance.GetDifficultySettings(GameState.Option.Difficulty).PlayerCannotSink && damageInfo.DamageType == ShipDuelDamageType.Hull && this.ParentState.GetOtherShip(this.ParticipantType).CurrentHullHealth <= damageInfo.DamageAmount)
             {
                 damageInfo.IsHit = false;
             }
@@ -1454,7 +1454,7 @@ namespace Game
             {
                 for (int i = damageInfos.Count - 1; i >= 0; i--)
                 {
-                    this.DoDamageFinal((ShipDamageInfo)damageInfos[i], false);
+                    this.DoDamageFinal(damageInfos[i], false);
                 }
             }
         }
@@ -1522,10 +1522,10 @@ namespace Game
                         break;
                     }
                 case ShipDuelDamageType.Hull:
-                    this.CurrentHullHealth = Mathf.Clamp(this.CurrentHullHealth - (float)damageAmount, 0f, (float)this.GetMaxHullHealth());
+                    this.CurrentHullHealth = Mathf.Clamp(this.CurrentHullHealth - damageAmount, 0f, this.GetMaxHullHealth());
                     break;
                 case ShipDuelDamageType.Sail:
-                    this.CurrentSailHealth = Mathf.Clamp(this.CurrentSailHealth - (float)damageAmount, 0f, (float)this.GetMaxSailHealth());
+                    this.CurrentSailHealth = Mathf.Clamp(this.CurrentSailHealth - damageAmount, 0f, this.GetMaxSailHealth());
                     break;
                 default:
                     throw new NotImplementedException();
@@ -1800,7 +1800,7 @@ namespace Game
                 ShipState.InjuredCrewmanEvent injuredCrewmanEvent = this.m_injuredCrewmen[i];
                 if (injuredCrewmanEvent.Crewman == member)
                 {
-                    return ((ShipState.InjuredCrewmanEvent)this.m_injuredCrewmen[i]).Progress;
+                    return this.m_injuredCrewmen[i].Progress;
                 }
             }
             return 1f;
@@ -1842,7 +1842,7 @@ namespace Game
         public float CalculateOffensiveHitChanceBonus(ShipUpgradeSlotKey cannonSlot, StatBreakdown breakdown = null)
         {
             float num = 0f;
-            num += this.GetRangeBonus(cannonSlot, (float)this.ParentState.Distance, breakdown);
+            num += this.GetRangeBonus(cannonSlot, ParentState.Distance, breakdown);
             if (this.ImmediatePreviousAction == ShipDuelActionType.Hold)
             {
                 num += StatBreakdown.AddAdditiveBonus(breakdown, ShipDuelSettingsGameData.Instance.HoldAccuracyBonus, StringTableType.Gui, 3751);
@@ -1858,7 +1858,7 @@ namespace Game
             if (activeCrewInSlot != null)
             {
                 ShipCrewTraitGameData jobLevel = activeCrewInSlot.GetJobLevel(ShipCrewJobType.Cannoneer);
-                float num2 = (float)jobLevel.Rank * ShipDuelSettingsGameData.Instance.CannoneerHitChancePerLevel;
+                float num2 = jobLevel.Rank * ShipDuelSettingsGameData.Instance.CannoneerHitChancePerLevel;
                 num += num2;
                 if (breakdown != null)
                 {
@@ -1933,7 +1933,7 @@ namespace Game
                 }
             }
             int movementDistance = this.GetMovementDistance(ratio, breakdown);
-            this.LastMovementDistance = (float)movementDistance;
+            this.LastMovementDistance = movementDistance;
             if (this.BearingToOther != ShipCombatRelativeBearing.Port && this.BearingToOther != ShipCombatRelativeBearing.Starboard)
             {
                 this.ParentState.Distance += Mathf.RoundToInt(num * movementDistance);
@@ -1948,7 +1948,7 @@ namespace Game
             result.MovementDistance = movementDistance;
             if (breakdown != null)
             {
-                breakdown.Total = (float)movementDistance;
+                breakdown.Total = movementDistance;
             }
             return result;
         }
@@ -2086,7 +2086,7 @@ namespace Game
 
         private void UpdateCrewCount()
         {
-            float value = Mathf.Clamp01((float)this.GetActiveCrewMembers().Count<ShipCrewMember>() / (float)this.GetMaxActiveCrewCount());
+            float value = Mathf.Clamp01(this.GetActiveCrewMembers().Count<ShipCrewMember>() / (float)this.GetMaxActiveCrewCount());
             if (this.IsPlayer)
             {
                 SingletonBehavior<GlobalAudioManager>.Instance.SetParameter("ship_duel_crew_health_player", value);

@@ -114,7 +114,7 @@ namespace Game
                 if( assistPoints >= threshold )
                 {
                     //Add bonus points to the breakdown
-                    int bonus = StatBreakdown.AddAdditiveBonus( breakdown, GameData.AssistThresholds[i].AssistValue, StringTableType.Gui, (int)Gui.Action_Assist_Check );
+                    int bonus = StatBreakdown.AddAdditiveBonus( breakdown, GameData.AssistThresholds[i].AssistValue, StringTableType.Gui, Gui.Action_Assist_Check);
                     // In that example the leftover is 10 - 8 = 2.
                     leftoverAssistPoints = assistPoints - threshold;
                     //Calcluate points needed until the next level and return both numbers

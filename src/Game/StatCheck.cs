@@ -48,7 +48,7 @@ namespace Game
 		
 		
 		
-		public StatCheck(GameObject character, Onyx.DataObject stat, int targetNum, bool isAssisted) : this( character, (object)stat.ID, targetNum, isAssisted )
+		public StatCheck(GameObject character, Onyx.DataObject stat, int targetNum, bool isAssisted) : this( character, stat.ID, targetNum, isAssisted )
 		{
 
 		}

@@ -355,7 +355,7 @@ namespace Game
     {
       PersistentUtils.WriteInt(writer, base.GetSaveVersion());
       base.Save(writer);
-      if ((DataObject) this.m_persistentStatusEffectInstance.GameData != (DataObject) null)
+      if (m_persistentStatusEffectInstance.GameData != null)
         PersistentUtils.WriteGuid(writer, this.m_persistentStatusEffectInstance.GameData.ID);
       else
         PersistentUtils.WriteGuid(writer, Guid.Empty);
@@ -373,11 +373,11 @@ namespace Game
       PersistentUtils.WriteInt(writer, this.m_persistentStatusEffectInstance.SuspendCount);
       PersistentUtils.WriteFloat(writer, this.m_persistentStatusEffectInstance.BonusDuration);
       PersistentUtils.WriteFloat(writer, this.m_persistentStatusEffectInstance.GeneralTracker);
-      PersistentUtils.WriteEnum(writer, (object) this.m_persistentStatusEffectInstance.OverriddenParameters);
+      PersistentUtils.WriteEnum(writer, m_persistentStatusEffectInstance.OverriddenParameters);
       PersistentUtils.WriteFloat(writer, this.m_persistentStatusEffectInstance.m_overrideValue);
       PersistentUtils.WriteBool(writer, this.m_persistentStatusEffectInstance.OverriddenDuration);
       PersistentUtils.WriteFloat(writer, this.m_persistentStatusEffectInstance.m_overrideTotalDuration);
-      PersistentUtils.WriteEnum(writer, (object) this.m_persistentStatusEffectInstance.m_overrideDamageType);
+      PersistentUtils.WriteEnum(writer, m_persistentStatusEffectInstance.m_overrideDamageType);
       PersistentUtils.WriteInt(writer, this.m_persistentStatusEffectInstance.BundleId);
       PersistentUtils.WriteFloat(writer, this.m_persistentStatusEffectInstance.DurationScale);
       PersistentUtils.WriteGuid(writer, this.m_persistentStatusEffectInstance.ParentEffectID);
@@ -394,7 +394,7 @@ namespace Game
     public override void SaveJson(StringBuilder writer)
     {
       base.SaveJson(writer);
-      if ((DataObject) this.m_persistentStatusEffectInstance.GameData != (DataObject) null)
+      if (m_persistentStatusEffectInstance.GameData != null)
         PersistentUtils.WriteJsonGuid(writer, "GameData", this.m_persistentStatusEffectInstance.GameData.ID);
       else
         PersistentUtils.WriteJsonGuid(writer, "GameData", Guid.Empty);
@@ -430,7 +430,7 @@ namespace Game
       PersistentUtils.WriteJsonComma(writer);
       PersistentUtils.WriteJsonFloat(writer, "GeneralTracker", this.m_persistentStatusEffectInstance.GeneralTracker);
       PersistentUtils.WriteJsonComma(writer);
-      PersistentUtils.WriteJsonEnum(writer, "OverriddenParameters", (object) this.m_persistentStatusEffectInstance.OverriddenParameters);
+      PersistentUtils.WriteJsonEnum(writer, "OverriddenParameters", m_persistentStatusEffectInstance.OverriddenParameters);
       PersistentUtils.WriteJsonComma(writer);
       PersistentUtils.WriteJsonFloat(writer, "m_overrideValue", this.m_persistentStatusEffectInstance.m_overrideValue);
       PersistentUtils.WriteJsonComma(writer);
@@ -438,7 +438,7 @@ namespace Game
       PersistentUtils.WriteJsonComma(writer);
       PersistentUtils.WriteJsonFloat(writer, "m_overrideTotalDuration", this.m_persistentStatusEffectInstance.m_overrideTotalDuration);
       PersistentUtils.WriteJsonComma(writer);
-      PersistentUtils.WriteJsonEnum(writer, "m_overrideDamageType", (object) this.m_persistentStatusEffectInstance.m_overrideDamageType);
+      PersistentUtils.WriteJsonEnum(writer, "m_overrideDamageType", m_persistentStatusEffectInstance.m_overrideDamageType);
       PersistentUtils.WriteJsonComma(writer);
       PersistentUtils.WriteJsonInt(writer, "BundleId", this.m_persistentStatusEffectInstance.BundleId);
       PersistentUtils.WriteJsonComma(writer);
@@ -487,7 +487,7 @@ namespace Game
           this.LoadVersion4(reader);
           break;
         default:
-          throw new Exception("Invalid version number " + (object) version + " passed into StatusEffectInstance.");
+          throw new Exception("Invalid version number " + version + " passed into StatusEffectInstance.");
       }
     }
 
@@ -499,7 +499,7 @@ namespace Game
     {
       base.Load(reader, PersistentUtils.ReadInt(reader));
       this.m_persistentStatusEffectInstance.GameData = ResourceManager.GetGameDataObject(PersistentUtils.ReadGuid(reader)) as StatusEffectGameData;
-      if ((DataObject) this.m_persistentStatusEffectInstance.GameData == (DataObject) null)
+      if (m_persistentStatusEffectInstance.GameData == null)
         this.m_persistentStatusEffectInstance.GameData = StatusEffectGameData.Empty;
       this.m_persistentStatusEffectInstance.OriginID = PersistentUtils.ReadGuid(reader);
       this.m_persistentStatusEffectInstance.TargetID = PersistentUtils.ReadGuid(reader);
@@ -535,7 +535,7 @@ namespace Game
       for (int index = 0; index < num3; ++index)
       {
         this.m_persistentStatusEffectInstance.m_serializedOriginCachedKeywords.Add(ResourceManager.GetGameDataObject(PersistentUtils.ReadGuid(reader)) as KeywordGameData);
-        if ((DataObject) this.m_persistentStatusEffectInstance.m_serializedOriginCachedKeywords[index] == (DataObject) null)
+        if (this.m_persistentStatusEffectInstance.m_serializedOriginCachedKeywords[index] == null)
           this.m_persistentStatusEffectInstance.m_serializedOriginCachedKeywords[index] = KeywordGameData.Empty;
       }
     }
@@ -544,7 +544,7 @@ namespace Game
     {
       base.Load(reader, PersistentUtils.ReadInt(reader));
       this.m_persistentStatusEffectInstance.GameData = ResourceManager.GetGameDataObject(PersistentUtils.ReadGuid(reader)) as StatusEffectGameData;
-      if ((DataObject) this.m_persistentStatusEffectInstance.GameData == (DataObject) null)
+      if (m_persistentStatusEffectInstance.GameData == null)
         this.m_persistentStatusEffectInstance.GameData = StatusEffectGameData.Empty;
       this.m_persistentStatusEffectInstance.OriginID = PersistentUtils.ReadGuid(reader);
       this.m_persistentStatusEffectInstance.TargetID = PersistentUtils.ReadGuid(reader);
@@ -581,7 +581,7 @@ namespace Game
     {
       base.Load(reader, PersistentUtils.ReadInt(reader));
       this.m_persistentStatusEffectInstance.GameData = ResourceManager.GetGameDataObject(PersistentUtils.ReadGuid(reader)) as StatusEffectGameData;
-      if ((DataObject) this.m_persistentStatusEffectInstance.GameData == (DataObject) null)
+      if (m_persistentStatusEffectInstance.GameData == null)
         this.m_persistentStatusEffectInstance.GameData = StatusEffectGameData.Empty;
       this.m_persistentStatusEffectInstance.OriginID = PersistentUtils.ReadGuid(reader);
       this.m_persistentStatusEffectInstance.TargetID = PersistentUtils.ReadGuid(reader);
@@ -617,7 +617,7 @@ namespace Game
     {
       base.Load(reader, PersistentUtils.ReadInt(reader));
       this.m_persistentStatusEffectInstance.GameData = ResourceManager.GetGameDataObject(PersistentUtils.ReadGuid(reader)) as StatusEffectGameData;
-      if ((DataObject) this.m_persistentStatusEffectInstance.GameData == (DataObject) null)
+      if (m_persistentStatusEffectInstance.GameData == null)
         this.m_persistentStatusEffectInstance.GameData = StatusEffectGameData.Empty;
       this.m_persistentStatusEffectInstance.OriginID = PersistentUtils.ReadGuid(reader);
       this.m_persistentStatusEffectInstance.TargetID = PersistentUtils.ReadGuid(reader);
@@ -656,7 +656,7 @@ namespace Game
     {
       get
       {
-        return TacticalModeManager.IsInTacticalCombat(this.Target == null ? (GameObject) null : this.Target.GetStatusEffectTargetGameObject());
+        return TacticalModeManager.IsInTacticalCombat(this.Target == null ? null : this.Target.GetStatusEffectTargetGameObject());
       }
     }
 
@@ -761,7 +761,7 @@ namespace Game
 
     public GameDataObject GetGameData()
     {
-      return (GameDataObject) this.GameData;
+      return GameData;
     }
 
     public StatusEffectDurationType DurationType
@@ -853,7 +853,7 @@ namespace Game
     {
       get
       {
-        return (float) this.CalculateValue((StatBreakdown) null);
+        return (float) this.CalculateValue(null);
       }
     }
 
@@ -861,7 +861,7 @@ namespace Game
     {
       get
       {
-        return this.CalculateExtraValue((StatBreakdown) null);
+        return this.CalculateExtraValue(null);
       }
     }
 
@@ -870,7 +870,7 @@ namespace Game
       get
       {
         if (this.m_childEffectsReadOnly == null)
-          this.m_childEffectsReadOnly = new ReadOnlyCollection<StatusEffectInstance>((IList<StatusEffectInstance>) this.m_childEffects);
+          this.m_childEffectsReadOnly = new ReadOnlyCollection<StatusEffectInstance>(m_childEffects);
         return this.m_childEffectsReadOnly;
       }
     }
@@ -880,7 +880,7 @@ namespace Game
       get
       {
         if (this.m_stackedEffectsReadOnly == null)
-          this.m_stackedEffectsReadOnly = new ReadOnlyCollection<StatusEffectInstance>((IList<StatusEffectInstance>) this.m_stackedEffects);
+          this.m_stackedEffectsReadOnly = new ReadOnlyCollection<StatusEffectInstance>(m_stackedEffects);
         return this.m_stackedEffectsReadOnly;
       }
     }
@@ -953,13 +953,13 @@ namespace Game
     {
       get
       {
-        return !DataObject.IsNullOrEmpty((DataObject) this.AfflictionType);
+        return !DataObject.IsNullOrEmpty(AfflictionType);
       }
     }
 
     public int SetAfflictionStrength(int strength)
     {
-      if (this.AfflictionComponent == null || DataObject.IsNullOrEmpty((DataObject) this.AfflictionComponent.AfflictionType))
+      if (this.AfflictionComponent == null || DataObject.IsNullOrEmpty(AfflictionComponent.AfflictionType))
         return -1;
       if (strength == this.GetAfflictionStrength())
         return strength;
@@ -969,7 +969,7 @@ namespace Game
         this.RecalculateDuration();
         float totalDuration = this.TotalDuration;
         this.Remove();
-        this.Target.StatusEffectManager.AddNewEffect((StatusEffectGameData) this.AfflictionComponent.AfflictionType.Afflictions[num], this.Origin, totalDuration, this.Empowered, this.ShapeAdjust, true);
+        this.Target.StatusEffectManager.AddNewEffect(this.AfflictionComponent.AfflictionType.Afflictions[num], this.Origin, totalDuration, this.Empowered, this.ShapeAdjust, true);
         return num;
       }
       if (strength < 0)
@@ -984,7 +984,7 @@ namespace Game
 
     public int GetAfflictionStrength()
     {
-      if (this.AfflictionComponent == null || DataObject.IsNullOrEmpty((DataObject) this.AfflictionComponent.AfflictionType))
+      if (this.AfflictionComponent == null || DataObject.IsNullOrEmpty(AfflictionComponent.AfflictionType))
         return -1;
       for (int index = 0; index < this.AfflictionComponent.AfflictionType.Afflictions.Count; ++index)
       {
@@ -1049,7 +1049,7 @@ namespace Game
       this.TargetID = !UnityObjectUtilities.IsNotNullGeneric(this.Target) ? Guid.Empty : this.Target.GetUniqueID();
       this.ParentEffectID = this.ParentEffect == null ? Guid.Empty : this.ParentEffect.GetUniqueID();
       this.StackedParentID = this.StackedParent == null ? Guid.Empty : this.StackedParent.GetUniqueID();
-      this.GameDataOriginID = !((DataObject) this.CachedGameDataOrigin != (DataObject) null) ? Guid.Empty : this.CachedGameDataOrigin.ID;
+      this.GameDataOriginID = !(CachedGameDataOrigin != null) ? Guid.Empty : this.CachedGameDataOrigin.ID;
       base.PreSave();
     }
 
@@ -1059,14 +1059,14 @@ namespace Game
       for (int index = 0; index < this.ChildEffectIDs.Count; ++index)
       {
         StatusEffectInstance findObjectById = OnyxObject.FindObjectByID(this.ChildEffectIDs[index]) as StatusEffectInstance;
-        if (findObjectById != null && !DataObject.IsNullOrEmpty((DataObject) findObjectById.GameData))
+        if (findObjectById != null && !DataObject.IsNullOrEmpty(findObjectById.GameData))
           this.m_childEffects.Add(findObjectById);
       }
       this.m_stackedEffects.Clear();
       for (int index = 0; index < this.StackedEffectIDs.Count; ++index)
       {
         StatusEffectInstance findObjectById = OnyxObject.FindObjectByID(this.StackedEffectIDs[index]) as StatusEffectInstance;
-        if (findObjectById != null && !DataObject.IsNullOrEmpty((DataObject) findObjectById.GameData))
+        if (findObjectById != null && !DataObject.IsNullOrEmpty(findObjectById.GameData))
           this.m_stackedEffects.Add(findObjectById);
       }
       this.Origin = StatusEffectManager.GetEffectOriginByGuid(this.OriginID);
@@ -1075,17 +1075,17 @@ namespace Game
       this.StackedParent = OnyxObject.FindObjectByID(this.StackedParentID) as StatusEffectInstance;
       this.CachedGameDataOrigin = ResourceManager.GetGameDataObject(this.GameDataOriginID);
       this.CacheOrigins();
-      if (DataObject.IsNullOrEmpty((DataObject) this.GameData))
+      if (DataObject.IsNullOrEmpty(GameData))
       {
-        Debug.LogWarning((object) ("StatusEffect '" + this.ToString() + "' was missing Game Data after load (Origin is '" + (object) this.Origin + "'). Killing it."), (UnityEngine.Object) null);
+        Debug.LogWarning("StatusEffect '" + this.ToString() + "' was missing Game Data after load (Origin is '" + Origin + "'). Killing it.", null);
         this.Remove();
       }
       else if (this.Target == null)
       {
-        Debug.LogError((object) ("StatusEffect '" + this.ToString() + "' was missing Target after load (Origin is '" + (object) this.Origin + "'). Killing it."), (UnityEngine.Object) null);
+        Debug.LogError("StatusEffect '" + this.ToString() + "' was missing Target after load (Origin is '" + Origin + "'). Killing it.", null);
         this.Remove();
       }
-      else if (DataObject.IsNullOrEmpty((DataObject) this.GameData))
+      else if (DataObject.IsNullOrEmpty(GameData))
       {
         this.Target.StatusEffectManager.RemoveInstanceFromLists(this);
       }
@@ -1111,7 +1111,7 @@ namespace Game
         this.CacheKeywords();
         this.RecalculateDuration();
         if (StatusEffectApplyClear.ShouldReApplyOnLoad(this.GameData.StatusEffectType))
-          StatusEffectApplyClear.FireApply(this, (float) this.CalculateValue((StatBreakdown) null));
+          StatusEffectApplyClear.FireApply(this, (float) this.CalculateValue(null));
         base.PostLoad();
       }
     }
@@ -1119,19 +1119,19 @@ namespace Game
     private void CacheOrigins()
     {
       IStatusEffectOrigin origin = this.Origin;
-      this.CachedIconOrigin = (IIcon) null;
-      this.CachedDisplayNameOrigin = (IDisplayName) null;
+      this.CachedIconOrigin = null;
+      this.CachedDisplayNameOrigin = null;
       for (; origin != null && (this.CachedIconOrigin == null || this.CachedDisplayNameOrigin == null); origin = origin.GetOrigin())
       {
         if (this.CachedIconOrigin == null)
         {
-          IIcon iicon = origin as IIcon;
+          IIcon iicon = origin;
           if (iicon != null && iicon.GetSpriteIcon().IsValid)
             this.CachedIconOrigin = iicon;
         }
         if (this.CachedDisplayNameOrigin == null)
         {
-          IDisplayName iDisplayName = origin as IDisplayName;
+          IDisplayName iDisplayName = origin;
           if (iDisplayName != null)
             this.CachedDisplayNameOrigin = iDisplayName;
         }
@@ -1182,12 +1182,12 @@ namespace Game
         {
           StatusEffectInstance statusEffectInstance = StatusEffectInstance.s_statusEffectInstances[index];
           int afflictionStrength = this.GetAfflictionStrength();
-          int num = this.AdjustAfflictionStrength(-Mathf.RoundToInt((float) statusEffectInstance.CalculateValue((StatBreakdown) null)));
+          int num = this.AdjustAfflictionStrength(-Mathf.RoundToInt((float) statusEffectInstance.CalculateValue(null)));
           if (num != afflictionStrength)
           {
-            string str1 = CharacterStatsUtility.NameColored(this.Target.GetStatusEffectTargetGameObject()) + GuiStringTable.Format(1731, new object[1]{ (object) IDisplayNameUtilities.GetName(statusEffectInstance) });
+            string str1 = CharacterStatsUtility.NameColored(this.Target.GetStatusEffectTargetGameObject()) + GuiStringTable.Format(1731, new object[1]{ IDisplayNameUtilities.GetName(statusEffectInstance) });
             string format = num > afflictionStrength ? GuiStringTable.GetText(4999) : GuiStringTable.GetText(3195);
-            Console.AddMessage(Console.Format(format, new object[3]{ (object) IDisplayNameUtilities.GetName(this.AfflictionComponent), (object) string.Empty, (object) str1 }));
+            Console.AddMessage(Console.Format(format, new object[3]{ IDisplayNameUtilities.GetName(this.AfflictionComponent), string.Empty, str1 }));
           }
           if (this.Destroyed)
           {
@@ -1227,7 +1227,7 @@ namespace Game
 
     public virtual void OnStart()
     {
-      if ((OnyxBehavior) SingletonBehavior<WorldTime>.Instance != (OnyxBehavior) null)
+      if (SingletonBehavior<WorldTime>.Instance != null)
         this.ApplicationTime = SingletonBehavior<WorldTime>.Instance.RealWorldPlayTime;
       this.m_timeType = this.GameData.Duration >= (double) TacticalModeManager.ImmediateTimeThreshold ? TimeType.GameTime : TimeType.EffectTime;
       this.RecalculateDuration();
@@ -1239,7 +1239,7 @@ namespace Game
       StatusEffectAudioManager.Instance.PlayActivate(this);
       this.CheckEnableHealthThreshold();
       this.CheckEnableWhileTriggers();
-      StatusEffectManager childEffectTarget = (StatusEffectManager) null;
+      StatusEffectManager childEffectTarget = null;
       if (this.GameData.UseStatusEffectValueAs == StatusEffectChildUsageType.Child)
       {
         childEffectTarget = this.Target.StatusEffectManager;
@@ -1250,11 +1250,11 @@ namespace Game
           return;
         GameObject gameObject = this.Origin.GetStatusEffectOriginGameObjectOwner();
         Trap trap = ComponentUtils.GetComponent<Trap>(gameObject);
-        if ((OnyxBehavior) trap != (OnyxBehavior) null && (UnityEngine.Object) trap.Owner != (UnityEngine.Object) null)
+        if (trap != null && trap.Owner != null)
           gameObject = trap.Owner;
         childEffectTarget = ComponentUtils.GetComponent<StatusEffectManager>(gameObject);
       }
-      if ((OnyxBehavior) childEffectTarget == (OnyxBehavior) null)
+      if (childEffectTarget == null)
         return;
       this.ApplyChildEffectsTo(childEffectTarget);
     }
@@ -1263,7 +1263,7 @@ namespace Game
     {
       for (int index = 0; index < this.GameData.StatusEffectsValue.Count; ++index)
       {
-        if (!DataObject.IsNullOrEmpty((DataObject) this.GameData.StatusEffectsValue[index]))
+        if (!DataObject.IsNullOrEmpty(this.GameData.StatusEffectsValue[index]))
         {
           StatusEffectInstance statusEffect = childEffectTarget.AddNewChildEffect(this.GameData.StatusEffectsValue[index], this, this.Empowered, this.ShapeAdjust, false).StatusEffect;
           if (statusEffect != null)
@@ -1349,14 +1349,14 @@ namespace Game
         return;
       float num1 = deltaTime;
       if (this.GameData.IsDOT)
-        num1 *= this.Target.StatusEffectManager.CalculateValueForStat(StatusEffectType.DOTTickMult, (StatBreakdown) null);
+        num1 *= this.Target.StatusEffectManager.CalculateValueForStat(StatusEffectType.DOTTickMult, null);
       if (this.IsNegativeMovementEffect)
-        num1 *= this.Target.StatusEffectManager.CalculateValueForStat(StatusEffectType.NegMoveTickMult, (StatBreakdown) null);
+        num1 *= this.Target.StatusEffectManager.CalculateValueForStat(StatusEffectType.NegMoveTickMult, null);
       bool flag = true;
       if (this.GameData.IntervalRate.OnlyWhileMoving)
       {
         Mover component = ComponentUtils.GetComponent<Mover>(this.Target.GetStatusEffectTargetGameObject());
-        flag = UnityObjectUtilities.IsNotNullGeneric((UnityEngine.Object) component) && component.IsMoving;
+        flag = UnityObjectUtilities.IsNotNullGeneric(component) && component.IsMoving;
       }
       if (!flag)
         return;
@@ -1386,7 +1386,7 @@ namespace Game
       if (this.GameData.EventValue == StatusEffectEventType.OnAllyKO || this.GameData.TriggerAdjustment.TriggerOnEvent == StatusEffectEventType.OnAllyKO || this.GameData.TriggerAdjustment.TriggerOffEvent == StatusEffectEventType.OnAllyKO)
       {
         TeamManager teamManager = SingletonBehavior<TeamManager>.Instance;
-        if ((OnyxBehavior) teamManager != (OnyxBehavior) null)
+        if (teamManager != null)
           teamManager.OnTeamDeath -= new Action<GameObject, TeamGameData>(this.NotifyOnTeamDeath);
       }
       return true;
@@ -1395,7 +1395,7 @@ namespace Game
     public virtual void OnDestroy()
     {
       StatusEffectManager.Free(this);
-      if ((OnyxBehavior) SingletonBehavior<TeamManager>.Instance == (OnyxBehavior) null)
+      if (SingletonBehavior<TeamManager>.Instance == null)
         return;
       OnyxEventUtility.UnsubscribeSafe<Action<GameObject, TeamGameData>>(SingletonBehavior<TeamManager>.Instance.OnTeamDeath, new Action<GameObject, TeamGameData>(this.NotifyOnTeamDeath));
     }
@@ -1410,7 +1410,7 @@ namespace Game
     public IEnumerable<KeywordGameData> GetKeywords()
     {
       if (this.m_allCachedKeywords != null)
-        return (IEnumerable<KeywordGameData>) this.m_allCachedKeywords;
+        return m_allCachedKeywords;
       return StatusEffectInstance.emptyKeywordEnum;
     }
 
@@ -1519,7 +1519,7 @@ namespace Game
       if (this.OverriddenDuration)
         this.m_totalDuration = this.OverrideTotalDuration;
       else if (this.DurationType == StatusEffectDurationType.UseDurationTime)
-        this.m_totalDuration = (float) this.GameData.CalculateDuration(this.Origin, this.Target, this.DurationScale, this.Empowered, this.ShapeAdjust, (StatBreakdown) null);
+        this.m_totalDuration = (float) this.GameData.CalculateDuration(this.Origin, this.Target, this.DurationScale, this.Empowered, this.ShapeAdjust, null);
       else if (this.DurationType == StatusEffectDurationType.Infinite)
       {
         if (this.ParentEffect != null && this.ParentEffect.DurationType != StatusEffectDurationType.Infinite)
@@ -1534,7 +1534,7 @@ namespace Game
         float num = this.GameData.TriggerAdjustment.DurationAdjustment;
         if (this.IsTargetInTacticalCombat)
           num = TacticalModeManager.SecondsToRounds(num) * TacticalModeManager.EffectTimePerRound;
-        this.m_totalDuration += (float) this.TriggerCount * num;
+        this.m_totalDuration += TriggerCount * num;
         this.m_totalDuration += this.BonusDuration;
       }
       for (int index = 0; index < this.ChildEffects.Count; ++index)
@@ -1568,13 +1568,13 @@ namespace Game
       this.IsApplied = true;
       if (this.m_timeType == TimeType.EffectTime && this.GameData.DurationType == StatusEffectDurationType.UseDurationTime && this.GameData.Duration > float.Epsilon)
         SingletonBehavior<TacticalModeManager>.Instance.LockTurn(this);
-      this.NotifyEvent(StatusEffectEventType.OnApply, (DamageInfo) null);
-      if (!DataObject.IsNullOrEmpty((DataObject) this.GameData.MaterialReplacement))
+      this.NotifyEvent(StatusEffectEventType.OnApply, null);
+      if (!DataObject.IsNullOrEmpty(GameData.MaterialReplacement))
         this.GameData.MaterialReplacement.Replace(this.Target.GetStatusEffectTargetGameObject());
       GenericAbility ofType = IStatusEffectOriginUtility.GetOriginOfType<GenericAbility>(this.Origin);
       if (ofType != null)
         ofType.HandleOnMyEffectApplied(this);
-      float num = (float) this.CalculateValue((StatBreakdown) null);
+      float num = (float) this.CalculateValue(null);
       StatusEffectApplyClear.FireApply(this, num * ratio);
       this.FireVisualEffect(StatusEffectVisualEffectEvent.OnApply, false);
       StatusEffectAudioManager.Instance.PlayProc(this);
@@ -1603,24 +1603,24 @@ namespace Game
 
     private void ClearEffect()
     {
-      if ((OnyxBehavior) SingletonBehavior<TacticalModeManager>.Instance != (OnyxBehavior) null)
+      if (SingletonBehavior<TacticalModeManager>.Instance != null)
         SingletonBehavior<TacticalModeManager>.Instance.UnlockTurn(this);
       if (!this.IsApplied)
         return;
       if ((double) this.ApplicationTime >= 0.0)
-        this.NotifyEvent(StatusEffectEventType.OnClear, (DamageInfo) null);
-      if (!DataObject.IsNullOrEmpty((DataObject) this.GameData.MaterialReplacement))
+        this.NotifyEvent(StatusEffectEventType.OnClear, null);
+      if (!DataObject.IsNullOrEmpty(GameData.MaterialReplacement))
         this.GameData.MaterialReplacement.Restore(this.Target.GetStatusEffectTargetGameObject());
       GenericAbility ofType = IStatusEffectOriginUtility.GetOriginOfType<GenericAbility>(this.Origin);
       if (ofType != null)
         ofType.HandleOnMyEffectRemoved(this);
-      StatusEffectApplyClear.FireClear(this, (float) this.CalculateValue((StatBreakdown) null));
+      StatusEffectApplyClear.FireClear(this, (float) this.CalculateValue(null));
       this.IsApplied = false;
     }
 
     private void ApplyTick()
     {
-      this.NotifyEvent(StatusEffectEventType.OnInterval, (DamageInfo) null);
+      this.NotifyEvent(StatusEffectEventType.OnInterval, null);
       if (this.StackedParent == null || this.GameData.StackedChildrenApplyEffects)
       {
         if (this.GameData.ApplicationType == StatusEffectApplyType.ApplyOnTick)
@@ -1633,7 +1633,7 @@ namespace Game
             this.ApplyEffect(num);
           }
           else
-            Debug.LogError((object) ("Status effect '" + this.GameData.DebugName + "' with ApplicationType 'ApplyOverTime' must have a duration."), (UnityEngine.Object) null);
+            Debug.LogError("Status effect '" + this.GameData.DebugName + "' with ApplicationType 'ApplyOverTime' must have a duration.", null);
         }
       }
       ++this.IntervalTicks;
@@ -1675,7 +1675,7 @@ namespace Game
     {
       SingletonBehavior<TacticalModeManager>.Instance.UnlockTurn(this);
       if (this.Target == null)
-        Debug.LogError((object) ("Tried to remove status effect '" + this.GameData.DebugName + "' from a null Target."), (UnityEngine.Object) null);
+        Debug.LogError("Tried to remove status effect '" + this.GameData.DebugName + "' from a null Target.", null);
       else if (this.StackedParent != null)
         this.StackedParent.RemoveStackedEffect(this);
       else
@@ -1685,7 +1685,7 @@ namespace Game
     public void RemoveWithAllStacks()
     {
       if (this.Target == null)
-        Debug.LogError((object) ("Tried to remove status effect '" + this.GameData.DebugName + "' from a null Target."), (UnityEngine.Object) null);
+        Debug.LogError("Tried to remove status effect '" + this.GameData.DebugName + "' from a null Target.", null);
       else if (this.StackedParent != null)
         this.StackedParent.RemoveWithAllStacks();
       else
@@ -1703,7 +1703,7 @@ namespace Game
         StatusEffectInstance stackedEffect = instance.m_stackedEffects[index];
         if (stackedEffect == this)
         {
-          this.StackedParent = (StatusEffectInstance) null;
+          this.StackedParent = null;
         }
         else
         {
@@ -1719,7 +1719,7 @@ namespace Game
     {
       if (!this.m_stackedEffects.Remove(instance))
         return;
-      instance.StackedParent = (StatusEffectInstance) null;
+      instance.StackedParent = null;
       instance.Remove();
     }
 
@@ -1745,7 +1745,7 @@ namespace Game
       else
       {
         AIController component = ComponentUtils.GetComponent<AIController>(this.Origin.GetStatusEffectOriginGameObjectOwner());
-        if (!UnityObjectUtilities.IsNotNullGeneric((UnityEngine.Object) component))
+        if (!UnityObjectUtilities.IsNotNullGeneric(component))
           return;
         if (this.GameData.AttackOverrideValue == OverrideAttackValue.Primary || this.GameData.AttackOverrideValue == OverrideAttackValue.FullAttack)
         {
@@ -1775,7 +1775,7 @@ namespace Game
     public int GetCasterRelatedPowerLevel()
     {
       CharacterStats component = ComponentUtils.GetComponent<CharacterStats>(this.Origin.GetStatusEffectOriginGameObjectOwner());
-      if (!UnityObjectUtilities.IsNotNullGeneric((UnityEngine.Object) component))
+      if (!UnityObjectUtilities.IsNotNullGeneric(component))
         return 0;
       return component.GetRelatedPowerLevel(IStatusEffectOriginUtility.GetOriginOfType<GenericAbility>(this.Origin), false, 1f);
     }
@@ -1809,7 +1809,7 @@ namespace Game
       StatusEffectStatModOperatorType operatorType1 = StatusEffectManager.GetTypeData(this.StatusEffectType).OperatorType;
       for (int index = 0; index < this.m_stackedEffects.Count; ++index)
       {
-        AdjustedValue other = this.m_stackedEffects[index].CalculateValue(origin, target, empowered, shapeAdjust, (StatBreakdown) null);
+        AdjustedValue other = this.m_stackedEffects[index].CalculateValue(origin, target, empowered, shapeAdjust, null);
         if (operatorType1 == StatusEffectStatModOperatorType.Add)
         {
           adjustedValue.BaseValue = adjustedValue.BaseValue + other.BaseValue;
@@ -1841,8 +1841,8 @@ namespace Game
     private float CalculateTriggerValue()
     {
       if (StatusEffectManager.GetTypeData(this.GameData.StatusEffectType).OperatorType == StatusEffectStatModOperatorType.Multiply)
-        return (float) System.Math.Pow((double) this.GameData.TriggerAdjustment.ValueAdjustment, (double) this.TriggerCount);
-      return this.GameData.TriggerAdjustment.ValueAdjustment * (float) this.TriggerCount;
+        return (float) System.Math.Pow((double) this.GameData.TriggerAdjustment.ValueAdjustment, TriggerCount);
+      return this.GameData.TriggerAdjustment.ValueAdjustment * TriggerCount;
     }
 
     public float CalculatePenetration(StatBreakdown breakdown = null)
@@ -1866,7 +1866,7 @@ namespace Game
     {
       get
       {
-        if ((this.GameData.StatusEffectType == StatusEffectType.MovementRate || this.GameData.StatusEffectType == StatusEffectType.MovementRateMult) && (double) this.GetBaseValue((StatBreakdown) null) < 0.0)
+        if ((this.GameData.StatusEffectType == StatusEffectType.MovementRate || this.GameData.StatusEffectType == StatusEffectType.MovementRateMult) && (double) this.GetBaseValue(null) < 0.0)
           return true;
         return false;
       }
@@ -1901,14 +1901,14 @@ namespace Game
           break;
         }
       }
-      return this.Origin == null || (UnityEngine.Object) this.Target.GetStatusEffectTargetGameObject() != (UnityEngine.Object) this.Origin.GetStatusEffectOriginGameObjectOwner() || !flag;
+      return this.Origin == null || this.Target.GetStatusEffectTargetGameObject() != this.Origin.GetStatusEffectOriginGameObjectOwner() || !flag;
     }
 
     public SpriteKey GetSpriteIcon()
     {
       if (this.GameData.StatusEffectType == StatusEffectType.Concentration)
         return SingletonBehavior<UIAtlasManager>.Instance.GetKeyForDynamicSprite(DynamicAtlasType.SpellAbilityIcons, "ICO_status_concentration");
-      if (this.AfflictionComponent != null && (object) this.AfflictionComponent != (object) AfflictionComponent.Empty && !string.IsNullOrEmpty(this.AfflictionComponent.Icon))
+      if (this.AfflictionComponent != null && AfflictionComponent != AfflictionComponent.Empty && !string.IsNullOrEmpty(this.AfflictionComponent.Icon))
         return this.AfflictionComponent.GetSpriteIcon();
       if (this.CachedIconOrigin != null)
         return this.CachedIconOrigin.GetSpriteIcon();
@@ -1920,7 +1920,7 @@ namespace Game
 
     public string GetName(Gender gender)
     {
-      if (this.AfflictionComponent != null && (object) this.AfflictionComponent != (object) AfflictionComponent.Empty && this.AfflictionComponent.DisplayName >= 0)
+      if (this.AfflictionComponent != null && AfflictionComponent != AfflictionComponent.Empty && this.AfflictionComponent.DisplayName >= 0)
         return this.AfflictionComponent.GetDisplayName();
       if (this.CachedDisplayNameOrigin is IStatusEffectOriginDisplayName)
         return ((IStatusEffectOriginDisplayName) this.CachedDisplayNameOrigin).GetNameAsEffectOrigin();
@@ -1941,7 +1941,7 @@ namespace Game
         return ofType.GetSpriteIcon();
       if (this.GameData.StatusEffectType == StatusEffectType.Concentration)
         return SingletonBehavior<UIAtlasManager>.Instance.GetKeyForDynamicSprite(DynamicAtlasType.SpellAbilityIcons, "ICO_status_concentration");
-      if (this.AfflictionComponent != null && (object) this.AfflictionComponent != (object) AfflictionComponent.Empty && !string.IsNullOrEmpty(this.AfflictionComponent.Icon))
+      if (this.AfflictionComponent != null && AfflictionComponent != AfflictionComponent.Empty && !string.IsNullOrEmpty(this.AfflictionComponent.Icon))
         return this.AfflictionComponent.GetSpriteIcon();
       return new SpriteKey(SingletonBehavior<UIAtlasManager>.Instance.AbilityIcons, "missing_icon");
     }
@@ -1955,7 +1955,7 @@ namespace Game
       IDisplayName ofType = IStatusEffectOriginUtility.GetOriginOfType<IDisplayName>(this.Origin);
       if (ofType != null)
         return ofType.GetName(gender);
-      if (this.AfflictionComponent != null && (object) this.AfflictionComponent != (object) AfflictionComponent.Empty && this.AfflictionComponent.DisplayName >= 0)
+      if (this.AfflictionComponent != null && AfflictionComponent != AfflictionComponent.Empty && this.AfflictionComponent.DisplayName >= 0)
         return this.AfflictionComponent.GetDisplayName();
       return "*StatusEffectNameError*";
     }
@@ -1964,7 +1964,7 @@ namespace Game
     {
       if (this.AfflictionComponent != null)
         return TextTagging.CreateLinkText(TextTagging.LinkProtocol.OnyxObject, this.GetUniqueID().ToString(), this.AfflictionComponent.GetDisplayName());
-      return StatusEffectTextUtility.GetDisplayString(formatProvider, (IStatusEffectDisplayCommon) this);
+      return StatusEffectTextUtility.GetDisplayString(formatProvider, this);
     }
 
     public string GetTooltipContent(GameObject owner, bool advancedMode)
@@ -1972,7 +1972,7 @@ namespace Game
       string str = string.Empty;
       StatusEffectFormatProvider formatProvider = new StatusEffectFormatProvider(this.Origin);
       if (this.StatusEffectType != StatusEffectType.None)
-        str = str + StatusEffectTextUtility.GetDisplayString(formatProvider, (IStatusEffectDisplayCommon) this) + "\n";
+        str = str + StatusEffectTextUtility.GetDisplayString(formatProvider, this) + "\n";
       for (int index = 0; index < this.ChildEffects.Count; ++index)
         str = str + this.ChildEffects[index].GetDisplayString(formatProvider) + "\n";
       return str.Trim();
@@ -1980,7 +1980,7 @@ namespace Game
 
     public override string ToString()
     {
-      if (!((DataObject) this.GameData != (DataObject) null))
+      if (!(GameData != null))
         return "null";
       return this.GameData.ToString();
     }
@@ -2009,7 +2009,7 @@ namespace Game
     public GameObject GetStatusEffectOriginGameObjectOwner()
     {
       if (this.Origin == null)
-        return (GameObject) null;
+        return null;
       return this.Origin.GetStatusEffectOriginGameObjectOwner();
     }
 
@@ -2042,11 +2042,11 @@ namespace Game
       GenericAbility ofType = IStatusEffectOriginUtility.GetOriginOfType<GenericAbility>(this.Origin);
       if (effectData.Loop)
       {
-        GameObject gameObject = GameUtilities.FireLoopingEffect(effectData.VisualEffect, effectData.AttachPoint, effectData.AttachMode, ofType, primaryMapObj.transform.position, 1f, primaryMapObj.transform.rotation, primaryMapObj, (GameObject) null, effectData.MeshType);
+        GameObject gameObject = GameUtilities.FireLoopingEffect(effectData.VisualEffect, effectData.AttachPoint, effectData.AttachMode, ofType, primaryMapObj.transform.position, 1f, primaryMapObj.transform.rotation, primaryMapObj, null, effectData.MeshType);
         this.m_appliedFX.Add(gameObject);
       }
       else
-        GameUtilities.FireVisualEffect(effectData.VisualEffect, effectData.AttachPoint, effectData.AttachMode, ofType, primaryMapObj.transform.position, 1f, primaryMapObj.transform.rotation, primaryMapObj, (GameObject) null, effectData.MeshType, false);
+        GameUtilities.FireVisualEffect(effectData.VisualEffect, effectData.AttachPoint, effectData.AttachMode, ofType, primaryMapObj.transform.position, 1f, primaryMapObj.transform.rotation, primaryMapObj, null, effectData.MeshType, false);
     }
 
     public void RestartVisualEffects(bool loopingOnly = false)
@@ -2065,7 +2065,7 @@ namespace Game
     {
       for (int index = 0; index < this.m_appliedFX.Count; ++index)
       {
-        if ((UnityEngine.Object) this.m_appliedFX[index] != (UnityEngine.Object) null)
+        if (this.m_appliedFX[index] != null)
           GameUtilities.EndVisualEffect(this.m_appliedFX[index], 0.0f);
       }
       this.m_appliedFX.Clear();
@@ -2086,19 +2086,19 @@ namespace Game
       else if (this.GameData.TriggerAdjustment.TriggerOnEvent == StatusEffectEventType.OnHealthPercentBelow)
       {
         Health component = this.Target.GetStatusEffectTargetGameObject().GetComponent<Health>();
-        if (UnityObjectUtilities.IsNotNullGeneric((UnityEngine.Object) component) && (double) component.CurrentHealthRatio < (double) this.GameData.TriggerAdjustment.ParamValue)
+        if (UnityObjectUtilities.IsNotNullGeneric(component) && (double) component.CurrentHealthRatio < (double) this.GameData.TriggerAdjustment.ParamValue)
           this.OnTrigger();
       }
       else if (this.GameData.TriggerAdjustment.TriggerOnEvent == StatusEffectEventType.OnHealthPercentAbove)
       {
         Health component = this.Target.GetStatusEffectTargetGameObject().GetComponent<Health>();
-        if (UnityObjectUtilities.IsNotNullGeneric((UnityEngine.Object) component) && (double) component.CurrentHealthRatio > (double) this.GameData.TriggerAdjustment.ParamValue)
+        if (UnityObjectUtilities.IsNotNullGeneric(component) && (double) component.CurrentHealthRatio > (double) this.GameData.TriggerAdjustment.ParamValue)
           this.OnTrigger();
       }
       else if (this.GameData.TriggerAdjustment.TriggerOnEvent == StatusEffectEventType.StartsAttackingSameTargetAsAlly)
       {
         AIController component = this.Target.GetStatusEffectTargetGameObject().GetComponent<AIController>();
-        if (UnityObjectUtilities.IsNotNullGeneric((UnityEngine.Object) component) && component.IsAttackingSameTargetAsAlly)
+        if (UnityObjectUtilities.IsNotNullGeneric(component) && component.IsAttackingSameTargetAsAlly)
           this.OnTrigger();
       }
       else
@@ -2106,7 +2106,7 @@ namespace Game
         if (this.GameData.TriggerAdjustment.TriggerOnEvent != StatusEffectEventType.OnEngagedByOther)
           return;
         AIController component = this.Target.GetStatusEffectTargetGameObject().GetComponent<AIController>();
-        if (!UnityObjectUtilities.IsNotNullGeneric((UnityEngine.Object) component))
+        if (!UnityObjectUtilities.IsNotNullGeneric(component))
           return;
         int engagedBy = component.EngagedBy.Count;
         for (int index = 0; index < engagedBy; ++index)
@@ -2124,25 +2124,25 @@ namespace Game
     private void CheckFireHealthThresholdEvents(float oldHealth)
     {
       Health component = this.Target.GetStatusEffectTargetGameObject().GetComponent<Health>();
-      if (!UnityObjectUtilities.IsNotNullGeneric((UnityEngine.Object) component))
+      if (!UnityObjectUtilities.IsNotNullGeneric(component))
         return;
       float currentHealth = component.CurrentHealth;
       float num = this.GameData.TriggerAdjustment.ParamValue * component.MaxHealth;
       if ((double) oldHealth < (double) num && (double) currentHealth >= (double) num)
-        this.NotifyEvent(StatusEffectEventType.OnHealthPercentAbove, (DamageInfo) null);
+        this.NotifyEvent(StatusEffectEventType.OnHealthPercentAbove, null);
       else if ((double) oldHealth >= (double) num && (double) currentHealth < (double) num)
-        this.NotifyEvent(StatusEffectEventType.OnHealthPercentBelow, (DamageInfo) null);
+        this.NotifyEvent(StatusEffectEventType.OnHealthPercentBelow, null);
     }
 
     private void CheckEnableHealthThreshold()
     {
       Health component = this.Target.GetStatusEffectTargetGameObject().GetComponent<Health>();
-      if (!UnityObjectUtilities.IsNotNullGeneric((UnityEngine.Object) component))
+      if (!UnityObjectUtilities.IsNotNullGeneric(component))
         return;
       if ((double) component.CurrentHealthRatio < (double) this.GameData.TriggerAdjustment.ParamValue)
-        this.NotifyEvent(StatusEffectEventType.OnHealthPercentBelow, (DamageInfo) null);
+        this.NotifyEvent(StatusEffectEventType.OnHealthPercentBelow, null);
       else if ((double) component.CurrentHealthRatio > (double) this.GameData.TriggerAdjustment.ParamValue)
-        this.NotifyEvent(StatusEffectEventType.OnHealthPercentAbove, (DamageInfo) null);
+        this.NotifyEvent(StatusEffectEventType.OnHealthPercentAbove, null);
     }
 
     public void NotifyOnAttacked(GameObject sender, CombatEventArgs args)
@@ -2173,7 +2173,7 @@ namespace Game
 
     public void NotifyOnPreCalculateDamageDealt(GameObject sender, CombatEventArgs args)
     {
-      this.NotifyEvent(StatusEffectEventType.OnBeforeAttackRollCalculated, (DamageInfo) null);
+      this.NotifyEvent(StatusEffectEventType.OnBeforeAttackRollCalculated, null);
     }
 
     public void NotifyOnPostCalculateDamageTaken(GameObject sender, CombatEventArgs args)
@@ -2213,7 +2213,7 @@ namespace Game
     {
       if (args.Damage.Attack != null)
         this.NotifyEvent(StatusEffectEventType.OnPostAttackRollCalculated, args.Damage);
-      if ((double) args.Damage.FinalAdjustedDamage > 0.0)
+      if (args.Damage.FinalAdjustedDamage > 0.0)
         this.NotifyEvent(StatusEffectEventType.OnDealsDamage, args.Damage);
       if (args.Damage.Attack != null && args.Damage.AttackIsHostile)
       {
@@ -2221,17 +2221,17 @@ namespace Game
         if (args.Damage.IsCriticalHit)
         {
           this.NotifyEvent(StatusEffectEventType.OnScoringCriticalHit, args.Damage);
-          if (UnityObjectUtilities.IsNotNullGeneric((UnityEngine.Object) component) && component.PrimaryAttack != null && component.PrimaryAttack.AttackData == args.Damage.Attack.AttackData)
+          if (UnityObjectUtilities.IsNotNullGeneric(component) && component.PrimaryAttack != null && component.PrimaryAttack.AttackData == args.Damage.Attack.AttackData)
             this.NotifyEvent(StatusEffectEventType.OnPrimaryAttackCrit, args.Damage);
-          else if (UnityObjectUtilities.IsNotNullGeneric((UnityEngine.Object) component) && component.SecondaryAttack != null && component.SecondaryAttack.AttackData == args.Damage.Attack.AttackData)
+          else if (UnityObjectUtilities.IsNotNullGeneric(component) && component.SecondaryAttack != null && component.SecondaryAttack.AttackData == args.Damage.Attack.AttackData)
             this.NotifyEvent(StatusEffectEventType.OnSecondaryAttackCrit, args.Damage);
         }
         if (args.Damage.IsCriticalHit || args.Damage.IsPlainHit)
         {
           this.NotifyEvent(StatusEffectEventType.OnScoringHitOrCriticalHit, args.Damage);
-          if (UnityObjectUtilities.IsNotNullGeneric((UnityEngine.Object) component) && component.PrimaryAttack != null && component.PrimaryAttack.AttackData == args.Damage.Attack.AttackData)
+          if (UnityObjectUtilities.IsNotNullGeneric(component) && component.PrimaryAttack != null && component.PrimaryAttack.AttackData == args.Damage.Attack.AttackData)
             this.NotifyEvent(StatusEffectEventType.OnPrimaryAttackHit, args.Damage);
-          else if (UnityObjectUtilities.IsNotNullGeneric((UnityEngine.Object) component) && component.SecondaryAttack != null && component.SecondaryAttack.AttackData == args.Damage.Attack.AttackData)
+          else if (UnityObjectUtilities.IsNotNullGeneric(component) && component.SecondaryAttack != null && component.SecondaryAttack.AttackData == args.Damage.Attack.AttackData)
             this.NotifyEvent(StatusEffectEventType.OnSecondaryAttackHit, args.Damage);
         }
         if (!args.Damage.IsMiss)
@@ -2246,12 +2246,12 @@ namespace Game
 
     public void NotifyOnMovementStarted(Mover sender)
     {
-      this.NotifyEvent(StatusEffectEventType.OnMovementStart, (DamageInfo) null);
+      this.NotifyEvent(StatusEffectEventType.OnMovementStart, null);
     }
 
     public void NotifyOnMovementStopped(Mover sender)
     {
-      this.NotifyEvent(StatusEffectEventType.OnMovementEnd, (DamageInfo) null);
+      this.NotifyEvent(StatusEffectEventType.OnMovementEnd, null);
     }
 
     public void NotifyOnKill(object sender, CombatEventArgs e)
@@ -2261,7 +2261,7 @@ namespace Game
 
     public void NotifyOnRest(GameObject sender, RestEventArgs e)
     {
-      this.NotifyEvent(StatusEffectEventType.OnRest, (DamageInfo) null);
+      this.NotifyEvent(StatusEffectEventType.OnRest, null);
       if (this.GameData.ClearOnRest)
         this.RemoveWithAllStacks();
       else if (this.GameData.ClearOnFoodRest && e.IsFullRestore)
@@ -2297,25 +2297,25 @@ namespace Game
     {
       if (e.Slot != EquipmentSlot.PrimaryWeapon && e.Slot != EquipmentSlot.SecondaryWeapon)
         return;
-      this.NotifyEvent(StatusEffectEventType.OnWeaponChange, (DamageInfo) null);
+      this.NotifyEvent(StatusEffectEventType.OnWeaponChange, null);
       if (e.IsSwappingSummonedWeapon)
         return;
-      this.NotifyEvent(StatusEffectEventType.OnWeaponChangeToNonSummoned, (DamageInfo) null);
+      this.NotifyEvent(StatusEffectEventType.OnWeaponChangeToNonSummoned, null);
     }
 
     public void NotifyOnAttackingSameTargetAsAllyStateChange(GameObject sender, bool state)
     {
       if (state)
-        this.NotifyEvent(StatusEffectEventType.StartsAttackingSameTargetAsAlly, (DamageInfo) null);
+        this.NotifyEvent(StatusEffectEventType.StartsAttackingSameTargetAsAlly, null);
       else
-        this.NotifyEvent(StatusEffectEventType.StopsAttackingSameTargetAsAlly, (DamageInfo) null);
+        this.NotifyEvent(StatusEffectEventType.StopsAttackingSameTargetAsAlly, null);
     }
 
     public void NotifyOnDeathOrUnconscious(GameObject sender, CombatEventArgs args)
     {
       DamageInfo damage = args.Damage;
       Health component = this.Target.GetStatusEffectTargetGameObject().GetComponent<Health>();
-      if (UnityObjectUtilities.IsNotNullGeneric((UnityEngine.Object) component) && component.IsDeadOrUnconscious)
+      if (UnityObjectUtilities.IsNotNullGeneric(component) && component.IsDeadOrUnconscious)
         this.NotifyEvent(StatusEffectEventType.OnUnconscious, damage);
       if (!this.GameData.ClearOnDeath)
         return;
@@ -2326,21 +2326,21 @@ namespace Game
     {
       GameObject statusEffectTargetGameObject = this.Target.GetStatusEffectTargetGameObject();
       Faction component = ComponentUtils.GetComponent<Faction>(statusEffectTargetGameObject);
-      if (!UnityObjectUtilities.IsNotNullGeneric((UnityEngine.Object) component) || component.CurrentTeam != team || !UnityObjectUtilities.IsNotNullGeneric((UnityEngine.Object) component.AIController) || !component.AIController.IsInCombat)
+      if (!UnityObjectUtilities.IsNotNullGeneric(component) || component.CurrentTeam != team || !UnityObjectUtilities.IsNotNullGeneric(component.AIController) || !component.AIController.IsInCombat)
         return;
-      this.NotifyEvent(StatusEffectEventType.OnAllyKO, (DamageInfo) null);
+      this.NotifyEvent(StatusEffectEventType.OnAllyKO, null);
     }
 
     public void NotifyOnWoundAdded(object sender, EventArgs e)
     {
-      this.NotifyEvent(StatusEffectEventType.OnWoundAdded, (DamageInfo) null);
+      this.NotifyEvent(StatusEffectEventType.OnWoundAdded, null);
     }
 
     public void NotifyHostileEffectExpired(GameObject sender, StatusEffectInstance expiredEffect)
     {
       if (expiredEffect.GameData.DurationType != StatusEffectDurationType.UseDurationTime)
         return;
-      this.NotifyEvent(StatusEffectEventType.OnHostileEffectExpired, (DamageInfo) null);
+      this.NotifyEvent(StatusEffectEventType.OnHostileEffectExpired, null);
     }
 
     public void NotifyCharacterDestroyed()

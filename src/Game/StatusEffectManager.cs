@@ -457,7 +457,7 @@ namespace Game
 
             // We copy it here in case the effect removes itself from the list.
             s_tempEffectBuffer.AddRange(m_statusEffects);
-            for (int i = (int)(s_tempEffectBuffer.Count - 1); i >= 0; i--)
+            for (int i = s_tempEffectBuffer.Count - 1; i >= 0; i--)
             {
                 StatusEffectInstance statusEffect = s_tempEffectBuffer[i];
                 statusEffect.OnTurnStart();
@@ -470,7 +470,7 @@ namespace Game
 
             // We copy it here in case the effect removes itself from the list.
             s_tempEffectBuffer.AddRange(m_statusEffects);
-            for (int i = (int)(s_tempEffectBuffer.Count - 1); i >= 0; i--)
+            for (int i = s_tempEffectBuffer.Count - 1; i >= 0; i--)
             {
                 StatusEffectInstance statusEffect = s_tempEffectBuffer[i];
                 statusEffect.OnTurnEnd();

@@ -107,7 +107,7 @@ namespace Game
 				ulong bytesProcessed = 0uL;
 				ulong bytesTotal = 0uL;
 				EItemUpdateStatus itemUpdateProgress = SteamUGC.GetItemUpdateProgress(updateHandle, ref bytesProcessed, ref bytesTotal);
-				SteamWorkshopUploader.s_workshopUploadProgressBar.SetProgress((float)bytesProcessed / (float)bytesTotal);
+				SteamWorkshopUploader.s_workshopUploadProgressBar.SetProgress(bytesProcessed / (float)bytesTotal);
 				SteamWorkshopUploader.s_workshopUploadProgressBar.SetProgressLabel(GuiStringTable.Format(451, new object[]
 				{
 					bytesProcessed,

@@ -15,7 +15,7 @@ namespace Game
         public Game.GameData.DefenseType OverrideAfflictionDefenseType;
         public float AccuracyBonus;
         public string EffectPostFormat;
-        public StringEffect(string effect) : this(effect, (Game.GameData.AttackBaseGameData) null, true)
+        public StringEffect(string effect) : this(effect, null, true)
         {
         }
 
@@ -27,7 +27,7 @@ namespace Game
         {
         }
 
-        public StringEffect(string effect, Game.GameData.DefenseType overrideDefense, Game.GameData.DefenseType overrideAfflictionDefence, float accuracyBonus, bool hostile, bool secondary) : this(effect, (Game.GameData.AttackBaseGameData) null, hostile, secondary)
+        public StringEffect(string effect, Game.GameData.DefenseType overrideDefense, Game.GameData.DefenseType overrideAfflictionDefence, float accuracyBonus, bool hostile, bool secondary) : this(effect, null, hostile, secondary)
         {
             this.OverrideDefenseType = (overrideDefense != Game.GameData.DefenseType.Count) ? overrideDefense : Game.GameData.DefenseType.None;
             this.OverrideAfflictionDefenseType = (overrideAfflictionDefence != Game.GameData.DefenseType.Count) ? overrideAfflictionDefence : Game.GameData.DefenseType.None;

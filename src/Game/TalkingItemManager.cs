@@ -283,7 +283,7 @@ namespace Game
 
             TalkingItems.Add( equippable, itemObject );
 
-            return itemObject.GetComponent<TalkingItem>() as TalkingItem;
+            return itemObject.GetComponent<TalkingItem>();
         }
 
         public void PreSave()
@@ -367,7 +367,7 @@ namespace Game
             IList<EquippableGameData> talkingItems = CustomGameDataLookup.GetAllTalkingItems();
             for( int i = 0; i < talkingItems.Count; ++i )
             {
-                GameData.TalkingItemComponent talkingItem = talkingItems[i].GetComponent<GameData.TalkingItemComponent>() as GameData.TalkingItemComponent;
+                GameData.TalkingItemComponent talkingItem = talkingItems[i].GetComponent<GameData.TalkingItemComponent>();
                 buffer.Add( talkingItem.ScriptName );
             }
         }
@@ -377,7 +377,7 @@ namespace Game
             IList<EquippableGameData> talkingItems = CustomGameDataLookup.GetAllTalkingItems();
             for( int i = 0; i < talkingItems.Count; ++i )
             {
-                GameData.TalkingItemComponent talkingItem = talkingItems[i].GetComponent<GameData.TalkingItemComponent>() as GameData.TalkingItemComponent;
+                GameData.TalkingItemComponent talkingItem = talkingItems[i].GetComponent<GameData.TalkingItemComponent>();
                 buffer.Add( talkingItem.TalkingItemGuid );
             }
         }
@@ -387,7 +387,7 @@ namespace Game
             IList<EquippableGameData> talkingItems = CustomGameDataLookup.GetAllTalkingItems();
             for( int i = 0; i < talkingItems.Count; ++i )
             {
-                GameData.TalkingItemComponent talkingItem = talkingItems[i].GetComponent<GameData.TalkingItemComponent>() as GameData.TalkingItemComponent;
+                GameData.TalkingItemComponent talkingItem = talkingItems[i].GetComponent<GameData.TalkingItemComponent>();
                 if( talkingItem.ScriptName == name )
                     return talkingItem;
             }
@@ -400,7 +400,7 @@ namespace Game
             IList<EquippableGameData> talkingItems = CustomGameDataLookup.GetAllTalkingItems();
             for( int i = 0; i < talkingItems.Count; ++i )
             {
-                GameData.TalkingItemComponent talkingItem = talkingItems[i].GetComponent<GameData.TalkingItemComponent>() as GameData.TalkingItemComponent;
+                GameData.TalkingItemComponent talkingItem = talkingItems[i].GetComponent<GameData.TalkingItemComponent>();
                 if( talkingItem.TalkingItemGuid == guid )
                     return talkingItem.ScriptName;
             }

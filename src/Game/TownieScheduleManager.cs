@@ -358,7 +358,7 @@ namespace Game
                 {
                     int currentTime = WorldTime.Instance.CurrentTime.TotalSeconds;
                     GameTimeInterval timeSinceLastLoad = new GameTimeInterval(currentTime - unloadTime);
-                    hoursPassed = (float)timeSinceLastLoad.TotalSeconds / 3600.0f;
+                    hoursPassed = timeSinceLastLoad.TotalSeconds / 3600.0f;
                 }
             }
 

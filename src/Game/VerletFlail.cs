@@ -87,7 +87,7 @@ namespace Game
           newObj.name = "Chain Link " + i;
           tempChain[i] = newObj.transform;
 
-          GameObject pMeshChain = (GameObject)Instantiate(this.ChainPart);
+          GameObject pMeshChain = Instantiate(this.ChainPart);
           pMeshChain.SetActive(true);
           pMeshChain.transform.position = tempChain[i - 1].position;
           pMeshChain.transform.parent = this.m_chains[cId].m_meshChain[i - 1].transform;
@@ -106,7 +106,7 @@ namespace Game
         newBall.name = "Ball";
         tempChain[this.ChainLength + 1] = newBall.transform;
 
-        GameObject pBall = (GameObject)Instantiate(this.Ball);
+        GameObject pBall = Instantiate(this.Ball);
         pBall.SetActive(true);
         pBall.transform.position = tempChain[this.ChainLength].position;
         pBall.transform.parent = this.m_chains[cId].m_meshChain[this.ChainLength].transform;

@@ -143,7 +143,7 @@ namespace Onyx
                 (byte)((hex >> 16) & 0xFF),
                 (byte)((hex >> 8) & 0xFF),
                 (byte)((hex) & 0xFF),
-                (byte)255);
+                255);
         }
     }
 }

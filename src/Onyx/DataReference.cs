@@ -24,7 +24,7 @@ namespace Onyx
 
 		public void Clear()
 		{
-			Assign((DataObject)null);
+			Assign(null);
 		}
 
 		/// <summary>

@@ -374,7 +374,7 @@ namespace Onyx {
                     for (int y = 0; y < height; ++y) {
                         // Samples with normalized UVs taken at the lower-left of each destination
                         // pixel: with width 50, pixel 10 reads u = 0.2.
-                        Color pixelBilinear = texture.GetPixelBilinear((float) x / (float) width, (float) y / (float) height);
+                        Color pixelBilinear = texture.GetPixelBilinear(x / (float) width, y / (float) height);
                         // Row-major with rows starting at y = 0, the layout SetPixels expects.
                         pixels[x + y * width] = pixelBilinear;
                     }

@@ -380,7 +380,7 @@ namespace Game.AI {
 					if (isAbilityReady == false) {
 						return null;
 					}
-					arrivalDistance = s_self.AIController.GetAttackArrivalDistance(s_actionAbilityInstance.Attack, (AIController)null, false);
+					arrivalDistance = s_self.AIController.GetAttackArrivalDistance(s_actionAbilityInstance.Attack, null, false);
 				} else if (!DataObject.IsNullOrEmpty(actionComponent.Item)) {
 					BaseInventory inventory = null;
 					if (s_self.CharacterStats && s_self.CharacterStats.IsPartyMember) {
@@ -444,7 +444,7 @@ namespace Game.AI {
 					}
 				} else if (actionComponent.ContainsInvalidGuids == false && actionComponent.AbilityID == System.Guid.Empty && actionComponent.ItemID == System.Guid.Empty) {
 					AttackBase attack = s_self.AIController.GetPrimaryAttack();
-					arrivalDistance = s_self.AIController.GetAttackArrivalDistance(attack, (AIController)null, false);
+					arrivalDistance = s_self.AIController.GetAttackArrivalDistance(attack, null, false);
 				} else {
 					return null;
 				}

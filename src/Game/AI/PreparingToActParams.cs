@@ -53,7 +53,7 @@ namespace Game.AI
 			if(ForcedAction != null) {
 				AIBehaviorManager.FreeAction(ForcedAction);
 			}
-			if(CurrentAction != null && (object)CurrentAction != (object)ForcedAction) {
+			if(CurrentAction != null && CurrentAction != ForcedAction) {
 				AIBehaviorManager.FreeAction(CurrentAction);
 			}
 

@@ -63,7 +63,7 @@ namespace Game.GameData
         public override void UpdateReferences(IGameDataProvider gameDataManager)
         {
             CharacterClass = gameDataManager.GetGameDataObject(CharacterClassID) as CharacterClassGameData;
-            if ((DataObject)CharacterClass == null)
+            if (CharacterClass == null)
             {
                 CharacterClass = CharacterClassGameData.Empty;
             }

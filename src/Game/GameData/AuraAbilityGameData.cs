@@ -113,12 +113,12 @@ namespace Game.GameData
         {
             base.GetAdditionalEffects(stringBuilder, instance, owner, stringEffects, mode);
 
-            StatBreakdown breakdown = new StatBreakdown(StringTableType.Gui, (int)GuiStrings.RadiusMeters);
+            StatBreakdown breakdown = new StatBreakdown(StringTableType.Gui, GuiStrings.RadiusMeters);
             breakdown.SetFormatMeters();
             breakdown.Total = GetAdjustedAuraRadius(owner, breakdown);
 
             string formatted = TextUtils.FormatBase(breakdown);
-            stringBuilder.AppendLine(StatBlockUtils.FormatPropertyWC(GuiStringTable.GetText((int)GuiStrings.RadiusMeters), StatBlockUtils.StringKeyColors.Default, formatted));
+            stringBuilder.AppendLine(StatBlockUtils.FormatPropertyWC(GuiStringTable.GetText(GuiStrings.RadiusMeters), StatBlockUtils.StringKeyColors.Default, formatted));
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Game.GameData
         {
             base.GetAdditionalEffects(stringBuilder, instance, owner, stringEffects, mode);
 
-            stringBuilder.AppendLine(StatBlockUtils.FormatPropertyWC(GuiStringTable.GetText((int)GuiStrings.BackStabRange), StatBlockUtils.StringKeyColors.Default, TextUtils.FormatDistance(ValidRange)));
+            stringBuilder.AppendLine(StatBlockUtils.FormatPropertyWC(GuiStringTable.GetText(GuiStrings.BackStabRange), StatBlockUtils.StringKeyColors.Default, TextUtils.FormatDistance(ValidRange)));
         }
     }
 }

@@ -51,12 +51,12 @@ namespace Game.GameData
 			this.CharacterClass = gameDataManager.GetGameDataObject(CharacterClassID) as Game.GameData.CharacterClassGameData;
 			// A GUID that is unknown, or that points at an object of another type, leaves the
 			// as-cast null, so the Empty instance is used in place of null.
-			if ((Onyx.DataObject)this.CharacterClass == (Onyx.DataObject)null)
+			if (CharacterClass == null)
 			{
 				this.CharacterClass = Game.GameData.CharacterClassGameData.Empty;
 			}
 			this.CharacterSubClass = gameDataManager.GetGameDataObject(CharacterSubClassID) as Game.GameData.CharacterSubClassGameData;
-			if ((Onyx.DataObject)this.CharacterSubClass == (Onyx.DataObject)null)
+			if (CharacterSubClass == null)
 			{
 				this.CharacterSubClass = Game.GameData.CharacterSubClassGameData.Empty;
 			}

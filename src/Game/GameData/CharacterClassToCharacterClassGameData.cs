@@ -38,7 +38,7 @@ namespace Game.GameData
 			this.ClassGameData = gameDataManager.GetGameDataObject(ClassGameDataID) as Game.GameData.CharacterClassGameData;
 			// The as-cast yields null both for an unknown GUID and for an object of another type;
 			// either case ends with the Empty instance.
-			if ((Onyx.DataObject)this.ClassGameData == (Onyx.DataObject)null)
+			if (ClassGameData == null)
 			{
 				this.ClassGameData = Game.GameData.CharacterClassGameData.Empty;
 			}

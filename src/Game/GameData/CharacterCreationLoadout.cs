@@ -56,12 +56,12 @@ namespace Game.GameData
 		public override void UpdateReferences(Onyx.IGameDataProvider gameDataManager)
 		{
 			this.Equipment = gameDataManager.GetGameDataObject(EquipmentID) as Game.GameData.EquipmentSetData;
-			if ((Onyx.DataObject)this.Equipment == (Onyx.DataObject)null)
+			if (Equipment == null)
 			{
 				this.Equipment = Game.GameData.EquipmentSetData.Empty;
 			}
 			this.Culture = gameDataManager.GetGameDataObject(CultureID) as Game.GameData.CultureGameData;
-			if ((Onyx.DataObject)this.Culture == (Onyx.DataObject)null)
+			if (Culture == null)
 			{
 				this.Culture = Game.GameData.CultureGameData.Empty;
 			}
@@ -77,7 +77,7 @@ namespace Game.GameData
 					if (this.ClassesIDs[i] != Guid.Empty)
 					{
 						Game.GameData.CharacterClassGameData characterClassGameData = gameDataManager.GetGameDataObject(this.ClassesIDs[i]) as Game.GameData.CharacterClassGameData;
-						if ((Onyx.DataObject)characterClassGameData != (Onyx.DataObject)null)
+						if (characterClassGameData != null)
 						{
 							this.Classes.Add(characterClassGameData);
 						}
@@ -133,7 +133,7 @@ namespace Game.GameData
 			// Returns false at once when Culture differs, as an Onyx.DataObject, from
 			// UICharacterCreationEnumSetter.s_PendingCulture, or when either one is null or empty
 			// by Onyx.DataObject.IsNullOrEmpty.
-			if ((Onyx.DataObject)this.Culture != (Onyx.DataObject)Game.UI.UICharacterCreationEnumSetter.s_PendingCulture || Onyx.DataObject.IsNullOrEmpty(Game.UI.UICharacterCreationEnumSetter.s_PendingCulture) || Onyx.DataObject.IsNullOrEmpty(this.Culture))
+			if (Culture != UI.UICharacterCreationEnumSetter.s_PendingCulture || Onyx.DataObject.IsNullOrEmpty(Game.UI.UICharacterCreationEnumSetter.s_PendingCulture) || Onyx.DataObject.IsNullOrEmpty(this.Culture))
 			{
 				return false;
 			}

@@ -17,10 +17,10 @@ namespace Game.GameData
     public override void UpdateReferences(IGameDataProvider gameDataManager)
     {
       this.CharacterClass = gameDataManager.GetGameDataObject(this.CharacterClassID) as CharacterClassGameData;
-      if ((DataObject) this.CharacterClass == (DataObject) null)
+      if (CharacterClass == null)
         this.CharacterClass = CharacterClassGameData.Empty;
       this.Table = gameDataManager.GetGameDataObject(this.TableID) as ClassProgressionTableGameData;
-      if ((DataObject) this.Table == (DataObject) null)
+      if (Table == null)
         this.Table = ClassProgressionTableGameData.Empty;
     }
 

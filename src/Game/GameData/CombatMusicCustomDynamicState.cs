@@ -28,22 +28,22 @@ namespace Game.GameData
           else if (propertyName.Equals("RTPCValueSet"))
           {
             this.RTPCValueSet = new RTPCValueSet();
-            GameDataStructure.Parse(jsonReader, (GameDataStructure) this.RTPCValueSet);
+            GameDataStructure.Parse(jsonReader, RTPCValueSet);
           }
           else if (propertyName.Equals("FromTransition"))
           {
             this.FromTransition = new DynamicMusicTransition();
-            GameDataStructure.Parse(jsonReader, (GameDataStructure) this.FromTransition);
+            GameDataStructure.Parse(jsonReader, FromTransition);
           }
           else if (propertyName.Equals("ToTransition"))
           {
             this.ToTransition = new DynamicMusicTransition();
-            GameDataStructure.Parse(jsonReader, (GameDataStructure) this.ToTransition);
+            GameDataStructure.Parse(jsonReader, ToTransition);
           }
           else if (propertyName.Equals("FromTransitionsCustom"))
           {
             this.FromTransitionsCustom = new CustomMusicTransitions();
-            GameDataStructure.Parse(jsonReader, (GameDataStructure) this.FromTransitionsCustom);
+            GameDataStructure.Parse(jsonReader, FromTransitionsCustom);
           }
         }
         else if (jsonReader.TokenType == JsonToken.EndObject)

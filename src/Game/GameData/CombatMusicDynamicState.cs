@@ -16,7 +16,7 @@ namespace Game.GameData
           if ((jsonReader.Value as string).Equals("RTPCValueSet"))
           {
             this.RTPCValueSet = new RTPCValueSet();
-            GameDataStructure.Parse(jsonReader, (GameDataStructure) this.RTPCValueSet);
+            GameDataStructure.Parse(jsonReader, RTPCValueSet);
           }
         }
         else if (jsonReader.TokenType == JsonToken.EndObject)

@@ -18,7 +18,7 @@ namespace Game.GameData
     public override void UpdateReferences(IGameDataProvider gameDataManager)
     {
       this.DynamicTrack = gameDataManager.GetGameDataObject(this.DynamicTrackID) as DynamicCombatMusicGameData;
-      if ((DataObject) this.DynamicTrack != (DataObject) null)
+      if (DynamicTrack != null)
         return;
       this.DynamicTrack = DynamicCombatMusicGameData.Empty;
     }

@@ -389,7 +389,7 @@ namespace Game.GameData
 					}
 					else if(label.Equals("LevelDifficultyIconNeutralSpriteName"))
 					{
-						this.LevelDifficultyIconNeutralSpriteName = (string)jsonReader.ReadAsString();
+						this.LevelDifficultyIconNeutralSpriteName = jsonReader.ReadAsString();
 					}
 					else if(label.Equals("LevelDifficultyIconSettings"))
 					{

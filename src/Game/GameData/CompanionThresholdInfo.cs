@@ -15,7 +15,7 @@ namespace Game.GameData
     public override void UpdateReferences(IGameDataProvider gameDataManager)
     {
       this.Companion = gameDataManager.GetGameDataObject(this.CompanionID) as CompanionGameData;
-      if ((DataObject) this.Companion == (DataObject) null)
+      if (Companion == null)
         this.Companion = CompanionGameData.Empty;
       if (this.RelationshipThresholds == null)
         this.RelationshipThresholds = new ThresholdInfo[0];

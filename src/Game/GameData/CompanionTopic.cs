@@ -22,10 +22,10 @@ namespace Game.GameData
     public override void UpdateReferences(IGameDataProvider gameDataManager)
     {
       this.Topic = gameDataManager.GetGameDataObject(this.TopicID) as TopicGameData;
-      if ((DataObject) this.Topic == (DataObject) null)
+      if (Topic == null)
         this.Topic = TopicGameData.Empty;
       this.Weight = gameDataManager.GetGameDataObject(this.WeightID) as TopicWeightGameData;
-      if ((DataObject) this.Weight == (DataObject) null)
+      if (Weight == null)
         this.Weight = TopicWeightGameData.Empty;
     }
 
@@ -64,8 +64,8 @@ namespace Game.GameData
       }
       catch (Onyx.ScriptException ex)
       {
-        UIDebug.LogOnScreenWarning("Failed to execute conditionals on '" + owner.DebugName + "' Topics. See the following exception.", (UnityEngine.Object) null, UIDebug.Department.Design, 10f);
-        UIDebug.LogOnScreenException(ex.InnerException, (UnityEngine.Object) null, UIDebug.Department.Design, 10f);
+        UIDebug.LogOnScreenWarning("Failed to execute conditionals on '" + owner.DebugName + "' Topics. See the following exception.", null, UIDebug.Department.Design, 10f);
+        UIDebug.LogOnScreenException(ex.InnerException, null, UIDebug.Department.Design, 10f);
       }
       return true;
     }

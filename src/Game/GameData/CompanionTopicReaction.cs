@@ -17,7 +17,7 @@ namespace Game.GameData
     public override void UpdateReferences(IGameDataProvider gameDataManager)
     {
       this.ChangeStrength = gameDataManager.GetGameDataObject(this.ChangeStrengthID) as ChangeStrengthGameData;
-      if ((DataObject) this.ChangeStrength != (DataObject) null)
+      if (ChangeStrength != null)
         return;
       this.ChangeStrength = ChangeStrengthGameData.Empty;
     }

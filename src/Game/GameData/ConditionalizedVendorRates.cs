@@ -16,7 +16,7 @@ namespace Game.GameData
     public override void UpdateReferences(IGameDataProvider gameDataManager)
     {
       this.Rates = gameDataManager.GetGameDataObject(this.RatesID) as VendorRatesGameData;
-      if ((DataObject) this.Rates != (DataObject) null)
+      if (Rates != null)
         return;
       this.Rates = VendorRatesGameData.Empty;
     }

@@ -25,16 +25,16 @@ namespace Game.GameData
     public override void UpdateReferences(IGameDataProvider gameDataManager)
     {
       this.Ability = gameDataManager.GetGameDataObject(this.AbilityID) as GenericAbilityGameData;
-      if ((DataObject) this.Ability == (DataObject) null)
+      if (Ability == null)
         this.Ability = GenericAbilityGameData.Empty;
       this.AbilityPackage = gameDataManager.GetGameDataObject(this.AbilityPackageID) as CustomAIAbilityPackageGameData;
-      if ((DataObject) this.AbilityPackage == (DataObject) null)
+      if (AbilityPackage == null)
         this.AbilityPackage = CustomAIAbilityPackageGameData.Empty;
       this.TargetingFilter = gameDataManager.GetGameDataObject(this.TargetingFilterID) as CustomAITargetingFilterGameData;
-      if ((DataObject) this.TargetingFilter == (DataObject) null)
+      if (TargetingFilter == null)
         this.TargetingFilter = CustomAITargetingFilterGameData.Empty;
       this.TargetingPreference = gameDataManager.GetGameDataObject(this.TargetingPreferenceID) as AITargetingPreferenceGameData;
-      if ((DataObject) this.TargetingPreference != (DataObject) null)
+      if (TargetingPreference != null)
         return;
       this.TargetingPreference = AITargetingPreferenceGameData.Empty;
     }

@@ -32,7 +32,7 @@ namespace Game.GameData
 			StatusEffectManager manager = ComponentUtils.GetComponent<StatusEffectManager>( owner );
 			if ( manager )
 				return GetMinimum( owner, manager.Context, attack, breakdown );
-			return GetMinimum( owner, (StatusEffectContext)null, attack, breakdown );
+			return GetMinimum( owner, null, attack, breakdown );
 		}
 
 		public float GetMinimum( CharacterStats owner, GameDataOrInstance<AttackBase, AttackBaseGameData> attack, StatBreakdown breakdown = null )
@@ -88,7 +88,7 @@ namespace Game.GameData
 			StatusEffectManager manager = ComponentUtils.GetComponent<StatusEffectManager>( owner );
 			if ( manager )
 				return GetMaximum( owner, manager.Context, attack, breakdown );
-			return GetMaximum( owner, (StatusEffectContext)null, attack, breakdown );
+			return GetMaximum( owner, null, attack, breakdown );
 		}
 
 		public float GetMaximum( UnityEngine.GameObject owner, StatusEffectContext context, GameDataOrInstance<AttackBase, AttackBaseGameData> attack, StatBreakdown breakdown = null )

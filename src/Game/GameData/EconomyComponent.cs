@@ -75,7 +75,7 @@ namespace Game.GameData
                     string val = jsonReader.Value as string;
                     if (val.Equals("MaxAdventurers"))
                     {
-                        MaxAdventurers = (int)(jsonReader.ReadAsInt32().Value);
+                        MaxAdventurers = jsonReader.ReadAsInt32().Value;
                     }
                     else if(val.Equals("DefaultRatesID"))
                     {
@@ -83,15 +83,15 @@ namespace Game.GameData
                     }
                     else if(val.Equals("ItemModCostMultiplier"))
                     {
-                        ItemModCostMultiplier = (int)jsonReader.ReadAsInt32().Value;
+                        ItemModCostMultiplier = jsonReader.ReadAsInt32().Value;
                     }
                     else if(val.Equals("AdventurerCostMultiplier"))
                     {
-                        AdventurerCostMultiplier = (int)jsonReader.ReadAsInt32().Value;
+                        AdventurerCostMultiplier = jsonReader.ReadAsInt32().Value;
                     }
                     else if(val.Equals("RespecCostMultiplier"))
                     {
-                        RespecCostMultiplier = (int)jsonReader.ReadAsInt32().Value;
+                        RespecCostMultiplier = jsonReader.ReadAsInt32().Value;
                     }
                     else if(val.Equals("TwoHandedCostMultiplier"))
                     {
@@ -103,11 +103,11 @@ namespace Game.GameData
                     }
                     else if(val.Equals("PetMeldingNoBonusCost"))
                     {
-                        PetMeldingNoBonusCost = (int)jsonReader.ReadAsInt32().Value;
+                        PetMeldingNoBonusCost = jsonReader.ReadAsInt32().Value;
                     }
                     else if(val.Equals("PetMeldingWithBonusCost"))
                     {
-                        PetMeldingWithBonusCost = (int)jsonReader.ReadAsInt32().Value;
+                        PetMeldingWithBonusCost = jsonReader.ReadAsInt32().Value;
                     }
                 }
                 else if (jsonReader.TokenType == JsonToken.EndObject)

@@ -385,7 +385,7 @@ namespace Game.GameData
 
         protected override GameDataObject GetGameDataObject()
         {
-            return this.Data as GameDataObject;
+            return Data;
         }
 
         private GodChallengeGameData m_data;

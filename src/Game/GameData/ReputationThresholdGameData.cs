@@ -67,7 +67,7 @@ namespace Game.GameData
 
         override protected Onyx.GameDataObject GetGameDataObject()
         {
-            return (Onyx.GameDataObject)Data;
+            return Data;
         }
 
         public override void AssignReference()

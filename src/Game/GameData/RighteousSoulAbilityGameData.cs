@@ -90,7 +90,7 @@ namespace Game.GameData
 
         override protected Onyx.GameDataObject GetGameDataObject()
         {
-            return (Onyx.GameDataObject)Data;
+            return Data;
         }
 
 		public static implicit operator RighteousSoulAbilityGameData(RighteousSoulAbilityGameDataReference reference)

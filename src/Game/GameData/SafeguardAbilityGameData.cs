@@ -68,7 +68,7 @@ namespace Game.GameData
 
         override protected Onyx.GameDataObject GetGameDataObject()
         {
-            return (Onyx.GameDataObject)Data;
+            return Data;
         }
 
 		public static implicit operator SafeguardAbilityGameData(SafeguardAbilityGameDataReference reference)

@@ -66,7 +66,7 @@ namespace Game.GameData
 
         override protected Onyx.GameDataObject GetGameDataObject()
         {
-            return (Onyx.GameDataObject)Data;
+            return Data;
         }
 
         public override void AssignReference()

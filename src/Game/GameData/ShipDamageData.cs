@@ -129,7 +129,7 @@ namespace Game.GameData
 
 		public float GetAverageDamage()
 		{
-			return (float)(DamageMax + DamageMin) / 2f;
+			return (DamageMax + DamageMin) / 2f;
 		}
 
 		public string GetShipDamageTypesString()
@@ -165,15 +165,15 @@ namespace Game.GameData
 
 		public string GetShipRangeString(float multiplier)
 		{
-			int arg = Mathf.RoundToInt((float)DamageMin * multiplier);
-			int arg2 = Mathf.RoundToInt((float)DamageMax * multiplier);
+			int arg = Mathf.RoundToInt(DamageMin * multiplier);
+			int arg2 = Mathf.RoundToInt(DamageMax * multiplier);
 			return GuiStringTable.Format(445, arg, arg2);
 		}
 
 		public string GetCrewRangeString(float multiplier)
 		{
-			int arg = Mathf.RoundToInt((float)CrewDamageMin * multiplier);
-			int arg2 = Mathf.RoundToInt((float)CrewDamageMax * multiplier);
+			int arg = Mathf.RoundToInt(CrewDamageMin * multiplier);
+			int arg2 = Mathf.RoundToInt(CrewDamageMax * multiplier);
 			return GuiStringTable.Format(445, arg, arg2);
 		}
 	}

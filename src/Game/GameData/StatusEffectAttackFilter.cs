@@ -197,7 +197,7 @@ namespace Game.GameData
         public static string GetKeywordListString(IList<KeywordGameData> keywords, LogicalOperator op)
         {
             string resultStr = string.Empty;
-            int formatStringID = (op == LogicalOperator.And) ? (int)GuiDisplayString.STATUS_EFFECT_ATTACK_FILTER_2 : (int)GuiDisplayString.STATUS_EFFECT_ATTACK_FILTER_1;
+            int formatStringID = (op == LogicalOperator.And) ? GuiDisplayString.STATUS_EFFECT_ATTACK_FILTER_2 : GuiDisplayString.STATUS_EFFECT_ATTACK_FILTER_1;
             foreach (KeywordGameData keyword in keywords)
             {
                 if (keyword.HasName())

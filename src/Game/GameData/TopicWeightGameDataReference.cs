@@ -49,7 +49,7 @@ namespace Game.GameData
       {
          get
          {
-            if ((Onyx.DataObject)m_data != (Onyx.DataObject)null)
+            if (m_data != null)
                return m_data.TopicWeightComponent;
 
 

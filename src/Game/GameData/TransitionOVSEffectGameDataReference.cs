@@ -54,7 +54,7 @@ namespace Game.GameData
       {
          get
          {
-            if ((Onyx.DataObject)m_data != (Onyx.DataObject)null)
+            if (m_data != null)
                return m_data.StatusEffectComponent;
 
 
@@ -67,7 +67,7 @@ namespace Game.GameData
       {
          get
          {
-            if ((Onyx.DataObject)m_data != (Onyx.DataObject)null)
+            if (m_data != null)
                return m_data.TransitionOVSEffectComponent;
 
 

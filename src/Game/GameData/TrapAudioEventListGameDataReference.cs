@@ -49,7 +49,7 @@ namespace Game.GameData
       {
          get
          {
-            if ((Onyx.DataObject)m_data != (Onyx.DataObject)null)
+            if (m_data != null)
                return m_data.TrapAudioEventListComponent;
 
 
@@ -62,7 +62,7 @@ namespace Game.GameData
       {
          get
          {
-            if ((Onyx.DataObject)m_data != (Onyx.DataObject)null)
+            if (m_data != null)
                return m_data.UsableAudioEventListComponent;
 
 
@@ -75,7 +75,7 @@ namespace Game.GameData
       {
          get
          {
-            if ((Onyx.DataObject)m_data != (Onyx.DataObject)null)
+            if (m_data != null)
                return m_data.AudioEventListComponent;
 
 

@@ -153,7 +153,7 @@ namespace Game.GameData
             {
                 StatusEffectTextUtility.ListToStringEffects(new StatusEffectListFormatProvider(mode, instance ?? this as IStatusEffectOriginLite),
                                                             StatusEffects,
-                                                            this as IStatusEffectContextDataSource,
+                                                            this,
                                                             GetAbilityTarget(),
                                                             string.Empty,
                                                             TargetType.Self,
@@ -161,7 +161,7 @@ namespace Game.GameData
                 
                 StatusEffectTextUtility.ListToStringEffects(new StatusEffectListFormatProvider(mode, instance ?? this as IStatusEffectOriginLite),
                                                             AttackStatusEffects,
-                                                            this as IStatusEffectContextDataSource,
+                                                            this,
                                                             StatBlockUtils.GENERAL_TARGET,
                                                             string.Empty,
                                                             TargetType.All,

@@ -98,47 +98,47 @@ namespace Game.GameData
                     string propertyName = jsonReader.Value as string;
                     if (propertyName.Equals("RainSoundEvent"))
                     {
-                        RainSoundEvent = (String)jsonReader.ReadAsString();
+                        RainSoundEvent = jsonReader.ReadAsString();
                     }
                     else if (propertyName.Equals("HailSoundEvent"))
                     {
-                        HailSoundEvent = (String)jsonReader.ReadAsString();
+                        HailSoundEvent = jsonReader.ReadAsString();
                     }
                     else if (propertyName.Equals("SnowSoundEvent"))
                     {
-                        SnowSoundEvent = (String)jsonReader.ReadAsString();
+                        SnowSoundEvent = jsonReader.ReadAsString();
                     }
                     else if (propertyName.Equals("DepthFogSoundEvent"))
                     {
-                        DepthFogSoundEvent = (String)jsonReader.ReadAsString();
+                        DepthFogSoundEvent = jsonReader.ReadAsString();
                     }
                     else if (propertyName.Equals("VolumeFogSoundEvent"))
                     {
-                        VolumeFogSoundEvent = (String)jsonReader.ReadAsString();
+                        VolumeFogSoundEvent = jsonReader.ReadAsString();
                     }
                     else if (propertyName.Equals("DustSoundEvent"))
                     {
-                        DustSoundEvent = (String)jsonReader.ReadAsString();
+                        DustSoundEvent = jsonReader.ReadAsString();
                     }
                     else if (propertyName.Equals("AshSoundEvent"))
                     {
-                        AshSoundEvent = (String)jsonReader.ReadAsString();
+                        AshSoundEvent = jsonReader.ReadAsString();
                     }
                     else if (propertyName.Equals("WindSoundEvent"))
                     {
-                        WindSoundEvent = (String)jsonReader.ReadAsString();
+                        WindSoundEvent = jsonReader.ReadAsString();
                     }
                     else if (propertyName.Equals("LightningStrikeSoundEvent"))
                     {
-                        LightningStrikeSoundEvent = (String)jsonReader.ReadAsString();
+                        LightningStrikeSoundEvent = jsonReader.ReadAsString();
                     }
                     else if (propertyName.Equals("PrimaryLightningFlashSoundEvent"))
                     {
-                        PrimaryLightningFlashSoundEvent = (String)jsonReader.ReadAsString();
+                        PrimaryLightningFlashSoundEvent = jsonReader.ReadAsString();
                     }
                     else if (propertyName.Equals("SecondaryLightningFlashSoundEvent"))
                     {
-                        SecondaryLightningFlashSoundEvent = (String)jsonReader.ReadAsString();
+                        SecondaryLightningFlashSoundEvent = jsonReader.ReadAsString();
                     }
                 }
                 else if (jsonReader.TokenType == JsonToken.EndObject)

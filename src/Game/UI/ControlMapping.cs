@@ -18,7 +18,7 @@ namespace Game.UI
 		public IList<KeyControl> GetKeys(MappedControl control)
 		{
 			List<KeyControl> keys;
-			return m_keys.TryGetValue(control, out keys) ? keys : (IList<KeyControl>)new KeyControl[0];
+			return m_keys.TryGetValue(control, out keys) ? keys : new KeyControl[0];
 		}
 
 		public void Bind(MappedControl control, KeyControl key)

@@ -107,10 +107,10 @@ namespace Game.UI
 		{
 			// With endWhiteIndex 5, square 2 gets u from 0.4 to 0.6, and squares past the valid
 			// range get u above 1.
-			uv2.Add(new Vector2((float)subMeshIndex / (float)endWhiteIndex, 0f));
-			uv2.Add(new Vector2((float)subMeshIndex / (float)endWhiteIndex, 1f));
-			uv2.Add(new Vector2(((float)subMeshIndex + 1f) / (float)endWhiteIndex, 0f));
-			uv2.Add(new Vector2(((float)subMeshIndex + 1f) / (float)endWhiteIndex, 1f));
+			uv2.Add(new Vector2(subMeshIndex / (float)endWhiteIndex, 0f));
+			uv2.Add(new Vector2(subMeshIndex / (float)endWhiteIndex, 1f));
+			uv2.Add(new Vector2((subMeshIndex + 1f) / endWhiteIndex, 0f));
+			uv2.Add(new Vector2((subMeshIndex + 1f) / endWhiteIndex, 1f));
 		}
 
 		private void CreateSquare(Vector3 center, Vector3 forward, ref int index, Color color)

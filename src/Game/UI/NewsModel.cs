@@ -74,7 +74,7 @@ namespace Game.UI
 		{
 			DateTime date;
 			string text = (string)element.Element(name);
-			return !string.IsNullOrEmpty(text) && DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out date) ? date : (DateTime?)null;
+			return !string.IsNullOrEmpty(text) && DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out date) ? date : null;
 		}
 
 		/// Higher priority first, then newer (higher ID) first.

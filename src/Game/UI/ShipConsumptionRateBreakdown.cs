@@ -31,7 +31,7 @@ namespace Game.UI
 
 		public string GetTooltipContent(GameObject owner, bool advancedMode)
 		{
-			var breakdown = new StatBreakdown((IDisplayName)BaseContent);
+			var breakdown = new StatBreakdown(BaseContent);
 			int dailyUsage = -SingletonBehavior<ShipManager>.Instance.GetActivePlayerShip().GetDailyUsage(m_supplyType, breakdown);
 
 			string totalMaintenance = breakdown.GetString("\n", false);

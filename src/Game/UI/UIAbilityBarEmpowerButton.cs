@@ -61,20 +61,20 @@ namespace Game.UI
 
     private bool CanEmpower()
     {
-      GameObject gameObject = ComponentUtils.GetGameObject((Component) this.ParentSelector.SelectedObject);
+      GameObject gameObject = ComponentUtils.GetGameObject(ParentSelector.SelectedObject);
       GameObject summoner = SummonedCharacter.FindAnimalCompanionSummoner(gameObject);
       CharacterStats component = ComponentUtils.GetComponent<CharacterStats>(summoner);
-      if (component && component.CanEmpower || !component && this.ParentSelector.SelectedObject != (OnyxBehavior) null && this.ParentSelector.SelectedObject.CanEmpower)
+      if (component && component.CanEmpower || !component && this.ParentSelector.SelectedObject != null && this.ParentSelector.SelectedObject.CanEmpower)
         return true;
       return false;
     }
 
 		private OnyxInt GetEmpowerPoints()
 		{
-			CharacterStats characterStats = (CharacterStats)null;
-			if (this.ParentSelector.SelectedObject != (OnyxBehavior)null)
+			CharacterStats characterStats = null;
+			if (this.ParentSelector.SelectedObject != null)
 				characterStats = ComponentUtils.GetComponent<CharacterStats>(SummonedCharacter.FindSummoner(this.ParentSelector.SelectedObject.gameObject));
-			if (characterStats != (OnyxBehavior)null)
+			if (characterStats != null)
 				return characterStats.EmpowerPoints;
 			return this.ParentSelector.SelectedObject.EmpowerPoints;
 		}

@@ -100,7 +100,7 @@ namespace Game.UI
 		private void UpdateQuantityLabel()
 		{
 			OnyxInt onyxInt;
-			if (this.ParentSelector.SelectedObject == (OnyxBehavior)null)
+			if (this.ParentSelector.SelectedObject == null)
 			{
 				onyxInt = (OnyxInt)0;
 			}

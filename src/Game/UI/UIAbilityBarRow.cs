@@ -98,7 +98,7 @@ namespace Game.UI
 			else
 			{
 				Vector3 pos = this.transform.parent.InverseTransformPoint(alignTransform.position);
-				float width = ((float)Screen.width / (float)Screen.height) * InGameUIManager.Root.activeHeight;
+				float width = (Screen.width / (float)Screen.height) * InGameUIManager.Root.activeHeight;
 				if (MatchScale != null)
 				{
 					width /= MatchScale.GetScaleX();
@@ -409,7 +409,7 @@ namespace Game.UI
 					Predicate<GenericAbility> isClassPoolAbility = UIAbilityBarButtonSet.GetIsClassPoolAbilityPredicate(characterClass, i);
 					if (animalCompanionAbilities != null && animalCompanionAbilities.HasAbility(isClassPoolAbility))
 					{
-						animalCompanionClassSet.AddAbilityButtons(isClassPoolAbility, (Func<GenericAbility, int>)null, false, animalCompanionStats, null, AbilityBarButtonType.CastAbility);
+						animalCompanionClassSet.AddAbilityButtons(isClassPoolAbility, null, false, animalCompanionStats, null, AbilityBarButtonType.CastAbility);
 						if (!firstPass)
 						{
 							firstPass = true;

@@ -48,7 +48,7 @@ namespace Game.UI
 
 		protected override void OnyxDestroy()
 		{
-			var btn = GetComponent<UIMultiSpriteImageButton>() as UIMultiSpriteImageButton;
+			var btn = GetComponent<UIMultiSpriteImageButton>();
 			if( btn ) // when the window is closing, multiple destroys are calls to this
 			{
 				btn.onClick -= OnButtonClicked;

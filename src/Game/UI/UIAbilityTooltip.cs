@@ -45,7 +45,7 @@ namespace Game.UI
 
 		public void Show(IUIWidget element, IEnumerable<IAbilityTooltipContent> data, IUIWidgetPivot pivot, float iconSize)
 		{
-			Show(element, data, pivot, (GameObject)null);
+			Show(element, data, pivot, null);
 			if (Icon)
 				Icon.transform.localScale = new Vector3(iconSize, iconSize, 1f);
 		}

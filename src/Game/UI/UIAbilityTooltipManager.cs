@@ -66,7 +66,7 @@ namespace Game.UI
 
         public Game.UI.UIAbilityTooltip Show(int index, IUIWidget element, params IAbilityTooltipContent[] data)
         {
-            return this.Show(index, element, (GameObject)null, IUIWidgetPivot.BottomLeft, data);
+            return this.Show(index, element, null, IUIWidgetPivot.BottomLeft, data);
         }
 
         public Game.UI.UIAbilityTooltip Show(int index, IUIWidget element, GameObject owner, params IAbilityTooltipContent[] data)
@@ -84,7 +84,7 @@ namespace Game.UI
         public Game.UI.UIAbilityTooltip Show(int index, IUIWidget element, int iconSize, params IAbilityTooltipContent[] data)
         {
             UIAbilityTooltip tooltip = this.ActivateClone(index).GetComponent<UIAbilityTooltip>();
-            tooltip.Show(element, data, IUIWidgetPivot.BottomLeft, (float)iconSize);
+            tooltip.Show(element, data, IUIWidgetPivot.BottomLeft, iconSize);
             return tooltip;
         }
 

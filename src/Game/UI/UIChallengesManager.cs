@@ -106,7 +106,7 @@ namespace Game.UI
             // Reset on every show, so an earlier accept does not stop a later cancel from
             // discarding the selections.
             m_changesApplied = false;
-            UIMainMenuManager menu = UIMainMenuManager.Instance as UIMainMenuManager;
+            UIMainMenuManager menu = UIMainMenuManager.Instance;
             if (menu)
             {
                 menu.MenuActive = false;
@@ -134,7 +134,7 @@ namespace Game.UI
                 GameState.Option.Expert = false;
                 GameState.Option.EnabledGodChallenges.Clear();
 
-                UIMainMenuManager menu = UIMainMenuManager.Instance as UIMainMenuManager;
+                UIMainMenuManager menu = UIMainMenuManager.Instance;
                 if (menu)
                 {
                     menu.MenuActive = true;

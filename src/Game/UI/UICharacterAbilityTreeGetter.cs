@@ -161,7 +161,7 @@ namespace Game.UI
 					UITreeNode uITreeNode = m_tree.AddNode(value, unlockableAbility.Prerequisites.PowerLevelRequirement.MinimumPowerLevel);
 					dictionary[unlockableAbility.AddAbility] = uITreeNode;
 					UITreeNode component = uITreeNode;
-					UICharacterCreationAbilityTreeNode component2 = ((Component)component).GetComponent<UICharacterCreationAbilityTreeNode>();
+					UICharacterCreationAbilityTreeNode component2 = component.GetComponent<UICharacterCreationAbilityTreeNode>();
 					component2.ResetAbilityData();
 					component2.SelectedObject = unlockableAbility;
 					component2.enabled = UISingletonHudWindow<UIAbilitySelectionManager>.Instance.IsAbilityValid(unlockableAbility);
@@ -169,7 +169,7 @@ namespace Game.UI
 			}
 			foreach (UnlockableAbility item in list)
 			{
-				Debug.LogWarning((object)("Progression Table '" + classProgressionTable.DebugName + "' unlockable requires an ability '" + item.Prerequisites.RequiresAbility.DebugName + "' but that ability is not granted by this table"));
+				Debug.LogWarning("Progression Table '" + classProgressionTable.DebugName + "' unlockable requires an ability '" + item.Prerequisites.RequiresAbility.DebugName + "' but that ability is not granted by this table");
 			}
 			m_tree.Reposition();
 			foreach (GameObject activeChild in m_tree.ActiveChildren)
@@ -178,7 +178,7 @@ namespace Game.UI
 				foreach (GameObject activeChild2 in component3.Lines.ActiveChildren)
 				{
 					UITreeLine component4 = activeChild2.GetComponent<UITreeLine>();
-					UICharacterCreationAbilityTreeNode component5 = ((Component)component4.Child).GetComponent<UICharacterCreationAbilityTreeNode>();
+					UICharacterCreationAbilityTreeNode component5 = component4.Child.GetComponent<UICharacterCreationAbilityTreeNode>();
 					if ((bool)component5 && component5.AlreadyHasAbility)
 					{
 						component4.ActiveLine.SetActive(true);

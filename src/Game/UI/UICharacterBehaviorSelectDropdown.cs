@@ -79,7 +79,7 @@ namespace Game.UI
 						UICharacterBehaviorSelectDropdownData uICharacterBehaviorSelectDropdownData = (UICharacterBehaviorSelectDropdownData)m_Dropdown.Options[i];
 						// This is a reference comparison: an option matches only when it wraps the
 						// same behavior object that the manager returns for the stored tree ID.
-						if ((object)uICharacterBehaviorSelectDropdownData.Setting == (object)behavior)
+						if (uICharacterBehaviorSelectDropdownData.Setting == behavior)
 						{
 							m_selectedData = uICharacterBehaviorSelectDropdownData;
 							break;

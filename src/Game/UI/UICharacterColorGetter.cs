@@ -41,7 +41,7 @@ namespace Game.UI
 					UISingletonHudWindow<UICharacterColorPickerManager>.Instance.OnColorChanged.Subscribe(OnColorChanged);
 					UISingletonHudWindow<UICharacterColorPickerManager>.Instance.ShowWindow(ParentCreationSelector.SelectedObject);
 				}
-				else if (ParentInstanceSelector != null && (OnyxBehavior)ParentInstanceSelector.SelectedObject != (OnyxBehavior)null)
+				else if (ParentInstanceSelector != null && ParentInstanceSelector.SelectedObject != null)
 				{
 					UISingletonHudWindow<UICharacterColorPickerManager>.Instance.OnWindowHidden += OnPickerHide;
 					UISingletonHudWindow<UICharacterColorPickerManager>.Instance.OnColorChanged.Subscribe(OnColorChanged);
@@ -67,7 +67,7 @@ namespace Game.UI
 			else if (ParentInstanceSelector != null)
 			{
 				NPCAppearance component = ComponentUtils.GetComponent<NPCAppearance>(ParentInstanceSelector.SelectedObject);
-				if ((OnyxBehavior)component != (OnyxBehavior)null)
+				if (component != null)
 				{
 					component.SetColor(picker, color);
 					// ApplyTints is an iterator, and this loop steps it to the end, which runs all
@@ -102,10 +102,10 @@ namespace Game.UI
 		protected override void ReloadCharacter()
 		{
 			base.ReloadCharacter();
-			if (ParentInstanceSelector != null && (OnyxBehavior)ParentInstanceSelector.SelectedObject != (OnyxBehavior)null)
+			if (ParentInstanceSelector != null && ParentInstanceSelector.SelectedObject != null)
 			{
 				NPCAppearance component = ParentInstanceSelector.SelectedObject.GetComponent<NPCAppearance>();
-				Color color = ((!((OnyxBehavior)component != (OnyxBehavior)null)) ? Color.white : component.GetColor(PickerType));
+				Color color = ((!(component != null)) ? Color.white : component.GetColor(PickerType));
 				Color color2 = m_widget.color;
 				color.a = color2.a;
 				m_widget.color = color;

@@ -374,7 +374,7 @@ namespace Game.UI
                         stats.ClearAllAbilities(m_isRespec);
 
                     CharacterStatsMutable mutableStats = stats as CharacterStatsMutable;
-                    if (mutableStats != (CharacterStatsMutable)null)
+                    if (mutableStats != null)
                     {
                         mutableStats.ResetAllSkills();
                     }
@@ -945,7 +945,7 @@ namespace Game.UI
 
             if (CreationType == CharacterCreationType.NewPlayer)
             {
-                StringTableManager.PlayerGender = (Gender)stats.Gender;
+                StringTableManager.PlayerGender = stats.Gender;
             }
 
             UICharacterCustomizeManager.ClearPortraitCache();
@@ -1099,7 +1099,7 @@ namespace Game.UI
             var stats = TargetCharacter.GetComponent<CharacterStats>();
             sender.OnDialogEnd -= this.OnSpellPerEncounterLevelUpDialogConfirmed;
 
-            if ((CharacterStats)null == stats)
+            if (null == stats)
             {
                 return;
             }
@@ -1132,7 +1132,7 @@ namespace Game.UI
             if (CreationType == CharacterCreationType.LevelUp)
             {
                 var stats = TargetCharacter.GetComponent<CharacterStats>();
-                if ((CharacterStats)null == stats)
+                if (null == stats)
                 {
                     return;
                 }

@@ -58,7 +58,7 @@ namespace Game.UI
                 {
                     // For example, with thresholds of 1000 and 3000 and 1500 experience, the value
                     // is (1500-1000)/(3000-1000) = 0.25.
-                    m_slider.sliderValue = ((float)(ParentSelector.SelectedObject.Experience - currentLevelExp)) / (float)(levelUpExp - currentLevelExp);
+                    m_slider.sliderValue = (ParentSelector.SelectedObject.Experience - currentLevelExp) / (float)(levelUpExp - currentLevelExp);
                 }
             }
             else

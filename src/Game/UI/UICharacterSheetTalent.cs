@@ -12,7 +12,7 @@ namespace Game.UI
 
         private void OnClick()
         {
-            UIItemInspectManager.Examine((IInspectable) this.m_Talent, this.m_Owner, false);
+            UIItemInspectManager.Examine(m_Talent, this.m_Owner, false);
         }
 
         public void SetTalent(GenericTalentGameData talent, GameObject owner)

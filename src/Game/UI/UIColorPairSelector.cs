@@ -14,7 +14,7 @@ namespace Game.UI
 		/// A random colour of the subrace's list for the kind; white when the list is empty.
 		public static Color GetRandomColor(CharacterColorType type, SubraceGameData subrace)
 		{
-			IEnumerable<Color> list = ColorListManager.GetColorList(type, subrace) as IEnumerable<Color>;
+			IEnumerable<Color> list = ColorListManager.GetColorList(type, subrace);
 			List<Color> colors = list != null ? list.ToList() : new List<Color>();
 			return colors.Count > 0 ? colors[Random.Range(0, colors.Count)] : Color.white;
 		}

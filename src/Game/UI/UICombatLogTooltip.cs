@@ -132,7 +132,7 @@ namespace Game.UI
                     var t_p3 = UIAbilityTooltipManager.Instance.Show(3, m_background, null, IUIWidgetPivot.BottomRight,
                         new IAbilityTooltipContent[] {m_content.BatchData.DamageInfo.DefenseRatingBreakdown});
                     // The new pixel offset takes effect only after Reposition is called.
-                    t_p3.LikeContext.PixelOffset = new Vector2(-((Component)t_p0.Background).transform.localScale.x, 0);
+                    t_p3.LikeContext.PixelOffset = new Vector2(-t_p0.Background.transform.localScale.x, 0);
                     t_p3.LikeContext.Reposition();
                     // Slot 4 (accuracy) is chained off slot 3, which forms a second row of panels.
                     UIAbilityTooltipManager.Instance.Show(4, UIAbilityTooltipManager.Instance.GetBg(3), null,

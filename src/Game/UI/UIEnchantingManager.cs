@@ -265,7 +265,7 @@ namespace Game.UI
 
         public static string GetCategorySpriteName(Game.GameData.EnchantCategory cat)
         {
-            switch ((Game.GameData.EnchantCategory)cat)
+            switch (cat)
             {
                 case Game.GameData.EnchantCategory.Attributes:
                     return "MOD_attribute";

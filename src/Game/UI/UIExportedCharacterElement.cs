@@ -147,23 +147,23 @@ namespace Game.UI
 			base.OnyxAwake();
 			// Every button field is optional, so a click handler is added only for those that are
 			// assigned.
-			if ((Onyx.OnyxBehavior)m_recruitButton != (Onyx.OnyxBehavior)null)
+			if (m_recruitButton != null)
 			{
 				UIEventListener.Get(m_recruitButton).onClick += OnRecruit;
 			}
-			if ((Onyx.OnyxBehavior)m_previewButton != (Onyx.OnyxBehavior)null)
+			if (m_previewButton != null)
 			{
 				UIEventListener.Get(m_previewButton).onClick += OnPreview;
 			}
-			if ((Onyx.OnyxBehavior)m_abilityTreeButton != (Onyx.OnyxBehavior)null)
+			if (m_abilityTreeButton != null)
 			{
 				UIEventListener.Get(m_abilityTreeButton).onClick += OnAbilityTree;
 			}
-			if ((Onyx.OnyxBehavior)m_deleteButton != (Onyx.OnyxBehavior)null)
+			if (m_deleteButton != null)
 			{
 				UIEventListener.Get(m_deleteButton).onClick += OnDelete;
 			}
-			if ((Onyx.OnyxBehavior)m_steamUploadButton != (Onyx.OnyxBehavior)null)
+			if (m_steamUploadButton != null)
 			{
 				UIEventListener.Get(m_steamUploadButton).onClick += OnSteamUpload;
 			}
@@ -172,7 +172,7 @@ namespace Game.UI
 		protected override void OnyxStart()
 		{
 			base.OnyxStart();
-			if ((Onyx.OnyxBehavior)m_steamUploadButton != (Onyx.OnyxBehavior)null)
+			if (m_steamUploadButton != null)
 			{
 				// Reload later narrows this to entries whose status is Local.
 				m_steamUploadButton.gameObject.SetActive(SteamManager.AppUsesSteam);
@@ -194,11 +194,11 @@ namespace Game.UI
 		protected override void OnyxDestroy()
 		{
 			base.OnyxDestroy();
-			if ((UnityEngine.Object)m_cachedCharacter != (UnityEngine.Object)null)
+			if (m_cachedCharacter != null)
 			{
 				ResourceManager.DestroyGameObject(m_cachedCharacter);
 			}
-			if ((UnityEngine.Object)m_portraitTexture != (UnityEngine.Object)null)
+			if (m_portraitTexture != null)
 			{
 				ResourceManager.DestroyTexture(m_portraitTexture);
 			}
@@ -210,66 +210,66 @@ namespace Game.UI
 		/// </summary>
 		private void Reload()
 		{
-			if ((Onyx.OnyxBehavior)m_portrait != (Onyx.OnyxBehavior)null)
+			if (m_portrait != null)
 			{
 				string portraitPath = m_character.GetPortraitPath(m_portraitStyle);
-				if ((UnityEngine.Object)m_portraitTexture != (UnityEngine.Object)null)
+				if (m_portraitTexture != null)
 				{
 					ResourceManager.DestroyTexture(m_portraitTexture);
 				}
 				m_portrait.mainTexture = m_portraitTexture = ResourceManager.LoadTextureFromPath(portraitPath);
 			}
-			if ((UnityEngine.Object)m_nameLabel != (UnityEngine.Object)null)
+			if (m_nameLabel != null)
 			{
 				m_nameLabel.text = m_character.Name;
 			}
-			if ((UnityEngine.Object)m_mightLabel != (UnityEngine.Object)null)
+			if (m_mightLabel != null)
 			{
 				m_mightLabel.text = IntUtils.ToStringLocal(m_character.Stats.Might);
 			}
-			if ((UnityEngine.Object)m_constitutionLabel != (UnityEngine.Object)null)
+			if (m_constitutionLabel != null)
 			{
 				m_constitutionLabel.text = IntUtils.ToStringLocal(m_character.Stats.Constitution);
 			}
-			if ((UnityEngine.Object)m_dexterityLabel != (UnityEngine.Object)null)
+			if (m_dexterityLabel != null)
 			{
 				m_dexterityLabel.text = IntUtils.ToStringLocal(m_character.Stats.Dexterity);
 			}
-			if ((UnityEngine.Object)m_intellectLabel != (UnityEngine.Object)null)
+			if (m_intellectLabel != null)
 			{
 				m_intellectLabel.text = IntUtils.ToStringLocal(m_character.Stats.Intellect);
 			}
-			if ((UnityEngine.Object)m_resolveLabel != (UnityEngine.Object)null)
+			if (m_resolveLabel != null)
 			{
 				m_resolveLabel.text = IntUtils.ToStringLocal(m_character.Stats.Resolve);
 			}
-			if ((UnityEngine.Object)m_perceptionLabel != (UnityEngine.Object)null)
+			if (m_perceptionLabel != null)
 			{
 				m_perceptionLabel.text = IntUtils.ToStringLocal(m_character.Stats.Perception);
 			}
-			if ((UnityEngine.Object)m_classLabel != (UnityEngine.Object)null)
+			if (m_classLabel != null)
 			{
 				// Formats Gui string 1485 with the ordinal of the exported level and the class
 				// title with its icons.
 				m_classLabel.text = GuiStringTable.Format(1485, Ordinal.Get(SelectedObject.CharacterLevel), m_character.GetHybridClassTitleWithIcons());
 			}
-			if ((UnityEngine.Object)m_raceLabel != (UnityEngine.Object)null)
+			if (m_raceLabel != null)
 			{
 				// An empty or null Subrace leaves the race label blank. Otherwise the label shows
 				// the race icon tag, a space, and the subrace name for the character's gender.
 				m_raceLabel.text = (Onyx.DataObject.IsNullOrEmpty(m_character.Subrace) ? string.Empty : (m_character.Subrace.Race.GetSpriteIcon().GetInlineTagTinted() + " " + m_character.Subrace.GetName(m_character.Gender)));
 			}
-			if ((UnityEngine.Object)m_cheatingIcon != (UnityEngine.Object)null)
+			if (m_cheatingIcon != null)
 			{
 				m_cheatingIcon.SetActive(m_character.IsFromCheatGame);
 			}
-			if ((Onyx.OnyxBehavior)m_recruitButton != (Onyx.OnyxBehavior)null)
+			if (m_recruitButton != null)
 			{
 				DatabaseStringLabel component = ComponentUtils.GetComponent<DatabaseStringLabel>(m_recruitButton.TextLabel);
 				// Stays true, leaving the button enabled, in every case except the in-game one
 				// below. It also stays true when the button has no DatabaseStringLabel.
 				bool flag = true;
-				if ((Onyx.OnyxBehavior)component != (Onyx.OnyxBehavior)null)
+				if (component != null)
 				{
 					UICharacterCreationManager componentInParent = GetComponentInParent<UICharacterCreationManager>();
 					// The label is chosen by context: MetadataOnly entries first, then use inside
@@ -278,7 +278,7 @@ namespace Game.UI
 					{
 						component.SetString(StringTableType.Gui, 5073, Gender.Neuter);
 					}
-					else if ((Onyx.OnyxBehavior)componentInParent != (Onyx.OnyxBehavior)null)
+					else if (componentInParent != null)
 					{
 						component.SetString(StringTableType.Gui, 5162, Gender.Neuter);
 					}
@@ -298,7 +298,7 @@ namespace Game.UI
 				}
 				m_recruitButton.SetEnabled(flag);
 			}
-			if ((Onyx.OnyxBehavior)m_deleteButton != (Onyx.OnyxBehavior)null)
+			if (m_deleteButton != null)
 			{
 				// Metadata-only and packaged entries cannot be deleted, so the button is hidden.
 				// For others, the label uses the same 4965/1453 choice as the title in OnDelete.
@@ -310,23 +310,23 @@ namespace Game.UI
 				{
 					m_deleteButton.gameObject.SetActive(true);
 					DatabaseStringLabel component2 = ComponentUtils.GetComponent<DatabaseStringLabel>(m_deleteButton.TextLabel);
-					if ((Onyx.OnyxBehavior)component2 != (Onyx.OnyxBehavior)null)
+					if (component2 != null)
 					{
 						component2.SetString(StringTableType.Gui, (m_character.LoadedStatus != UserGeneratedContentMetadata.Status.LoadedFromSteamUGC) ? 1453 : 4965, Gender.Neuter);
 					}
 				}
 			}
-			if ((Onyx.OnyxBehavior)m_abilityTreeButton != (Onyx.OnyxBehavior)null)
+			if (m_abilityTreeButton != null)
 			{
 				// Hidden for metadata-only entries.
 				m_abilityTreeButton.gameObject.SetActive(m_character.LoadedStatus != UserGeneratedContentMetadata.Status.MetadataOnly);
 			}
-			if ((Onyx.OnyxBehavior)m_steamUploadButton != (Onyx.OnyxBehavior)null)
+			if (m_steamUploadButton != null)
 			{
 				// Shown only when the game uses Steam and the entry is Local.
 				m_steamUploadButton.gameObject.SetActive(SteamManager.AppUsesSteam && SelectedObject.LoadedStatus == UserGeneratedContentMetadata.Status.Local);
 			}
-			if ((Onyx.OnyxBehavior)m_backgroundTintSprite != (Onyx.OnyxBehavior)null)
+			if (m_backgroundTintSprite != null)
 			{
 				m_backgroundTintSprite.color = ((m_character.LoadedStatus == UserGeneratedContentMetadata.Status.MetadataOnly) ? m_steamBlueWoodColor : m_defaultWoodColor);
 			}
@@ -341,22 +341,22 @@ namespace Game.UI
 		private void CacheObject()
 		{
 			CharacterStats component = ComponentUtils.GetComponent<CharacterStats>(m_cachedCharacter);
-			if ((Onyx.OnyxBehavior)component != (Onyx.OnyxBehavior)null && component.GetMaxLevelCanLevelUpTo() != ImportLevel)
+			if (component != null && component.GetMaxLevelCanLevelUpTo() != ImportLevel)
 			{
 				ResourceManager.DestroyGameObject(m_cachedCharacter);
 				m_cachedCharacter = null;
 			}
-			if ((UnityEngine.Object)m_cachedCharacter == (UnityEngine.Object)null)
+			if (m_cachedCharacter == null)
 			{
 				GameObject objectByID = InstanceID.GetObjectByID(m_character.InstanceID);
-				if ((UnityEngine.Object)objectByID != (UnityEngine.Object)null)
+				if (objectByID != null)
 				{
 					return;
 				}
 				// Loaded from AbsolutePath, then trimmed before use.
 				m_cachedCharacter = CharacterExporter.LoadCharacter(m_character.AbsolutePath);
 				Equipment component2 = m_cachedCharacter.GetComponent<Equipment>();
-				if ((Onyx.OnyxBehavior)component2 != (Onyx.OnyxBehavior)null)
+				if (component2 != null)
 				{
 					// The pet slot is emptied and the pet item destroyed.
 					Item item = component2.UnEquip(EquipmentSlot.Pet);
@@ -371,18 +371,18 @@ namespace Game.UI
 					}
 				}
 				AbilityList component3 = m_cachedCharacter.GetComponent<AbilityList>();
-				if ((Onyx.OnyxBehavior)component3 != (Onyx.OnyxBehavior)null)
+				if (component3 != null)
 				{
 					component3.RemoveAbilities(CharacterExportMetadata.ShouldRemoveAbility);
 				}
 				StatusEffectManager component4 = m_cachedCharacter.GetComponent<StatusEffectManager>();
-				if ((Onyx.OnyxBehavior)component4 != (Onyx.OnyxBehavior)null)
+				if (component4 != null)
 				{
 					// Removes only the status effects that have no Origin.
 					component4.ClearStatusEffects((StatusEffectInstance effect) => effect.Origin == null);
 				}
 				CharacterStats component5 = m_cachedCharacter.GetComponent<CharacterStats>();
-				if ((Onyx.OnyxBehavior)component5 != (Onyx.OnyxBehavior)null)
+				if (component5 != null)
 				{
 					// Example: an export saved at level 12 with an ImportLevel of 8 is
 					// downlevelled to 8. An ImportLevel of 12 or 15 instead sets Experience to the
@@ -411,7 +411,7 @@ namespace Game.UI
 			{
 				Steamworks.SteamUGC.SubscribeItem((Steamworks.PublishedFileId_t)m_character.SteamItemID);
 			}
-			else if ((Onyx.OnyxBehavior)componentInParent != (Onyx.OnyxBehavior)null)
+			else if (componentInParent != null)
 			{
 				// A character from a cheat game is refused with a message box unless cheats are
 				// on.
@@ -422,7 +422,7 @@ namespace Game.UI
 				}
 				CharacterCreationCharacter characterCreationCharacter = new CharacterCreationCharacter();
 				CacheObject();
-				if ((UnityEngine.Object)m_cachedCharacter == (UnityEngine.Object)null)
+				if (m_cachedCharacter == null)
 				{
 					return;
 				}
@@ -456,7 +456,7 @@ namespace Game.UI
 					return;
 				}
 				CacheObject();
-				if ((UnityEngine.Object)m_cachedCharacter != (UnityEngine.Object)null)
+				if (m_cachedCharacter != null)
 				{
 					UISingletonHudWindow<UIImportAdventurerManager>.Instance.ShowWindow(m_cachedCharacter, SelectedObject);
 				}
@@ -466,7 +466,7 @@ namespace Game.UI
 		private void OnPreview(GameObject sender)
 		{
 			CacheObject();
-			if ((UnityEngine.Object)m_cachedCharacter != (UnityEngine.Object)null)
+			if (m_cachedCharacter != null)
 			{
 				UISingletonHudWindow<UIImportAdventurerManager>.Instance.ShowWindowPreview(m_cachedCharacter, SelectedObject);
 			}
@@ -475,7 +475,7 @@ namespace Game.UI
 		private void OnAbilityTree(GameObject sender)
 		{
 			CacheObject();
-			if ((UnityEngine.Object)m_cachedCharacter != (UnityEngine.Object)null)
+			if (m_cachedCharacter != null)
 			{
 				// Suspends the window manager in favour of the ability-selection window before
 				// showing the tree for the cached character.
@@ -498,7 +498,7 @@ namespace Game.UI
 		/// </summary>
 		private void OnDeleteAccepted(UIMessageBox obj)
 		{
-			if ((UnityEngine.Object)m_cachedCharacter != (UnityEngine.Object)null)
+			if (m_cachedCharacter != null)
 			{
 				ResourceManager.DestroyGameObject(m_cachedCharacter);
 			}

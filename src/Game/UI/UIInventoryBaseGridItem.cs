@@ -824,7 +824,7 @@ namespace Game.UI
                 }
                 else
                 {
-                    UIItemInspectManager.Examine(InspectableContent, Owner == null ? (GameObject)null : Owner.OwnerGameObject, false);
+                    UIItemInspectManager.Examine(InspectableContent, Owner == null ? null : Owner.OwnerGameObject, false);
                 }
             }
         }

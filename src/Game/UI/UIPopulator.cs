@@ -289,7 +289,7 @@ namespace Game.UI
 
 		private GameObject AddClone(int index, GameObject prefab, GameObject parent)
 		{
-			GameObject clone = GameObject.Instantiate(prefab, parent.transform) as GameObject;
+			GameObject clone = GameObject.Instantiate(prefab, parent.transform);
 			clone.layer = parent.layer;
 			// Appends the slot index in three digits, so index 7 adds "007" to the instantiated
 			// name.
@@ -344,7 +344,7 @@ namespace Game.UI
 				{
 					if (m_dividerClones.Count <= i)
 					{
-						GameObject dividerClone = GameObject.Instantiate(m_dividerObject, ParentObject.transform) as GameObject;
+						GameObject dividerClone = GameObject.Instantiate(m_dividerObject, ParentObject.transform);
 						// Divider i goes to sibling i*2+3, so dividers 0, 1 and 2 land at 3, 5 and
 						// 7, one position apart.
 						dividerClone.transform.SetSiblingIndex(i * 2 + 3);
@@ -388,7 +388,7 @@ namespace Game.UI
 				GameObject cloneObj;
 				if (clonesActivated >= m_placeholderClones.Count)
 				{
-					cloneObj = GameObject.Instantiate(m_placeholderPopulatedObject, ParentObject.transform) as GameObject;
+					cloneObj = GameObject.Instantiate(m_placeholderPopulatedObject, ParentObject.transform);
 					cloneObj.layer = ParentObject.layer;
 					cloneObj.name = "ZZZZ" + cloneObj.name;
 

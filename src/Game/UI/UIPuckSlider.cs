@@ -58,7 +58,7 @@ namespace Game.UI
         {
             get
             {
-                return (float)this.Setting / (this.Range - 1f);
+                return Setting / (this.Range - 1f);
             }
         }
 

@@ -45,7 +45,7 @@ namespace Game.UI
             List<ShipCrewMember> crewMembers = ShipManager.Instance.GetActivePlayerShip().GetCrewMembers(Job).ToList();
             for( int crewIndex = 0; crewIndex < crewMembers.Count; crewIndex++ )
             {
-                AddCrewMember( (ShipCrewMember)crewMembers[crewIndex] );
+                AddCrewMember(crewMembers[crewIndex]);
             }
 
             // If this is the Count job type, or its slots are not all filled,

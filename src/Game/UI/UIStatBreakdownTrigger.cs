@@ -85,7 +85,7 @@ namespace Game.UI
                 case Style.Damage:
                     Equipment equipment = stats.GetComponent<Equipment>();
                     AttackBase attackBase = equipment ? (Offhand ? equipment.SecondaryAttack : equipment.PrimaryAttack) : null;
-                    breakdown = new StatBreakdown(StringTableType.Gui, (int)GuiStrings.Damage);
+                    breakdown = new StatBreakdown(StringTableType.Gui, GuiStrings.Damage);
                     if (attackBase != null)
                     {
                         breakdown.BaseValueRange = attackBase.AttackData.DamageData.Range;
@@ -102,21 +102,21 @@ namespace Game.UI
                 case Style.Accuracy:
                     Equipment accuracyEquipment = stats.GetComponent<Equipment>();
                     AttackBase accuracyAttackBase = accuracyEquipment ? (Offhand ? accuracyEquipment.SecondaryAttack : accuracyEquipment.PrimaryAttack) : null;
-                    breakdown = new StatBreakdown(StringTableType.Gui, (int)GuiStrings.Accuracy, "CS_Accuracy");
+                    breakdown = new StatBreakdown(StringTableType.Gui, GuiStrings.Accuracy, "CS_Accuracy");
                     breakdown.Total = stats.CalculateAccuracy(accuracyAttackBase, null, breakdown);
                     break;
                 case Style.Penetration:
                     Equipment penetrationEquipment = stats.GetComponent<Equipment>();
                     AttackBase penetrationAttackBase = penetrationEquipment ? (Offhand ? penetrationEquipment.SecondaryAttack : penetrationEquipment.PrimaryAttack) : null;
-                    breakdown = new StatBreakdown(StringTableType.Gui, (int)GuiStrings.Penetration, "CS_Penetration");
+                    breakdown = new StatBreakdown(StringTableType.Gui, GuiStrings.Penetration, "CS_Penetration");
                     breakdown.Total = penetrationAttackBase != null ? (float)penetrationAttackBase.GetPenetrationRating(breakdown, null) : 0f;
                     break;
                 case Style.Health:
-                    breakdown = new StatBreakdown(StringTableType.Gui, (int)GuiStrings.Health, "CS_Health");
+                    breakdown = new StatBreakdown(StringTableType.Gui, GuiStrings.Health, "CS_Health");
                     breakdown.Total = stats.CalculateMaxHealth(breakdown);
                     break;
                 case Style.Initiative:
-                    breakdown = new StatBreakdown(StringTableType.Gui, (int)GuiStrings.Initiative);
+                    breakdown = new StatBreakdown(StringTableType.Gui, GuiStrings.Initiative);
                     breakdown.Total = stats.CalculateInitiative(breakdown);
                     break;
             }

@@ -238,7 +238,7 @@ namespace Game.UI
                 {
                     // The rings are spaced evenly through the cycle. With 3 rings and a shared
                     // position of 0.9, they sit at 0.9, about 0.23 and about 0.57.
-                    float cyclePosition = (m_cyclePosition + (float)j / (float)TotalRings) % 1.0f;
+                    float cyclePosition = (m_cyclePosition + j / (float)TotalRings) % 1.0f;
 
                     float currentRingRadius = cyclePosition * RingSpacing;
                     var lerpClr = Color.Lerp(startingClr, endingClr, cyclePosition);

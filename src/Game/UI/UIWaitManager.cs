@@ -87,7 +87,7 @@ namespace Game.UI
                 {
                     var now = WorldTime.Instance.CurrentTime;
                     var nextInterruptTime = now.GetTimeOfNextHour(m_possibleInterruptions[m_nextInterrupt].InterruptAtHour);
-                    var plannedNewTime = now + GameTimeInterval.FromSeconds((int)Mathf.CeilToInt(curvedWaitTimer - m_lastProgressSeconds));
+                    var plannedNewTime = now + GameTimeInterval.FromSeconds(Mathf.CeilToInt(curvedWaitTimer - m_lastProgressSeconds));
                     if (plannedNewTime >= nextInterruptTime)
                     {
                         if (ScriptManager.EvaluateExpression(m_possibleInterruptions[m_nextInterrupt].Prerequisites))

@@ -46,7 +46,7 @@ namespace Game.UI
 				// Fill is SettingRatio times the fraction of the wait elapsed. With a ratio of 0.5
 				// and 3 of 6 hours gone it is 0.25, so a full wait ends the bar at the puck's
 				// position.
-				m_progressBar.fillAmount = m_slider.SettingRatio * (float)( WorldTime.Instance.CurrentTime.TotalSeconds - m_waitStartTime.TotalSeconds ) / (float)m_waitDuration.TotalSeconds;
+				m_progressBar.fillAmount = m_slider.SettingRatio * (WorldTime.Instance.CurrentTime.TotalSeconds - m_waitStartTime.TotalSeconds) / m_waitDuration.TotalSeconds;
 			}
 			else
 			{

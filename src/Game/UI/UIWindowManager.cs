@@ -106,7 +106,7 @@ namespace Game.UI
 		public WindowType? GetActiveWindowType()
 		{
 			UIHudWindow top = GetTopWindow();
-			return top != null ? top.WindowType : (WindowType?)null;
+			return top != null ? top.WindowType : null;
 		}
 
 		public UIHudWindow GetWindowByType(WindowType type)

@@ -178,7 +178,7 @@ namespace Game.UI
                 Rect areaMapBounds = this.GetAreaMapBounds();
 				
                 Vector3 bottomLeft = mainCamera.ScreenToWorldPoint(new Vector3(0f, 0f, mainCamera.nearClipPlane));
-                Vector3 topRight = mainCamera.ScreenToWorldPoint(new Vector3((float)mainCamera.pixelWidth, (float)mainCamera.pixelHeight, mainCamera.nearClipPlane));
+                Vector3 topRight = mainCamera.ScreenToWorldPoint(new Vector3(mainCamera.pixelWidth, mainCamera.pixelHeight, mainCamera.nearClipPlane));
                 Vector2 cameraCenter = new Vector2((topRight.x + bottomLeft.x) / 2f, (topRight.z + bottomLeft.z) / 2f);
                 Vector2 normalized = new Vector3(Mathf.Clamp((cameraCenter.x + Mathf.Abs(areaMapBounds.x)) / areaMapBounds.width, 0f, 1f), Mathf.Clamp((cameraCenter.y + Mathf.Abs(areaMapBounds.y)) / areaMapBounds.height, 0f, 1f));
                 if (normalized.x < 0.5f)
@@ -198,7 +198,7 @@ namespace Game.UI
                     normalized.y = 2f * (normalized.y - 0.5f);
                 }
                 Vector2 spritePosition = new Vector3(normalized.x * (s_MapMaxWidth / 2f), normalized.y * (s_MapMaxHeight / 2f) + this.GetAreaMapBoundsYOffset());
-                Vector2 spriteSize = new Vector3(this.CameraFrameScale * ((float)mainCamera.pixelWidth * 1f / (float)mainCamera.pixelHeight), this.CameraFrameScale);
+                Vector2 spriteSize = new Vector3(this.CameraFrameScale * (mainCamera.pixelWidth * 1f / mainCamera.pixelHeight), this.CameraFrameScale);
                 this.m_CameraBoundsSprite.transform.localPosition = new Vector3(spritePosition.x, spritePosition.y, this.m_CameraBoundsSprite.transform.localPosition.z);
                 this.m_CameraBoundsSprite.transform.localScale = new Vector3(spriteSize.x, spriteSize.y, this.m_CameraBoundsSprite.transform.localScale.z);
             }
