@@ -136,7 +136,7 @@ namespace Game.GameData
         public string GetRuler()
         {
             CityAlmanacRulerStructure cityAlmanacRulerStructure = GetRulerData();
-            return cityAlmanacRulerStructure == null ? GuiStringTable.GetText(343) : cityAlmanacRulerStructure.GetRuler();
+            return cityAlmanacRulerStructure == null ? GuiStringTable.GetText(GuiStrings.GuiNone) : cityAlmanacRulerStructure.GetRuler();
         }
 
         public Gender GetRulerGender()

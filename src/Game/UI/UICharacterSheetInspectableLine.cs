@@ -36,7 +36,7 @@ namespace Game.UI
 		public void SetNone()
 		{
 			m_content = null;
-			Label.text = GuiStringTable.GetText(343);
+			Label.text = GuiStringTable.GetText(GuiStrings.GuiNone);
 		}
 	}
 }

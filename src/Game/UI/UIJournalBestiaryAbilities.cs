@@ -92,7 +92,7 @@ namespace Game.UI
                 // not hidden here.
                 m_emptyLabel.text = !seen
                     ? GuiStringTable.GetText(301)
-                    : GuiStringTable.GetText(343);
+                    : GuiStringTable.GetText(GuiStrings.GuiNone);
             }
         }
 

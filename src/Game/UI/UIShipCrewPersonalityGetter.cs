@@ -23,7 +23,7 @@ namespace Game.UI
 			{
 				if (ParentInstanceSelector.SelectedObject.CrewMemberData.Personality.Count == 0)
 				{
-					m_label.text = GuiStringTable.GetText(343);
+					m_label.text = GuiStringTable.GetText(GuiStrings.GuiNone);
 				}
 				else
 				{
@@ -34,7 +34,7 @@ namespace Game.UI
 			{
 				if (ParentDataSelector.SelectedObject.Personality.Count == 0)
 				{
-					m_label.text = GuiStringTable.GetText(343);
+					m_label.text = GuiStringTable.GetText(GuiStrings.GuiNone);
 				}
 				else
 				{
@@ -43,7 +43,7 @@ namespace Game.UI
 			}
 			else
 			{
-				m_label.text = GuiStringTable.GetText(343);
+				m_label.text = GuiStringTable.GetText(GuiStrings.GuiNone);
 			}
 		}
 	}

@@ -56,7 +56,7 @@ namespace Game.UI
 				}
 				if (string.IsNullOrEmpty(labelValue))
 				{
-					m_label.text = GuiStringTable.GetText(343);
+					m_label.text = GuiStringTable.GetText(GuiStrings.GuiNone);
 				}
 				else
 				{

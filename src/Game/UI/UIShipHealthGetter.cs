@@ -55,7 +55,7 @@ namespace Game.UI
     protected override void UpdateText()
     {
       m_lastMax = Mathf.RoundToInt(MaxValue);
-      m_label.text = m_lastMax > 0 ? GuiStringTable.Format(451, IntUtils.ToStringObfuscate(Mathf.RoundToInt(DisplayedValue)), IntUtils.ToStringObfuscate(m_lastMax)) : GuiStringTable.GetText(343);
+      m_label.text = m_lastMax > 0 ? GuiStringTable.Format(451, IntUtils.ToStringObfuscate(Mathf.RoundToInt(DisplayedValue)), IntUtils.ToStringObfuscate(m_lastMax)) : GuiStringTable.GetText(GuiStrings.GuiNone);
     }
   }
 }
