@@ -20,8 +20,8 @@ public static class IListExtender
     {
         foreach (U item in other)
         {
-            T item2 = item;
-            list.Add(item2);
+            T typedItem = item;
+            list.Add(typedItem);
         }
     }
 
@@ -58,15 +58,15 @@ public static class IListExtender
     /// </summary>
     public static IList<T> CloneShuffle<T>(this IList<T> list)
     {
-        IList<T> list2 = new List<T>(list);
-        for (int i = list2.Count - 1; i > 0; i--)
+        IList<T> shuffled = new List<T>(list);
+        for (int i = shuffled.Count - 1; i > 0; i--)
         {
             int index = OEIRandom.RangeInclusive(0, i);
-            T value = list2[index];
-            list2[index] = list2[i];
-            list2[i] = value;
+            T value = shuffled[index];
+            shuffled[index] = shuffled[i];
+            shuffled[i] = value;
         }
-        return list2;
+        return shuffled;
     }
 
     public static void StableSort<T>(this IList<T> list, int index, int count, Comparison<T> comparison)

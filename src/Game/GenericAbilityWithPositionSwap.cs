@@ -119,12 +119,12 @@ namespace Game
                 }
                 OwnerAI.BreakAllThreats(false);
                 // Swap the players and the enemies position
-                Vector3 vector3 = Owner.transform.position;  
+                Vector3 ownerPosition = Owner.transform.position;  
                 // The owner's position was cached in the line above so the victim can receive it
                 // after the owner has moved; e.g. owner (0,0,0) and victim (5,0,2) end at (5,0,2)
                 // and (0,0,0).
                 Owner.transform.position = args.Victim.transform.position;
-                args.Victim.transform.position = vector3;
+                args.Victim.transform.position = ownerPosition;
             }
         }
     }

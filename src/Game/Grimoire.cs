@@ -585,7 +585,7 @@ namespace Game
         /// <returns>Returns true if the ability is successfully removed; false otherwise.</returns>
         public bool RemoveSpell(GenericAbilityGameData spell, bool setModified = true)
         {
-            bool flag = false;
+            bool removed = false;
 
             for (int i = 0; i < m_spells.Length; ++i)
             {
@@ -597,7 +597,7 @@ namespace Game
                     }
 
                     // Modify the associated character as well.
-                    flag = true;
+                    removed = true;
                     CharacterStats characterStats = ComponentUtils.GetComponent<CharacterStats>(AttachedItem.EquippedOwner);
                     if (characterStats)
                     {
@@ -606,7 +606,7 @@ namespace Game
                 }
             }
 
-            return flag;
+            return removed;
         }
 
         /// <summary>

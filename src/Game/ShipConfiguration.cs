@@ -386,12 +386,12 @@ namespace Game
 			}
 			PersistentUtils.WriteJsonComma( writer );
 			PersistentUtils.WriteJsonArrayBegin( writer, "ActiveUpgrades" );
-			bool first1 = true;
+			bool isFirstUpgrade = true;
 			foreach ( ShipUpgradeSlotKey key in ActiveUpgrades.Keys )
 			{
-				if ( first1 )
+				if ( isFirstUpgrade )
 				{
-					first1 = false;
+					isFirstUpgrade = false;
 				}
 				else
 				{

@@ -444,9 +444,9 @@ namespace Game
                 {
                     this.m_shipEvents = new List<ShipDuelEventInstance>(ShipDuelSettingsGameData.Instance.MaxEvents);
                 }
-                foreach (ShipDuelEventInstance other2 in other.m_shipEvents)
+                foreach (ShipDuelEventInstance otherEvent in other.m_shipEvents)
                 {
-                    ShipDuelEventInstance item = other2.Clone(this);
+                    ShipDuelEventInstance item = otherEvent.Clone(this);
                     this.m_shipEvents.Add(item); 
                 }
             }
@@ -612,13 +612,13 @@ namespace Game
 
         public float GetSurgeonHealAmount(ShipCrewMember member)
         {
-            float num = this.Configuration.GetTotalSurgeonHealAmount(this) / TurnsPerRound;
+            float healPerTurn = this.Configuration.GetTotalSurgeonHealAmount(this) / TurnsPerRound;
             if (this.m_injuredCrewmen == null)
             {
                 return 0f;
             }
 
-            for (int i = 0; i < this.ShipType.GetSlotCount(ShipCrewJobType.Reserve) && num > 0f; i++)
+            for (int i = 0; i < this.ShipType.GetSlotCount(ShipCrewJobType.Reserve) && healPerTurn > 0f; i++)
             {
                 ShipCrewMember crewInSlot = this.CrewLayout.GetCrewInSlot(new ShipCrewSlotKey(ShipCrewJobType.Reserve, i));
                 if (crewInSlot != null)
@@ -630,9 +630,9 @@ namespace Game
                         {
                             if (crewInSlot == member)
                             {
-                                return Mathf.Min(1f - injuredCrewmanEvent.Progress, num);
+                                return Mathf.Min(1f - injuredCrewmanEvent.Progress, healPerTurn);
                             }
-                            num -= (1f - injuredCrewmanEvent.Progress);
+                            healPerTurn -= (1f - injuredCrewmanEvent.Progress);
                         }
                     }
                 }
@@ -643,8 +643,8 @@ namespace Game
         public int GetTurnsToHeal(ShipCrewMember member)
         {
 
-            float num = 0f;
-            float num2 = this.Configuration.GetTotalSurgeonHealAmount(this) / TurnsPerRound;
+            float healNeeded = 0f;
+            float healPerTurn = this.Configuration.GetTotalSurgeonHealAmount(this) / TurnsPerRound;
             if (this.m_injuredCrewmen == null)
             {
                 return 0;
@@ -659,10 +659,10 @@ namespace Game
                         ShipState.InjuredCrewmanEvent injuredCrewmanEvent = this.m_injuredCrewmen[j];
                         if (injuredCrewmanEvent.Crewman == crewInSlot)
                         {
-                            num += (1f - injuredCrewmanEvent.Progress);
+                            healNeeded += (1f - injuredCrewmanEvent.Progress);
                             if (crewInSlot == member)
                             {
-                                return Mathf.CeilToInt(num / num2);
+                                return Mathf.CeilToInt(healNeeded / healPerTurn);
                             }
                         }
                     }
@@ -830,7 +830,7 @@ namespace Game
             {
                 return 0;
             }
-            int num = 0;
+            int totalReloadTurns = 0;
             int i = 0;
             int count = this.m_cannonReloadEvents.Count;
             while (i < count)
@@ -839,12 +839,12 @@ namespace Game
                 int amount;
                 ShipDuelTurnKey reloadedOnTurn = cannonReloadEvent.ReloadedOnTurn;
                 amount = reloadedOnTurn.Turn - currentTurn.Turn;
-                int amount2 = cannonReloadEvent.ReloadedOnTurn.Round - currentTurn.Round;
-                num += amount + amount2 * this.TurnsPerRound;
+                int roundDelta = cannonReloadEvent.ReloadedOnTurn.Round - currentTurn.Round;
+                totalReloadTurns += amount + roundDelta * this.TurnsPerRound;
 
                 i++;
             }
-            return num;
+            return totalReloadTurns;
         }
         public int GetCannonRemainingReloadTurns(ShipUpgradeSlotKey slot, ShipDuelTurnKey currentTurn)
         {
@@ -862,8 +862,8 @@ namespace Game
                     int amount;
                     ShipDuelTurnKey reloadedOnTurn = cannonReloadEvent.ReloadedOnTurn;
                     amount = reloadedOnTurn.Turn - currentTurn.Turn;
-                    int amount2 = cannonReloadEvent.ReloadedOnTurn.Round - currentTurn.Round;
-                    return amount + amount2 * this.TurnsPerRound;
+                    int roundDelta = cannonReloadEvent.ReloadedOnTurn.Round - currentTurn.Round;
+                    return amount + roundDelta * this.TurnsPerRound;
                 }
                 i++;
             }
@@ -994,9 +994,9 @@ namespace Game
         private ShipDuelActionResult PostExecutedAction(ShipDuelActionResult result)
         {
             this.ImmediatePreviousAction = result.ActionType;
-            int num = this.ShipType.GetActionData(result.ActionType).Duration - 1;
-            this.CurrentActionRemainingDuration = num;
-            result.RemainingTurns = num;
+            int remainingDuration = this.ShipType.GetActionData(result.ActionType).Duration - 1;
+            this.CurrentActionRemainingDuration = remainingDuration;
+            result.RemainingTurns = remainingDuration;
             if (this.m_shipEvents != null)
             {
                 for (int i = this.m_shipEvents.Count - 1; i >= 0; i--)
@@ -1245,10 +1245,10 @@ namespace Game
                 statBreakdown = new StatBreakdown(StringTableType.Gui, 3772);
                 damageInfo.DamageBreakdown = new StatBreakdown(StringTableType.Gui, 428);
             }
-            float num = this.CalculateCannonHitModifier(slot, statBreakdown);
+            float hitModifier = this.CalculateCannonHitModifier(slot, statBreakdown);
             if (statBreakdown != null)
             {
-                statBreakdown.Total = num;
+                statBreakdown.Total = hitModifier;
                 damageInfo.ToHitBreakdown = statBreakdown;
             }
             
@@ -1267,18 +1267,18 @@ namespace Game
             }
 
 
-            float num2 = activeCrewInSlot.GetJobLevel(ShipCrewJobType.Cannoneer).CannoneerEventChance;
+            float eventChance = activeCrewInSlot.GetJobLevel(ShipCrewJobType.Cannoneer).CannoneerEventChance;
             if (this.IsPlayer)
             {
-                num2 *= ShipDuelSettingsGameData.Instance.GetDifficultySettings(GameState.Option.Difficulty).PlayerEventChanceMultiplier;
+                eventChance *= ShipDuelSettingsGameData.Instance.GetDifficultySettings(GameState.Option.Difficulty).PlayerEventChanceMultiplier;
             }
             else
             {
-                num2 *= ShipDuelSettingsGameData.Instance.GetDifficultySettings(GameState.Option.Difficulty).EnemyEventChanceMultiplier;
+                eventChance *= ShipDuelSettingsGameData.Instance.GetDifficultySettings(GameState.Option.Difficulty).EnemyEventChanceMultiplier;
             }
             ShipState otherShip = this.ParentState.GetOtherShip(this.ParticipantType);
-            int rand = OEIRandom.DieRoll(100) + Mathf.CeilToInt(num);
-            damageInfo.SetToHitRoll(rand > ShipDuelSettingsGameData.Instance.CannonHitThreshold, OEIRandom.Chance(num2));
+            int rand = OEIRandom.DieRoll(100) + Mathf.CeilToInt(hitModifier);
+            damageInfo.SetToHitRoll(rand > ShipDuelSettingsGameData.Instance.CannonHitThreshold, OEIRandom.Chance(eventChance));
             damageInfo.RollDamage(otherShip);
             if (!this.IsPlayer && ShipDuelSettingsGameData.Instance.GetDifficultySettings(GameState.Option.Difficulty).PlayerCannotSink && damageInfo.DamageType == ShipDuelDamageType.Hull && this.ParentState.GetOtherShip(this.ParticipantType).CurrentHullHealth <= damageInfo.DamageAmount)
             {
@@ -1292,27 +1292,27 @@ namespace Game
                     {
                         otherShip.Sink(ShipDeathType.Exploded);
                     }
-                    ShipDuelLogMessage message2 = new ShipDuelLogMessage(GuiStringTable.Format(damageInfo.IsRakingFire ? 4081 : 3775, new object[]
+                    ShipDuelLogMessage hitMessage = new ShipDuelLogMessage(GuiStringTable.Format(damageInfo.IsRakingFire ? 4081 : 3775, new object[]
                     {
                         IntUtils.ToStringObfuscate(damageInfo.DamageAmount),
                         GuiStringTable.GetShipDamageTypeString(damageInfo.DamageType)
                     }), 1);
-                    message2.Type = ShipDuelLogMessage.MessageType.Damage;
-                    message2.DamageInfo = damageInfo;
-                    this.ParentState.AddConsoleMessage(message2);
+                    hitMessage.Type = ShipDuelLogMessage.MessageType.Damage;
+                    hitMessage.DamageInfo = damageInfo;
+                    this.ParentState.AddConsoleMessage(hitMessage);
                     if (!DataObject.IsNullOrEmpty(damageInfo.AppliedEvent) && damageInfo.AppliedEvent.ApplicationNotification >= 0)
                     {
-                        message2 = new ShipDuelLogMessage(damageInfo.AppliedEvent.GetApplicationNotification(), 1);
-                        this.ParentState.AddConsoleMessage(message2);
+                        hitMessage = new ShipDuelLogMessage(damageInfo.AppliedEvent.GetApplicationNotification(), 1);
+                        this.ParentState.AddConsoleMessage(hitMessage);
                     }
                 }
             }
             else if (!this.ParentState.IsSimulating)
             {
-                ShipDuelLogMessage message3 = new ShipDuelLogMessage(GuiStringTable.GetText(3776), 1);
-                message3.Type = ShipDuelLogMessage.MessageType.CannonMiss;
-                message3.DamageInfo = damageInfo;
-                this.ParentState.AddConsoleMessage(message3);
+                ShipDuelLogMessage missMessage = new ShipDuelLogMessage(GuiStringTable.GetText(3776), 1);
+                missMessage.Type = ShipDuelLogMessage.MessageType.CannonMiss;
+                missMessage.DamageInfo = damageInfo;
+                this.ParentState.AddConsoleMessage(missMessage);
             }
            
             otherShip.DoDamage(damageInfo);
@@ -1329,11 +1329,11 @@ namespace Game
             ShipUpgradeItem upgradeInSlot = this.Configuration.GetUpgradeInSlot(slot);
             ShipUpgradeCannonComponent component = upgradeInSlot.ShipUpgradeData.GetComponent<ShipUpgradeCannonComponent>();
             ShipState otherShip = this.ParentState.GetOtherShip(this.ParticipantType);
-            float num = Mathf.CeilToInt(this.CalculateCannonHitModifier(slot, null));
-            float num2 = component.Damage.GetAverageDamage();
-            num2 *= Mathf.Clamp01(num / 100f);
-            otherShip.CurrentHullHealth -= num2;
-            otherShip.CurrentSailHealth -= num2;
+            float hitChance = Mathf.CeilToInt(this.CalculateCannonHitModifier(slot, null));
+            float expectedDamage = component.Damage.GetAverageDamage();
+            expectedDamage *= Mathf.Clamp01(hitChance / 100f);
+            otherShip.CurrentHullHealth -= expectedDamage;
+            otherShip.CurrentSailHealth -= expectedDamage;
             this.Ammunition -= component.AmmoConsumption;
             this.StartReloading(slot);
         }
@@ -1364,22 +1364,22 @@ namespace Game
             }
             this.ParentState.GetShip(shipDamageInfo.Target).DoDamage(shipDamageInfo);
             
-            ShipDamageInfo shipDamageInfo2 = new ShipDamageInfo(this.ParticipantType, this.ParticipantType, ShipAttackType.Ram, ShipDuelSettingsGameData.Instance.RammerDamage);
-            shipDamageInfo2.IsHit = true;
-            shipDamageInfo2.RollDamage(this);
+            ShipDamageInfo selfDamageInfo = new ShipDamageInfo(this.ParticipantType, this.ParticipantType, ShipAttackType.Ram, ShipDuelSettingsGameData.Instance.RammerDamage);
+            selfDamageInfo.IsHit = true;
+            selfDamageInfo.RollDamage(this);
             if (!this.ParentState.IsSimulating)
             {
-                ShipDuelLogMessage message2 = new ShipDuelLogMessage(GuiStringTable.Format(3819, new object[]
+                ShipDuelLogMessage selfDamageMessage = new ShipDuelLogMessage(GuiStringTable.Format(3819, new object[]
                 {
                     IDisplayNameUtilities.GetName(this.Configuration),
-                    IntUtils.ToStringObfuscate(shipDamageInfo2.DamageAmount),
-                    GuiStringTable.GetShipDamageTypeString(shipDamageInfo2.DamageType)
+                    IntUtils.ToStringObfuscate(selfDamageInfo.DamageAmount),
+                    GuiStringTable.GetShipDamageTypeString(selfDamageInfo.DamageType)
                 }), 0);
-                message2.DamageInfo = shipDamageInfo2;
-                message2.Type = ShipDuelLogMessage.MessageType.Damage;
-                this.ParentState.AddConsoleMessage(message2);
+                selfDamageMessage.DamageInfo = selfDamageInfo;
+                selfDamageMessage.Type = ShipDuelLogMessage.MessageType.Damage;
+                this.ParentState.AddConsoleMessage(selfDamageMessage);
             }
-            this.DoDamage(shipDamageInfo2);
+            this.DoDamage(selfDamageInfo);
             
             this.ParentState.PlayAudioEvent(this.ParticipantType, ShipDuelSettingsGameData.Instance.RamEvent);
             return shipDamageInfo;
@@ -1389,19 +1389,19 @@ namespace Game
         {
             ShipState otherShip = this.ParentState.GetOtherShip(this.ParticipantType);
             float averageDamage = ShipDuelSettingsGameData.Instance.RammeeDamage.GetAverageDamage();
-            float averageDamage2 = ShipDuelSettingsGameData.Instance.RammerDamage.GetAverageDamage();
+            float averageSelfDamage = ShipDuelSettingsGameData.Instance.RammerDamage.GetAverageDamage();
             otherShip.CurrentHullHealth -= averageDamage;
-            this.CurrentHullHealth -= averageDamage2;
+            this.CurrentHullHealth -= averageSelfDamage;
         }
 
         private void StartReloading(ShipUpgradeSlotKey slot)
         {
             ShipUpgradeItem upgradeInSlot = this.Configuration.GetUpgradeInSlot(slot);
             ShipUpgradeCannonComponent component = upgradeInSlot.ShipUpgradeData.GetComponent<ShipUpgradeCannonComponent>();
-            int num;
+            int reloadTurn;
             ShipDuelTurnKey currentTurn = this.ParentState.CurrentTurn;
-            num = currentTurn.Turn + component.ReloadTime;
-            ShipDuelTurnKey reloadedOnTurn = new ShipDuelTurnKey(this.ParticipantType, this.ParentState.CurrentTurn.Round + num / this.TurnsPerRound, num % this.TurnsPerRound);
+            reloadTurn = currentTurn.Turn + component.ReloadTime;
+            ShipDuelTurnKey reloadedOnTurn = new ShipDuelTurnKey(this.ParticipantType, this.ParentState.CurrentTurn.Round + reloadTurn / this.TurnsPerRound, reloadTurn % this.TurnsPerRound);
             if (this.m_cannonReloadEvents == null)
             {
                 this.m_cannonReloadEvents = new List<ShipState.CannonReloadEvent>(10);
@@ -1545,15 +1545,15 @@ namespace Game
 
         public float GetTotalEventTurnsRemaining()
         {
-            float num = 0f;
+            float totalTurns = 0f;
             if (this.ShipEvents != null)
             {
                 for (int i = 0; i < this.ShipEvents.Count; i++)
                 {
-                    num += this.ShipEvents[i].GetRemainingManTurns();
+                    totalTurns += this.ShipEvents[i].GetRemainingManTurns();
                 }
             }
-            return num;
+            return totalTurns;
         }
         public bool HasEvent(ShipDuelEventGameData eventType, bool includePending)
         {
@@ -1571,9 +1571,9 @@ namespace Game
             {
                 if (this.m_queuedDamageInfos != null)
                 {
-                    foreach (ShipDamageInfo current2 in this.m_queuedDamageInfos)
+                    foreach (ShipDamageInfo queuedDamageInfo in this.m_queuedDamageInfos)
                     {
-                        if (current2.AppliedEvent != null && current2.AppliedEvent == eventType)
+                        if (queuedDamageInfo.AppliedEvent != null && queuedDamageInfo.AppliedEvent == eventType)
                         {
                             return true;
                         }
@@ -1609,11 +1609,11 @@ namespace Game
                 ShipDuelEventInstance shipDuelEventInstance = null;
                 for (int iIndex = 0; iIndex < this.m_shipEvents.Count; iIndex++)
                 {
-                    ShipDuelEventInstance shipDuelEventInstance2 = this.m_shipEvents[iIndex];
-                    if (eventType.Supersedes.Contains(shipDuelEventInstance2.EventData))
+                    ShipDuelEventInstance existingEvent = this.m_shipEvents[iIndex];
+                    if (eventType.Supersedes.Contains(existingEvent.EventData))
                     {
                         shipDuelEventInstance = new ShipDuelEventInstance(this, eventType, this.ParentState.CurrentTurn);
-                        shipDuelEventInstance.CrewAssigned = shipDuelEventInstance2.CrewAssigned;
+                        shipDuelEventInstance.CrewAssigned = existingEvent.CrewAssigned;
                         this.m_shipEvents[iIndex] = shipDuelEventInstance;
                     }
                 }
@@ -1643,16 +1643,16 @@ namespace Game
             }
             if (this.m_shipEvents.Count >= ShipDuelSettingsGameData.Instance.MaxEvents)
             {
-                bool flag = false;
+                bool canSupersede = false;
                 foreach (ShipDuelEventInstance current in this.m_shipEvents)
                 {
                     if (eventType.Supersedes.Contains(current.EventData))
                     {
-                        flag = true;
+                        canSupersede = true;
                         break;
                     }
                 }
-                if (!flag)
+                if (!canSupersede)
                 {
                     return false;
                 }
@@ -1808,22 +1808,22 @@ namespace Game
 
         public float CalculateCannonHitModifier(ShipUpgradeSlotKey slot, StatBreakdown breakdown = null)
         {
-            float num = this.ParentState.GetOtherShip(this.ParticipantType).CalculateDefensiveHitChance(breakdown);
-            num += this.CalculateOffensiveHitChanceBonus(slot, breakdown);
-            return num;
+            float hitChance = this.ParentState.GetOtherShip(this.ParticipantType).CalculateDefensiveHitChance(breakdown);
+            hitChance += this.CalculateOffensiveHitChanceBonus(slot, breakdown);
+            return hitChance;
         }
 
         public float CalculateDefensiveHitChance(StatBreakdown breakdown = null)
         {
-            float num = StatBreakdown.SetBaseValue(breakdown, (float)this.GetAttribute(ShipAttributeType.Hittability, null));
+            float hitChance = StatBreakdown.SetBaseValue(breakdown, (float)this.GetAttribute(ShipAttributeType.Hittability, null));
             if (this.BearingToOther == ShipCombatRelativeBearing.Fore || this.BearingToOther == ShipCombatRelativeBearing.Aft)
             {
-                num += StatBreakdown.AddAdditiveBonus(breakdown, -ShipDuelSettingsGameData.Instance.RakingFireDefenseBonus, StringTableType.Gui, 3618);
+                hitChance += StatBreakdown.AddAdditiveBonus(breakdown, -ShipDuelSettingsGameData.Instance.RakingFireDefenseBonus, StringTableType.Gui, 3618);
             }
             if (this.LastMovementDistance > 0f)
             {
                 float movementDefenseBonus = ShipDuelSettingsGameData.Instance.GetMovementDefenseBonus(this.LastMovementDistance);
-                num -= movementDefenseBonus;
+                hitChance -= movementDefenseBonus;
                 if (breakdown != null)
                 {
                     breakdown.AddAdditiveBonus(GuiStringTable.Format(3770, new object[]
@@ -1834,52 +1834,52 @@ namespace Game
             }
             if (this.ImmediatePreviousAction.IsTurnAction())
             {
-                num += StatBreakdown.AddAdditiveBonus(breakdown, -ShipDuelSettingsGameData.Instance.TurnDefenseBonus, StringTableType.Gui, 3769);
+                hitChance += StatBreakdown.AddAdditiveBonus(breakdown, -ShipDuelSettingsGameData.Instance.TurnDefenseBonus, StringTableType.Gui, 3769);
             }
-            return num;
+            return hitChance;
         }
 
         public float CalculateOffensiveHitChanceBonus(ShipUpgradeSlotKey cannonSlot, StatBreakdown breakdown = null)
         {
-            float num = 0f;
-            num += this.GetRangeBonus(cannonSlot, ParentState.Distance, breakdown);
+            float hitChanceBonus = 0f;
+            hitChanceBonus += this.GetRangeBonus(cannonSlot, ParentState.Distance, breakdown);
             if (this.ImmediatePreviousAction == ShipDuelActionType.Hold)
             {
-                num += StatBreakdown.AddAdditiveBonus(breakdown, ShipDuelSettingsGameData.Instance.HoldAccuracyBonus, StringTableType.Gui, 3751);
+                hitChanceBonus += StatBreakdown.AddAdditiveBonus(breakdown, ShipDuelSettingsGameData.Instance.HoldAccuracyBonus, StringTableType.Gui, 3751);
             }
             else
             {
                 if (this.ImmediatePreviousAction == ShipDuelActionType.TurnReverse)
                 {
-                    num += StatBreakdown.AddAdditiveBonus(breakdown, ShipDuelSettingsGameData.Instance.JibAccuracyBonus, StringTableType.Gui, 3757);
+                    hitChanceBonus += StatBreakdown.AddAdditiveBonus(breakdown, ShipDuelSettingsGameData.Instance.JibAccuracyBonus, StringTableType.Gui, 3757);
                 }
             }
             ShipCrewMember activeCrewInSlot = this.GetActiveCrewInSlot(new ShipCrewSlotKey(ShipCrewJobType.Cannoneer, cannonSlot.Index));
             if (activeCrewInSlot != null)
             {
                 ShipCrewTraitGameData jobLevel = activeCrewInSlot.GetJobLevel(ShipCrewJobType.Cannoneer);
-                float num2 = jobLevel.Rank * ShipDuelSettingsGameData.Instance.CannoneerHitChancePerLevel;
-                num += num2;
+                float cannoneerBonus = jobLevel.Rank * ShipDuelSettingsGameData.Instance.CannoneerHitChancePerLevel;
+                hitChanceBonus += cannoneerBonus;
                 if (breakdown != null)
                 {
                     breakdown.AddAdditiveBonus(IDisplayNameUtilities.GetName(activeCrewInSlot) + GuiStringTable.Format(1731, new object[]
                     {
                         IDisplayNameUtilities.GetName(jobLevel)
-                    }), num2, false, StatBreakdown.AdditiveStage.Add, StatBreakdown.BonusState.Active);
+                    }), cannoneerBonus, false, StatBreakdown.AdditiveStage.Add, StatBreakdown.BonusState.Active);
                 }
             }
             if (this.ImmediatePreviousAction == ShipDuelActionType.TurnPort || this.ImmediatePreviousAction == ShipDuelActionType.TurnStarboard || this.ImmediatePreviousAction == ShipDuelActionType.TurnReverse)
             {
                 if (this.GetTotalJobRanks(ShipCrewJobType.Helmsman) < this.ShipType.MinimumHelmsmanRanks)
                 {
-                    num += StatBreakdown.AddAdditiveBonus(breakdown, ShipDuelSettingsGameData.Instance.IncompententHelmsmanAccuracyBonus, StringTableType.Gui, 4062);
+                    hitChanceBonus += StatBreakdown.AddAdditiveBonus(breakdown, ShipDuelSettingsGameData.Instance.IncompententHelmsmanAccuracyBonus, StringTableType.Gui, 4062);
                 }
             }
             if (!this.IsPlayer)
             {
-                num += StatBreakdown.AddAdditiveBonus(breakdown, ShipDuelSettingsGameData.Instance.GetDifficultySettings(GameState.Option.Difficulty).EnemyShipAccuracyBonus, GuiStringTable.GetDifficultyDatabaseString(GameState.Option.Difficulty));
+                hitChanceBonus += StatBreakdown.AddAdditiveBonus(breakdown, ShipDuelSettingsGameData.Instance.GetDifficultySettings(GameState.Option.Difficulty).EnemyShipAccuracyBonus, GuiStringTable.GetDifficultyDatabaseString(GameState.Option.Difficulty));
             }
-            return num;
+            return hitChanceBonus;
         }
 
         private float GetRangeBonus(ShipUpgradeSlotKey cannonSlot, float range, StatBreakdown breakdown = null)
@@ -1894,24 +1894,24 @@ namespace Game
             {
                 return 0f;
             }
-            float num = component.IdealRangeMax;
+            float idealRangeMax = component.IdealRangeMax;
             float idealRangeMin = component.IdealRangeMin;
             if (this.ParentState.Advantage == this.ParticipantType)
             {
-                num *= ShipDuelSettingsGameData.Instance.AdvantageCannonMaxRangeMultiplier;
+                idealRangeMax *= ShipDuelSettingsGameData.Instance.AdvantageCannonMaxRangeMultiplier;
             }
             if (range < idealRangeMin)
             {
                 int amount = Onyx.Math.RoundOutToInt((idealRangeMin - range) * ShipDuelSettingsGameData.Instance.CannonTooClosePenalty);
                 return StatBreakdown.AddAdditiveBonus(breakdown, (float)amount, StringTableType.Gui, 3771);
             }
-            if (range > num)
+            if (range > idealRangeMax)
             {
-                int amount2 = Onyx.Math.RoundOutToInt((range - num) * ShipDuelSettingsGameData.Instance.CannonTooFarPenalty);
-                return StatBreakdown.AddAdditiveBonus(breakdown, (float)amount2, StringTableType.Gui, 3801);
+                int tooFarPenalty = Onyx.Math.RoundOutToInt((range - idealRangeMax) * ShipDuelSettingsGameData.Instance.CannonTooFarPenalty);
+                return StatBreakdown.AddAdditiveBonus(breakdown, (float)tooFarPenalty, StringTableType.Gui, 3801);
             }
-            float amount3 = (1f - Mathf.Clamp01((range - idealRangeMin) / (num - idealRangeMin))) * ShipDuelSettingsGameData.Instance.CannonMaxRangeBonus;
-            return StatBreakdown.AddAdditiveBonus(breakdown, amount3, StringTableType.Gui, 444);
+            float rangeBonus = (1f - Mathf.Clamp01((range - idealRangeMin) / (idealRangeMax - idealRangeMin))) * ShipDuelSettingsGameData.Instance.CannonMaxRangeBonus;
+            return StatBreakdown.AddAdditiveBonus(breakdown, rangeBonus, StringTableType.Gui, 444);
         }
 
         private ShipDuelActionResult Move(ShipDuelActionResult result, float ratio, StatBreakdown breakdown = null)
@@ -1920,26 +1920,26 @@ namespace Game
             {
                 return result;
             }
-            float num = 0f;
+            float direction = 0f;
             if (this.BearingToOther == ShipCombatRelativeBearing.Fore)
             {
-                num = -1f;
+                direction = -1f;
             }
             else
             {
                 if (this.BearingToOther == ShipCombatRelativeBearing.Aft)
                 {
-                    num = 1f;
+                    direction = 1f;
                 }
             }
             int movementDistance = this.GetMovementDistance(ratio, breakdown);
             this.LastMovementDistance = movementDistance;
             if (this.BearingToOther != ShipCombatRelativeBearing.Port && this.BearingToOther != ShipCombatRelativeBearing.Starboard)
             {
-                this.ParentState.Distance += Mathf.RoundToInt(num * movementDistance);
+                this.ParentState.Distance += Mathf.RoundToInt(direction * movementDistance);
                 if (!this.ParentState.IsSimulating)
                 {
-                    this.ParentState.AddConsoleMessage(GuiStringTable.Format((num < 0f) ? 3773 : 3774, new object[]
+                    this.ParentState.AddConsoleMessage(GuiStringTable.Format((direction < 0f) ? 3773 : 3774, new object[]
                     {
                         TextUtils.FormatDistance(movementDistance)
                     }));
@@ -1969,11 +1969,11 @@ namespace Game
             {
                 foreach (ShipDuelEventInstance current in this.m_shipEvents)
                 {
-                    foreach (ShipDuelEventEffect current2 in current.EventData.Effects)
+                    foreach (ShipDuelEventEffect effect in current.EventData.Effects)
                     {
-                        if (current2.EventType == ShipDuelEventType.MultiplyCombatSpeed)
+                        if (effect.EventType == ShipDuelEventType.MultiplyCombatSpeed)
                         {
-                            adjustedValue *= StatBreakdown.AddMultiplicativeBonus(breakdown, current2.Value, current);
+                            adjustedValue *= StatBreakdown.AddMultiplicativeBonus(breakdown, effect.Value, current);
                         }
                     }
                 }
@@ -2070,8 +2070,8 @@ namespace Game
 
         public int GetAdvantageBonus(StatBreakdown breakdown = null)
         {
-            int num = (int)StatBreakdown.AddAdditiveBonus(breakdown, (float)this.GetCaptainTrait().CaptainAdvantageBonus, this.GetCaptainTrait()) + (int)StatBreakdown.AddAdditiveBonus(breakdown, (float)this.GetAttribute(ShipAttributeType.CombatSpeed, null), CustomGameDataLookup.GetShipAttributeGameDataObject(ShipAttributeType.CombatSpeed));
-            return num + (int)StatBreakdown.AddAdditiveBonus(breakdown, (float)this.Configuration.GetCaptainTrait().Rank, StringTableType.Gui, 373);
+            int advantageBonus = (int)StatBreakdown.AddAdditiveBonus(breakdown, (float)this.GetCaptainTrait().CaptainAdvantageBonus, this.GetCaptainTrait()) + (int)StatBreakdown.AddAdditiveBonus(breakdown, (float)this.GetAttribute(ShipAttributeType.CombatSpeed, null), CustomGameDataLookup.GetShipAttributeGameDataObject(ShipAttributeType.CombatSpeed));
+            return advantageBonus + (int)StatBreakdown.AddAdditiveBonus(breakdown, (float)this.Configuration.GetCaptainTrait().Rank, StringTableType.Gui, 373);
         }
 
         public ShipType GetShipType()

@@ -141,8 +141,8 @@ namespace Game.AI
                         }
 
                         float distance = Math.Distance2DSquared(Owner.transform.position, m_blocker.transform.position);
-                        float blockedDistance2 = (m_mover.Radius + m_blocker.Radius + m_blockDistance);
-                        if (distance >= (blockedDistance2 * blockedDistance2) && !blockerBlockedMover)
+                        float clearDistance = (m_mover.Radius + m_blocker.Radius + m_blockDistance);
+                        if (distance >= (clearDistance * clearDistance) && !blockerBlockedMover)
                         {
                             //blocker is out of the way
                             m_isStateFinished = true;

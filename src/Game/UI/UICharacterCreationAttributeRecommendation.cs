@@ -66,7 +66,7 @@ namespace Game.UI
         /// </summary>
         public static AttributeRecommendationLevel GetRecommendationLevel(IHasCharacterClasses character, AttributeType attribute)
         {
-            int num = 0;
+            int score = 0;
             // Entries whose class is empty, or not currently held by the character, add nothing to
             // the score.
             foreach (KeyValuePair<CharacterClassGameData, CharacterClassLevelData> pair in character.GetAllClassLevelData())
@@ -75,36 +75,36 @@ namespace Game.UI
                 if (!DataObject.IsNullOrEmpty(key) && IHasCharacterClassesUtility.HasClass(character, pair.Key))
                 {
                     // Null entries are skipped. An attribute listed twice in a tier counts twice.
-                    foreach (AttributeGameData data2 in key.GodTierAttributes)
+                    foreach (AttributeGameData godTierAttribute in key.GodTierAttributes)
                     {
-                        if ((data2 != null) && (data2.Type == attribute))
+                        if ((godTierAttribute != null) && (godTierAttribute.Type == attribute))
                         {
-                            num += 2;
+                            score += 2;
                         }
                     }
-                    foreach (AttributeGameData data3 in key.ProTierAttributes)
+                    foreach (AttributeGameData proTierAttribute in key.ProTierAttributes)
                     {
-                        if ((data3 != null) && (data3.Type == attribute))
+                        if ((proTierAttribute != null) && (proTierAttribute.Type == attribute))
                         {
-                            num++;
+                            score++;
                         }
                     }
                 }
             }
             // These are the defaults for a single-class character.
-            int num2 = 2;
-            int num3 = 1;
+            int goldThreshold = 2;
+            int silverThreshold = 1;
             if (IHasCharacterClassesUtility.IsMulticlassed(character))
             {
-                num2 = CharacterCreationSettingsGameData.Instance.MulticlassAttributeGoldStarThreshold;
-                num3 = CharacterCreationSettingsGameData.Instance.MulticlassAttributeSilverStarThreshold;
+                goldThreshold = CharacterCreationSettingsGameData.Instance.MulticlassAttributeGoldStarThreshold;
+                silverThreshold = CharacterCreationSettingsGameData.Instance.MulticlassAttributeSilverStarThreshold;
             }
             // Gold is tested first, so a score that meets both thresholds gives gold.
-            if (num >= num2)
+            if (score >= goldThreshold)
             {
                 return AttributeRecommendationLevel.Gold;
             }
-            if (num >= num3)
+            if (score >= silverThreshold)
             {
                 return AttributeRecommendationLevel.Silver;
             }

@@ -21,10 +21,10 @@ namespace Game.UI
             base.Populate(0);
             int c = 0;
             this.LoadTalentsFrom(stats, ref c);
-            GameObject obj2 = (stats == null) ? null : GameUtilities.FindAnimalCompanion(stats.gameObject);
-            if (obj2)
+            GameObject animalCompanion = (stats == null) ? null : GameUtilities.FindAnimalCompanion(stats.gameObject);
+            if (animalCompanion)
             {
-                this.LoadTalentsFrom(obj2.GetComponent<CharacterStats>(), ref c);
+                this.LoadTalentsFrom(animalCompanion.GetComponent<CharacterStats>(), ref c);
             }
             if (c == 0)
             {
