@@ -674,32 +674,32 @@ namespace Game
 
 		private void AddString(ref TeleMsg msg, string name, string theString)
 		{
-			TeleMsg.FIELDstr str;
+			TeleMsg.FIELDstr stringField;
 
-			str = new TeleMsg.FIELDstr();
-			str.Name = name;
-			str.Str = theString;
-			msg.Strs.Add(str);
+			stringField = new TeleMsg.FIELDstr();
+			stringField.Name = name;
+			stringField.Str = theString;
+			msg.Strs.Add(stringField);
 		}
 
 		private void AddInt(ref TeleMsg msg, string name, long theInt)
 		{
-			TeleMsg.FIELDint str;
+			TeleMsg.FIELDint intField;
 
-			str = new TeleMsg.FIELDint();
-			str.Name = name;
-			str.Int = theInt;
-			msg.Ints.Add(str);
+			intField = new TeleMsg.FIELDint();
+			intField.Name = name;
+			intField.Int = theInt;
+			msg.Ints.Add(intField);
 		}
 
 		private void AddDouble(ref TeleMsg msg, string name, double theDouble)
 		{
-			TeleMsg.FIELDdbl str;
+			TeleMsg.FIELDdbl doubleField;
 
-			str = new TeleMsg.FIELDdbl();
-			str.Name = name;
-			str.Dbl = theDouble;
-			msg.Dbls.Add(str);
+			doubleField = new TeleMsg.FIELDdbl();
+			doubleField.Name = name;
+			doubleField.Dbl = theDouble;
+			msg.Dbls.Add(doubleField);
 		}
 		#endregion  //TeleMsg Helpers
 
@@ -932,16 +932,16 @@ namespace Game
 			AddString(ref newMsg, "TimeZone", TimeZone.CurrentTimeZone.StandardName);
 
 			//Hardware dictionary
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			dictionary.Add("OS", SystemInfo.operatingSystem.ToString());
-			dictionary.Add("CPUType", SystemInfo.processorType.ToString());
-			dictionary.Add("CPUCount", SystemInfo.processorCount.ToString());
-			dictionary.Add("SystemMemory", SystemInfo.systemMemorySize.ToString());
-			dictionary.Add("GPUDevice", SystemInfo.graphicsDeviceName.ToString());
-			dictionary.Add("GPUVersion", SystemInfo.graphicsDeviceVersion.ToString());
-			dictionary.Add("GPUMemory", SystemInfo.graphicsMemorySize.ToString());
+			Dictionary<string, string> hardwareInfo = new Dictionary<string, string>();
+			hardwareInfo.Add("OS", SystemInfo.operatingSystem.ToString());
+			hardwareInfo.Add("CPUType", SystemInfo.processorType.ToString());
+			hardwareInfo.Add("CPUCount", SystemInfo.processorCount.ToString());
+			hardwareInfo.Add("SystemMemory", SystemInfo.systemMemorySize.ToString());
+			hardwareInfo.Add("GPUDevice", SystemInfo.graphicsDeviceName.ToString());
+			hardwareInfo.Add("GPUVersion", SystemInfo.graphicsDeviceVersion.ToString());
+			hardwareInfo.Add("GPUMemory", SystemInfo.graphicsMemorySize.ToString());
 
-			string jsonString = JsonConvert.SerializeObject(dictionary);
+			string jsonString = JsonConvert.SerializeObject(hardwareInfo);
 
 			AddString(ref newMsg, "Hardware", jsonString);
 			AddInt(ref newMsg, "BuildType", buildType);

@@ -339,9 +339,9 @@ namespace Game
         [ScriptParam2("Operator", "Operator to use.", Operator.EqualTo)]
         public static bool IsLevelComparedToOther(Guid objectGuid1, Guid objectGuid2, Operator op)
         {
-            CharacterStats characterStats1 = objectGuid1.TryGetComponentByGuid<CharacterStats>();
-            CharacterStats characterStats2 = objectGuid2.TryGetComponentByGuid<CharacterStats>();
-            return (characterStats1 && characterStats2 && CompareInt(characterStats1.Level, characterStats2.Level, op));
+            CharacterStats leftStats = objectGuid1.TryGetComponentByGuid<CharacterStats>();
+            CharacterStats rightStats = objectGuid2.TryGetComponentByGuid<CharacterStats>();
+            return (leftStats && rightStats && CompareInt(leftStats.Level, rightStats.Level, op));
         }
 
         [ConditionalScript("Is Scaled Level Compared to Other", "Conditionals\\RPG")]
@@ -350,9 +350,9 @@ namespace Game
         [ScriptParam2("Operator", "Operator to use.", Operator.EqualTo)]
         public static bool IsScaledLevelComparedToOther(Guid objectGuid1, Guid objectGuid2, Operator op)
         {
-            CharacterStats characterStats1 = objectGuid1.TryGetComponentByGuid<CharacterStats>();
-            CharacterStats characterStats2 = objectGuid2.TryGetComponentByGuid<CharacterStats>();
-            return (characterStats1 && characterStats2 && CompareInt(characterStats1.Level, characterStats2.Level, op));
+            CharacterStats leftStats = objectGuid1.TryGetComponentByGuid<CharacterStats>();
+            CharacterStats rightStats = objectGuid2.TryGetComponentByGuid<CharacterStats>();
+            return (leftStats && rightStats && CompareInt(leftStats.Level, rightStats.Level, op));
         }
 
         [ConditionalScript("Is Status Effect Count", "Conditionals\\RPG")]

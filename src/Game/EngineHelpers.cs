@@ -338,7 +338,7 @@ namespace Onyx
             // Beyond this position, fewer than maxLength buffer slots remain, so the longest
             // sequence might not fit; the unscanned tail is then moved to the front.
             int maxShift = buffer.Length - maxLength;
-            int shift = 0, bufferOffset = 0, found2 = 0;
+            int shift = 0, bufferOffset = 0, matched = 0;
             bufferOffset = stream.Read(buffer, 0, buffer.Length);
             int len;
             while (true)
@@ -359,14 +359,14 @@ namespace Onyx
                     shift = 0;
                 }
                 if (shift >= bufferOffset) break; // ran out of content
-                int val = buffer[shift];
+                int currentByte = buffer[shift];
                 for (int i = 0; i < sequences.Length; i++)
                 {
                     byte[] cand = sequences[i];
                     // A sequence that runs past the bytes held cannot match at this position and
                     // is skipped.
                     if ((shift + cand.Length) > bufferOffset) continue;
-                    if (val == cand[0])
+                    if (currentByte == cand[0])
                     {
                         for (len = 1; len < cand.Length; len++)
                         {
@@ -374,17 +374,17 @@ namespace Onyx
                         }
                         if (len == cand.Length)
                         {
-                            found2 |= 1 << i;
+                            matched |= 1 << i;
                             // Returns as soon as every sequence has matched. Otherwise scanning
                             // moves one byte at a time, so overlapping matches are found, and the
                             // stream is read to its end when any sequence is missing.
-                            if (found2 == found) return found2; // everything we are looking for
+                            if (matched == found) return matched; // everything we are looking for
                         }
                     }
                 }
                 shift++;
             }
-            return found2; // whatever we found
+            return matched; // whatever we found
         }
     }
 
@@ -470,8 +470,8 @@ namespace Onyx
             // a Unity object, == null also removes destroyed objects.
             for (var i = list.Count - 1; i >= 0; --i)
             {
-                var val = list[i];
-                if (val == null)
+                var element = list[i];
+                if (element == null)
                 {
                     list.RemoveAt(i);
                 }
@@ -483,8 +483,8 @@ namespace Onyx
             // An empty array counts as all null.
             for (var i = 0; i < array.Length; ++i)
             {
-                var val = array[i];
-                if (val != null)
+                var element = array[i];
+                if (element != null)
                 {
                     return false;
                 }

@@ -513,9 +513,9 @@ namespace Game
                             {
                                 try
                                 {
-                                    using (ZipFile zip2 = new ZipFile(localZipFile, System.Text.Encoding.UTF8))
+                                    using (ZipFile saveZip = new ZipFile(localZipFile, System.Text.Encoding.UTF8))
                                     {
-                                        ExtractEntriesWithinFolder(zip2.SelectEntries("name = " + GameGlobalObjectsSaveFileName.ToLowerInvariant() + ".lvl"), tempSavePath);
+                                        ExtractEntriesWithinFolder(saveZip.SelectEntries("name = " + GameGlobalObjectsSaveFileName.ToLowerInvariant() + ".lvl"), tempSavePath);
                                     }
 
                                     string gamegloballvl = FileUtility.CombinePath(tempSavePath, GameGlobalObjectsSaveFileName.ToLowerInvariant() + ".lvl");
@@ -1474,13 +1474,13 @@ namespace Game
 
             public void SetData(Persistence persistence, string prefabSource, int numComponents)
             {
-                GameObject obj = persistence.gameObject;
-                ObjectName = obj.name;
+                GameObject persistentObject = persistence.gameObject;
+                ObjectName = persistentObject.name;
                 PrefabSource = prefabSource;
-                ObjectGuid = obj.GetComponent<InstanceID>().Guid;
-                Position = obj.transform.position;
-                Rotation = obj.transform.rotation;
-                IsActive = obj.activeSelf;
+                ObjectGuid = persistentObject.GetComponent<InstanceID>().Guid;
+                Position = persistentObject.transform.position;
+                Rotation = persistentObject.transform.rotation;
+                IsActive = persistentObject.activeSelf;
                 SavedComponentCount = numComponents;
                 IsNativeSceneObject = persistence.IsNativeSceneObject;
             }
@@ -1517,38 +1517,38 @@ namespace Game
             /// </summary>
             public GameObject CreateObjectBasedOnHeader()
             {
-                GameObject obj = null;
+                GameObject createdObject = null;
                 InstanceID instanceID = null;
 
                 // If prefabSource is available, instantiate the prefab
                 if (!string.IsNullOrEmpty(PrefabSource))
                 {
                     // Look for the prefab to restore the game object from the file
-                    obj = (GameObject)ResourceManager.LoadAsset(PrefabSource, AssetBundleHint.Unknown, true, RootObjectContainer.ContainerType.Temporary);
+                    createdObject = (GameObject)ResourceManager.LoadAsset(PrefabSource, AssetBundleHint.Unknown, true, RootObjectContainer.ContainerType.Temporary);
                 }
 
                 // If the prefabSource is empty or loading the prefab fails, create an empty game object.
-                if (obj == null)
+                if (createdObject == null)
                 {
-                    obj = ResourceManager.CreateEmptyGameObject();
+                    createdObject = ResourceManager.CreateEmptyGameObject();
 
                     // Attach an InstanceID component
-                    instanceID = ResourceManager.AddComponent<InstanceID>(obj);
+                    instanceID = ResourceManager.AddComponent<InstanceID>(createdObject);
                 }
                 else
                 {
                     // Attach InstanceID component to prefab, if the prefab doesn't already have one.
-                    instanceID = obj.GetComponent<InstanceID>();
+                    instanceID = createdObject.GetComponent<InstanceID>();
                     if (instanceID == null)
                     {
-                        instanceID = ResourceManager.AddComponent<InstanceID>(obj);
+                        instanceID = ResourceManager.AddComponent<InstanceID>(createdObject);
                     }
                 }
 
                 // Assign the saved guid to the instance ID.
                 InstanceID.AssignGUID(instanceID, ObjectGuid);
 
-                return obj;
+                return createdObject;
             }
 
             /// <summary>

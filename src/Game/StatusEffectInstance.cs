@@ -509,8 +509,8 @@ namespace Game
       this.m_persistentStatusEffectInstance.IntervalTicks = PersistentUtils.ReadInt(reader);
       this.m_persistentStatusEffectInstance.ApplicationTime = PersistentUtils.ReadFloat(reader);
       this.ChildEffectIDs.Clear();
-      int num1 = PersistentUtils.ReadInt(reader);
-      for (int index = 0; index < num1; ++index)
+      int childEffectCount = PersistentUtils.ReadInt(reader);
+      for (int index = 0; index < childEffectCount; ++index)
         this.m_persistentStatusEffectInstance.ChildEffectIDs.Add(PersistentUtils.ReadGuid(reader));
       this.m_persistentStatusEffectInstance.TriggerCount = PersistentUtils.ReadInt(reader);
       this.m_persistentStatusEffectInstance.SuspendCount = PersistentUtils.ReadInt(reader);
@@ -526,13 +526,13 @@ namespace Game
       this.m_persistentStatusEffectInstance.ParentEffectID = PersistentUtils.ReadGuid(reader);
       this.m_persistentStatusEffectInstance.StackedParentID = PersistentUtils.ReadGuid(reader);
       this.StackedEffectIDs.Clear();
-      int num2 = PersistentUtils.ReadInt(reader);
-      for (int index = 0; index < num2; ++index)
+      int stackedEffectCount = PersistentUtils.ReadInt(reader);
+      for (int index = 0; index < stackedEffectCount; ++index)
         this.m_persistentStatusEffectInstance.StackedEffectIDs.Add(PersistentUtils.ReadGuid(reader));
       this.m_persistentStatusEffectInstance.GameDataOriginID = PersistentUtils.ReadGuid(reader);
       this.m_serializedOriginCachedKeywords.Clear();
-      int num3 = PersistentUtils.ReadInt(reader);
-      for (int index = 0; index < num3; ++index)
+      int keywordCount = PersistentUtils.ReadInt(reader);
+      for (int index = 0; index < keywordCount; ++index)
       {
         this.m_persistentStatusEffectInstance.m_serializedOriginCachedKeywords.Add(ResourceManager.GetGameDataObject(PersistentUtils.ReadGuid(reader)) as KeywordGameData);
         if (this.m_persistentStatusEffectInstance.m_serializedOriginCachedKeywords[index] == null)
@@ -554,8 +554,8 @@ namespace Game
       this.m_persistentStatusEffectInstance.IntervalTicks = PersistentUtils.ReadInt(reader);
       this.m_persistentStatusEffectInstance.ApplicationTime = PersistentUtils.ReadFloat(reader);
       this.ChildEffectIDs.Clear();
-      int num1 = PersistentUtils.ReadInt(reader);
-      for (int index = 0; index < num1; ++index)
+      int childEffectCount = PersistentUtils.ReadInt(reader);
+      for (int index = 0; index < childEffectCount; ++index)
         this.m_persistentStatusEffectInstance.ChildEffectIDs.Add(PersistentUtils.ReadGuid(reader));
       this.m_persistentStatusEffectInstance.TriggerCount = PersistentUtils.ReadInt(reader);
       this.m_persistentStatusEffectInstance.SuspendCount = PersistentUtils.ReadInt(reader);
@@ -571,8 +571,8 @@ namespace Game
       this.m_persistentStatusEffectInstance.ParentEffectID = PersistentUtils.ReadGuid(reader);
       this.m_persistentStatusEffectInstance.StackedParentID = PersistentUtils.ReadGuid(reader);
       this.StackedEffectIDs.Clear();
-      int num2 = PersistentUtils.ReadInt(reader);
-      for (int index = 0; index < num2; ++index)
+      int stackedEffectCount = PersistentUtils.ReadInt(reader);
+      for (int index = 0; index < stackedEffectCount; ++index)
         this.m_persistentStatusEffectInstance.StackedEffectIDs.Add(PersistentUtils.ReadGuid(reader));
       this.m_persistentStatusEffectInstance.GameDataOriginID = PersistentUtils.ReadGuid(reader);
     }
@@ -591,8 +591,8 @@ namespace Game
       this.m_persistentStatusEffectInstance.IntervalTicks = PersistentUtils.ReadInt(reader);
       this.m_persistentStatusEffectInstance.ApplicationTime = PersistentUtils.ReadFloat(reader);
       this.ChildEffectIDs.Clear();
-      int num1 = PersistentUtils.ReadInt(reader);
-      for (int index = 0; index < num1; ++index)
+      int childEffectCount = PersistentUtils.ReadInt(reader);
+      for (int index = 0; index < childEffectCount; ++index)
         this.m_persistentStatusEffectInstance.ChildEffectIDs.Add(PersistentUtils.ReadGuid(reader));
       this.m_persistentStatusEffectInstance.TriggerCount = PersistentUtils.ReadInt(reader);
       this.m_persistentStatusEffectInstance.SuspendCount = PersistentUtils.ReadInt(reader);
@@ -608,8 +608,8 @@ namespace Game
       this.m_persistentStatusEffectInstance.ParentEffectID = PersistentUtils.ReadGuid(reader);
       this.m_persistentStatusEffectInstance.StackedParentID = PersistentUtils.ReadGuid(reader);
       this.StackedEffectIDs.Clear();
-      int num2 = PersistentUtils.ReadInt(reader);
-      for (int index = 0; index < num2; ++index)
+      int stackedEffectCount = PersistentUtils.ReadInt(reader);
+      for (int index = 0; index < stackedEffectCount; ++index)
         this.m_persistentStatusEffectInstance.StackedEffectIDs.Add(PersistentUtils.ReadGuid(reader));
     }
 
@@ -627,8 +627,8 @@ namespace Game
       this.m_persistentStatusEffectInstance.IntervalTicks = PersistentUtils.ReadInt(reader);
       this.m_persistentStatusEffectInstance.ApplicationTime = PersistentUtils.ReadFloat(reader);
       this.ChildEffectIDs.Clear();
-      int num1 = PersistentUtils.ReadInt(reader);
-      for (int index = 0; index < num1; ++index)
+      int childEffectCount = PersistentUtils.ReadInt(reader);
+      for (int index = 0; index < childEffectCount; ++index)
         this.m_persistentStatusEffectInstance.ChildEffectIDs.Add(PersistentUtils.ReadGuid(reader));
       this.m_persistentStatusEffectInstance.TriggerCount = PersistentUtils.ReadInt(reader);
       this.m_persistentStatusEffectInstance.SuspendCount = PersistentUtils.ReadInt(reader);
@@ -680,10 +680,10 @@ namespace Game
     {
       get
       {
-        float num = (float) this.GameData.GetDuration();
+        float baseDuration = (float) this.GameData.GetDuration();
         if (this.ParentEffect != null)
-          num = Mathf.Min(num, this.ParentEffect.BaseDuration);
-        return num;
+          baseDuration = Mathf.Min(baseDuration, this.ParentEffect.BaseDuration);
+        return baseDuration;
       }
     }
 
@@ -691,10 +691,10 @@ namespace Game
     {
       get
       {
-        float val1 = this.LocalDurationLeft;
+        float durationLeft = this.LocalDurationLeft;
         if (this.ParentEffect != null)
-          val1 = Mathf.Min(val1, this.ParentEffect.DurationLeft);
-        return val1;
+          durationLeft = Mathf.Min(durationLeft, this.ParentEffect.DurationLeft);
+        return durationLeft;
       }
     }
 
@@ -736,17 +736,17 @@ namespace Game
     {
       get
       {
-        GenericAbility ofType = IStatusEffectOriginUtility.GetOriginOfType<GenericAbility>(this.Origin);
-        if (ofType == null)
+        GenericAbility originAbility = IStatusEffectOriginUtility.GetOriginOfType<GenericAbility>(this.Origin);
+        if (originAbility == null)
           return true;
-        switch (ofType.GenericAbilityData.StackingRuleOverride)
+        switch (originAbility.GenericAbilityData.StackingRuleOverride)
         {
           case EffectStackingOverride.Always:
             return true;
           case EffectStackingOverride.Never:
             return false;
           default:
-            return ofType.GenericAbilityData.IsPassive;
+            return originAbility.GenericAbilityData.IsPassive;
         }
       }
     }
@@ -811,12 +811,12 @@ namespace Game
 
     private float GetBaseValue(StatBreakdown breakdown = null)
     {
-      float num = 0.0f;
+      float baseValue = 0.0f;
       if ((this.OverriddenParameters & StatusEffectDataType.UsesValue) != StatusEffectDataType.None)
-        num = this.m_overrideValue;
+        baseValue = this.m_overrideValue;
       else
-        num = this.GameData.GetBaseValue(this.Origin, this.Target, false, 1f, breakdown);
-      return num;
+        baseValue = this.GameData.GetBaseValue(this.Origin, this.Target, false, 1f, breakdown);
+      return baseValue;
     }
 
     public float OverrideTotalDuration
@@ -963,18 +963,18 @@ namespace Game
         return -1;
       if (strength == this.GetAfflictionStrength())
         return strength;
-      int num = Mathf.Clamp(strength, 0, this.AfflictionComponent.AfflictionType.Afflictions.Count - 1);
-      if (num != this.GetAfflictionStrength())
+      int clampedStrength = Mathf.Clamp(strength, 0, this.AfflictionComponent.AfflictionType.Afflictions.Count - 1);
+      if (clampedStrength != this.GetAfflictionStrength())
       {
         this.RecalculateDuration();
         float totalDuration = this.TotalDuration;
         this.Remove();
-        this.Target.StatusEffectManager.AddNewEffect(this.AfflictionComponent.AfflictionType.Afflictions[num], this.Origin, totalDuration, this.Empowered, this.ShapeAdjust, true);
-        return num;
+        this.Target.StatusEffectManager.AddNewEffect(this.AfflictionComponent.AfflictionType.Afflictions[clampedStrength], this.Origin, totalDuration, this.Empowered, this.ShapeAdjust, true);
+        return clampedStrength;
       }
       if (strength < 0)
         this.Remove();
-      return num;
+      return clampedStrength;
     }
 
     public int AdjustAfflictionStrength(int delta)
@@ -1058,16 +1058,16 @@ namespace Game
       this.m_childEffects.Clear();
       for (int index = 0; index < this.ChildEffectIDs.Count; ++index)
       {
-        StatusEffectInstance findObjectById = OnyxObject.FindObjectByID(this.ChildEffectIDs[index]) as StatusEffectInstance;
-        if (findObjectById != null && !DataObject.IsNullOrEmpty(findObjectById.GameData))
-          this.m_childEffects.Add(findObjectById);
+        StatusEffectInstance childEffect = OnyxObject.FindObjectByID(this.ChildEffectIDs[index]) as StatusEffectInstance;
+        if (childEffect != null && !DataObject.IsNullOrEmpty(childEffect.GameData))
+          this.m_childEffects.Add(childEffect);
       }
       this.m_stackedEffects.Clear();
       for (int index = 0; index < this.StackedEffectIDs.Count; ++index)
       {
-        StatusEffectInstance findObjectById = OnyxObject.FindObjectByID(this.StackedEffectIDs[index]) as StatusEffectInstance;
-        if (findObjectById != null && !DataObject.IsNullOrEmpty(findObjectById.GameData))
-          this.m_stackedEffects.Add(findObjectById);
+        StatusEffectInstance stackedEffect = OnyxObject.FindObjectByID(this.StackedEffectIDs[index]) as StatusEffectInstance;
+        if (stackedEffect != null && !DataObject.IsNullOrEmpty(stackedEffect.GameData))
+          this.m_stackedEffects.Add(stackedEffect);
       }
       this.Origin = StatusEffectManager.GetEffectOriginByGuid(this.OriginID);
       this.Target = StatusEffectManager.GetEffectTargetByGuid(this.TargetID);
@@ -1125,15 +1125,15 @@ namespace Game
       {
         if (this.CachedIconOrigin == null)
         {
-          IIcon iicon = origin;
-          if (iicon != null && iicon.GetSpriteIcon().IsValid)
-            this.CachedIconOrigin = iicon;
+          IIcon iconSource = origin;
+          if (iconSource != null && iconSource.GetSpriteIcon().IsValid)
+            this.CachedIconOrigin = iconSource;
         }
         if (this.CachedDisplayNameOrigin == null)
         {
-          IDisplayName iDisplayName = origin;
-          if (iDisplayName != null)
-            this.CachedDisplayNameOrigin = iDisplayName;
+          IDisplayName nameSource = origin;
+          if (nameSource != null)
+            this.CachedDisplayNameOrigin = nameSource;
         }
       }
       if (this.CachedIconOrigin == null)
@@ -1155,14 +1155,14 @@ namespace Game
       this.CacheOrigins();
       while (origin != null)
       {
-        IGameDataInstance iGameDataInstance = origin as IGameDataInstance;
-        if (iGameDataInstance != null)
+        IGameDataInstance dataInstance = origin as IGameDataInstance;
+        if (dataInstance != null)
         {
-          GameDataObject gameData = iGameDataInstance.GetGameData();
+          GameDataObject gameData = dataInstance.GetGameData();
           if (!DataObject.IsNullOrEmpty(gameData))
           {
-            IIcon iicon = gameData as IIcon;
-            if (iicon != null && iicon.GetSpriteIcon().IsValid)
+            IIcon gameDataIcon = gameData as IIcon;
+            if (gameDataIcon != null && gameDataIcon.GetSpriteIcon().IsValid)
             {
               this.CachedGameDataOrigin = gameData;
               break;
@@ -1182,12 +1182,12 @@ namespace Game
         {
           StatusEffectInstance statusEffectInstance = StatusEffectInstance.s_statusEffectInstances[index];
           int afflictionStrength = this.GetAfflictionStrength();
-          int num = this.AdjustAfflictionStrength(-Mathf.RoundToInt((float) statusEffectInstance.CalculateValue(null)));
-          if (num != afflictionStrength)
+          int newStrength = this.AdjustAfflictionStrength(-Mathf.RoundToInt((float) statusEffectInstance.CalculateValue(null)));
+          if (newStrength != afflictionStrength)
           {
-            string str1 = CharacterStatsUtility.NameColored(this.Target.GetStatusEffectTargetGameObject()) + GuiStringTable.Format(1731, new object[1]{ IDisplayNameUtilities.GetName(statusEffectInstance) });
-            string format = num > afflictionStrength ? GuiStringTable.GetText(4999) : GuiStringTable.GetText(3195);
-            Console.AddMessage(Console.Format(format, new object[3]{ IDisplayNameUtilities.GetName(this.AfflictionComponent), string.Empty, str1 }));
+            string resistedText = CharacterStatsUtility.NameColored(this.Target.GetStatusEffectTargetGameObject()) + GuiStringTable.Format(1731, new object[1]{ IDisplayNameUtilities.GetName(statusEffectInstance) });
+            string format = newStrength > afflictionStrength ? GuiStringTable.GetText(4999) : GuiStringTable.GetText(3195);
+            Console.AddMessage(Console.Format(format, new object[3]{ IDisplayNameUtilities.GetName(this.AfflictionComponent), string.Empty, resistedText }));
           }
           if (this.Destroyed)
           {
@@ -1248,11 +1248,11 @@ namespace Game
       {
         if (this.GameData.UseStatusEffectValueAs != StatusEffectChildUsageType.Transfer)
           return;
-        GameObject gameObject = this.Origin.GetStatusEffectOriginGameObjectOwner();
-        Trap trap = ComponentUtils.GetComponent<Trap>(gameObject);
+        GameObject originOwner = this.Origin.GetStatusEffectOriginGameObjectOwner();
+        Trap trap = ComponentUtils.GetComponent<Trap>(originOwner);
         if (trap != null && trap.Owner != null)
-          gameObject = trap.Owner;
-        childEffectTarget = ComponentUtils.GetComponent<StatusEffectManager>(gameObject);
+          originOwner = trap.Owner;
+        childEffectTarget = ComponentUtils.GetComponent<StatusEffectManager>(originOwner);
       }
       if (childEffectTarget == null)
         return;
@@ -1304,8 +1304,8 @@ namespace Game
       this.TimeActive = GenericAbility.AddDuration(this.TimeActive, this.TotalDuration, deltaTime);
       if (this.TickOnTurns)
       {
-        float num = this.TimeActive - timeActive;
-        this.IntervalTimer = Mathf.Max(0.0f, num - this.EffectiveIntervalRate);
+        float elapsed = this.TimeActive - timeActive;
+        this.IntervalTimer = Mathf.Max(0.0f, elapsed - this.EffectiveIntervalRate);
       }
       if (this.IsTargetInTacticalCombat && this.m_timeType == TimeType.GameTime)
         return;
@@ -1347,18 +1347,18 @@ namespace Game
       float interval = this.GameData.IntervalRate.Interval;
       if ((double) interval <= 0.0 || this.IsSuspended)
         return;
-      float num1 = deltaTime;
+      float scaledDeltaTime = deltaTime;
       if (this.GameData.IsDOT)
-        num1 *= this.Target.StatusEffectManager.CalculateValueForStat(StatusEffectType.DOTTickMult, null);
+        scaledDeltaTime *= this.Target.StatusEffectManager.CalculateValueForStat(StatusEffectType.DOTTickMult, null);
       if (this.IsNegativeMovementEffect)
-        num1 *= this.Target.StatusEffectManager.CalculateValueForStat(StatusEffectType.NegMoveTickMult, null);
-      bool flag = true;
+        scaledDeltaTime *= this.Target.StatusEffectManager.CalculateValueForStat(StatusEffectType.NegMoveTickMult, null);
+      bool canTick = true;
       if (this.GameData.IntervalRate.OnlyWhileMoving)
       {
-        Mover component = ComponentUtils.GetComponent<Mover>(this.Target.GetStatusEffectTargetGameObject());
-        flag = UnityObjectUtilities.IsNotNullGeneric(component) && component.IsMoving;
+        Mover mover = ComponentUtils.GetComponent<Mover>(this.Target.GetStatusEffectTargetGameObject());
+        canTick = UnityObjectUtilities.IsNotNullGeneric(mover) && mover.IsMoving;
       }
-      if (!flag)
+      if (!canTick)
         return;
       if (this.IntervalTicks == 0)
       {
@@ -1366,7 +1366,7 @@ namespace Game
       }
       else
       {
-        this.IntervalTimer += num1;
+        this.IntervalTimer += scaledDeltaTime;
         while ((double) this.IntervalTimer >= (double) interval)
         {
           this.ApplyTick();
@@ -1457,13 +1457,13 @@ namespace Game
 
     public string GetKeywordsDebugDisplay()
     {
-      string str = "[";
-      str += TextTagging.CreateColorTag("FFFF00");
+      string debugDisplay = "[";
+      debugDisplay += TextTagging.CreateColorTag("FFFF00");
       foreach (KeywordGameData keyword in this.GetKeywords())
-        str = str + keyword.DebugName + " ";
-      str += "</color>";
-      str += "]";
-      return str;
+        debugDisplay = debugDisplay + keyword.DebugName + " ";
+      debugDisplay += "</color>";
+      debugDisplay += "]";
+      return debugDisplay;
     }
 
     public bool HasAdditionalStatusEffectKeyword(KeywordGameData keyword)
@@ -1531,10 +1531,10 @@ namespace Game
         this.m_totalDuration = float.PositiveInfinity;
       if (!float.IsInfinity(this.m_totalDuration))
       {
-        float num = this.GameData.TriggerAdjustment.DurationAdjustment;
+        float durationAdjustment = this.GameData.TriggerAdjustment.DurationAdjustment;
         if (this.IsTargetInTacticalCombat)
-          num = TacticalModeManager.SecondsToRounds(num) * TacticalModeManager.EffectTimePerRound;
-        this.m_totalDuration += TriggerCount * num;
+          durationAdjustment = TacticalModeManager.SecondsToRounds(durationAdjustment) * TacticalModeManager.EffectTimePerRound;
+        this.m_totalDuration += TriggerCount * durationAdjustment;
         this.m_totalDuration += this.BonusDuration;
       }
       for (int index = 0; index < this.ChildEffects.Count; ++index)
@@ -1571,22 +1571,22 @@ namespace Game
       this.NotifyEvent(StatusEffectEventType.OnApply, null);
       if (!DataObject.IsNullOrEmpty(GameData.MaterialReplacement))
         this.GameData.MaterialReplacement.Replace(this.Target.GetStatusEffectTargetGameObject());
-      GenericAbility ofType = IStatusEffectOriginUtility.GetOriginOfType<GenericAbility>(this.Origin);
-      if (ofType != null)
-        ofType.HandleOnMyEffectApplied(this);
-      float num = (float) this.CalculateValue(null);
-      StatusEffectApplyClear.FireApply(this, num * ratio);
+      GenericAbility originAbility = IStatusEffectOriginUtility.GetOriginOfType<GenericAbility>(this.Origin);
+      if (originAbility != null)
+        originAbility.HandleOnMyEffectApplied(this);
+      float calculatedValue = (float) this.CalculateValue(null);
+      StatusEffectApplyClear.FireApply(this, calculatedValue * ratio);
       this.FireVisualEffect(StatusEffectVisualEffectEvent.OnApply, false);
       StatusEffectAudioManager.Instance.PlayProc(this);
       if ((double) ratio <= 0.0)
         return;
-      for (int index1 = 0; index1 < this.GameData.Keywords.Count; ++index1)
+      for (int keywordIndex = 0; keywordIndex < this.GameData.Keywords.Count; ++keywordIndex)
       {
-        for (int index2 = 0; index2 < StatusEffectManagerGameData.Instance.KeywordToChatter.Length; ++index2)
+        for (int chatterIndex = 0; chatterIndex < StatusEffectManagerGameData.Instance.KeywordToChatter.Length; ++chatterIndex)
         {
-          if (this.GameData.Keywords[index1] == StatusEffectManagerGameData.Instance.KeywordToChatter[index2].Keyword)
+          if (this.GameData.Keywords[keywordIndex] == StatusEffectManagerGameData.Instance.KeywordToChatter[chatterIndex].Keyword)
           {
-            SingletonBehavior<ChatterManager>.Instance.StartSoundSetChatter(StatusEffectManagerGameData.Instance.KeywordToChatter[index2].Chatter, this.Target.GetStatusEffectTargetGameObject(), false);
+            SingletonBehavior<ChatterManager>.Instance.StartSoundSetChatter(StatusEffectManagerGameData.Instance.KeywordToChatter[chatterIndex].Chatter, this.Target.GetStatusEffectTargetGameObject(), false);
             break;
           }
         }
@@ -1611,9 +1611,9 @@ namespace Game
         this.NotifyEvent(StatusEffectEventType.OnClear, null);
       if (!DataObject.IsNullOrEmpty(GameData.MaterialReplacement))
         this.GameData.MaterialReplacement.Restore(this.Target.GetStatusEffectTargetGameObject());
-      GenericAbility ofType = IStatusEffectOriginUtility.GetOriginOfType<GenericAbility>(this.Origin);
-      if (ofType != null)
-        ofType.HandleOnMyEffectRemoved(this);
+      GenericAbility originAbility = IStatusEffectOriginUtility.GetOriginOfType<GenericAbility>(this.Origin);
+      if (originAbility != null)
+        originAbility.HandleOnMyEffectRemoved(this);
       StatusEffectApplyClear.FireClear(this, (float) this.CalculateValue(null));
       this.IsApplied = false;
     }
@@ -1629,8 +1629,8 @@ namespace Game
         {
           if ((double) this.TotalDuration > 0.0)
           {
-            float num = this.EffectiveIntervalRate / this.GameData.Duration;
-            this.ApplyEffect(num);
+            float ratio = this.EffectiveIntervalRate / this.GameData.Duration;
+            this.ApplyEffect(ratio);
           }
           else
             Debug.LogError("Status effect '" + this.GameData.DebugName + "' with ApplicationType 'ApplyOverTime' must have a duration.", null);
@@ -1744,12 +1744,12 @@ namespace Game
       }
       else
       {
-        AIController component = ComponentUtils.GetComponent<AIController>(this.Origin.GetStatusEffectOriginGameObjectOwner());
-        if (!UnityObjectUtilities.IsNotNullGeneric(component))
+        AIController aiController = ComponentUtils.GetComponent<AIController>(this.Origin.GetStatusEffectOriginGameObjectOwner());
+        if (!UnityObjectUtilities.IsNotNullGeneric(aiController))
           return;
         if (this.GameData.AttackOverrideValue == OverrideAttackValue.Primary || this.GameData.AttackOverrideValue == OverrideAttackValue.FullAttack)
         {
-          AttackBase primaryAttack = component.GetPrimaryAttack();
+          AttackBase primaryAttack = aiController.GetPrimaryAttack();
           if (primaryAttack != null)
           {
             AttackBase attackBase = primaryAttack.Clone();
@@ -1761,23 +1761,23 @@ namespace Game
         }
         if (this.GameData.AttackOverrideValue != OverrideAttackValue.Secondary && this.GameData.AttackOverrideValue != OverrideAttackValue.FullAttack)
           return;
-        AttackBase secondaryAttack = component.GetSecondaryAttack();
+        AttackBase secondaryAttack = aiController.GetSecondaryAttack();
         if (secondaryAttack == null)
           return;
-        AttackBase attackBase1 = secondaryAttack.Clone();
-        attackBase1.TriggeringAbility = IStatusEffectOriginUtility.GetOriginOfType<GenericAbility>(this.Origin);
-        attackBase1.CannotForceRangeMiss = true;
-        attackBase1.IsFullAttack = this.GameData.AttackOverrideValue == OverrideAttackValue.FullAttack;
-        attackBase1.ResolveImmediately(target);
+        AttackBase secondaryAttackCopy = secondaryAttack.Clone();
+        secondaryAttackCopy.TriggeringAbility = IStatusEffectOriginUtility.GetOriginOfType<GenericAbility>(this.Origin);
+        secondaryAttackCopy.CannotForceRangeMiss = true;
+        secondaryAttackCopy.IsFullAttack = this.GameData.AttackOverrideValue == OverrideAttackValue.FullAttack;
+        secondaryAttackCopy.ResolveImmediately(target);
       }
     }
 
     public int GetCasterRelatedPowerLevel()
     {
-      CharacterStats component = ComponentUtils.GetComponent<CharacterStats>(this.Origin.GetStatusEffectOriginGameObjectOwner());
-      if (!UnityObjectUtilities.IsNotNullGeneric(component))
+      CharacterStats originStats = ComponentUtils.GetComponent<CharacterStats>(this.Origin.GetStatusEffectOriginGameObjectOwner());
+      if (!UnityObjectUtilities.IsNotNullGeneric(originStats))
         return 0;
-      return component.GetRelatedPowerLevel(IStatusEffectOriginUtility.GetOriginOfType<GenericAbility>(this.Origin), false, 1f);
+      return originStats.GetRelatedPowerLevel(IStatusEffectOriginUtility.GetOriginOfType<GenericAbility>(this.Origin), false, 1f);
     }
 
     public float CalculateExtraValue(StatBreakdown breakdown = null)
@@ -1806,27 +1806,27 @@ namespace Game
         else
           adjustedValue.Multiply(this.CalculateTriggerValue());
       }
-      StatusEffectStatModOperatorType operatorType1 = StatusEffectManager.GetTypeData(this.StatusEffectType).OperatorType;
+      StatusEffectStatModOperatorType operatorType = StatusEffectManager.GetTypeData(this.StatusEffectType).OperatorType;
       for (int index = 0; index < this.m_stackedEffects.Count; ++index)
       {
         AdjustedValue other = this.m_stackedEffects[index].CalculateValue(origin, target, empowered, shapeAdjust, null);
-        if (operatorType1 == StatusEffectStatModOperatorType.Add)
+        if (operatorType == StatusEffectStatModOperatorType.Add)
         {
           adjustedValue.BaseValue = adjustedValue.BaseValue + other.BaseValue;
           if (breakdown != null)
             breakdown.BaseValue = breakdown.BaseValue + other.BaseValue;
         }
-        else if (operatorType1 == StatusEffectStatModOperatorType.Multiply)
+        else if (operatorType == StatusEffectStatModOperatorType.Multiply)
         {
-          double num = (double) Onyx.Math.MultiplierToSteps((float) adjustedValue) + (double) Onyx.Math.MultiplierToSteps(other.BaseValue);
-          adjustedValue.BaseValue = Onyx.Math.StepsToMultiplier((float) num);
+          double steps = (double) Onyx.Math.MultiplierToSteps((float) adjustedValue) + (double) Onyx.Math.MultiplierToSteps(other.BaseValue);
+          adjustedValue.BaseValue = Onyx.Math.StepsToMultiplier((float) steps);
           if (breakdown != null)
             breakdown.BaseValue = adjustedValue.BaseValue;
         }
-        else if (operatorType1 == StatusEffectStatModOperatorType.MultiplySquareRoot)
+        else if (operatorType == StatusEffectStatModOperatorType.MultiplySquareRoot)
         {
-          double num = (double) Onyx.Math.MultiplierToSteps((float) adjustedValue) + (double) Onyx.Math.MultiplierToSteps(Mathf.Sqrt(other.BaseValue));
-          adjustedValue.BaseValue = Onyx.Math.StepsToMultiplier((float) num);
+          double steps = (double) Onyx.Math.MultiplierToSteps((float) adjustedValue) + (double) Onyx.Math.MultiplierToSteps(Mathf.Sqrt(other.BaseValue));
+          adjustedValue.BaseValue = Onyx.Math.StepsToMultiplier((float) steps);
           if (breakdown != null)
             breakdown.BaseValue = adjustedValue.BaseValue;
         }
@@ -1886,7 +1886,7 @@ namespace Game
         else if ((double) this.Value == 1.0)
           return false;
       }
-      bool flag = false;
+      bool fromItem = false;
       for (IStatusEffectOrigin origin = this.Origin; origin != null; origin = origin.GetOrigin())
       {
         StatusEffectInstance statusEffectInstance = origin as StatusEffectInstance;
@@ -1897,11 +1897,11 @@ namespace Game
           return !genericAbility.GenericAbilityData.HideFromUI;
         if (origin is Equippable || origin is ItemMod)
         {
-          flag = true;
+          fromItem = true;
           break;
         }
       }
-      return this.Origin == null || this.Target.GetStatusEffectTargetGameObject() != this.Origin.GetStatusEffectOriginGameObjectOwner() || !flag;
+      return this.Origin == null || this.Target.GetStatusEffectTargetGameObject() != this.Origin.GetStatusEffectOriginGameObjectOwner() || !fromItem;
     }
 
     public SpriteKey GetSpriteIcon()
@@ -1912,9 +1912,9 @@ namespace Game
         return this.AfflictionComponent.GetSpriteIcon();
       if (this.CachedIconOrigin != null)
         return this.CachedIconOrigin.GetSpriteIcon();
-      IIcon ofType = IStatusEffectOriginUtility.GetOriginOfType<IIcon>(this.Origin);
-      if (ofType != null)
-        return ofType.GetSpriteIcon();
+      IIcon iconOrigin = IStatusEffectOriginUtility.GetOriginOfType<IIcon>(this.Origin);
+      if (iconOrigin != null)
+        return iconOrigin.GetSpriteIcon();
       return new SpriteKey(SingletonBehavior<UIAtlasManager>.Instance.AbilityIcons, "missing_icon");
     }
 
@@ -1926,9 +1926,9 @@ namespace Game
         return ((IStatusEffectOriginDisplayName) this.CachedDisplayNameOrigin).GetNameAsEffectOrigin();
       if (this.CachedDisplayNameOrigin != null)
         return this.CachedDisplayNameOrigin.GetName(gender);
-      IDisplayName ofType = IStatusEffectOriginUtility.GetOriginOfType<IDisplayName>(this.Origin);
-      if (ofType != null)
-        return ofType.GetName(gender);
+      IDisplayName nameOrigin = IStatusEffectOriginUtility.GetOriginOfType<IDisplayName>(this.Origin);
+      if (nameOrigin != null)
+        return nameOrigin.GetName(gender);
       return "*StatusEffectNameError*";
     }
 
@@ -1936,9 +1936,9 @@ namespace Game
     {
       if (this.CachedIconOrigin != null)
         return this.CachedIconOrigin.GetSpriteIcon();
-      IIcon ofType = IStatusEffectOriginUtility.GetOriginOfType<IIcon>(this.Origin);
-      if (ofType != null)
-        return ofType.GetSpriteIcon();
+      IIcon iconOrigin = IStatusEffectOriginUtility.GetOriginOfType<IIcon>(this.Origin);
+      if (iconOrigin != null)
+        return iconOrigin.GetSpriteIcon();
       if (this.GameData.StatusEffectType == StatusEffectType.Concentration)
         return SingletonBehavior<UIAtlasManager>.Instance.GetKeyForDynamicSprite(DynamicAtlasType.SpellAbilityIcons, "ICO_status_concentration");
       if (this.AfflictionComponent != null && AfflictionComponent != AfflictionComponent.Empty && !string.IsNullOrEmpty(this.AfflictionComponent.Icon))
@@ -1952,9 +1952,9 @@ namespace Game
         return ((IStatusEffectOriginDisplayName) this.CachedDisplayNameOrigin).GetNameAsEffectOrigin();
       if (this.CachedDisplayNameOrigin != null)
         return this.CachedDisplayNameOrigin.GetName(gender);
-      IDisplayName ofType = IStatusEffectOriginUtility.GetOriginOfType<IDisplayName>(this.Origin);
-      if (ofType != null)
-        return ofType.GetName(gender);
+      IDisplayName nameOrigin = IStatusEffectOriginUtility.GetOriginOfType<IDisplayName>(this.Origin);
+      if (nameOrigin != null)
+        return nameOrigin.GetName(gender);
       if (this.AfflictionComponent != null && AfflictionComponent != AfflictionComponent.Empty && this.AfflictionComponent.DisplayName >= 0)
         return this.AfflictionComponent.GetDisplayName();
       return "*StatusEffectNameError*";
@@ -1969,13 +1969,13 @@ namespace Game
 
     public string GetTooltipContent(GameObject owner, bool advancedMode)
     {
-      string str = string.Empty;
+      string tooltipContent = string.Empty;
       StatusEffectFormatProvider formatProvider = new StatusEffectFormatProvider(this.Origin);
       if (this.StatusEffectType != StatusEffectType.None)
-        str = str + StatusEffectTextUtility.GetDisplayString(formatProvider, this) + "\n";
+        tooltipContent = tooltipContent + StatusEffectTextUtility.GetDisplayString(formatProvider, this) + "\n";
       for (int index = 0; index < this.ChildEffects.Count; ++index)
-        str = str + this.ChildEffects[index].GetDisplayString(formatProvider) + "\n";
-      return str.Trim();
+        tooltipContent = tooltipContent + this.ChildEffects[index].GetDisplayString(formatProvider) + "\n";
+      return tooltipContent.Trim();
     }
 
     public override string ToString()
@@ -2039,14 +2039,14 @@ namespace Game
 
     private void FireVisualEffect(StatusEffectVisualEffect effectData, GameObject primaryMapObj)
     {
-      GenericAbility ofType = IStatusEffectOriginUtility.GetOriginOfType<GenericAbility>(this.Origin);
+      GenericAbility originAbility = IStatusEffectOriginUtility.GetOriginOfType<GenericAbility>(this.Origin);
       if (effectData.Loop)
       {
-        GameObject gameObject = GameUtilities.FireLoopingEffect(effectData.VisualEffect, effectData.AttachPoint, effectData.AttachMode, ofType, primaryMapObj.transform.position, 1f, primaryMapObj.transform.rotation, primaryMapObj, null, effectData.MeshType);
-        this.m_appliedFX.Add(gameObject);
+        GameObject loopingEffect = GameUtilities.FireLoopingEffect(effectData.VisualEffect, effectData.AttachPoint, effectData.AttachMode, originAbility, primaryMapObj.transform.position, 1f, primaryMapObj.transform.rotation, primaryMapObj, null, effectData.MeshType);
+        this.m_appliedFX.Add(loopingEffect);
       }
       else
-        GameUtilities.FireVisualEffect(effectData.VisualEffect, effectData.AttachPoint, effectData.AttachMode, ofType, primaryMapObj.transform.position, 1f, primaryMapObj.transform.rotation, primaryMapObj, null, effectData.MeshType, false);
+        GameUtilities.FireVisualEffect(effectData.VisualEffect, effectData.AttachPoint, effectData.AttachMode, originAbility, primaryMapObj.transform.position, 1f, primaryMapObj.transform.rotation, primaryMapObj, null, effectData.MeshType, false);
     }
 
     public void RestartVisualEffects(bool loopingOnly = false)
@@ -2085,30 +2085,30 @@ namespace Game
       }
       else if (this.GameData.TriggerAdjustment.TriggerOnEvent == StatusEffectEventType.OnHealthPercentBelow)
       {
-        Health component = this.Target.GetStatusEffectTargetGameObject().GetComponent<Health>();
-        if (UnityObjectUtilities.IsNotNullGeneric(component) && (double) component.CurrentHealthRatio < (double) this.GameData.TriggerAdjustment.ParamValue)
+        Health targetHealth = this.Target.GetStatusEffectTargetGameObject().GetComponent<Health>();
+        if (UnityObjectUtilities.IsNotNullGeneric(targetHealth) && (double) targetHealth.CurrentHealthRatio < (double) this.GameData.TriggerAdjustment.ParamValue)
           this.OnTrigger();
       }
       else if (this.GameData.TriggerAdjustment.TriggerOnEvent == StatusEffectEventType.OnHealthPercentAbove)
       {
-        Health component = this.Target.GetStatusEffectTargetGameObject().GetComponent<Health>();
-        if (UnityObjectUtilities.IsNotNullGeneric(component) && (double) component.CurrentHealthRatio > (double) this.GameData.TriggerAdjustment.ParamValue)
+        Health targetHealth = this.Target.GetStatusEffectTargetGameObject().GetComponent<Health>();
+        if (UnityObjectUtilities.IsNotNullGeneric(targetHealth) && (double) targetHealth.CurrentHealthRatio > (double) this.GameData.TriggerAdjustment.ParamValue)
           this.OnTrigger();
       }
       else if (this.GameData.TriggerAdjustment.TriggerOnEvent == StatusEffectEventType.StartsAttackingSameTargetAsAlly)
       {
-        AIController component = this.Target.GetStatusEffectTargetGameObject().GetComponent<AIController>();
-        if (UnityObjectUtilities.IsNotNullGeneric(component) && component.IsAttackingSameTargetAsAlly)
+        AIController targetAI = this.Target.GetStatusEffectTargetGameObject().GetComponent<AIController>();
+        if (UnityObjectUtilities.IsNotNullGeneric(targetAI) && targetAI.IsAttackingSameTargetAsAlly)
           this.OnTrigger();
       }
       else
       {
         if (this.GameData.TriggerAdjustment.TriggerOnEvent != StatusEffectEventType.OnEngagedByOther)
           return;
-        AIController component = this.Target.GetStatusEffectTargetGameObject().GetComponent<AIController>();
-        if (!UnityObjectUtilities.IsNotNullGeneric(component))
+        AIController targetAI = this.Target.GetStatusEffectTargetGameObject().GetComponent<AIController>();
+        if (!UnityObjectUtilities.IsNotNullGeneric(targetAI))
           return;
-        int engagedBy = component.EngagedBy.Count;
+        int engagedBy = targetAI.EngagedBy.Count;
         for (int index = 0; index < engagedBy; ++index)
           this.OnTrigger();
       }
@@ -2123,25 +2123,25 @@ namespace Game
 
     private void CheckFireHealthThresholdEvents(float oldHealth)
     {
-      Health component = this.Target.GetStatusEffectTargetGameObject().GetComponent<Health>();
-      if (!UnityObjectUtilities.IsNotNullGeneric(component))
+      Health targetHealth = this.Target.GetStatusEffectTargetGameObject().GetComponent<Health>();
+      if (!UnityObjectUtilities.IsNotNullGeneric(targetHealth))
         return;
-      float currentHealth = component.CurrentHealth;
-      float num = this.GameData.TriggerAdjustment.ParamValue * component.MaxHealth;
-      if ((double) oldHealth < (double) num && (double) currentHealth >= (double) num)
+      float currentHealth = targetHealth.CurrentHealth;
+      float thresholdHealth = this.GameData.TriggerAdjustment.ParamValue * targetHealth.MaxHealth;
+      if ((double) oldHealth < (double) thresholdHealth && (double) currentHealth >= (double) thresholdHealth)
         this.NotifyEvent(StatusEffectEventType.OnHealthPercentAbove, null);
-      else if ((double) oldHealth >= (double) num && (double) currentHealth < (double) num)
+      else if ((double) oldHealth >= (double) thresholdHealth && (double) currentHealth < (double) thresholdHealth)
         this.NotifyEvent(StatusEffectEventType.OnHealthPercentBelow, null);
     }
 
     private void CheckEnableHealthThreshold()
     {
-      Health component = this.Target.GetStatusEffectTargetGameObject().GetComponent<Health>();
-      if (!UnityObjectUtilities.IsNotNullGeneric(component))
+      Health targetHealth = this.Target.GetStatusEffectTargetGameObject().GetComponent<Health>();
+      if (!UnityObjectUtilities.IsNotNullGeneric(targetHealth))
         return;
-      if ((double) component.CurrentHealthRatio < (double) this.GameData.TriggerAdjustment.ParamValue)
+      if ((double) targetHealth.CurrentHealthRatio < (double) this.GameData.TriggerAdjustment.ParamValue)
         this.NotifyEvent(StatusEffectEventType.OnHealthPercentBelow, null);
-      else if ((double) component.CurrentHealthRatio > (double) this.GameData.TriggerAdjustment.ParamValue)
+      else if ((double) targetHealth.CurrentHealthRatio > (double) this.GameData.TriggerAdjustment.ParamValue)
         this.NotifyEvent(StatusEffectEventType.OnHealthPercentAbove, null);
     }
 
@@ -2217,21 +2217,21 @@ namespace Game
         this.NotifyEvent(StatusEffectEventType.OnDealsDamage, args.Damage);
       if (args.Damage.Attack != null && args.Damage.AttackIsHostile)
       {
-        CharacterStats component = ComponentUtils.GetComponent<CharacterStats>(args.Damage.Attacker);
+        CharacterStats attackerStats = ComponentUtils.GetComponent<CharacterStats>(args.Damage.Attacker);
         if (args.Damage.IsCriticalHit)
         {
           this.NotifyEvent(StatusEffectEventType.OnScoringCriticalHit, args.Damage);
-          if (UnityObjectUtilities.IsNotNullGeneric(component) && component.PrimaryAttack != null && component.PrimaryAttack.AttackData == args.Damage.Attack.AttackData)
+          if (UnityObjectUtilities.IsNotNullGeneric(attackerStats) && attackerStats.PrimaryAttack != null && attackerStats.PrimaryAttack.AttackData == args.Damage.Attack.AttackData)
             this.NotifyEvent(StatusEffectEventType.OnPrimaryAttackCrit, args.Damage);
-          else if (UnityObjectUtilities.IsNotNullGeneric(component) && component.SecondaryAttack != null && component.SecondaryAttack.AttackData == args.Damage.Attack.AttackData)
+          else if (UnityObjectUtilities.IsNotNullGeneric(attackerStats) && attackerStats.SecondaryAttack != null && attackerStats.SecondaryAttack.AttackData == args.Damage.Attack.AttackData)
             this.NotifyEvent(StatusEffectEventType.OnSecondaryAttackCrit, args.Damage);
         }
         if (args.Damage.IsCriticalHit || args.Damage.IsPlainHit)
         {
           this.NotifyEvent(StatusEffectEventType.OnScoringHitOrCriticalHit, args.Damage);
-          if (UnityObjectUtilities.IsNotNullGeneric(component) && component.PrimaryAttack != null && component.PrimaryAttack.AttackData == args.Damage.Attack.AttackData)
+          if (UnityObjectUtilities.IsNotNullGeneric(attackerStats) && attackerStats.PrimaryAttack != null && attackerStats.PrimaryAttack.AttackData == args.Damage.Attack.AttackData)
             this.NotifyEvent(StatusEffectEventType.OnPrimaryAttackHit, args.Damage);
-          else if (UnityObjectUtilities.IsNotNullGeneric(component) && component.SecondaryAttack != null && component.SecondaryAttack.AttackData == args.Damage.Attack.AttackData)
+          else if (UnityObjectUtilities.IsNotNullGeneric(attackerStats) && attackerStats.SecondaryAttack != null && attackerStats.SecondaryAttack.AttackData == args.Damage.Attack.AttackData)
             this.NotifyEvent(StatusEffectEventType.OnSecondaryAttackHit, args.Damage);
         }
         if (!args.Damage.IsMiss)
@@ -2314,8 +2314,8 @@ namespace Game
     public void NotifyOnDeathOrUnconscious(GameObject sender, CombatEventArgs args)
     {
       DamageInfo damage = args.Damage;
-      Health component = this.Target.GetStatusEffectTargetGameObject().GetComponent<Health>();
-      if (UnityObjectUtilities.IsNotNullGeneric(component) && component.IsDeadOrUnconscious)
+      Health targetHealth = this.Target.GetStatusEffectTargetGameObject().GetComponent<Health>();
+      if (UnityObjectUtilities.IsNotNullGeneric(targetHealth) && targetHealth.IsDeadOrUnconscious)
         this.NotifyEvent(StatusEffectEventType.OnUnconscious, damage);
       if (!this.GameData.ClearOnDeath)
         return;
@@ -2325,8 +2325,8 @@ namespace Game
     public void NotifyOnTeamDeath(GameObject sender, TeamGameData team)
     {
       GameObject statusEffectTargetGameObject = this.Target.GetStatusEffectTargetGameObject();
-      Faction component = ComponentUtils.GetComponent<Faction>(statusEffectTargetGameObject);
-      if (!UnityObjectUtilities.IsNotNullGeneric(component) || component.CurrentTeam != team || !UnityObjectUtilities.IsNotNullGeneric(component.AIController) || !component.AIController.IsInCombat)
+      Faction targetFaction = ComponentUtils.GetComponent<Faction>(statusEffectTargetGameObject);
+      if (!UnityObjectUtilities.IsNotNullGeneric(targetFaction) || targetFaction.CurrentTeam != team || !UnityObjectUtilities.IsNotNullGeneric(targetFaction.AIController) || !targetFaction.AIController.IsInCombat)
         return;
       this.NotifyEvent(StatusEffectEventType.OnAllyKO, null);
     }

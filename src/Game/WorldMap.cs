@@ -846,9 +846,9 @@ namespace Game
                 
                 s_maps.Clear();
 
-				List<MapGameData> temp = new List<MapGameData>();
-				ResourceManager.GetGameDataObjects(temp);
-				foreach (var map in temp)
+				List<MapGameData> loadedMaps = new List<MapGameData>();
+				ResourceManager.GetGameDataObjects(loadedMaps);
+				foreach (var map in loadedMaps)
 				{
 					// We expect to find some nulls due to upgraded files.
 					if (map == null)

@@ -68,11 +68,11 @@ namespace Game.UI
 
 		private void UpdateQuantityLabel()
 		{
-			OnyxInt num = GetResourceAmount();
-			if (m_lastResourceValue != num)
+			OnyxInt resourceAmount = GetResourceAmount();
+			if (m_lastResourceValue != resourceAmount)
 			{
-				m_lastResourceValue = num;
-				Label.text = num.ToStringObfuscate();
+				m_lastResourceValue = resourceAmount;
+				Label.text = resourceAmount.ToStringObfuscate();
 			}
 		}
 

@@ -27,8 +27,8 @@ namespace Game.UI
                 int characterLevel = IHasCharacterClassesUtility.GetCharacterLevel(selection);
                 // The previous level is one below the computed level. Example: a computed level of
                 // 4 shows "3 > 4".
-                int num2 = characterLevel - 1;
-                this.m_label.text = GuiStringTable.GetText(0xb58) + " " + num2 + " > " + characterLevel;
+                int previousLevel = characterLevel - 1;
+                this.m_label.text = GuiStringTable.GetText(0xb58) + " " + previousLevel + " > " + characterLevel;
             }
             else
             {

@@ -118,7 +118,7 @@ namespace Game.UI
                 {
                     // A hit chains slots 0, 1 and 2 (damage, then penetration, then armor), with
                     // each one anchored to the previous slot's background through GetBg.
-                    var t_p0 = UIAbilityTooltipManager.Instance.Show(0, m_background, null, IUIWidgetPivot.BottomRight,
+                    var damageTooltip = UIAbilityTooltipManager.Instance.Show(0, m_background, null, IUIWidgetPivot.BottomRight,
                         new IAbilityTooltipContent[] {m_content.BatchData.DamageInfo.DamageBreakdown});
                     UIAbilityTooltipManager.Instance.Show(1, UIAbilityTooltipManager.Instance.GetBg(0), null,
                         IUIWidgetPivot.BottomLeft,
@@ -129,11 +129,11 @@ namespace Game.UI
                     // Slot 3 (defense) uses the same anchor and pivot as slot 0, so it would
                     // overlap it. It is shifted left by slot 0's background width, taken from
                     // localScale.x, to sit beside it.
-                    var t_p3 = UIAbilityTooltipManager.Instance.Show(3, m_background, null, IUIWidgetPivot.BottomRight,
+                    var defenseTooltip = UIAbilityTooltipManager.Instance.Show(3, m_background, null, IUIWidgetPivot.BottomRight,
                         new IAbilityTooltipContent[] {m_content.BatchData.DamageInfo.DefenseRatingBreakdown});
                     // The new pixel offset takes effect only after Reposition is called.
-                    t_p3.LikeContext.PixelOffset = new Vector2(-t_p0.Background.transform.localScale.x, 0);
-                    t_p3.LikeContext.Reposition();
+                    defenseTooltip.LikeContext.PixelOffset = new Vector2(-damageTooltip.Background.transform.localScale.x, 0);
+                    defenseTooltip.LikeContext.Reposition();
                     // Slot 4 (accuracy) is chained off slot 3, which forms a second row of panels.
                     UIAbilityTooltipManager.Instance.Show(4, UIAbilityTooltipManager.Instance.GetBg(3), null,
                         IUIWidgetPivot.BottomLeft,

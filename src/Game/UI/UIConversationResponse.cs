@@ -116,8 +116,8 @@ namespace Game.UI
 			m_responseNode = null;
 
 			Index = responseIndex;
-			int num = Index + 1;
-			string text = GuiStringTable.GetText(1884);
+			int responseNumber = Index + 1;
+			string numberSeparator = GuiStringTable.GetText(1884);
 			m_imageButton.NeutralColor = UIGlobalColor.Instance.Get(m_parent.Style, UIGlobalColor.ConversationResponseType.Response);
 			m_imageButton.MousedColor = UIGlobalColor.Instance.Get(m_parent.Style, UIGlobalColor.ConversationResponseType.MouseOver);
 			m_imageButton.OverrideDisabledColor = UIGlobalColor.Instance.Get(m_parent.Style, UIGlobalColor.ConversationResponseType.Invalid);
@@ -147,7 +147,7 @@ namespace Game.UI
 			}
 
 			GameState.CountWords(content);
-			Label.text = num.ToString() + text + content;
+			Label.text = responseNumber.ToString() + numberSeparator + content;
 			m_imageButton.SetEnabled(true);
 			m_glossaryLabel.LinkColors = m_imageButton.enabled ? m_enabledLinkColors : m_disabledLinkColors;
 		}
@@ -163,8 +163,8 @@ namespace Game.UI
 			m_responseNode = responseNode;
 
 			Index = responseIndex;
-			int num = Index + 1;
-			string text = GuiStringTable.GetText(1884);
+			int responseNumber = Index + 1;
+			string numberSeparator = GuiStringTable.GetText(1884);
 
 			if (MarkedAsRead(responseNode))
 			{
@@ -194,17 +194,17 @@ namespace Game.UI
 				}
 				else
 				{
-					string text2 = m_parent.ActiveConversation.GetNodeQualifiers(responseNode, m_parent.ActiveFlowChart);
-					content = text2 + " [" + GuiStringTable.GetText(1425) + "]";
+					string qualifiers = m_parent.ActiveConversation.GetNodeQualifiers(responseNode, m_parent.ActiveFlowChart);
+					content = qualifiers + " [" + GuiStringTable.GetText(1425) + "]";
 					m_imageButton.SetEnabled(false);
 				}
 
 				GameState.CountWords(content);
-				Label.text = num.ToString() + text + content;
+				Label.text = responseNumber.ToString() + numberSeparator + content;
 			}
 			catch (Exception ex)
 			{
-				Label.text = num.ToString() + text + "ERROR: " + ex.Message;
+				Label.text = responseNumber.ToString() + numberSeparator + "ERROR: " + ex.Message;
 				UnityEngine.Debug.LogException(ex, this);
 			}
 
