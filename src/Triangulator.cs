@@ -12,93 +12,93 @@ public class Triangulator
 	
 	public int[] Triangulate()
 	{
-		List<int> list = new List<int>();
+		List<int> triangleIndices = new List<int>();
 		int count = m_points.Count;
 		if (count < 3)
 		{
-			return list.ToArray();
+			return triangleIndices.ToArray();
 		}
-		int[] array = new int[count];
+		int[] vertexOrder = new int[count];
 		if (Area() > 0f)
 		{
 			for (int i = 0; i < count; i++)
 			{
-				array[i] = i;
+				vertexOrder[i] = i;
 			}
 		}
 		else
 		{
 			for (int j = 0; j < count; j++)
 			{
-				array[j] = count - 1 - j;
+				vertexOrder[j] = count - 1 - j;
 			}
 		}
-		int num = count;
-		int num2 = 2 * num;
-		int num3 = 0;
-		int num4 = num - 1;
-		while (num > 2)
+		int remainingCount = count;
+		int attemptsLeft = 2 * remainingCount;
+		int triangleCount = 0;
+		int middleVertex = remainingCount - 1;
+		while (remainingCount > 2)
 		{
-			if (num2-- <= 0)
+			if (attemptsLeft-- <= 0)
 			{
-				return list.ToArray();
+				return triangleIndices.ToArray();
 			}
-			int num5 = num4;
-			if (num <= num5)
+			int previousVertex = middleVertex;
+			if (remainingCount <= previousVertex)
 			{
-				num5 = 0;
+				previousVertex = 0;
 			}
-			num4 = num5 + 1;
-			if (num <= num4)
+			middleVertex = previousVertex + 1;
+			if (remainingCount <= middleVertex)
 			{
-				num4 = 0;
+				middleVertex = 0;
 			}
-			int num6 = num4 + 1;
-			if (num <= num6)
+			int nextVertex = middleVertex + 1;
+			if (remainingCount <= nextVertex)
 			{
-				num6 = 0;
+				nextVertex = 0;
 			}
-			if (Snip(num5, num4, num6, num, array))
+			if (Snip(previousVertex, middleVertex, nextVertex, remainingCount, vertexOrder))
 			{
-				int item = array[num5];
-				int item2 = array[num4];
-				int item3 = array[num6];
-				list.Add(item);
-				list.Add(item2);
-				list.Add(item3);
-				num3++;
-				int num7 = num4;
-				for (int k = num4 + 1; k < num; k++)
+				int firstIndex = vertexOrder[previousVertex];
+				int middleIndex = vertexOrder[middleVertex];
+				int lastIndex = vertexOrder[nextVertex];
+				triangleIndices.Add(firstIndex);
+				triangleIndices.Add(middleIndex);
+				triangleIndices.Add(lastIndex);
+				triangleCount++;
+				int writeIndex = middleVertex;
+				for (int k = middleVertex + 1; k < remainingCount; k++)
 				{
-					array[num7] = array[k];
-					num7++;
+					vertexOrder[writeIndex] = vertexOrder[k];
+					writeIndex++;
 				}
-				num--;
-				num2 = 2 * num;
+				remainingCount--;
+				attemptsLeft = 2 * remainingCount;
 			}
 		}
-		return list.ToArray();
+		return triangleIndices.ToArray();
 	}
 	
 	private float Area()
 	{
 		int count = m_points.Count;
-		float num = 0f;
-		int num2 = count - 1;
-		int num3 = 0;
-		while (num3 < count)
+		float doubledArea = 0f;
+		int previousIndex = count - 1;
+		int currentIndex = 0;
+		while (currentIndex < count)
 		{
-			Vector2 vector = m_points[num2];
-			Vector2 vector2 = m_points[num3];
-			num += vector.x * vector2.y - vector2.x * vector.y;
-			num2 = num3++;
+			Vector2 previousPoint = m_points[previousIndex];
+			Vector2 currentPoint = m_points[currentIndex];
+			doubledArea += previousPoint.x * currentPoint.y - currentPoint.x * previousPoint.y;
+			previousIndex = currentIndex++;
 		}
-		return num * 0.5f;
+		return doubledArea * 0.5f;
 	}
 	
 	private bool Snip(int u, int v, int w, int n, int[] V)
 	{
-		int num = 0;
+		int pointIndex = 0;
 		Vector2 a = m_points[V[u]];
 		Vector2 b = m_points[V[v]];
 		Vector2 c = m_points[V[w]];
@@ -106,41 +106,41 @@ public class Triangulator
 		{
 			return false;
 		}
-		while (num < n)
+		while (pointIndex < n)
 		{
-			int num2 = num;
-			if (num2 == u || num2 == v || num2 == w)
+			int candidateIndex = pointIndex;
+			if (candidateIndex == u || candidateIndex == v || candidateIndex == w)
 			{
-				num++;
+				pointIndex++;
 				continue;
 			}
-			Vector2 p = m_points[V[num]];
+			Vector2 p = m_points[V[pointIndex]];
 			if (InsideTriangle(a, b, c, p))
 			{
 				return false;
 			}
-			num++;
+			pointIndex++;
 		}
 		return true;
 	}
 	
 	private bool InsideTriangle(Vector2 A, Vector2 B, Vector2 C, Vector2 P)
 	{
-		float num = C.x - B.x;
-		float num2 = C.y - B.y;
-		float num3 = A.x - C.x;
-		float num4 = A.y - C.y;
-		float num5 = B.x - A.x;
-		float num6 = B.y - A.y;
-		float num7 = P.x - A.x;
-		float num8 = P.y - A.y;
-		float num9 = P.x - B.x;
-		float num10 = P.y - B.y;
-		float num11 = P.x - C.x;
-		float num12 = P.y - C.y;
-		float num13 = num * num10 - num2 * num9;
-		float num14 = num5 * num8 - num6 * num7;
-		float num15 = num3 * num12 - num4 * num11;
-		return num13 >= 0f && num15 >= 0f && num14 >= 0f;
+		float bcX = C.x - B.x;
+		float bcY = C.y - B.y;
+		float caX = A.x - C.x;
+		float caY = A.y - C.y;
+		float abX = B.x - A.x;
+		float abY = B.y - A.y;
+		float apX = P.x - A.x;
+		float apY = P.y - A.y;
+		float bpX = P.x - B.x;
+		float bpY = P.y - B.y;
+		float cpX = P.x - C.x;
+		float cpY = P.y - C.y;
+		float crossBcBp = bcX * bpY - bcY * bpX;
+		float crossAbAp = abX * apY - abY * apX;
+		float crossCaCp = caX * cpY - caY * cpX;
+		return crossBcBp >= 0f && crossCaCp >= 0f && crossAbAp >= 0f;
 	}
 }

@@ -159,10 +159,10 @@ public class CombatPetManager : OnyxBehavior, IPersistentData, IPersistentDataJs
     {
         Pet = pet;
         SummonAbility = ability;
-        CharacterStats component = pet.GetComponent<CharacterStats>();
+        CharacterStats petStats = pet.GetComponent<CharacterStats>();
         // Matches the pet's level to the owner's: an owner at level 5 levels the pet up to 5. If
         // CacheComponents has not run, m_ownerStats is null here.
-        component.LevelUpToLevel(m_ownerStats.Level);
+        petStats.LevelUpToLevel(m_ownerStats.Level);
         m_petAI = pet.GetComponent<AIController>();
     }
 
@@ -218,10 +218,10 @@ public class CombatPetManager : OnyxBehavior, IPersistentData, IPersistentDataJs
         }
         // Stealth is copied every frame, but only set on the pet when its state differs from the
         // owner's.
-        bool flag = Stealth.IsInStealthMode(base.gameObject, false);
-        if (flag != Stealth.IsInStealthMode(Pet, false))
+        bool ownerInStealth = Stealth.IsInStealthMode(base.gameObject, false);
+        if (ownerInStealth != Stealth.IsInStealthMode(Pet, false))
         {
-            Stealth.SetInStealthMode(Pet, flag, false);
+            Stealth.SetInStealthMode(Pet, ownerInStealth, false);
         }
     }
 

@@ -1456,12 +1456,12 @@ namespace Game
 					continue;
 				}
 
-				var component = item.GetArmorComponent();
-				if (component == null) {
+				var armor = item.GetArmorComponent();
+				if (armor == null) {
 					continue;
 				}
 
-				float armorValue = component.GetArmorRating(dmgType, wearer);
+				float armorValue = armor.GetArmorRating(dmgType, wearer);
 				if (armorValue >= ret) {
 					ret = armorValue;
 					culprit = item;
@@ -1483,12 +1483,12 @@ namespace Game
 					continue;
 				}
 
-				var component = item.GetArmorComponent();
-				if (component == null) {
+				var armor = item.GetArmorComponent();
+				if (armor == null) {
 					continue;
 				}
 
-				if (component.IsImmune(dmgType)) {
+				if (armor.IsImmune(dmgType)) {
 					return true;
 				}
 			}

@@ -270,14 +270,14 @@ namespace Game
 
       if (sqrMag > 0.01f)
       {
-        Vector2 dir2 = Onyx.Math.Subtract2D(newPos, m_mover.transform.position);
-        float distSq = dir2.sqrMagnitude;
-        dir2.Normalize();
+        Vector2 dirFromMover = Onyx.Math.Subtract2D(newPos, m_mover.transform.position);
+        float distSq = dirFromMover.sqrMagnitude;
+        dirFromMover.Normalize();
 
         float prevDistSq = m_prevTargetDistSq;
         m_prevTargetDistSq = distSq;
 
-        if (m_targetCheckTimer > TargetCheckTime || distSq < prevDistSq || Vector2.Dot(dir, dir2) < 0.5f)
+        if (m_targetCheckTimer > TargetCheckTime || distSq < prevDistSq || Vector2.Dot(dir, dirFromMover) < 0.5f)
           return true;
       }
       return false;

@@ -52,21 +52,21 @@ namespace Game
 
 			public override string ToString()
 			{
-				var str = "{" + Type.ToString();
+				var description = "{" + Type.ToString();
 				if (Type == GameData.TutorialEventType.EnteredMap)
 				{
-					str += ", " + Map;
+					description += ", " + Map;
 				}
 				else if (Type == GameData.TutorialEventType.ItemCollected)
 				{
-					str += ", " + Item;
+					description += ", " + Item;
 				}
 				else if (Type == GameData.TutorialEventType.UIWindowClose ||
 						 Type == GameData.TutorialEventType.UIWindowOpen)
 				{
-					str += ", " + WindowType;
+					description += ", " + WindowType;
 				}
-				return str + "}";
+				return description + "}";
 			}
 
 			/// <summary>

@@ -34,8 +34,8 @@ namespace Onyx
         {
             if (x == null) { throw new ArgumentNullException("x"); }
             if (y == null) { throw new ArgumentNullException("y"); }
-            int num = Math.Min(x.Length, y.Length);
-            for (int i = 0; i < num; i++)
+            int sharedLength = Math.Min(x.Length, y.Length);
+            for (int i = 0; i < sharedLength; i++)
             {
                 char cx = x[i];
                 char cy = y[i];

@@ -43,22 +43,22 @@ namespace Game.GameData
 			{
 				if (jsonReader.TokenType == JsonToken.PropertyName)
 				{
-					string text = jsonReader.Value as string;
-					if (text.Equals("ChatterEvent"))
+					string propertyName = jsonReader.Value as string;
+					if (propertyName.Equals("ChatterEvent"))
 					{
 						this.ChatterEvent = (Game.GameData.ChatterEventType)(System.Enum.Parse(typeof(Game.GameData.ChatterEventType), jsonReader.ReadAsString()));
 					}
-					else if (text.Equals("Cooldown"))
+					else if (propertyName.Equals("Cooldown"))
 					{
 						// The decimal Cooldown is narrowed to float; a JSON null here makes .Value
 						// throw InvalidOperationException.
 						this.Cooldown = (float)jsonReader.ReadAsDecimal().Value;
 					}
-					else if (text.Equals("MaxSimultaneousVO"))
+					else if (propertyName.Equals("MaxSimultaneousVO"))
 					{
 						this.MaxSimultaneousVO = jsonReader.ReadAsInt32().Value;
 					}
-					else if (text.Equals("PlayIfOffScreen"))
+					else if (propertyName.Equals("PlayIfOffScreen"))
 					{
 						// bool.Parse accepts true or false in any letter case and throws on any
 						// other text.

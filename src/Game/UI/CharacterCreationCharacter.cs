@@ -433,7 +433,7 @@ namespace Game.UI {
 			CharacterCreationValueType type) {
 			CharacterStatsMutable characterStatsMutable = character.GetComponent<CharacterStatsMutable>();
 			NPCAppearance appearance = character.GetComponent<NPCAppearance>();
-			Portrait component = character.GetComponent<Portrait>();
+			Portrait portrait = character.GetComponent<Portrait>();
 			
 			characterStatsMutable.SetName(Name);
 			characterStatsMutable.SetGender((Gender)Gender);
@@ -459,8 +459,8 @@ namespace Game.UI {
 					BaseProgressionTableGameData.AddAbilityToCharacter(unlockableAbility, characterStatsMutable, AbilitySource.Progression);
 				}
 			}
-			if ((type & CharacterCreationValueType.Portrait) != 0 && component != null) {
-				component.SetTextures(CharacterPortraitSmallPath);
+			if ((type & CharacterCreationValueType.Portrait) != 0 && portrait != null) {
+				portrait.SetTextures(CharacterPortraitSmallPath);
 			}
 			
 			recreateSkeleton = (recreateSkeleton || type == CharacterCreationValueType.Race || type == CharacterCreationValueType.BodyType || type == CharacterCreationValueType.Gender);
@@ -495,14 +495,14 @@ namespace Game.UI {
 					}
 				}
 				if (recreateSkeleton) {
-					Transform transform = GameUtilities.FindSkeletonTransform( character );
-					if (transform != null) {
-						transform.name = ("old_skel");
-						ResourceManager.DestroyGameObjectImmediate(transform.gameObject);
+					Transform skeletonTransform = GameUtilities.FindSkeletonTransform( character );
+					if (skeletonTransform != null) {
+						skeletonTransform.name = ("old_skel");
+						ResourceManager.DestroyGameObjectImmediate(skeletonTransform.gameObject);
 					}
-					Animator component2 = character.GetComponent<Animator>();
-					if (component2) {
-						ResourceManager.DestroyComponentImmediate(component2);
+					Animator animator = character.GetComponent<Animator>();
+					if (animator) {
+						ResourceManager.DestroyComponentImmediate(animator);
 					}
 				}
 				if ((type & CharacterCreationValueType.Color) != 0) {
@@ -517,9 +517,9 @@ namespace Game.UI {
 						paperdollAnimator.updateMode = AnimatorUpdateMode.UnscaledTime;
 					}
 				}
-				AnimationController component3 = character.GetComponent<AnimationController>();
-				if (component3) {
-					component3.BindComponents();
+				AnimationController animationController = character.GetComponent<AnimationController>();
+				if (animationController) {
+					animationController.BindComponents();
 				}
 				if (reloadEquipment || recreateSkeleton) {
 					if (ClassEquipmentSetData != null) {
@@ -528,9 +528,9 @@ namespace Game.UI {
 				}
 			}
 			if ((type & CharacterCreationValueType.Personality) != 0) {
-				AnimationController component4 = character.GetComponent<AnimationController>();
-				if (component4) {
-					component4.InitBodyType();
+				AnimationController animationController = character.GetComponent<AnimationController>();
+				if (animationController) {
+					animationController.InitBodyType();
 				}
 			}
 		}

@@ -69,26 +69,26 @@ namespace Game.UI
 
 		public void MoveConditionalActionSetUp(AIConditionalActionSet conditionalActionSet)
 		{
-			int num = m_conditionalActionSets.IndexOf(conditionalActionSet);
+			int currentIndex = m_conditionalActionSets.IndexOf(conditionalActionSet);
 			m_conditionalActionSets.Remove(conditionalActionSet);
-			m_conditionalActionSets.Insert(Mathf.Max(0, num - 1), conditionalActionSet);
+			m_conditionalActionSets.Insert(Mathf.Max(0, currentIndex - 1), conditionalActionSet);
 			Refresh();
 		}
 
 		public void MoveConditionalActionSetDown(AIConditionalActionSet conditionalActionSet)
 		{
-			int num = m_conditionalActionSets.IndexOf(conditionalActionSet);
+			int currentIndex = m_conditionalActionSets.IndexOf(conditionalActionSet);
 			m_conditionalActionSets.Remove(conditionalActionSet);
-			m_conditionalActionSets.Insert(Mathf.Min(m_conditionalActionSets.Count, num + 1), conditionalActionSet);
+			m_conditionalActionSets.Insert(Mathf.Min(m_conditionalActionSets.Count, currentIndex + 1), conditionalActionSet);
 			Refresh();
 		}
 
 		public void DuplicateConditionalActionSetDown(AIConditionalActionSet conditionalActionSet)
 		{
-			AIConditionalActionSet item = conditionalActionSet.Duplicate(m_parentBehavior);
-			m_conditionalActionSets.Add(item);
+			AIConditionalActionSet duplicate = conditionalActionSet.Duplicate(m_parentBehavior);
+			m_conditionalActionSets.Add(duplicate);
 			UIBehaviorConditionalActionSetGridItem uIBehaviorConditionalActionSetGridItem = ActivateClone<UIBehaviorConditionalActionSetGridItem>();
-			uIBehaviorConditionalActionSetGridItem.SetConditionalActionSet(this, item, m_conditionalActionSets.Count - 1);
+			uIBehaviorConditionalActionSetGridItem.SetConditionalActionSet(this, duplicate, m_conditionalActionSets.Count - 1);
 			Refresh();
 		}
 	}

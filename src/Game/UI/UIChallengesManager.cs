@@ -94,8 +94,8 @@ namespace Game.UI
             }
             else
             {
-                string text = godChallenge.GetDisplayName() + "\n" + godChallenge.GetEffectsList();
-                m_hoverText.text = text;
+                string hoverText = godChallenge.GetDisplayName() + "\n" + godChallenge.GetEffectsList();
+                m_hoverText.text = hoverText;
             }
         }
 

@@ -86,14 +86,14 @@ namespace Game.UI
 			{
 			case TreeType.MainClassActiveAbilities:
 			{
-				GenericAbilityGameData genericAbilityGameData2 = ability.AddAbility as GenericAbilityGameData;
-				return genericAbilityGameData2 != null && !genericAbilityGameData2.IsPassive && !ability.IsSubclassAbility;
+				GenericAbilityGameData activeAbilityData = ability.AddAbility as GenericAbilityGameData;
+				return activeAbilityData != null && !activeAbilityData.IsPassive && !ability.IsSubclassAbility;
 			}
 			case TreeType.MainClassPassiveAbilities:
 			{
-				GenericAbilityGameData genericAbilityGameData3 = ability.AddAbility as GenericAbilityGameData;
-				bool flag = genericAbilityGameData3 == null || genericAbilityGameData3.IsPassive;
-				return flag && !ability.IsSubclassAbility;
+				GenericAbilityGameData passiveAbilityData = ability.AddAbility as GenericAbilityGameData;
+				bool countsAsPassive = passiveAbilityData == null || passiveAbilityData.IsPassive;
+				return countsAsPassive && !ability.IsSubclassAbility;
 			}
 			case TreeType.SubclassAbilities:
 				return ability.IsSubclassAbility;
@@ -126,63 +126,63 @@ namespace Game.UI
 			{
 				return;
 			}
-			Dictionary<ProgressionUnlockableGameData, UITreeNode> dictionary = new Dictionary<ProgressionUnlockableGameData, UITreeNode>();
-			List<UnlockableAbility> list = new List<UnlockableAbility>(classProgressionTable.GetAbilities());
-			bool flag = true;
+			Dictionary<ProgressionUnlockableGameData, UITreeNode> nodesByAbility = new Dictionary<ProgressionUnlockableGameData, UITreeNode>();
+			List<UnlockableAbility> pendingAbilities = new List<UnlockableAbility>(classProgressionTable.GetAbilities());
+			bool nodeAdded = true;
 			CharacterStats.CoreData coreData = null;
 			if (m_parentCharacterSelector != null && m_parentCharacterSelector.SelectedObject != null)
 			{
 				coreData = m_parentCharacterSelector.SelectedObject.CoreData;
 			}
-			while (list.Count > 0 && flag)
+			while (pendingAbilities.Count > 0 && nodeAdded)
 			{
-				flag = false;
-				for (int i = 0; i < list.Count; i++)
+				nodeAdded = false;
+				for (int i = 0; i < pendingAbilities.Count; i++)
 				{
-					UnlockableAbility unlockableAbility = list[i];
+					UnlockableAbility unlockableAbility = pendingAbilities[i];
 					if (!ShouldUseAbility(unlockableAbility) || !ScriptManager.EvaluateExpressionForProgressionTable(unlockableAbility.Prerequisites.VisibilityConditional, coreData))
 					{
-						list.RemoveAt(i--);
+						pendingAbilities.RemoveAt(i--);
 						continue;
 					}
-					if (dictionary.ContainsKey(unlockableAbility.AddAbility))
+					if (nodesByAbility.ContainsKey(unlockableAbility.AddAbility))
 					{
 						UIDebug.LogOnScreenWarning("Progression Table '" + classProgressionTable.DebugName + "' contains multiple entries for unlockable '" + unlockableAbility.AddAbility.DebugName + "'. This is not supported by the UI.", UIDebug.Department.Design, 10f);
-						list.RemoveAt(i--);
+						pendingAbilities.RemoveAt(i--);
 						continue;
 					}
-					UITreeNode value = null;
-					if (!DataObject.IsNullOrEmpty(unlockableAbility.Prerequisites.RequiresAbility) && !dictionary.TryGetValue(unlockableAbility.Prerequisites.RequiresAbility, out value))
+					UITreeNode parentNode = null;
+					if (!DataObject.IsNullOrEmpty(unlockableAbility.Prerequisites.RequiresAbility) && !nodesByAbility.TryGetValue(unlockableAbility.Prerequisites.RequiresAbility, out parentNode))
 					{
 						continue;
 					}
-					list.RemoveAt(i--);
-					flag = true;
-					UITreeNode uITreeNode = m_tree.AddNode(value, unlockableAbility.Prerequisites.PowerLevelRequirement.MinimumPowerLevel);
-					dictionary[unlockableAbility.AddAbility] = uITreeNode;
-					UITreeNode component = uITreeNode;
-					UICharacterCreationAbilityTreeNode component2 = component.GetComponent<UICharacterCreationAbilityTreeNode>();
-					component2.ResetAbilityData();
-					component2.SelectedObject = unlockableAbility;
-					component2.enabled = UISingletonHudWindow<UIAbilitySelectionManager>.Instance.IsAbilityValid(unlockableAbility);
+					pendingAbilities.RemoveAt(i--);
+					nodeAdded = true;
+					UITreeNode uITreeNode = m_tree.AddNode(parentNode, unlockableAbility.Prerequisites.PowerLevelRequirement.MinimumPowerLevel);
+					nodesByAbility[unlockableAbility.AddAbility] = uITreeNode;
+					UITreeNode node = uITreeNode;
+					UICharacterCreationAbilityTreeNode abilityNode = node.GetComponent<UICharacterCreationAbilityTreeNode>();
+					abilityNode.ResetAbilityData();
+					abilityNode.SelectedObject = unlockableAbility;
+					abilityNode.enabled = UISingletonHudWindow<UIAbilitySelectionManager>.Instance.IsAbilityValid(unlockableAbility);
 				}
 			}
-			foreach (UnlockableAbility item in list)
+			foreach (UnlockableAbility unplacedAbility in pendingAbilities)
 			{
-				Debug.LogWarning("Progression Table '" + classProgressionTable.DebugName + "' unlockable requires an ability '" + item.Prerequisites.RequiresAbility.DebugName + "' but that ability is not granted by this table");
+				Debug.LogWarning("Progression Table '" + classProgressionTable.DebugName + "' unlockable requires an ability '" + unplacedAbility.Prerequisites.RequiresAbility.DebugName + "' but that ability is not granted by this table");
 			}
 			m_tree.Reposition();
 			foreach (GameObject activeChild in m_tree.ActiveChildren)
 			{
-				UITreeNode component3 = activeChild.GetComponent<UITreeNode>();
-				foreach (GameObject activeChild2 in component3.Lines.ActiveChildren)
+				UITreeNode treeNode = activeChild.GetComponent<UITreeNode>();
+				foreach (GameObject lineObject in treeNode.Lines.ActiveChildren)
 				{
-					UITreeLine component4 = activeChild2.GetComponent<UITreeLine>();
-					UICharacterCreationAbilityTreeNode component5 = component4.Child.GetComponent<UICharacterCreationAbilityTreeNode>();
-					if ((bool)component5 && component5.AlreadyHasAbility)
+					UITreeLine line = lineObject.GetComponent<UITreeLine>();
+					UICharacterCreationAbilityTreeNode childAbilityNode = line.Child.GetComponent<UICharacterCreationAbilityTreeNode>();
+					if ((bool)childAbilityNode && childAbilityNode.AlreadyHasAbility)
 					{
-						component4.ActiveLine.SetActive(true);
-						component4.DeactiveLine.SetActive(false);
+						line.ActiveLine.SetActive(true);
+						line.DeactiveLine.SetActive(false);
 					}
 				}
 			}
@@ -195,10 +195,10 @@ namespace Game.UI
 		{
 			foreach (GameObject activeChild in m_tree.ActiveChildren)
 			{
-				UICharacterCreationAbilityTreeNode component = activeChild.GetComponent<UICharacterCreationAbilityTreeNode>();
-				if ((bool)component)
+				UICharacterCreationAbilityTreeNode abilityNode = activeChild.GetComponent<UICharacterCreationAbilityTreeNode>();
+				if ((bool)abilityNode)
 				{
-					component.OnAbilitySelectionChanged(ability);
+					abilityNode.OnAbilitySelectionChanged(ability);
 				}
 			}
 		}

@@ -66,13 +66,13 @@ namespace Game.UI
 			}
 			else if (ParentInstanceSelector != null)
 			{
-				NPCAppearance component = ComponentUtils.GetComponent<NPCAppearance>(ParentInstanceSelector.SelectedObject);
-				if (component != null)
+				NPCAppearance appearance = ComponentUtils.GetComponent<NPCAppearance>(ParentInstanceSelector.SelectedObject);
+				if (appearance != null)
 				{
-					component.SetColor(picker, color);
+					appearance.SetColor(picker, color);
 					// ApplyTints is an iterator, and this loop steps it to the end, which runs all
 					// of its steps within this call.
-					IEnumerator enumerator = component.ApplyTints();
+					IEnumerator enumerator = appearance.ApplyTints();
 					while (enumerator.MoveNext())
 					{
 					}
@@ -104,17 +104,17 @@ namespace Game.UI
 			base.ReloadCharacter();
 			if (ParentInstanceSelector != null && ParentInstanceSelector.SelectedObject != null)
 			{
-				NPCAppearance component = ParentInstanceSelector.SelectedObject.GetComponent<NPCAppearance>();
-				Color color = ((!(component != null)) ? Color.white : component.GetColor(PickerType));
-				Color color2 = m_widget.color;
-				color.a = color2.a;
-				m_widget.color = color;
+				NPCAppearance appearance = ParentInstanceSelector.SelectedObject.GetComponent<NPCAppearance>();
+				Color characterColor = ((!(appearance != null)) ? Color.white : appearance.GetColor(PickerType));
+				Color widgetColor = m_widget.color;
+				characterColor.a = widgetColor.a;
+				m_widget.color = characterColor;
 			}
 			else if (ParentCreationSelector != null && ParentCreationSelector.SelectedObject != null)
 			{
-				Color color2 = ParentCreationSelector.SelectedObject.GetColor(PickerType);
-				color2.a = m_widget.color.a;
-				m_widget.color = color2;
+				Color creationColor = ParentCreationSelector.SelectedObject.GetColor(PickerType);
+				creationColor.a = m_widget.color.a;
+				m_widget.color = creationColor;
 			}
 			else
 			{

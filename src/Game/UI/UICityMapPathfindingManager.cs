@@ -149,11 +149,11 @@ namespace Game.UI
 					break;
 				}
 
-				var list = bestNode.Point.GetOutboundLinks();
+				var outboundLinks = bestNode.Point.GetOutboundLinks();
 
-				for (int i = 0; i < list.Count; ++i)
+				for (int i = 0; i < outboundLinks.Count; ++i)
 				{
-					var link = list[i];
+					var link = outboundLinks[i];
 
 					if (link.Road == null)
 					{

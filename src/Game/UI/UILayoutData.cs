@@ -97,14 +97,14 @@ namespace Game.UI
 			if ( !layout.IsLayout )
 				throw new InvalidOperationException("Non-layout components (widgets) can not be dependents.");
 			
-			List<UILayoutData> list = m_dependents[(int)incomingType];
-			if (list == null)
-				list = m_dependents[(int)incomingType] = new List<UILayoutData>();
+			List<UILayoutData> dependents = m_dependents[(int)incomingType];
+			if (dependents == null)
+				dependents = m_dependents[(int)incomingType] = new List<UILayoutData>();
 			
 			UILayoutData layoutData = layout.GetUILayoutData();
-			if ( !list.Contains(layoutData) )
+			if ( !dependents.Contains(layoutData) )
 			{
-				list.Add(layoutData);
+				dependents.Add(layoutData);
 
 				int myDepth = this.GetLayoutDepth(incomingType);
 				if (myDepth >= 0)
@@ -125,15 +125,15 @@ namespace Game.UI
 					throw new InvalidOperationException();
 				
 				//Iterate in reverse so entries can be removed while looping.
-				List<UILayoutData> list = m_dependents[(int)type];
-				if (list != null)
+				List<UILayoutData> dependents = m_dependents[(int)type];
+				if (dependents != null)
 				{
 					UILayoutData layoutData = layout.GetUILayoutData();
-					for (int i = list.Count - 1; i >= 0; i--)
+					for (int i = dependents.Count - 1; i >= 0; i--)
 					{
-						if (list[i] == layoutData)
+						if (dependents[i] == layoutData)
 						{
-							list.RemoveAt(i);
+							dependents.RemoveAt(i);
 						}
 					}
 				}
@@ -147,11 +147,11 @@ namespace Game.UI
 			{
 				for (DependencyType i = DependencyType.Position; (int)i < DependencyTypeCount; i++)
 				{
-					DependencyTypeFlags flag = (DependencyTypeFlags)(1 << ((int)i));
-					if ( ((typeFlags & flag) != 0) && (m_layoutDepth[(int)i] >= layoutDepth) )
+					DependencyTypeFlags typeFlag = (DependencyTypeFlags)(1 << ((int)i));
+					if ( ((typeFlags & typeFlag) != 0) && (m_layoutDepth[(int)i] >= layoutDepth) )
 					{
 						//Remove the flag from type so that it is not counted.
-						typeFlags &= ~flag;
+						typeFlags &= ~typeFlag;
 					}
 				}
 			}
@@ -273,21 +273,21 @@ namespace Game.UI
 
 			for (DependencyType i = DependencyType.Position; (int)i < DependencyTypeCount; i++)
 			{
-				DependencyTypeFlags flag = (DependencyTypeFlags)(1 << ((int)i));
-				if ( ((typeFlags & flag) != 0) )
+				DependencyTypeFlags typeFlag = (DependencyTypeFlags)(1 << ((int)i));
+				if ( ((typeFlags & typeFlag) != 0) )
 				{
-					List<UILayoutData> list = m_dependents[(int)i];
-					if (list != null)
+					List<UILayoutData> dependents = m_dependents[(int)i];
+					if (dependents != null)
 					{
-						for (int j = list.Count - 1; j >= 0; j--)
+						for (int j = dependents.Count - 1; j >= 0; j--)
 						{
-							if (list[j].SourceBehaviour == null)
+							if (dependents[j].SourceBehaviour == null)
 							{
-								list.RemoveAt(j);
+								dependents.RemoveAt(j);
 							}
 							else
 							{
-								list[j].SetDirty(layoutDepth + 1, flag, list[j].SourceBehaviour.gameObject != SourceBehaviour.gameObject, debugEdges);
+								dependents[j].SetDirty(layoutDepth + 1, typeFlag, dependents[j].SourceBehaviour.gameObject != SourceBehaviour.gameObject, debugEdges);
 							}
 						}
 					}

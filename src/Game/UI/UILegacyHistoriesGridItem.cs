@@ -52,8 +52,8 @@ namespace Game.UI
             this.Number.text = $"{index + 1}.";
             this.Button.TextLabel.text = this.History.Name;
             // Histories with CanEdit false get the PremadeHistorySprite marker.
-            bool flag = (history != null) && !history.CanEdit;
-            this.PremadeHistorySprite.gameObject.SetActive(flag);
+            bool isPremade = (history != null) && !history.CanEdit;
+            this.PremadeHistorySprite.gameObject.SetActive(isPremade);
         }
 
         /// <summary>

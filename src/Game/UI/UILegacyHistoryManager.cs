@@ -100,10 +100,10 @@ namespace Game.UI
             // then a newline and "C : 3,  D : 4".
             s_stringBuilder.Remove(0, s_stringBuilder.Length);
             s_stringBuilder.Append("\nGlobal Variables:\n");
-            int num = 0;
+            int pairIndex = 0;
             foreach (System.Collections.Generic.KeyValuePair<string, int> pair in UISingletonHudWindow<UILegacyHistoryManager>.Instance.m_selectedHistory.LegacyValues)
             {
-                if ((num % 2) == 0)
+                if ((pairIndex % 2) == 0)
                 {
                     s_stringBuilder.Append("\n");
                 }
@@ -114,7 +114,7 @@ namespace Game.UI
                 s_stringBuilder.Append(pair.Key);
                 s_stringBuilder.Append(" : ");
                 s_stringBuilder.Append(pair.Value);
-                num++;
+                pairIndex++;
             }
             return s_stringBuilder.ToString();
         }
