@@ -5,13 +5,13 @@ public static class IEnumerableExtender
 {
     public static bool AnyX<T>(this IEnumerable<T> enumerable, int target)
     {
-        int num = 0;
+        int count = 0;
         using (IEnumerator<T> enumerator = enumerable.GetEnumerator())
         {
             while (enumerator.MoveNext())
             {
-                num = (num + 1);
-                if (num >= target)
+                count = (count + 1);
+                if (count >= target)
                 {
                     return true;
                 }
@@ -22,16 +22,16 @@ public static class IEnumerableExtender
 
     public static bool AnyX<T>(this IEnumerable<T> enumerable, Predicate<T> predicate, int target)
     {
-        int num = 0;
+        int matchCount = 0;
         using (IEnumerator<T> enumerator = enumerable.GetEnumerator())
         {
             while (enumerator.MoveNext())
             {
-                T current = enumerator.Current;
-                if (predicate(current))
+                T element = enumerator.Current;
+                if (predicate(element))
                 {
-                    num = (num + 1);
-                    if (num >= target)
+                    matchCount = (matchCount + 1);
+                    if (matchCount >= target)
                     {
                         return true;
                     }
@@ -65,11 +65,11 @@ public static class IEnumerableExtender
         {
             return (collection.Count <= targetCount);
         }
-        int num = 0;
+        int count = 0;
         foreach (T t in enumerable)
         {
-            num = (num + 1);
-            if (num > targetCount)
+            count = (count + 1);
+            if (count > targetCount)
             {
                 return false;
             }

@@ -244,16 +244,16 @@ namespace Game
 
         public int GetAbilityInstanceCount(GenericAbilityGameData abilityPrefab)
         {
-            int num = 0;
+            int instanceCount = 0;
             for (int i = 0; i < this.Abilities.Count; i++)
             {
                 GenericAbility ability = this.Abilities[i];
                 if (GameDataUtility.IsInstanceOf(ability, abilityPrefab))
                 {
-                    num++;
+                    instanceCount++;
                 }
             }
-            return num;
+            return instanceCount;
         }
 
         public virtual int GetSaveVersion()
@@ -268,7 +268,7 @@ namespace Game
 
         public int GetSumOfStatusEffectsOfTypeFromAllAbilities(StatusEffectType stat)
         {
-            float num = 0f;
+            float total = 0f;
             for (int i = 0; i < this.Abilities.Count; i++)
             {
                 GenericAbility ability = this.Abilities[i];
@@ -279,12 +279,12 @@ namespace Game
                         StatusEffectGameData effectData = ability.GenericAbilityData.StatusEffects[j];
                         if (effectData.StatusEffectType == stat)
                         {
-                            num += effectData.CalculateValue(ability, null, false, 1f, null);
+                            total += effectData.CalculateValue(ability, null, false, 1f, null);
                         }
                     }
                 }
             }
-            return (int) num;
+            return (int) total;
         }
 
         public bool HasAbility(GenericAbility ability)
@@ -392,9 +392,9 @@ namespace Game
             {
                 int version = PersistentUtils.ReadInt(reader);
                 Type abilityType = SaveLoadManager.GetObjectTypeForIPersistentGuid(PersistentUtils.ReadGuid(reader));
-                GenericAbility item = Activator.CreateInstance(abilityType) as GenericAbility;
-                item.Load(reader, version);
-                this.m_persistentAbilityList.Abilities.Add(item);
+                GenericAbility ability = Activator.CreateInstance(abilityType) as GenericAbility;
+                ability.Load(reader, version);
+                this.m_persistentAbilityList.Abilities.Add(ability);
             }
             this.m_persistentAbilityList.HasAddedPermanentAbilities = PersistentUtils.ReadBool(reader);
         }
@@ -407,9 +407,9 @@ namespace Game
             {
                 int version = PersistentUtils.ReadInt(reader);
                 Type abilityType = SaveLoadManager.GetObjectTypeForIPersistentGuid(PersistentUtils.ReadGuid(reader));
-                GenericAbility item = Activator.CreateInstance(abilityType) as GenericAbility;
-                item.Load(reader, version);
-                this.m_persistentAbilityList.Abilities.Add(item);
+                GenericAbility ability = Activator.CreateInstance(abilityType) as GenericAbility;
+                ability.Load(reader, version);
+                this.m_persistentAbilityList.Abilities.Add(ability);
             }
             this.m_persistentAbilityList.HasAddedPermanentAbilities = PersistentUtils.ReadBool(reader);
             this.m_serializedAllocatedAbilities.Clear();
@@ -428,9 +428,9 @@ namespace Game
             {
                 int version = PersistentUtils.ReadInt(reader);
                 Type abilityType = SaveLoadManager.GetObjectTypeForIPersistentGuid(PersistentUtils.ReadGuid(reader));
-                GenericAbility item = Activator.CreateInstance(abilityType) as GenericAbility;
-                item.Load(reader, version);
-                this.m_persistentAbilityList.Abilities.Add(item);
+                GenericAbility ability = Activator.CreateInstance(abilityType) as GenericAbility;
+                ability.Load(reader, version);
+                this.m_persistentAbilityList.Abilities.Add(ability);
             }
             this.m_persistentAbilityList.HasAddedPermanentAbilities = PersistentUtils.ReadBool(reader);
             this.m_serializedAllocatedAbilities.Clear();

@@ -426,20 +426,20 @@ namespace Game
                 return -1;
             }
 
-            Equippable item1 = a as Equippable;
-            Equippable item2 = b as Equippable;
+            Equippable equippableA = a as Equippable;
+            Equippable equippableB = b as Equippable;
 
-            if (item1 == null)
+            if (equippableA == null)
             {
                 return 1;
             }
 
-            if (item2 == null)
+            if (equippableB == null)
             {
                 return -1;
             }
 
-            int mod = item1.GetTotalItemModValue().CompareTo(item2.GetTotalItemModValue());
+            int mod = equippableA.GetTotalItemModValue().CompareTo(equippableB.GetTotalItemModValue());
             if (mod != 0)
             {
                 return mod;

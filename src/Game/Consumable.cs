@@ -210,33 +210,33 @@ namespace Game
 			base.Load(reader, version);
 			this.m_persistentConsumable.UsageCounter = PersistentUtils.ReadInt(reader);
 			this.m_persistentConsumable.m_triggerTimer = PersistentUtils.ReadFloat(reader);
-			bool flag = PersistentUtils.ReadBool(reader);
-			if (flag)
+			bool hasAbility = PersistentUtils.ReadBool(reader);
+			if (hasAbility)
 			{
-				int version2 = PersistentUtils.ReadInt(reader);
-				Guid type = PersistentUtils.ReadGuid(reader);
-				Type objectTypeForIPersistentGuid = SaveLoadManager.GetObjectTypeForIPersistentGuid(type);
-				this.m_persistentConsumable.m_ability = (Activator.CreateInstance(objectTypeForIPersistentGuid) as GenericAbility);
-				this.m_persistentConsumable.m_ability.Load(reader, version2);
+				int abilityVersion = PersistentUtils.ReadInt(reader);
+				Guid abilityTypeID = PersistentUtils.ReadGuid(reader);
+				Type abilityType = SaveLoadManager.GetObjectTypeForIPersistentGuid(abilityTypeID);
+				this.m_persistentConsumable.m_ability = (Activator.CreateInstance(abilityType) as GenericAbility);
+				this.m_persistentConsumable.m_ability.Load(reader, abilityVersion);
 			}
-			bool flag2 = PersistentUtils.ReadBool(reader);
-			if (flag2)
+			bool hasPickpocketAbility = PersistentUtils.ReadBool(reader);
+			if (hasPickpocketAbility)
 			{
-				int version3 = PersistentUtils.ReadInt(reader);
-				Guid type2 = PersistentUtils.ReadGuid(reader);
-				Type objectTypeForIPersistentGuid2 = SaveLoadManager.GetObjectTypeForIPersistentGuid(type2);
-				this.m_persistentConsumable.m_pickpocketAbility = (Activator.CreateInstance(objectTypeForIPersistentGuid2) as GenericAbility);
-				this.m_persistentConsumable.m_pickpocketAbility.Load(reader, version3);
+				int pickpocketAbilityVersion = PersistentUtils.ReadInt(reader);
+				Guid pickpocketAbilityTypeID = PersistentUtils.ReadGuid(reader);
+				Type pickpocketAbilityType = SaveLoadManager.GetObjectTypeForIPersistentGuid(pickpocketAbilityTypeID);
+				this.m_persistentConsumable.m_pickpocketAbility = (Activator.CreateInstance(pickpocketAbilityType) as GenericAbility);
+				this.m_persistentConsumable.m_pickpocketAbility.Load(reader, pickpocketAbilityVersion);
 			}
 			this.SpoilTimes.Clear();
-			int num = PersistentUtils.ReadInt(reader);
-			for (int i = 0; i < num; i++)
+			int spoilTimerCount = PersistentUtils.ReadInt(reader);
+			for (int i = 0; i < spoilTimerCount; i++)
 			{
-				int version4 = PersistentUtils.ReadInt(reader);
+				int spoilTimerVersion = PersistentUtils.ReadInt(reader);
 				Guid typeID = PersistentUtils.ReadGuid(reader);
-				Type objectTypeForIPersistentGuid3 = SaveLoadManager.GetObjectTypeForIPersistentGuid(typeID);
-				SpoilTimer spoilTimer = Activator.CreateInstance(objectTypeForIPersistentGuid3) as SpoilTimer;
-				spoilTimer.Load(reader, version4);
+				Type spoilTimerType = SaveLoadManager.GetObjectTypeForIPersistentGuid(typeID);
+				SpoilTimer spoilTimer = Activator.CreateInstance(spoilTimerType) as SpoilTimer;
+				spoilTimer.Load(reader, spoilTimerVersion);
 				this.m_persistentConsumable.SpoilTimes.Add(spoilTimer);
 			}
 		}
@@ -247,23 +247,23 @@ namespace Game
 			base.Load(reader, version);
 			this.m_persistentConsumable.UsageCounter = PersistentUtils.ReadInt(reader);
 			this.m_persistentConsumable.m_triggerTimer = PersistentUtils.ReadFloat(reader);
-			bool flag = PersistentUtils.ReadBool(reader);
-			if (flag)
+			bool hasAbility = PersistentUtils.ReadBool(reader);
+			if (hasAbility)
 			{
-				int version2 = PersistentUtils.ReadInt(reader);
-				Guid type = PersistentUtils.ReadGuid(reader);
-				Type objectTypeForIPersistentGuid = SaveLoadManager.GetObjectTypeForIPersistentGuid(type);
-				this.m_persistentConsumable.m_ability = (Activator.CreateInstance(objectTypeForIPersistentGuid) as GenericAbility);
-				this.m_persistentConsumable.m_ability.Load(reader, version2);
+				int abilityVersion = PersistentUtils.ReadInt(reader);
+				Guid abilityTypeID = PersistentUtils.ReadGuid(reader);
+				Type abilityType = SaveLoadManager.GetObjectTypeForIPersistentGuid(abilityTypeID);
+				this.m_persistentConsumable.m_ability = (Activator.CreateInstance(abilityType) as GenericAbility);
+				this.m_persistentConsumable.m_ability.Load(reader, abilityVersion);
 			}
-			bool flag2 = PersistentUtils.ReadBool(reader);
-			if (flag2)
+			bool hasPickpocketAbility = PersistentUtils.ReadBool(reader);
+			if (hasPickpocketAbility)
 			{
-				int version3 = PersistentUtils.ReadInt(reader);
-				Guid type2 = PersistentUtils.ReadGuid(reader);
-				Type objectTypeForIPersistentGuid2 = SaveLoadManager.GetObjectTypeForIPersistentGuid(type2);
-				this.m_persistentConsumable.m_pickpocketAbility = (Activator.CreateInstance(objectTypeForIPersistentGuid2) as GenericAbility);
-				this.m_persistentConsumable.m_pickpocketAbility.Load(reader, version3);
+				int pickpocketAbilityVersion = PersistentUtils.ReadInt(reader);
+				Guid pickpocketAbilityTypeID = PersistentUtils.ReadGuid(reader);
+				Type pickpocketAbilityType = SaveLoadManager.GetObjectTypeForIPersistentGuid(pickpocketAbilityTypeID);
+				this.m_persistentConsumable.m_pickpocketAbility = (Activator.CreateInstance(pickpocketAbilityType) as GenericAbility);
+				this.m_persistentConsumable.m_pickpocketAbility.Load(reader, pickpocketAbilityVersion);
 			}
 		}
 
@@ -273,20 +273,20 @@ namespace Game
 			base.Load(reader, version);
 			this.m_persistentConsumable.UsageCounter = PersistentUtils.ReadInt(reader);
 			this.m_persistentConsumable.m_triggerTimer = PersistentUtils.ReadFloat(reader);
-			bool flag = PersistentUtils.ReadBool(reader);
-			if (flag)
+			bool hasAbility = PersistentUtils.ReadBool(reader);
+			if (hasAbility)
 			{
-				int version2 = PersistentUtils.ReadInt(reader);
-				Guid type = PersistentUtils.ReadGuid(reader);
-				Type objectTypeForIPersistentGuid = SaveLoadManager.GetObjectTypeForIPersistentGuid(type);
-				this.m_persistentConsumable.m_ability = (Activator.CreateInstance(objectTypeForIPersistentGuid) as GenericAbility);
-				this.m_persistentConsumable.m_ability.Load(reader, version2);
+				int abilityVersion = PersistentUtils.ReadInt(reader);
+				Guid abilityTypeID = PersistentUtils.ReadGuid(reader);
+				Type abilityType = SaveLoadManager.GetObjectTypeForIPersistentGuid(abilityTypeID);
+				this.m_persistentConsumable.m_ability = (Activator.CreateInstance(abilityType) as GenericAbility);
+				this.m_persistentConsumable.m_ability.Load(reader, abilityVersion);
 			}
-			int version3 = PersistentUtils.ReadInt(reader);
-			Guid type2 = PersistentUtils.ReadGuid(reader);
-			Type objectTypeForIPersistentGuid2 = SaveLoadManager.GetObjectTypeForIPersistentGuid(type2);
-			this.m_persistentConsumable.m_pickpocketAbility = (Activator.CreateInstance(objectTypeForIPersistentGuid2) as GenericAbility);
-			this.m_persistentConsumable.m_pickpocketAbility.Load(reader, version3);
+			int pickpocketAbilityVersion = PersistentUtils.ReadInt(reader);
+			Guid pickpocketAbilityTypeID = PersistentUtils.ReadGuid(reader);
+			Type pickpocketAbilityType = SaveLoadManager.GetObjectTypeForIPersistentGuid(pickpocketAbilityTypeID);
+			this.m_persistentConsumable.m_pickpocketAbility = (Activator.CreateInstance(pickpocketAbilityType) as GenericAbility);
+			this.m_persistentConsumable.m_pickpocketAbility.Load(reader, pickpocketAbilityVersion);
 		}
 
 		public ConsumableGameData ConsumableGameData
@@ -424,9 +424,9 @@ namespace Game
 						BaseInventory baseInventory = storedInventory as BaseInventory;
 						if (baseInventory != null)
 						{
-							Item item = ItemManager.Allocate(GlobalReferencesGameData.Instance.SpoiledFoodItem, false);
-							item.StackSize = onyxInt;
-							baseInventory.AddItem(item, baseInventory.LastUsedSlot() + 1, StackBehavior.ForceStacking);
+							Item spoiledFood = ItemManager.Allocate(GlobalReferencesGameData.Instance.SpoiledFoodItem, false);
+							spoiledFood.StackSize = onyxInt;
+							baseInventory.AddItem(spoiledFood, baseInventory.LastUsedSlot() + 1, StackBehavior.ForceStacking);
 						}
 						if (this.Location == Item.ItemLocation.Destroyed)
 						{
@@ -440,12 +440,12 @@ namespace Game
 
 		public override string GetTypeBlock()
 		{
-			string text = base.GetTypeBlock();
+			string typeBlock = base.GetTypeBlock();
 			if (this.ConsumableGameData.RestType == FoodRestType.PreparedMeal)
 			{
-				text = TextUtils.Join(GuiStringTable.Comma(), text, GuiStringTable.GetText(5225));
+				typeBlock = TextUtils.Join(GuiStringTable.Comma(), typeBlock, GuiStringTable.GetText(5225));
 			}
-			return text;
+			return typeBlock;
 		}
 
 		public override void FirstTimeInitialize(bool mirrored)
@@ -477,11 +477,11 @@ namespace Game
 
 		public override Item Clone()
 		{
-			Item item = base.Clone();
-			Consumable consumable = item as Consumable;
+			Item clone = base.Clone();
+			Consumable consumable = clone as Consumable;
 			if (consumable == null)
 			{
-				return item;
+				return clone;
 			}
 			consumable.UsageCounter = this.UsageCounter;
 			return consumable;
@@ -493,8 +493,8 @@ namespace Game
 			{
 				return this;
 			}
-			Item item = base.SplitStack(quantity);
-			Consumable consumable = item as Consumable;
+			Item splitItem = base.SplitStack(quantity);
+			Consumable consumable = splitItem as Consumable;
 			OnyxInt rhs = quantity;
 			this.SpoilTimes.Sort(new Comparison<SpoilTimer>(SpoilTimer.CompareTime));
 			for (int i = 0; i < this.SpoilTimes.Count; i++)
@@ -513,7 +513,7 @@ namespace Game
 					break;
 				}
 			}
-			return item;
+			return splitItem;
 		}
 
 		public override bool HasSameUniqueData(Item other)

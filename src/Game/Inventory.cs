@@ -60,8 +60,8 @@ namespace Game
 
         private void LoadVersion1(BinaryReader reader)
         {
-            int num = PersistentUtils.ReadInt(reader);
-            base.Load(reader, num);
+            int version = PersistentUtils.ReadInt(reader);
+            base.Load(reader, version);
         }
 
         [Serializable]

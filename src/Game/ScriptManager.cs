@@ -57,11 +57,11 @@ namespace Game
 			public T GetFirstCustomAttribute<T>() where T : Attribute
 			{
 				object[] allCustomAttributes = AllCustomAttributes;
-				foreach (object obj in allCustomAttributes)
+				foreach (object customAttribute in allCustomAttributes)
 				{
-					if (obj is T result)
+					if (customAttribute is T typedAttribute)
 					{
-						return result;
+						return typedAttribute;
 					}
 				}
 				return null;
@@ -162,30 +162,30 @@ namespace Game
 				return;
 			}
 			MethodInfo[] methods = typeof(Conditionals).GetMethods();
-			MethodInfo[] methods2 = typeof(Scripts).GetMethods();
-			MethodInfo[] methods3 = typeof(Preferences).GetMethods();
-			MethodInfo[] array = methods;
-			foreach (MethodInfo methodInfo in array)
+			MethodInfo[] scriptsMethods = typeof(Scripts).GetMethods();
+			MethodInfo[] preferencesMethods = typeof(Preferences).GetMethods();
+			MethodInfo[] conditionalCandidates = methods;
+			foreach (MethodInfo methodInfo in conditionalCandidates)
 			{
 				if (IsConditionalMethod(methodInfo))
 				{
 					ConditionalMethods.Add(ConvertMethodInfoToString(methodInfo).GetHashCode(), new ScriptMethodData(methodInfo));
 				}
 			}
-			MethodInfo[] array2 = methods2;
-			foreach (MethodInfo methodInfo2 in array2)
+			MethodInfo[] scriptCandidates = scriptsMethods;
+			foreach (MethodInfo scriptMethodInfo in scriptCandidates)
 			{
-				if (IsScriptMethod(methodInfo2))
+				if (IsScriptMethod(scriptMethodInfo))
 				{
-					ScriptMethods.Add(ConvertMethodInfoToString(methodInfo2).GetHashCode(), new ScriptMethodData(methodInfo2));
+					ScriptMethods.Add(ConvertMethodInfoToString(scriptMethodInfo).GetHashCode(), new ScriptMethodData(scriptMethodInfo));
 				}
 			}
-			MethodInfo[] array3 = methods3;
-			foreach (MethodInfo methodInfo3 in array3)
+			MethodInfo[] preferenceCandidates = preferencesMethods;
+			foreach (MethodInfo preferenceMethodInfo in preferenceCandidates)
 			{
-				if (IsScriptMethod(methodInfo3))
+				if (IsScriptMethod(preferenceMethodInfo))
 				{
-					PreferenceMethods.Add(ConvertMethodInfoToString(methodInfo3).GetHashCode(), new ScriptMethodData(methodInfo3));
+					PreferenceMethods.Add(ConvertMethodInfoToString(preferenceMethodInfo).GetHashCode(), new ScriptMethodData(preferenceMethodInfo));
 				}
 			}
 		}
@@ -220,12 +220,12 @@ namespace Game
 			{
 				s_parameterBuffers.Add(new object[s_parameterBuffers.Count]);
 			}
-			object[] array = s_parameterBuffers[paramCount];
-			for (int i = 0; i < array.Length; i++)
+			object[] buffer = s_parameterBuffers[paramCount];
+			for (int i = 0; i < buffer.Length; i++)
 			{
-				array[i] = null;
+				buffer[i] = null;
 			}
-			return array;
+			return buffer;
 		}
 
 		public static ScriptMethodData GetConditionalMethodData(ScriptCallData call)
@@ -791,36 +791,36 @@ namespace Game
 			bool lastResult = false;
 			for (int i = 0; i < count; i++)
 			{
-				ExpressionComponent expression2 = components[i];
-				bool result = true;
+				ExpressionComponent expressionComponent = components[i];
+				bool componentResult = true;
 				LogicalOperator nextOperator = LogicalOperator.Or;
-				EvaluateComponentExpression(expression2, exceptionMode, ref result, ref nextOperator);
+				EvaluateComponentExpression(expressionComponent, exceptionMode, ref componentResult, ref nextOperator);
 				if (i == count - 1)
 				{
 					if (logicalOperator == LogicalOperator.And)
 					{
-						return result;
+						return componentResult;
 					}
 					if (logicalOperator == LogicalOperator.Or)
 					{
-						return result || lastResult;
+						return componentResult || lastResult;
 					}
 				}
 				else
 				{
 					if (nextOperator == LogicalOperator.And)
 					{
-						if (!result)
+						if (!componentResult)
 						{
 							return false;
 						}
 					}
-					else if (nextOperator == LogicalOperator.Or && result)
+					else if (nextOperator == LogicalOperator.Or && componentResult)
 					{
 						return true;
 					}
 				}
-				lastResult = result;
+				lastResult = componentResult;
 				logicalOperator = nextOperator;
 			}
 			return false;
@@ -828,9 +828,9 @@ namespace Game
 
 		private static bool EvaluateConditionalWithOwnerObjects(ConditionalCall conditional, ExceptionMode exceptionMode)
 		{
-			bool flag = false;
+			bool isPartyCheck = false;
 			SpecialCharacterInstanceID.SpecialCharacterInstance specialCharacterInstance = SpecialCharacterInstanceID.SpecialCharacterInstance.Invalid;
-			bool flag2 = false;
+			bool isPartyAny = false;
 			ScriptMethodData methodData = GetMethodData(conditional);
 			MethodInfo methodInfo = methodData.MethodInfo;
 			if (methodInfo == null)
@@ -840,40 +840,40 @@ namespace Game
 			ParameterInfo[] parameterInfo = methodData.ParameterInfo;
 			for (int i = 0; i < parameterInfo.Length; i++)
 			{
-				ParameterInfo parameterInfo2 = parameterInfo[i];
-				if (!(parameterInfo2.ParameterType == GuidType))
+				ParameterInfo parameter = parameterInfo[i];
+				if (!(parameter.ParameterType == GuidType))
 				{
 					continue;
 				}
-				string text = conditional.Data.Parameters[i];
-				if (text.Equals("b1a7ea77-0000-0000-0000-000000000000", StringComparison.OrdinalIgnoreCase))
+				string parameterText = conditional.Data.Parameters[i];
+				if (parameterText.Equals("b1a7ea77-0000-0000-0000-000000000000", StringComparison.OrdinalIgnoreCase))
 				{
-					flag = true;
+					isPartyCheck = true;
 					specialCharacterInstance = SpecialCharacterInstanceID.SpecialCharacterInstance.PartyAll;
 					break;
 				}
-				if (text.Equals("b1a7ea1e-0000-0000-0000-000000000000", StringComparison.OrdinalIgnoreCase))
+				if (parameterText.Equals("b1a7ea1e-0000-0000-0000-000000000000", StringComparison.OrdinalIgnoreCase))
 				{
-					flag = true;
+					isPartyCheck = true;
 					specialCharacterInstance = SpecialCharacterInstanceID.SpecialCharacterInstance.PartyAny;
-					flag2 = true;
+					isPartyAny = true;
 					break;
 				}
-				if (text.Equals("2b850000-0000-0000-0000-000000000000", StringComparison.OrdinalIgnoreCase))
+				if (parameterText.Equals("2b850000-0000-0000-0000-000000000000", StringComparison.OrdinalIgnoreCase))
 				{
 					s_animalCompanionObject = GameUtilities.FindAnimalCompanion(s_ownerGameObject);
 					SpecialCharacterInstanceID.Add(s_animalCompanionObject, SpecialCharacterInstanceID.SpecialCharacterInstance.AnimalCompanion);
 					break;
 				}
-				if (text.Equals("2b850001-0000-0000-0000-000000000000", StringComparison.OrdinalIgnoreCase))
+				if (parameterText.Equals("2b850001-0000-0000-0000-000000000000", StringComparison.OrdinalIgnoreCase))
 				{
 					s_animalCompanionMasterObject = SummonedCharacter.FindSummoner(s_ownerGameObject);
 					SpecialCharacterInstanceID.Add(s_animalCompanionMasterObject, SpecialCharacterInstanceID.SpecialCharacterInstance.AnimalCompanionMaster);
 					break;
 				}
 			}
-			bool flag3 = !flag2;
-			if (flag)
+			bool conditionResult = !isPartyAny;
+			if (isPartyCheck)
 			{
 				OnBeginPartyCheck.Trigger(specialCharacterInstance);
 				List<PartyMember> activePrimaryPartyMembers = PartyManager.Instance.GetActivePrimaryPartyMembers();
@@ -882,14 +882,14 @@ namespace Game
 					if (activePrimaryPartyMembers[j] != null)
 					{
 						SpecialCharacterInstanceID.Add(activePrimaryPartyMembers[j].gameObject, specialCharacterInstance);
-						bool flag4 = ExecuteConditionalMethod(conditional, exceptionMode);
-						if (flag2)
+						bool memberResult = ExecuteConditionalMethod(conditional, exceptionMode);
+						if (isPartyAny)
 						{
-							flag3 = flag3 || flag4;
+							conditionResult = conditionResult || memberResult;
 						}
 						else
 						{
-							flag3 = flag3 && flag4;
+							conditionResult = conditionResult && memberResult;
 						}
 					}
 				}
@@ -897,14 +897,14 @@ namespace Game
 			}
 			else
 			{
-				flag3 = ExecuteConditionalMethod(conditional, exceptionMode);
+				conditionResult = ExecuteConditionalMethod(conditional, exceptionMode);
 			}
 			SpecialCharacterInstanceID.Remove(specialCharacterInstance);
 			if (conditional.Not)
 			{
-				return !flag3;
+				return !conditionResult;
 			}
-			return flag3;
+			return conditionResult;
 		}
 
 		private static bool ExecuteConditionalMethod(ConditionalCall conditional, ExceptionMode exceptionMode)
@@ -967,24 +967,24 @@ namespace Game
 				{
 					return (bool)methodInfo.Invoke(null, parameters);
 				}
-				catch (TargetInvocationException ex2)
+				catch (TargetInvocationException invocationException)
 				{
 					if (exceptionMode == ExceptionMode.Rethrow)
 					{
-						throw new ScriptException(ex2.InnerException);
+						throw new ScriptException(invocationException.InnerException);
 					}
 					if (exceptionMode == ExceptionMode.Catch)
 					{
-						string pText = TextUtils.FuncJoin((object obj) => (obj != null) ? obj.ToString() : "<null>", parameters, ",");
+						string pText = TextUtils.FuncJoin((object parameter) => (parameter != null) ? parameter.ToString() : "<null>", parameters, ",");
 						UIDebug.LogOnScreenWarning("Failed to execute conditional " + conditional.Data.FullName + "(" + pText + "). See the following exception.", GetOwnerGameObject(), UIDebug.Department.Design, 10f);
-						UIDebug.LogOnScreenException(ex2.InnerException, GetOwnerGameObject(), UIDebug.Department.Design, 10f);
+						UIDebug.LogOnScreenException(invocationException.InnerException, GetOwnerGameObject(), UIDebug.Department.Design, 10f);
 					}
 					scriptCallHistoryEvent.Error = "Uncaught exception, see log";
 				}
-				catch (Exception exception2)
+				catch (Exception unexpectedException)
 				{
 					UIDebug.LogOnScreenWarning("Failed to execute conditional " + conditional.Data.FullName + ". See the following exception.", GetOwnerGameObject(), UIDebug.Department.Programming, 10f);
-					UIDebug.LogOnScreenException(exception2, GetOwnerGameObject(), UIDebug.Department.Programming, 10f);
+					UIDebug.LogOnScreenException(unexpectedException, GetOwnerGameObject(), UIDebug.Department.Programming, 10f);
 					scriptCallHistoryEvent.Error = "Uncaught exception, see log";
 				}
 				return false;
@@ -1005,7 +1005,7 @@ namespace Game
 			{
 				return;
 			}
-			bool flag = false;
+			bool isPartyScript = false;
 			ScriptMethodData methodData;
 			if (!isPreference)
 			{
@@ -1023,16 +1023,16 @@ namespace Game
 			ParameterInfo[] parameterInfo = methodData.ParameterInfo;
 			for (int i = 0; i < parameterInfo.Length; i++)
 			{
-				ParameterInfo parameterInfo2 = parameterInfo[i];
-				if (!(parameterInfo2.ParameterType == typeof(Guid)))
+				ParameterInfo parameter = parameterInfo[i];
+				if (!(parameter.ParameterType == typeof(Guid)))
 				{
 					continue;
 				}
-				Guid guid = StringToGuid(scriptCall.Data.Parameters[i]);
-				SpecialCharacterInstanceID.SpecialCharacterInstance specialTypeFromGuid = SpecialCharacterInstanceID.GetSpecialTypeFromGuid(guid);
+				Guid parameterGuid = StringToGuid(scriptCall.Data.Parameters[i]);
+				SpecialCharacterInstanceID.SpecialCharacterInstance specialTypeFromGuid = SpecialCharacterInstanceID.GetSpecialTypeFromGuid(parameterGuid);
 				if (specialTypeFromGuid == SpecialCharacterInstanceID.SpecialCharacterInstance.Party)
 				{
-					flag = true;
+					isPartyScript = true;
 					break;
 				}
 				if (specialTypeFromGuid == SpecialCharacterInstanceID.SpecialCharacterInstance.AnimalCompanion)
@@ -1048,17 +1048,17 @@ namespace Game
 					break;
 				}
 			}
-			if (!flag)
+			if (!isPartyScript)
 			{
 				ExecuteScriptMethod(scriptCall, isPreference, exceptionMode);
 				return;
 			}
 			List<PartyMember> activePartyMembers = PartyManager.Instance.GetActivePartyMembers();
-			foreach (PartyMember item in activePartyMembers)
+			foreach (PartyMember partyMember in activePartyMembers)
 			{
-				if (item != null)
+				if (partyMember != null)
 				{
-					SpecialCharacterInstanceID.Add(item.gameObject, SpecialCharacterInstanceID.SpecialCharacterInstance.Party);
+					SpecialCharacterInstanceID.Add(partyMember.gameObject, SpecialCharacterInstanceID.SpecialCharacterInstance.Party);
 					ExecuteScriptMethod(scriptCall, isPreference, exceptionMode);
 				}
 			}
@@ -1133,24 +1133,24 @@ namespace Game
 				{
 					methodInfo.Invoke(null, parameters);
 				}
-				catch (TargetInvocationException ex2)
+				catch (TargetInvocationException invocationException)
 				{
 					if (exceptionMode == ExceptionMode.Rethrow)
 					{
-						throw new ScriptException(ex2.InnerException);
+						throw new ScriptException(invocationException.InnerException);
 					}
 					if (exceptionMode == ExceptionMode.Catch)
 					{
-						string pText = TextUtils.FuncJoin((object obj) => (obj != null) ? obj.ToString() : "<null>", parameters, ",");
+						string pText = TextUtils.FuncJoin((object parameter) => (parameter != null) ? parameter.ToString() : "<null>", parameters, ",");
 						UIDebug.LogOnScreenWarning("Failed to execute script " + scriptCall.Data.FullName + "(" + pText + "). See the following exception.", GetOwnerGameObject(), UIDebug.Department.Design, 10f);
-						UIDebug.LogOnScreenException(ex2.InnerException, GetOwnerGameObject(), UIDebug.Department.Design, 10f);
+						UIDebug.LogOnScreenException(invocationException.InnerException, GetOwnerGameObject(), UIDebug.Department.Design, 10f);
 					}
 					scriptCallHistoryEvent.Error = "Uncaught exception, see log";
 				}
-				catch (Exception exception2)
+				catch (Exception unexpectedException)
 				{
 					UIDebug.LogOnScreenWarning("Failed to execute script " + scriptCall.Data.FullName + ". See the following exception.", GetOwnerGameObject(), UIDebug.Department.Programming, 10f);
-					UIDebug.LogOnScreenException(exception2, GetOwnerGameObject(), UIDebug.Department.Programming, 10f);
+					UIDebug.LogOnScreenException(unexpectedException, GetOwnerGameObject(), UIDebug.Department.Programming, 10f);
 					scriptCallHistoryEvent.Error = "Uncaught exception, see log";
 				}
 			}
@@ -1177,24 +1177,24 @@ namespace Game
 			}
 			if (paramInfo.ParameterType == IntType)
 			{
-				int result2 = 0;
-				bool result3 = int.TryParse(parameter, NumberStyles.Number, CultureInfo.InvariantCulture, out result2);
-				result = result2;
-				return result3;
+				int intValue = 0;
+				bool intParsed = int.TryParse(parameter, NumberStyles.Number, CultureInfo.InvariantCulture, out intValue);
+				result = intValue;
+				return intParsed;
 			}
 			if (paramInfo.ParameterType == FloatType)
 			{
-				float result4 = 0f;
-				bool result5 = float.TryParse(parameter, NumberStyles.Number, CultureInfo.InvariantCulture, out result4);
-				result = result4;
-				return result5;
+				float floatValue = 0f;
+				bool floatParsed = float.TryParse(parameter, NumberStyles.Number, CultureInfo.InvariantCulture, out floatValue);
+				result = floatValue;
+				return floatParsed;
 			}
 			if (paramInfo.ParameterType == BoolType)
 			{
-				bool result6 = false;
-				bool result7 = bool.TryParse(parameter, out result6);
-				result = result6;
-				return result7;
+				bool boolValue = false;
+				bool boolParsed = bool.TryParse(parameter, out boolValue);
+				result = boolValue;
+				return boolParsed;
 			}
 			try
 			{
@@ -1219,7 +1219,7 @@ namespace Game
 
 		public static object[] GetParameters(ScriptMethodData methodData, ScriptCallData callData, ExceptionMode exceptionMode, out string error)
 		{
-			bool flag = exceptionMode == ExceptionMode.Rethrow;
+			bool shouldRethrow = exceptionMode == ExceptionMode.Rethrow;
 			ParameterInfo[] parameterInfo = methodData.ParameterInfo;
 			object[] parameterBuffer = GetParameterBuffer(parameterInfo.Length);
 			if (callData.Parameters.Count != parameterInfo.Length)
@@ -1230,51 +1230,51 @@ namespace Game
 			}
 			for (int i = 0; i < parameterInfo.Length; i++)
 			{
-				ParameterInfo parameterInfo2 = parameterInfo[i];
-				if (parameterInfo2.ParameterType.IsEnum)
+				ParameterInfo parameter = parameterInfo[i];
+				if (parameter.ParameterType.IsEnum)
 				{
 					object value = null;
 					try
 					{
-						Dictionary<string, object> value2;
-						if (!s_cachedEnumParsedValues.TryGetValue(parameterInfo2.ParameterType, out value2))
+						Dictionary<string, object> parsedValuesByName;
+						if (!s_cachedEnumParsedValues.TryGetValue(parameter.ParameterType, out parsedValuesByName))
 						{
-							value2 = new Dictionary<string, object>();
-							s_cachedEnumParsedValues.Add(parameterInfo2.ParameterType, value2);
+							parsedValuesByName = new Dictionary<string, object>();
+							s_cachedEnumParsedValues.Add(parameter.ParameterType, parsedValuesByName);
 						}
-						if (!value2.TryGetValue(callData.Parameters[i], out value))
+						if (!parsedValuesByName.TryGetValue(callData.Parameters[i], out value))
 						{
-							value = Enum.Parse(parameterInfo2.ParameterType, callData.Parameters[i]);
-							value2.Add(callData.Parameters[i], value);
+							value = Enum.Parse(parameter.ParameterType, callData.Parameters[i]);
+							parsedValuesByName.Add(callData.Parameters[i], value);
 						}
 					}
 					catch
 					{
-						Array values = Enum.GetValues(parameterInfo2.ParameterType);
+						Array values = Enum.GetValues(parameter.ParameterType);
 						value = values.GetValue(0);
 					}
 					parameterBuffer[i] = value;
 				}
-				else if (parameterInfo2.ParameterType.IsValueType)
+				else if (parameter.ParameterType.IsValueType)
 				{
-					if (!TryParseValueType(callData.Parameters[i], parameterInfo2, out var result))
+					if (!TryParseValueType(callData.Parameters[i], parameter, out var parsedValue))
 					{
-						string text = "Could not convert '" + callData.Parameters[i] + "' into " + parameterInfo2.ParameterType.Name + ".";
-						if (flag)
+						string errorMessage = "Could not convert '" + callData.Parameters[i] + "' into " + parameter.ParameterType.Name + ".";
+						if (shouldRethrow)
 						{
-							throw new ScriptException(new ArgumentException(text));
+							throw new ScriptException(new ArgumentException(errorMessage));
 						}
 						if (exceptionMode == ExceptionMode.Catch)
 						{
-							UIDebug.LogOnScreenWarning("Failed to execute script/conditional " + callData.FullName + ": " + text, UIDebug.Department.Design, 10f);
+							UIDebug.LogOnScreenWarning("Failed to execute script/conditional " + callData.FullName + ": " + errorMessage, UIDebug.Department.Design, 10f);
 						}
-						error = text;
+						error = errorMessage;
 						return null;
 					}
-					parameterBuffer[i] = result;
-					if (result is Guid)
+					parameterBuffer[i] = parsedValue;
+					if (parsedValue is Guid)
 					{
-						SpecialCharacterInstanceID.SpecialCharacterInstance specialTypeFromGuid = SpecialCharacterInstanceID.GetSpecialTypeFromGuid((Guid)result);
+						SpecialCharacterInstanceID.SpecialCharacterInstance specialTypeFromGuid = SpecialCharacterInstanceID.GetSpecialTypeFromGuid((Guid)parsedValue);
 						if (specialTypeFromGuid == SpecialCharacterInstanceID.SpecialCharacterInstance.Invalid)
 						{
 							continue;
@@ -1283,7 +1283,7 @@ namespace Game
 						{
 							if (!SpecialCharacterInstanceID.IsValidConditionalParameter(specialTypeFromGuid))
 							{
-								if (flag)
+								if (shouldRethrow)
 								{
 									throw new ScriptException(new ArgumentException("Special guid '" + specialTypeFromGuid.ToString() + "' cannot be used as a Conditional parameter."));
 								}
@@ -1295,7 +1295,7 @@ namespace Game
 						}
 						else if (!SpecialCharacterInstanceID.IsValidScriptParameter(specialTypeFromGuid))
 						{
-							if (flag)
+							if (shouldRethrow)
 							{
 								throw new ScriptException(new ArgumentException("Special guid '" + specialTypeFromGuid.ToString() + "' cannot be used as a Script parameter."));
 							}
@@ -1321,20 +1321,20 @@ namespace Game
 			{
 				return;
 			}
-			List<string> list = new List<string>();
+			List<string> variableLines = new List<string>();
 			using (StreamReader streamReader = new StreamReader(requestFilename))
 			{
 				while (!streamReader.EndOfStream)
 				{
-					string[] array = streamReader.ReadLine().Split('|');
-					if (array.Length <= 1)
+					string[] requestFields = streamReader.ReadLine().Split('|');
+					if (requestFields.Length <= 1)
 					{
 						continue;
 					}
 					Scripts.ScriptSyncType scriptSyncType;
 					try
 					{
-						scriptSyncType = (Scripts.ScriptSyncType)Enum.Parse(typeof(Scripts.ScriptSyncType), array[0]);
+						scriptSyncType = (Scripts.ScriptSyncType)Enum.Parse(typeof(Scripts.ScriptSyncType), requestFields[0]);
 					}
 					catch
 					{
@@ -1342,9 +1342,9 @@ namespace Game
 					}
 					if (scriptSyncType == Scripts.ScriptSyncType.Variables)
 					{
-						int variable = GlobalVariables.Instance.GetVariable(array[1]);
-						string comments = GlobalVariables.GetComments(array[1]);
-						list.Add(array[0] + "|" + array[1] + "|" + variable + "|" + comments);
+						int variable = GlobalVariables.Instance.GetVariable(requestFields[1]);
+						string comments = GlobalVariables.GetComments(requestFields[1]);
+						variableLines.Add(requestFields[0] + "|" + requestFields[1] + "|" + variable + "|" + comments);
 					}
 				}
 				streamReader.Close();
@@ -1358,9 +1358,9 @@ namespace Game
 				FileUtility.DeleteFile(files[i]);
 			}
 			using StreamWriter streamWriter = new StreamWriter(path);
-			foreach (string item in list)
+			foreach (string variableLine in variableLines)
 			{
-				streamWriter.WriteLine(item);
+				streamWriter.WriteLine(variableLine);
 			}
 			streamWriter.Close();
 		}
@@ -1371,28 +1371,28 @@ namespace Game
 			ParameterInfo[] parameterInfo = methodData.ParameterInfo;
 			for (int i = 0; i < parameterInfo.Length; i++)
 			{
-				ParameterInfo parameterInfo2 = parameterInfo[i];
-				if (!(parameterInfo2.ParameterType == typeof(Game.GameData.Operator)))
+				ParameterInfo parameter = parameterInfo[i];
+				if (!(parameter.ParameterType == typeof(Game.GameData.Operator)))
 				{
 					continue;
 				}
 				object value = null;
 				try
 				{
-					if (!s_cachedEnumParsedValues.TryGetValue(parameterInfo2.ParameterType, out var value2))
+					if (!s_cachedEnumParsedValues.TryGetValue(parameter.ParameterType, out var parsedValuesByName))
 					{
-						value2 = new Dictionary<string, object>();
-						s_cachedEnumParsedValues.Add(parameterInfo2.ParameterType, value2);
+						parsedValuesByName = new Dictionary<string, object>();
+						s_cachedEnumParsedValues.Add(parameter.ParameterType, parsedValuesByName);
 					}
-					if (!value2.TryGetValue(conditional.Data.Parameters[i], out value))
+					if (!parsedValuesByName.TryGetValue(conditional.Data.Parameters[i], out value))
 					{
-						value = Enum.Parse(parameterInfo2.ParameterType, conditional.Data.Parameters[i]);
-						value2.Add(conditional.Data.Parameters[i], value);
+						value = Enum.Parse(parameter.ParameterType, conditional.Data.Parameters[i]);
+						parsedValuesByName.Add(conditional.Data.Parameters[i], value);
 					}
 				}
 				catch
 				{
-					Array values = Enum.GetValues(parameterInfo2.ParameterType);
+					Array values = Enum.GetValues(parameter.ParameterType);
 					value = values.GetValue(0);
 				}
 				Game.GameData.Operator @operator = (Game.GameData.Operator)value;

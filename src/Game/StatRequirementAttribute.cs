@@ -59,12 +59,12 @@ namespace Game
 
 		public override string GetTag(ConditionalCall call, ConditionalExpressionTagFormat tagFormat)
 		{
-			int indexOfParameter = ScriptManager.GetIndexOfParameter(call, this.ParamTypeName);
-			int indexOfParameter2 = ScriptManager.GetIndexOfParameter(call, this.ParamObjectName);
-			object obj = (indexOfParameter >= 0) ? ScriptManager.GetParameterValue(call, indexOfParameter) : null;
+			int statParameterIndex = ScriptManager.GetIndexOfParameter(call, this.ParamTypeName);
+			int objectParameterIndex = ScriptManager.GetIndexOfParameter(call, this.ParamObjectName);
+			object stat = (statParameterIndex >= 0) ? ScriptManager.GetParameterValue(call, statParameterIndex) : null;
 			if (string.IsNullOrEmpty(this.ParamValueName))
 			{
-				return GuiStringTable.GetPlayerStatString(obj);
+				return GuiStringTable.GetPlayerStatString(stat);
 			}
 			int parameterValue = this.GetParameterValue<int>(call, this.ParamValueName);
 			if (!string.IsNullOrEmpty(this.ParamOperatorName))
@@ -72,9 +72,9 @@ namespace Game
 				GameData.Operator op = this.GetParameterValue<GameData.Operator>(call, this.ParamOperatorName);
 				StatRequirementAttribute.NormalizeCheck(ref parameterValue, ref op);
 			}
-			object obj2 = (indexOfParameter2 >= 0) ? ScriptManager.GetParameterValueRaw(call, indexOfParameter2) : null;
+			object objectId = (objectParameterIndex >= 0) ? ScriptManager.GetParameterValueRaw(call, objectParameterIndex) : null;
 			bool isAssisted = !string.IsNullOrEmpty(this.ParamAssistFlagName) && this.GetParameterValue<bool>(call, this.ParamAssistFlagName);
-			StatCheck statCheck = new StatCheck((obj2 == null) ? GameState.PlayerCharacter.gameObject : InstanceID.GetObjectByID((Guid)obj2), obj, parameterValue, isAssisted);
+			StatCheck statCheck = new StatCheck((objectId == null) ? GameState.PlayerCharacter.gameObject : InstanceID.GetObjectByID((Guid)objectId), stat, parameterValue, isAssisted);
 			return TextUtils.GetAttributeCheckContent(statCheck);
 		}
 

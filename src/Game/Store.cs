@@ -618,13 +618,13 @@ namespace Game
             // counter ends at 3.
             NumberOfTimesRegenerated++;
             SanitizeRegenerationLists();
-            foreach (LootListGameData list in GetRegenerationLists())
+            foreach (LootListGameData lootList in GetRegenerationLists())
             {
-                if (list != null)
+                if (lootList != null)
                 {
                     // Each list evaluation takes the items gathered so far and returns the
                     // extended list.
-                    items = list.Evaluate(items, GetRandomSeed(), true);
+                    items = lootList.Evaluate(items, GetRandomSeed(), true);
                     NumberOfTimesRegenerated++;
                 }
             }

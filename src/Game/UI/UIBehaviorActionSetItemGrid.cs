@@ -68,17 +68,17 @@ namespace Game.UI
 
 		public void MoveActionSetUp(AIActionSet actionSet)
 		{
-			int num = m_actionSets.IndexOf(actionSet);
+			int currentIndex = m_actionSets.IndexOf(actionSet);
 			m_actionSets.Remove(actionSet);
-			m_actionSets.Insert(Mathf.Max(0, num - 1), actionSet);
+			m_actionSets.Insert(Mathf.Max(0, currentIndex - 1), actionSet);
 			SetActions(m_conditionalActionSetParent, m_actionSets);
 		}
 
 		public void MoveActionSetDown(AIActionSet actionSet)
 		{
-			int num = m_actionSets.IndexOf(actionSet);
+			int currentIndex = m_actionSets.IndexOf(actionSet);
 			m_actionSets.Remove(actionSet);
-			m_actionSets.Insert(Mathf.Min(m_actionSets.Count, num + 1), actionSet);
+			m_actionSets.Insert(Mathf.Min(m_actionSets.Count, currentIndex + 1), actionSet);
 			SetActions(m_conditionalActionSetParent, m_actionSets);
 		}
 	}

@@ -46,25 +46,25 @@ namespace Game.UI
 
         private void UpdateSelectorEnabledStates(bool isDisabling)
         {
-            bool flag = true;
-            foreach (GameObject obj2 in this.m_selectorRow.ActiveChildren)
+            bool selectionNotShown = true;
+            foreach (GameObject selectorObject in this.m_selectorRow.ActiveChildren)
             {
-                ISelectAnObjectMutable<CharacterStats> component = obj2.GetComponent<ISelectAnObjectMutable<CharacterStats>>();
-                UIIsButton button = obj2.GetComponent<UIIsButton>();
+                ISelectAnObjectMutable<CharacterStats> selector = selectorObject.GetComponent<ISelectAnObjectMutable<CharacterStats>>();
+                UIIsButton button = selectorObject.GetComponent<UIIsButton>();
                 if (!GameState.Option.DisplayCompanionRelationshipInfo && (base.enabled && !isDisabling))
                 {
-                    button.SetEnabled(component.SelectedObject.GetComponent<Player>() != null);
+                    button.SetEnabled(selector.SelectedObject.GetComponent<Player>() != null);
                 }
                 else
                 {
                     button.SetEnabled(true);
                 }
-                if (component.SelectedObject == UISingletonHudWindow<UICharacterSheetManager>.Instance.SelectedObject)
+                if (selector.SelectedObject == UISingletonHudWindow<UICharacterSheetManager>.Instance.SelectedObject)
                 {
-                    flag = false;
+                    selectionNotShown = false;
                 }
             }
-            if (flag)
+            if (selectionNotShown)
             {
                 UISingletonHudWindow<UICharacterSheetManager>.Instance.SelectedObject = GameState.PlayerCharacter.Stats;
             }

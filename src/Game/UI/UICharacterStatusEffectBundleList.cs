@@ -109,17 +109,17 @@ namespace Game.UI
 			m_NeedsReload = false;
 			Populate(0);
 			m_SectionIndex = 0;
-			// num is the clone index for bundle lines. num2 is the sibling position shared by
+			// lineCount is the clone index for bundle lines. siblingIndex is the sibling position shared by
 			// headers and lines, so each header sits directly before its own lines.
-			int num = 0;
-			int num2 = 0;
+			int lineCount = 0;
+			int siblingIndex = 0;
 			// Groups are sorted by the category's integer value. Bundles with nothing visible in
 			// the current mode fall into None, which gets no header or lines.
-			foreach (IGrouping<object, StatusEffectBundle> item in from x in m_loadedCharacter.StatusEffectManager.StatusEffectBundles.GroupBy(EffectType)
+			foreach (IGrouping<object, StatusEffectBundle> categoryGroup in from x in m_loadedCharacter.StatusEffectManager.StatusEffectBundles.GroupBy(EffectType)
 				orderby (int)x.Key
 				select x)
 			{
-				if ((StatusEffectCategoryType)item.Key == StatusEffectCategoryType.None)
+				if ((StatusEffectCategoryType)categoryGroup.Key == StatusEffectCategoryType.None)
 				{
 					continue;
 				}
@@ -128,32 +128,32 @@ namespace Game.UI
 				// only without headers.
 				if (section != null)
 				{
-					section.transform.SetSiblingIndex(num2++);
-					section.name = item.Key.ToString();
-					TextMeshPro componentInChildren = section.GetComponentInChildren<TextMeshPro>();
-					if (componentInChildren != null)
+					section.transform.SetSiblingIndex(siblingIndex++);
+					section.name = categoryGroup.Key.ToString();
+					TextMeshPro categoryLabel = section.GetComponentInChildren<TextMeshPro>();
+					if (categoryLabel != null)
 					{
-						componentInChildren.text = GetCategoryLabel((StatusEffectCategoryType)item.Key);
+						categoryLabel.text = GetCategoryLabel((StatusEffectCategoryType)categoryGroup.Key);
 					}
 				}
-				foreach (StatusEffectBundle item2 in item)
+				foreach (StatusEffectBundle bundle in categoryGroup)
 				{
-					if (item2.IsEmpty || !item2.StatusEffects.Any(ShouldShowStatusEffect))
+					if (bundle.IsEmpty || !bundle.StatusEffects.Any(ShouldShowStatusEffect))
 					{
 						continue;
 					}
 					// Example: if Hostile sorts before Friendly, two hostile bundles and one
 					// friendly bundle give the sibling order header, line, line, header, line,
 					// with clone indices 0, 1 and 2.
-					UIStatusEffectBundleLine uIStatusEffectBundleLine = ActivateClone<UIStatusEffectBundleLine>(num++);
-					uIStatusEffectBundleLine.transform.SetSiblingIndex(num2++);
-					uIStatusEffectBundleLine.Load(item2);
+					UIStatusEffectBundleLine uIStatusEffectBundleLine = ActivateClone<UIStatusEffectBundleLine>(lineCount++);
+					uIStatusEffectBundleLine.transform.SetSiblingIndex(siblingIndex++);
+					uIStatusEffectBundleLine.Load(bundle);
 				}
 			}
 			if ((bool)DeactivateWhenEmpty)
 			{
 				// Active only when at least one line was made.
-				DeactivateWhenEmpty.SetActive(num > 0);
+				DeactivateWhenEmpty.SetActive(lineCount > 0);
 			}
 			// Headers pooled by an earlier rebuild with more groups are hidden, not destroyed.
 			while (m_SectionIndex < m_Sections.Count)
@@ -206,18 +206,18 @@ namespace Game.UI
 		{
 			if (!data.IsEmpty)
 			{
-				bool flag = false;
+				bool hasShownEffect = false;
 				ReadOnlyCollection<StatusEffectInstance> statusEffects = data.StatusEffects;
 				int count = statusEffects.Count;
 				for (int i = 0; i < count; i++)
 				{
 					if (ShouldShowStatusEffect(statusEffects[i]))
 					{
-						flag = true;
+						hasShownEffect = true;
 						break;
 					}
 				}
-				if (flag)
+				if (hasShownEffect)
 				{
 					if (data.IsInjury)
 					{
@@ -262,22 +262,22 @@ namespace Game.UI
 			{
 				return null;
 			}
-			GameObject gameObject;
+			GameObject section;
 			if (m_SectionIndex < m_Sections.Count)
 			{
-				gameObject = m_Sections[m_SectionIndex];
+				section = m_Sections[m_SectionIndex];
 			}
 			else
 			{
-				GameObject gameObject2 = NGUITools.AddChild(RootSection.transform.parent.gameObject, RootSection.gameObject);
-				gameObject2.transform.localScale = RootSection.transform.localScale;
-				m_Sections.Add(gameObject2);
-				gameObject = gameObject2;
+				GameObject newSection = NGUITools.AddChild(RootSection.transform.parent.gameObject, RootSection.gameObject);
+				newSection.transform.localScale = RootSection.transform.localScale;
+				m_Sections.Add(newSection);
+				section = newSection;
 			}
 			m_SectionIndex++;
-			gameObject.transform.localPosition = new Vector3(RootSection.transform.localPosition.x, 0f, RootSection.transform.localPosition.z);
-			gameObject.gameObject.SetActive(value: true);
-			return gameObject;
+			section.transform.localPosition = new Vector3(RootSection.transform.localPosition.x, 0f, RootSection.transform.localPosition.z);
+			section.gameObject.SetActive(value: true);
+			return section;
 		}
 	}
 }

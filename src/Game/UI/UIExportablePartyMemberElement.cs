@@ -119,9 +119,9 @@ namespace Game.UI
                 this.m_cachedObject = null;
             }
             CharacterExportMetadata exportedCharacter = CharacterExporter.GetExportedCharacter(this.SelectedObject.PartyMemberReferenceGuid);
-            bool flag = (exportedCharacter != null) && (exportedCharacter.LoadedStatus == UserGeneratedContentMetadata.Status.PackagedWithGame);
-            this.m_exportToFileButton.gameObject.SetActive(!flag);
-            this.m_steamUploadButton.gameObject.SetActive(SteamManager.AppUsesSteam && !flag);
+            bool isPackagedWithGame = (exportedCharacter != null) && (exportedCharacter.LoadedStatus == UserGeneratedContentMetadata.Status.PackagedWithGame);
+            this.m_exportToFileButton.gameObject.SetActive(!isPackagedWithGame);
+            this.m_steamUploadButton.gameObject.SetActive(SteamManager.AppUsesSteam && !isPackagedWithGame);
             if (this.m_nameLabel != null)
             {
                 this.m_nameLabel.text = IDisplayNameUtilities.GetName(this.SelectedObject);

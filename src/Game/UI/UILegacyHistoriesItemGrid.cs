@@ -18,14 +18,14 @@ namespace Game.UI
         {
             for (int i = 0; i < base.m_clones.Count; i++)
             {
-                UILegacyHistoriesGridItem component = base.m_clones[i].GetComponent<UILegacyHistoriesGridItem>();
-                component.Button.SetToggleState(component.History == history);
+                UILegacyHistoriesGridItem gridItem = base.m_clones[i].GetComponent<UILegacyHistoriesGridItem>();
+                gridItem.Button.SetToggleState(gridItem.History == history);
             }
         }
 
         /// <summary>
         /// Populate(0) resets the clones before they are refilled. In main-menu mode only editable
-        /// histories get rows; in game every history does. num counts only shown rows: with three
+        /// histories get rows; in game every history does. shownCount counts only shown rows: with three
         /// histories where the first is not editable, the main menu shows two rows numbered 1 and
         /// 2.
         /// </summary>
@@ -35,14 +35,14 @@ namespace Game.UI
             base.Populate(0);
             if (this.m_histories != null)
             {
-                int num = 0;
+                int shownCount = 0;
                 for (int i = 0; i < this.m_histories.Count; i++)
                 {
                     if ((UISingletonHudWindow<UILegacyHistoryManager>.Instance.Mode != UILegacyHistoryManager.UIMode.MainMenu) || histories[i].CanEdit)
                     {
-                        UILegacyHistoriesGridItem item = base.ActivateClone<UILegacyHistoriesGridItem>();
-                        item.SetHistory(num, this.m_histories[i]);
-                        num++;
+                        UILegacyHistoriesGridItem gridItem = base.ActivateClone<UILegacyHistoriesGridItem>();
+                        gridItem.SetHistory(shownCount, this.m_histories[i]);
+                        shownCount++;
                     }
                 }
             }

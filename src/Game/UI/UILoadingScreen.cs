@@ -290,14 +290,14 @@ namespace Game.UI
             }
 
             // Pick a random tip from the tip list.
-            var index2 = OEIRandom.Index(tipTexts.Count);
+            var tipIndex = OEIRandom.Index(tipTexts.Count);
             // Picks a random tip, then a random image name from that tip's own list for the icon.
-            var index3 = OEIRandom.Index(tipTexts[index2].Value.Count);
-            var image2 = tipTexts[index2].Value[index3];
+            var tipImageIndex = OEIRandom.Index(tipTexts[tipIndex].Value.Count);
+            var tipImage = tipTexts[tipIndex].Value[tipImageIndex];
 
 
-            TipLabel.text = tipTexts[index2].Key.GetDescriptionText();
-            TitleLabel.text = tipTexts[index2].Key.GetTitle();
+            TipLabel.text = tipTexts[tipIndex].Key.GetDescriptionText();
+            TitleLabel.text = tipTexts[tipIndex].Key.GetTitle();
            
             if (SingletonBehavior<GameCursor>.Instance)
             {
@@ -306,11 +306,11 @@ namespace Game.UI
                 SingletonBehavior<GameCursor>.Instance.SetShowCursor(this, false);
             }
             // Load the selected image.
-            if (LoadingIcon && image2 != null)
+            if (LoadingIcon && tipImage != null)
             {
                 // The sprite name is the file name with no folder and no extension, so
                 // "Tips/lock.png" becomes "lock".
-                LoadingIcon.spriteName = Path.GetFileNameWithoutExtension(image2);                
+                LoadingIcon.spriteName = Path.GetFileNameWithoutExtension(tipImage);                
 
             }
 
