@@ -293,14 +293,14 @@ public class Waypoint : MonoBehaviour, IWaypoint
     /// </summary>
     public static IWaypoint GetWeatherCoverWaypoint(Vector3 position)
     {
-        var list = ActiveWeatherCoverWaypoints;
-        if (list.Count == 0) return null;
+        var coverWaypoints = ActiveWeatherCoverWaypoints;
+        if (coverWaypoints.Count == 0) return null;
 
         float closestSqrt = float.MaxValue;
         IWaypoint closestInRange = null;
-        for (int dex = 0; dex < list.Count; ++dex)
+        for (int dex = 0; dex < coverWaypoints.Count; ++dex)
         {
-            Waypoint wp = list[dex].GetWaypoint();
+            Waypoint wp = coverWaypoints[dex].GetWaypoint();
             if (wp == null)
                 continue;
             if (wp.IsReservedOrOccupied)
@@ -313,7 +313,7 @@ public class Waypoint : MonoBehaviour, IWaypoint
             if (distSqr < closestSqrt)
             {
                 closestSqrt = distSqr;
-                closestInRange = list[dex];
+                closestInRange = coverWaypoints[dex];
             }
         }
 

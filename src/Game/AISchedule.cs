@@ -308,29 +308,29 @@ namespace Game
 
 		public string GetDebugText()
 		{
-			string text = string.Empty;
+			string debugText = string.Empty;
 			bool isPathing = m_currentDestinationNode.Guid != Guid.Empty;
 
-			text = m_aiController.name + "\n\n";
-			text += "STATUS: " + ( !isPathing ? "AT DESTINATION" : "PATHING" ) + "\n\n";
+			debugText = m_aiController.name + "\n\n";
+			debugText += "STATUS: " + ( !isPathing ? "AT DESTINATION" : "PATHING" ) + "\n\n";
 
-			text += "Final Destination: " + GetNodeDebugText( m_desiredDestinationNode.Guid ) + "\n";
+			debugText += "Final Destination: " + GetNodeDebugText( m_desiredDestinationNode.Guid ) + "\n";
 			if( !isPathing )
 			{
-				text += "Time at Destination: " + m_currentTimeAtDestination.ToString() + "\n";
+				debugText += "Time at Destination: " + m_currentTimeAtDestination.ToString() + "\n";
 			}
 			else
 			{
-                text += "Distance (Traveled / To Next Node): " + GetEstimatedDistanceTraveledInCurrentLeg().ToString() + "/" + m_distanceBetweenNextPathObject.ToString() + "\n\n";
-                text += "Remaining Path:\n";
-				text += "----------------\n";
+                debugText += "Distance (Traveled / To Next Node): " + GetEstimatedDistanceTraveledInCurrentLeg().ToString() + "/" + m_distanceBetweenNextPathObject.ToString() + "\n\n";
+                debugText += "Remaining Path:\n";
+				debugText += "----------------\n";
 				Guid currentNode = m_startPointNode.Guid;
 				Guid desiredNode = m_desiredDestinationNode.Guid;
 				while( currentNode != desiredNode )
 				{
                     if (currentNode != Guid.Empty)
                     {
-                        text += GetNodeDebugText(currentNode) + "\n";
+                        debugText += GetNodeDebugText(currentNode) + "\n";
                     }
                     else
                     {
@@ -339,10 +339,10 @@ namespace Game
                     currentNode = ZoneManager.Instance ? ZoneManager.Instance.GetNextPathObject(currentNode, desiredNode) : desiredNode;
 
 				}
-				text += GetNodeDebugText( desiredNode ) + "\n";
+				debugText += GetNodeDebugText( desiredNode ) + "\n";
 			}
 
-			return text;
+			return debugText;
 		}
 
 		public bool CanReactToWeather
@@ -411,14 +411,14 @@ namespace Game
 
 		private static string GetNodeDebugText( Guid guid )
 		{
-			var gameObject = InstanceID.GetObjectByID( guid );
+			var nodeObject = InstanceID.GetObjectByID( guid );
 			if( ZoneManager.Instance )
 			{
-				return "(" + ZoneManager.Instance.GetMapOfPathObject( guid ).ToString() + ") " + ( !gameObject ? ZoneManager.Instance.GetNameOfPathObject( guid ) : gameObject.name );
+				return "(" + ZoneManager.Instance.GetMapOfPathObject( guid ).ToString() + ") " + ( !nodeObject ? ZoneManager.Instance.GetNameOfPathObject( guid ) : nodeObject.name );
 			}
 			else
 			{
-				return !gameObject ? guid.ToString() : gameObject.name;
+				return !nodeObject ? guid.ToString() : nodeObject.name;
 			}
 		}
 
@@ -982,15 +982,15 @@ namespace Game
             int previousIndex = previousTimeSlices.Count - 1;
             for (int i = 0; i < previousTimeSlices.Count; i++)
             {
-                int index1 = i; // i
-                int index2 = (i + 1) % previousTimeSlices.Count; // i + 1
+                int currentIndex = i; // i
+                int nextIndex = (i + 1) % previousTimeSlices.Count; // i + 1
 
-                int shiftToendTime1 = CompareTimeSlice(previousTimeSlices[index1], currentTimeSlice);
-                int shiftToendTime2 = CompareTimeSlice(previousTimeSlices[index2], currentTimeSlice);
+                int shiftToendTime1 = CompareTimeSlice(previousTimeSlices[currentIndex], currentTimeSlice);
+                int shiftToendTime2 = CompareTimeSlice(previousTimeSlices[nextIndex], currentTimeSlice);
 
                 if ( shiftToendTime1 < shiftToendTime2 )
                 {
-                    previousIndex = index1;
+                    previousIndex = currentIndex;
                 }
             }
 

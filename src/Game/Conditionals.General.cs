@@ -256,10 +256,10 @@ namespace Game
 		ScriptParam1("Object 2", "Object to check.", "", Scripts.BrowserType.ObjectGuid)]
 		public static bool AreGuidsSameObject(Guid guid1, Guid guid2)
 		{
-			GameObject obj1 = InstanceID.GetObjectByID(guid1);
-			GameObject obj2 = InstanceID.GetObjectByID(guid2);
+			GameObject firstObject = InstanceID.GetObjectByID(guid1);
+			GameObject secondObject = InstanceID.GetObjectByID(guid2);
 
-			return obj1 == obj2;
+			return firstObject == secondObject;
 		}
 
 		/// <summary>
@@ -272,10 +272,10 @@ namespace Game
 		ScriptParam1("Game Data 2", "Game Data to check.", "", Scripts.BrowserType.GameData)]
 		public static bool AreGuidsSameGameData(Guid guid1, Guid guid2)
 		{
-			GameDataObject obj1 = guid1.GetGameDataObject();
-			GameDataObject obj2 = guid2.GetGameDataObject();
+			GameDataObject firstData = guid1.GetGameDataObject();
+			GameDataObject secondData = guid2.GetGameDataObject();
 
-			return obj1 == obj2;
+			return firstData == secondData;
 		}
 
 		/// <summary>
@@ -286,8 +286,8 @@ namespace Game
 		ScriptParam0("Object", "Object to check.", "", Scripts.BrowserType.ObjectGuid)]
 		public static bool IsActive(Guid objectGuid)
 		{
-			GameObject obj = InstanceID.GetObjectByID(objectGuid);
-			return obj && obj.activeInHierarchy;
+			GameObject targetObject = InstanceID.GetObjectByID(objectGuid);
+			return targetObject && targetObject.activeInHierarchy;
 		}
 
 		/// <summary>
@@ -329,14 +329,14 @@ namespace Game
 		ScriptParam1("Distance", "The distance away from each party member the character must be.", 14.0f)]
 		public static bool IsAwayFromParty(Guid objectGuid, float distance)
 		{
-			GameObject obj = InstanceID.GetObjectByID(objectGuid);
+			GameObject characterObject = InstanceID.GetObjectByID(objectGuid);
 			float distanceSquared = distance * distance;
-			if (obj != null)
+			if (characterObject != null)
 			{
 				List<PartyMember> activeMembers = PartyManager.Instance.GetActivePartyMembers();
 				for (int i = 0; i < activeMembers.Count; ++i)
 				{
-					if (activeMembers[i].gameObject != obj && Onyx.Math.Distance2DSquared(obj.transform.position, activeMembers[i].transform.position) < distanceSquared)
+					if (activeMembers[i].gameObject != characterObject && Onyx.Math.Distance2DSquared(characterObject.transform.position, activeMembers[i].transform.position) < distanceSquared)
 					{
 						return false;
 					}
@@ -411,17 +411,17 @@ namespace Game
 		ScriptParam1("Collider", "The object with a collider to check against", "", Scripts.BrowserType.ObjectGuid)]
 		public static bool IsInVolume(Guid objectGuid, Guid colliderGuid)
 		{
-			GameObject obj = InstanceID.GetObjectByID(objectGuid);
+			GameObject targetObject = InstanceID.GetObjectByID(objectGuid);
 			Collider collider = colliderGuid.GetComponentByGuid<Collider>();
-			if (obj == null)
+			if (targetObject == null)
 			{
 				return false;
 			}
 
-			Collider objectCollider = obj.GetComponent<Collider>();
+			Collider objectCollider = targetObject.GetComponent<Collider>();
 			if (objectCollider == null)
 			{
-				Vector3 objectPosition = obj.transform.position;
+				Vector3 objectPosition = targetObject.transform.position;
 				return collider.ClosestPoint(objectPosition) == objectPosition;
 			}
 
@@ -592,8 +592,8 @@ namespace Game
 		ScriptParam2("Value", "Compare the distance between A and the nearest waypoint against this value.", 0)]
 		public static bool IsDistanceToNearestFleeWaypoint(Guid objectGuid, Operator comparisonOperator, float distValue)
 		{
-			GameObject obj = InstanceID.GetObjectByID(objectGuid);
-			if (obj != null)
+			GameObject targetObject = InstanceID.GetObjectByID(objectGuid);
+			if (targetObject != null)
 			{
 				Waypoint nearestWaypoint = null;
 				float nearestWaypointDistSq = float.MaxValue;
@@ -602,7 +602,7 @@ namespace Game
 				{
 					if (waypoint.InteractionType == Waypoint.WaypointInteractionType.Flee)
 					{
-						float distSq = Onyx.Math.Distance2DSquared(obj.transform.position, waypoint.transform.position);
+						float distSq = Onyx.Math.Distance2DSquared(targetObject.transform.position, waypoint.transform.position);
 
 						if (distSq < nearestWaypointDistSq)
 						{
@@ -614,7 +614,7 @@ namespace Game
 
 				if (nearestWaypoint != null)
 				{
-					float distance = Vector3.Distance(obj.transform.position, nearestWaypoint.transform.position);
+					float distance = Vector3.Distance(targetObject.transform.position, nearestWaypoint.transform.position);
 					return CompareFloat(distance, distValue, comparisonOperator);
 				}
 			}

@@ -119,16 +119,16 @@ namespace Game
 
         private void LoadVersion1(BinaryReader reader)
         {
-            int num = PersistentUtils.ReadInt(reader);
+            int elementCount = PersistentUtils.ReadInt(reader);
             if (this.m_persistentIntArray.ArrayData == null)
             {
-                this.m_persistentIntArray.ArrayData = new int[num];
+                this.m_persistentIntArray.ArrayData = new int[elementCount];
             }
-            if (this.m_persistentIntArray.ArrayData.Length != num)
+            if (this.m_persistentIntArray.ArrayData.Length != elementCount)
             {
-                Array.Resize<int>(ref this.m_persistentIntArray.ArrayData, num);
+                Array.Resize<int>(ref this.m_persistentIntArray.ArrayData, elementCount);
             }
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < elementCount; i++)
             {
                 this.m_persistentIntArray.ArrayData[i] = PersistentUtils.ReadInt(reader);
             }

@@ -121,10 +121,10 @@ namespace Game
                     {
                         continue;
                     }
-                    ModData arg = s_installedMods.FirstOrDefault((ModData mod) => PathComparer.Instance.Equals(mod.AbsoluteDirectory, directory));
-                    if (arg != null)
+                    ModData existingMod = s_installedMods.FirstOrDefault((ModData mod) => PathComparer.Instance.Equals(mod.AbsoluteDirectory, directory));
+                    if (existingMod != null)
                     {
-                        arg.IsAlive = true;
+                        existingMod.IsAlive = true;
                     }
                     else
                     {
@@ -137,27 +137,27 @@ namespace Game
             {
                 uint numSubscribedItems = SteamUGC.GetNumSubscribedItems();
                 Debug.Log("Found " + numSubscribedItems + " subscribed Steam Workshop items.");
-                PublishedFileId_t[] array = new PublishedFileId_t[numSubscribedItems];
+                PublishedFileId_t[] subscribedItemIds = new PublishedFileId_t[numSubscribedItems];
                 if (numSubscribedItems > 0u)
                 {
-                    SteamUGC.GetSubscribedItems(array, (uint)array.Length);
-                    foreach (PublishedFileId_t itemId in array)
+                    SteamUGC.GetSubscribedItems(subscribedItemIds, (uint)subscribedItemIds.Length);
+                    foreach (PublishedFileId_t itemId in subscribedItemIds)
                     {
-                        if (!(GetSteamItemInstallInfo(itemId, out ulong _, out string directory2, out uint _)))
+                        if (!(GetSteamItemInstallInfo(itemId, out ulong _, out string itemDirectory, out uint _)))
                         {
                             continue;
                         }
-                        ModData arg2 = s_installedMods.FirstOrDefault((ModData mod) => PathComparer.Instance.Equals(mod.AbsoluteDirectory, directory2));
-                        if (arg2 != null)
+                        ModData existingMod = s_installedMods.FirstOrDefault((ModData mod) => PathComparer.Instance.Equals(mod.AbsoluteDirectory, itemDirectory));
+                        if (existingMod != null)
                         {
-                            arg2.IsAlive = true;
+                            existingMod.IsAlive = true;
                             continue;
                         }
-                        if (!Directory.Exists(directory2))
+                        if (!Directory.Exists(itemDirectory))
                         {
                             continue;
                         }
-                        ModData modData = new ModData(directory2, true);
+                        ModData modData = new ModData(itemDirectory, true);
                         modData.LoadedStatus = UserGeneratedContentMetadata.Status.LoadedFromSteamUGC;
                         if (modData.Manifest.ContentType == UserGeneratedContentType.ExportedCharacter)
                         {
@@ -170,31 +170,31 @@ namespace Game
                     }
                 }
             }
-            for (int num = s_installedMods.Count - 1; num >= 0; num--)
+            for (int modIndex = s_installedMods.Count - 1; modIndex >= 0; modIndex--)
             {
-                if (!s_installedMods[num].IsAlive)
+                if (!s_installedMods[modIndex].IsAlive)
                 {
-                    s_installedMods.RemoveAt(num);
+                    s_installedMods.RemoveAt(modIndex);
                 }
             }
-            string text = FileUtility.CombinePath(ResourceManager.GetOverrideDirectory(), "devmode.json");
-            if (File.Exists(text))
+            string devModePath = FileUtility.CombinePath(ResourceManager.GetOverrideDirectory(), "devmode.json");
+            if (File.Exists(devModePath))
             {
                 try
                 {
-                    DevModeJson devModeJson = JsonConvert.DeserializeObject<DevModeJson>(File.ReadAllText(text));
+                    DevModeJson devModeJson = JsonConvert.DeserializeObject<DevModeJson>(File.ReadAllText(devModePath));
                     string[] devMode = devModeJson.DevMode;
                     foreach (string folderName in devMode)
                     {
-                        if (TryGetModByFolderName(folderName, out ModData modData2))
+                        if (TryGetModByFolderName(folderName, out ModData devModeMod))
                         {
-                            modData2.DevMode = true;
+                            devModeMod.DevMode = true;
                         }
                     }
                 }
-                catch (Exception exception2)
+                catch (Exception exception)
                 {
-                    Debug.LogException(exception2);
+                    Debug.LogException(exception);
                 }
             }
             Debug.Log("There were " + s_installedMods.Count + " mods enabled.");
@@ -210,11 +210,11 @@ namespace Game
         
         private static void Validate()
         {
-            for (int num = s_installedMods.Count - 1; num >= 0; num--)
+            for (int modIndex = s_installedMods.Count - 1; modIndex >= 0; modIndex--)
             {
-                if (!s_installedMods[num].Exists)
+                if (!s_installedMods[modIndex].Exists)
                 {
-                    s_installedMods.RemoveAt(num);
+                    s_installedMods.RemoveAt(modIndex);
                 }
             }
         }
@@ -238,14 +238,14 @@ namespace Game
             {
                 if (s_installedMods[i].Exists && s_installedMods[i].Manifest.ContentType == UserGeneratedContentType.StoryModule)
                 {
-                    ModConfiguration.Entry item = new ModConfiguration.Entry(s_installedMods[i]);
-                    modConfiguration.Entries.Add(item);
+                    ModConfiguration.Entry entry = new ModConfiguration.Entry(s_installedMods[i]);
+                    modConfiguration.Entries.Add(entry);
                 }
             }
-            string value = JsonConvert.SerializeObject(modConfiguration, Formatting.Indented);
+            string configJson = JsonConvert.SerializeObject(modConfiguration, Formatting.Indented);
             try
             {
-                File.WriteAllText(ModConfigurationPath, value);
+                File.WriteAllText(ModConfigurationPath, configJson);
                 return true;
             }
             catch (IOException)
@@ -293,10 +293,10 @@ namespace Game
         public static void MoveModLoadIndexUp(ModData data)
         {
             Validate();
-            int num = s_installedMods.IndexOf(data);
-            if (num > 0)
+            int currentIndex = s_installedMods.IndexOf(data);
+            if (currentIndex > 0)
             {
-                SetLoadIndex(data, num - 1);
+                SetLoadIndex(data, currentIndex - 1);
             }
             else
             {
@@ -307,10 +307,10 @@ namespace Game
         public static void MoveModLoadIndexDown(ModData data)
         {
             Validate();
-            int num = s_installedMods.IndexOf(data);
-            if (num >= 0 && num < s_installedMods.Count)
+            int currentIndex = s_installedMods.IndexOf(data);
+            if (currentIndex >= 0 && currentIndex < s_installedMods.Count)
             {
-                SetLoadIndex(data, num + 1);
+                SetLoadIndex(data, currentIndex + 1);
             }
             else
             {
@@ -320,8 +320,8 @@ namespace Game
         
         public static void Delete(ModData data)
         {
-            int num = s_installedMods.IndexOf(data);
-            if (num >= 0)
+            int modIndex = s_installedMods.IndexOf(data);
+            if (modIndex >= 0)
             {
                 if (data.IsLoadedFromSteamUGC)
                 {
@@ -453,15 +453,15 @@ namespace Game
                     {
                         if (IsLoadedFromSteamUGC)
                         {
-                            ulong num;
-                            if (ulong.TryParse(FolderName, out num))
+                            ulong steamItemId;
+                            if (ulong.TryParse(FolderName, out steamItemId))
                             {
-                                ulong arg;
-                                string arg2;
-                                uint arg3;
-                                if (ModManager.GetSteamItemInstallInfo((PublishedFileId_t)num, out arg, out arg2, out arg3))
+                                ulong sizeOnDisk;
+                                string installDirectory;
+                                uint timestamp;
+                                if (ModManager.GetSteamItemInstallInfo((PublishedFileId_t)steamItemId, out sizeOnDisk, out installDirectory, out timestamp))
                                 {
-                                    return arg2;
+                                    return installDirectory;
                                 }
                                 return string.Empty;
                             }

@@ -146,12 +146,12 @@ namespace Game
 									QuestReference questReference = questsAndExperience[j].QuestReference;
 									if (questReference != null && questReference.Data != null && questReference.Data.Filename != null && questReference.Data.Filename.Equals(filename) && !ExperienceTable.GameData.IsNullOrEmpty())
 									{
-										float num = ExperienceTable.GameData.QuestXPMultiplier;
-										if (num == 0f)
+										float xpMultiplier = ExperienceTable.GameData.QuestXPMultiplier;
+										if (xpMultiplier == 0f)
 										{
-											num = 1f;
+											xpMultiplier = 1f;
 										}
-										return new Tuple<QuestReference, int>(questReference, (int)(questsAndExperience[j].ExperienceAmount * questData[i].ExperienceMultiplier * num));
+										return new Tuple<QuestReference, int>(questReference, (int)(questsAndExperience[j].ExperienceAmount * questData[i].ExperienceMultiplier * xpMultiplier));
 									}
 								}
 							}

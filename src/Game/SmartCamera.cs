@@ -267,8 +267,8 @@ namespace Game
 
             for (int i = 0; i < (int)TrackingTargetType.Count; ++i)
             {
-                List<GameObject> value = new List<GameObject>();
-                m_trackedObjects.Add((TrackingTargetType)i, value);
+                List<GameObject> typeObjects = new List<GameObject>();
+                m_trackedObjects.Add((TrackingTargetType)i, typeObjects);
             }
         }
 
@@ -921,10 +921,10 @@ namespace Game
                     {
                         for (int i = 0; i < targetObjects.Count; i++)
                         {
-                            GameObject obj = targetObjects[i];
-                            if (EnemyInViewToTrack(obj))
+                            GameObject enemyObject = targetObjects[i];
+                            if (EnemyInViewToTrack(enemyObject))
                             {
-                                bounds = EncapsulateCharacter(bounds, obj.transform);
+                                bounds = EncapsulateCharacter(bounds, enemyObject.transform);
                             }
                         }
                     }
@@ -938,9 +938,9 @@ namespace Game
                     {
                         for ( int i = 0; i < actorObjects.Count; i++ )
                         {
-                            GameObject obj = actorObjects[ i ];
+                            GameObject actorObject = actorObjects[ i ];
 
-                            var ai = obj.GetComponent<AIController>();
+                            var ai = actorObject.GetComponent<AIController>();
                             if(ai != null)
                             {
                                 var aiParams = ai.BehaviorStack.CurrentBehavior?.AIParams;
@@ -1392,16 +1392,16 @@ namespace Game
                 GameObject refObject = null;
                 for (int i = 0; i < m_filteredPrimaryTargetList.Count; ++i)
                 {
-                    GameObject obj = m_filteredPrimaryTargetList[i];
+                    GameObject targetObject = m_filteredPrimaryTargetList[i];
 
-                    if (obj == leadObject)
+                    if (targetObject == leadObject)
                         continue;
 
-                    float displacement = Vector3.SqrMagnitude(leadObject.transform.position - obj.transform.position);
+                    float displacement = Vector3.SqrMagnitude(leadObject.transform.position - targetObject.transform.position);
                     if (displacement > farthestDisplacement)
                     {
                         farthestDisplacement = displacement;
-                        refObject = obj;
+                        refObject = targetObject;
                     }
                 }
 

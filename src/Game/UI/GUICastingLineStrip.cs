@@ -35,50 +35,50 @@ namespace Game.UI
 			ClearBuffers();
 			int count = 0;
 			float distance = 0f;
-			Vector3 vector = m_points[0];
-			int count2 = 0;
+			Vector3 previousPoint = m_points[0];
+			int validSquareCount = 0;
 			for (int i = 0; i < m_points.Length - 1; i++)
 			{
-				Vector3 vector2 = m_points[i];
-				Vector3 vector3 = m_points[i + 1];
-				Vector3 normalized = (vector3 - vector2).normalized;
-				float num = Vector3.Distance(vector2, vector3);
+				Vector3 segmentStart = m_points[i];
+				Vector3 segmentEnd = m_points[i + 1];
+				Vector3 segmentDirection = (segmentEnd - segmentStart).normalized;
+				float segmentLength = Vector3.Distance(segmentStart, segmentEnd);
 				// A 3.4-long segment rounds to 3 steps, so squares go at 0, 1 and 2 along it.
-				int num2 = Mathf.Max(1, Mathf.RoundToInt(num));
-				for (int j = 0; j < num2; j++)
+				int stepCount = Mathf.Max(1, Mathf.RoundToInt(segmentLength));
+				for (int j = 0; j < stepCount; j++)
 				{
-					Vector3 vector4 = vector2 + normalized * j;
-					distance += Vector3.Distance(vector, vector4);
-					vector = vector4;
+					Vector3 stepPoint = segmentStart + segmentDirection * j;
+					distance += Vector3.Distance(previousPoint, stepPoint);
+					previousPoint = stepPoint;
 					// The path's start point gets no square.
-					if (vector4 != m_points[0])
+					if (stepPoint != m_points[0])
 					{
-						CreateSquare(vector4, normalized, ref count, GetVertexColor(distance));
+						CreateSquare(stepPoint, segmentDirection, ref count, GetVertexColor(distance));
 					}
 					// Counts the squares, including the one just made, when the distance first
 					// passes the valid distance; if no square exists yet, this stays 0 and the
 					// check repeats.
-					if (count2 == 0 && distance > m_validDistance)
+					if (validSquareCount == 0 && distance > m_validDistance)
 					{
-						count2 = count / 4;
+						validSquareCount = count / 4;
 					}
 				}
 			}
-			Vector3 vector5 = m_points[m_points.Length - 1];
+			Vector3 lastPoint = m_points[m_points.Length - 1];
 			// Needs at least two points, which Create enforces.
-			Vector3 center = m_points[m_points.Length - 2];
-			Vector3 normalized2 = (vector5 - center).normalized;
-			distance += Vector3.Distance(vector, vector5);
-			CreateSquare(vector5, normalized2, ref count, GetVertexColor(distance));
-			int num3 = m_vertList.Count / 4;
+			Vector3 secondLastPoint = m_points[m_points.Length - 2];
+			Vector3 lastDirection = (lastPoint - secondLastPoint).normalized;
+			distance += Vector3.Distance(previousPoint, lastPoint);
+			CreateSquare(lastPoint, lastDirection, ref count, GetVertexColor(distance));
+			int squareCount = m_vertList.Count / 4;
 			// If the whole path is in range, the mask spans every square.
-			if (count2 == 0)
+			if (validSquareCount == 0)
 			{
-				count2 = num3;
+				validSquareCount = squareCount;
 			}
-			for (int k = 0; k < num3; k++)
+			for (int k = 0; k < squareCount; k++)
 			{
-				AddTravelMaskUV(k, count2);
+				AddTravelMaskUV(k, validSquareCount);
 			}
 		}
 
@@ -117,18 +117,18 @@ namespace Game.UI
 		{
 			// Each corner is forward turned about the vertical axis, placed half the line width
 			// from the center.
-			Vector3 v = Quaternion.Euler(0f, 45f, 0f) * forward;
-			Vector3 v2 = Quaternion.Euler(0f, 135f, 0f) * forward;
-			Vector3 v3 = Quaternion.Euler(0f, 225f, 0f) * forward;
-			Vector3 v4 = Quaternion.Euler(0f, 315f, 0f) * forward;
-			Vector3 vertex = center + (v * m_lineWidth / 2f);
-			Vector3 vertex2 = center + (v2 * m_lineWidth / 2f);
-			Vector3 vertex3 = center + (v3 * m_lineWidth / 2f);
-			Vector3 vertex4 = center + (v4 * m_lineWidth / 2f);
-			Vert(vertex2, new Vector2(0f, 0f), color);
-			Vert(vertex, new Vector2(0f, 1f), color);
-			Vert(vertex3, new Vector2(1f, 0f), color);
-			Vert(vertex4, new Vector2(1f, 1f), color);
+			Vector3 offset45 = Quaternion.Euler(0f, 45f, 0f) * forward;
+			Vector3 offset135 = Quaternion.Euler(0f, 135f, 0f) * forward;
+			Vector3 offset225 = Quaternion.Euler(0f, 225f, 0f) * forward;
+			Vector3 offset315 = Quaternion.Euler(0f, 315f, 0f) * forward;
+			Vector3 corner45 = center + (offset45 * m_lineWidth / 2f);
+			Vector3 corner135 = center + (offset135 * m_lineWidth / 2f);
+			Vector3 corner225 = center + (offset225 * m_lineWidth / 2f);
+			Vector3 corner315 = center + (offset315 * m_lineWidth / 2f);
+			Vert(corner135, new Vector2(0f, 0f), color);
+			Vert(corner45, new Vector2(0f, 1f), color);
+			Vert(corner225, new Vector2(1f, 0f), color);
+			Vert(corner315, new Vector2(1f, 1f), color);
 			Triangle(index, index + 1, index + 3);
 			Triangle(index, index + 2, index + 3);
 			index += 4;
@@ -142,9 +142,9 @@ namespace Game.UI
 			}
 			if (s_useLine == null)
 			{
-				GameObject gameObject = NGUITools.AddChild(GUICastingManager.Instance.gameObject);
-				gameObject.name = "LineStrip0000";
-				s_useLine = ResourceManager.AddComponent<GUICastingLineStrip>(gameObject);
+				GameObject lineStripObject = NGUITools.AddChild(GUICastingManager.Instance.gameObject);
+				lineStripObject.name = "LineStrip0000";
+				s_useLine = ResourceManager.AddComponent<GUICastingLineStrip>(lineStripObject);
 			}
 			// Rebuilds only when a different array is passed; the same array keeps the old mesh
 			// and distances.

@@ -56,15 +56,15 @@ namespace Game.UI
 		{
 			m_parent = parent;
 			m_actionSet = actionSet;
-			bool flag = UISingletonHudWindow<UIAIBehaviorEditor>.Instance.GetCurrentBehavior().CanEdit;
-			ActionButton.SetEnabled(flag);
-			TargetingFilterDropdown.Enabled = flag;
-			PreferenceDropdown.Enabled = flag;
-			TargetFilterButton.SetEnabled(flag);
-			TargetPreferenceButton.SetEnabled(flag);
+			bool canEdit = UISingletonHudWindow<UIAIBehaviorEditor>.Instance.GetCurrentBehavior().CanEdit;
+			ActionButton.SetEnabled(canEdit);
+			TargetingFilterDropdown.Enabled = canEdit;
+			PreferenceDropdown.Enabled = canEdit;
+			TargetFilterButton.SetEnabled(canEdit);
+			TargetPreferenceButton.SetEnabled(canEdit);
 			for (int i = 0; i < EditButtons.Count; i++)
 			{
-				EditButtons[i].gameObject.SetActive(flag);
+				EditButtons[i].gameObject.SetActive(canEdit);
 			}
 			if (!DataObject.IsNullOrEmpty(actionSet.AbilityPackageReference))
 			{
@@ -127,43 +127,43 @@ namespace Game.UI
 		public void SetAction(CustomAIActionType actionType)
 		{
 			m_actionSet.SetActionType(actionType);
-			SpriteKey empty = default(SpriteKey);
+			SpriteKey spriteKey = default(SpriteKey);
 			switch (actionType)
 			{
 				case CustomAIActionType.SwapToWeaponSetOne:
 					ActionButton.TextLabel.text = string.Format(StringTableManager.GetText(StringTableType.CustomAI, 305), 1);
-					empty = Onyx.SingletonBehavior<UIAtlasManager>.Instance.GetKeyForDynamicSprite(DynamicAtlasType.SpellAbilityIcons, "ai_action_swap_weapons");
+					spriteKey = Onyx.SingletonBehavior<UIAtlasManager>.Instance.GetKeyForDynamicSprite(DynamicAtlasType.SpellAbilityIcons, "ai_action_swap_weapons");
 					break;
 				case CustomAIActionType.SwapToWeaponSetTwo:
 					ActionButton.TextLabel.text = string.Format(StringTableManager.GetText(StringTableType.CustomAI, 305), 2);
-					empty = Onyx.SingletonBehavior<UIAtlasManager>.Instance.GetKeyForDynamicSprite(DynamicAtlasType.SpellAbilityIcons, "ai_action_swap_weapons");
+					spriteKey = Onyx.SingletonBehavior<UIAtlasManager>.Instance.GetKeyForDynamicSprite(DynamicAtlasType.SpellAbilityIcons, "ai_action_swap_weapons");
 					break;
 				case CustomAIActionType.SwapToWeaponSetThree:
 					ActionButton.TextLabel.text = string.Format(StringTableManager.GetText(StringTableType.CustomAI, 305), 3);
-					empty = Onyx.SingletonBehavior<UIAtlasManager>.Instance.GetKeyForDynamicSprite(DynamicAtlasType.SpellAbilityIcons, "ai_action_swap_weapons");
+					spriteKey = Onyx.SingletonBehavior<UIAtlasManager>.Instance.GetKeyForDynamicSprite(DynamicAtlasType.SpellAbilityIcons, "ai_action_swap_weapons");
 					break;
 				case CustomAIActionType.SwapToWeaponSetFour:
 					ActionButton.TextLabel.text = string.Format(StringTableManager.GetText(StringTableType.CustomAI, 305), 4);
-					empty = Onyx.SingletonBehavior<UIAtlasManager>.Instance.GetKeyForDynamicSprite(DynamicAtlasType.SpellAbilityIcons, "ai_action_swap_weapons");
+					spriteKey = Onyx.SingletonBehavior<UIAtlasManager>.Instance.GetKeyForDynamicSprite(DynamicAtlasType.SpellAbilityIcons, "ai_action_swap_weapons");
 					break;
 				case CustomAIActionType.Attack:
 					ActionButton.TextLabel.text = StringTableManager.GetText(StringTableType.CustomAI, 306);
-					empty = Onyx.SingletonBehavior<UIAtlasManager>.Instance.GetKeyForDynamicSprite(DynamicAtlasType.SpellAbilityIcons, "ai_action_attack");
+					spriteKey = Onyx.SingletonBehavior<UIAtlasManager>.Instance.GetKeyForDynamicSprite(DynamicAtlasType.SpellAbilityIcons, "ai_action_attack");
 					break;
 			}
-			empty.CopyDataToSprite(ActionIcon);
-			UITooltipContentTrigger orAddComponent = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(ActionButton.gameObject);
-			orAddComponent.SetTooltipContent(null);
+			spriteKey.CopyDataToSprite(ActionIcon);
+			UITooltipContentTrigger actionTooltip = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(ActionButton.gameObject);
+			actionTooltip.SetTooltipContent(null);
 			TargetingFilterDropdown.Options = CustomAIBehaviorManager.GetSupportedTargetFiltersForAction(actionType).ToArray();
 			TargetingFilterDropdown.SelectedItem = m_actionSet.TargetingFilter;
 			TargetFilterButton.TextLabel.text = m_actionSet.TargetingFilter.GetDisplayString();
-			UITooltipContentTrigger orAddComponent2 = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(TargetFilterButton.gameObject);
-			orAddComponent2.SetTooltipContent(m_actionSet.TargetingFilter);
+			UITooltipContentTrigger filterTooltip = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(TargetFilterButton.gameObject);
+			filterTooltip.SetTooltipContent(m_actionSet.TargetingFilter);
 			PreferenceDropdown.Options = CustomAIBehaviorManager.GetSupportedTargetingPreferencesForTargetingType(m_actionSet.TargetingFilter).ToArray();
 			PreferenceDropdown.SelectedItem = m_actionSet.TargetingPreference;
 			TargetPreferenceButton.TextLabel.text = m_actionSet.TargetingPreference.GetDisplayString();
-			UITooltipContentTrigger orAddComponent3 = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(TargetPreferenceButton.gameObject);
-			orAddComponent3.SetTooltipContent(m_actionSet.TargetingPreference);
+			UITooltipContentTrigger preferenceTooltip = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(TargetPreferenceButton.gameObject);
+			preferenceTooltip.SetTooltipContent(m_actionSet.TargetingPreference);
 		}
 
 		public void SetConsumable(ConsumableGameData consumableGameData)
@@ -172,18 +172,18 @@ namespace Game.UI
 			ActionButton.TextLabel.text = ((consumableGameData != null) ? consumableGameData.GetDisplayName() : string.Empty);
 			SpriteKey spriteKey = ((consumableGameData != null) ? consumableGameData.GetSpriteIcon() : SpriteKey.Empty);
 			spriteKey.CopyDataToSprite(ActionIcon);
-			UITooltipContentTrigger orAddComponent = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(ActionButton.gameObject);
-			orAddComponent.SetTooltipContent(consumableGameData);
+			UITooltipContentTrigger actionTooltip = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(ActionButton.gameObject);
+			actionTooltip.SetTooltipContent(consumableGameData);
 			TargetingFilterDropdown.Options = CustomAIBehaviorManager.GetSupportedTargetingFiltersForConsumable(consumableGameData).ToArray();
 			TargetingFilterDropdown.SelectedItem = m_actionSet.TargetingFilter;
 			TargetFilterButton.TextLabel.text = m_actionSet.TargetingFilter.GetDisplayString();
-			UITooltipContentTrigger orAddComponent2 = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(TargetFilterButton.gameObject);
-			orAddComponent2.SetTooltipContent(m_actionSet.TargetingFilter);
+			UITooltipContentTrigger filterTooltip = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(TargetFilterButton.gameObject);
+			filterTooltip.SetTooltipContent(m_actionSet.TargetingFilter);
 			PreferenceDropdown.Options = CustomAIBehaviorManager.GetSupportedTargetingPreferencesForTargetingType(m_actionSet.TargetingFilter).ToArray();
 			PreferenceDropdown.SelectedItem = m_actionSet.TargetingPreference;
 			TargetPreferenceButton.TextLabel.text = m_actionSet.TargetingPreference.GetDisplayString();
-			UITooltipContentTrigger orAddComponent3 = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(TargetPreferenceButton.gameObject);
-			orAddComponent3.SetTooltipContent(m_actionSet.TargetingPreference);
+			UITooltipContentTrigger preferenceTooltip = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(TargetPreferenceButton.gameObject);
+			preferenceTooltip.SetTooltipContent(m_actionSet.TargetingPreference);
 		}
 
 		public void SetAbility(GenericAbilityGameData genericAbilityGameData)
@@ -198,18 +198,18 @@ namespace Game.UI
 			ActionButton.TextLabel.text = ((genericAbilityGameData != null) ? genericAbilityGameData.GetDisplayName() : string.Empty);
 			SpriteKey spriteKey = ((genericAbilityGameData != null) ? genericAbilityGameData.GetSpriteIcon() : SpriteKey.Empty);
 			spriteKey.CopyDataToSprite(ActionIcon);
-			UITooltipContentTrigger orAddComponent = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(ActionButton.gameObject);
-			orAddComponent.SetTooltipContent(genericAbilityGameData);
+			UITooltipContentTrigger actionTooltip = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(ActionButton.gameObject);
+			actionTooltip.SetTooltipContent(genericAbilityGameData);
 			TargetingFilterDropdown.Options = CustomAIBehaviorManager.GetSupportedTargetingFiltersForAbility(genericAbilityGameData).ToArray();
 			TargetingFilterDropdown.SelectedItem = m_actionSet.TargetingFilter;
 			TargetFilterButton.TextLabel.text = m_actionSet.TargetingFilter.GetDisplayString();
-			UITooltipContentTrigger orAddComponent2 = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(TargetFilterButton.gameObject);
-			orAddComponent2.SetTooltipContent(m_actionSet.TargetingFilter);
+			UITooltipContentTrigger filterTooltip = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(TargetFilterButton.gameObject);
+			filterTooltip.SetTooltipContent(m_actionSet.TargetingFilter);
 			PreferenceDropdown.Options = CustomAIBehaviorManager.GetSupportedTargetingPreferencesForTargetingType(m_actionSet.TargetingFilter).ToArray();
 			PreferenceDropdown.SelectedItem = m_actionSet.TargetingPreference;
 			TargetPreferenceButton.TextLabel.text = m_actionSet.TargetingPreference.GetDisplayString();
-			UITooltipContentTrigger orAddComponent3 = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(TargetPreferenceButton.gameObject);
-			orAddComponent3.SetTooltipContent(m_actionSet.TargetingPreference);
+			UITooltipContentTrigger preferenceTooltip = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(TargetPreferenceButton.gameObject);
+			preferenceTooltip.SetTooltipContent(m_actionSet.TargetingPreference);
 		}
 
 		public void SetAbilityPackage(CustomAIAbilityPackageGameData abilityPackageGameData)
@@ -218,18 +218,18 @@ namespace Game.UI
 			ActionButton.TextLabel.text = ((abilityPackageGameData != null) ? abilityPackageGameData.BaseAbilityReference.GetDisplayName() : string.Empty);
 			SpriteKey spriteKey = ((abilityPackageGameData != null) ? abilityPackageGameData.BaseAbilityReference.GetSpriteIcon() : SpriteKey.Empty);
 			spriteKey.CopyDataToSprite(ActionIcon);
-			UITooltipContentTrigger orAddComponent = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(ActionButton.gameObject);
-			orAddComponent.SetTooltipContent(abilityPackageGameData.BaseAbilityReference);
+			UITooltipContentTrigger actionTooltip = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(ActionButton.gameObject);
+			actionTooltip.SetTooltipContent(abilityPackageGameData.BaseAbilityReference);
 			TargetingFilterDropdown.Options = CustomAIBehaviorManager.GetSupportedTargetingFiltersForAbility(abilityPackageGameData.BaseAbilityReference).ToArray();
 			TargetingFilterDropdown.SelectedItem = m_actionSet.TargetingFilter;
 			TargetFilterButton.TextLabel.text = m_actionSet.TargetingFilter.GetDisplayString();
-			UITooltipContentTrigger orAddComponent2 = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(TargetFilterButton.gameObject);
-			orAddComponent2.SetTooltipContent(m_actionSet.TargetingFilter);
+			UITooltipContentTrigger filterTooltip = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(TargetFilterButton.gameObject);
+			filterTooltip.SetTooltipContent(m_actionSet.TargetingFilter);
 			PreferenceDropdown.Options = CustomAIBehaviorManager.GetSupportedTargetingPreferencesForTargetingType(m_actionSet.TargetingFilter).ToArray();
 			PreferenceDropdown.SelectedItem = m_actionSet.TargetingPreference;
 			TargetPreferenceButton.TextLabel.text = m_actionSet.TargetingPreference.GetDisplayString();
-			UITooltipContentTrigger orAddComponent3 = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(TargetPreferenceButton.gameObject);
-			orAddComponent3.SetTooltipContent(m_actionSet.TargetingPreference);
+			UITooltipContentTrigger preferenceTooltip = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(TargetPreferenceButton.gameObject);
+			preferenceTooltip.SetTooltipContent(m_actionSet.TargetingPreference);
 		}
 
 		public void OnPreferenceChanged(object preference)
@@ -237,8 +237,8 @@ namespace Game.UI
 			m_actionSet.TargetingPreference = (AITargetingPreferenceGameData)preference;
 			PreferenceDropdown.SelectedItem = m_actionSet.TargetingPreference;
 			TargetPreferenceButton.TextLabel.text = m_actionSet.TargetingPreference.GetDisplayString();
-			UITooltipContentTrigger orAddComponent = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(TargetPreferenceButton.gameObject);
-			orAddComponent.SetTooltipContent(m_actionSet.TargetingPreference);
+			UITooltipContentTrigger preferenceTooltip = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(TargetPreferenceButton.gameObject);
+			preferenceTooltip.SetTooltipContent(m_actionSet.TargetingPreference);
 			m_actionSet.ValidateTargetingData();
 		}
 
@@ -247,8 +247,8 @@ namespace Game.UI
 			m_actionSet.TargetingFilter = (CustomAITargetingFilterGameData)newTargetingFilter;
 			TargetingFilterDropdown.SelectedItem = m_actionSet.TargetingFilter;
 			TargetFilterButton.TextLabel.text = m_actionSet.TargetingFilter.GetDisplayString();
-			UITooltipContentTrigger orAddComponent = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(TargetFilterButton.gameObject);
-			orAddComponent.SetTooltipContent(m_actionSet.TargetingFilter);
+			UITooltipContentTrigger filterTooltip = ResourceManager.GetOrAddComponent<UITooltipContentTrigger>(TargetFilterButton.gameObject);
+			filterTooltip.SetTooltipContent(m_actionSet.TargetingFilter);
 			m_actionSet.ValidateTargetingData();
 			PreferenceDropdown.Options = CustomAIBehaviorManager.GetSupportedTargetingPreferencesForTargetingType(m_actionSet.TargetingFilter).ToArray();
 			PreferenceDropdown.SelectedItem = m_actionSet.TargetingPreference;

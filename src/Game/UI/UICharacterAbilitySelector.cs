@@ -31,10 +31,10 @@ namespace Game.UI
 
 		private void OnChildClick(GameObject go)
 		{
-			UIIconDisplay component = ComponentUtils.GetComponent<UIIconDisplay>(go);
+			UIIconDisplay iconDisplay = ComponentUtils.GetComponent<UIIconDisplay>(go);
 			if (this.OnAbilitySelected != null)
 			{
-				this.OnAbilitySelected(this, component.Tooltippable as GenericAbilityGameData);
+				this.OnAbilitySelected(this, iconDisplay.Tooltippable as GenericAbilityGameData);
 			}
 		}
 
@@ -45,20 +45,20 @@ namespace Game.UI
 			{
 				InstanceID.AddSpecialObjectID(ParentSelector.SelectedObject.gameObject, SpecialCharacterInstanceID.OwnerGuid);
 				List<GenericAbility> abilities = ParentSelector.SelectedObject.AbilityList.Abilities;
-				int num = 0;
+				int cloneIndex = 0;
 				for (int i = 0; i < abilities.Count; i++)
 				{
-					GenericAbility item = abilities[i];
-					if (!ParentSelector.SelectedObject.CanUseAbilityForScript(item))
+					GenericAbility ability = abilities[i];
+					if (!ParentSelector.SelectedObject.CanUseAbilityForScript(ability))
 					{
 						continue;
 					}
-					SpecialGameDataID.Add(item.GenericAbilityData, SpecialGameDataID.SpecialGameDataType.InteractionSelected);
+					SpecialGameDataID.Add(ability.GenericAbilityData, SpecialGameDataID.SpecialGameDataType.InteractionSelected);
 					if (m_filterExpression == null || ScriptManager.EvaluateExpression(m_filterExpression))
 					{
-						GameObject gameObject = ActivateClone(num++);
-						UIIconDisplay component = gameObject.GetComponent<UIIconDisplay>();
-						component.Load(item.GenericAbilityData);
+						GameObject iconObject = ActivateClone(cloneIndex++);
+						UIIconDisplay iconDisplay = iconObject.GetComponent<UIIconDisplay>();
+						iconDisplay.Load(ability.GenericAbilityData);
 					}
 				}
 			}

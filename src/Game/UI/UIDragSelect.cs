@@ -68,10 +68,10 @@ namespace Game.UI
             // Both sizes are floored to whole pixels before being converted.
             width = Mathf.Floor(width);
             height = Mathf.Floor(height);
-            Vector2 vector2 = (Vector2)nguiCamera.ScreenToWorldPoint((Vector3)(min + new Vector2(width, height)));
+            Vector2 worldMax = (Vector2)nguiCamera.ScreenToWorldPoint((Vector3)(min + new Vector2(width, height)));
             m_Widget.transform.localScale = (Vector3)(new Vector2(width, height) * InGameUILayout.ToNguiScale);
             // The widget is centred on the midpoint of the two corners in world space.
-            m_Widget.transform.position = (Vector3)(((Vector2)nguiCamera.ScreenToWorldPoint((Vector3)min) + vector2) / 2f);
+            m_Widget.transform.position = (Vector3)(((Vector2)nguiCamera.ScreenToWorldPoint((Vector3)min) + worldMax) / 2f);
         }
 
         /// <summary>

@@ -75,9 +75,9 @@ namespace Game.UI
 			// same mapping.
 			for( DependencyType type = DependencyType.Position; type < DependencyType.Count; type++ )
 			{
-				DependencyTypeFlags flag = (DependencyTypeFlags)( 1 << (int)type );
+				DependencyTypeFlags typeFlag = (DependencyTypeFlags)( 1 << (int)type );
 				
-				if ( ( flag & flags ) != 0 )
+				if ( ( typeFlag & flags ) != 0 )
 				{
 					self.GetUILayoutData().RegisterDependent( layout, type );
 				}
@@ -93,9 +93,9 @@ namespace Game.UI
 		{
 			for( DependencyType type = DependencyType.Position; type < DependencyType.Count; type++ )
 			{
-				DependencyTypeFlags flag = (DependencyTypeFlags)( 1 << (int)type );
+				DependencyTypeFlags typeFlag = (DependencyTypeFlags)( 1 << (int)type );
 
-				if ( ( flag & flags ) != 0 )
+				if ( ( typeFlag & flags ) != 0 )
 				{
 					self.GetUILayoutData().UnregisterDependent( layout, type );
 				}

@@ -64,8 +64,8 @@ namespace Game.UI
 				UIExportedCharactersPopulator componentInParent = GetComponentInParent<UIExportedCharactersPopulator>();
 				if (componentInParent.UseCustomLevel)
 				{
-					CharacterStats component = GameState.PlayerCharacter.GetComponent<CharacterStats>();
-					int level = component.Level;
+					CharacterStats playerStats = GameState.PlayerCharacter.GetComponent<CharacterStats>();
+					int level = playerStats.Level;
 					return (componentInParent != null) ? (int)componentInParent.ImportLevel : (level - 1);
 				}
 				else
@@ -265,22 +265,22 @@ namespace Game.UI
 			}
 			if (m_recruitButton != null)
 			{
-				DatabaseStringLabel component = ComponentUtils.GetComponent<DatabaseStringLabel>(m_recruitButton.TextLabel);
+				DatabaseStringLabel recruitLabel = ComponentUtils.GetComponent<DatabaseStringLabel>(m_recruitButton.TextLabel);
 				// Stays true, leaving the button enabled, in every case except the in-game one
 				// below. It also stays true when the button has no DatabaseStringLabel.
-				bool flag = true;
-				if (component != null)
+				bool recruitEnabled = true;
+				if (recruitLabel != null)
 				{
 					UICharacterCreationManager componentInParent = GetComponentInParent<UICharacterCreationManager>();
 					// The label is chosen by context: MetadataOnly entries first, then use inside
 					// character creation, then use in a running game.
 					if (m_character.LoadedStatus == UserGeneratedContentMetadata.Status.MetadataOnly)
 					{
-						component.SetString(StringTableType.Gui, 5073, Gender.Neuter);
+						recruitLabel.SetString(StringTableType.Gui, 5073, Gender.Neuter);
 					}
 					else if (componentInParent != null)
 					{
-						component.SetString(StringTableType.Gui, 5162, Gender.Neuter);
+						recruitLabel.SetString(StringTableType.Gui, 5162, Gender.Neuter);
 					}
 					else
 					{
@@ -288,15 +288,15 @@ namespace Game.UI
 						// the party, and for the player character themself. Example: a companion
 						// who joined and later left is still in AllTimePartyMembers, so the button
 						// stays disabled.
-						bool flag2 = Onyx.SingletonBehavior<PartyManager>.Instance.AllTimePartyMembers.Contains(SelectedObject.InstanceID) || GameState.PlayerCharacter.SessionID == SelectedObject.InstanceID;
-						bool flag3 = Onyx.SingletonBehavior<PartyManager>.Instance.GetPartyMemberStatus(SelectedObject.InstanceID) != Game.GameData.PartyMemberStatus.NotInParty || GameState.PlayerCharacter.SessionID == SelectedObject.InstanceID;
-						flag = !flag2;
+						bool wasEverInParty = Onyx.SingletonBehavior<PartyManager>.Instance.AllTimePartyMembers.Contains(SelectedObject.InstanceID) || GameState.PlayerCharacter.SessionID == SelectedObject.InstanceID;
+						bool isInParty = Onyx.SingletonBehavior<PartyManager>.Instance.GetPartyMemberStatus(SelectedObject.InstanceID) != Game.GameData.PartyMemberStatus.NotInParty || GameState.PlayerCharacter.SessionID == SelectedObject.InstanceID;
+						recruitEnabled = !wasEverInParty;
 						// String 402 is used when the member's status is not OK or the entry is
 						// the player; string 403 otherwise.
-						component.SetString(StringTableType.Gui, (!flag3) ? 403 : 402, Gender.Neuter);
+						recruitLabel.SetString(StringTableType.Gui, (!isInParty) ? 403 : 402, Gender.Neuter);
 					}
 				}
-				m_recruitButton.SetEnabled(flag);
+				m_recruitButton.SetEnabled(recruitEnabled);
 			}
 			if (m_deleteButton != null)
 			{
@@ -309,10 +309,10 @@ namespace Game.UI
 				else
 				{
 					m_deleteButton.gameObject.SetActive(true);
-					DatabaseStringLabel component2 = ComponentUtils.GetComponent<DatabaseStringLabel>(m_deleteButton.TextLabel);
-					if (component2 != null)
+					DatabaseStringLabel deleteLabel = ComponentUtils.GetComponent<DatabaseStringLabel>(m_deleteButton.TextLabel);
+					if (deleteLabel != null)
 					{
-						component2.SetString(StringTableType.Gui, (m_character.LoadedStatus != UserGeneratedContentMetadata.Status.LoadedFromSteamUGC) ? 1453 : 4965, Gender.Neuter);
+						deleteLabel.SetString(StringTableType.Gui, (m_character.LoadedStatus != UserGeneratedContentMetadata.Status.LoadedFromSteamUGC) ? 1453 : 4965, Gender.Neuter);
 					}
 				}
 			}
@@ -340,8 +340,8 @@ namespace Game.UI
 		/// </summary>
 		private void CacheObject()
 		{
-			CharacterStats component = ComponentUtils.GetComponent<CharacterStats>(m_cachedCharacter);
-			if (component != null && component.GetMaxLevelCanLevelUpTo() != ImportLevel)
+			CharacterStats cachedStats = ComponentUtils.GetComponent<CharacterStats>(m_cachedCharacter);
+			if (cachedStats != null && cachedStats.GetMaxLevelCanLevelUpTo() != ImportLevel)
 			{
 				ResourceManager.DestroyGameObject(m_cachedCharacter);
 				m_cachedCharacter = null;
@@ -355,45 +355,45 @@ namespace Game.UI
 				}
 				// Loaded from AbsolutePath, then trimmed before use.
 				m_cachedCharacter = CharacterExporter.LoadCharacter(m_character.AbsolutePath);
-				Equipment component2 = m_cachedCharacter.GetComponent<Equipment>();
-				if (component2 != null)
+				Equipment equipment = m_cachedCharacter.GetComponent<Equipment>();
+				if (equipment != null)
 				{
 					// The pet slot is emptied and the pet item destroyed.
-					Item item = component2.UnEquip(EquipmentSlot.Pet);
-					if (item != null)
+					Item petItem = equipment.UnEquip(EquipmentSlot.Pet);
+					if (petItem != null)
 					{
-						item.Destroy();
+						petItem.Destroy();
 					}
-					foreach (Equippable currentItem in component2.CurrentItems)
+					foreach (Equippable currentItem in equipment.CurrentItems)
 					{
 						// Removes mods in the Repair enchant category from every equipped item.
 						currentItem.DestroyItemMods(EnchantCategory.Repair);
 					}
 				}
-				AbilityList component3 = m_cachedCharacter.GetComponent<AbilityList>();
-				if (component3 != null)
+				AbilityList abilityList = m_cachedCharacter.GetComponent<AbilityList>();
+				if (abilityList != null)
 				{
-					component3.RemoveAbilities(CharacterExportMetadata.ShouldRemoveAbility);
+					abilityList.RemoveAbilities(CharacterExportMetadata.ShouldRemoveAbility);
 				}
-				StatusEffectManager component4 = m_cachedCharacter.GetComponent<StatusEffectManager>();
-				if (component4 != null)
+				StatusEffectManager statusEffectManager = m_cachedCharacter.GetComponent<StatusEffectManager>();
+				if (statusEffectManager != null)
 				{
 					// Removes only the status effects that have no Origin.
-					component4.ClearStatusEffects((StatusEffectInstance effect) => effect.Origin == null);
+					statusEffectManager.ClearStatusEffects((StatusEffectInstance effect) => effect.Origin == null);
 				}
-				CharacterStats component5 = m_cachedCharacter.GetComponent<CharacterStats>();
-				if (component5 != null)
+				CharacterStats loadedStats = m_cachedCharacter.GetComponent<CharacterStats>();
+				if (loadedStats != null)
 				{
 					// Example: an export saved at level 12 with an ImportLevel of 8 is
 					// downlevelled to 8. An ImportLevel of 12 or 15 instead sets Experience to the
 					// amount needed for that level.
-					if (ImportLevel < component5.Level)
+					if (ImportLevel < loadedStats.Level)
 					{
-						component5.DownlevelCharacter(ImportLevel);
+						loadedStats.DownlevelCharacter(ImportLevel);
 					}
 					else
 					{
-						component5.Experience = CharacterStatsUtility.ExperienceNeededForLevel(ImportLevel);
+						loadedStats.Experience = CharacterStatsUtility.ExperienceNeededForLevel(ImportLevel);
 					}
 				}
 			}
@@ -446,8 +446,8 @@ namespace Game.UI
 			}
 			else
 			{
-				CharacterStats component = GameState.PlayerCharacter.GetComponent<CharacterStats>();
-				int level = component.Level;
+				CharacterStats playerStats = GameState.PlayerCharacter.GetComponent<CharacterStats>();
+				int level = playerStats.Level;
 				// The import level may be at most one below the player's level. Example: at player
 				// level 10, an ImportLevel of 9 passes and 10 shows the message box.
 				if (ImportLevel > level - 1)
@@ -489,8 +489,8 @@ namespace Game.UI
 			// The title and body strings depend on whether the entry came from Steam UGC, and the
 			// body is formatted with the name. The deletion runs only from the affirmative
 			// callback.
-			UIMessageBox uIMessageBox = UIWindowManager.ShowMessageBox(UIMessageBox.ButtonStyle.AcceptCancel, GuiStringTable.GetText((m_character.LoadedStatus != UserGeneratedContentMetadata.Status.LoadedFromSteamUGC) ? 1453 : 4965), GuiStringTable.Format((m_character.LoadedStatus != UserGeneratedContentMetadata.Status.LoadedFromSteamUGC) ? 4912 : 4966, m_character.Name));
-			uIMessageBox.OnDialogAffirmative += OnDeleteAccepted;
+			UIMessageBox deleteConfirmBox = UIWindowManager.ShowMessageBox(UIMessageBox.ButtonStyle.AcceptCancel, GuiStringTable.GetText((m_character.LoadedStatus != UserGeneratedContentMetadata.Status.LoadedFromSteamUGC) ? 1453 : 4965), GuiStringTable.Format((m_character.LoadedStatus != UserGeneratedContentMetadata.Status.LoadedFromSteamUGC) ? 4912 : 4966, m_character.Name));
+			deleteConfirmBox.OnDialogAffirmative += OnDeleteAccepted;
 		}
 
 		/// <summary>

@@ -85,10 +85,10 @@ namespace Game.UI
             // newline, so "abc\n\n\n" becomes "abc\n\n" + stamp + "\n".
             if (text.EndsWith("\n\n\n", System.StringComparison.CurrentCultureIgnoreCase))
             {
-                string text2 = text.Substring(0, text.Length - 1) + GetTimestampString() + "\n";
-                m_textInput.text = text2;
+                string stampedText = text.Substring(0, text.Length - 1) + GetTimestampString() + "\n";
+                m_textInput.text = stampedText;
                 // Reassigned so the note stores the stamped text rather than the typed text.
-                text = text2;
+                text = stampedText;
                 m_textInput.textComponent.Reposition();
                 // Puts the caret after the inserted stamp so typing continues from there.
                 m_textInput.MoveTextEnd(false);
