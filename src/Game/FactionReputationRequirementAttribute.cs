@@ -15,20 +15,20 @@ namespace Game
 
 		public override string GetTag(ConditionalCall call, ConditionalExpressionTagFormat tagFormat)
 		{
-			GameData.RankType parameterValue = this.GetParameterValue<GameData.RankType>(call, this.ParamTypeName);
-			object parameterValue2 = this.GetParameterValue(call, this.ParamValueName);
-			object parameterValue3 = this.GetParameterValue(call, this.ParamFactionName);
-			if (parameterValue == GameData.RankType.Default)
+			GameData.RankType rankType = this.GetParameterValue<GameData.RankType>(call, this.ParamTypeName);
+			object rankValue = this.GetParameterValue(call, this.ParamValueName);
+			object faction = this.GetParameterValue(call, this.ParamFactionName);
+			if (rankType == GameData.RankType.Default)
 			{
-				return GuiStringTable.GetPlayerStatString(parameterValue3) + ": " + GuiStringTable.GetPlayerStatString(parameterValue);
+				return GuiStringTable.GetPlayerStatString(faction) + ": " + GuiStringTable.GetPlayerStatString(rankType);
 			}
 			return string.Concat(new string[]
 			{
-				GuiStringTable.GetPlayerStatString(parameterValue3),
+				GuiStringTable.GetPlayerStatString(faction),
 				": ",
-				GuiStringTable.GetPlayerStatString(parameterValue),
+				GuiStringTable.GetPlayerStatString(rankType),
 				" ",
-				GuiStringTable.GetPlayerStatString(parameterValue2)
+				GuiStringTable.GetPlayerStatString(rankValue)
 			});
 		}
 

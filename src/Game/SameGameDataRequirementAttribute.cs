@@ -18,18 +18,18 @@ namespace Game
 
 		public override string GetTag(ConditionalCall call, ConditionalExpressionTagFormat tagFormat)
 		{
-			int indexOfParameter = ScriptManager.GetIndexOfParameter(call, this.ParamName1);
-			int indexOfParameter2 = ScriptManager.GetIndexOfParameter(call, this.ParamName2);
-			Guid dataID = ScriptManager.StringToGuid(call.Data.Parameters[indexOfParameter]);
-			Guid dataID2 = ScriptManager.StringToGuid(call.Data.Parameters[indexOfParameter2]);
+			int firstIndex = ScriptManager.GetIndexOfParameter(call, this.ParamName1);
+			int secondIndex = ScriptManager.GetIndexOfParameter(call, this.ParamName2);
+			Guid firstDataID = ScriptManager.StringToGuid(call.Data.Parameters[firstIndex]);
+			Guid secondDataID = ScriptManager.StringToGuid(call.Data.Parameters[secondIndex]);
 			Guid otherID = Guid.Empty;
-			if (dataID == SpecialGameDataID.InteractionSelectedGameDataGuid)
+			if (firstDataID == SpecialGameDataID.InteractionSelectedGameDataGuid)
 			{
-				otherID = dataID2;
+				otherID = secondDataID;
 			}
-			else if (dataID2 == SpecialGameDataID.InteractionSelectedGameDataGuid)
+			else if (secondDataID == SpecialGameDataID.InteractionSelectedGameDataGuid)
 			{
-				otherID = dataID;
+				otherID = firstDataID;
 			}
 			IDisplayName displayName = ResourceManager.GetGameDataObject(otherID) as IDisplayName;
 			if (displayName != null)

@@ -24,10 +24,10 @@ namespace Game
 
 		public override string GetTag(ConditionalCall call, ConditionalExpressionTagFormat tagFormat)
 		{
-			ShipDuelParticipant parameterValue = this.GetParameterValue<ShipDuelParticipant>(call, this.ParamParticipantName);
-			GameData.ShipDuelActionType parameterValue2 = this.GetParameterValue<GameData.ShipDuelActionType>(call, this.ParamActionName);
-			ShipState ship = SingletonBehavior<ShipDuelManager>.Instance.CurrentState.GetShip(parameterValue);
-			switch (parameterValue2)
+			ShipDuelParticipant participant = this.GetParameterValue<ShipDuelParticipant>(call, this.ParamParticipantName);
+			GameData.ShipDuelActionType actionType = this.GetParameterValue<GameData.ShipDuelActionType>(call, this.ParamActionName);
+			ShipState ship = SingletonBehavior<ShipDuelManager>.Instance.CurrentState.GetShip(participant);
+			switch (actionType)
 			{
             case GameData.ShipDuelActionType.FireCannons:
 				switch (ship.GetMinimumCannonNotReadyReason())
@@ -45,7 +45,7 @@ namespace Game
             case GameData.ShipDuelActionType.TurnStarboard:
             case GameData.ShipDuelActionType.TurnPort:
             case GameData.ShipDuelActionType.TurnReverse:
-				switch (ship.GetWhyCannotMoveReason(parameterValue2))
+				switch (ship.GetWhyCannotMoveReason(actionType))
 				{
 				case ShipCannotMoveReason.NoDeckhand:
 					return GuiStringTable.GetText(4559);
