@@ -164,24 +164,21 @@ namespace Game
 			MethodInfo[] methods = typeof(Conditionals).GetMethods();
 			MethodInfo[] scriptsMethods = typeof(Scripts).GetMethods();
 			MethodInfo[] preferencesMethods = typeof(Preferences).GetMethods();
-			MethodInfo[] conditionalCandidates = methods;
-			foreach (MethodInfo methodInfo in conditionalCandidates)
+			foreach (MethodInfo methodInfo in methods)
 			{
 				if (IsConditionalMethod(methodInfo))
 				{
 					ConditionalMethods.Add(ConvertMethodInfoToString(methodInfo).GetHashCode(), new ScriptMethodData(methodInfo));
 				}
 			}
-			MethodInfo[] scriptCandidates = scriptsMethods;
-			foreach (MethodInfo scriptMethodInfo in scriptCandidates)
+			foreach (MethodInfo scriptMethodInfo in scriptsMethods)
 			{
 				if (IsScriptMethod(scriptMethodInfo))
 				{
 					ScriptMethods.Add(ConvertMethodInfoToString(scriptMethodInfo).GetHashCode(), new ScriptMethodData(scriptMethodInfo));
 				}
 			}
-			MethodInfo[] preferenceCandidates = preferencesMethods;
-			foreach (MethodInfo preferenceMethodInfo in preferenceCandidates)
+			foreach (MethodInfo preferenceMethodInfo in preferencesMethods)
 			{
 				if (IsScriptMethod(preferenceMethodInfo))
 				{
