@@ -108,6 +108,37 @@ namespace Tests
 			}
 		}
 
+		// The options state sent when a game session begins reports the level-scale-up-only setting itself.
+		[Fact]
+		public void TheOptionsStateReportsTheLevelScaleUpOnlySetting()
+		{
+			string root = TestEnvironment.NewRoot();
+			using (var server = new LocalServer(TestEnvironment.FreePort()))
+			{
+				try
+				{
+					string prefs = TestEnvironment.Folders(root)["UNITY_PERSISTENT_PATH"];
+					Directory.CreateDirectory(prefs);
+					File.WriteAllText(Path.Combine(prefs, "PlayerPrefs.json"), "{ \"AskedToEnableAnalytics\": 1, \"Options.ANALYTICS_ENABLED\": 1, \"Options.LEVEL_SCALE_UP_ONLY\": 0, \"Options.DISPLAY_COMPANION_RELATIONSHIP_INFO\": 1 }");
+					var settings = new Dictionary<string, string>
+					{
+						["TELEMETRY_HOST"] = "127.0.0.1",
+						["TELEMETRY_PORT"] = server.TelemetryPort.ToString(),
+						["TELEMETRY_CERT"] = server.CertFile,
+						["EXTERNAL_IP_LOOKUP_URL"] = "http://127.0.0.1:" + server.HttpPort + "/ip",
+					};
+					TestEnvironment.RunStart(root, settings, "IRoll20s", "Exec level");
+
+					Assert.True(WaitFor(() => Received(server, AnalyticsManager.ETelemetry.StateEvent_Options) != "", null), server.Output);
+					Assert.Contains("\\\"LevelScalingUpwards\\\":\\\"0\\\"", Received(server, AnalyticsManager.ETelemetry.StateEvent_Options));
+				}
+				finally
+				{
+					TestEnvironment.Delete(root);
+				}
+			}
+		}
+
 		[Fact]
 		public void TheMainMenuNewsShowsTheArticleTheNewsServerServes()
 		{

@@ -3439,7 +3439,7 @@ namespace Game
 			diffDictionary.Add("ShowRelativeDefenses", (options.GetOption(GameOption.BoolOption.DISPLAY_RELATIVE_DEFENSES) == true ? "1" : "0"));
 			diffDictionary.Add("ShowCompanionRelationships", (options.GetOption(GameOption.BoolOption.DISPLAY_COMPANION_RELATIONSHIP_INFO) == true ? "1" : "0"));
 			diffDictionary.Add("LevelScaling", options.LevelScaling.ToString());
-			diffDictionary.Add("LevelScalingUpwards", (options.GetOption(GameOption.BoolOption.DISPLAY_COMPANION_RELATIONSHIP_INFO) == true ? "1" : "0"));
+			diffDictionary.Add("LevelScalingUpwards", (options.GetOption(GameOption.BoolOption.LEVEL_SCALE_UP_ONLY) == true ? "1" : "0"));
 			diffDictionary.Add("ShowDifficultyIndicators", (options.GetOption(GameOption.BoolOption.SHOW_DIFFICULTY_INDICATORS) == true ? "1" : "0"));
 
 			string diffJsonString = JsonConvert.SerializeObject(diffDictionary);
