@@ -336,6 +336,10 @@ public FlowChartPlayerDelegate FlowChartPlayerRemoved;
 		m_availableWwiseEventPools["test_chatter_pc_b"].AddRange(m_usedWwiseEventPools["test_chatter_pc_b"]);
 		m_availableWwiseEventPools["test_chatter_pc_c"].AddRange(m_usedWwiseEventPools["test_chatter_pc_c"]);
 		m_availableWwiseEventPools["test_chatter_pc_d"].AddRange(m_usedWwiseEventPools["test_chatter_pc_d"]);
+		foreach(List<WwiseChatterEvent> usedPool in m_usedWwiseEventPools.Values)
+		{
+			usedPool.Clear();
+		}
 	}
 	
 	//**********************************************************************
