@@ -214,5 +214,22 @@ namespace Tests
 				GameUtilities.RefreshActivePackges();
 			}
 		}
+
+		// In the start: LoadPartyMemberInSlot fills a slot that holds no party member yet.
+		[Fact]
+		public void LoadPartyMemberInSlotFillsAnEmptySlot()
+		{
+			string root = TestEnvironment.NewRoot();
+			try
+			{
+				string output = TestEnvironment.RunStart(root, null, "IRoll20s", "Exec level", "wait:Loaded Scenes:", "LoadPartyMemberInSlot creature_hostile 2");
+				Assert.Matches("Wild Boar.* has joined the party", output.Substring(output.IndexOf("Loaded Scenes:")));
+				Assert.DoesNotContain("'LoadPartyMemberInSlot' failed", output);
+			}
+			finally
+			{
+				TestEnvironment.Delete(root);
+			}
+		}
 	}
 }

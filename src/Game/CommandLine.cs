@@ -671,7 +671,7 @@ namespace Game
 			if (!prefab)
 				throw new ArgumentException("Prefab '" + prefabName + "' couldn't be loaded.", "prefabName");
 
-			if ((bool)previousMember.GetComponent<Player>() && !prefab.GetComponent<Player>())
+			if (previousMember && (bool)previousMember.GetComponent<Player>() && !prefab.GetComponent<Player>())
 				throw new NotSupportedException("Cannot replace player character with non-player party member.");
 
 			// Remove the old one
