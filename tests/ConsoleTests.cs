@@ -215,6 +215,23 @@ namespace Tests
 			}
 		}
 
+		// GetTransform prints a root object's transform, which has no parent.
+		[Fact]
+		public void GetTransformPrintsAnObjectWithoutAParent()
+		{
+			GameObject go = new GameObject("GetTransformRootTest");
+			var logs = new List<string>();
+			Application.LogCallback listener = (condition, trace, type) => logs.Add(condition);
+			Application.logMessageReceivedThreaded += listener;
+			try { Run("GetTransform GetTransformRootTest"); }
+			finally
+			{
+				Application.logMessageReceivedThreaded -= listener;
+				Object.DestroyImmediate(go);
+			}
+			Assert.Contains(logs, l => l.StartsWith("GetTransformRootTest Transform (Parent: none):"));
+		}
+
 		// In the start: LoadPartyMemberInSlot fills a slot that holds no party member yet.
 		[Fact]
 		public void LoadPartyMemberInSlotFillsAnEmptySlot()

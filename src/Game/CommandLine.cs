@@ -2041,7 +2041,7 @@ namespace Game
 
 				if(o != null)
 				{
-					transform += objectName + " Transform (Parent: " + o.transform.parent.name + "):\n" +
+					transform += objectName + " Transform (Parent: " + (o.transform.parent ? o.transform.parent.name : "none") + "):\n" +
 						"Local Position: " + o.transform.localPosition.x + ", " + o.transform.localPosition.y + ", " + o.transform.localPosition.z +
 						"\nLocal Rotation: " + o.transform.localRotation.eulerAngles.x + ", " + o.transform.localRotation.eulerAngles.y + ", " + o.transform.localRotation.eulerAngles.z +
 						"\nLocal Scale: " + o.transform.localScale.x + ", " + o.transform.localScale.y + ", " + o.transform.localScale.z +
