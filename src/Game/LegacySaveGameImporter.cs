@@ -741,6 +741,12 @@ namespace Game
         {
             string workingFileText = saveFileText;
             int charIndex = workingFileText.IndexOf(globalVariableName);
+            // Skip a longer variable name that starts with this one.
+            while (charIndex != -1 && charIndex + globalVariableName.Length < workingFileText.Length
+                && (char.IsLetterOrDigit(workingFileText[charIndex + globalVariableName.Length]) || workingFileText[charIndex + globalVariableName.Length] == '_'))
+            {
+                charIndex = workingFileText.IndexOf(globalVariableName, charIndex + 1);
+            }
             if (charIndex == -1)
             {
                 return INVALID_GLOBAL;
