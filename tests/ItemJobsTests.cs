@@ -104,6 +104,26 @@ namespace Tests
 			Assert.False(Conditionals.IsItemEquipped(player, new Guid(Sword)));
 		}
 
+		// A talking item taken off its wearer stops listening to the wearer's kills.
+		[Fact]
+		public void ATalkingItemTakenOffLetsGoOfItsWearersKills()
+		{
+			GameObject talking = new GameObject("t-items talking item"), wearer = new GameObject("t-items wearer");
+			CharacterStats stats = wearer.AddComponent<CharacterStats>();
+			try
+			{
+				talking.AddComponent<TalkingItem>().NotifyEquipped(wearer);
+				Assert.True(stats.OnKill.IsUsed);
+				talking.GetComponent<TalkingItem>().NotifyUnequipped(wearer);
+				Assert.False(stats.OnKill.IsUsed);
+			}
+			finally
+			{
+				UnityEngine.Object.DestroyImmediate(talking);
+				UnityEngine.Object.DestroyImmediate(wearer);
+			}
+		}
+
 		// The conversation's answer opens the vendor's store; accepting pays the store's prices both ways and moves the items,
 		// too little money is refused, and cancelling puts everything back.
 		[Fact]

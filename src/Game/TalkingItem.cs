@@ -256,8 +256,8 @@ namespace Game
             if( Paperdoll.IsObjectPaperdoll( character ) )
                 return;
 
-            m_equippedCharacter = null;
             UnsubscribeEvents();
+            m_equippedCharacter = null;
 
             RootObjectContainer.GetRootObjectContainer( RootObjectContainer.ContainerType.CrossScene ).ParentGameObjectToRootContainer( this.gameObject );
             transform.localPosition = Vector3.zero;
