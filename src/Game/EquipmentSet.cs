@@ -758,6 +758,8 @@ namespace Game
 			yield return null;
 			CopyItemToStartingItems(equipment, GameData.EquipmentSlot.GrimoireOrTrinket, set.GrimoireOrTrinket);
 			yield return null;
+			CopyItemToStartingItems(equipment, GameData.EquipmentSlot.Pet, set.Pet);
+			yield return null;
 
 			if (includeWeapons) {
 				if (set.WeaponSets != null) {
