@@ -124,6 +124,36 @@ namespace Tests
 			}
 		}
 
+		// A sword equipped while the paperdoll is rebuilt queues a second rebuild, which stops when the paperdoll is destroyed.
+		[Fact]
+		public void DestroyingThePaperdollStopsTheRebuildQueuedByAnEquipmentChange()
+		{
+			GameObject game = new GameObject("t-paperdoll game");
+			game.AddComponent<GameState>();
+			string failure = null;
+			Application.LogCallback hear = (text, trace, type) => { if ((text + trace).Contains("PaperdollCharacter")) failure = text; };
+			Application.logMessageReceivedThreaded += hear;
+			try
+			{
+				PaperdollCharacter doll = Paperdoll.CreatePaperdollCharacter(m_player);
+				doll.gameObject.SetActive(true);
+				doll.RegenerateAppearance(PaperdollCharacter.AllRegenerateFlags, true);
+				m_player.GetComponent<Equipment>().Equip(ItemManager.AllocateEquippable((EquippableGameData)Data(Sword), false, null), EquipmentSlot.PrimaryWeapon, 0, EquipFlags.None);
+				// The first build ends by switching the paperdoll off; the queued one starts then.
+				for (int i = 0; i < 200 && doll.gameObject.activeSelf; ++i)
+					PlayerLoop.RunFrame(0.1f);
+				UnityEngine.Object.DestroyImmediate(doll.gameObject);
+				for (int i = 0; i < 20; ++i)
+					PlayerLoop.RunFrame(0.1f);
+				Assert.Null(failure);
+			}
+			finally
+			{
+				Application.logMessageReceivedThreaded -= hear;
+				UnityEngine.Object.DestroyImmediate(game);
+			}
+		}
+
 		// The conversation's answer opens the vendor's store; accepting pays the store's prices both ways and moves the items,
 		// too little money is refused, and cancelling puts everything back.
 		[Fact]

@@ -504,8 +504,9 @@ namespace Game
 			// Requests alpha 1 for the fade-in.
 			alphaControl.FadeTo( 1f, 0f, AlphaControl.FadeType.Misc );
 
-			HandlePostGenerate();
+			// Cleared first, so the handle of a queued rebuild that HandlePostGenerate starts is kept.
 			m_loadCharacterRoutine = null;
+			HandlePostGenerate();
 
 			yield break;
 		}
