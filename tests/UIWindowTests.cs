@@ -102,6 +102,16 @@ namespace Tests
 			Assert.True(window.ShowWindow());
 		}
 
+		// A zero-length independent colour tween puts the target colour in its own color at once.
+		[Fact]
+		public void AnIndependentColourTweenTakesItsTargetColour()
+		{
+			var go = new GameObject("t-tween");
+			go.transform.SetParent(m_root.transform, false);
+			TweenColorIndependent.Begin(go, 0f, Color.red);
+			Assert.Equal(Color.red, go.GetComponent<TweenColorIndependent>().color);
+		}
+
 		// The HUD's ability bar shows the one selected member's abilities; a click on one casts it for that member (a use of it spent).
 		[Fact]
 		public void TheAbilityBarShowsTheSelectedMembersAbilitiesAndAClickCastsOne()

@@ -21,9 +21,9 @@ namespace Game
             this.sample = factor;
         }
 
-        static public TweenColor Begin (GameObject go, float duration, Color color) 
+        static public TweenColorIndependent Begin (GameObject go, float duration, Color color) 
         {
-            TweenColor comp = UITweener.Begin<TweenColor>(go, duration);
+            TweenColorIndependent comp = UITweener.Begin<TweenColorIndependent>(go, duration);
             comp.from = comp.color;
             comp.to = color;
 
