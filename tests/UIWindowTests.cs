@@ -112,6 +112,23 @@ namespace Tests
 			Assert.Equal(Color.red, go.GetComponent<TweenColorIndependent>().color);
 		}
 
+		// A portrait getter under a party-member selector shows its widget again when re-enabled with a member selected.
+		[Fact]
+		public void APortraitUnderAPartyMemberSelectorShowsWhenEnabled()
+		{
+			var member = new GameObject("t-member");
+			member.transform.SetParent(m_root.transform, false);
+			UIPartyMemberDataSelector selector = member.AddComponent<UIPartyMemberDataSelector>();
+			var portrait = new GameObject("t-portrait");
+			portrait.transform.SetParent(member.transform, false);
+			portrait.AddComponent<UITexture>();
+			UICharacterPortraitGetter getter = portrait.AddComponent<UICharacterPortraitGetter>();
+			selector.SelectedObject = new PartyMemberData();
+			getter.enabled = false;
+			getter.enabled = true;
+			Assert.True(portrait.GetComponent<UITexture>().enabled);
+		}
+
 		// The HUD's ability bar shows the one selected member's abilities; a click on one casts it for that member (a use of it spent).
 		[Fact]
 		public void TheAbilityBarShowsTheSelectedMembersAbilitiesAndAClickCastsOne()

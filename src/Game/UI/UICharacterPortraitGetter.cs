@@ -206,13 +206,13 @@ namespace Game.UI
             // Show the new portrait
             if (m_parentPartyDataSelector.SelectedObject != null)
             {
-                if(Style != Portrait.Style.Invalid)
+                if(Style != Portrait.Style.Small)
                 {
                     m_textureWidget.mainTexture = null;
                     throw new NotSupportedException();
                 }
                 // PartyMemberData supplies its own SmallPortrait texture, so no Portrait component
-                // or Style is involved.
+                // is involved and only the Small style is supported.
                 m_textureWidget.mainTexture = m_parentPartyDataSelector.SelectedObject.SmallPortrait;
             }
             else
