@@ -40,7 +40,7 @@ namespace Game.UI
             else if (ParentDataSelector != null && ParentDataSelector.SelectedObject != null)
             {
                 gender = ParentDataSelector.SelectedObject.Gender;
-                subrace = ParentCreationSelector.SelectedObject.Subrace;
+                subrace = ParentDataSelector.SelectedObject.Subrace;
             }
             else
             {
