@@ -123,6 +123,27 @@ namespace Tests
 			});
 		}
 
+		// A trigger set to no particular transit mode (None) rolls its encounter in any mode, sailing too.
+		[Fact]
+		public void ATriggerForAnyTransitModeRollsItsEncounterWhileSailing()
+		{
+			OnTheWorldMap(player =>
+			{
+				RandomEncounterManager encounters = Onyx.SingletonBehavior<RandomEncounterManager>.Instance;
+				Object.FindObjectOfType<WorldMapEncounterTrigger>().TransitMode = Game.GameData.WorldMapTransitMode.None;
+				PartyManager.Instance.AddToParty(GameState.PlayerCharacter.gameObject, Game.GameData.PartyMemberType.Primary, Game.GameData.PartyMemberStatus.Active, PartyManager.AddToPartyFlags.None);
+				Assert.True(player.NavigateTo(new Vector3(0f, 0f, 14f)));
+				for (int i = 0; i < 150 && !UIScriptedInteractionManager.Instance.IsVisible; i++) PlayerLoop.RunFrame(0.1f);
+				Assert.Equal("Encounter_Sea_Raiders", encounters.ActiveEncounter.DebugName);
+				ConversationManager.Instance.KillAll();
+				ShipDuelManager.BlockForAIThread();
+				ShipDuelManager.Instance.EndCombatEncounter();
+				UIScriptedInteractionManager.Instance.HideWindow(true);
+				Game.UI.FadeManager.Instance.FadeFromBlack(Game.UI.FadeManager.FadeType.Script, 0f, AudioFadeMode.None);
+				PartyManager.Instance.RemoveFromParty(GameState.PlayerCharacter.gameObject);
+			});
+		}
+
 		// The sea encounter's duel played through its window's answers. The player comes about until the stern faces the
 		// sloop and sails away, past the retreat distance: the chart ends the duel there (the sloop out of range), no exception logged.
 		[Fact]

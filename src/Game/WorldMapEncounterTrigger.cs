@@ -18,7 +18,7 @@ public class WorldMapEncounterTrigger : global::Onyx.OnyxBehavior
     public float                   MinTimeToEncounter = 1.0f;
     [Tooltip("The maximum time spent in this trigger before which an encounter will fire (in world hours).")]
     public float                   MaxTimeToEncounter = 2.0f;
-    [Tooltip("This trigger will only be used when the character is in the specified transit mode.")]
+    [Tooltip("This trigger will only be used when the character is in the specified transit mode (any mode for None).")]
     public WorldMapTransitMode     TransitMode        = WorldMapTransitMode.Sailing;
     [Tooltip("List of encounters that can be chosen in this volume.")]
     public RandomEncounterData[]   Encounters;
@@ -79,11 +79,9 @@ public class WorldMapEncounterTrigger : global::Onyx.OnyxBehavior
             }
             else
             {
-                if (TransitMode == WorldMapTransitMode.None)
-                    return;
                 if (WorldMapController.Instance == null || WorldMapController.Instance.Player == null)
                     return;
-                if (WorldMapController.Instance.Player.CurrentTransitMode == TransitMode)
+                if (TransitMode == WorldMapTransitMode.None || WorldMapController.Instance.Player.CurrentTransitMode == TransitMode)
                 {
                     m_playerInTriggerAndValidTransitMode = true;
                     PlanNextEncounter();
