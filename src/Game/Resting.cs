@@ -109,6 +109,7 @@ namespace Game
 							// Consume duration can vary
 							if (eatenItem.ConsumableGameData.RestType == FoodRestType.Unusable)
 							{
+								stats.HandleGameOnResting( fullyRestore );
 							}
 							else if (eatenItem.ConsumableGameData.RestType == FoodRestType.PreparedMeal || !GodChallengeGameData.AnyEnabledChallenge(GodChallengeGameData.OnlyPreparedMealsRestPredicate))
 							{
