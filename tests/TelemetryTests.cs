@@ -74,6 +74,22 @@ namespace Tests
 			return string.Join("\n", server.Output.Split('\n').Where(line => line.StartsWith("telemetry #") && line.Contains(id)));
 		}
 
+		// Runs the start with analytics turned on in the engine's preferences (and these other options), sending to the server.
+		private static void RunOptedIn(string root, LocalServer server, string otherOptions, params string[] lines)
+		{
+			string prefs = TestEnvironment.Folders(root)["UNITY_PERSISTENT_PATH"];
+			Directory.CreateDirectory(prefs);
+			File.WriteAllText(Path.Combine(prefs, "PlayerPrefs.json"), "{ \"AskedToEnableAnalytics\": 1, \"Options.ANALYTICS_ENABLED\": 1" + otherOptions + " }");
+			var settings = new Dictionary<string, string>
+			{
+				["TELEMETRY_HOST"] = "127.0.0.1",
+				["TELEMETRY_PORT"] = server.TelemetryPort.ToString(),
+				["TELEMETRY_CERT"] = server.CertFile,
+				["EXTERNAL_IP_LOOKUP_URL"] = "http://127.0.0.1:" + server.HttpPort + "/ip",
+			};
+			TestEnvironment.RunStart(root, settings, lines);
+		}
+
 		[Fact]
 		public void AnOptedInPlayersStartSendsTheSessionStartTheCheatSwitchAndTheEndWithTheAddressItLookedUp()
 		{
@@ -83,17 +99,7 @@ namespace Tests
 				try
 				{
 					// The player answered the question and turned analytics on, in the preferences the engine keeps.
-					string prefs = TestEnvironment.Folders(root)["UNITY_PERSISTENT_PATH"];
-					Directory.CreateDirectory(prefs);
-					File.WriteAllText(Path.Combine(prefs, "PlayerPrefs.json"), "{ \"AskedToEnableAnalytics\": 1, \"Options.ANALYTICS_ENABLED\": 1 }");
-					var settings = new Dictionary<string, string>
-					{
-						["TELEMETRY_HOST"] = "127.0.0.1",
-						["TELEMETRY_PORT"] = server.TelemetryPort.ToString(),
-						["TELEMETRY_CERT"] = server.CertFile,
-						["EXTERNAL_IP_LOOKUP_URL"] = "http://127.0.0.1:" + server.HttpPort + "/ip",
-					};
-					TestEnvironment.RunStart(root, settings, "IRoll20s");
+					RunOptedIn(root, server, "", "IRoll20s");
 
 					Assert.True(WaitFor(() => Received(server, AnalyticsManager.ETelemetry.ApplicationSessionEnd) != "", null), server.Output);
 					Assert.Contains("GET /ip", server.Output);
@@ -117,17 +123,7 @@ namespace Tests
 			{
 				try
 				{
-					string prefs = TestEnvironment.Folders(root)["UNITY_PERSISTENT_PATH"];
-					Directory.CreateDirectory(prefs);
-					File.WriteAllText(Path.Combine(prefs, "PlayerPrefs.json"), "{ \"AskedToEnableAnalytics\": 1, \"Options.ANALYTICS_ENABLED\": 1, \"Options.LEVEL_SCALE_UP_ONLY\": 0, \"Options.DISPLAY_COMPANION_RELATIONSHIP_INFO\": 1 }");
-					var settings = new Dictionary<string, string>
-					{
-						["TELEMETRY_HOST"] = "127.0.0.1",
-						["TELEMETRY_PORT"] = server.TelemetryPort.ToString(),
-						["TELEMETRY_CERT"] = server.CertFile,
-						["EXTERNAL_IP_LOOKUP_URL"] = "http://127.0.0.1:" + server.HttpPort + "/ip",
-					};
-					TestEnvironment.RunStart(root, settings, "IRoll20s", "Exec level");
+					RunOptedIn(root, server, ", \"Options.LEVEL_SCALE_UP_ONLY\": 0, \"Options.DISPLAY_COMPANION_RELATIONSHIP_INFO\": 1", "IRoll20s", "Exec level");
 
 					Assert.True(WaitFor(() => Received(server, AnalyticsManager.ETelemetry.StateEvent_Options) != "", null), server.Output);
 					Assert.Contains("\\\"LevelScalingUpwards\\\":\\\"0\\\"", Received(server, AnalyticsManager.ETelemetry.StateEvent_Options));
