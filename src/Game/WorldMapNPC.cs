@@ -353,12 +353,18 @@ namespace Game
             TutorialManager.STriggerTutorialsOfType(TutorialEventType.ShipToShipCombat);
         }
 
+        // The override, where one is set, fires instead once the player has an expansion.
+        private WorldMapEncounterGameDataReference ActiveEncounter
+        {
+            get { return GameUtilities.HasAnyLAX() && !DataReference.IsNullOrEmpty(m_encounterOverride) ? m_encounterOverride : m_encounter; }
+        }
+
         private void TriggerEncounter()
         {
-            if (!DataReference.IsNullOrEmpty(m_encounter))
+            if (!DataReference.IsNullOrEmpty(ActiveEncounter))
             {
                 EncounterNPC = this;
-                SingletonBehavior<WorldMapGlobal>.Instance.FireEncounter(this.m_encounter.Data);
+                SingletonBehavior<WorldMapGlobal>.Instance.FireEncounter(this.ActiveEncounter.Data);
             }
         }
 
@@ -649,9 +655,9 @@ namespace Game
         {
             string returnStr = string.Empty;
 
-            if (m_encounter != null && !DataObject.IsNullOrEmpty(m_encounter.Data))
+            if (ActiveEncounter != null && !DataObject.IsNullOrEmpty(ActiveEncounter.Data))
             {
-                returnStr += m_encounter.Data.GetEncounterLevelString();
+                returnStr += ActiveEncounter.Data.GetEncounterLevelString();
             }
 
             return returnStr;
