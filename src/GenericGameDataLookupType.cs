@@ -221,7 +221,7 @@ public abstract class GameDataLookupType<DataType, BundleType> : GameDataLookupT
             this.SaveCache();
         }
 
-        if (showProgress)
+        if (showProgress || outOfDateData)
         {
             EditorSceneUtility.ClearProgressBar();
         }
