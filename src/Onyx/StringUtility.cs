@@ -388,10 +388,12 @@ namespace Onyx {
             return TextureUtility.Duplicate(texture, texture.format, scale);
         }
         public static void TrimTexture(Texture2D texture) {
-            int minX = 0;
-            int minY = 0;
-            int maxX = texture.width - 1;
-            int maxY = texture.height - 1;
+            // The bounds start inverted and each scan narrows them to its first pixel that isn't
+            // empty; a texture with no such pixel keeps them inverted and becomes 1x1.
+            int minX = texture.width - 1;
+            int minY = texture.height - 1;
+            int maxX = 0;
+            int maxY = 0;
             int width = texture.width;
             int height = texture.height;
             Color[] pixels = texture.GetPixels();
@@ -399,26 +401,30 @@ namespace Onyx {
                 for (int y = 0; y < height; ++y) {
                     // Only pixels equal to Color.clear count as empty, so a transparent pixel with
                     // nonzero RGB stops the scan.
-                    if (pixels[x + y * width] != Color.clear)
+                    if (pixels[x + y * width] != Color.clear) {
+                        minY = Mathf.Min(minY, y);
                         break;
-                    minY = Mathf.Min(minY, y);
+                    }
                 }
                 for (int y = height - 1; y >= 0; --y) {
-                    if (pixels[x + y * width] != Color.clear)
+                    if (pixels[x + y * width] != Color.clear) {
+                        maxY = Mathf.Max(maxY, y);
                         break;
-                    maxY = Mathf.Max(maxY, y);
+                    }
                 }
             }
             for (int y = 0; y < height; ++y) {
                 for (int x = 0; x < width; ++x) {
-                    if (pixels[x + y * width] != Color.clear)
+                    if (pixels[x + y * width] != Color.clear) {
+                        minX = Mathf.Min(minX, x);
                         break;
-                    minX = Mathf.Min(minX, x);
+                    }
                 }
                 for (int x = width - 1; x >= 0; --x) {
-                    if (pixels[x + y * width] != Color.clear)
+                    if (pixels[x + y * width] != Color.clear) {
+                        maxX = Mathf.Max(maxX, x);
                         break;
-                    maxX = Mathf.Max(maxX, x);
+                    }
                 }
             }
             // Both sizes are kept at least 1, so Resize always gets a valid size.
@@ -508,10 +514,10 @@ namespace Onyx {
             Color[] pixels = destination.GetPixels((int) destinationRect.x, (int) destinationRect.y, (int) destinationRect.width, (int) destinationRect.height);
             for (int x = 0; x < destinationRect.width; ++x) {
                 for (int y = 0; y < destinationRect.height; ++y) {
-                    // With sourceRect.x at 0, a 64-wide destination rect reads u from 0 up to
-                    // 63/64 and spans the whole source width.
-                    float u = x / destinationRect.width + sourceRect.x / sourceRect.width;
-                    float v = y / destinationRect.height + sourceRect.y / sourceRect.height;
+                    // u and v run across sourceRect only: a 64-wide destination rect over a source
+                    // rect at x 16, 32 wide, in a 128-wide texture reads u from 16/128 up to 47.5/128.
+                    float u = (sourceRect.x + x / destinationRect.width * sourceRect.width) / source.width;
+                    float v = (sourceRect.y + y / destinationRect.height * sourceRect.height) / source.height;
                     // The width is truncated to an int to index the block GetPixels returned,
                     // which has that many columns.
                     int pixelIndex = x + y * (int) destinationRect.width;
