@@ -47,11 +47,14 @@ namespace Onyx
             Offset = new Vector2();
         }
 
+        /// <summary>
+        /// Origin is set to x + width/2, y + height/2, so Left is x and Top is y
+        /// </summary>
         public SkewedBounds2D(float x, float y, float width, float height)
         {
             Width = width;
             Height = height;
-            OriginPosition = new Vector2(Width / 2f, Height / 2f);
+            OriginPosition = new Vector2(x + Width / 2f, y + Height / 2f);
 
             Offset = new Vector2();
         }
